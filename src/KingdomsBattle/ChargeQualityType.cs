@@ -1,0 +1,9 @@
+namespace KingdomsBattle
+{
+	public enum ChargeQualityType
+	{
+		Perfect,
+		Average,
+		Missed
+	}
+}

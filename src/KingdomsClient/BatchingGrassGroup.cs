@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace KingdomsClient
+{
+	/// <summary>
+	/// One grid cell of grass, merged into a single camera-facing mesh.
+	/// </summary>
+	public class BatchingGrassGroup
+	{
+		public BatchingGrassGroup(Bounds bounds)
+		{
+			this.m_bounds = bounds;
+			// Starts dirty so the first Update that sees it builds the mesh.
+			this.Dirty = true;
+		}
+
+		public Bounds Bounds
+		{
+			get
+			{
+				return this.m_bounds;
+			}
+		}
+
+		public bool Dirty { get; private set; }
+
+		public void AddGrass(Pair<float, GameObject> item)
+		{
+			this.m_listGrass.Add(item);
+		}
+
+		public void RemoveGrassInRadius(Vector3 pos, float radius)
+		{
+			float num = radius * radius;
+			for (int i = 0; i < this.m_listGrass.Count; i++)
+			{
+				float sqrMagnitude = (this.m_listGrass[i].Second.transform.position - pos).sqrMagnitude;
+				if (sqrMagnitude < num)
+				{
+					// Swap-with-last removal does not preserve order. The i-- rechecks the item
+					// moved into slot i.
+					int index = this.m_listGrass.Count - 1;
+					this.m_listGrass[i] = this.m_listGrass[index];
+					this.m_listGrass.RemoveAt(index);
+					i--;
+				}
+			}
+			// Rebuilds immediately with the last extraUp, whether or not anything was removed.
+			this.DestroyGrassMesh();
+			this.CreateGrassMesh(Camera.main, this.m_extraUp);
+		}
+
+		public void DestroyGrassMesh()
+		{
+			if (this.m_lastObject != null)
+			{
+				// The mesh is destroyed separately because the instance made by reading .mesh is
+				// not freed with the object.
+				UnityEngine.Object.Destroy(this.m_lastObject.GetComponent<MeshFilter>().mesh);
+				UnityEngine.Object.Destroy(this.m_lastObject);
+			}
+			this.Dirty = true;
+		}
+
+		public void CreateGrassMesh(Camera camera, Vector3 extraUp)
+		{
+			this.Dirty = false;
+			if (this.m_listGrass.Count > 0)
+			{
+				List<Vector3> list = new List<Vector3>();
+				List<Color> list2 = new List<Color>();
+				List<Vector2> list3 = new List<Vector2>();
+				List<int> list4 = new List<int>();
+				Material material = UnityEngine.Object.Instantiate<Material>(this.m_listGrass[0].Second.GetComponent<Renderer>().material);
+				List<BatchingGrassGroup.FaceSort> list5 = new List<BatchingGrassGroup.FaceSort>();
+				Vector3 zero = Vector3.zero;
+				foreach (Pair<float, GameObject> pair in this.m_listGrass)
+				{
+					Mesh mesh = pair.Second.GetComponent<MeshFilter>().mesh;
+					int count = list.Count;
+					for (int j = 0; j < mesh.vertices.Length; j++)
+					{
+						Vector3 vector = mesh.vertices[j];
+						// Each vertex is re-expressed along the camera axes so blades face the
+						// camera. extraUp tilts the up axis.
+						Vector3 vector2 = vector.x * camera.transform.right + vector.y * (camera.transform.up + extraUp).normalized + vector.z * camera.transform.forward;
+						zero += vector2;
+						list.Add(pair.Second.transform.position + vector2);
+						// Vertices at or below local y 0 are black and the rest white, which marks
+						// base versus tip in vertex colour.
+						list2.Add((mesh.vertices[j].y <= 0f) ? Color.black : Color.white);
+						list3.Add(mesh.uv[j]);
+					}
+					zero /= (float)mesh.vertices.Length;
+					for (int k = 0; k < mesh.triangles.Length; k += 3)
+					{
+						BatchingGrassGroup.FaceSort faceSort = new BatchingGrassGroup.FaceSort();
+						faceSort.indices[0] = mesh.triangles[k] + count;
+						faceSort.indices[1] = mesh.triangles[k + 1] + count;
+						faceSort.indices[2] = mesh.triangles[k + 2] + count;
+						// Viewport z is depth from the camera. Faces are sorted on it so blended
+						// blades draw far to near.
+						faceSort.averageZ = (camera.WorldToViewportPoint(list[faceSort.indices[0]]).z + camera.WorldToViewportPoint(list[faceSort.indices[1]]).z + camera.WorldToViewportPoint(list[faceSort.indices[2]]).z) / 3f;
+						list5.Add(faceSort);
+					}
+				}
+				list5.Sort(new Comparison<BatchingGrassGroup.FaceSort>(this.FaceSortComparison));
+				foreach (BatchingGrassGroup.FaceSort faceSort2 in list5)
+				{
+					list4.Add(faceSort2.indices[0]);
+					list4.Add(faceSort2.indices[1]);
+					list4.Add(faceSort2.indices[2]);
+				}
+				GameObject gameObject = new GameObject("Grass_" + camera.gameObject.name);
+				Mesh mesh2 = gameObject.AddComponent<MeshFilter>().mesh;
+				MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+				meshRenderer.shadowCastingMode = ShadowCastingMode.Off;
+				meshRenderer.material = material;
+				// Queue 4000 plus a view-depth term places grass after the standard queues and
+				// orders groups by distance along the view.
+				meshRenderer.material.renderQueue = 4000 + (int)Vector3.Dot(zero - camera.transform.position, camera.transform.forward);
+				mesh2.vertices = list.ToArray();
+				mesh2.colors = list2.ToArray();
+				mesh2.uv = list3.ToArray();
+				mesh2.triangles = list4.ToArray();
+				this.m_lastObject = gameObject;
+				this.m_lastObject.GetComponent<MeshRenderer>().receiveShadows = this.m_shadows;
+			}
+			else
+			{
+				// An empty group keeps no object, and Dirty stays false.
+				this.m_lastObject = null;
+			}
+			this.m_extraUp = extraUp;
+		}
+
+		public void EnableShadows(bool b)
+		{
+			this.m_shadows = b;
+			if (this.m_lastObject != null)
+			{
+				this.m_lastObject.GetComponent<MeshRenderer>().receiveShadows = this.m_shadows;
+			}
+		}
+
+		private int FaceSortComparison(BatchingGrassGroup.FaceSort left, BatchingGrassGroup.FaceSort right)
+		{
+			// A larger averageZ sorts first, so the farthest faces come first.
+			return (left.averageZ <= right.averageZ) ? 1 : -1;
+		}
+
+		private List<Pair<float, GameObject>> m_listGrass = new List<Pair<float, GameObject>>();
+
+		private Vector3 m_extraUp;
+
+		private GameObject m_lastObject;
+
+		private Bounds m_bounds;
+
+		private bool m_shadows;
+
+		private class FaceSort
+		{
+			public FaceSort()
+			{
+				this.indices = new int[3];
+			}
+
+			public float averageZ;
+
+			public int[] indices;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using KingdomsShared;
+using UnityEngine;
+
+namespace KingdomsClient
+{
+	public enum CameraInstructionType
+	{
+		Pan,
+		Wait
+	}
+}

@@ -1,0 +1,14 @@
+namespace KingdomsClient
+{
+	public enum ClientBattlePhaseInteractionType
+	{
+		None,
+		SelectingSwapSlot,
+		SelectingTauntEnemy,
+		SelectingRangeEnemy,
+		SelectingPowerTarget,
+		StopRangeAttack,
+		SelectingArtilleryTarget,
+		StartActiveSkill
+	}
+}

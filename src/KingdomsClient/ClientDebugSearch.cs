@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace KingdomsClient {
+	/// <summary>
+	/// Empty marker component for debug use.
+	/// </summary>
+	public class ClientDebugSearch : MonoBehaviour {
+	}
+}

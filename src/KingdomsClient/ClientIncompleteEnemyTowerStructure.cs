@@ -1,0 +1,13 @@
+using Poetry.Maps;
+using Poetry.Messages;
+using Poetry.Networking;
+using UnityEngine;
+
+namespace KingdomsClient {
+  /// <summary>
+  /// Structure with no client behaviour beyond what ClientStructure provides.
+  /// </summary>
+  public class ClientIncompleteEnemyTowerStructure : ClientStructure {
+    public ClientIncompleteEnemyTowerStructure(ClientRealmState realmState, ClientGridCell cell) : base(realmState, cell) { }
+  }
+}

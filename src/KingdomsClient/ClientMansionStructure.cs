@@ -1,0 +1,12 @@
+using Poetry.Maps;
+using Poetry.Networking;
+using UnityEngine;
+
+namespace KingdomsClient {
+  /// <summary>
+  /// Residence whose behaviour comes entirely from ClientTownResidenceStructure.
+  /// </summary>
+  public class ClientMansionStructure : ClientTownResidenceStructure {
+    public ClientMansionStructure(ClientRealmState realmState, ClientGridCell cell) : base(realmState, cell) { }
+  }
+}

@@ -1,0 +1,1271 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace KingdomsClient
+{
+	public class TerrainTriangle
+	{
+		public enum DisplacementType
+		{
+			Sine,
+			Convex,
+			Concave,
+			Linear,
+			Power
+		}
+
+		public readonly TerrainTriangle[] NeighbourTriangles = new TerrainTriangle[3];
+
+		public readonly List<Vector3> Vertices;
+
+		public readonly List<Vector3> Normals;
+
+		private readonly List<Vector2> m_directions2D;
+
+		public readonly List<int> Indices;
+
+		public readonly List<Vector2> AtlasCoordinates1;
+
+		public readonly List<Vector2> AtlasCoordinates2;
+
+		public readonly List<Vector2> AtlasCoordinates3;
+
+		public readonly List<Color> TextureBlending;
+
+		public readonly List<Vector4> Colors;
+
+		private readonly Vector3 m_position;
+
+		private readonly bool m_inverted;
+
+		private readonly int m_subdivisions;
+
+		private readonly float m_halfSubdivisions;
+
+		private readonly float m_verticalDisplacementScale;
+
+		private readonly TerrainTriangleHelper m_triangleHelper;
+
+		private readonly int[] m_levels = new int[3];
+
+		private Vector3 m_positionOffset;
+
+		private HexagonalDirection m_triangleDirection;
+
+		private Vector3 m_tangentLeft;
+
+		private Vector3 m_tangentRight;
+
+		private Vector3 m_directionLeft;
+
+		private Vector3 m_directionRight;
+
+		private readonly List<Vector3> m_verticesCopy;
+
+		private readonly List<Vector3> m_originalVertices;
+
+		public bool IsFlat { get; private set; }
+
+		public int IndicesOffset { get; private set; }
+
+		public TerrainTriangle(int subdivisions, bool inverted, HexagonalDirection terrainEdgeX, HexagonalDirection terrainEdgeY, HexagonalDirection terrainEdgeZ, float verticalDisplacementScale, TerrainTriangleHelper triangleHelper, Vector2 displacementNormal, float scale, Vector3 position)
+		{
+			// 0.28867513 is 1/(2*sqrt(3)) and 0.8660254 is sqrt(3)/2, so num is the inradius and
+			// num2 the height of an equilateral triangle with side subdivisions - 1 in unit steps.
+			float num = ((float)subdivisions - 1f) * 0.28867513f;
+			float num2 = ((float)subdivisions - 1f) * 0.8660254f;
+			// Vertex count of a triangular grid with `subdivisions` rows, n(n+1)/2; for 5
+			// subdivisions this is ceil(12.5 + 2.5) = 15.
+			int num3 = Mathf.CeilToInt((float)(subdivisions * subdivisions) / 2f + (float)subdivisions / 2f);
+			// Shifts rows so the triangle's centroid sits at z = 0: an upright triangle's centroid
+			// lies height - inradius above its apex row, an inverted one's lies inradius above its
+			// wide row.
+			m_halfSubdivisions = (inverted ? num : (num2 - num));
+			m_position = position;
+			m_triangleHelper = triangleHelper;
+			m_inverted = inverted;
+			m_subdivisions = subdivisions;
+			m_verticalDisplacementScale = verticalDisplacementScale;
+			m_originalVertices = new List<Vector3>(num3);
+			m_verticesCopy = new List<Vector3>(num3);
+			Vertices = new List<Vector3>(num3);
+			Normals = new List<Vector3>(num3);
+			m_directions2D = new List<Vector2>(num3);
+			Indices = new List<int>(num3);
+			AtlasCoordinates1 = new List<Vector2>(num3);
+			AtlasCoordinates2 = new List<Vector2>(num3);
+			AtlasCoordinates3 = new List<Vector2>(num3);
+			TextureBlending = new List<Color>(num3);
+			Colors = new List<Vector4>(num3);
+			// Starts flat so index building and GetIndex take the three-corner shortcut until
+			// MakeDisplacement runs.
+			IsFlat = true;
+			// The alpha channel (w) of Colors starts at 0 and is only raised by the blend methods.
+			for (int i = 0; i < num3; i++)
+			{
+				Colors.Add(new Vector4(1f, 1f, 1f, 0f));
+			}
+			// Upright triangles grow from 1 point in row 0 to `subdivisions` points in the last
+			// row; inverted ones shrink from `subdivisions` to 1, so the corner order of the
+			// vertex list differs between the two.
+			if (!m_inverted)
+			{
+				int columnMax = 1;
+				for (int j = 0; j < subdivisions; j++)
+				{
+					for (int k = 0; k < columnMax; k++)
+					{
+						AddPoint(k, j, columnMax, terrainEdgeX, terrainEdgeY, terrainEdgeZ);
+					}
+					columnMax++;
+				}
+			}
+			else
+			{
+				int columnMax2 = subdivisions;
+				for (int l = 0; l < subdivisions; l++)
+				{
+					for (int m = 0; m < m_subdivisions - l; m++)
+					{
+						AddPoint(m, l, columnMax2, terrainEdgeX, terrainEdgeY, terrainEdgeZ);
+					}
+					columnMax2--;
+				}
+			}
+			// Scaling happens after all points exist, and all three copies must be scaled
+			// together, because later passes rebuild Vertices from m_originalVertices and compare
+			// against m_verticesCopy.
+			for (int n = 0; n < Vertices.Count; n++)
+			{
+				Vertices[n] *= scale;
+				m_verticesCopy[n] *= scale;
+				m_originalVertices[n] *= scale;
+			}
+		}
+
+		public void SetPositionOffset(Vector3 offset)
+		{
+			m_positionOffset = offset;
+		}
+
+		/// <summary>
+		/// Writes the texture type of one edge's corner into the atlas slot picked by which blend
+		/// channel is nonzero at that corner, then recomputes the blend alpha from the current
+		/// alphas of the other two corners.
+		/// </summary>
+		public void SetTexture(HexagonalDirection terrainEdge, TextureType textureType, TextureType subTextureType)
+		{
+			int index = m_triangleHelper.GetIndex(terrainEdge, 0, 0);
+			int index2 = m_triangleHelper.GetIndex(terrainEdge, m_subdivisions - 1, 0);
+			int index3 = m_triangleHelper.GetIndex(terrainEdge, m_subdivisions - 1, m_subdivisions - 1);
+			Color color = TextureBlending[index];
+			Color color2 = TextureBlending[index2];
+			Color color3 = TextureBlending[index3];
+			float a = TextureBlending[index2].a;
+			float a2 = TextureBlending[index3].a;
+			float w = Colors[index2].w;
+			float w2 = Colors[index3].w;
+			// Channel picks test r, then g, then b; if all three are zero the pick stays 0 (red).
+			int num = 0;
+			if (color.r > 0f)
+			{
+				num = 0;
+			}
+			else if (color.g > 0f)
+			{
+				num = 1;
+			}
+			else if (color.b > 0f)
+			{
+				num = 2;
+			}
+			int num2 = 0;
+			if (color2.r > 0f)
+			{
+				num2 = 0;
+			}
+			else if (color2.g > 0f)
+			{
+				num2 = 1;
+			}
+			else if (color2.b > 0f)
+			{
+				num2 = 2;
+			}
+			int num3 = 0;
+			if (color3.r > 0f)
+			{
+				num3 = 0;
+			}
+			else if (color3.g > 0f)
+			{
+				num3 = 1;
+			}
+			else if (color3.b > 0f)
+			{
+				num3 = 2;
+			}
+			for (int i = 0; i < m_subdivisions; i++)
+			{
+				for (int j = 0; j < m_triangleHelper.CountItemsInRow(terrainEdge, i); j++)
+				{
+					int index4 = m_triangleHelper.GetIndex(terrainEdge, i, j);
+					switch (num)
+					{
+					case 0:
+						AtlasCoordinates1[index4] = new Vector2((float)textureType, AtlasCoordinates1[index4].y);
+						AtlasCoordinates2[index4] = new Vector2(AtlasCoordinates2[index4].x, (float)subTextureType);
+						break;
+					case 1:
+						AtlasCoordinates1[index4] = new Vector2(AtlasCoordinates1[index4].x, (float)textureType);
+						AtlasCoordinates3[index4] = new Vector2((float)subTextureType, AtlasCoordinates3[index4].y);
+						break;
+					case 2:
+						AtlasCoordinates2[index4] = new Vector2((float)textureType, AtlasCoordinates2[index4].y);
+						AtlasCoordinates3[index4] = new Vector2(AtlasCoordinates3[index4].x, (float)subTextureType);
+						break;
+					}
+					// The new alpha is the other two corners' alpha weighted by their own channel,
+					// so a vertex nearer a corner takes more of that corner's alpha; the edge's
+					// own corner contributes nothing here.
+					float num4 = 0f;
+					float num5 = 0f;
+					switch (num2)
+					{
+					case 0:
+						num4 = a * TextureBlending[index4].r;
+						num5 = w * TextureBlending[index4].r;
+						break;
+					case 1:
+						num4 = a * TextureBlending[index4].g;
+						num5 = w * TextureBlending[index4].g;
+						break;
+					case 2:
+						num4 = a * TextureBlending[index4].b;
+						num5 = w * TextureBlending[index4].b;
+						break;
+					}
+					float num6 = 0f;
+					float num7 = 0f;
+					switch (num3)
+					{
+					case 0:
+						num6 = a2 * TextureBlending[index4].r;
+						num7 = w2 * TextureBlending[index4].r;
+						break;
+					case 1:
+						num6 = a2 * TextureBlending[index4].g;
+						num7 = w2 * TextureBlending[index4].g;
+						break;
+					case 2:
+						num6 = a2 * TextureBlending[index4].b;
+						num7 = w2 * TextureBlending[index4].b;
+						break;
+					}
+					float num8 = num4 + num6;
+					float num9 = num5 + num7;
+					TextureBlending[index4] = new Color(TextureBlending[index4].r, TextureBlending[index4].g, TextureBlending[index4].b, num8);
+					Colors[index4] = new Vector4(Colors[index4].x, Colors[index4].y, Colors[index4].z, num9);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Like SetTexture but without touching atlas slots: the edge's own corner now contributes
+		/// its full channel weight to TextureBlending alpha and blendWeight times that weight to
+		/// Colors.w.
+		/// </summary>
+		public void SetSecondaryTexture(HexagonalDirection terrainEdge, float blendWeight)
+		{
+			int index = m_triangleHelper.GetIndex(terrainEdge, 0, 0);
+			int index2 = m_triangleHelper.GetIndex(terrainEdge, m_subdivisions - 1, 0);
+			int index3 = m_triangleHelper.GetIndex(terrainEdge, m_subdivisions - 1, m_subdivisions - 1);
+			Color color = TextureBlending[index];
+			Color color2 = TextureBlending[index2];
+			Color color3 = TextureBlending[index3];
+			float a = TextureBlending[index2].a;
+			float a2 = TextureBlending[index3].a;
+			float w = Colors[index2].w;
+			float w2 = Colors[index3].w;
+			int num = 0;
+			if (color.r > 0f)
+			{
+				num = 0;
+			}
+			else if (color.g > 0f)
+			{
+				num = 1;
+			}
+			else if (color.b > 0f)
+			{
+				num = 2;
+			}
+			int num2 = 0;
+			if (color2.r > 0f)
+			{
+				num2 = 0;
+			}
+			else if (color2.g > 0f)
+			{
+				num2 = 1;
+			}
+			else if (color2.b > 0f)
+			{
+				num2 = 2;
+			}
+			int num3 = 0;
+			if (color3.r > 0f)
+			{
+				num3 = 0;
+			}
+			else if (color3.g > 0f)
+			{
+				num3 = 1;
+			}
+			else if (color3.b > 0f)
+			{
+				num3 = 2;
+			}
+			for (int i = 0; i < m_subdivisions; i++)
+			{
+				for (int j = 0; j < m_triangleHelper.CountItemsInRow(terrainEdge, i); j++)
+				{
+					int index4 = m_triangleHelper.GetIndex(terrainEdge, i, j);
+					float num4 = 0f;
+					float num5 = 0f;
+					switch (num)
+					{
+					case 0:
+						num4 = TextureBlending[index4].r;
+						num5 = blendWeight * TextureBlending[index4].r;
+						break;
+					case 1:
+						num4 = TextureBlending[index4].g;
+						num5 = blendWeight * TextureBlending[index4].g;
+						break;
+					case 2:
+						num4 = TextureBlending[index4].b;
+						num5 = blendWeight * TextureBlending[index4].b;
+						break;
+					}
+					float num6 = 0f;
+					float num7 = 0f;
+					switch (num2)
+					{
+					case 0:
+						num6 = a * TextureBlending[index4].r;
+						num7 = w * TextureBlending[index4].r;
+						break;
+					case 1:
+						num6 = a * TextureBlending[index4].g;
+						num7 = w * TextureBlending[index4].g;
+						break;
+					case 2:
+						num6 = a * TextureBlending[index4].b;
+						num7 = w * TextureBlending[index4].b;
+						break;
+					}
+					float num8 = 0f;
+					float num9 = 0f;
+					switch (num3)
+					{
+					case 0:
+						num8 = a2 * TextureBlending[index4].r;
+						num9 = w2 * TextureBlending[index4].r;
+						break;
+					case 1:
+						num8 = a2 * TextureBlending[index4].g;
+						num9 = w2 * TextureBlending[index4].g;
+						break;
+					case 2:
+						num8 = a2 * TextureBlending[index4].b;
+						num9 = w2 * TextureBlending[index4].b;
+						break;
+					}
+					float num10 = num4 + num6 + num8;
+					float num11 = num5 + num7 + num9;
+					TextureBlending[index4] = new Color(TextureBlending[index4].r, TextureBlending[index4].g, TextureBlending[index4].b, num10);
+					Colors[index4] = new Vector4(Colors[index4].x, Colors[index4].y, Colors[index4].z, num11);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Recomputes alpha from only the two far corners, dropping whatever the edge's own corner
+		/// had added through SetSecondaryTexture.
+		/// </summary>
+		public void CleanSecondaryTexture(HexagonalDirection terrainEdge)
+		{
+			int index = m_triangleHelper.GetIndex(terrainEdge, m_subdivisions - 1, 0);
+			int index2 = m_triangleHelper.GetIndex(terrainEdge, m_subdivisions - 1, m_subdivisions - 1);
+			Color color = TextureBlending[index];
+			Color color2 = TextureBlending[index2];
+			float a = TextureBlending[index].a;
+			float a2 = TextureBlending[index2].a;
+			float w = Colors[index].w;
+			float w2 = Colors[index2].w;
+			int num = 0;
+			if (color.r > 0f)
+			{
+				num = 0;
+			}
+			else if (color.g > 0f)
+			{
+				num = 1;
+			}
+			else if (color.b > 0f)
+			{
+				num = 2;
+			}
+			int num2 = 0;
+			if (color2.r > 0f)
+			{
+				num2 = 0;
+			}
+			else if (color2.g > 0f)
+			{
+				num2 = 1;
+			}
+			else if (color2.b > 0f)
+			{
+				num2 = 2;
+			}
+			for (int i = 0; i < m_subdivisions; i++)
+			{
+				for (int j = 0; j < m_triangleHelper.CountItemsInRow(terrainEdge, i); j++)
+				{
+					int index3 = m_triangleHelper.GetIndex(terrainEdge, i, j);
+					float num3 = 0f;
+					float num4 = 0f;
+					switch (num)
+					{
+					case 0:
+						num3 = a * TextureBlending[index3].r;
+						num4 = w * TextureBlending[index3].r;
+						break;
+					case 1:
+						num3 = a * TextureBlending[index3].g;
+						num4 = w * TextureBlending[index3].g;
+						break;
+					case 2:
+						num3 = a * TextureBlending[index3].b;
+						num4 = w * TextureBlending[index3].b;
+						break;
+					}
+					float num5 = 0f;
+					float num6 = 0f;
+					switch (num2)
+					{
+					case 0:
+						num5 = a2 * TextureBlending[index3].r;
+						num6 = w2 * TextureBlending[index3].r;
+						break;
+					case 1:
+						num5 = a2 * TextureBlending[index3].g;
+						num6 = w2 * TextureBlending[index3].g;
+						break;
+					case 2:
+						num5 = a2 * TextureBlending[index3].b;
+						num6 = w2 * TextureBlending[index3].b;
+						break;
+					}
+					float num7 = num3 + num5;
+					float num8 = num4 + num6;
+					TextureBlending[index3] = new Color(TextureBlending[index3].r, TextureBlending[index3].g, TextureBlending[index3].b, num7);
+					Colors[index3] = new Vector4(Colors[index3].x, Colors[index3].y, Colors[index3].z, num8);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Edges are folded modulo 3, so opposite hexagonal directions share one level slot; values
+		/// must be in place before MakeDisplacement and UpdateShape read them.
+		/// </summary>
+		public void DisplaceLevel(HexagonalDirection terrainEdge, int level)
+		{
+			int num = (int)terrainEdge;
+			m_levels[num % 3] = level;
+		}
+
+		/// <summary>
+		/// With all three levels equal the triangle is flattened and keeps only its corners in the
+		/// index buffer. Otherwise the slope direction is the corner opposite the two equal levels;
+		/// if no two levels are equal, m_triangleDirection keeps its earlier value.
+		/// </summary>
+		public void MakeDisplacement(DisplacementType displacementType)
+		{
+			IsFlat = false;
+			if (m_levels[0] == m_levels[1] && m_levels[1] == m_levels[2])
+			{
+				IsFlat = true;
+				Flatten();
+				return;
+			}
+			if (m_levels[0] == m_levels[1])
+			{
+				m_triangleDirection = (m_inverted ? HexagonalDirection.NorthWest : HexagonalDirection.SouthEast);
+			}
+			else if (m_levels[0] == m_levels[2])
+			{
+				m_triangleDirection = (m_inverted ? HexagonalDirection.NorthEast : HexagonalDirection.SouthWest);
+			}
+			else if (m_levels[1] == m_levels[2])
+			{
+				m_triangleDirection = (m_inverted ? HexagonalDirection.South : HexagonalDirection.North);
+			}
+		}
+
+		/// <summary>
+		/// Valid for all three corners whether or not the triangle is flat, because row 0, column 0
+		/// is the corner itself.
+		/// </summary>
+		public Vector3 GetCornerPosition(HexagonalDirection terrainEdge)
+		{
+			return Vertices[m_triangleHelper.GetIndex(terrainEdge, 0, 0)];
+		}
+
+		/// <summary>
+		/// The three corner values, in the order that matches the flat-triangle index lists built
+		/// in BuildIndices.
+		/// </summary>
+		public IEnumerable<Vector3> GetExternalVertices()
+		{
+			List<Vector3> list = new List<Vector3>();
+			if (m_inverted)
+			{
+				list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return list;
+			}
+			list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return list;
+		}
+
+		public IEnumerable<Vector3> GetExternalNormals()
+		{
+			List<Vector3> list = new List<Vector3>();
+			if (m_inverted)
+			{
+				list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return list;
+			}
+			list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return list;
+		}
+
+		public IEnumerable<Vector2> GetExternalAtlasCoordinates1()
+		{
+			List<Vector2> list = new List<Vector2>();
+			if (m_inverted)
+			{
+				list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return list;
+			}
+			list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return list;
+		}
+
+		public IEnumerable<Vector2> GetExternalAtlasCoordinates2()
+		{
+			List<Vector2> list = new List<Vector2>();
+			if (m_inverted)
+			{
+				list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return list;
+			}
+			list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return list;
+		}
+
+		public IEnumerable<Vector2> GetExternalAtlasCoordinates3()
+		{
+			List<Vector2> list = new List<Vector2>();
+			if (m_inverted)
+			{
+				list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return list;
+			}
+			list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return list;
+		}
+
+		public IEnumerable<Color> GetExternalTextureBlending()
+		{
+			List<Color> list = new List<Color>();
+			if (m_inverted)
+			{
+				list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return list;
+			}
+			list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return list;
+		}
+
+		public IEnumerable<Vector4> GetExternalColors()
+		{
+			List<Vector4> list = new List<Vector4>();
+			if (m_inverted)
+			{
+				list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return list;
+			}
+			list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return list;
+		}
+
+		/// <summary>
+		/// Same output as BuildIndices but into a fresh list, without touching Indices or
+		/// IndicesOffset.
+		/// </summary>
+		public List<int> BuildIndicesSafeThreading(int offset)
+		{
+			List<int> list = new List<int>();
+			list.Clear();
+			if (!m_inverted)
+			{
+				// A flat triangle is drawn as a single triangle over three corner vertices; the
+				// reversed order for upright triangles keeps the winding the same as the inverted
+				// case.
+				if (IsFlat)
+				{
+					list.Add(0 + offset);
+					list.Add(2 + offset);
+					list.Add(1 + offset);
+					return list;
+				}
+				// Each cell adds one triangle pointing one way and, except at the row end, a
+				// second triangle pointing the other way, so a row of n points adds 2n - 1
+				// triangles.
+				for (int i = 0; i < m_subdivisions - 1; i++)
+				{
+					int num = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, i);
+					for (int j = 0; j < num; j++)
+					{
+						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
+						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j) + offset);
+						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
+						if (j + 1 < num)
+						{
+							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j + 1) + offset);
+							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
+							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
+						}
+					}
+				}
+			}
+			else
+			{
+				if (IsFlat)
+				{
+					list.Add(0 + offset);
+					list.Add(1 + offset);
+					list.Add(2 + offset);
+					return list;
+				}
+				for (int k = 0; k < m_subdivisions - 1; k++)
+				{
+					int num2 = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, k);
+					// Rows of an inverted triangle shrink, so each row's cells stop one point
+					// early and the filler triangle needs two points to its right.
+					for (int l = 0; l < num2 - 1; l++)
+					{
+						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
+						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l) + offset);
+						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
+						if (l + 2 < num2)
+						{
+							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
+							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
+							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l + 1) + offset);
+						}
+					}
+				}
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// The offset is added to every index, so several triangles can share one vertex buffer;
+		/// IndicesOffset keeps it for callers.
+		/// </summary>
+		public void BuildIndices(int offset)
+		{
+			IndicesOffset = offset;
+			Indices.Clear();
+			if (!m_inverted)
+			{
+				if (IsFlat)
+				{
+					Indices.Add(0 + offset);
+					Indices.Add(2 + offset);
+					Indices.Add(1 + offset);
+					return;
+				}
+				for (int i = 0; i < m_subdivisions - 1; i++)
+				{
+					int num = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, i);
+					for (int j = 0; j < num; j++)
+					{
+						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
+						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j) + offset);
+						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
+						if (j + 1 < num)
+						{
+							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j + 1) + offset);
+							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
+							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
+						}
+					}
+				}
+			}
+			else
+			{
+				if (IsFlat)
+				{
+					Indices.Add(0 + offset);
+					Indices.Add(1 + offset);
+					Indices.Add(2 + offset);
+					return;
+				}
+				for (int k = 0; k < m_subdivisions - 1; k++)
+				{
+					int num2 = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, k);
+					for (int l = 0; l < num2 - 1; l++)
+					{
+						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
+						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l) + offset);
+						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
+						if (l + 2 < num2)
+						{
+							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
+							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
+							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l + 1) + offset);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// When flat, every direction maps to one of the first three vertex slots, so row and
+		/// column are ignored.
+		/// </summary>
+		public int GetIndex(HexagonalDirection direction, int row, int column)
+		{
+			if (IsFlat)
+			{
+				switch (direction)
+				{
+				case HexagonalDirection.North:
+					return m_inverted ? 2 : 0;
+				case HexagonalDirection.NorthEast:
+					return 1;
+				case HexagonalDirection.NorthWest:
+					return m_inverted ? 0 : 2;
+				case HexagonalDirection.South:
+					return m_inverted ? 2 : 0;
+				case HexagonalDirection.SouthWest:
+					return m_inverted ? 0 : 1;
+				case HexagonalDirection.SouthEast:
+					return m_inverted ? 1 : 2;
+				}
+			}
+			return m_triangleHelper.GetIndex(direction, row, column);
+		}
+
+		/// <summary>
+		/// Call after MakeDisplacement and after neighbours have their m_verticesCopy set. Tangents
+		/// come from the horizontal directions to the adjoining neighbours, so shared edges bend
+		/// the same way. If either neighbour is missing, fixed hexagonal tangents are used instead.
+		/// </summary>
+		public void UpdateShape()
+		{
+			if (m_levels[0] == m_levels[1])
+			{
+				bool flag = m_levels[0] > m_levels[2];
+				if (m_inverted)
+				{
+					TerrainTriangle leftNeighbour = GetLeftNeighbour(HexagonalDirection.NorthWest);
+					TerrainTriangle rightNeighbour = GetRightNeighbour(HexagonalDirection.NorthWest);
+					if (leftNeighbour != null && rightNeighbour != null)
+					{
+						m_directionLeft = leftNeighbour.m_verticesCopy[0] - m_verticesCopy[GetLastIndexOfRow(HexagonalDirection.North, 0)];
+						m_directionLeft.y = 0f;
+						m_directionLeft = Vector3.Normalize(m_directionLeft);
+						Vector3 vector = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour.m_verticesCopy[rightNeighbour.GetIndex(HexagonalDirection.South, 0, 0)] - m_verticesCopy[0];
+						m_directionRight.y = 0f;
+						m_directionRight = Vector3.Normalize(m_directionRight);
+						Vector3 vector2 = Vector3.Cross(m_directionRight, Vector3.up);
+						if (flag)
+						{
+							m_tangentLeft = vector2;
+							m_tangentRight = -vector;
+						}
+						else
+						{
+							m_tangentLeft = -vector2;
+							m_tangentRight = vector;
+						}
+					}
+					else if (flag)
+					{
+						m_tangentLeft = TerrainUtilities.TangentEast;
+						m_tangentRight = TerrainUtilities.TangentSouthEast;
+					}
+					else
+					{
+						m_tangentLeft = TerrainUtilities.TangentWest;
+						m_tangentRight = TerrainUtilities.TangentNorthWest;
+					}
+				}
+				else
+				{
+					TerrainTriangle leftNeighbour2 = GetLeftNeighbour(HexagonalDirection.SouthEast);
+					TerrainTriangle rightNeighbour2 = GetRightNeighbour(HexagonalDirection.SouthEast);
+					if (leftNeighbour2 != null && rightNeighbour2 != null)
+					{
+						m_directionLeft = leftNeighbour2.m_verticesCopy[leftNeighbour2.GetLastIndexOfRow(HexagonalDirection.North, 0)] - m_verticesCopy[0];
+						m_directionLeft.y = 0f;
+						m_directionLeft = Vector3.Normalize(m_directionLeft);
+						Vector3 vector3 = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour2.m_verticesCopy[0] - m_verticesCopy[GetIndex(HexagonalDirection.South, 0, 0)];
+						m_directionRight.y = 0f;
+						m_directionRight = Vector3.Normalize(m_directionRight);
+						Vector3 vector4 = Vector3.Cross(m_directionRight, Vector3.up);
+						if (flag)
+						{
+							m_tangentLeft = -vector3;
+							m_tangentRight = vector4;
+						}
+						else
+						{
+							m_tangentLeft = vector3;
+							m_tangentRight = -vector4;
+						}
+					}
+					else if (flag)
+					{
+						m_tangentLeft = TerrainUtilities.TangentNorthWest;
+						m_tangentRight = TerrainUtilities.TangentWest;
+					}
+					else
+					{
+						m_tangentLeft = TerrainUtilities.TangentSouthEast;
+						m_tangentRight = TerrainUtilities.TangentEast;
+					}
+				}
+			}
+			else if (m_levels[0] == m_levels[2])
+			{
+				bool flag2 = m_levels[0] > m_levels[1];
+				if (m_inverted)
+				{
+					TerrainTriangle leftNeighbour3 = GetLeftNeighbour(HexagonalDirection.NorthEast);
+					TerrainTriangle rightNeighbour3 = GetRightNeighbour(HexagonalDirection.NorthEast);
+					if (leftNeighbour3 != null && rightNeighbour3 != null)
+					{
+						m_directionLeft = leftNeighbour3.m_verticesCopy[leftNeighbour3.GetIndex(HexagonalDirection.South, 0, 0)] - m_verticesCopy[0];
+						m_directionLeft.y = 0f;
+						m_directionLeft = Vector3.Normalize(m_directionLeft);
+						Vector3 vector5 = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour3.m_verticesCopy[0] - m_verticesCopy[0];
+						m_directionRight.y = 0f;
+						m_directionRight = Vector3.Normalize(m_directionRight);
+						Vector3 vector6 = Vector3.Cross(m_directionRight, Vector3.up);
+						if (flag2)
+						{
+							m_tangentLeft = -vector5;
+							m_tangentRight = vector6;
+						}
+						else
+						{
+							m_tangentLeft = vector5;
+							m_tangentRight = -vector6;
+						}
+					}
+					else if (flag2)
+					{
+						m_tangentLeft = TerrainUtilities.TangentWest;
+						m_tangentRight = TerrainUtilities.TangentSouthWest;
+					}
+					else
+					{
+						m_tangentLeft = TerrainUtilities.TangentEast;
+						m_tangentRight = TerrainUtilities.TangentNorthEast;
+					}
+				}
+				else
+				{
+					TerrainTriangle leftNeighbour4 = GetLeftNeighbour(HexagonalDirection.SouthWest);
+					TerrainTriangle rightNeighbour4 = GetRightNeighbour(HexagonalDirection.SouthWest);
+					if (leftNeighbour4 != null && rightNeighbour4 != null)
+					{
+						m_directionLeft = leftNeighbour4.m_verticesCopy[0] - m_verticesCopy[GetIndex(HexagonalDirection.South, 0, 0)];
+						m_directionLeft.y = 0f;
+						m_directionLeft = Vector3.Normalize(m_directionLeft);
+						Vector3 vector7 = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour4.m_verticesCopy[0] - m_verticesCopy[0];
+						m_directionRight.y = 0f;
+						m_directionRight = Vector3.Normalize(m_directionRight);
+						Vector3 vector8 = Vector3.Cross(m_directionRight, Vector3.up);
+						if (flag2)
+						{
+							m_tangentLeft = vector8;
+							m_tangentRight = -vector7;
+						}
+						else
+						{
+							m_tangentLeft = -vector8;
+							m_tangentRight = vector7;
+						}
+					}
+					else if (flag2)
+					{
+						m_tangentLeft = TerrainUtilities.TangentNorthEast;
+						m_tangentRight = TerrainUtilities.TangentEast;
+					}
+					else
+					{
+						m_tangentLeft = TerrainUtilities.TangentSouthWest;
+						m_tangentRight = TerrainUtilities.TangentWest;
+					}
+				}
+			}
+			else if (m_levels[1] == m_levels[2])
+			{
+				bool flag3 = m_levels[1] > m_levels[0];
+				if (m_inverted)
+				{
+					TerrainTriangle leftNeighbour5 = GetLeftNeighbour(HexagonalDirection.South);
+					TerrainTriangle rightNeighbour5 = GetRightNeighbour(HexagonalDirection.South);
+					if (leftNeighbour5 != null && rightNeighbour5 != null)
+					{
+						m_directionLeft = leftNeighbour5.m_verticesCopy[0] - m_verticesCopy[0];
+						m_directionLeft.y = 0f;
+						m_directionLeft = Vector3.Normalize(m_directionLeft);
+						Vector3 vector9 = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour5.m_verticesCopy[0] - m_verticesCopy[GetLastIndexOfRow(HexagonalDirection.North, 0)];
+						m_directionRight.y = 0f;
+						m_directionRight = Vector3.Normalize(m_directionRight);
+						Vector3 vector10 = Vector3.Cross(m_directionRight, Vector3.up);
+						if (flag3)
+						{
+							m_tangentLeft = -vector9;
+							m_tangentRight = vector10;
+						}
+						else
+						{
+							m_tangentLeft = vector9;
+							m_tangentRight = -vector10;
+						}
+					}
+					else if (flag3)
+					{
+						m_tangentLeft = TerrainUtilities.TangentNorthEast;
+						m_tangentRight = TerrainUtilities.TangentNorthWest;
+					}
+					else
+					{
+						m_tangentLeft = TerrainUtilities.TangentSouthWest;
+						m_tangentRight = TerrainUtilities.TangentSouthEast;
+					}
+				}
+				else
+				{
+					TerrainTriangle leftNeighbour6 = GetLeftNeighbour(HexagonalDirection.North);
+					TerrainTriangle rightNeighbour6 = GetRightNeighbour(HexagonalDirection.North);
+					if (leftNeighbour6 != null && rightNeighbour6 != null)
+					{
+						m_directionLeft = leftNeighbour6.m_verticesCopy[0] - m_verticesCopy[0];
+						m_directionLeft.y = 0f;
+						m_directionLeft = Vector3.Normalize(m_directionLeft);
+						Vector3 vector11 = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour6.m_verticesCopy[rightNeighbour6.GetLastIndexOfRow(HexagonalDirection.North, 0)] - m_verticesCopy[0];
+						m_directionRight.y = 0f;
+						m_directionRight = Vector3.Normalize(m_directionRight);
+						Vector3 vector12 = Vector3.Cross(m_directionRight, Vector3.up);
+						if (flag3)
+						{
+							m_tangentLeft = vector12;
+							m_tangentRight = -vector11;
+						}
+						else
+						{
+							m_tangentLeft = -vector12;
+							m_tangentRight = vector11;
+						}
+					}
+					else if (flag3)
+					{
+						m_tangentLeft = TerrainUtilities.TangentSouthEast;
+						m_tangentRight = TerrainUtilities.TangentSouthWest;
+					}
+					else
+					{
+						m_tangentLeft = TerrainUtilities.TangentNorthWest;
+						m_tangentRight = TerrainUtilities.TangentNorthEast;
+					}
+				}
+			}
+			// Heights of the slope's start corner and of the next level slot; their difference
+			// num3 is the full rise across the triangle.
+			float num = (float)m_levels[(int)m_triangleDirection % 3] * m_verticalDisplacementScale;
+			float num2 = (float)m_levels[((int)m_triangleDirection + 1) % 3] * m_verticalDisplacementScale;
+			float num3 = num2 - num;
+			int index = m_triangleHelper.GetIndex(m_triangleDirection, 0, 0);
+			Vector3 vector13 = m_verticesCopy[index];
+			if (num3 != 0f)
+			{
+				float num4 = Vector3.Angle(m_directionLeft, m_directionRight);
+				// Maps the angle between the neighbour directions to a radial pull amount: 120
+				// degrees gives 1, 150 gives 0.5, 180 gives 0.
+				float num5 = -(num4 / 60f) + 3f;
+				Vector3 vector14 = Vector3.Cross(m_directionLeft, m_directionRight);
+				int direction = ((vector14.y > 0f) ? 1 : -1);
+				float num6 = Mathf.Sign(num3);
+				// Normal y is 1 / CellLevelHeight so steeper curve steps tilt the normal further
+				// from up.
+				float num7 = 1f / (float)ClientRealm.TerrainSettings.CellLevelHeight;
+				for (int i = 0; i < m_subdivisions; i++)
+				{
+					int index2 = m_triangleHelper.GetIndex(m_triangleDirection, i, 0);
+					float num8 = Vector3.Distance(vector13, m_verticesCopy[index2]);
+					int num9 = m_triangleHelper.CountItemsInRow(m_triangleDirection, i);
+					for (int j = 0; j < num9; j++)
+					{
+						int index3 = m_triangleHelper.GetIndex(m_triangleDirection, i, j);
+						float t = (float)j / (float)(m_triangleHelper.CountItemsInRow(m_triangleDirection, i) - 1);
+						Vector3 normal = Vector3.up;
+						// The first and last rows sit on the flat levels and keep an upward normal
+						// so they match the flat neighbours.
+						if (i != 0 && i != m_subdivisions - 1)
+						{
+							Vector3 tangent = new Vector3(Mathf.Lerp(m_tangentLeft.x, m_tangentRight.x, t), 0f, Mathf.Lerp(m_tangentLeft.z, m_tangentRight.z, t));
+							tangent.Normalize();
+							normal = new Vector3(-TerrainMasterGrid.CurveTangentSteps[i] * num6, num7, 0f).normalized;
+							normal = tangent * -normal.x * Mathf.Sign(num3) + new Vector3(0f, normal.y, 0f);
+						}
+						Normals[index3] = normal;
+						// CurveSteps[i] gives the fraction of the rise reached at row i, so row
+						// heights follow the curve shared by all triangles.
+						float num10 = num + num3 * TerrainMasterGrid.CurveSteps[i];
+						// Every vertex is rebuilt from the untouched original, so repeated
+						// UpdateShape calls do not pile up offsets.
+						Vertices[index3] = m_position + m_positionOffset + m_originalVertices[index3];
+						m_verticesCopy[index3] = m_position + m_positionOffset + m_originalVertices[index3];
+						Vector3 vector15 = m_verticesCopy[index3] - vector13;
+						m_directions2D[index3] = new Vector2(vector15.x, vector15.z).normalized;
+						// Only on convex turns, and only for inner points of a row, are points
+						// pulled toward the circle around the start corner; row end points stay
+						// put to meet neighbours exactly.
+						if (direction > 0 && j > 0 && j < num9 - 1)
+						{
+							Vector3 vector16 = Vector3.Normalize(m_verticesCopy[index3] - vector13) * num8;
+							Vector3 vector17 = new Vector3(vector13.x + vector16.x, 0f, vector13.z + vector16.z);
+							Vector3 vector18 = vector17 - m_verticesCopy[index3];
+							float num11 = Mathf.Lerp(0f, vector18.x, num5);
+							float num12 = Mathf.Lerp(0f, vector18.z, num5);
+							Vertices[index3] = new Vector3(m_verticesCopy[index3].x + (float)direction * num11, num10, m_verticesCopy[index3].z + (float)direction * num12);
+						}
+						else
+						{
+							Vertices[index3] = new Vector3(m_verticesCopy[index3].x, num10, m_verticesCopy[index3].z);
+						}
+					}
+				}
+			}
+			else
+			{
+				for (int k = 0; k < m_subdivisions; k++)
+				{
+					int num13 = m_triangleHelper.CountItemsInRow(m_triangleDirection, k);
+					for (int l = 0; l < num13; l++)
+					{
+						int index4 = m_triangleHelper.GetIndex(m_triangleDirection, k, l);
+						Normals[index4] = Vector3.up;
+						float y = num;
+						Vertices[index4] = m_position + m_positionOffset + m_originalVertices[index4];
+						m_verticesCopy[index4] = m_position + m_positionOffset + m_originalVertices[index4];
+						Vector3 vector19 = m_verticesCopy[index4] - vector13;
+						m_directions2D[index4] = new Vector2(vector19.x, vector19.z).normalized;
+						Vertices[index4] = new Vector3(m_verticesCopy[index4].x, y, m_verticesCopy[index4].z);
+					}
+				}
+			}
+			// A nonzero offset rotates the whole patch about its start corner by the yaw angle
+			// between the triangle's own bisector and the mean tangent, turning it to face the
+			// slope direction.
+			if (Mathf.Abs(m_positionOffset.x) > 0f || Mathf.Abs(m_positionOffset.y) > 0f || Mathf.Abs(m_positionOffset.z) > 0f)
+			{
+				int index5 = m_triangleHelper.GetIndex(m_triangleDirection, 0, 0);
+				int index6 = m_triangleHelper.GetIndex(m_triangleDirection, m_subdivisions - 1, 0);
+				int lastIndexInRow = m_triangleHelper.GetLastIndexInRow(m_triangleDirection, m_subdivisions - 1);
+				Vector3 p = m_originalVertices[index6] - m_originalVertices[index5];
+				Vector3 p2 = m_originalVertices[lastIndexInRow] - m_originalVertices[index5];
+				p.Normalize();
+				p2.Normalize();
+				Vector3 p3 = (p + p2) * 0.5f;
+				Vector3 p4 = (m_tangentLeft + m_tangentRight) * 0.5f;
+				p4.Normalize();
+				// Flips the bisector when it points away from the tangents so the angle stays at
+				// or below 90 degrees.
+				if (Vector3.Angle(p3, p4) > 90f)
+				{
+					p = -p;
+					p2 = -p2;
+				}
+				Vector3 lhs = p;
+				Vector3 rhs = p2;
+				Vector3 lhs2 = Vector3.Cross(p, p4);
+				if (lhs2.y > 0f)
+				{
+					p = rhs;
+					p2 = lhs;
+				}
+				p3 = (p + p2) * 0.5f;
+				p3.Normalize();
+				float num14 = 1f;
+				if (Vector3.Cross(p3, p4).y > 0f)
+				{
+					num14 = -1f;
+				}
+				// Signed yaw in degrees; the sign follows which side of the tangent the bisector
+				// lies on.
+				float y2 = num14 * Vector3.Angle(p3, p4);
+				for (int m = 0; m < m_subdivisions; m++)
+				{
+					int num15 = m_triangleHelper.CountItemsInRow(m_triangleDirection, m);
+					for (int n = 0; n < num15; n++)
+					{
+						int index7 = m_triangleHelper.GetIndex(m_triangleDirection, m, n);
+						Vertices[index7] = RotatePointAroundPivot(Vertices[index7], vector13, new Vector3(0f, -y2, 0f));
+					}
+				}
+			}
+		}
+
+		private int GetLastIndexOfRow(HexagonalDirection direction, int row)
+		{
+			return m_triangleHelper.GetLastIndexInRow(direction, row);
+		}
+
+		private TerrainTriangle GetLeftNeighbour(HexagonalDirection direction)
+		{
+			switch (direction)
+			{
+			case HexagonalDirection.North:
+				return NeighbourTriangles[1];
+			case HexagonalDirection.NorthEast:
+				return NeighbourTriangles[0];
+			case HexagonalDirection.NorthWest:
+				return NeighbourTriangles[2];
+			case HexagonalDirection.South:
+				return NeighbourTriangles[1];
+			case HexagonalDirection.SouthWest:
+				return NeighbourTriangles[0];
+			case HexagonalDirection.SouthEast:
+				return NeighbourTriangles[2];
+			default:
+				return NeighbourTriangles[0];
+			}
+		}
+
+		private TerrainTriangle GetRightNeighbour(HexagonalDirection direction)
+		{
+			switch (direction)
+			{
+			case HexagonalDirection.North:
+				return NeighbourTriangles[2];
+			case HexagonalDirection.NorthEast:
+				return NeighbourTriangles[1];
+			case HexagonalDirection.NorthWest:
+				return NeighbourTriangles[0];
+			case HexagonalDirection.South:
+				return NeighbourTriangles[2];
+			case HexagonalDirection.SouthWest:
+				return NeighbourTriangles[1];
+			case HexagonalDirection.SouthEast:
+				return NeighbourTriangles[0];
+			default:
+				return NeighbourTriangles[0];
+			}
+		}
+
+		private void AddPoint(int column, int row, int columnMax, HexagonalDirection terrainEdgeX, HexagonalDirection terrainEdgeY, HexagonalDirection terrainEdgeZ)
+		{
+			// Column is centred on the row's midpoint and the row is spaced sqrt(3)/2 apart,
+			// giving an equilateral grid of unit side.
+			Vector3 vector = new Vector3((float)column - ((float)columnMax - 1f) * 0.5f, 0f, (float)row * 0.8660254f - m_halfSubdivisions);
+			Vertices.Add(vector);
+			m_directions2D.Add(Vector2.zero);
+			m_verticesCopy.Add(vector);
+			m_originalVertices.Add(vector);
+			Normals.Add(new Vector3(0f, 1f, 0f));
+			Color item = default(Color);
+			// Each channel is the point's distance from one corner over the edge length in steps,
+			// from 0 at that corner to 1 at the far side; with 1 subdivision this divides by zero.
+			item.r = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeX, column, row, columnMax) / ((float)m_subdivisions - 1f);
+			item.g = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeY, column, row, columnMax) / ((float)m_subdivisions - 1f);
+			item.b = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeZ, column, row, columnMax) / ((float)m_subdivisions - 1f);
+			item.a = 0f;
+			AtlasCoordinates1.Add(new Vector2(0f, 0f));
+			AtlasCoordinates2.Add(new Vector2(0f, 0f));
+			AtlasCoordinates3.Add(new Vector2(0f, 0f));
+			TextureBlending.Add(item);
+		}
+
+		/// <summary>
+		/// Euler angles are in degrees and rotate about the pivot, not the origin.
+		/// </summary>
+		private static Vector3 RotatePointAroundPivot(Vector3 point, Vector3 pivot, Vector3 angles)
+		{
+			Vector3 a = point - pivot;
+			a = Quaternion.Euler(angles) * a;
+			point = a + pivot;
+			return point;
+		}
+
+		/// <summary>
+		/// Uses level slot 0 for every vertex; this is only correct because it is called when all
+		/// three levels match.
+		/// </summary>
+		private void Flatten()
+		{
+			for (int i = 0; i < Vertices.Count; i++)
+			{
+				Vertices[i] = new Vector3(m_verticesCopy[i].x, (float)m_levels[0] * m_verticalDisplacementScale, m_verticesCopy[i].z);
+				Normals[i] = new Vector3(0f, 1f, 0f);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using KingdomsRealm;
+using KingdomsShared;
+
+namespace KingdomsRealmServer
+{
+    public class ServerCropSetupWrapper : UnityEngine.MonoBehaviour
+    {
+    }
+}

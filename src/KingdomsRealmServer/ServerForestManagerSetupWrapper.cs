@@ -1,0 +1,9 @@
+using KingdomsRealm;
+using UnityEngine;
+
+namespace KingdomsRealmServer
+{
+    public class ServerForestManagerSetupWrapper : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using KingdomsRealm;
+using KingdomsShared;
+using UnityEngine;
+using NodeData = KingdomsRealm.NodeData;
+
+
+namespace KingdomsRealmServer
+{
+    public class ServerGrassSetupWrapper : MonoBehaviour
+    {
+    }
+}

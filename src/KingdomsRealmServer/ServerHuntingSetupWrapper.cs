@@ -1,0 +1,10 @@
+using KingdomsRealm;
+using KingdomsShared;
+using UnityEngine;
+
+namespace KingdomsRealmServer
+{
+    public class ServerHuntingSetupWrapper : MonoBehaviour
+    {
+    }
+}

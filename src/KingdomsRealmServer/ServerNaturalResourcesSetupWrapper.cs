@@ -1,0 +1,11 @@
+using KingdomsRealm;
+using KingdomsShared;
+using UnityEngine;
+using KingdomsShared;
+
+namespace KingdomsRealmServer
+{
+    public class ServerNaturalResourcesSetupWrapper : MonoBehaviour
+    {
+    }
+}

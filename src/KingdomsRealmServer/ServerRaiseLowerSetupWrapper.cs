@@ -1,0 +1,10 @@
+using KingdomsShared;
+using UnityEngine;
+
+
+namespace KingdomsRealmServer
+{
+    public class ServerRaiseLowerSetupWrapper : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using KingdomsRealm;
+using UnityEngine;
+using KingdomsShared;
+
+namespace KingdomsRealmServer
+{
+    public class ServerSheepFarmSetupWrapper : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using KingdomsRealm;
+using KingdomsShared;
+using UnityEngine;
+
+
+namespace KingdomsRealmServer
+{
+    public class ServerStableSetupWrapper : MonoBehaviour
+    {
+    }
+}

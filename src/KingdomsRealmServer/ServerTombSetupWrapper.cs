@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace KingdomsRealmServer
+{
+    public class ServerTombSetupWrapper : MonoBehaviour
+    {
+    }
+}

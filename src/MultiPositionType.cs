@@ -1,0 +1,6 @@
+public enum MultiPositionType
+{
+	MultiPositionType_SingleSource,
+	MultiPositionType_MultiSources,
+	MultiPositionType_MultiDirections
+}

@@ -1,0 +1,9 @@
+public enum OSType
+{
+	Unknown,
+	Windows,
+	OSX,
+	IOS,
+	Android,
+	UWP
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Count sizes per-attribute arrays.
+/// </summary>
+public enum PortraitAttributeType
+{
+	Gender,
+	Background,
+	Clothes,
+	Face,
+	FacialHair,
+	HairStyle,
+	Helmet,
+	HairColour,
+	Count
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum PreparationType
+{
+	Preparation_Load,
+	Preparation_Unload
+}

@@ -1,0 +1,46 @@
+using System;
+using KingdomsRealm;
+
+/// <summary>
+/// Wins an amount of battles without using any knight units
+/// </summary>
+public class QuestObjectiveWinBattlesWithoutKnights : QuestObjective
+{
+	public QuestObjectiveWinBattlesWithoutKnights(string instructionLabel, params object[] data)
+		: base(instructionLabel)
+	{
+		if (data != null)
+		{
+			TargetCount = (int)data[0];
+		}
+	}
+
+	public override bool HandleGameAction(GameAction action, RealmState realmState, ActiveQuestObjective state, ActiveQuestObjectivesSet activeObjectivesSet)
+	{
+		if (!state.Complete)
+		{
+			GameActionBattleResult battleResult = action as GameActionBattleResult;
+
+			// Only battles at Hard difficulty or above can count.
+			if (battleResult != null && battleResult.BattleInfo.Difficulty >= BattleDifficulty.Hard)
+			{
+				if (battleResult.BattleInfo.PlayerWon)
+				{
+					// Wins that used knights are skipped without resetting progress.
+					if(!battleResult.BattleInfo.UsedKnights)
+					{
+						int battleCount = 1;
+						state.Counter = Math.Min(TargetCount, state.Counter + battleCount);
+
+						if (state.Counter >= TargetCount)
+						{
+							state.Complete = true;
+						}
+					}
+				}
+			}
+		}
+
+		return state.Complete;
+	}
+}

@@ -1,0 +1,7 @@
+public enum RTPCValue_type
+{
+	RTPCValue_Default,
+	RTPCValue_Global,
+	RTPCValue_GameObject,
+	RTPCValue_Unavailable
+}

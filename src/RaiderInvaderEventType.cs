@@ -1,0 +1,7 @@
+public enum RaiderInvaderEventType
+{
+	StartsRaiding,
+	StartsInvading,
+	StartsLooting,
+	CompletesLooting
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Count gives the number of realm modes.
+/// </summary>
+public enum RealmModeType
+{
+	Normal,
+	Outpost,
+	Count
+}

@@ -1,0 +1,8 @@
+public enum RedeemVoucherStatus
+{
+	ErrorUnknown,
+	ErrorUsed,
+	ErrorExpired,
+	ErrorInvalid,
+	Success
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Reported by the server, so the order must match its list.
+/// </summary>
+public enum ServerTransactionErrorType
+{
+	Duplicate,
+	FailedToSave,
+	TransactionError,
+	ServerError,
+	DoesBelongToOtherPlayer
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// NumGroups is the number of conditions above it.
+/// </summary>
+public enum ShowCondition
+{
+	None,
+	WhenBurning,
+	NumGroups
+}

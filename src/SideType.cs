@@ -1,0 +1,6 @@
+public enum SideType
+{
+	None,
+	Left,
+	Right
+}

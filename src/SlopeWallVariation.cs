@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum SlopeWallVariation
+{
+	Random,
+	Castle,
+	Harbour,
+	Bridge
+}

@@ -1,0 +1,5 @@
+public enum SpecialParameter
+{
+	None,
+	LastActionCell
+}

@@ -1,0 +1,42 @@
+/// <summary>
+/// None is 0; Count closes the list, so new unit types go before it.
+/// </summary>
+public enum UnitType
+{
+	None,
+	Levies,
+	Hunters,
+	SaxonMercenaries,
+	PictMercenaries,
+	VikingMercenaries,
+	Swordsmen,
+	Macemen,
+	Axemen,
+	Spearmen,
+	LongswordKnights,
+	GreatswordKnights,
+	GreataxeKnights,
+	LightCavalry,
+	MediumCavalry,
+	KnightsCavalry,
+	LongbowArchers,
+	CompositeBowArchers,
+	Crossbowmen,
+	JavelinThrowers,
+	Ballista,
+	Mangonel,
+	Trebuchet,
+	Marauders,
+	Poachers,
+	Deserters,
+	Plunderers,
+	VikingAxemen,
+	VikingSwordsmen,
+	VikingArchers,
+	VikingHunters,
+	VikingLords,
+	PictHunters,
+	PictLords,
+	PictWarriors,
+	Count
+}
