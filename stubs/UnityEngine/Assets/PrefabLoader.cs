@@ -1,0 +1,218 @@
+// Part of the Unity engine stand-in: reads a prefab that carries settings, Resources/<path>.prefab.txt.
+// Prefabs are not written as Unity files; a prefab whose settings the game reads is a plain text file:
+//
+//   # a comment (blank lines are skipped too)
+//   Component ClientSetup              adds a component (type by full or short name) to the current object
+//   LoginBoxAddress = account.example  sets a field (or property) of the last component added
+//   Timeout = 30                       numbers use '.' for decimals; bool is true/false; enums by name
+//   Offset = 1, 2.5, 0                 Vector2/3/4, Quaternion, Color, Rect: numbers split by ',' or spaces
+//   Title = "  spaced text\n"          quotes keep spaces; \n \t \" \\ are escapes inside quotes
+//   Credits = @Credits                 a reference: Resources.Load("Credits") as the field's type
+//   Names += first                     appends to an array or List field (Names = [] makes it empty)
+//   Inner.Speed = 2                    sets a field of a field ([Serializable] class or struct)
+//   Icon = null
+//   Object Child/Grandchild            moves to the object at that path below the root (made when missing);
+//                                      "Object ." is the root again
+//   Inactive                           the current object starts inactive
+//
+// The root is named after the file. The prefab is a placeholder (see PlayerLoop.cs): lookups on it for
+// children or components it doesn't list make blank ones.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	internal static class PrefabLoader
+	{
+		/// <summary>A blank prefab: a placeholder object with nothing on it.</summary>
+		internal static GameObject Blank(string name)
+		{
+			GameObject go = GameObject.CreateDetached(name, true);
+			go.m_placeholder = true;
+			return go;
+		}
+
+		internal static GameObject Load(string name, string file)
+		{
+			GameObject root = Blank(name);
+			GameObject current = root;
+			Component component = null;
+			int lineNumber = 0;
+			foreach (string raw in File.ReadAllLines(file))
+			{
+				lineNumber++;
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				try
+				{
+					if (line.StartsWith("Component "))
+					{
+						string typeName = line.Substring(10).Trim();
+						Type type = PlayerLoop.FindType(typeName);
+						if (type == null || !typeof(Component).IsAssignableFrom(type))
+							throw new FormatException("unknown component type " + typeName);
+						component = type == typeof(Transform) ? current.transform : current.GetComponentStrict(type) ?? current.AddComponent(type);
+					}
+					else if (line.StartsWith("Object "))
+					{
+						string path = line.Substring(7).Trim();
+						current = path == "." ? root : root.transform.Find(path).gameObject;
+						component = null;
+					}
+					else if (line == "Inactive")
+					{
+						current.m_activeSelf = false;
+					}
+					else
+					{
+						int eq = line.IndexOf('=');
+						if (eq <= 0 || component == null) throw new FormatException("expected 'field = value' after a Component line");
+						bool append = line[eq - 1] == '+';
+						string field = line.Substring(0, append ? eq - 1 : eq).Trim();
+						string value = line.Substring(eq + 1).Trim();
+						SetMember(component, field, value, append);
+					}
+				}
+				catch (Exception e)
+				{
+					Debug.LogError(file + ":" + lineNumber + ": " + e.Message);
+				}
+			}
+			return root;
+		}
+
+		static void SetMember(object target, string path, string text, bool append)
+		{
+			int dot = path.IndexOf('.');
+			if (dot > 0)
+			{
+				string head = path.Substring(0, dot);
+				Type headType = MemberType(target, head);
+				object inner = GetMember(target, head);
+				if (inner == null)
+				{
+					inner = Activator.CreateInstance(headType, true);
+				}
+				SetMember(inner, path.Substring(dot + 1), text, append);
+				SetMemberValue(target, head, inner);
+				return;
+			}
+			Type type = MemberType(target, path);
+			if (append)
+			{
+				object list = GetMember(target, path);
+				Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				object item = Parse(text, elementType);
+				if (type.IsArray)
+				{
+					Array old = (Array)list ?? Array.CreateInstance(elementType, 0);
+					Array grown = Array.CreateInstance(elementType, old.Length + 1);
+					Array.Copy(old, grown, old.Length);
+					grown.SetValue(item, old.Length);
+					SetMemberValue(target, path, grown);
+				}
+				else
+				{
+					if (list == null) { list = Activator.CreateInstance(type); SetMemberValue(target, path, list); }
+					((IList)list).Add(item);
+				}
+				return;
+			}
+			SetMemberValue(target, path, Parse(text, type));
+		}
+
+		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+
+		static FieldInfo FindField(Type type, string name)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, Flags | BindingFlags.DeclaredOnly);
+				if (f != null) return f;
+			}
+			return null;
+		}
+
+		static Type MemberType(object target, string name)
+		{
+			FieldInfo f = FindField(target.GetType(), name);
+			if (f != null) return f.FieldType;
+			PropertyInfo p = target.GetType().GetProperty(name, Flags);
+			if (p != null) return p.PropertyType;
+			throw new FormatException(target.GetType().Name + " has no field " + name);
+		}
+		static object GetMember(object target, string name)
+		{
+			FieldInfo f = FindField(target.GetType(), name);
+			if (f != null) return f.GetValue(target);
+			return target.GetType().GetProperty(name, Flags).GetValue(target, null);
+		}
+		static void SetMemberValue(object target, string name, object value)
+		{
+			FieldInfo f = FindField(target.GetType(), name);
+			if (f != null) { f.SetValue(target, value); return; }
+			target.GetType().GetProperty(name, Flags).SetValue(target, value, null);
+		}
+
+		internal static object Parse(string text, Type type)
+		{
+			if (text == "null") return null;
+			if (text == "[]")
+			{
+				if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+				return Activator.CreateInstance(type);
+			}
+			if (text.StartsWith("@"))
+			{
+				Type assetType = typeof(Object).IsAssignableFrom(type) ? type : typeof(Object);
+				return Resources.Load(text.Substring(1).Trim(), assetType);
+			}
+			CultureInfo inv = CultureInfo.InvariantCulture;
+			if (type == typeof(string)) return Unquote(text);
+			if (type.IsEnum) return Enum.Parse(type, text.Replace('|', ','), true);
+			if (type == typeof(bool)) return bool.Parse(text);
+			if (type == typeof(char)) return Unquote(text)[0];
+			if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(text, type, inv);
+			float[] n = type.IsValueType && type.Assembly == typeof(Object).Assembly ? Numbers(text) : null;
+			if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
+			if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
+			if (type == typeof(Vector4)) return new Vector4(n[0], n[1], n.Length > 2 ? n[2] : 0f, n.Length > 3 ? n[3] : 0f);
+			if (type == typeof(Quaternion)) return n.Length == 3 ? Quaternion.Euler(n[0], n[1], n[2]) : new Quaternion(n[0], n[1], n[2], n[3]);
+			if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
+			if (type == typeof(Color32)) return new Color32((byte)n[0], (byte)n[1], (byte)n[2], n.Length > 3 ? (byte)n[3] : (byte)255);
+			if (type == typeof(Rect)) return new Rect(n[0], n[1], n[2], n[3]);
+			if (Nullable.GetUnderlyingType(type) != null) return Parse(text, Nullable.GetUnderlyingType(type));
+			throw new FormatException("can't read a " + type.Name + " from '" + text + "'");
+		}
+
+		static float[] Numbers(string text)
+		{
+			string[] parts = text.Split(new char[] { ',', ' ', '\t', '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
+			float[] result = new float[parts.Length];
+			for (int i = 0; i < parts.Length; i++) result[i] = float.Parse(parts[i], CultureInfo.InvariantCulture);
+			return result;
+		}
+
+		static string Unquote(string text)
+		{
+			if (text.Length < 2 || text[0] != '"' || text[text.Length - 1] != '"') return text;
+			StringBuilder sb = new StringBuilder();
+			for (int i = 1; i < text.Length - 1; i++)
+			{
+				char c = text[i];
+				if (c == '\\' && i + 1 < text.Length - 1)
+				{
+					char e = text[++i];
+					sb.Append(e == 'n' ? '\n' : e == 't' ? '\t' : e == 'r' ? '\r' : e);
+				}
+				else sb.Append(c);
+			}
+			return sb.ToString();
+		}
+	}
+}

@@ -1,0 +1,82 @@
+// Part of the Unity engine stand-in: what the host (the Unity player executable) does natively, for the
+// stand-in's host (stubs/Player) and tests: the scene table hook, running frames, stopping, resetting.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+
+namespace UnityEngine.StandIn
+{
+	public static class Host
+	{
+		/// <summary>An object of a scene: its path from the scene root ("Camera/SplashTextFrench"), active
+		/// state, tag and the components it carries. Objects on the path before it are made blank.</summary>
+		public class SceneObject
+		{
+			public string Path;
+			public bool Active = true;
+			public string Tag;
+			public Type[] Components;
+
+			public SceneObject(string path, params Type[] components) { Path = path; Components = components; }
+		}
+
+		/// <summary>Asked by Application.LoadLevel for the objects of a scene; null stops the run.</summary>
+		public static Func<string, SceneObject[]> SceneSource;
+
+		/// <summary>Game seconds per frame (Time.deltaTime before timeScale).</summary>
+		public static float FrameTime
+		{
+			get { return Time.s_step; }
+			set { Time.s_step = value; }
+		}
+
+		static bool s_stopRequested;
+		static List<Exception> s_exceptions = new List<Exception>();
+
+		/// <summary>True once Application.Quit was called or a scene could not be loaded.</summary>
+		public static bool StopRequested { get { return s_stopRequested; } }
+		public static void RequestStop() { s_stopRequested = true; }
+
+		/// <summary>Exceptions thrown by scripts' messages and coroutines (each is also logged).</summary>
+		public static IList<Exception> Exceptions { get { return s_exceptions; } }
+		internal static void RecordException(Exception e) { s_exceptions.Add(e); }
+
+		/// <summary>Loads the first scene now (as the player does at start-up).</summary>
+		public static void LoadFirstScene(string name) { PlayerLoop.LoadNow(name, false); }
+
+		/// <summary>Runs one frame.</summary>
+		public static void Step() { PlayerLoop.Step(); }
+
+		/// <summary>Runs frames until a stop is requested, or maxFrames frames (0: no limit) or maxSeconds
+		/// of game time (0: no limit) have passed. When paced, each frame lasts FrameTime of real time.
+		/// Returns the number of frames run.</summary>
+		public static int Run(int maxFrames, float maxSeconds, bool paced)
+		{
+			int frames = 0;
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!s_stopRequested)
+			{
+				if (maxFrames > 0 && frames >= maxFrames) break;
+				if (maxSeconds > 0f && Time.time >= maxSeconds) break;
+				PlayerLoop.Step();
+				frames++;
+				if (paced)
+				{
+					double due = frames * (double)Time.s_step * 1000.0;
+					double wait = due - watch.Elapsed.TotalMilliseconds;
+					if (wait > 0) Thread.Sleep((int)wait);
+				}
+			}
+			return frames;
+		}
+
+		/// <summary>Destroys every object, clears pending work, time and the stop request.</summary>
+		public static void Reset()
+		{
+			PlayerLoop.Reset();
+			s_stopRequested = false;
+			s_exceptions.Clear();
+		}
+	}
+}
