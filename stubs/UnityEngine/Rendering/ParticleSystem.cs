@@ -1,0 +1,129 @@
+// Stand-in for UnityEngine.ParticleSystem (Unity engine's legacy Shuriken API): play state and settings
+// are kept, Emit adds particles to a list that Get/SetParticles read and write; nothing is simulated.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class ParticleSystem : Component
+	{
+		List<Particle> m_particles = new List<Particle>();
+		bool m_playing;
+		bool m_paused;
+
+		public bool isPlaying { get { return m_playing; } }
+		public bool isStopped { get { return !m_playing && !m_paused; } }
+		public bool isPaused { get { return m_paused; } }
+		public bool loop { get; set; } = true;
+		public bool playOnAwake { get; set; } = true;
+		public float duration { get; set; } = 5f;
+		public float time { get; set; }
+		public float playbackSpeed { get; set; } = 1f;
+		public float emissionRate { get; set; } = 10f;
+		public bool enableEmission { get; set; } = true;
+		public float startDelay { get; set; }
+		public float startLifetime { get; set; } = 5f;
+		public float startSpeed { get; set; } = 5f;
+		public float startSize { get; set; } = 1f;
+		public float startRotation { get; set; }
+		public Color startColor { get; set; } = Color.white;
+		public float gravityModifier { get; set; }
+		public int maxParticles { get; set; } = 1000;
+		public ParticleSystemSimulationSpace simulationSpace { get; set; }
+		public uint randomSeed { get; set; }
+		public int particleCount { get { return m_particles.Count; } }
+
+		public void Play() { Play(true); }
+		public void Play(bool withChildren)
+		{
+			m_playing = true;
+			m_paused = false;
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Play(false);
+		}
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren)
+		{
+			m_playing = false;
+			m_paused = false;
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Stop(false);
+		}
+		public void Pause() { Pause(true); }
+		public void Pause(bool withChildren)
+		{
+			if (m_playing) { m_playing = false; m_paused = true; }
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Pause(false);
+		}
+		public void Clear() { Clear(true); }
+		public void Clear(bool withChildren)
+		{
+			m_particles.Clear();
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Clear(false);
+		}
+		public bool IsAlive() { return IsAlive(true); }
+		public bool IsAlive(bool withChildren) { return m_playing || m_particles.Count > 0; }
+		public void Simulate(float t) { Simulate(t, true, true); }
+		public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
+		public void Simulate(float t, bool withChildren, bool restart)
+		{
+			time = restart ? t : time + t;
+			m_paused = true;
+			m_playing = false;
+		}
+		public void Emit(int count)
+		{
+			for (int i = 0; i < count && m_particles.Count < maxParticles; i++)
+				m_particles.Add(new Particle { position = transform.position, color = startColor, size = startSize, lifetime = startLifetime, startLifetime = startLifetime });
+		}
+		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
+		{
+			if (m_particles.Count < maxParticles)
+				m_particles.Add(new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, startLifetime = lifetime, color = color });
+		}
+		public int GetParticles(Particle[] particles)
+		{
+			int n = Mathf.Min(particles.Length, m_particles.Count);
+			for (int i = 0; i < n; i++) particles[i] = m_particles[i];
+			return n;
+		}
+		public void SetParticles(Particle[] particles, int size)
+		{
+			m_particles.Clear();
+			for (int i = 0; i < size && i < particles.Length; i++) m_particles.Add(particles[i]);
+		}
+
+		IEnumerable<ParticleSystem> Children()
+		{
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true))
+				if (ps != this) yield return ps;
+		}
+
+		public struct Particle
+		{
+			public Vector3 position { get; set; }
+			public Vector3 velocity { get; set; }
+			public float lifetime { get; set; }
+			public float remainingLifetime { get { return lifetime; } set { lifetime = value; } }
+			public float startLifetime { get; set; }
+			public float size { get; set; }
+			public float startSize { get { return size; } set { size = value; } }
+			public float rotation { get; set; }
+			public float angularVelocity { get; set; }
+			public Color32 color { get; set; }
+			public Color32 startColor { get { return color; } set { color = value; } }
+			public uint randomSeed { get; set; }
+		}
+	}
+
+	public enum ParticleSystemSimulationSpace
+	{
+		Local = 0,
+		World = 1
+	}
+
+	public sealed class ParticleSystemRenderer : Renderer
+	{
+		public float lengthScale { get; set; } = 2f;
+		public float velocityScale { get; set; }
+		public float maxParticleSize { get; set; } = 0.5f;
+		public Mesh mesh { get; set; }
+	}
+}
