@@ -1,1 +1,37 @@
-public static class Program { public static int Main(string[] args) { return 0; } }
+// The host's part of the Unity player: starts the first scene and runs the engine stand-in's player loop.
+// Output is the game's log. Options:
+//   --frames N    stop after N frames
+//   --seconds S   stop after S seconds of game time
+//   --fast        don't hold each frame to real time (by default a frame lasts its game time)
+using System;
+using System.Globalization;
+using UnityEngine.StandIn;
+
+namespace KingdomsPlayer
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int frames = 0;
+			float seconds = 0f;
+			bool paced = true;
+			for (int i = 0; i < args.Length; i++)
+			{
+				switch (args[i])
+				{
+					case "--frames": frames = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
+					case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
+					case "--fast": paced = false; break;
+					default:
+						Console.Error.WriteLine("usage: Player [--frames N] [--seconds S] [--fast]");
+						return 2;
+				}
+			}
+			SceneTable.Install();
+			Host.LoadFirstScene(SceneTable.FirstScene);
+			Host.Run(frames, seconds, paced);
+			return 0;
+		}
+	}
+}

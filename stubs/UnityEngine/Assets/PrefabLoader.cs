@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: reads a prefab that carries settings, Resources/<path>.prefab.txt.
+// Part of the Unity engine stand-in: reads a prefab that carries settings, Resources/<path>.prefab.txt, and
+// the host's scene files (same lines; there every object is named by its path from a scene root).
 // Prefabs are not written as Unity files; a prefab whose settings the game reads is a plain text file:
 //
 //   # a comment (blank lines are skipped too)
@@ -14,6 +15,7 @@
 //   Object Child/Grandchild            moves to the object at that path below the root (made when missing);
 //                                      "Object ." is the root again
 //   Inactive                           the current object starts inactive
+//   Tag MainCamera                     the current object's tag
 //
 // The root is named after the file. The prefab is a placeholder (see PlayerLoop.cs): lookups on it for
 // children or components it doesn't list make blank ones.
@@ -24,6 +26,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -40,8 +43,45 @@ namespace UnityEngine
 		internal static GameObject Load(string name, string file)
 		{
 			GameObject root = Blank(name);
-			GameObject current = root;
-			Component component = null;
+			foreach (Host.SceneObject spec in Parse(file, true))
+			{
+				GameObject go = spec.Path.Length == 0 ? root : root.transform.Find(spec.Path).gameObject;
+				Apply(go, spec, file);
+			}
+			return root;
+		}
+
+		/// <summary>Adds the spec's components (one of each type: an existing one is reused), sets its
+		/// fields and active state on the object.</summary>
+		internal static void Apply(GameObject go, Host.SceneObject spec, string source)
+		{
+			go.m_activeSelf = spec.Active;
+			if (spec.Tag != null) go.tag = spec.Tag;
+			if (spec.Components != null)
+				foreach (Type t in spec.Components)
+					if (t != typeof(Transform) && go.GetComponentStrict(t) == null) go.AddComponent(t);
+			foreach (Host.Setting setting in spec.Settings)
+			{
+				try
+				{
+					Component c = setting.Component == typeof(Transform) ? go.transform : go.GetComponentStrict(setting.Component);
+					SetMember(c, setting.Field, setting.Value, setting.Append);
+				}
+				catch (Exception e)
+				{
+					Debug.LogError((source ?? go.name) + ": " + setting.Component.Name + "." + setting.Field + ": " + (e.InnerException ?? e).Message);
+				}
+			}
+		}
+
+		/// <summary>Reads a prefab or scene file into object specs; for a prefab the lines before any
+		/// "Object" line are the root's (path ""), "Object ." is the root again.</summary>
+		internal static List<Host.SceneObject> Parse(string file, bool prefab)
+		{
+			List<Host.SceneObject> specs = new List<Host.SceneObject>();
+			Host.SceneObject current = prefab ? new Host.SceneObject("") : null;
+			if (current != null) specs.Add(current);
+			Type component = null;
 			int lineNumber = 0;
 			foreach (string raw in File.ReadAllLines(file))
 			{
@@ -50,23 +90,35 @@ namespace UnityEngine
 				if (line.Length == 0 || line.StartsWith("#")) continue;
 				try
 				{
-					if (line.StartsWith("Component "))
-					{
-						string typeName = line.Substring(10).Trim();
-						Type type = PlayerLoop.FindType(typeName);
-						if (type == null || !typeof(Component).IsAssignableFrom(type))
-							throw new FormatException("unknown component type " + typeName);
-						component = type == typeof(Transform) ? current.transform : current.GetComponentStrict(type) ?? current.AddComponent(type);
-					}
-					else if (line.StartsWith("Object "))
+					if (line.StartsWith("Object "))
 					{
 						string path = line.Substring(7).Trim();
-						current = path == "." ? root : root.transform.Find(path).gameObject;
+						if (path == ".") path = "";
+						current = specs.Find(o => o.Path == path);
+						if (current == null) { current = new Host.SceneObject(path); specs.Add(current); }
 						component = null;
+					}
+					else if (current == null)
+					{
+						throw new FormatException("expected an 'Object <path>' line first");
+					}
+					else if (line.StartsWith("Component "))
+					{
+						string typeName = line.Substring(10).Trim();
+						component = PlayerLoop.FindType(typeName);
+						if (component == null || !typeof(Component).IsAssignableFrom(component))
+							throw new FormatException("unknown component type " + typeName);
+						List<Type> list = new List<Type>(current.Components ?? new Type[0]);
+						if (!list.Contains(component)) list.Add(component);
+						current.Components = list.ToArray();
 					}
 					else if (line == "Inactive")
 					{
-						current.m_activeSelf = false;
+						current.Active = false;
+					}
+					else if (line.StartsWith("Tag "))
+					{
+						current.Tag = line.Substring(4).Trim();
 					}
 					else
 					{
@@ -75,7 +127,7 @@ namespace UnityEngine
 						bool append = line[eq - 1] == '+';
 						string field = line.Substring(0, append ? eq - 1 : eq).Trim();
 						string value = line.Substring(eq + 1).Trim();
-						SetMember(component, field, value, append);
+						current.Settings.Add(new Host.Setting { Component = component, Field = field, Value = value, Append = append });
 					}
 				}
 				catch (Exception e)
@@ -83,7 +135,7 @@ namespace UnityEngine
 					Debug.LogError(file + ":" + lineNumber + ": " + e.Message);
 				}
 			}
-			return root;
+			return specs;
 		}
 
 		static void SetMember(object target, string path, string text, bool append)

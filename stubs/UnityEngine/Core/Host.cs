@@ -17,12 +17,31 @@ namespace UnityEngine.StandIn
 			public bool Active = true;
 			public string Tag;
 			public Type[] Components;
+			/// <summary>Field values for its components, read from a scene file.</summary>
+			public List<Setting> Settings = new List<Setting>();
 
 			public SceneObject(string path, params Type[] components) { Path = path; Components = components; }
 		}
 
+		/// <summary>A value for a component's field (text as in a prefab file, see PrefabLoader.cs).</summary>
+		public class Setting
+		{
+			public Type Component;
+			public string Field;
+			public string Value;
+			public bool Append;
+		}
+
+		/// <summary>Reads a scene file: objects by path from their scene root, with components and field
+		/// values, in the prefab file format (see PrefabLoader.cs).</summary>
+		public static SceneObject[] ReadSceneFile(string path) { return PrefabLoader.Parse(path, false).ToArray(); }
+
 		/// <summary>Asked by Application.LoadLevel for the objects of a scene; null stops the run.</summary>
 		public static Func<string, SceneObject[]> SceneSource;
+
+		/// <summary>Component types (and their subclasses) never made blank on a placeholder: they are
+		/// only where the scene table puts them (the scenes' root scripts).</summary>
+		public static HashSet<Type> StrictComponentTypes = new HashSet<Type>();
 
 		/// <summary>Game seconds per frame (Time.deltaTime before timeScale).</summary>
 		public static float FrameTime
