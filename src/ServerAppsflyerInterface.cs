@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using PlatformSpecificInterface;
 using Debug = UnityEngine.Debug;
 
 // Appsflyer - Single entry point for sending an AF event to the platform's backend.

@@ -20,7 +20,7 @@ namespace KingdomsClient
 		public static RenderTexture TextureReconnect = null;
 		
 		public bool OptionsSettingsPendient = false;
-		public OptionsSettings OptionsSettingsNew = null;
+		public OptionsSettings OptionsSettingsNew;
 
 		public static bool IsTrialUser { get; set; }
 		
@@ -476,7 +476,7 @@ namespace KingdomsClient
 
 			// QualityType.None leaves PlatformQualitySettings null, and SetQualitySettings then
 			// does nothing.
-			if(ClientSettings.Quality != QualityType.None)
+			if(ClientSettings.Quality != QualityType.Default)
 			{
 				string qualityResourcePath = "Settings/Settings " + ClientSettings.Quality;
 				PlatformQualitySettings = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(

@@ -999,7 +999,7 @@ namespace KingdomsClient
                     // An empty result with no operation is taken as a lost response. The request
                     // is retried up to five times before it is treated as an error. A successful
                     // result resets the counter.
-                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == WebRequest.RequestType.NONE)
+                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == LoginClient.OperationType.GetRealmServerAddress)
                     {
                         if (m_getRealmServerAddressRetries < 5)
                         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using Prime31;
-using KingdomsShared;
 
 namespace KingdomsClient
 {
@@ -221,7 +220,7 @@ namespace KingdomsClient
 
         protected void SendHTTPMessage(String serverAddress, String message)
         {
-            WebRequest.Send("http://" + serverAddress + message, OnError, OnReceive);
+            WebRequest.Send("http://" + serverAddress + message, OnError, OnReceive, null);
         }
 
 		protected delegate void ProcessServerMessageErrorCallback(String message); 

@@ -530,7 +530,7 @@ namespace KingdomsClient
                 var result = m_loginClient.Update();
                 if (result != null)
                 {
-                    if (result.Result == WebRequest.Result.Success)
+                    if (result.Result == LoginClient.ReturnCode.Success)
                     {
                         ParseLoginClientResult(result);
                     }

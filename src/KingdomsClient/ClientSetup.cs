@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using Kingdoms.ConfigurationSnapshot;
-using Tact;
 using UnityEngine;
-using CharacterCustomization;
 
 namespace KingdomsClient
 {
@@ -508,7 +505,7 @@ namespace KingdomsClient
         private static string RealmAndUserIdentifier(RealmModeType realmMode, string userName)
         {
             // Standard mode adds no prefix, so keys for Standard are just the encrypted name.
-            string realmModeString = realmMode == RealmModeType.Standard ? string.Empty : realmMode.ToString();
+            string realmModeString = realmMode == RealmModeType.Normal ? string.Empty : realmMode.ToString();
             string encryptedName = Encryption.EncryptString(userName);
             return realmModeString + encryptedName;
         }

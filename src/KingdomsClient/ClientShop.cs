@@ -1,4 +1,3 @@
-using KingdomsShared;
 using KingdomsRealm;
 
 namespace KingdomsClient

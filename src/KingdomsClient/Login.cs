@@ -231,7 +231,7 @@ namespace KingdomsClient
 
             var quality = Client.ClientSettings.Quality;
             m_benchmarkFPS = ClientProfile.BenchmarkFPS;
-			m_runBenchmark = Client.IsAndroid && ((quality == QualityType.Undefined) || (m_benchmarkFPS < Login.BenchmarkFPSLowerLimit));
+			m_runBenchmark = Client.IsAndroid && ((quality == QualityType.Default) || (m_benchmarkFPS < Login.BenchmarkFPSLowerLimit));
 
 			if (m_runBenchmark)
 			{
@@ -716,7 +716,7 @@ namespace KingdomsClient
         #region Message Handling
         private void ParseLoginClientResult(LoginClient.LoginCallResult result)
         {
-            if (result.Result == LoginClient.ResultType.OK)
+            if (result.Result == LoginClient.ReturnCode.Success)
             {
                 switch (result.LastOperation)
                 {

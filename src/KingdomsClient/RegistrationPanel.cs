@@ -1,5 +1,3 @@
-using Kingdoms.Services.WebCalls;
-using Kingdoms.Services.WebCalls.HttpClients;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -93,7 +91,7 @@ namespace KingdomsClient
         /// </summary>
         private void ParseLoginClientResult(LoginClient.LoginCallResult result)
         {
-            if (result.Result == WebCallResult.Success)
+            if (result.Result == LoginClient.ReturnCode.Success)
             {
                 switch (result.LastOperation)
                 {
@@ -243,7 +241,7 @@ namespace KingdomsClient
             //Update rewards text
             UILabel registerLabel = TransformHelpers.FindIncludingInactive(Transform, "PleaseRegisterLabel").GetComponent<UILabel>();
             registerLabel.text = String.Format(LanguageManager.GetLocalizedString(LocalizedStringID.Registration_Text_Register), 
-                                               m_clientRealm.BattleSystemSettings.GoldAwardedToPlayers[(int)PlayerType.Registered]);
+                                               m_clientRealm.BattleSystemSettings.GoldAwardedToPlayers[(int)BattleSystemSetup.PlayerGoldRewardTypes.RegistrationGold]);
 
             if (m_loginClient != null)
             {
@@ -269,7 +267,7 @@ namespace KingdomsClient
         public override void Hide(bool fade = false)
         {
             // Hiding an already closed panel is skipped, so repeated Hide calls are harmless.
-            if (m_state != PanelStateMachine.PanelState.PanelState_Closed)
+            if (m_state != StateType.Hidden)
             {
                 base.Hide(fade);
             }

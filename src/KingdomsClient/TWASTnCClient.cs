@@ -33,7 +33,7 @@ namespace KingdomsClient
 			// swallowed, so the caller never learns whether acceptance was recorded.
 			try
 			{
-				HttpWebRequest request = (HttpWebRequest) WebRequest.Create( acceptServerAddress );
+				HttpWebRequest request = (HttpWebRequest) System.Net.WebRequest.Create( acceptServerAddress );
 				request.Timeout = DefaultRequestTimeout;
 				request.ContentType = "application/xml";
 				request.Method = "POST";
@@ -72,7 +72,7 @@ namespace KingdomsClient
 			
 			// The guid is concatenated into the path unescaped, so it must already be URL-safe.
 			String serverAddress = TOSServerAddress + "tnc/retrieve/twk/" + guid + "/" + LocalizationHelpers.GetShortClientLanguage();
-			HttpWebRequest request = (HttpWebRequest) WebRequest.Create( serverAddress );
+			HttpWebRequest request = (HttpWebRequest) System.Net.WebRequest.Create( serverAddress );
 			request.Timeout = DefaultRequestTimeout;
 			request.Accept = "text/xml";
 			request.UserAgent = "TWD Kingdoms Client";
@@ -109,7 +109,7 @@ namespace KingdomsClient
 			List<LegalDocument> documentsToAccept = new List<LegalDocument>();
 			
 			String serverAddress = TOSServerAddress + "tnc/retrieve-latest/twk/" + LocalizationHelpers.GetShortClientLanguage();
-			HttpWebRequest request = (HttpWebRequest) WebRequest.Create( serverAddress );
+			HttpWebRequest request = (HttpWebRequest) System.Net.WebRequest.Create( serverAddress );
 			request.Timeout = DefaultRequestTimeout;
 			request.Accept = "text/xml";
 			request.UserAgent = "TWD Kingdoms Client";

@@ -1,5 +1,4 @@
 using KingdomsClient;
-using ServerHTTPCommMessages.LoginControllerMessages;
 using UnityEngine;
 
 namespace KingdomsClient

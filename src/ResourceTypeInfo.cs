@@ -1,0 +1,7 @@
+public static class ResourceTypeInfo
+{
+	public static bool IsGold(this ResourceType resource)
+	{
+		return resource == ResourceType.Gold;
+	}
+}
