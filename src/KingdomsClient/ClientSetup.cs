@@ -504,7 +504,7 @@ namespace KingdomsClient
         // PRIVATE METHODS
         private static string RealmAndUserIdentifier(RealmModeType realmMode, string userName)
         {
-            // Standard mode adds no prefix, so keys for Standard are just the encrypted name.
+            // Normal mode adds no prefix, so keys for Normal are just the encrypted name.
             string realmModeString = realmMode == RealmModeType.Normal ? string.Empty : realmMode.ToString();
             string encryptedName = Encryption.EncryptString(userName);
             return realmModeString + encryptedName;
