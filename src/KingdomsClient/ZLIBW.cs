@@ -31,7 +31,7 @@ namespace KingdomsClient
 
 			while (true)
 			{
-				returnedValue = inflateCodec.Inflate();
+				returnedValue = inflateCodec.Inflate(FlushType.None);
 
 				if (returnedValue == ZlibConstants.Z_STREAM_END)
 					break;
