@@ -1,0 +1,42 @@
+// Stand-in for Prime31's GoogleIABManager (the billing plugin's events): not its code.
+// GoogleIAB raises these at once when the game calls it.
+using System;
+using System.Collections.Generic;
+
+public static class GoogleIABManager
+{
+	public static event Action billingSupportedEvent;
+	public static event Action<string> billingNotSupportedEvent;
+	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+	public static event Action<string> queryInventoryFailedEvent;
+	public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;
+	public static event Action<GooglePurchase> purchaseSucceededEvent;
+	public static event Action<string, int> purchaseFailedEvent;
+	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
+	public static event Action<string> consumePurchaseFailedEvent;
+
+	internal static void RaiseBillingSupported()
+	{
+		if (billingSupportedEvent != null) billingSupportedEvent();
+	}
+
+	internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skuInfo)
+	{
+		if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(purchases, skuInfo);
+	}
+
+	internal static void RaisePurchaseFailed(string error, int response)
+	{
+		if (purchaseFailedEvent != null) purchaseFailedEvent(error, response);
+	}
+
+	internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase)
+	{
+		if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase);
+	}
+
+	internal static void RaiseConsumePurchaseFailed(string error)
+	{
+		if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error);
+	}
+}
