@@ -75,7 +75,7 @@ public class BattleStatsTracker
         // Only duels at rank 15 or higher affect the streak. A lost duel at that rank resets it to
         // zero, while a lost mission or a lower-rank duel leaves it unchanged.
         bool wasRank15DuelBattle = completedBattleInfo.WasDuelBattle && pvpRank.Rank >= 15;
-        bool wasMissionChallengeOrHarderBattle = completedBattleInfo.WasMissionBattle && (completedBattleInfo.Difficulty >= EBattleDifficulty.Challenging);
+        bool wasMissionChallengeOrHarderBattle = completedBattleInfo.WasMissionBattle && (completedBattleInfo.Difficulty >= DifficultyType.Challenging);
 
         int battleSuccessMultiplier = 1;
 
@@ -105,7 +105,7 @@ public class BattleStatsTracker
             {
                 MissionsWonCount += battleSuccessMultiplier;
 
-                if (completedBattleInfo.Difficulty >= EBattleDifficulty.Brutal)
+                if (completedBattleInfo.Difficulty >= DifficultyType.Brutal)
                 {
                     // Check if the current mission battle was brutal and had 6 tier 3 units
                     int tier3UnitsNum = 0;

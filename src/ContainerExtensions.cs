@@ -84,4 +84,54 @@ public static class ContainerExtensions
 
         return last;
     }
+
+
+    /// <summary>
+    /// Fisher-Yates shuffle in place, drawing one number from the battle's random sequence per
+    /// step, so the same sequence position gives the same order.
+    /// </summary>
+    public static void Shuffle<T>(this IList<T> list, RandomSequence random)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = random.Next(i + 1);
+            T t = list[i];
+            list[i] = list[j];
+            list[j] = t;
+        }
+    }
+
+
+    public static void Shuffle<T>(this IList<T> list, System.Random random)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = random.Next(i + 1);
+            T t = list[i];
+            list[i] = list[j];
+            list[j] = t;
+        }
+    }
+
+
+    /// <summary>
+    /// The element that sorts first under the comparison, the earliest one on ties. An empty
+    /// sequence returns default(T).
+    /// </summary>
+    public static T Minimum<T>(this IEnumerable<T> container, System.Comparison<T> comparison)
+    {
+        T minimum = default(T);
+        bool found = false;
+
+        foreach (T t in container)
+        {
+            if (!found || comparison(t, minimum) < 0)
+            {
+                minimum = t;
+                found = true;
+            }
+        }
+
+        return minimum;
+    }
 }

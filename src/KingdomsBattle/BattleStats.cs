@@ -53,15 +53,15 @@ namespace KingdomsBattle
             // counts and points stay at their defaults.
             if (difficulty > DifficultyType.TutorialWin && !clientSurrendered)
             {               
-                 exp.ExperienceCounts[(int)ExperienceMetric.IsEasy]           = (clientWon && difficulty == DifficultyType.Normal) ? 1 : 0;
-                 exp.ExperienceCounts[(int)ExperienceMetric.IsStandard]       = (clientWon && difficulty == DifficultyType.Challenging) ? 1 : 0;
-                 exp.ExperienceCounts[(int)ExperienceMetric.IsHard]           = (clientWon && difficulty >= DifficultyType.Hard) ? 1 : 0;
+                 exp.ExperienceCounts[(int)ExperienceType.EasyVictory]           = (clientWon && difficulty == DifficultyType.Normal) ? 1 : 0;
+                 exp.ExperienceCounts[(int)ExperienceType.MediumVictory]       = (clientWon && difficulty == DifficultyType.Challenging) ? 1 : 0;
+                 exp.ExperienceCounts[(int)ExperienceType.HardVictory]           = (clientWon && difficulty >= DifficultyType.Hard) ? 1 : 0;
                  // Set to 1 for any loss that reaches here.
-                 exp.ExperienceCounts[(int)ExperienceMetric.IsChallenge]      = (clientWon ? 0 : 1);
-                 exp.ExperienceCounts[(int)ExperienceMetric.HorsemenKilled]   = enemyDeadUnitCount;
-                 exp.ExperienceCounts[(int)ExperienceMetric.IsFlawlessVictor] = (clientDeadUnitCount == 0) ? 1 : 0;
-                 exp.ExperienceCounts[(int)ExperienceMetric.IsDefeatEnemy]    = isDuelBattle ? 1 : 0;
-                 exp.ExperienceCounts[(int)ExperienceMetric.IsEnemySurrender] = opponentSurrendered ? 1 : 0;
+                 exp.ExperienceCounts[(int)ExperienceType.Defeat]      = (clientWon ? 0 : 1);
+                 exp.ExperienceCounts[(int)ExperienceType.EnemyUnitKilled]   = enemyDeadUnitCount;
+                 exp.ExperienceCounts[(int)ExperienceType.NoUnitsLost] = (clientDeadUnitCount == 0) ? 1 : 0;
+                 exp.ExperienceCounts[(int)ExperienceType.HumanOpponent]    = isDuelBattle ? 1 : 0;
+                 exp.ExperienceCounts[(int)ExperienceType.EnemyFled] = opponentSurrendered ? 1 : 0;
                 
                 for (int i = 0; i < exp.ExperienceCounts.Length; i++)
                 {
@@ -88,9 +88,9 @@ namespace KingdomsBattle
                 if(swordUnit != null)
                 {
                     int tutorialBonusPoints = battleSystemSettings.GetUpgradeStatExperienceCost(swordUnit, StatType.Attack);
-                    exp.ExperiencePoints[(int)ExperienceMetric.IsEasy] = exp.ExperienceCounts[(int)ExperienceMetric.IsEasy] * tutorialBonusPoints;
-                    exp.ExperiencePoints[(int)ExperienceMetric.IsStandard] = exp.ExperienceCounts[(int)ExperienceMetric.IsStandard] * tutorialBonusPoints;
-                    exp.ExperiencePoints[(int)ExperienceMetric.IsHard] = exp.ExperienceCounts[(int)ExperienceMetric.IsHard] * tutorialBonusPoints;
+                    exp.ExperiencePoints[(int)ExperienceType.EasyVictory] = exp.ExperienceCounts[(int)ExperienceType.EasyVictory] * tutorialBonusPoints;
+                    exp.ExperiencePoints[(int)ExperienceType.MediumVictory] = exp.ExperienceCounts[(int)ExperienceType.MediumVictory] * tutorialBonusPoints;
+                    exp.ExperiencePoints[(int)ExperienceType.HardVictory] = exp.ExperienceCounts[(int)ExperienceType.HardVictory] * tutorialBonusPoints;
                 }               
             }
 

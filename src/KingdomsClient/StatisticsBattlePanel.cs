@@ -69,7 +69,7 @@ namespace KingdomsClient
 
 			// Surrendered or easy battles show a single centred message instead of the breakdown;
 			// surrender takes precedence in the message chosen.
-			if( experience.Surrendered || experience.Difficulty == KingdomsBattle.DifficultyType.Easy )
+			if( experience.Surrendered || experience.Difficulty == DifficultyType.Easy )
 			{
 				LocalizedStringID stringID = LocalizedStringID.Experience_NoEXP_EasyBattle;
 				if( experience.Surrendered )
@@ -203,7 +203,7 @@ namespace KingdomsClient
 		/// Maps a category to its localized label; types with no case fall back to
 		/// LocalizedStringID.None.
 		/// </summary>
-		private string GetStringFromExperienceType( ExperienceType experienceType, KingdomsBattle.DifficultyType difficulty )
+		private string GetStringFromExperienceType( ExperienceType experienceType, DifficultyType difficulty )
 		{
 			LocalizedStringID stringID = LocalizedStringID.None;
 			switch( experienceType )
@@ -241,7 +241,7 @@ namespace KingdomsClient
 			}
 
 			// Insane difficulty reuses the HardVictory category but gets its own label.
-			if( experienceType == ExperienceType.HardVictory && difficulty == KingdomsBattle.DifficultyType.Insane )
+			if( experienceType == ExperienceType.HardVictory && difficulty == DifficultyType.Insane )
 			{
 				stringID = LocalizedStringID.Experience_Victory_Insane;
 			}

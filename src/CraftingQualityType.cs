@@ -1,0 +1,10 @@
+/// <summary>
+/// Ordered by rising quality.
+/// </summary>
+public enum CraftingQualityType
+{
+	Failed,
+	Normal,
+	Good,
+	Perfect
+}

@@ -1,0 +1,9 @@
+public enum EquipmentType
+{
+	None,
+	Weapon,
+	Armour,
+	Shield,
+	RangeWeapon,
+	Medal
+}

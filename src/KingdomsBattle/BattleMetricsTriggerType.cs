@@ -1,0 +1,8 @@
+namespace KingdomsBattle
+{
+	public enum BattleMetricsTriggerType
+	{
+		Battle_Army_Composition,
+		Battle_Unit_Dies
+	}
+}
