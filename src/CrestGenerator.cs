@@ -1,4 +1,3 @@
-using CharacterCustomization;
 using KingdomsClient;
 using UnityEngine;
 

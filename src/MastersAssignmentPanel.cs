@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using KingdomsClient;
 using KingdomsRealm;
-using TimeHelpers;
+using static TimeHelpers;
 using UnityEngine;
 
 public class MastersAssignmentPanel : GamePanel

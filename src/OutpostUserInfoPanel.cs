@@ -1,5 +1,3 @@
-using Assets.Scripts.ClientMain.Clients;
-using Common;
 using UnityEngine;
 
 /// <summary>

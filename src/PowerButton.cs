@@ -1,5 +1,4 @@
 using KingdomsClient;
-using KingdomsShared;
 using UnityEngine;
 
 /// <summary>

@@ -58,7 +58,7 @@ public class SetSeasonPanel : GamePanel
 	public override void Hide( bool fade = false )
 	{
 		// The check lets repeated Hide calls from the group skip the glow reset and the base hide.
-		if ( m_state != GamePanelState.Hidden )
+		if ( m_state != StateType.Hidden )
 		{
 			if ( m_selectedSeasonButton != null )
 			{

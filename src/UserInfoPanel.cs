@@ -1,6 +1,5 @@
 using System;
 using KingdomsClient;
-using ServerHTTPCommMessages.LoginControllerMessages;
 using UnityEngine;
 
 /// <summary>

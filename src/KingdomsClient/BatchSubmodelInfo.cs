@@ -1,5 +1,4 @@
 using KingdomsRealm;
-using MagicalXml;
 using UnityEngine;
 
 namespace KingdomsClient

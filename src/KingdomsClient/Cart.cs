@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Elrorio;
 using KingdomsRealm;
 using UnityEngine;
 

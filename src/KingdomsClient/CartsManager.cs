@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using KingdomsRealm;
-using KingdomsShared;
 using UnityEngine;
 
 namespace KingdomsClient

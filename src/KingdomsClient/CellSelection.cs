@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using KingdomsClient;
 using KingdomsRealm;
-using KingdomsShared;
 
 namespace KingdomsClient
 {

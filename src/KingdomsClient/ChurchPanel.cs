@@ -1,4 +1,3 @@
-using KingdomsNet;
 using KingdomsRealm;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using KingdomsComponent;
 using KingdomsRealm;
 using UnityEngine;
 

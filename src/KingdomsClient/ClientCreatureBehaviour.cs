@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using KingdomsShared;
-using KingdomsShared.Helpers;
 using UnityEngine;
 
 namespace KingdomsClient

@@ -1,4 +1,3 @@
-using Elrorio;
 using KingdomsRealm;
 using UnityEngine;
 using Object = UnityEngine.Object;

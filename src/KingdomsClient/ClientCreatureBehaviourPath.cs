@@ -1,7 +1,5 @@
-using Elrorio.Misc;
 using KingdomsRealm;
 using System.Collections.Generic;
-using Elrorio;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,4 +1,3 @@
-using Elrorio;
 using KingdomsRealm;
 using System.Collections.Generic;
 using UnityEngine;

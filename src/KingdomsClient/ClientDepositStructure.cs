@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using KingdomsShared;
 using KingdomsRealm;
 
 namespace KingdomsClient

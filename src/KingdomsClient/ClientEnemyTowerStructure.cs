@@ -1,5 +1,4 @@
 using UnityEngine;
-using KingdomsShared;
 using KingdomsRealm;
 using Diag = System.Diagnostics;
 

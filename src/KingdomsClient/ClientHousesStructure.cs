@@ -1,5 +1,4 @@
 using UnityEngine;
-using KingdomsShared;
 
 namespace KingdomsClient
 	{

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Poetry.Map;
-using Poetry.Messages;
-using Poetry.Modding;
-using Poetry.Networking;
 using UnityEngine;
 
 namespace KingdomsClient {

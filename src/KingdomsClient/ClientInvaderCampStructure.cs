@@ -1,5 +1,3 @@
-using Poetry.Map;
-using Poetry.Networking;
 using UnityEngine;
 
 namespace KingdomsClient {

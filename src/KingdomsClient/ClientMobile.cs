@@ -1,6 +1,5 @@
 using System.IO;
 using KingdomsRealm;
-using RealmInterfaces;
 using UnityEngine;
 
 namespace KingdomsClient

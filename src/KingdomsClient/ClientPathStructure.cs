@@ -1,8 +1,4 @@
 using System;
-using Poetry.Maps;
-using Poetry.Messages;
-using Poetry.Modding;
-using Poetry.Networking;
 using UnityEngine;
 
 namespace KingdomsClient {

@@ -1,7 +1,3 @@
-using Poetry.Maps;
-using Poetry.Messages;
-using Poetry.Networking;
-using Poetry.Structures;
 using UnityEngine;
 
 namespace KingdomsClient {

@@ -1,5 +1,4 @@
 using System;
-using Assets.Kingdoms.KingdomsClient.GameHelpers;
 using UnityEngine;
 using System.Reflection;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using KingdomsClient;
 using KingdomsRealm;
-using DecalSystem;
 
 namespace KingdomsClient
 {

@@ -1,6 +1,3 @@
-using Poetry.Maps;
-using Poetry.Messages;
-using Poetry.Networking;
 using UnityEngine;
 
 namespace KingdomsClient {

@@ -1,5 +1,3 @@
-using Poetry.Maps;
-using Poetry.Networking;
 using UnityEngine;
 
 namespace KingdomsClient {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using KingdomsShared;
 using UnityEngine;
 
 namespace KingdomsClient

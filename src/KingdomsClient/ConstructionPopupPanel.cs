@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JetBrains.Annotations;
 using UnityEngine;
-using KingdomsAsync;
 using KingdomsRealm;
-using TimeHelpers = KingdomsRealm.TimeHelpers;
 using Vector3 = UnityEngine.Vector3;
 using Color = UnityEngine.Color;
 
@@ -72,7 +69,7 @@ namespace KingdomsClient {
 		}
 
 		public override void Hide(bool fade = false) {
-			if (State != GamePanelState.Hidden) {
+			if (m_state != StateType.Hidden) {
 				// The caller-supplied cost is cleared on hide, so a later Show without a cost
 				// falls back to the default cost.
 				m_providedCost = null;

@@ -1,6 +1,4 @@
 using System;
-using HeavyDutyInspector;
-using UIUtils;
 using UnityEngine;
 using KingdomsRealm;
 
@@ -117,7 +115,7 @@ namespace KingdomsClient
         /// </summary>
         public override void Hide(bool fade = false)
         {
-            if (m_state != GamePanelState.Hidden)
+            if (m_state != StateType.Hidden)
             {
                 base.Hide(fade);
                 // A cell that is crafting has a paid stage running, so its item is kept.

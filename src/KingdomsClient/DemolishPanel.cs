@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using UnityEngine;
-using KingdomsAPIConnection;
 using Object = UnityEngine.Object;
 
 namespace KingdomsClient

@@ -1,5 +1,3 @@
-using KingdomsAPIConnection;
-using KingdomsAPIConnection.BattleStats;
 using UnityEngine;
 
 

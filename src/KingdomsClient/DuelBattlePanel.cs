@@ -1,7 +1,6 @@
 using System;
 
 using KingdomsRealm;
-using KingdomsRules;
 using UnityEngine;
 
 

@@ -1,5 +1,3 @@
-using CharacterCustomization;
-using KingdomsShared;
 using UnityEngine;
 
 namespace KingdomsClient

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using KingdomsAPIConnection;
-using KingdomsAPIConnection.BattleStats;
 using KingdomsRealm;
 using UnityEngine;
 

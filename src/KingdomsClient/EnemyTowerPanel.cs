@@ -1,4 +1,3 @@
-using KingdomsAPIConnection;
 using KingdomsRealm;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using JALVEDOR.Core;
-using JALVEDOR.Core.Core.Text;
 using UnityEngine;
 
 namespace KingdomsClient

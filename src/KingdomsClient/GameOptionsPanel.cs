@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using JALVEDOR.Core.Core.Text;
 using UnityEngine;
 
 namespace KingdomsClient

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RealmRendering;
+using static KingdomsClient.RealmRendering;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -1,5 +1,3 @@
-using Assets.Scripts.Kingdoms;
-using KingdomsRealm.Server.Grids;
 using System;
 using System.Collections.Generic;
 using System.Linq;

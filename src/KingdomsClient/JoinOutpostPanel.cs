@@ -1,6 +1,4 @@
-using Kingsmen;
 using UnityEngine;
-using BattleSystemSetup = KingdomsSystemSetup.BattleSystemSetup;
 
 namespace KingdomsClient
 {

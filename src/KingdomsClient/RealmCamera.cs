@@ -1,4 +1,3 @@
-using Kingdoms.Shared;
 using KingdomsRealm;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using KingdomsRealm;
 using UnityEngine;
-using KingdomsPeoples;
 
 namespace KingdomsClient
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Kingdoms.RealmManagement;
 
 namespace KingdomsClient {
     public class ResourceExchangeLayout

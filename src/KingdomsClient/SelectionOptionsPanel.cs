@@ -1,7 +1,4 @@
-using Assets.Scripts.Kingdoms;
 using KingdomsRealm;
-using KingdomsRealm.Server;
-using KingdomsRealm.Server.Grids;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -153,7 +150,7 @@ namespace KingdomsClient
 		/// </summary>
 		public override void Hide( bool fade = false )
 		{
-			if( m_state != GamePanelState.Hidden )
+			if( m_state != StateType.Hidden )
 			{
                 PanelState = PanelState.Main;
 
