@@ -3,6 +3,19 @@ using UnityEngine;
 
 public class CrestConfig
 {
+    /// <summary>
+    /// Positions in AttributeValues, in the order of CrestAttributeType.
+    /// </summary>
+    public enum ConfigIndex
+    {
+        BACKGROUND_PATTERN,
+        PORTRAIT_PRIMARY_COLOUR,
+        PORTRAIT_SECONDARY_COLOUR,
+        SYMBOL_PRIMARY,
+        SYMBOL_BACKGROUND_COLOUR,
+        FRAME
+    }
+
     private const string Comma = ",";
 
     public int[] AttributeValues;

@@ -177,5 +177,8 @@ public enum IconType
 	SilverBracelet,
 	Details,
 	WaterSourcesBlocked,
-	NeighbourBonus
+	NeighbourBonus,
+	Libary,
+	SIEGE_LEVEL_START,
+	SIEGE_LEVEL_END
 }

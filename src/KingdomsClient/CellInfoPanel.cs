@@ -2160,7 +2160,7 @@ namespace KingdomsClient
                                 else
                                 {
                                     // In winter, landlocked water shows ice.
-                                    icon = ClientRealmState.Season == SeasonType.Winter && !cell.IsConnectedToSea  ? IconType.Iceberg : IconType.Water; //Show different icons in winter
+                                    icon = ClientRealmState.Season == SeasonType.Winter && !cell.IsConnectedToSea  ? IconType.Ice : IconType.Water; //Show different icons in winter
                                 }
 
                                 m_progress.IconCenter.spriteName = IconTypeInfo.GetIconSpriteName(icon);
@@ -2765,7 +2765,7 @@ namespace KingdomsClient
                         break;
                     
                     case GameTimerType.FishBeingFished:
-                        leftIconName = IconTypeInfo.GetIconSpriteName( isWinter ? IconType.FishingShed : IconType.Harbour );
+                        leftIconName = IconTypeInfo.GetIconSpriteName( isWinter ? IconType.FishingHut : IconType.Harbour );
                         rightIconName = IconTypeInfo.GetIconSpriteName( IconType.Food );
                         break;
 
@@ -2820,7 +2820,7 @@ namespace KingdomsClient
                         break;
 
                     case GameTimerType.ReadyToFish:
-                        leftIconName = IconTypeInfo.GetIconSpriteName( isWinter ? IconType.FishingShed : IconType.Harbour );
+                        leftIconName = IconTypeInfo.GetIconSpriteName( isWinter ? IconType.FishingHut : IconType.Harbour );
                         rightIconName = IconTypeInfo.GetIconSpriteName( IconType.None );
                         break;
                     

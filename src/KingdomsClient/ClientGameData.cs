@@ -102,7 +102,20 @@ namespace KingdomsClient
         /// Values are implicit and count up from zero, so inserting a member shifts every later
         /// value and changes what any stored number maps to.
         /// </summary>
-        CraftingItem
+        CraftingItem,
+        CropGrowingPaused,
+        DecidTreesGrowing,
+        DecidTreesGrowingPaused,
+        ConifTreesGrowing,
+        ConifTreesGrowingPaused,
+        WoodCutterPropagating,
+        FarmPropagating,
+        StumpsRegrowing,
+        StumpsRegrowingPaused,
+        GrassGrowingPaused,
+        Regrowing,
+        RegrowingPaused,
+        RaiderCampDestroying
     };
 
     /// @class IAdvisorPanel

@@ -200,7 +200,7 @@ namespace KingdomsClient {
         private IconType GetSpriteName(ResourcePackage resourcePackage) {
             var key = resourcePackage.Type;
             if ((key & ResourceType.ReinforcementsDailyReward0) > 0) {
-                return IconType.Chest;
+                return IconType.Treasure;
             }
             return IconTypeInfo.GetIconType(key);
         }

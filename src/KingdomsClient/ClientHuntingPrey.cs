@@ -78,9 +78,9 @@ namespace KingdomsClient
                 GridCell cell = pair.Key;
                 int attempts = pair.Value;
                 
-                // A non-negative attempt count picks Search0 offset by that count, so 2 gives
-                // Search0 + 2. A negative count shows the fail icon.
-                IconType iconType = attempts >= 0 ? IconType.Search0 + attempts : IconType.SearchFail;
+                // A non-negative attempt count picks Tracking0 offset by that count, so 2 gives
+                // Tracking0 + 2. A negative count shows the out-of-range icon.
+                IconType iconType = attempts >= 0 ? IconType.Tracking0 + attempts : IconType.TrackingOutOfRange;
                 // The running counter keeps each icon ID unique, as TrackFail0, TrackFail1 and so
                 // on.
                 GridCellIcon icon = ClientRealmState.UIManager.ShowGridCellIcon ((ClientGridCell)cell, Vector3.zero, "TrackFail" + count++, iconType, Color.white, Vector3.one, false, 0.0f, false, true);

@@ -192,7 +192,7 @@ namespace KingdomsClient
             // Models with non-standard lighting are batched only when GrassTab is on; otherwise
             // they are skipped. Either way info stays null.
             if (Client.PlatformQualitySettings.GrassTab ||
-                model.Lighting == SubmodelLightingModel.Standard)
+                model.Lighting == BatchSubmodelInfo.LightingType.Diffuse)
             {
                 var combine = new CombineInstance
                 {
