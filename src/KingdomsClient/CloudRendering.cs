@@ -1,7 +1,6 @@
 using System.Linq;
 using ClipperLib;
 using KingdomsRealm;
-using KingdomsShared;
 using UnityEngine;
 using System.Collections.Generic;
 
