@@ -51,7 +51,7 @@ public class AckSendReceive
         get
         {
             // SortedDictionary orders by id, so the first entry is the oldest pending message.
-            return m_queuedMessages.Count > 0 ? m_queuedMessages.First().Value.Content : null;
+            return m_queuedMessages.Count > 0 ? m_queuedMessages.First().Content : null;
         }
     }
 

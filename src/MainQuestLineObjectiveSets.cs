@@ -1,5 +1,4 @@
 using KingdomsRealm;
-using UnityEngine;
 
 /// <summary>
 /// Static table of every objective set in the main quest line: the king's path sets first, then one
@@ -169,21 +168,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level2_Quest1", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Normal, 1)
             },
-            icon: IconType.NormalBattle),
+            iconType: IconType.NormalBattle),
         QuestObjectivesSet.Create("Realm_Level2_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level2_Quest2", QuestObjectiveType.HarvestCrops, 1)
             },
-            icon: IconType.Harvesting),
+            iconType: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level2_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level2_Quest3", QuestObjectiveType.HaveActiveBuildings, GridCellType.Blacksmith, 3)
             },
-            icon: IconType.Smithing),
+            iconType: IconType.Smithing),
 
         QuestObjectivesSet.Create("Realm_Level3_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -191,21 +190,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level3_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.ArcheryRange)
             },
-            icon: IconType.ArcheryRange),
+            iconType: IconType.ArcheryRange),
         QuestObjectivesSet.Create("Realm_Level3_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level3_Quest2", QuestObjectiveType.FellTrees, 1)
             },
-            icon: IconType.Felling),
+            iconType: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level3_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level3_Quest3", QuestObjectiveType.HaveBuildings, GridCellType.Church, 3)
             },
-            icon: IconType.Church),
+            iconType: IconType.Church),
 
         QuestObjectivesSet.Create("Realm_Level4_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -213,21 +212,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level4_Quest1", QuestObjectiveType.HaveBuildings, GridCellType.Slums, 3)
             },
-            icon: IconType.Slums),
+            iconType: IconType.Slums),
         QuestObjectivesSet.Create("Realm_Level4_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level4_Quest2", QuestObjectiveType.CollectResources, 10, ResourceType.Stone, GridCellType.StoneDeposit)
             },
-            icon: IconType.Mining),
+            iconType: IconType.Mining),
         QuestObjectivesSet.Create("Realm_Level4_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level4_Quest3", QuestObjectiveType.RecruitWorkers, 1)
             },
-            icon: IconType.WorkerSlashSkilled),
+            iconType: IconType.WorkerSlashSkilled),
 
         QuestObjectivesSet.Create("Realm_Level5_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -235,21 +234,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level5_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.Stables)
             },
-            icon: IconType.Stables),
+            iconType: IconType.Stables),
         QuestObjectivesSet.Create("Realm_Level5_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level5_Quest2", QuestObjectiveType.BuyBattleConsumable, 1)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level5_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level5_Quest3", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Normal, 3)
             },
-            icon: IconType.NormalBattle),
+            iconType: IconType.NormalBattle),
 
         QuestObjectivesSet.Create("Realm_Level6_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -257,21 +256,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level6_Quest1", QuestObjectiveType.HaveOpenedRegion, 1)
             },
-            icon: IconType.RegionGrasswell),
+            iconType: IconType.RegionGrasswell),
         QuestObjectivesSet.Create("Realm_Level6_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level6_Quest2", QuestObjectiveType.HaveUnitsInArmy, 6)
             },
-            icon: IconType.Soldier),
+            iconType: IconType.Soldier),
         QuestObjectivesSet.Create("Realm_Level6_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level6_Quest3", QuestObjectiveType.ChooseUnitSkill)
             },
-            icon: IconType.Soldier),
+            iconType: IconType.Soldier),
 
         QuestObjectivesSet.Create("Realm_Level7_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -279,21 +278,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level7_Quest1", QuestObjectiveType.HaveBuildings, GridCellType.Base, 2)
             },
-            icon: IconType.Base),
+            iconType: IconType.Base),
         QuestObjectivesSet.Create("Realm_Level7_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level7_Quest2", QuestObjectiveType.HaveConnectedTowns, 2)
             },
-            icon: IconType.Path),
+            iconType: IconType.Path),
         QuestObjectivesSet.Create("Realm_Level7_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level7_Quest3", QuestObjectiveType.MakePerfectCharges, 1)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level8_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -301,21 +300,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level8_Quest1", QuestObjectiveType.WinBattleQuest)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level8_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level8_Quest2", QuestObjectiveType.HaveBuildingsFullOfCraftsmen, 3)
             },
-            icon: IconType.WorkerSlashSkilled),
+            iconType: IconType.WorkerSlashSkilled),
         QuestObjectivesSet.Create("Realm_Level8_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level8_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Food, GridCellType.NaturalFood)
             },
-            icon: IconType.NaturalFood),
+            iconType: IconType.NaturalFood),
 
         QuestObjectivesSet.Create("Realm_Level9_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -323,21 +322,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level9_Quest1", QuestObjectiveType.HaveBuildings, GridCellType.Mansions, 3)
             },
-            icon: IconType.Mansions),
+            iconType: IconType.Mansions),
         QuestObjectivesSet.Create("Realm_Level9_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level9_Quest2", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Challenging, 1)
             },
-            icon: IconType.ChallengingBattle),
+            iconType: IconType.ChallengingBattle),
         QuestObjectivesSet.Create("Realm_Level9_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level9_Quest3", QuestObjectiveType.SlayUnits, 25)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level10_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -345,21 +344,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level10_Quest1", QuestObjectiveType.HaveActiveBuildings, GridCellType.Tavern, 2)
             },
-            icon: IconType.Tavern),
+            iconType: IconType.Tavern),
         QuestObjectivesSet.Create("Realm_Level10_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level10_Quest2", QuestObjectiveType.FindDeposits, GridCellType.StoneDeposit, 1)
             },
-            icon: IconType.StoneDeposit),
+            iconType: IconType.StoneDeposit),
         QuestObjectivesSet.Create("Realm_Level10_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level10_Quest3", QuestObjectiveType.HaveWalls, 15)
             },
-            icon: IconType.WallBuild),
+            iconType: IconType.WallBuild),
 
         QuestObjectivesSet.Create("Realm_Level11_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -367,21 +366,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level11_Quest1", QuestObjectiveType.FillDam)
             },
-            icon: IconType.Dam),
+            iconType: IconType.Dam),
         QuestObjectivesSet.Create("Realm_Level11_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level11_Quest2", QuestObjectiveType.TrainWorkers)
             },
-            icon: IconType.TrainWorker),
+            iconType: IconType.TrainWorker),
         QuestObjectivesSet.Create("Realm_Level11_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level11_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Wood, GridCellType.NaturalWood)
             },
-            icon: IconType.NaturalWood),
+            iconType: IconType.NaturalWood),
 
         QuestObjectivesSet.Create("Realm_Level12_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -389,21 +388,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level12_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.Workshop)
             },
-            icon: IconType.Workshop),
+            iconType: IconType.Workshop),
         QuestObjectivesSet.Create("Realm_Level12_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level12_Quest2", QuestObjectiveType.KillUnitsWithArtillery, 25)
             },
-            icon: IconType.Workshop),
+            iconType: IconType.Workshop),
         QuestObjectivesSet.Create("Realm_Level12_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level12_Quest3", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Normal, 5, BattleType.Mission)
             },
-            icon: IconType.NormalBattle),
+            iconType: IconType.NormalBattle),
 
         QuestObjectivesSet.Create("Realm_Level13_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -411,21 +410,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level13_Quest1", QuestObjectiveType.DiscoverTomb)
             },
-            icon: IconType.Tomb),
+            iconType: IconType.Tomb),
         QuestObjectivesSet.Create("Realm_Level13_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level13_Quest2", QuestObjectiveType.FindDeposits, GridCellType.CoalDeposit, 1)
             },
-            icon: IconType.CoalDeposit),
+            iconType: IconType.CoalDeposit),
         QuestObjectivesSet.Create("Realm_Level13_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level13_Quest3", QuestObjectiveType.TrackHuntingPrey)
             },
-            icon: IconType.Tracking),
+            iconType: IconType.Tracking),
 
         QuestObjectivesSet.Create("Realm_Level14_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -433,21 +432,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level14_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.KnightsQuarters)
             },
-            icon: IconType.KnightsQuarters),
+            iconType: IconType.KnightsQuarters),
         QuestObjectivesSet.Create("Realm_Level14_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level14_Quest2", QuestObjectiveType.HarvestCrops, 15)
             },
-            icon: IconType.Harvesting),
+            iconType: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level14_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level14_Quest3", QuestObjectiveType.ObtainBattleRewards, ResourceType.Silver, 250)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level15_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -455,21 +454,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level15_Quest1", QuestObjectiveType.PlayDuel)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level15_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level15_Quest2", QuestObjectiveType.FindDeposits, GridCellType.SilverDeposit, 1)
             },
-            icon: IconType.SilverDeposit),
+            iconType: IconType.SilverDeposit),
         QuestObjectivesSet.Create("Realm_Level15_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level15_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Stone, GridCellType.NaturalStone)
             },
-            icon: IconType.NaturalStone),
+            iconType: IconType.NaturalStone),
 
         QuestObjectivesSet.Create("Realm_Level16_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -477,21 +476,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level16_Quest1", QuestObjectiveType.Construct, GridCellType.Harbour)
             },
-            icon: IconType.Harbour),
+            iconType: IconType.Harbour),
         QuestObjectivesSet.Create("Realm_Level16_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level16_Quest2", QuestObjectiveType.CollectResources, 100, ResourceType.Food, GridCellType.Fish)
             },
-            icon: IconType.Fishing),
+            iconType: IconType.Fishing),
         QuestObjectivesSet.Create("Realm_Level16_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level16_Quest3", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Challenging, 3)
             },
-            icon: IconType.ChallengingBattle),
+            iconType: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level17_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -499,21 +498,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level17_Quest1", QuestObjectiveType.HaveOpenedRegion, 2)
             },
-            icon: IconType.RegionWedgeford),
+            iconType: IconType.RegionWedgeford),
         QuestObjectivesSet.Create("Realm_Level17_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level17_Quest2", QuestObjectiveType.FellTrees, 15)
             },
-            icon: IconType.Felling),
+            iconType: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level17_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level17_Quest3", QuestObjectiveType.WinNumberOfBattles, 1, BattleType.Invaders)
             },
-            icon: IconType.Invader),
+            iconType: IconType.Invader),
 
         QuestObjectivesSet.Create("Realm_Level18_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -521,21 +520,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level18_Quest1", QuestObjectiveType.PerformExchange, 1)
             },
-            icon: IconType.Exchange),
+            iconType: IconType.Exchange),
         QuestObjectivesSet.Create("Realm_Level18_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level18_Quest2", QuestObjectiveType.WinBattlesWithoutOrders, 1)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level18_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level18_Quest3", QuestObjectiveType.FindDeposits, GridCellType.GoldDeposit, 1)
             },
-            icon: IconType.GoldDeposit),
+            iconType: IconType.GoldDeposit),
 
         QuestObjectivesSet.Create("Realm_Level19_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -543,21 +542,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level19_Quest1", QuestObjectiveType.Construct, GridCellType.CattleFarm)
             },
-            icon: IconType.Cattle),
+            iconType: IconType.Cattle),
         QuestObjectivesSet.Create("Realm_Level19_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level19_Quest2", QuestObjectiveType.HaveFullHerds, MobileType.Cattle, 3)
             },
-            icon: IconType.CattleMax),
+            iconType: IconType.CattleMax),
         QuestObjectivesSet.Create("Realm_Level19_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level19_Quest3", QuestObjectiveType.SkinCattle, 3)
             },
-            icon: IconType.Skinning),
+            iconType: IconType.Skinning),
 
         QuestObjectivesSet.Create("Realm_Level20_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -565,21 +564,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level20_Quest1", QuestObjectiveType.Construct, GridCellType.SheepFarm)
             },
-            icon: IconType.Sheep),
+            iconType: IconType.Sheep),
         QuestObjectivesSet.Create("Realm_Level20_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level20_Quest2", QuestObjectiveType.HaveFullHerds, MobileType.Sheep, 3)
             },
-            icon: IconType.SheepMax),
+            iconType: IconType.SheepMax),
         QuestObjectivesSet.Create("Realm_Level20_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level20_Quest3", QuestObjectiveType.ShearSheep, 3)
             },
-            icon: IconType.Shearing),
+            iconType: IconType.Shearing),
 
         QuestObjectivesSet.Create("Realm_Level21_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -587,21 +586,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level21_Quest1", QuestObjectiveType.CraftItems, 1)
             },
-            icon: IconType.CraftedItem),
+            iconType: IconType.CraftedItem),
         QuestObjectivesSet.Create("Realm_Level21_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level21_Quest2", QuestObjectiveType.HaveWalls, 30)
             },
-            icon: IconType.WallBuild),
+            iconType: IconType.WallBuild),
         QuestObjectivesSet.Create("Realm_Level21_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level21_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Silver, GridCellType.NaturalSilver)
             },
-            icon: IconType.NaturalSilver),
+            iconType: IconType.NaturalSilver),
 
         QuestObjectivesSet.Create("Realm_Level22_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -609,21 +608,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level22_Quest1", QuestObjectiveType.FillArmy)
             },
-            icon: IconType.Soldier),
+            iconType: IconType.Soldier),
         QuestObjectivesSet.Create("Realm_Level22_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level22_Quest2", QuestObjectiveType.HaveActiveBuildings, GridCellType.Market, 3)
             },
-            icon: IconType.Market),
+            iconType: IconType.Market),
         QuestObjectivesSet.Create("Realm_Level22_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level22_Quest3", QuestObjectiveType.SlayUnits, 75)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level23_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -631,21 +630,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level23_Quest1", QuestObjectiveType.WinNumberOfBattles, 3, BattleType.PVP)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level23_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level23_Quest2", QuestObjectiveType.PerformProspects, 5)
             },
-            icon: IconType.Prospect),
+            iconType: IconType.Prospect),
         QuestObjectivesSet.Create("Realm_Level23_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level23_Quest3", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Challenging, 3)
             },
-            icon: IconType.ChallengingBattle),
+            iconType: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level24_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -653,21 +652,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level24_Quest1", QuestObjectiveType.HaveBridgeOfLength, 3)
             },
-            icon: IconType.Bridge),
+            iconType: IconType.Bridge),
         QuestObjectivesSet.Create("Realm_Level24_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level24_Quest2", QuestObjectiveType.WinNumberOfBattles, 1, BattleType.Raiders)
             },
-            icon: IconType.Raider),
+            iconType: IconType.Raider),
         QuestObjectivesSet.Create("Realm_Level24_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level24_Quest3", QuestObjectiveType.RecruitWorkers, 25)
             },
-            icon: IconType.WorkerSlashSkilled),
+            iconType: IconType.WorkerSlashSkilled),
 
         QuestObjectivesSet.Create("Realm_Level25_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -675,14 +674,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level25_Quest1", QuestObjectiveType.CompleteMasterDemands, 1)
             },
-            icon: IconType.Masters),
+            iconType: IconType.Masters),
         QuestObjectivesSet.Create("Realm_Level25_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level25_Quest2", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Brutal, 1)
             },
-            icon: IconType.BrutalBattle),
+            iconType: IconType.BrutalBattle),
 
         QuestObjectivesSet.Create("Realm_Level26_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -690,14 +689,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level26_Quest1", QuestObjectiveType.WinBattlesWithoutRanged, 1)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level26_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level26_Quest2", QuestObjectiveType.HaveBuildingsWithNeighboursBonus, 25)
             },
-            icon: IconType.Houses),
+            iconType: IconType.Houses),
 
         QuestObjectivesSet.Create("Realm_Level27_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -705,14 +704,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level27_Quest1", QuestObjectiveType.FindDeposits, GridCellType.GoldDeposit, 3)
             },
-            icon: IconType.GoldDeposit),
+            iconType: IconType.GoldDeposit),
         QuestObjectivesSet.Create("Realm_Level27_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level27_Quest2", QuestObjectiveType.TrackHuntingPrey, 5)
             },
-            icon: IconType.Tracking),
+            iconType: IconType.Tracking),
 
         QuestObjectivesSet.Create("Realm_Level28_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -720,14 +719,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level28_Quest1", QuestObjectiveType.HarvestCrops, 25)
             },
-            icon: IconType.Harvesting),
+            iconType: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level28_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level28_Quest2", QuestObjectiveType.ButcherSheep, 6)
             },
-            icon: IconType.Butchering),
+            iconType: IconType.Butchering),
 
         QuestObjectivesSet.Create("Realm_Level29_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -735,14 +734,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level29_Quest1", QuestObjectiveType.HaveOpenedRegion, 3)
             },
-            icon: IconType.RegionBrookshire),
+            iconType: IconType.RegionBrookshire),
         QuestObjectivesSet.Create("Realm_Level29_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level29_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Base, 1)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level30_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -750,14 +749,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level30_Quest1", QuestObjectiveType.SlayUnits, 125)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level30_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level30_Quest2", QuestObjectiveType.FellTrees, 25)
             },
-            icon: IconType.Felling),
+            iconType: IconType.Felling),
 
         QuestObjectivesSet.Create("Realm_Level31_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -765,14 +764,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level31_Quest1", QuestObjectiveType.WinNumberOfBattles, 5, BattleType.PVP)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level31_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level31_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.WoodCutter, 1)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level32_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -780,14 +779,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level32_Quest1", QuestObjectiveType.HaveWalls, 60)
             },
-            icon: IconType.WallBuild),
+            iconType: IconType.WallBuild),
         QuestObjectivesSet.Create("Realm_Level32_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level32_Quest2", QuestObjectiveType.TradeCattle, 6)
             },
-            icon: IconType.Trading),
+            iconType: IconType.Trading),
 
         QuestObjectivesSet.Create("Realm_Level33_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -795,14 +794,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level33_Quest1", QuestObjectiveType.HaveIrrigatedCells, GridCellType.Crop, 30)
             },
-            icon: IconType.Wheat),
+            iconType: IconType.Wheat),
         QuestObjectivesSet.Create("Realm_Level33_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level33_Quest2", QuestObjectiveType.UpgradeUnitRank, 2)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level34_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -810,14 +809,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level34_Quest1", QuestObjectiveType.WinBattlesWithoutKnights, 1)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level34_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level34_Quest2", QuestObjectiveType.CollectResources, 500, ResourceType.Food, GridCellType.NaturalFood)
             },
-            icon: IconType.NaturalFood),
+            iconType: IconType.NaturalFood),
 
         QuestObjectivesSet.Create("Realm_Level35_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -825,14 +824,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level35_Quest1", QuestObjectiveType.ObtainBattleRewards, ResourceType.Silver, 500)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level35_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level35_Quest2", QuestObjectiveType.HaveTownBuildingsOfRank, 1, 10)
             },
-            icon: IconType.Building),
+            iconType: IconType.Building),
 
         QuestObjectivesSet.Create("Realm_Level36_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -840,14 +839,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level36_Quest1", QuestObjectiveType.WinBattlesWithArtillery, 3)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level36_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level36_Quest2", QuestObjectiveType.CollectResources, 500, ResourceType.Wood, GridCellType.NaturalWood)
             },
-            icon: IconType.NaturalWood),
+            iconType: IconType.NaturalWood),
 
         QuestObjectivesSet.Create("Realm_Level37_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -855,14 +854,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level37_Quest1", QuestObjectiveType.CollectResources, 500, ResourceType.Food, GridCellType.Fish)
             },
-            icon: IconType.Fishing),
+            iconType: IconType.Fishing),
         QuestObjectivesSet.Create("Realm_Level37_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level37_Quest2", QuestObjectiveType.CollectResources, 10, ResourceType.CraftingMaterial)
             },
-            icon: IconType.CraftingMaterial),
+            iconType: IconType.CraftingMaterial),
 
         QuestObjectivesSet.Create("Realm_Level38_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -870,14 +869,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level38_Quest1", QuestObjectiveType.PerformProspects, 15)
             },
-            icon: IconType.Prospect),
+            iconType: IconType.Prospect),
         QuestObjectivesSet.Create("Realm_Level38_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level38_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Quarry, 1)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level39_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -885,14 +884,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level39_Quest1", QuestObjectiveType.HarvestCrops, 50)
             },
-            icon: IconType.Harvesting),
+            iconType: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level39_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level39_Quest2", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Challenging, 5)
             },
-            icon: IconType.ChallengingBattle),
+            iconType: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level40_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -900,14 +899,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level40_Quest1", QuestObjectiveType.HaveOpenedRegion, 4)
             },
-            icon: IconType.RegionLeythorpe),
+            iconType: IconType.RegionLeythorpe),
         QuestObjectivesSet.Create("Realm_Level40_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level40_Quest2", QuestObjectiveType.HaveUnitWithSkillRank, 2)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level41_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -915,14 +914,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level41_Quest1", QuestObjectiveType.ShearSheep, 15)
             },
-            icon: IconType.Shearing),
+            iconType: IconType.Shearing),
         QuestObjectivesSet.Create("Realm_Level41_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level41_Quest2", QuestObjectiveType.CollectResources, 500, ResourceType.Stone, GridCellType.NaturalStone)
             },
-            icon: IconType.NaturalStone),
+            iconType: IconType.NaturalStone),
 
         QuestObjectivesSet.Create("Realm_Level42_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -930,14 +929,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level42_Quest1", QuestObjectiveType.TrackHuntingPreyLimitedAttempts, 5)
             },
-            icon: IconType.Tracking),
+            iconType: IconType.Tracking),
         QuestObjectivesSet.Create("Realm_Level42_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level42_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Farm, 1)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level43_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -945,14 +944,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level43_Quest1", QuestObjectiveType.FellTrees, 50)
             },
-            icon: IconType.Felling),
+            iconType: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level43_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level43_Quest2", QuestObjectiveType.PayRaiderInvaderTributes, 1)
             },
-            icon: IconType.Silver),
+            iconType: IconType.Silver),
 
         QuestObjectivesSet.Create("Realm_Level44_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -960,14 +959,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level44_Quest1", QuestObjectiveType.CollectResources, 500, ResourceType.Silver, GridCellType.NaturalSilver)
             },
-            icon: IconType.NaturalSilver),
+            iconType: IconType.NaturalSilver),
         QuestObjectivesSet.Create("Realm_Level44_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level44_Quest2", QuestObjectiveType.HaveWalls, 150)
             },
-            icon: IconType.WallBuild),
+            iconType: IconType.WallBuild),
 
         QuestObjectivesSet.Create("Realm_Level45_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -975,14 +974,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level45_Quest1", QuestObjectiveType.WinNumberOfBattles, 3, BattleType.Raiders, BattleType.Invaders)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level45_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level45_Quest2", QuestObjectiveType.HaveIrrigatedCells, GridCellType.Tree, 50)
             },
-            icon: IconType.TreeSprout),
+            iconType: IconType.TreeSprout),
 
         QuestObjectivesSet.Create("Realm_Level46_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -990,14 +989,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level46_Quest1", QuestObjectiveType.WinNumberOfBattles, 10, BattleType.PVP)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level46_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level46_Quest2", QuestObjectiveType.TradeCattle, 9)
             },
-            icon: IconType.Trading),
+            iconType: IconType.Trading),
 
         QuestObjectivesSet.Create("Realm_Level47_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1005,14 +1004,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level47_Quest1", QuestObjectiveType.WinBattlesWithoutCavalry, 1)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level47_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level47_Quest2", QuestObjectiveType.CompleteMasterDemands, 5)
             },
-            icon: IconType.Masters),
+            iconType: IconType.Masters),
 
         QuestObjectivesSet.Create("Realm_Level48_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1020,14 +1019,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level48_Quest1", QuestObjectiveType.SlayUnits, 200)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level48_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level48_Quest2", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Brutal, 6)
             },
-            icon: IconType.BrutalBattle),
+            iconType: IconType.BrutalBattle),
 
         QuestObjectivesSet.Create("Realm_Level49_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1035,14 +1034,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level49_Quest1", QuestObjectiveType.CollectResources, 25, ResourceType.CraftingMaterial)
             },
-            icon: IconType.CraftingMaterial),
+            iconType: IconType.CraftingMaterial),
         QuestObjectivesSet.Create("Realm_Level49_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level49_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Base, 2)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level50_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1050,14 +1049,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level50_Quest1", QuestObjectiveType.CollectResources, 750, ResourceType.Stone, GridCellType.StoneDeposit)
             },
-            icon: IconType.Stone),
+            iconType: IconType.Stone),
         QuestObjectivesSet.Create("Realm_Level50_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level50_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.WoodCutter, 2)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level51_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1065,14 +1064,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level51_Quest1", QuestObjectiveType.HarvestCrops, 100)
             },
-            icon: IconType.Harvesting),
+            iconType: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level51_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level51_Quest2", QuestObjectiveType.UpgradeUnitRank, 3)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level52_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1080,14 +1079,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level52_Quest1", QuestObjectiveType.TrainWorkers, 15)
             },
-            icon: IconType.TrainWorker),
+            iconType: IconType.TrainWorker),
         QuestObjectivesSet.Create("Realm_Level52_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level52_Quest2", QuestObjectiveType.PerformExchange, 2000)
             },
-            icon: IconType.Exchange),
+            iconType: IconType.Exchange),
 
         QuestObjectivesSet.Create("Realm_Level53_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1095,14 +1094,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level53_Quest1", QuestObjectiveType.HaveOpenedRegion, 5)
             },
-            icon: IconType.RegionAvamore),
+            iconType: IconType.RegionAvamore),
         QuestObjectivesSet.Create("Realm_Level53_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level53_Quest2", QuestObjectiveType.TrackHuntingPrey, 10)
             },
-            icon: IconType.Tracking),
+            iconType: IconType.Tracking),
 
         QuestObjectivesSet.Create("Realm_Level54_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1110,14 +1109,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level54_Quest1", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Quarry, 2)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
         QuestObjectivesSet.Create("Realm_Level54_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level54_Quest2", QuestObjectiveType.TradeCattle, 15)
             },
-            icon: IconType.Trading),
+            iconType: IconType.Trading),
 
         QuestObjectivesSet.Create("Realm_Level55_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1125,14 +1124,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level55_Quest1", QuestObjectiveType.FellTrees, 100)
             },
-            icon: IconType.Felling),
+            iconType: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level55_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level55_Quest2", QuestObjectiveType.WinNumberOfBattles, 20, BattleType.PVP)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level56_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1140,14 +1139,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level56_Quest1", QuestObjectiveType.HaveIrrigatedCells, GridCellType.Crop, 75)
             },
-            icon: IconType.Wheat),
+            iconType: IconType.Wheat),
         QuestObjectivesSet.Create("Realm_Level56_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level56_Quest2", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Challenging, 10)
             },
-            icon: IconType.ChallengingBattle),
+            iconType: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level57_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1155,14 +1154,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level57_Quest1", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Farm, 2)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
         QuestObjectivesSet.Create("Realm_Level57_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level57_Quest2", QuestObjectiveType.HaveUnitWithSkillRank, 3)
             },
-            icon: IconType.Upgrade),
+            iconType: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level58_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1170,14 +1169,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level58_Quest1", QuestObjectiveType.SlayUnits, 500)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level58_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level58_Quest2", QuestObjectiveType.WinNumberOfBattles, 10, BattleType.Raiders, BattleType.Invaders)
             },
-            icon: IconType.Battle),
+            iconType: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level59_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1185,13 +1184,13 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level59_Quest1", QuestObjectiveType.HaveTownBuildingsOfRank, 2, 25)
             },
-            icon: IconType.Building),
+            iconType: IconType.Building),
         QuestObjectivesSet.Create("Realm_Level59_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level59_Quest2", QuestObjectiveType.WinNumberOfBattles, 75)
             },
-            icon: IconType.Battle)
+            iconType: IconType.Battle)
     };
 }

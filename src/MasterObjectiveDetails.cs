@@ -78,14 +78,14 @@ public class MasterObjectiveDetails
 					return IsComplete;
 
 				case MasterObjectiveType.WinXMissionsChallengingOrHarder:
-					if (battleInfo != null && battleInfo.WasMissionBattle && battleInfo.PlayerWon && battleInfo.Difficulty >= MissionDifficulty.Challenging)
+					if (battleInfo != null && battleInfo.WasMissionBattle && battleInfo.PlayerWon && battleInfo.Difficulty >= DifficultyType.Challenging)
 					{
 						ProgressCount1 = Math.Min(ObjectiveCount, ++ProgressCount1);
 					}
 					return IsComplete;
 
 				case MasterObjectiveType.DefeatPictUnits:
-					if (battleInfo != null && battleInfo.KilledEnemyPictsCount > 0 && battleInfo.Difficulty >= MissionDifficulty.Challenging)
+					if (battleInfo != null && battleInfo.KilledEnemyPictsCount > 0 && battleInfo.Difficulty >= DifficultyType.Challenging)
 					{
 						ProgressCount1 = Math.Min(ObjectiveCount, ProgressCount1 + battleInfo.KilledEnemyPictsCount);
 					}
@@ -117,7 +117,7 @@ public class MasterObjectiveDetails
 					return IsComplete;
 
 				case MasterObjectiveType.WinBrutalMissionsWith6Level3Units:
-					if (battleInfo != null && battleInfo.WasMissionBattle && battleInfo.PlayerWon && battleInfo.Difficulty >= MissionDifficulty.Brutal)
+					if (battleInfo != null && battleInfo.WasMissionBattle && battleInfo.PlayerWon && battleInfo.Difficulty >= DifficultyType.Brutal)
 					{
 						int level3Units = 0;
 						var units = realmState.MilitaryConfig.GetAssignedUnits();

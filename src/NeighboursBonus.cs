@@ -72,7 +72,7 @@ public static class NeighboursBonus
 		{
 			// Churches are military buildings with their own value table and bonus type.
 			values = changeType == GridCellType.Church || cell.IsChurch ? ChurchBonusValues : MilitaryBuildingBonusValues;
-			return changeType == GridCellType.Church || cell.IsChurch ? NeighboursBonusType.StructureBuildingBonus : NeighboursBonusType.WallStrengthBonus;
+			return changeType == GridCellType.Church || cell.IsChurch ? NeighboursBonusType.OrderCooldownBonus : NeighboursBonusType.UnitAttackBonus;
 		}
 
 		values = null;
@@ -245,7 +245,7 @@ public static class NeighboursBonus
 		int stage = numberContributingNeighbours / numberNeighboursPerPreStage - 1;
 		// Clamped to the last stage, though six neighbours can reach at most stage 2.
 		value = stage < 0 ? 0 : ChurchBonusValues[Math.Min(ChurchBonusValues.Length - 1, stage)];
-		return stage >= 0 ? NeighboursBonusType.StructureBuildingBonus : NeighboursBonusType.None;
+		return stage >= 0 ? NeighboursBonusType.OrderCooldownBonus : NeighboursBonusType.None;
 	}
 
 	static HashSet<GridCellType> PresentMilitaryBuildingContributorTypes(GridCell cell)
@@ -303,7 +303,7 @@ public static class NeighboursBonus
 		}
 
 		value = numberPresataceConditions < 0 ? 0 : MilitaryBuildingBonusValues[numberPresataceConditions];
-		return numberPresataceConditions >= 0 ? NeighboursBonusType.WallStrengthBonus : NeighboursBonusType.None;
+		return numberPresataceConditions >= 0 ? NeighboursBonusType.UnitAttackBonus : NeighboursBonusType.None;
 	}
 
 

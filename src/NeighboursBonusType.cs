@@ -1,4 +1,3 @@
-using UnityEngine;
 
 /// <summary>
 /// None is 0, the default meaning no bonus.

@@ -20,9 +20,9 @@ public class QuestObjectivePerformMarketExchange : QuestObjective
 		{
 			GameActionCurrencyExchange exchangeAction = action as GameActionCurrencyExchange;
 
-			// Exchanges from coin never count, and it is one exchange of at least ExchangeAmount,
+			// Exchanges from gold never count, and it is one exchange of at least ExchangeAmount,
 			// not a running total across exchanges.
-			if (exchangeAction != null && exchangeAction.SourceResource != ResourceType.Coin && exchangeAction.SourceAmount >= ExchangeAmount)
+			if (exchangeAction != null && exchangeAction.SourceResource != ResourceType.Gold && exchangeAction.SourceAmount >= ExchangeAmount)
 			{
 				state.Complete = true;
 			}

@@ -1,4 +1,3 @@
-using KingdomsShared;
 
 /// <summary>
 /// The values may be stored in quest data, so append new objectives rather than insert them.

@@ -21,7 +21,7 @@ public class QuestObjectiveWinBattlesWithArtillery : QuestObjective
 			GameActionBattleResult battleResult = action as GameActionBattleResult;
 
 			// Only battles at Hard difficulty or above are looked at.
-			if (battleResult != null && battleResult.BattleInfo.Difficulty >= BattleDifficulty.Hard)
+			if (battleResult != null && battleResult.BattleInfo.Difficulty >= DifficultyType.Hard)
 			{
 				if (battleResult.BattleInfo.PlayerWon)
 				{

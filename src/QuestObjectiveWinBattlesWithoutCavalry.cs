@@ -22,7 +22,7 @@ public class QuestObjectiveWinBattlesWithoutCavalry : QuestObjective
 			GameActionBattleResult battleResult = action as GameActionBattleResult;
 
 			// Battles below Hard difficulty are ignored entirely.
-			if (battleResult != null && battleResult.BattleInfo.Difficulty >= BattleDifficulty.Hard)
+			if (battleResult != null && battleResult.BattleInfo.Difficulty >= DifficultyType.Hard)
 			{
 				if (battleResult.BattleInfo.PlayerWon)
 				{

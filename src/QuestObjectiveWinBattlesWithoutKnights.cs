@@ -22,7 +22,7 @@ public class QuestObjectiveWinBattlesWithoutKnights : QuestObjective
 			GameActionBattleResult battleResult = action as GameActionBattleResult;
 
 			// Only battles at Hard difficulty or above can count.
-			if (battleResult != null && battleResult.BattleInfo.Difficulty >= BattleDifficulty.Hard)
+			if (battleResult != null && battleResult.BattleInfo.Difficulty >= DifficultyType.Hard)
 			{
 				if (battleResult.BattleInfo.PlayerWon)
 				{

@@ -82,9 +82,9 @@ public class QuestObjectiveWinNumberOfBattles : QuestObjective
 
 			if (battleResult != null)
 			{
-				// Only count victories above peace difficulty, unless raids are wanted
+				// Only count victories above the tutorial difficulty, unless raids are wanted
 				bool isBanditRaid = m_battleTypes.Contains(BattleType.Invaders) || m_battleTypes.Contains(BattleType.Raiders);
-				if (battleResult.BattleInfo.PlayerWon && (isBanditRaid || battleResult.BattleInfo.Difficulty > BattleDifficulty.Peace))
+				if (battleResult.BattleInfo.PlayerWon && (isBanditRaid || battleResult.BattleInfo.Difficulty > DifficultyType.TutorialWin))
 				{
                     if(m_battleTypes.Count == 0 || m_battleTypes.Contains(battleResult.BattleInfo.BattleType))
                     {

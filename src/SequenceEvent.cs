@@ -1,4 +1,3 @@
-using UnityEngine;
 
 public enum DynamicSequenceType
 {
@@ -582,6 +581,10 @@ public enum GatedContentType
 	RateUs,
 	Tracking,
 	CrestSetup,
+	HeroOfTheDecadeMale,
+	HeroOfTheDecadeFemale,
+	HeroOfTheDecadeDuelMale,
+	HeroOfTheDecadeDuelFemale,
 	Count,
 	/// <summary>
 	/// None is an alias of Count, one past the last real entry. It is not a separate slot and must

@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using UnityEngine;
 
 /// <summary>
 /// Helper string manipulation functions

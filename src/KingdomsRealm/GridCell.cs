@@ -1451,7 +1451,7 @@ namespace KingdomsRealm {
         if(!isIrrigated && RealmState.AssignedMasters.ContainsKey(MasterType.IrrigationMaster)) {
           var masterDetails = RealmState.AssignedMasters[MasterType.IrrigationMaster];
           var cell = HexGrid.GetCell(masterDetails.CellX, masterDetails.CellY);
-          var map = cell.Structure.GetCapabilityAreaCells();
+          var map = cell.Structure.GetCapabilityAreaCells(false);
           isIrrigated = map.ContainsKey(this);
         }
         return isIrrigated; 

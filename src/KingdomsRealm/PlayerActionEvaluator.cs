@@ -104,7 +104,7 @@ namespace KingdomsRealm {
     public static PlayerActionEvaluatorResult EvaluateConstructionAction(RealmState realmState,
       GridCell cell, GridCellType constructionType = GridCellType.None, int direction = 0) {
       var evaluator = new ConstructionActionEvaluator(realmState, cell, constructionType, direction);
-      return new PlayerActionEvaluatorResult(evaluator);
+      return new PlayerActionEvaluatorResult(evaluator, false);
     }
 
     /// <summary>
@@ -131,7 +131,7 @@ namespace KingdomsRealm {
     public static PlayerActionEvaluatorResult EvaluateGrazerAction(RealmState realmState,
       GridCell cell, GrazerCapability capability = GrazerCapability.None) {
       var evaluator = new GrazerActionEvaluator(realmState, cell, capability);
-      return new PlayerActionEvaluatorResult(evaluator);
+      return new PlayerActionEvaluatorResult(evaluator, false);
     }
 
     /// <summary>

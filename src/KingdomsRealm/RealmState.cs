@@ -1,4 +1,3 @@
-using SimpleDebugMenu;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -644,7 +643,7 @@ namespace KingdomsRealm
 
         public int GoldToCommonResourceExchangeRate
         {
-            get { return Math.Max(1, BattleSystemSettings.GoldCosts[(int)GoldCostType.GoldToExchangeExchangeRate]); }
+            get { return Math.Max(1, BattleSystemSettings.GoldCosts[(int)GoldCostType.GoldconvertiontoSC]); }
         }
         public int EnemyTowerCount
         {
@@ -1068,7 +1067,7 @@ namespace KingdomsRealm
             if (townCastle != null && m_castleConnectionLists.ContainsKey(townCastle))
             {
                 bool canProduce = false;
-                List<GridCell> townBuildings = townCastle.FindCastlesTownBuildingCells();
+                List<GridCell> townBuildings = townCastle.FindCastlesTownBuildingCells(false);
                 foreach (var building in townBuildings)
                 {
                     if (building.LockType == GridCellLockingType.Unlocked && building.IsTavern && !building.IsRuined)
@@ -1088,7 +1087,7 @@ namespace KingdomsRealm
                     {
                         if (connectedCastle != townCastle)
                         {
-                            townBuildings = connectedCastle.FindCastlesTownBuildingCells();
+                            townBuildings = connectedCastle.FindCastlesTownBuildingCells(false);
                             foreach (var building in townBuildings)
                             {
                                 if (building.LockType == GridCellLockingType.Unlocked && building.IsTavern && !building.IsRuined)

@@ -106,7 +106,7 @@ namespace KingdomsRealm
 		/// <summary>
 		/// The relativeLevel argument does not affect the result.
 		/// </summary>
-		public Dictionary<GridCellType, float> SpawnChances(RelativeLevel relativeLevel = RelativeLevel.Default)
+		public Dictionary<GridCellType, float> SpawnChances(RelativeLevel relativeLevel = RelativeLevel.None)
 		{
 			var chances = new Dictionary<GridCellType, float>();
 

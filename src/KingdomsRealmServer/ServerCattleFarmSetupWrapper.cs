@@ -1,7 +1,5 @@
 using KingdomsRealm;
-using KingdomsShared;
 using UnityEngine;
-using KingdomsShared;
 
 namespace KingdomsRealmServer
 {

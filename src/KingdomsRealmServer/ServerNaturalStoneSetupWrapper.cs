@@ -1,5 +1,4 @@
 using KingdomsRealm;
-using KingdomsShared;
 using UnityEngine;
 
 

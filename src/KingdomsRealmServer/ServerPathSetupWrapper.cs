@@ -1,6 +1,4 @@
 using KingdomsRealm;
-using KingdomsShared;
-using UnityEngine.Networking;
 using UnityEngine;
 
 namespace KingdomsRealmServer

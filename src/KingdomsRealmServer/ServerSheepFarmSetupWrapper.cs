@@ -1,6 +1,5 @@
 using KingdomsRealm;
 using UnityEngine;
-using KingdomsShared;
 
 namespace KingdomsRealmServer
 {

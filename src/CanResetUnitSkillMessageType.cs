@@ -1,0 +1,9 @@
+/// <summary>
+/// Answer of RealmState.CanResetUnitSkills.
+/// </summary>
+public enum CanResetUnitSkillMessageType
+{
+	Unskilled,
+	Possible,
+	InsufficientGold
+}

@@ -1,0 +1,44 @@
+using System;
+using KingdomsRealm;
+
+/// <summary>
+/// Discover a tomb; tombs turn up when trees are felled.
+/// </summary>
+public class QuestObjectiveDiscoverTomb : QuestObjective
+{
+	public QuestObjectiveDiscoverTomb(string instructionLabel, params object[] data)
+		: base(instructionLabel)
+	{
+		TargetCount = 1;
+	}
+
+	/// <summary>
+	/// Judged from the realm when the objective starts, so what the player already has counts.
+	/// </summary>
+	public override bool OnBecameActive(RealmState realmState, ActiveQuestObjective state)
+	{
+		return EvaluateState(realmState, state);
+	}
+
+	/// <summary>
+	/// Any action may have changed the realm, so each one judges it again.
+	/// </summary>
+	public override bool HandleGameAction(GameAction action, RealmState realmState, ActiveQuestObjective state, ActiveQuestObjectivesSet activeObjectivesSet)
+	{
+		if (!state.Complete)
+		{
+			EvaluateState(realmState, state);
+		}
+
+		return state.Complete;
+	}
+
+	private bool EvaluateState(RealmState realmState, ActiveQuestObjective state)
+	{
+		// The counter is read from the realm, not added to, so it can drop again until the
+		// objective completes.
+		state.Counter = Math.Min(TargetCount, realmState.GetCellTypeCount(GridCellType.Tomb));
+		state.Complete = state.Counter >= TargetCount;
+		return state.Complete;
+	}
+}
