@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using KingdomsBattle;
-using KingdomsMission;
 
 /// <summary>
 /// Game balance settings: constants for army layout and rank counts, tables indexed by enum

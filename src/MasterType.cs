@@ -1,4 +1,3 @@
-using KingdomsShared;
 
 /// <summary>
 /// Count is pinned at 15, equal to None; new masters go before None with Count raised.

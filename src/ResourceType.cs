@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 /// <summary>
 /// None and Any share 14, which is Count, so they lie outside the per-resource range; Treasure is

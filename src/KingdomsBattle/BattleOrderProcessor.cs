@@ -136,12 +136,12 @@ namespace KingdomsBattle
       var target = m_battlefield.GetUnit(targetUnitId);
 
       if( attacker == null || issuedSide != attacker.Side ) return;
-      // A missing target is allowed and falls through to ResumeOffence with a null enemy; a target
+      // A missing target is allowed and falls through to StopFire with a null enemy; a target
       // that exists must be an enemy this unit can hit right now.
       if( target != null && (issuedSide == target.Side || false == attacker.CanRangeAttackNow || false == attacker.CanRangeTarget(target))) return;
 
       // The army action is started before the unit's target is set.
-      attacker.Army.StartUnitAction( target != null ? UnitActionType.RangedAttack : UnitActionType.ResumeOffence );
+      attacker.Army.StartUnitAction( target != null ? UnitActionType.Fire : UnitActionType.StopFire );
       attacker.SetRangeAttackEnemy(target);
     }
 

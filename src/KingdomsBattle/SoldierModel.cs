@@ -149,7 +149,7 @@ namespace KingdomsBattle
 
 		public SoldierModel.ModelState CurrentState;
 
-		public SoldierModel ( int id, UnitModel unit, Vector2D localSlotPosition, BattleSimulation simulation, bool startDead )
+		public SoldierModel ( int id, UnitModel unit, Vector2D localSlotPosition, BattleSimulation simulation, bool startDead = false )
 		{ 
 			ID = id;
 			Unit = unit;
@@ -463,8 +463,8 @@ namespace KingdomsBattle
 				if ( IsMoving )
 				{
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillJavelinImpactRunning
-						: BattleAnimCategoryType.LocomoKillJavelinImpactRunning;
+						? BattleAnimCategoryType.RangeDieSpearMoving
+						: BattleAnimCategoryType.LocomoDieSpearMovingFront;
 				}
 				else
 				{
@@ -472,23 +472,23 @@ namespace KingdomsBattle
 					{
 					case QuadrantType.Front:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillJavelinImpactFront
-							: BattleAnimCategoryType.LocomoKillJavelinImpactFront;
+							? BattleAnimCategoryType.RangeDieSpearFront
+							: BattleAnimCategoryType.DefendDieSpearFront;
 						break;
 					case QuadrantType.Back:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillJavelinImpactBack
-							: BattleAnimCategoryType.LocomoKillJavelinImpactBack;
+							? BattleAnimCategoryType.RangeDieSpearBack
+							: BattleAnimCategoryType.DefendDieSpearBack;
 						break;
 					case QuadrantType.Left:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillJavelinImpactLeft90
-							: BattleAnimCategoryType.LocomoKillJavelinImpactLeft90;
+							? BattleAnimCategoryType.RangeDieSpearLeft
+							: BattleAnimCategoryType.DefendDieSpearLeft;
 						break;
 					case QuadrantType.Right:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillJavelinImpactRight90
-							: BattleAnimCategoryType.LocomoKillJavelinImpactRight90;
+							? BattleAnimCategoryType.RangeDieSpearRight
+							: BattleAnimCategoryType.DefendDieSpearRight;
 						break;
 					}
 				}
@@ -502,8 +502,8 @@ namespace KingdomsBattle
 				if ( IsMoving )
 				{
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillArrowImpactRunning
-						: BattleAnimCategoryType.LocomoKillArrowImpactRunning;
+						? BattleAnimCategoryType.RangeDieArrowMoving
+						: BattleAnimCategoryType.LocomoDieArrowMoving;
 				}
 				else
 				{
@@ -511,23 +511,23 @@ namespace KingdomsBattle
 					{
 						case QuadrantType.Front:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillArrowImpactFront
-							: BattleAnimCategoryType.LocomoKillArrowImpactFront;
+							? BattleAnimCategoryType.RangeDieArrowFront
+							: BattleAnimCategoryType.DefendDieArrowFront;
 						break;
 					case QuadrantType.Back:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillArrowImpactBack
-							: BattleAnimCategoryType.LocomoKillArrowImpactBack;
+							? BattleAnimCategoryType.RangeDieArrowBack
+							: BattleAnimCategoryType.DefendDieArrowBack;
 						break;
 					case QuadrantType.Left:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillArrowImpactLeft90
-							: BattleAnimCategoryType.LocomoKillArrowImpactLeft90;
+							? BattleAnimCategoryType.RangeDieArrowLeft
+							: BattleAnimCategoryType.DefendDieArrowLeft;
 						break;
 					case QuadrantType.Right:
 						categ = ( hasRangeAttack ) 
-							? BattleAnimCategoryType.RangeKillArrowImpactRight90
-							: BattleAnimCategoryType.LocomoKillArrowImpactRight90;
+							? BattleAnimCategoryType.RangeDieArrowRight
+							: BattleAnimCategoryType.DefendDieArrowRight;
 						break;
 					}
 				}
@@ -535,31 +535,31 @@ namespace KingdomsBattle
 				break;
 			case ProjectileType.BallistaBolt:
 				categ = ( hasRangeAttack ) 
-					? BattleAnimCategoryType.RangeKillSoldierHitByBolt
-					: BattleAnimCategoryType.LocomoKillSoldierHitByBolt;
+					? BattleAnimCategoryType.RangeDieImpaleFront
+					: BattleAnimCategoryType.DefendDieImpaleFront;
 				break;
 			case ProjectileType.TrebuchetRock:
 				switch ( quadrant )
 				{
 				case QuadrantType.Back:
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillTrebuchetRockImpactFrontMedium
-						: BattleAnimCategoryType.LocomoKillTrebuchetRockImpactFrontMedium;
+						? BattleAnimCategoryType.RangeDieImpactFront
+						: BattleAnimCategoryType.DefendDieImpactFront;
 					break;
 				case QuadrantType.Front:
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillTrebuchetRockImpactBackMedium
-						: BattleAnimCategoryType.LocomoKillTrebuchetRockImpactBackMedium;
+						? BattleAnimCategoryType.RangeDieImpactBack
+						: BattleAnimCategoryType.DefendDieImpactBack;
 					break;
 				case QuadrantType.Left:
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillTrebuchetRockImpactLeft90Medium
-						: BattleAnimCategoryType.LocomoKillTrebuchetRockImpactLeft90Medium;
+						? BattleAnimCategoryType.RangeDieImpactLeft
+						: BattleAnimCategoryType.DefendDieImpactLeft;
 					break;
 				case QuadrantType.Right:
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillTrebuchetRockImpactRight90Medium
-						: BattleAnimCategoryType.LocomoKillTrebuchetRockImpactRight90Medium;
+						? BattleAnimCategoryType.RangeDieImpactRight
+						: BattleAnimCategoryType.DefendDieImpactRight;
 					break;
 				}
 				
@@ -574,14 +574,14 @@ namespace KingdomsBattle
 				if ( IsMoving )
 				{
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillTrebuchetRockImpactRunning
-						: BattleAnimCategoryType.LocomoKillTrebuchetRockImpactRunning;
+						? BattleAnimCategoryType.RangeDieOnFireMoving
+						: BattleAnimCategoryType.LocomoDieOnFireMoving;
 				}
 				else
 				{
 					categ = ( hasRangeAttack ) 
-						? BattleAnimCategoryType.RangeKillTrebuchetRockImpactFrontBack
-						: BattleAnimCategoryType.LocomoKillTrebuchetRockImpactFrontBack;
+						? BattleAnimCategoryType.RangeDieOnFire
+						: BattleAnimCategoryType.DefendDieOnFire;
 				}
 				
 				var distance = (projectilePosition - CurrentState.Position).Magnitude;
@@ -1301,15 +1301,15 @@ namespace KingdomsBattle
 			switch ( quadrant )
 			{
 			case QuadrantType.Left:
-				action = IsFleeing ? BattleAnimCategoryType.LocomoFleeStepLeft90 : BattleAnimCategoryType.LocomoStepLeft90;
+				action = IsFleeing ? BattleAnimCategoryType.LocomoFleeTurnLeft90 : BattleAnimCategoryType.LocomoTurnLeft90;
 				actionRotation = -90;
 				break;
 			case QuadrantType.Back:
-				action = IsFleeing ? BattleAnimCategoryType.LocomoFleeStep180 : BattleAnimCategoryType.LocomoStep180;
+				action = IsFleeing ? BattleAnimCategoryType.LocomoFleeTurn180 : BattleAnimCategoryType.LocomoTurn180;
 				actionRotation = -180 * Unit.MeleeMoveTurn180Direction;
 				break;
 			case QuadrantType.Right:
-				action = IsFleeing ? BattleAnimCategoryType.LocomoFleeStepRight90 : BattleAnimCategoryType.LocomoStepRight90;
+				action = IsFleeing ? BattleAnimCategoryType.LocomoFleeTurnRight90 : BattleAnimCategoryType.LocomoTurnRight90;
 				actionRotation = 90;
 				break;
 			}
@@ -1441,10 +1441,10 @@ namespace KingdomsBattle
 							
 							if ( takingDamage )
 							{
-								var attackCategory = Unit.IsCavalry && chargeTargetSoldier.Unit.IsCavalry ? BattleAnimCategoryType.LocomoChargeCavalryKillInfantry : BattleAnimCategoryType.LocomoChargeInfantryKillCavalry;
+								var attackCategory = Unit.IsCavalry && chargeTargetSoldier.Unit.IsCavalry ? BattleAnimCategoryType.CavalryChargeKillCavalry : BattleAnimCategoryType.ChargeKill;
 								// Slow cavalry, moving below speed 2, get no death clip from the
 								// charge. Die is still called, so they still die.
-								var defendCategory = chargeTargetSoldier.Unit.IsCavalry && chargeTargetSoldier.Unit.CurrentState.MoveSpeed < Fixed32.Two ? BattleAnimCategoryType.None : BattleAnimCategoryType.LocomoKillSoldierByCharge;
+								var defendCategory = chargeTargetSoldier.Unit.IsCavalry && chargeTargetSoldier.Unit.CurrentState.MoveSpeed < Fixed32.Two ? BattleAnimCategoryType.None : BattleAnimCategoryType.ChargeDie;
 								
 								PlayActionCategory ( attackCategory );
 								// The victim's death clip is delayed until the charge strike time,
@@ -2106,7 +2106,7 @@ namespace KingdomsBattle
 						if ( Math.Abs ( actionRotation ) > 90 )
 							actionRotation = (int) Fixed32.ClampRotation ( Fixed32.OneEighty + actionRotation );
 
-						return actionRotation > 0 ? BattleAnimCategoryType.LocomoStepRight90 : BattleAnimCategoryType.LocomoStepLeft90;
+						return actionRotation > 0 ? BattleAnimCategoryType.LocomoTurnRight90 : BattleAnimCategoryType.LocomoTurnLeft90;
 					case QuadrantType.Left:
 						return Simulation.Random.Roll ( Fixed32.Half ) ? BattleAnimCategoryType.CavalryAttackCavalryHitMidLeft : BattleAnimCategoryType.CavalryAttackCavalryHitHighLeft;
 					case QuadrantType.Right:
@@ -2461,7 +2461,7 @@ namespace KingdomsBattle
 							CurrentState.DeltaRotation = Fixed32.Zero;  // must reset this before calling GetTargetQuadrantAngle
 							
 							var deltaAngle = GetTargetQuadrantAngle ( target );
-							var action = deltaAngle > Fixed32.Zero ? BattleAnimCategoryType.LocomoStepLeft90 : BattleAnimCategoryType.LocomoStepRight90;
+							var action = deltaAngle > Fixed32.Zero ? BattleAnimCategoryType.LocomoTurnLeft90 : BattleAnimCategoryType.LocomoTurnRight90;
 							// Turns the soldier side-on to a target that is straight ahead or
 							// behind. For example, a deltaAngle of 20 plays a left step with a
 							// rotation of -70.
@@ -2639,10 +2639,10 @@ namespace KingdomsBattle
 					switch ( slotIndex )
 					{
 					case 0:
-						angle = (Fixed32) -globalSDConfig.CavalryMeleeSlot2Angle;
+						angle = (Fixed32) (-globalSDConfig.CavalryMeleeSlot2Angle);
 						break;
 					case 1:
-						angle = (Fixed32) -globalSDConfig.CavalryMeleeSlot1Angle;
+						angle = (Fixed32) (-globalSDConfig.CavalryMeleeSlot1Angle);
 						break;
 					case 2:
 						angle = (Fixed32) globalSDConfig.CavalryMeleeSlot1Angle;

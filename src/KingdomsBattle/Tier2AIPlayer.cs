@@ -31,7 +31,7 @@ namespace KingdomsBattle
                     // This checks the army-wide taunt recharge, so one successful taunt blocks
                     // every later unit in this pass. When the taunt is blocked, Overwhelm is tried
                     // instead.
-                    if (m_army.UnitActions[UnitActionType.Taunt].RechargeProgress < 1)
+                    if (m_army.UnitActions[(int)UnitActionType.Taunt].RechargeProgress < 1)
                     {
                         TryUseOverwhelmPower();
                         return;
@@ -74,7 +74,7 @@ namespace KingdomsBattle
                 {
                     // The fire action is shared by the army. While it recharges, the pass returns
                     // early, tries Overwhelm, and leaves the countdown unset.
-                    if (m_army.UnitActions[UnitActionType.Fire].RechargeProgress < 1)
+                    if (m_army.UnitActions[(int)UnitActionType.Fire].RechargeProgress < 1)
                     {
                         TryUseOverwhelmPower();
                         return;
@@ -142,9 +142,9 @@ namespace KingdomsBattle
                         continue;
                     else
                     {
-                        // The time is recomputed while the enemy is not in its Moving charge
-                        // phase.
-                        if (enemyUnit.CurrentState.ChargePhase != UnitModel.ChargePhaseType.Moving)
+                        // The time is recomputed once the enemy has left its Start charge
+                        // phase, that is once it has boosted.
+                        if (enemyUnit.CurrentState.ChargePhase != UnitModel.ChargePhase.Start)
                             recalc = true;
                     }
                     if (!m_chargeTimes.ContainsKey(unit.UniqueID))
@@ -469,7 +469,7 @@ namespace KingdomsBattle
                 }
 
                 // Don't swap while the move action is recharging; try Overwhelm instead
-                if (m_army.UnitActions[UnitActionType.Move].RechargeProgress < 1)
+                if (m_army.UnitActions[(int)UnitActionType.Move].RechargeProgress < 1)
                 {
                     TryUseOverwhelmPower();
                     return false;

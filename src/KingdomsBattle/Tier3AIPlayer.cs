@@ -402,7 +402,7 @@ namespace KingdomsBattle
                 {
                     continue;
                 }
-                if (enemy.CurrentState.ChargePhase != ChargePhaseType.None)
+                if (enemy.CurrentState.ChargePhase != UnitModel.ChargePhase.Start)
                 {
                     shouldRecalculate = true;
                 }
@@ -940,7 +940,7 @@ namespace KingdomsBattle
                     hasArchersTargetingIt = true;
                     rangeTargeting += enemy.AliveSoldiers.Count;
                 }
-                if (candidate.Shield == unit_shield.none)
+                if (candidate.Shield == ShieldType.None)
                 {
                     continue;
                 }
@@ -1105,7 +1105,7 @@ namespace KingdomsBattle
             {
                 return false;
             }
-            return (unit.CurrentState.RangeEnemy.Shield != unit_shield.none ||
+            return (unit.CurrentState.RangeEnemy.Shield != ShieldType.None ||
                     unit.CurrentState.RangeEnemy.IsInMelee ||
                     GetBattleDurationInSeconds() > 120);
         }
@@ -1122,7 +1122,7 @@ namespace KingdomsBattle
                 return false;
             }
 
-            return (unit.CurrentState.RangeEnemy.Shield == unit_shield.none ||
+            return (unit.CurrentState.RangeEnemy.Shield == ShieldType.None ||
                     unit.CurrentState.RangeEnemy.DeadSoldierCount > 6 ||
                     GetBattleDurationInSeconds() > 90);
         }
@@ -1151,7 +1151,7 @@ namespace KingdomsBattle
                 return false;
             }
             return (unit.CurrentState.Enemy.AliveFraction > Fixed32.SevenTenth &&
-                    unit.CurrentState.Enemy.Armour > unit_armour.medium) ||
+                    unit.CurrentState.Enemy.Armour > ArmourType.HardLeather) ||
                    GetBattleDurationInSeconds() > 140;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -76,7 +75,7 @@ namespace KingdomsBattle
 			{
 				// Reserve soldiers start at the local origin and are flagged so they are not
 				// placed on a grid slot.
-				SoldierModel soldier = new SoldierModel(soldierID++, this, Vector2D.Zero, m_simulation, isReserve: true);
+				SoldierModel soldier = new SoldierModel(soldierID++, this, Vector2D.Zero, m_simulation, startDead: true);
 				Soldiers[soldierIndex++] = soldier;
 			}
 

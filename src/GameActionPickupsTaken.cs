@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Implements a game action for the resource packages picked up from the cell at X, Y.
+/// </summary>
+public partial class GameActionPickupsTaken : GameAction
+{
+    private readonly Dictionary<ResourceType, int> m_resourceCounts = new Dictionary<ResourceType, int>();
+
+    public int X { get; private set; }
+    public int Y { get; private set; }
+
+    public override bool CellsChanged
+    {
+        get { return true; }
+    }
+
+    public override string MetricsID
+    {
+        get
+        {
+            return "Pickups_Taken";
+        }
+    }
+
+    /// <summary>
+    /// The total amount of this resource over all the packages, 0 when none was taken.
+    /// </summary>
+    public int ResourceCount(ResourceType resourceType)
+    {
+        int count;
+        return m_resourceCounts.TryGetValue(resourceType, out count) ? count : 0;
+    }
+
+    /// <summary>
+    /// One entry per resource type taken, for example "Pickup_Wood".
+    /// </summary>
+    public override Dictionary<string, object> MetricsValues
+    {
+        get
+        {
+            var parameters = new Dictionary<string, object>();
+            foreach (var resourceCount in m_resourceCounts)
+            {
+                parameters.Add("Pickup_" + resourceCount.Key, resourceCount.Value);
+            }
+            return parameters;
+        }
+    }
+}
