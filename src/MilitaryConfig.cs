@@ -437,6 +437,11 @@ public partial class MilitaryConfig
         {
         }
 
+        public bool IsMilitia
+        {
+            get { return UnitTypeInfo.IsMilitia(Type); }
+        }
+
         public int GetSkillRank(int skillIndex)
         {
             return m_skillRanks[skillIndex];
