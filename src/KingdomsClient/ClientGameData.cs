@@ -133,7 +133,7 @@ namespace KingdomsClient
     /// @brief Delegate for handling the completion of an I/O operation.
     /// @param message The message received from the I/O operation.
     /// @param response The HTTP response received from the I/O operation.
-    public delegate void IoCompletedDelegate(string message, global::HTTPResponse response);
+    public delegate void IoCompletedDelegate(string message, HTTPResponse response);
 
     /// @enum Language
     /// @brief Enumerates the possible languages for the client.

@@ -5,10 +5,10 @@ namespace KingdomsClient {
     public ClientQuarryStructure(ClientRealmState realmState, ClientGridCell cell) : base(realmState, cell) { }
 
     public override float
-    ExtractionTime(SeasonType season, GridCellType extractableType = GridCellType.Empty) {
+    ExtractionTime(SeasonType season, GridCellType extractableType = GridCellType.None) {
       var seasonModifier = ClientRealmState.SeasonalExtractionTimeModifier (season, GridCellType.Quarry);
       var extractionSeconds = 0;
-      // Any type other than these four deposits, including the default Empty, leaves 0 seconds and
+      // Any type other than these four deposits, including the default None, leaves 0 seconds and
       // so returns 0.
       switch (extractableType) {
         case GridCellType.StoneDeposit:

@@ -1,4 +1,5 @@
 using System;
+using KingdomsRealm;
 using UnityEngine;
 
 namespace KingdomsClient

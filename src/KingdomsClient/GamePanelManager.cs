@@ -1,7 +1,6 @@
 namespace KingdomsClient {
 	using System.Collections.Generic;
 	using KingdomsRealm;
-	using KingdomsShared;
 	using UnityEngine;
 
 	public class GamePanelManager : PanelManager

@@ -2,9 +2,7 @@ namespace KingdomsClient
 {
     using System;
     using System.Collections.Generic;
-    using KingdomsGameData;
     using KingdomsRealm;
-    using KingdomsShared;
     using UnityEngine;
 
     /// <summary>

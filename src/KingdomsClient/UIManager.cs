@@ -277,7 +277,7 @@ namespace KingdomsClient
 
 		#region Time Text
 		//------------------------------------------------------------------------------
-		public static string FormatTimePartial(float timeSeconds, TimeHelpers.TimeFormat format = TimeHelpers.TimeFormat.Smart)
+		public static string FormatTimePartial(float timeSeconds, TimeHelpers.TimeFormat format = TimeHelpers.TimeFormat.Dynamic)
 		{
 			LanguageManager lm = KingdomsClient.Client.Instance.LanguageManager;
 
@@ -289,7 +289,7 @@ namespace KingdomsClient
 
 			if (days > 0)
 			{
-				if (format == TimeHelpers.TimeFormat.Pair || (format == TimeHelpers.TimeFormat.Smart && hours > 0))
+				if (format == TimeHelpers.TimeFormat.Pair || (format == TimeHelpers.TimeFormat.Dynamic && hours > 0))
 				{
 					return string.Format(lm.GetLocalizedString(LocalizedStringID.Infopanel_Days_Hours), days, hours);
 				}
@@ -300,7 +300,7 @@ namespace KingdomsClient
 			}
 			else if (hours > 0)
 			{
-				if (format == TimeHelpers.TimeFormat.Pair || (format == TimeHelpers.TimeFormat.Smart && minutes > 0))
+				if (format == TimeHelpers.TimeFormat.Pair || (format == TimeHelpers.TimeFormat.Dynamic && minutes > 0))
 				{
 					return string.Format(lm.GetLocalizedString(LocalizedStringID.Infopanel_Hours_Minutes), hours, minutes);
 				}
@@ -311,7 +311,7 @@ namespace KingdomsClient
 			}
 			else if (minutes > 0)
 			{
-				if (format == TimeHelpers.TimeFormat.Pair || (format == TimeHelpers.TimeFormat.Smart && seconds > 0))
+				if (format == TimeHelpers.TimeFormat.Pair || (format == TimeHelpers.TimeFormat.Dynamic && seconds > 0))
 				{
 					return string.Format(lm.GetLocalizedString(LocalizedStringID.Infopanel_Minutes_Seconds), minutes, seconds);
 				}

@@ -5,10 +5,10 @@ namespace KingdomsComponent
 	/// </summary>
 	public class LockCameraInput : TutorialCommand
 	{
-		public LockCameraInput(bool lock)
+		public LockCameraInput(bool lockInput)
 			: base(TutorialCommandType.LockCameraInput)
 		{
-			Lock = lock;
+			Lock = lockInput;
 		}
 
 		public bool Lock { get; private set; }
