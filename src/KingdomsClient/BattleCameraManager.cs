@@ -3,7 +3,6 @@ namespace KingdomsClient
 	using System;
     using System.Collections.Generic;
     using System.Reflection;
-    using Kingdoms.UI;
     using KingdomsBattle;
     using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using KingdomsAssert;
 using KingdomsRealm;
 using UnityEngine;
 

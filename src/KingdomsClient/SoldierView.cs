@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using ClientBattle;
+using static KingdomsClient.ClientBattle;
 using KingdomsBattle;
-using KingdomsSignalManager;
 using UnityEngine;
-using KingdomsCommon;
 using Random = UnityEngine.Random;
 
 namespace KingdomsClient

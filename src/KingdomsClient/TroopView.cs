@@ -1,6 +1,5 @@
 using System;
 using KingdomsBattle;
-using KingdomsShared;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,5 @@
 using KingdomsBattle;
 using UnityEngine;
-using NGUI_Labels;
 
 namespace KingdomsClient
 {

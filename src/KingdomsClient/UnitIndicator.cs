@@ -1,4 +1,3 @@
-using KingdomsShared;
 using UnityEngine;
 
 namespace KingdomsClient

@@ -7,7 +7,6 @@ using UnityEngine;
 
 namespace KingdomsClient
 {
-	using BattleEffects;
 
 	public class UnitView : TroopView
 	{
