@@ -545,7 +545,7 @@ namespace KingdomsClient
             KingdomsBattle.BattleSimulationChargeSetup chargeSetup = KingdomsBattle.BattleSimulationChargeSetup.Deserialize(reader.ReadLine());
             KingdomsBattle.BattleSimulationRangeSetup rangeSetup = KingdomsBattle.BattleSimulationRangeSetup.Deserialize(reader.ReadLine());
             KingdomsBattle.BattleSimulationAISetup aiSetup = KingdomsBattle.BattleSimulationAISetup.Deserialize(reader.ReadLine());
-            KingdomsBattle.BattleSystemSetup systemSetup = BattleSystemSetup.Deserialize(reader.ReadLine());
+            BattleSystemSetup systemSetup = BattleSystemSetup.Deserialize(reader.ReadLine());
             KingdomsBattle.BattleAnimSetup animSetup = KingdomsBattle.BattleAnimSetup.Deserialize(reader.ReadLine());
 
             m_leftName = reader.ReadLine();
@@ -654,7 +654,7 @@ namespace KingdomsClient
 
             // The first argument is true only when the local player is client 1, the right side.
             this.BattlefieldView = new BattlefieldView(LocalClientID == 0 ? false : true, currentSeason, Simulation.Battlefield,
-                                                       LocalClientID == 0 ? KingdomsBattle.SideType.Left : KingdomsBattle.SideType.Right,
+                                                       LocalClientID == 0 ? SideType.Left : SideType.Right,
                                                        m_leftCrestRenderTexture, m_leftArmyColour, m_leftArmySoldierColour,
                                                        m_rightCrestRenderTexture, m_rightArmyColour, m_rightArmySoldierColour);
 
@@ -996,10 +996,10 @@ namespace KingdomsClient
                 LoginClient.LoginCallResult result = m_loginClient.Update();
                 if (result != null)
                 {
-                    // An empty result with no operation is taken as a lost response. The request
-                    // is retried up to five times before it is treated as an error. A successful
-                    // result resets the counter.
-                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == WebRequest.RequestType.NONE)
+                    // An empty result to the realm address request is taken as a lost response. The
+                    // request is retried up to five times before it is treated as an error. A
+                    // successful result resets the counter.
+                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == LoginClient.OperationType.GetRealmServerAddress)
                     {
                         if (m_getRealmServerAddressRetries < 5)
                         {
