@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using Kingdoms.ConfigurationSnapshot;
-using Tact;
 using UnityEngine;
-using CharacterCustomization;
 
 namespace KingdomsClient
 {
@@ -507,8 +504,8 @@ namespace KingdomsClient
         // PRIVATE METHODS
         private static string RealmAndUserIdentifier(RealmModeType realmMode, string userName)
         {
-            // Standard mode adds no prefix, so keys for Standard are just the encrypted name.
-            string realmModeString = realmMode == RealmModeType.Standard ? string.Empty : realmMode.ToString();
+            // Normal mode adds no prefix, so keys for Normal are just the encrypted name.
+            string realmModeString = realmMode == RealmModeType.Normal ? string.Empty : realmMode.ToString();
             string encryptedName = Encryption.EncryptString(userName);
             return realmModeString + encryptedName;
         }
