@@ -16,7 +16,7 @@ public class RaidersInvadersPanel : KingdomsClient.GamePanel
 		KingdomsClient.TransformHelpers.FindIncludingInactive(Transform, "Confirm").GetComponent<KingdomsClient.UIButtonClick>().OnClicked = OnConfirmClicked;
 
 		m_locateButton = KingdomsClient.TransformHelpers.FindIncludingInactive(Transform, "LocateButton").GetComponent<UIButton>();
-		KingdomsClient.TransformHelpers.FindIncludingInactive(m_locateButton.transform, "Label").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(KingdomsClient.LocalizedStringID.Masters_Action_Locate);
+		KingdomsClient.TransformHelpers.FindIncludingInactive(m_locateButton.transform, "Label").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.Masters_Action_Locate);
 		m_locateButton.GetComponent<KingdomsClient.UIButtonClick>().OnClicked = OnLocateClicked;
 	}
 
@@ -28,7 +28,7 @@ public class RaidersInvadersPanel : KingdomsClient.GamePanel
 		var isLooting = m_event.EventType == RaiderInvaderEventType.CompletesLooting;
 
 		// Looting events use loot titles; other events use the plain raider or invader title.
-		KingdomsClient.LocalizedStringID localizedStringId = isLooting ? (isRaider ? KingdomsClient.LocalizedStringID.Events_LootRaidersTitle : KingdomsClient.LocalizedStringID.Events_LootInvadersTitle) : (isRaider ? KingdomsClient.LocalizedStringID.RaiderEvent_Title : KingdomsClient.LocalizedStringID.InvaderEvent_Title);
+		LocalizedStringID localizedStringId = isLooting ? (isRaider ? LocalizedStringID.Events_LootRaidersTitle : LocalizedStringID.Events_LootInvadersTitle) : (isRaider ? LocalizedStringID.RaiderEvent_Title : LocalizedStringID.InvaderEvent_Title);
 		SetTitle(localizedStringId);
 
 		KingdomsClient.TransformHelpers.FindIncludingInactive(Transform, "Image").GetComponent<UISprite>().spriteName = isRaider ? "RE_enemy_raiders" : "RE_enemy_invaders";
@@ -38,12 +38,12 @@ public class RaidersInvadersPanel : KingdomsClient.GamePanel
 		var headerLabel = KingdomsClient.TransformHelpers.FindIncludingInactive(KingdomsClient.TransformHelpers.FindIncludingInactive(infoPanelTransform, "Header"), "Label").GetComponent<UILabel>();
 		// For non-looting events the header is the army name passed through localisation, not a
 		// fixed string ID.
-		string locStr = isLooting ? (isRaider ? KingdomsClient.LocalizedStringID.RaiderLoot_Header.ToString() : KingdomsClient.LocalizedStringID.InvaderLoot_Header.ToString()) : raiderInvaderEvent.ArmyName;
+		string locStr = isLooting ? (isRaider ? LocalizedStringID.RaiderLoot_Header.ToString() : LocalizedStringID.InvaderLoot_Header.ToString()) : raiderInvaderEvent.ArmyName;
 		headerLabel.text = LanguageManager.GetLocalizedString(locStr);
 
 		var textLabel = KingdomsClient.TransformHelpers.FindIncludingInactive(infoPanelTransform, "Text").GetComponent<UILabel>();
 		// Only the non-looting info text is formatted, with the loot percent as its argument.
-		string text = isLooting ? LanguageManager.GetLocalizedString(isRaider ? KingdomsClient.LocalizedStringID.Events_LootRaidersDescription : KingdomsClient.LocalizedStringID.Events_LootInvadersDescription) : string.Format(LanguageManager.GetLocalizedString(isRaider ? KingdomsClient.LocalizedStringID.RaiderEvent_Info : KingdomsClient.LocalizedStringID.InvaderEvent_Info), raiderInvaderEvent.LootPercent);
+		string text = isLooting ? LanguageManager.GetLocalizedString(isRaider ? LocalizedStringID.Events_LootRaidersDescription : LocalizedStringID.Events_LootInvadersDescription) : string.Format(LanguageManager.GetLocalizedString(isRaider ? LocalizedStringID.RaiderEvent_Info : LocalizedStringID.InvaderEvent_Info), raiderInvaderEvent.LootPercent);
 		textLabel.text = text;
 
 		var bottomSection = KingdomsClient.TransformHelpers.FindIncludingInactive(Transform, "BottomSection");

@@ -116,7 +116,7 @@ namespace KingdomsClient
 
         void SetGatehouseDisplay()
         {
-            KingdomsRealm.GridCell northCell = ClientGridCell.Neighbours[KingdomsRealm.HexDirection.N];
+            KingdomsRealm.GridCell northCell = ClientGridCell.Neighbours[HexDirection.NE];
             // The high gate is used only when the north neighbour is strictly higher than this
             // cell.
             int gatehouseHeight = northCell != null && northCell.Level > ClientGridCell.Level ? 1 : 0;

@@ -2228,7 +2228,7 @@ namespace KingdomsClient
 		/// </summary>
 		public int GetUnitStatsValue (MilitaryConfig.Unit unit)
 		{
-			KingdomsRealm.BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
+			BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
 			
 			return (unitSetup.Attack + unit.AttackBuffTotal + unitSetup.Defence + unit.DefenceBuffTotal +  + unitSetup.Charge + unit.ChargeBuffTotal) +
 				(UnitTypeInfo.IsRangedUnit (unit.Type) ? (unitSetup.RangeAttack + unit.RangeAttackBuffTotal) : 0);
@@ -2236,7 +2236,7 @@ namespace KingdomsClient
 
 		public string GetUnitStatsString (MilitaryConfig.Unit unit)
 		{
-			KingdomsRealm.BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
+			BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
 			string unitStatsString = string.Empty;
 			
 			unitStatsString += "<Attack>" + (unitSetup.Attack + unit.AttackBuffTotal);

@@ -20,7 +20,7 @@ namespace KingdomsClient
             private set;
         }
 
-        public ConfirmDisbandUnitPanelInitialiser(string title, string message, string buttonText, KingdomsRealm.UnitType unitType, int unitRank, UIButtonClick.Clicked onAccept, UIButtonClick.Clicked onCancel)
+        public ConfirmDisbandUnitPanelInitialiser(string title, string message, string buttonText, UnitType unitType, int unitRank, UIButtonClick.Clicked onAccept, UIButtonClick.Clicked onCancel)
             : base(title, message, buttonText, onAccept, onCancel)
         {
             UnitType = unitType;

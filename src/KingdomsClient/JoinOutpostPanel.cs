@@ -166,17 +166,17 @@ namespace KingdomsClient
 			// Determine whether we can afford the ship section or not.
 			m_longshipButton.isEnabled = 
 				this.ClientRealmState.CanAfford(new KingdomsRealm.ConstructionCost(
-					KingdomsRealm.ResourceType.Gold,
+					ResourceType.Gold,
 					mapSetup.ShipCosts[(int) BattleSystemSetup.OutpostSetup.ShipsCostType.Longship])
 				);
 			m_smallFleetButton.isEnabled = 
 				this.ClientRealmState.CanAfford(new KingdomsRealm.ConstructionCost(
-					KingdomsRealm.ResourceType.Gold, 
+					ResourceType.Gold, 
 					mapSetup.ShipCosts[(int) BattleSystemSetup.OutpostSetup.ShipsCostType.SmallFleet])
 				);
 			m_largeFleetButton.isEnabled = 
 				this.ClientRealmState.CanAfford(new KingdomsRealm.ConstructionCost(
-					KingdomsRealm.ResourceType.Gold, 
+					ResourceType.Gold, 
 					mapSetup.ShipCosts[(int) BattleSystemSetup.OutpostSetup.ShipsCostType.LargeFleet])
 				);
 		}
@@ -244,7 +244,7 @@ namespace KingdomsClient
 
 			int cost = mapSetup.ShipCosts[(int) shipType];
 
-			this.ShowInsufficientResourcesMessage(button, new KingdomsRealm.ConstructionCost(KingdomsRealm.ResourceType.Gold, cost), false, false);
+			this.ShowInsufficientResourcesMessage(button, new KingdomsRealm.ConstructionCost(ResourceType.Gold, cost), false, false);
 		}
 
 		private void ReturnToVikingOutpostsPanel(GameObject button = null)
