@@ -1,4 +1,5 @@
 using KingdomsClient;
+using KingdomsRealm;
 using UnityEngine;
 
 /// <summary>
@@ -34,7 +35,7 @@ public class CourtAdvisorsPanel : KingdomsClient.GamePanel {
 			string durationText = "Advisors_Duration_Day" + ((duration > 0) ? "s" : string.Empty);			
 			int seconds = ClientRealmState.BattleSystemSettings.AdvisorDurations[duration];
 			// Integer division, so a duration shorter than a day shows 0 days.
-			int days = seconds / TimeHelpers.SecondsInDay;
+			int days = seconds / TimePeriod.Day;
 			TransformHelpers.FindIncludingInactive(button, "Label").GetComponent<UILabel>().text =
 				string.Format(LanguageManager.GetLocalizedString(durationText), days);	
 					
@@ -104,9 +105,9 @@ public class CourtAdvisorsPanel : KingdomsClient.GamePanel {
 	}
 	
 	private ConstructionCost AdvisorCost(int durationLevel) {
-		// Cost types for the durations are taken to follow CourtAdvisor1Day consecutively; index 2
-		// maps to CourtAdvisor1Day + 2.
-		int baseCostType = (int)GoldCostType.CourtAdvisor1Day;
+		// Cost types for the durations are taken to follow Advisor1Day consecutively; index 2
+		// maps to Advisor1Day + 2.
+		int baseCostType = (int)GoldCostType.Advisor1Day;
 		int goldCostType = baseCostType + durationLevel;
 		int cost = ClientRealmState.BattleSystemSettings.GetGoldCost((GoldCostType)goldCostType);
 		return new ConstructionCost(ResourceType.Gold, cost);

@@ -1,12 +1,13 @@
 /// <summary>
 /// The shapes a crest is rendered on. The values index ClientSharedUISetup.CrestLayouts and
-/// CrestPropSizes, and the crest setup panel's three preview buttons are values 0 to 2. None is -1.
+/// CrestPropSizes, and the crest setup panel's preview buttons Banner, KiteShield and RoundShield
+/// are values 0 to 2. None is -1.
 /// </summary>
 public enum CrestPreviewType
 {
     None = -1,
-    Normal,
-    RoundShield,
+    Banner,
     KiteShield,
-    Banner
+    RoundShield,
+    Normal
 }

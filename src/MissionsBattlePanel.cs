@@ -57,7 +57,7 @@ public class MissionsBattlePanel : GamePanel
 
 				BattlePip pip = item.GetComponent<BattlePip>();
 				// Any pip type other than Land is treated as a beach pip.
-				if(pip.PipType == BattlePip.PipTypes.Land)
+				if(pip.PipType == BattlePip.Type.InLand)
 				{
 					m_landPips.Add(disasterItem);
 				}

@@ -1402,7 +1402,7 @@ namespace KingdomsClient
             {
                 GatedContentType gatedContentType = MilitaryConfig.GetGatedContentTypeForSlot(new Vector2D((Fixed32)surface.X, (Fixed32)surface.Y));
                 string unlockText = m_clientRealm.ClientRealmState.ClientGatedContent.UnlockRequirementsText(gatedContentType);
-                ClientRealmState.ShowMessage(unlockText, showInGameEventLog: false);
+                ClientRealmState.ShowMessage(unlockText);
                 OnBackgroundClicked(button);
                 return;
             }

@@ -119,7 +119,7 @@ namespace KingdomsClient
 
 			if (inPath.Count > 0)
 			{
-				foreach (var neighbour in cell.Neighbours)
+				foreach (ClientGridCell neighbour in cell.Neighbours)
                 {
                     if (!invalidCells.Contains(neighbour))
                     {
@@ -137,7 +137,7 @@ namespace KingdomsClient
 			}
 			
 			var paths = new List<List<ClientGridCell>>();
-			foreach (var neighbour in cell.Neighbours)
+			foreach (ClientGridCell neighbour in cell.Neighbours)
             {
                 // checkedCells is shared across the whole search, so each cell is entered once;
                 // later branches cannot pass through it even when their route would be shorter.
@@ -203,7 +203,7 @@ namespace KingdomsClient
 
 		private ClientGridCell GetPrevCell(ClientGridCell cell)
 		{
-            foreach (var neighbour in cell.Neighbours)
+            foreach (ClientGridCell neighbour in cell.Neighbours)
             {
                 if (neighbour.IsTown || neighbour.IsCastle)
                 {

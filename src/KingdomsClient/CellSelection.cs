@@ -172,7 +172,7 @@ namespace KingdomsClient
                 {
                     // Sheep and cattle purchases share this branch; IsBuyingSheep selects both the
                     // action type and the timer type.
-                    ProgressAction = m_realmState.GetCellAction(targetCell, (!targetCell.IsBuyingSheep ? CellActionType.PuttingDownCattle : CellActionType.PuttingDownSheep));
+                    ProgressAction = m_realmState.GetCellAction(targetCell, (!targetCell.IsBuyingSheep ? CellActionType.BuyingCattle : CellActionType.BuyingSheep));
                     GameTimerType grazerTimerType = (!targetCell.IsBuyingSheep ? GameTimerType.BuyingCattle : GameTimerType.BuyingSheep);
                     return new SelectionItemProgressDetails(ProgressAction.EventTimer.Seconds, ProgressAction.EventTimer.InitialSeconds, ProgressAction.EventTimer.IsPaused, grazerTimerType, ProgressAction);
                 }
@@ -180,7 +180,7 @@ namespace KingdomsClient
                 {
                     // A castle targeting a raider camp is raiding it, while any other cell is
                     // destroying it. No bar is shown when the camp itself is selected.
-                    ProgressAction = m_realmState.GetCellAction(targetCell, (Cell.IsCastle ? CellActionType.Raiding : CellActionType.Destroying));
+                    ProgressAction = m_realmState.GetCellAction(targetCell, (Cell.IsCastle ? CellActionType.Raiding : CellActionType.Demolish));
                     return (targetCell != Cell ? new SelectionItemProgressDetails(ProgressAction.EventTimer, (Cell.IsCastle ? GameTimerType.Raiding : GameTimerType.RaiderCampDestroying), false, ProgressAction) : null);
                 }
                 if (targetCell.CellType == GridCellType.InvaderCamp)

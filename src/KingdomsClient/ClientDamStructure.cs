@@ -17,7 +17,7 @@ namespace KingdomsClient {
         public override void CreateDisplay() {
             base.CreateDisplay();
             
-            var structureSettings = GridCell.IsRuined ? this.ClientRealm.RuinedStructureSettings : this.ClientRealm.StructureSettings;
+            var structureSettings = GridCell.IsRuined ? ClientRealm.RuinedStructureSettings : ClientRealm.StructureSettings;
 
             var renderer = Model.GetComponent<MeshRenderer>();
             if (renderer == null) {
@@ -58,7 +58,7 @@ namespace KingdomsClient {
         /// cost nothing.
         /// </summary>
         void SetWallModel( GameObject go, int direction, bool active, bool isTall, Color colour ) {
-            var structureSettings = GridCell.IsRuined ? this.ClientRealm.RuinedStructureSettings : this.ClientRealm.StructureSettings;
+            var structureSettings = GridCell.IsRuined ? ClientRealm.RuinedStructureSettings : ClientRealm.StructureSettings;
 
             go.GetComponent<MeshRenderer>().enabled = active;
 
@@ -95,7 +95,7 @@ namespace KingdomsClient {
         }
         
         void SetCornerPiece(GameObject wall, bool cornerVisible, bool isTall) {
-            var structureSettings = GridCell.IsRuined ? this.ClientRealm.RuinedStructureSettings : this.ClientRealm.StructureSettings;
+            var structureSettings = GridCell.IsRuined ? ClientRealm.RuinedStructureSettings : ClientRealm.StructureSettings;
 
             // The corner is taken as the wall's first child; a wall without children never shows
             // one.

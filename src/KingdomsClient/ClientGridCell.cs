@@ -271,7 +271,7 @@ namespace KingdomsClient
 		/// <value>
 		/// The n GU i_ position.
 		/// </value>/
-		public Vector3 NGUIPosition(UIAnchor.Side anchor)
+		public Vector3 NGUIPosition(UIAnchor.Side anchor = UIAnchor.Side.Center)
 		{
 			Vector3 animationPosition = Position;
 			// Anchors the UI at the water surface rather than the ground, so labels sit above
@@ -629,7 +629,7 @@ namespace KingdomsClient
 					break;
 					case (GridCellType)GridCellTypeCreatureEx.Boats:
 					{
-						if(ClientRealmState.RealmMode == RealmState.RealmModeType.Building && UnityEngine.Random.Range(0, 100) < ClientRealm.ClientCreaturesMiscSettings.BoatsPercentage)
+						if(ClientRealmState.RealmMode == RealmModeType.Normal && UnityEngine.Random.Range(0, 100) < ClientRealm.ClientCreaturesMiscSettings.BoatsPercentage)
 							AddCreature(new ClientCreatureBehaviourBoat(this));
 					}
 					break;

@@ -296,7 +296,7 @@ namespace KingdomsClient {
                                                 }
                                                 break;
                                             case ResourceType.CraftingMaterial:
-                                                if (GridCell.ClientRealmState.RealmMode == GameMode.TaleOfKingsPvP) {
+                                                if (GridCell.ClientRealmState.RealmMode == RealmModeType.Outpost) {
                                                     destNGUIPos = gridCellIcons[i].GameObject.transform.localPosition;
                                                     gridCellIcons[i].GameObject.GetComponent<UIWidget>().alpha = 1.0f - moveAnim;
                                                 } else {

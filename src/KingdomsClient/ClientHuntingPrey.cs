@@ -67,7 +67,7 @@ namespace KingdomsClient
         /// <summary>
         /// Any prey type other than Bear or Boars uses the wolf details.
         /// </summary>
-        private PreyDetails PreyDetails { get { return PreyType == HuntingPreyType.Bear ? m_bearPreyDetails : (PreyType == HuntingPreyType.Boars ? m_boarPreyDetails : m_wolfPreyDetails); } }
+        private PreyDetails PreyDetails { get { return PreyType == HuntingPreyType.Bears ? m_bearPreyDetails : (PreyType == HuntingPreyType.Boars ? m_boarPreyDetails : m_wolfPreyDetails); } }
         private ClientRealmState ClientRealmState { get { return (ClientRealmState)RealmState; } }
         
         private void CreateIcons ()

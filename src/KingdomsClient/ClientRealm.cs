@@ -355,7 +355,7 @@ namespace KingdomsClient
             
             if(m_flagRenderTexture != null)
             {               
-                CrestGenerator.Destroy();
+                CrestGenerator.Destroy(null);
                 DynamicTextureManager.DestroyTexture(m_flagRenderTexture);
                 m_flagRenderTexture = null;
             }
@@ -430,7 +430,7 @@ namespace KingdomsClient
             }
             else
             {
-                Client.Instance.QueueTransactionAuthorizationMessage(authorized ? TransactionAuthorizationType.Authorized : TransactionAuthorizationType.NotAuthorized);
+                Client.Instance.QueueTransactionAuthorizationMessage(authorized ? TransactionAuthorizationType.UserValidated : TransactionAuthorizationType.UserDeclined);
             }
         }
         
@@ -604,7 +604,7 @@ namespace KingdomsClient
             {
                 if(ms_loadingPanel != null && ms_loadingPanel.IsHidden)
                 {
-                    ms_loadingPanel.Show(m_battleIsPVP ? LoadingPanel.IconType.Swords : LoadingPanel.IconType.Ruins);
+                    ms_loadingPanel.Show(m_battleIsPVP ? LoadingPanel.IconType.KiteShield : LoadingPanel.IconType.RoundShield);
                 }
                 else if(ms_loadingPanel == null || ms_loadingPanel.IsFullyVisible)
                 {
@@ -682,7 +682,7 @@ namespace KingdomsClient
                 // initial camera, the ConnectCompleted acknowledgement and the push token.
                 if(fullRefreshData)
                 {
-                    if(ClientRealmState.RealmMode == RealmModeType.Player)
+                    if(ClientRealmState.RealmMode == RealmModeType.Normal)
                     {
                         AppsFlyerInterface.Initialise();
                     }
@@ -1780,7 +1780,7 @@ namespace KingdomsClient
 
             // Only player realms use the cliff border texture and the waterfalls. Waterfalls are
             // switched off in winter, and other realm modes hide the cliffs completely.
-            if(ClientRealmState.RealmMode == RealmModeType.Player)
+            if(ClientRealmState.RealmMode == RealmModeType.Normal)
             {
                 cliff.GetComponent<Renderer>().sharedMaterial.SetTexture("_MainTex", TerrainMaterialSettings.BorderTexture);
                 

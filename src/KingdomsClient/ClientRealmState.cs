@@ -56,7 +56,7 @@ namespace KingdomsClient
 			m_realm = realm;
 			m_gatedContent = new ClientGatedContent (this);
 			m_battleStatsTracker = new BattleStatsTracker ();
-			this.AvatarSettings = new AvatarSettings (this);
+			m_avatarSettings = new AvatarSettings (this);
 			this.m_hexGrid = hexGrid;
 			this.m_regionGrid = clientRegionGrid;
 			m_uiManager = new UIManager (this, Client.Instance.LanguageManager);
@@ -321,7 +321,7 @@ namespace KingdomsClient
 		{			
 			this.UIManager.PostRealmDeserialization (ackID, first);
 
-			if (first && this.RealmMode == RealmModeType.MainRealm)
+			if (first && this.RealmMode == RealmModeType.Normal)
 			{
 				this.IssueUpdateFriendsOrder();			
 			}
@@ -739,7 +739,7 @@ namespace KingdomsClient
 		
 		public void ShowAdvisor(string message, AdvisorPanelMode mode)
 		{
-			this.UIManager.GamePanelManager.TryShowTutorialAdvisor(mode, message);
+			this.UIManager.GamePanelManager.TryShowTutorialAdvisor(mode, message, false);
 		}
 		
 		public void HideAdvisor(AdvisorPanelMode mode)
@@ -1403,9 +1403,9 @@ namespace KingdomsClient
 				cellProgressDisplay.transform.localPosition = anchoredPosition;
 				// The fill never drops under 4 px of the bar width. With a width of 100, any
 				// progress below 0.04 shows as 0.04.
-				cellProgressDisplay.value = Mathf.Max(4f / this.ClientRealm.RealmUISettings.UIConstructionProgressBarWidth ,cellAction.Progress);
+				cellProgressDisplay.value = Mathf.Max(4f / ClientRealm.RealmUISettings.UIConstructionProgressBarWidth ,cellAction.Progress);
 				UIFilledSprite fillSprite = cellProgressDisplay.transform.FindIncludingInactive ("Foreground").GetComponent<UIFilledSprite> ();
-				fillSprite.color = ProgressBarColor(this.ClientRealm.RealmUISettings, cellAction.EventTimer.Seconds, false);
+				fillSprite.color = ProgressBarColor(ClientRealm.RealmUISettings, cellAction.EventTimer.Seconds, false);
 			}
 		}
 		
@@ -1421,8 +1421,8 @@ namespace KingdomsClient
 			
 			UISlider instanceSlider = instance.GetComponent<UISlider> ();
 			
-			instanceSlider.backgroundWidget.width = this.ClientRealm.RealmUISettings.UIConstructionProgressBarWidth;
-			instanceSlider.foregroundWidget.width = (this.ClientRealm.RealmUISettings.UIConstructionProgressBarWidth - 4); // the +4 width is down to the background bar having a little outline relative to the fill bar
+			instanceSlider.backgroundWidget.width = ClientRealm.RealmUISettings.UIConstructionProgressBarWidth;
+			instanceSlider.foregroundWidget.width = (ClientRealm.RealmUISettings.UIConstructionProgressBarWidth - 4); // the +4 width is down to the background bar having a little outline relative to the fill bar
 			
 			instance.SetActive (true);
 			
@@ -1476,7 +1476,7 @@ namespace KingdomsClient
 				return;
 			}
 
-			if(this.ClientCraftingManager.GetCraftingQuality(craftingItem) == CraftingQuality.Failed)
+			if(this.ClientCraftingManager.GetCraftingQuality(craftingItem) == CraftingQualityType.Failed)
 			{
 				m_uiManager.GamePanelManager.TryShowCraftingFailedPanel(cell);
 				return;
@@ -2907,7 +2907,7 @@ namespace KingdomsClient
 			{
 				m_isFirstRealmState = false;
 				
-				if(!ClientRealm.AvatarSettings.InitialPortraitSelection)
+				if(!AvatarSettings.InitialPortraitSelection)
 				{
 					this.UIManager.GamePanelManager.UpdateUserAvatar(ClientRealm.AvatarPortraitConfig);
 				}
@@ -4036,7 +4036,7 @@ namespace KingdomsClient
 		{
 			if (m_craftingManager != null)
 			{
-				m_craftingManager.UnlockCraftingItem(cell, false);
+				ClientCraftingManager.UnlockCraftingItem(cell);
 				m_realm.SendClientMessage(RealmClientOrderType.CraftingDestroy + ";" + cell.X + ";" + cell.Y);
 			}
 		}		

@@ -493,6 +493,13 @@ namespace KingdomsClient
             SaveChanges();
         }
 
+        public static void GetRealmCameraInfo(RealmModeType realmMode, string userName, out Vector3 position, out float zoom)
+        {
+            string id = RealmAndUserIdentifier(realmMode, userName);
+            position = new Vector3(PlayerPrefs.GetFloat(PlayerPrefsRealmCameraPositionX + id), PlayerPrefs.GetFloat(PlayerPrefsRealmCameraPositionY + id), PlayerPrefs.GetFloat(PlayerPrefsRealmCameraPositionZ + id));
+            zoom = PlayerPrefs.GetFloat(PlayerPrefsRealmCameraZoom + id);
+        }
+
         public static bool HasRealmCameraInfo(RealmModeType realmMode, string userName)
         {
             string id = RealmAndUserIdentifier(realmMode, userName);

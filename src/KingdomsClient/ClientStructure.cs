@@ -339,7 +339,7 @@ namespace KingdomsClient
         {
             // If this list already exists the effects are just re-enabled rather than rebuilt,
             // since the effect nodes were destroyed on the first pass.
-            var effects = m_effectsLists[(int)ShowCondition.Always];
+            var effects = m_effectsLists[(int)ShowCondition.None];
             if (effects != null)
             {
                 foreach (GameObject effect in effects)
@@ -348,7 +348,7 @@ namespace KingdomsClient
                 }
                 return;
             }
-            m_effectsLists[(int)ShowCondition.Always] = new List<GameObject>();
+            m_effectsLists[(int)ShowCondition.None] = new List<GameObject>();
             // destroy the nodes afterwards
             List<GameObject> nodesToDestroy = new List<GameObject>();
 
@@ -366,7 +366,7 @@ namespace KingdomsClient
                     effectGO.transform.parent = model.transform;
                     effectGO.transform.position = node.transform.position;
 
-                    m_effectsLists[(int)ShowCondition.Always].Add(effectGO);
+                    m_effectsLists[(int)ShowCondition.None].Add(effectGO);
 
                     // mark it for destruction later
                     nodesToDestroy.Add(node.gameObject);
@@ -686,7 +686,7 @@ namespace KingdomsClient
                 // own.
                 if (GridCell.HasInvaderLock)
                 {
-                    GridCell invaderCell = GridCell.HexGrid.GetCell(GridCell.Invader);
+                    GridCell invaderCell = GridCell.HexGrid.GetCell((uint)GridCell.Invader);
                     if (invaderCell.IsRaiderCamp)
                     {
                         actionsCell = invaderCell;
@@ -815,7 +815,7 @@ namespace KingdomsClient
         {
             GameObject perimeterObject = null;
 
-            GridCell invaderCell = GridCell.HexGrid.GetCell(GridCell.Invader);
+            GridCell invaderCell = GridCell.HexGrid.GetCell((uint)GridCell.Invader);
             if (GridCell.HasTownWall(invaderCell))
             {
                 uint key = HexGrid.GetCellsKey(GridCell, invaderCell);

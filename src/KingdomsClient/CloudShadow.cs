@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using KingdomsRealm;
 using UnityEngine;
 
 namespace KingdomsClient

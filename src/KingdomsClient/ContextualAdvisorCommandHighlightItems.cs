@@ -7,7 +7,7 @@ namespace KingdomsClient
     {
         private readonly string[] m_itemPaths;
 
-        public ContextualAdvisorCommandHighlightItems(string[] itemPaths)
+        public ContextualAdvisorCommandHighlightItems(params string[] itemPaths)
         {
             m_itemPaths = itemPaths;
         }

@@ -585,7 +585,7 @@ namespace KingdomsClient
         {
             GamePanelManager.HideCurrentPanel();
             ClientRealmState.IssueCraftDestroyRequest(m_cell);
-            GamePanelManager.TryShowUnitCustomizationPanel(m_customizingUnit);
+            GamePanelManager.TryShowUnitCustomizationPanel(m_customizingUnit, false);
         }
 
         private void OnBackToUnitSelectionClick(GameObject button)

@@ -20,7 +20,7 @@ namespace KingdomsClient
     {
       // This guard keeps a second Hide from calling base.Hide again. The hero textures are freed
       // only while the panel is showing.
-      if (m_state != PanelState.Hidden)
+      if (m_state != StateType.Hidden)
       {
         base.Hide(fade);
 

@@ -58,7 +58,7 @@ namespace KingdomsClient
 			// The base refund shown is a fixed 50 percent. The advisor line adds the demolish
 			// bonus from the battle settings, so a 25 bonus shows 75.
 			string regularString = string.Format(LanguageManager.GetLocalizedString(LocalizedStringID.Demolish_Refund_NoAdvisor), 50);
-			string advisorString = string.Format(LanguageManager.GetLocalizedString(LocalizedStringID.Demolish_Refund_Advisor), 50 + ClientRealmState.BattleSystemSettings.AdvisorEffectPercentages[(int)BattleSystemSetup.AdvisorEffectType.Demolish]);
+			string advisorString = string.Format(LanguageManager.GetLocalizedString(LocalizedStringID.Demolish_Refund_Advisor), 50 + ClientRealmState.BattleSystemSettings.AdvisorEffectPercentages[(int)AdvisorEffectType.Demolish]);
 			// Whichever line applies to the current advisor state is drawn white and the other
 			// grey.
 			TransformHelpers.FindIncludingInactive(Transform, "RefundText").GetComponent<UILabel>().text = "<BULLET> " + HTMLHelpers.Colour(regularString, inactiveColour) + "\n<BULLET> " + HTMLHelpers.Colour(advisorString, activeColour);

@@ -87,7 +87,7 @@ namespace KingdomsClient
 			m_opponentDetailsTransform =  Transform.FindIncludingInactive("Opponent");
 			m_opponentNameLabel  = GetLabel("OpponentName");
 			m_cancelButton   = InitialiseButton("Cancel", OnCancelClicked     );
-			m_searchAbortButton = InitialiseButton("Search", clicked: OnSearchAbortButtonClicked, clickedDisabled: OnSearchAbortButtonClickedDisabled);
+			m_searchAbortButton = InitialiseButton("Search", OnSearchAbortButtonClicked, OnSearchAbortButtonClickedDisabled);
 			m_searchButtonLabel = GetLabel("Label", m_searchAbortButton.transform);
 			m_connectionSection = InitialiseLabel("Connection", LocalizedStringID.Connection_Status_CheckingConnection).transform;
 
@@ -99,7 +99,7 @@ namespace KingdomsClient
 			
 			for (int gridPosition = 0; gridPosition < 9; ++gridPosition)
 			{
-				UIButton unitButton = InitialiseButton("PlayerCard" + gridPosition);
+				UIButton unitButton = InitialiseButton("PlayerCard" + gridPosition, null);
 
 				m_unitStands[gridPosition] = new UIArmyLayout.UnitStand
 				{
@@ -178,7 +178,7 @@ namespace KingdomsClient
 			// then fills them in.
 			for (int gridPosition = 0; gridPosition < 9; ++gridPosition)
 			{
-				UIButton enemyButton = InitialiseButton("EnemyCard" + gridPosition);
+				UIButton enemyButton = InitialiseButton("EnemyCard" + gridPosition, null);
 				UISprite enemyUnitIcon = GetSprite("icon", enemyButton.transform);
 				enemyUnitIcon.gameObject.SetActive(false);
 			}
@@ -545,7 +545,7 @@ namespace KingdomsClient
 
 				for (int unitGridPosition = 0; unitGridPosition < 9; ++unitGridPosition)
 				{
-					UIButton unitButton = m_panel.InitialiseButton("EnemyCard" + unitGridPosition);
+					UIButton unitButton = m_panel.InitialiseButton("EnemyCard" + unitGridPosition, null);
 
 					m_unitStands[unitGridPosition] = new UIArmyLayout.UnitStand
 					{

@@ -842,7 +842,7 @@ namespace KingdomsClient
         /// </summary>
         public override void Hide(bool fade = false)
         {
-            if (m_state != State.States.Idle)
+            if (m_state != StateType.Hidden)
             {
                 base.Hide(fade);
 

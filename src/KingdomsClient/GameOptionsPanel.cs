@@ -169,8 +169,8 @@ namespace KingdomsClient
 			{
 				GameObject = transform.gameObject,
 				ValueLabel = InitialiseLabel("Value", stringID, transform),
-				NextButton = InitialiseButton("Next", nextClicked, transform: transform),
-				PrevButton = InitialiseButton("Previous", prevClicked, transform: transform)
+				NextButton = InitialiseButton("Next", nextClicked, searchStartTransform: transform),
+				PrevButton = InitialiseButton("Previous", prevClicked, searchStartTransform: transform)
 			};
 			return result;
 		}
@@ -207,7 +207,7 @@ namespace KingdomsClient
                 TermsOfServicePanel.TermsOfServiceSelectionType.PrivacyPolicy
             };
 
-            m_panelManager.ShowTermsOfServicePanel(types);
+            m_panelManager.ShowTermsOfServicePanel(types, 0);
         }
 
 		/// <summary>

@@ -17,6 +17,33 @@ namespace KingdomsClient {
 		private readonly Dictionary<GamePanelType, bool> m_nonModalPanelShowFilters;
 		private readonly Dictionary<GamePanelType, bool> m_nonModalPanelShowStates;
 
+		/// <summary>
+		/// Every panel that has a show filter starts with a hidden show state, since
+		/// UpdateNonModalShowStates reads the state of each filtered panel.
+		/// </summary>
+		public GamePanelManager(UIManager uiManager, ClientRealm clientRealm, ClientRealmState clientRealmState)
+			: base(clientRealm.DynamicTextureManager)
+		{
+			UIManager = uiManager;
+			ClientRealm = clientRealm;
+			ClientRealmState = clientRealmState;
+			m_modalUpdatables = new HashSet<GamePanel>();
+			m_optionsUpdatables = new List<GamePanel>();
+			m_transitioningPanels = new List<GamePanel>();
+			m_pendingModalPanels = new Dictionary<GamePanelType, GamePanelInitialiser>();
+			m_goRender2Texture = TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, "Render2Texture").gameObject;
+			m_nonModalPanelShowFilters = new Dictionary<GamePanelType, bool>();
+			m_nonModalPanelShowStates = new Dictionary<GamePanelType, bool>
+			{
+				{ GamePanelType.TopPanel, false },
+				{ GamePanelType.UserInfoPanel, false },
+				{ GamePanelType.OutpostUserInfoPanel, false },
+				{ GamePanelType.RealmMenuPanel, false },
+				{ GamePanelType.CellInfoPanel, false },
+				{ GamePanelType.QuestsInfoPanel, false }
+			};
+		}
+
 		#region Misc Utilities
 
 		public GamePanel ActivePanel
@@ -1188,7 +1215,7 @@ namespace KingdomsClient {
 				}
 			}
 
-			this.FinancesPanelGroup.Setup(preselectedTab);
+			this.FinancesPanelGroup.Setup(preselectedTab, false);
 
 			return TryShowPanel(GamePanelType.FinancesPanelGroupPanel);
 		}

@@ -55,7 +55,7 @@ namespace KingdomsClient
         {
             // Guards against a second Hide, which would otherwise destroy textures and list items
             // twice.
-            if (m_state != State.Hidden)
+            if (m_state != StateType.Hidden)
             {
                 base.Hide(fade);
 

@@ -28,7 +28,7 @@ namespace KingdomsClient
 
             InitialiseLabel("MakeShipmentButton/Label", LocalizedStringID.Outpost_Action_MakeShipment);
 
-            m_shipmentsLabel = InitialiseLabel("ShipmentsMade/Amount");
+            m_shipmentsLabel = GetLabel("ShipmentsMade/Amount");
 
             m_makeShipmentButton = InitialiseButton("MakeShipmentButton", OnMakeShipmentClicked, OnMakeShipmentClickedDisabled, null);
             InitialiseButton("Exit", OnExitClicked, null, null);

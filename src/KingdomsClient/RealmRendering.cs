@@ -92,7 +92,7 @@ namespace KingdomsClient
                     {
                         for (int cellX = cellStartX; cellX < cellEndX; cellX++)
                         {
-                            cellList.Add(hexGrid.GetCell(cellX, cellY));
+                            cellList.Add((ClientGridCell)hexGrid.GetCell(cellX, cellY));
                         }
                     }
 
@@ -148,7 +148,7 @@ namespace KingdomsClient
         {
             // Sections are reached through regions, so this must run before ms_hexGrid is cleared
             // below.
-            foreach (var region in ms_hexGrid.RegionGrid.Regions)
+            foreach (ClientRegion region in ms_hexGrid.RegionGrid.Regions)
             {
                 foreach (var section in region.RenderSections)
                     section.Destroy();
@@ -208,7 +208,7 @@ namespace KingdomsClient
         /// </summary>
         public void ClearSeason()
         {
-            foreach (var region in ms_hexGrid.RegionGrid.Regions)
+            foreach (ClientRegion region in ms_hexGrid.RegionGrid.Regions)
             {
                 foreach (var section in region.RenderSections)
                     section.Clear();
@@ -258,7 +258,7 @@ namespace KingdomsClient
 		    m_cloudShadow = new CloudShadow(ms_hexGrid.ClientRealmState.ClientRealm, m_effectsGroup);
 
 	        CloudRenderer.SeasonChange();
-            foreach (var region in ms_hexGrid.RegionGrid.Regions)
+            foreach (ClientRegion region in ms_hexGrid.RegionGrid.Regions)
             {
                 foreach (var section in region.RenderSections)
                 {

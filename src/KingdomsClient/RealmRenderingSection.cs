@@ -241,7 +241,7 @@ namespace KingdomsClient
 
 		public void AddModelsToBatch(BatchModelInfo info, Vector3 position, Quaternion orientation, Vector3 scale, Color colourVariation, bool flipX, int layer)
 		{
-			BatchSubmodelInfo[] submodels = info.Submodels;
+			var submodels = info.Submodels;
 			foreach (BatchSubmodelInfo batchSubmodelInfo in submodels)
 			{
 				string batchName = batchSubmodelInfo.BatchName;
@@ -271,7 +271,7 @@ namespace KingdomsClient
 
 		public void AddModelsToBatch(BatchModelInfo info, Vector3 position, float antiClockwiseRotation, Vector3 scale, Color colourVariation, bool flipX, int layer, Vector2 terrainAng)
 		{
-			BatchSubmodelInfo[] submodels = info.Submodels;
+			var submodels = info.Submodels;
 			foreach (BatchSubmodelInfo batchSubmodelInfo in submodels)
 			{
 				string batchName = batchSubmodelInfo.BatchName;
@@ -297,7 +297,7 @@ namespace KingdomsClient
 
 		public void AddModelsToReflectionBatch(BatchModelInfo info, Vector3 position, float antiClockwiseRotation, Vector3 scale, Color colourVariation, bool flipX, int layer)
 		{
-			BatchSubmodelInfo[] submodels = info.Submodels;
+			var submodels = info.Submodels;
 			foreach (BatchSubmodelInfo batchSubmodelInfo in submodels)
 			{
 				string batchName = batchSubmodelInfo.BatchName;
@@ -330,7 +330,7 @@ namespace KingdomsClient
 			{
 				return;
 			}
-			ClientGridCell[] neighbours = cell.Neighbours;
+			var neighbours = cell.Neighbours;
 			foreach (ClientGridCell clientGridCell in neighbours)
 			{
 				if (clientGridCell != null)
@@ -473,7 +473,7 @@ namespace KingdomsClient
 			{
 				return;
 			}
-			ClientGridCell[] neighbours = cell.Neighbours;
+			var neighbours = cell.Neighbours;
 			foreach (ClientGridCell clientGridCell in neighbours)
 			{
 				if (clientGridCell != null)
@@ -493,7 +493,7 @@ namespace KingdomsClient
 			if (cell != null)
 			{
 				m_realmRenderer.WaterRenderer.ChangeWaterCell((ClientGridCell)(object)cell);
-				ClientGridCell[] neighbours = cell.Neighbours;
+				var neighbours = cell.Neighbours;
 				foreach (ClientGridCell clientGridCell in neighbours)
 				{
 					if (clientGridCell != null)
@@ -640,7 +640,7 @@ namespace KingdomsClient
 			{
 				return;
 			}
-			ClientGridCell[] neighbours = cell.Neighbours;
+			var neighbours = cell.Neighbours;
 			foreach (ClientGridCell clientGridCell in neighbours)
 			{
 				if (clientGridCell != null)
@@ -657,7 +657,7 @@ namespace KingdomsClient
 			{
 				return;
 			}
-			ClientGridCell[] neighbours = cell.Neighbours;
+			var neighbours = cell.Neighbours;
 			foreach (ClientGridCell clientGridCell in neighbours)
 			{
 				if (clientGridCell != null)

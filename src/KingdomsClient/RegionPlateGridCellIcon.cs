@@ -20,23 +20,23 @@ namespace KingdomsClient
 		{
 			Vector3 pos = Cell.NGUIPosition();
 
-			// Index 0 is West; when that neighbour is locked, the plate moves up to one more cell
+			// When the west neighbour is locked, the plate moves up to one more cell
 			// west and then north-west, past the locked area.
-			GridCell upLeftNeighbour = Cell.NeighboursIncludingHardLocked[(int) HexGrid.Direction.West];
+			GridCell upLeftNeighbour = Cell.NeighboursIncludingHardLocked[(int)HexDirection.W];
 
 			if (upLeftNeighbour != null && upLeftNeighbour.LockType != GridCellLockingType.Unlocked)
 			{
-				GridCell temp = upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexGrid.Direction.West];
+				GridCell temp = upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexDirection.W];
 				if (temp != null)
 					upLeftNeighbour = temp;
-				if (upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexGrid.Direction.NorthWest] != null)
-					upLeftNeighbour = upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexGrid.Direction.NorthWest];
+				if (upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexDirection.NW] != null)
+					upLeftNeighbour = upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexDirection.NW];
 				pos = ((ClientGridCell)upLeftNeighbour).NGUIPosition();
 			}
 			else
 			{
-				GridCell upLeftNeighbourTemp = Cell.NeighboursIncludingHardLocked[(int)HexGrid.Direction.NorthWest];
-				GridCell upRightNeighbourTemp = Cell.NeighboursIncludingHardLocked[(int)HexGrid.Direction.NorthEast];
+				GridCell upLeftNeighbourTemp = Cell.NeighboursIncludingHardLocked[(int)HexDirection.NW];
+				GridCell upRightNeighbourTemp = Cell.NeighboursIncludingHardLocked[(int)HexDirection.NE];
 				if (upLeftNeighbourTemp != null && upRightNeighbourTemp != null)
 				{
 					// Y+4 is taken as the cell above; only its y is used, and x stays at this

@@ -95,7 +95,7 @@ namespace KingdomsClient {
             UpdateResourceIcons();
             // Gold exchange shows the fixed rate as a percentage, e.g. rate 5 shows "500%".
             int percentage = m_marketExchange ? 
-                ClientRealmState.MarketCountExchangeRatePercentage(ClientRealmState.ActiveMarkets, m_sourceResource) :
+                ClientRealmState.MarketCountExchangeRatePercentage(ClientRealmState.ActiveMarkets, m_sourceResource, true) :
                 ClientRealmState.GoldToCommonResourceExchangeRate * 100;
             if (m_exchangePercentageLabel != null) {
                 m_exchangePercentageLabel.text = percentage + "%";
@@ -164,7 +164,7 @@ namespace KingdomsClient {
 
             // Set receiving amount
             int outputAmount = m_marketExchange ? 
-                ClientRealmState.CalculateResourceExchangeAmount(ClientRealmState.ActiveMarkets, m_sourceResource, m_exchangeAmount) : 
+                ClientRealmState.CalculateResourceExchangeAmount(ClientRealmState.ActiveMarkets, m_sourceResource, m_exchangeAmount, true) : 
                 m_exchangeAmount * ClientRealmState.GoldToCommonResourceExchangeRate;
             // The receiving text is only refreshed when a target is chosen; otherwise the section
             // is hidden below.
@@ -266,7 +266,7 @@ namespace KingdomsClient {
             // With no target or a non-positive amount there is nothing to cap.
             if (targetType != ResourceType.Count && exchangeAmount > 0) {
                 int outputAmount = m_marketExchange ? 
-                    ClientRealmState.CalculateResourceExchangeAmount(ClientRealmState.ActiveMarkets, sourceType, exchangeAmount) : 
+                    ClientRealmState.CalculateResourceExchangeAmount(ClientRealmState.ActiveMarkets, sourceType, exchangeAmount, true) : 
                     exchangeAmount * ClientRealmState.GoldToCommonResourceExchangeRate;
                 int currentAmount = ClientRealmState.GetResourceAmount(targetType);
                 // Reaching the limit exactly counts as limited, so a trade can never bring the
@@ -336,7 +336,7 @@ namespace KingdomsClient {
                     
                     if (IsExchangeAmountLimitedByResourceCap(m_sourceResource, m_targetResource, m_exchangeAmount)) {
                         int remainingCapSpace = ClientRealmState.GetResourceLimit(m_targetResource) - ClientRealmState.GetResourceAmount(m_targetResource);
-                        float exchangeRatio = ClientRealmState.CalculateResourceExchangeRatio(ClientRealmState.ActiveMarkets, m_sourceResource);
+                        float exchangeRatio = ClientRealmState.CalculateResourceExchangeRatio(ClientRealmState.ActiveMarkets, m_sourceResource, true);
                         // Caps the amount so the output fits the remaining storage, e.g. 500 free
                         // space at ratio 0.25 gives 2000. The result is not rounded to a multiple
                         // of the step, and since the cap check uses ">=", filling storage exactly
@@ -373,7 +373,7 @@ namespace KingdomsClient {
             // In market mode the step is the smallest source amount that yields at least one unit:
             // ratio 0.3 gives CeilToInt(3.33) = 4. Gold exchange always steps by 1. A ratio of
             // zero would divide to infinity here.
-            return m_marketExchange ? Mathf.CeilToInt(1.0f / ClientRealmState.CalculateResourceExchangeRatio(ClientRealmState.ActiveMarkets, sourceResource)) : 1;
+            return m_marketExchange ? Mathf.CeilToInt(1.0f / ClientRealmState.CalculateResourceExchangeRatio(ClientRealmState.ActiveMarkets, sourceResource, true)) : 1;
         }
     }
 }

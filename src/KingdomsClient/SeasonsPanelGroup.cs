@@ -31,7 +31,7 @@ namespace KingdomsClient
         {
             private readonly SeasonsPanelGroup m_panelGroup;
             /// <summary>
-            /// The array size must cover every SeasonsPanelGroupTabType value below NumberOfPanels,
+            /// The array size must cover every SeasonsPanelGroupTabType value below Count,
             /// because the enum value is used as the index.
             /// </summary>
             private readonly GamePanel[]       m_panels = new GamePanel[ 2 ];
@@ -102,7 +102,7 @@ namespace KingdomsClient
             m_tabPanels = new TabPanels( this );
             m_tabGrid    = TransformHelpers.FindIncludingInactive( Transform, "TabPanel" ).GetComponent< UIGridExtended >();
 
-            for ( int i = 0; i < ( int )SeasonsPanelGroupTabType.NumberOfPanels; ++i )
+            for ( int i = 0; i < ( int )SeasonsPanelGroupTabType.Count; ++i )
             {
                 Transform tabTF = TransformHelpers.FindIncludingInactive( Transform, "Tab" + i );
                 Transform iconTF = TransformHelpers.FindIncludingInactive( tabTF, "Icon" );
@@ -135,7 +135,7 @@ namespace KingdomsClient
 
         public override void FirstPostRealmDeserialization()
         {
-            for ( int panelID = 0; panelID < (int)SeasonsPanelGroupTabType.NumberOfPanels; ++panelID )
+            for ( int panelID = 0; panelID < (int)SeasonsPanelGroupTabType.Count; ++panelID )
             {
                 if ( m_tabPanels.Contains( (SeasonsPanelGroupTabType)panelID ) )
                     {
@@ -174,7 +174,7 @@ namespace KingdomsClient
             base.PanelFrameStepUpdate( deltaTime );
 
             var currentPanel = m_tabPanels[ m_currentTab ];
-            for ( int panelIndex = 0; panelIndex < ( int )SeasonsPanelGroupTabType.NumberOfPanels; ++panelIndex )
+            for ( int panelIndex = 0; panelIndex < ( int )SeasonsPanelGroupTabType.Count; ++panelIndex )
             {
                 if ( !m_tabPanels.Contains( (SeasonsPanelGroupTabType) panelIndex ) || !m_tabPanels[ (SeasonsPanelGroupTabType) panelIndex ].IsVisible )
                 { continue; }
@@ -185,7 +185,7 @@ namespace KingdomsClient
                 if ( ++m_updatePanelVisibility != 2 )
                 { continue; }
                 // Hide all other tabs after two frames because showing a panel several times leads to defect when adding a sibling widget.
-                for ( int hidePanelIndex = 0; hidePanelIndex < ( int )SeasonsPanelGroupTabType.NumberOfPanels; ++hidePanelIndex )
+                for ( int hidePanelIndex = 0; hidePanelIndex < ( int )SeasonsPanelGroupTabType.Count; ++hidePanelIndex )
                 {
                     if ( hidePanelIndex == panelIndex )
                     { continue; }

@@ -23,9 +23,9 @@ namespace KingdomsClient
             // Create Tabs
             m_tabGrid = TransformHelpers.FindIncludingInactive( Transform, "TabPanel" ).GetComponent<UIGridExtended>();
 
-            // The scene must hold children named "Tab0" to "Tab{NumSetupPanels-1}", each listed in
+            // The scene must hold children named "Tab0" to "Tab{Count-1}", each listed in
             // TabNameTypePairs with "Icon" and "Background" children, or this loop throws.
-            for ( int i = 0; i < (int)SetupsPanelGroupTabType.NumSetupPanels; ++i )
+            for ( int i = 0; i < (int)SetupsPanelGroupTabType.Count; ++i )
             {
                 Transform tabTransform = TransformHelpers.FindIncludingInactive( Transform, "Tab" + i );
                 Transform iconTransform = TransformHelpers.FindIncludingInactive( tabTransform, "Icon" );
@@ -106,7 +106,7 @@ namespace KingdomsClient
         {
             get
             {
-                for ( int i = 0; i < (int)SetupsPanelGroupTabType.NumSetupPanels; ++i )
+                for ( int i = 0; i < (int)SetupsPanelGroupTabType.Count; ++i )
                 {
                     if ( m_tabPanels.Contains( (SetupsPanelGroupTabType)i ) && m_tabPanels[ (SetupsPanelGroupTabType)i ].IsVisible )
                     {
@@ -137,7 +137,7 @@ namespace KingdomsClient
         public override void FirstPostRealmDeserialization()
         {
             // Tell all the tab panels about our serialization (so that, e.g., they can cache their initial configuration)
-            for ( int i = 0; i < (int)SetupsPanelGroupTabType.NumSetupPanels; ++i )
+            for ( int i = 0; i < (int)SetupsPanelGroupTabType.Count; ++i )
             {
                 if ( m_tabPanels.Contains( (SetupsPanelGroupTabType)i ) )
                 {
@@ -223,7 +223,7 @@ namespace KingdomsClient
                         bool isMasterUnlocked = false;
                         // Stops at the first unlocked master; any single one is enough to unlock
                         // the tab.
-                        for ( int i = 0; !isMasterUnlocked && i < (int)MasterType.NumMasterTypes; ++i )
+                        for ( int i = 0; !isMasterUnlocked && i < (int)MasterType.Count; ++i )
                         {
                             isMasterUnlocked = ClientRealmState.GatedContent.IsUnlocked( (MasterType)i );
                         }
@@ -251,7 +251,7 @@ namespace KingdomsClient
             base.PanelFrameStepUpdate( deltaTime );
 
             GamePanel panel = m_tabPanels[ m_currentTab ];
-            for ( int i = 0; i < (int)SetupsPanelGroupTabType.NumSetupPanels; ++i )
+            for ( int i = 0; i < (int)SetupsPanelGroupTabType.Count; ++i )
             {
                 if ( m_tabPanels.Contains( (SetupsPanelGroupTabType)i ) && m_tabPanels[ (SetupsPanelGroupTabType)i ].IsVisible && m_tabPanels[ (SetupsPanelGroupTabType)i ] == panel )
                 {
@@ -259,7 +259,7 @@ namespace KingdomsClient
                     // Show, on the second visible step only.
                     if ( ++m_updatePanelVisibility == 2 )
                     {
-                        for ( int j = 0; j < (int)SetupsPanelGroupTabType.NumSetupPanels; ++j )
+                        for ( int j = 0; j < (int)SetupsPanelGroupTabType.Count; ++j )
                         {
                             if ( j != i && m_tabPanels.Contains( (SetupsPanelGroupTabType)j ) && m_tabPanels[ (SetupsPanelGroupTabType)j ].IsVisible )
                             {
@@ -393,7 +393,7 @@ namespace KingdomsClient
                     return "RE_panel_tab_army_setup_select";
 
                 case ( SetupsPanelGroupTabType.Portrait ):
-                    return ( ClientRealm.AvatarPortraitConfig.Gender == Gender.Male ) ? "RE_panel_tab_portrait_select" : "RE_panel_tab_portrait_select_female";
+                    return ( ClientRealm.AvatarPortraitConfig.Gender == GenderType.Male ) ? "RE_panel_tab_portrait_select" : "RE_panel_tab_portrait_select_female";
 
                 case ( SetupsPanelGroupTabType.Crest ):
                     return "RE_panel_tab_coat_of_arms_select";
@@ -417,7 +417,7 @@ namespace KingdomsClient
                     return "RE_panel_tab_army_setup_deselect";
 
                 case ( SetupsPanelGroupTabType.Portrait ):
-                    return ( ClientRealm.AvatarPortraitConfig.Gender == Gender.Male ) ? "RE_panel_tab_portrait_deselect" : "RE_panel_tab_portrait_deselect_female";
+                    return ( ClientRealm.AvatarPortraitConfig.Gender == GenderType.Male ) ? "RE_panel_tab_portrait_deselect" : "RE_panel_tab_portrait_deselect_female";
 
                 case ( SetupsPanelGroupTabType.Crest ):
                     return "RE_panel_tab_coat_of_arms_deselect";
@@ -636,7 +636,7 @@ namespace KingdomsClient
             }
 
             private readonly SetupsPanelGroup m_panelGroup;
-            private readonly GamePanel[] m_panels = new GamePanel[ (int)SetupsPanelGroupTabType.NumSetupPanels ];
+            private readonly GamePanel[] m_panels = new GamePanel[ (int)SetupsPanelGroupTabType.Count ];
         }
 
         // Widgets

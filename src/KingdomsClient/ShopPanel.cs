@@ -114,7 +114,7 @@ namespace KingdomsClient
                 if( itemType == ShopItemType.StarterPack )
                 {
                     // Show advisor bonus for starter pack
-                    int advisorDaysDuration = battleSystemSetup.AdvisorDurations[ (int)AdvisorType.Military ] / (int)GameTimes.SecondsInDay;
+                    int advisorDaysDuration = battleSystemSetup.AdvisorDurations[ (int)AdvisorEffectType.Military ] / (int)TimePeriod.Day;
                     int advisorBonus = battleSystemSetup.GetAdvisorEffectPercent( AdvisorEffectType.Military );
                     string advisorFormat = parentPanel.LanguageManager.GetLocalizedString( LocalizedStringID.Shop_AdvisorBonus );
                     string advisorBonusText = string.Format( advisorFormat, advisorDaysDuration, advisorBonus );
@@ -178,7 +178,7 @@ namespace KingdomsClient
 
             bool hasPurchasedStartpack = m_shop.HasPurchasedStarterPack;
 
-            for ( int shopItemType = 0; shopItemType < (int)ShopItemType.NumShopItems; ++shopItemType )
+            for ( int shopItemType = 0; shopItemType < (int)ShopItemType.Count; ++shopItemType )
             {
                 ShopItemType asShopItemType = (ShopItemType)shopItemType;
 

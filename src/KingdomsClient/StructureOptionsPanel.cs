@@ -521,13 +521,13 @@ namespace KingdomsClient
             // first-of-contract order.
             if (this.HiddenUntilAckID == messageID)
             {
-                this.HiddenUntilAckID = this.NotWaitingAck;
+                this.HiddenUntilAckID = NotWaitingAck;
                 NGUITools.SetActive(this.Transform.GetChild(0).gameObject, true);
             }
 
             // The acknowledgement must match the awaited ID. Any other realm update only refreshes
             // the icons of the capability being shown.
-            bool waitingResponseSuccess = this.m_waitingAckID != this.NotWaitingAck && this.m_waitingAckID == messageID;
+            bool waitingResponseSuccess = this.m_waitingAckID != NotWaitingAck && this.m_waitingAckID == messageID;
             if (waitingResponseSuccess)
             {
                 // forOrderResponse makes path and wall modes end after each acknowledged order.
@@ -542,7 +542,7 @@ namespace KingdomsClient
                     this.ReturnToMainState();
                 }
 
-                this.m_waitingAckID = this.NotWaitingAck;
+                this.m_waitingAckID = NotWaitingAck;
             }
             else if (this.IsShowingActionIcons)
             {
@@ -679,7 +679,7 @@ namespace KingdomsClient
             // for the old cell does not restore its mode.
             if (this.m_selectedCell != selectedCell)
             {
-                this.m_waitingAckID = this.NotWaitingAck;
+                this.m_waitingAckID = NotWaitingAck;
             }
 
             this.m_selectedCell = selectedCell;
@@ -1165,7 +1165,7 @@ namespace KingdomsClient
 
                 if (evaluation.PanToOnFail != null)
                 {
-                    this.ClientRealmState.TryPanCamera(((ClientGridCell)evaluation.PanToOnFail).Position);
+                    this.ClientRealmState.TryPanCamera(((ClientGridCell)evaluation.PanToOnFail).Position, 0.5f);
                 }
 
                 if (evaluation.SelectOnFail != null)
@@ -1339,7 +1339,7 @@ namespace KingdomsClient
                     processed = true;
                     break;
                 case StructureCapability.OutpostLeaderboardMenu:
-                    this.GamePanelManager.TryShowOutpostLeaderboardPanel();
+                    this.GamePanelManager.TryShowOutpostLeaderboardPanel(false, false);
                     processed = true;
                     break;
                 case StructureCapability.Demolish:
@@ -1388,7 +1388,7 @@ namespace KingdomsClient
                     processed = true;
                     break;
                 case StructureCapability.CustomiseUnitMenu:
-                    this.GamePanelManager.TryShowUnitCustomizationPanel(this.m_selectedCell.ResidentUnit);
+                    this.GamePanelManager.TryShowUnitCustomizationPanel(this.m_selectedCell.ResidentUnit, false);
                     processed = true;
                     break;
                 case StructureCapability.UpgradeBuildingMenu:

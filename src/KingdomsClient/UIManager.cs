@@ -1680,7 +1680,7 @@ namespace KingdomsClient
 			}
 
 			NeighbousBonusDetails details = new NeighbousBonusDetails(cell, changeType);
-			if (details.BonusType != NeighbourBonusType.None)
+			if (details.BonusType != NeighboursBonusType.None)
 			{
 				// If the are already cells highlighted, we need to clear the highlighted icons if there are new or less cells
 				bool changedCells = false;

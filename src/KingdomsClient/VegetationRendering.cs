@@ -183,7 +183,7 @@ namespace KingdomsClient
 			this.m_placeElementWetLand = this.m_placeElementBarren;
 			// Wetland reuses the barren setup. On low water quality it is doubled in density and
 			// made a quarter as bush-prone; otherwise only its bush share doubles.
-			if (Client.PlatformQualitySettings.WaterQuality == WaterQualityType.Low)
+			if (Client.PlatformQualitySettings.WaterQuality == PlatformQualitySettings.WaterQualityType.Low)
 			{
 				this.m_placeElementWetLand.ChancePercent *= 2f;
 				this.m_placeElementWetLand.ChanceIsBillboardPercent /= 4f;

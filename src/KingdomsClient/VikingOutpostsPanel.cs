@@ -133,7 +133,7 @@ namespace KingdomsClient
 			// Clearing the cached details makes the next frame see a change from null to non-null,
 			// so Setup runs again after each Show.
 			m_vikingOutpostDetails = null;
-			ClientRealmState.UpdateVikingOutpost();
+			ClientRealmState.UpdateVikingOutpost(0);
 		}
 
 		public override void Hide(bool fade = false)
@@ -199,7 +199,7 @@ namespace KingdomsClient
 				if (m_nextOutpostPollSeconds <= 0)
 				{
 					m_nextOutpostPollSeconds = NextOutpostPollInterval;
-					ClientRealmState.UpdateVikingOutpost();
+					ClientRealmState.UpdateVikingOutpost(0);
 				}
 			}
 		}
