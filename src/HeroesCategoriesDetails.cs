@@ -7,13 +7,14 @@ using System.IO;
 public class HeroesCategoriesDetails
 {
 	/// <summary>
-	/// Reads the decade end time (Unix seconds) and the decade ended flag (True/False), then one
-	/// table for each hero type in HeroType order.
+	/// Reads a line holding the decade end time (Unix seconds) and the decade ended flag
+	/// (True/False), then one table for each hero type in HeroType order.
 	/// </summary>
 	public HeroesCategoriesDetails( TextReader reader )
 	{
-		m_decadeEndsTimeStamp = int.Parse(ParsingHelpers.ReadWord(reader));
-		DecadeEnded = bool.Parse(ParsingHelpers.ReadWord(reader));
+		string[] words = ParsingHelpers.ReadLine(reader);
+		m_decadeEndsTimeStamp = int.Parse(words[0]);
+		DecadeEnded = bool.Parse(words[1]);
 		m_categories = new HeroCategoryDetails[(int)HeroType.Count];
 		for ( int i = 0; i < m_categories.Length; ++i )
 		{

@@ -1,6 +1,4 @@
 using System;
-using HeavyDutyInspector;
-using UIUtils;
 using UnityEngine;
 using KingdomsRealm;
 
@@ -117,7 +115,7 @@ namespace KingdomsClient
         /// </summary>
         public override void Hide(bool fade = false)
         {
-            if (m_state != GamePanelState.Hidden)
+            if (m_state != StateType.Hidden)
             {
                 base.Hide(fade);
                 // A cell that is crafting has a paid stage running, so its item is kept.
@@ -587,7 +585,7 @@ namespace KingdomsClient
         {
             GamePanelManager.HideCurrentPanel();
             ClientRealmState.IssueCraftDestroyRequest(m_cell);
-            GamePanelManager.TryShowUnitCustomizationPanel(m_customizingUnit);
+            GamePanelManager.TryShowUnitCustomizationPanel(m_customizingUnit, false);
         }
 
         private void OnBackToUnitSelectionClick(GameObject button)
