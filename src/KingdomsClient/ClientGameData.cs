@@ -102,7 +102,20 @@ namespace KingdomsClient
         /// Values are implicit and count up from zero, so inserting a member shifts every later
         /// value and changes what any stored number maps to.
         /// </summary>
-        CraftingItem
+        CraftingItem,
+        CropGrowingPaused,
+        DecidTreesGrowing,
+        DecidTreesGrowingPaused,
+        ConifTreesGrowing,
+        ConifTreesGrowingPaused,
+        WoodCutterPropagating,
+        FarmPropagating,
+        StumpsRegrowing,
+        StumpsRegrowingPaused,
+        GrassGrowingPaused,
+        Regrowing,
+        RegrowingPaused,
+        RaiderCampDestroying
     };
 
     /// @class IAdvisorPanel
@@ -120,7 +133,7 @@ namespace KingdomsClient
     /// @brief Delegate for handling the completion of an I/O operation.
     /// @param message The message received from the I/O operation.
     /// @param response The HTTP response received from the I/O operation.
-    public delegate void IoCompletedDelegate(string message, global::HTTPResponse response);
+    public delegate void IoCompletedDelegate(string message, HTTPResponse response);
 
     /// @enum Language
     /// @brief Enumerates the possible languages for the client.
