@@ -3023,7 +3023,7 @@ namespace KingdomsClient
 			int count = int.Parse(ParsingHelpers.ReadWord(reader));
 			for(int i = 0; i < count; ++i)
 			{
-				bool isFreeReward = bool.Parse(ParsingHelpers.ReadWord(reader));
+				bool awarded = bool.Parse(ParsingHelpers.ReadWord(reader));
 				int subRewardCount = int.Parse(ParsingHelpers.ReadWord(reader));
 				List<DailyReward> subRewards = new List<DailyReward>();
 				for(int j = 0; j < subRewardCount; ++j)
@@ -3032,7 +3032,7 @@ namespace KingdomsClient
 					int quantity = int.Parse(ParsingHelpers.ReadWord(reader));
 					subRewards.Add(new DailyReward(resource, quantity));
 				}
-				m_loginDailyRewards.Add(new DailyRewards(i, subRewards, isFreeReward));
+				m_loginDailyRewards.Add(new DailyRewards(i, subRewards, awarded));
 			}
 		}
 

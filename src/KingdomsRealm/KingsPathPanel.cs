@@ -1,5 +1,4 @@
 using System;
-using Kingsmen;
 using UnityEngine;
 
 namespace KingdomsRealm
@@ -68,7 +67,7 @@ namespace KingdomsRealm
 			int idx = 0;
 			int listObjectiveIndex = 0;
 			
-			foreach (KingdomsClient.QuestObjectivesSet set in KingdomsClient.MainQuestLineObjectiveSets.ObjectivesSets)
+			foreach (QuestObjectivesSet set in MainQuestLineObjectiveSets.ObjectivesSets)
 			{
 				// Matching sets must be contiguous in ObjectivesSets; only the first run of
 				// matches is shown.
@@ -76,7 +75,7 @@ namespace KingdomsRealm
 				{
 					// Nothing bounds idx or the row count: a match at the end of the list, or more
 					// than three in a row, runs past the array or the grid.
-					while (KingdomsClient.MainQuestLineObjectiveSets.ObjectivesSets[idx].TitleLabel.StartsWith(objectiveSetPrefix))
+					while (MainQuestLineObjectiveSets.ObjectivesSets[idx].TitleLabel.StartsWith(objectiveSetPrefix))
 					{
 						this.ShowListItem(idx++, listObjectiveIndex++);
 					}
@@ -102,10 +101,10 @@ namespace KingdomsRealm
 			listObjective.name = objectiveIndex.ToString();
 			listObjective.GetComponent<KingdomsClient.UIButtonClick>().OnClicked = this.OnListItemClicked;
 			UILabel label = KingdomsClient.TransformHelpers.FindIncludingInactive(listObjective.transform, "Objective").GetComponent<UILabel>();
-			label.text = LanguageManager.GetLocalizedString(KingdomsClient.MainQuestLineObjectiveSets.ObjectivesSets[objectiveSetIndex].TitleLabel);
+			label.text = LanguageManager.GetLocalizedString(MainQuestLineObjectiveSets.ObjectivesSets[objectiveSetIndex].TitleLabel);
 			UILabel reward = KingdomsClient.TransformHelpers.FindIncludingInactive(listObjective.transform, "Reward").GetComponent<UILabel>();
 			// Shows only the first reward's amount, so every set must have at least one reward.
-			reward.text = "<Gold>" + KingdomsClient.MainQuestLineObjectiveSets.ObjectivesSets[objectiveSetIndex].Rewards[0].Amount;
+			reward.text = "<Gold>" + MainQuestLineObjectiveSets.ObjectivesSets[objectiveSetIndex].Rewards[0].Amount;
 			listObjective.SetActive(true);
 		}
 		
