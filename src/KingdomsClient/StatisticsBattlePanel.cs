@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NGUI_Labels;
 
 namespace KingdomsClient
 {
