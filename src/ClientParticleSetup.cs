@@ -1,5 +1,4 @@
 using UnityEngine;
-using KingdomsParticleSystem;
 
 [System.Serializable]
 public class ParticleEffectInfo

@@ -1,6 +1,5 @@
 using KingdomsClient;
 using KingdomsRealm;
-using KingdomsRealm.UIConfiguration;
 using UnityEngine;
 
 public class WaterLiliesRenderer
