@@ -33,7 +33,7 @@ public static class CrestGenerator
         get { return m_uiSettings.CrestColours.Length; }
     }
 
-    public static RenderTexture CreateRenderTexture(int width, int height, bool mipmaps)
+    public static RenderTexture CreateRenderTexture(int width, int height, bool mipmaps = false)
     {
         return new RenderTexture(
             width: width,

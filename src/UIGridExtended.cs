@@ -30,9 +30,19 @@ public class UIGridExtended : UIGrid
 	public bool animateSmoothly;
 
 	/// <summary>
-	/// When set, the items are laid out in this order; otherwise in child order.
+	/// When set, the items are laid out in this order.
 	/// </summary>
 	public Comparison<Transform> CustomSort;
+
+	/// <summary>
+	/// Lays the items out by name when no CustomSort is set; otherwise they keep child order.
+	/// </summary>
+	public bool sorted;
+
+	/// <summary>
+	/// Lays the items out last first.
+	/// </summary>
+	public bool invertOrder;
 
 	readonly List<Transform> m_orderedItems = new List<Transform>();
 
@@ -58,6 +68,14 @@ public class UIGridExtended : UIGrid
 		if (CustomSort != null)
 		{
 			m_orderedItems.Sort(CustomSort);
+		}
+		else if (sorted)
+		{
+			m_orderedItems.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		}
+		if (invertOrder)
+		{
+			m_orderedItems.Reverse();
 		}
 
 		switch (arrangement)

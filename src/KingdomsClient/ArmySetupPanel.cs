@@ -849,7 +849,7 @@ namespace KingdomsClient
         {
             if (!UnitTypeInfo.IsArtillery(unit.Type))
             {
-                if (ClientRealmState.CanUnitUpgradeRank(unit) == BattleSystemSettings.UnitRankUpgradeCompatibilityType.Ok)
+                if (ClientRealmState.CanUnitUpgradeRank(unit) == BattleSystemSetup.CanUpgradeMessageType.Possible)
                 {
                     return true;
                 }
@@ -857,7 +857,7 @@ namespace KingdomsClient
                 // or any skill can upgrade. Artillery never can.
                 for (int i = 0; i < 4; i++)
                 {
-                    if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeStat(unit, (StatType)i) == BattleSystemSettings.UnitStatUpgradeCompatibilityType.Ok)
+                    if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeStat(unit, (StatType)i) == BattleSystemSetup.CanUpgradeMessageType.Possible)
                     {
                         return true;
                     }
@@ -865,7 +865,7 @@ namespace KingdomsClient
                 var setup = m_clientRealm.BattleSystemSettings.GetUnitSetup(unit.Type, unit.TierIndex);
                 for (int i = 0; i < setup.Skills.Length; i++)
                 {
-                    if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeSkill(unit, i) == BattleSystemSettings.UnitSkillUpgradeCompatibilityType.Ok)
+                    if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeSkill(unit, i) == BattleSystemSetup.CanUpgradeMessageType.Possible)
                     {
                         return true;
                     }

@@ -4,6 +4,7 @@ using KingdomsRealm;
 using UnityEngine;
 using Color = UnityEngine.Color;
 using Random = UnityEngine.Random;
+using static UnityEngine.Object;
 
 namespace KingdomsClient
 {

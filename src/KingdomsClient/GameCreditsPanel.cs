@@ -164,7 +164,7 @@ namespace KingdomsClient
                 2, // shape index 
             };
 
-            var rt = CrestGenerator.CreateRenderTexture(300, 300, false);
+            var rt = CrestGenerator.CreateRenderTexture(300, 300);
             CrestGenerator.RenderCrest(CrestPreviewType.KiteShield, colourIndices, rt, true);
             m_textureLabel.mainTexture = rt;
 

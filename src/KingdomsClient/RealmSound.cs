@@ -1180,7 +1180,7 @@ namespace KingdomsClient
                         bool hasSandNeighbours = false; // signals the shore
                         int waterNeighboursCount = 0;
 
-                        foreach (var neighbourCell in cell.Neighbours)
+                        foreach (ClientGridCell neighbourCell in cell.Neighbours)
                         {
                             if (neighbourCell.HasWater)
                             {
@@ -1455,7 +1455,7 @@ namespace KingdomsClient
 
             visitedCells.Add(currentCell);
 
-            foreach (var cell in currentCell.Neighbours)
+            foreach (ClientGridCell cell in currentCell.Neighbours)
             {
                 if (canVisit(cell) && !visitedCells.Contains(cell))
                 {

@@ -784,7 +784,7 @@ namespace KingdomsClient
 							Color colourVariationFromFirst = GetColourVariationFromFirst(random, array4, array5);
 							colourVariationFromWhite = Color.Lerp(colourVariationFromWhite, colourVariationFromFirst, num);
 						}
-						section.AddModelsToBatch(batchModelInfo, vector + Vector3.up, 0f, new Vector3(num3 * num4, num3 * num4, num3 * num4), colourVariationFromWhite, clientVegetationSetup.WheatFlip && random.NextDouble() < 0.5, RealmRendering.DefaultLayer, default(Vector2?));
+						section.AddModelsToBatch(batchModelInfo, vector + Vector3.up, 0f, new Vector3(num3 * num4, num3 * num4, num3 * num4), colourVariationFromWhite, clientVegetationSetup.WheatFlip && random.NextDouble() < 0.5, RealmRendering.DefaultLayer, default(Vector2));
 						break;
 					}
 					vector -= normalized * 3f;
@@ -812,7 +812,7 @@ namespace KingdomsClient
 				Color[] blendColours = flag ? clientVegetationSetup.DeciduousStumpVertexBlendColours : clientVegetationSetup.PineStumpVertexBlendColours;
 				float[] blendAmounts = flag ? clientVegetationSetup.DeciduousStumpVertexBlendAmounts : clientVegetationSetup.PineStumpVertexBlendAmounts;
 				Color colourVariationFromWhite = GetColourVariationFromWhite(random, blendColours, blendAmounts);
-				section.AddModelsToBatch(batchModelInfo, vector, 0f, new Vector3(num2, num2, num2), colourVariationFromWhite, clientVegetationSetup.StumpFlip && random.NextDouble() < 0.5, RealmRendering.DefaultLayer, default(Vector2?));
+				section.AddModelsToBatch(batchModelInfo, vector, 0f, new Vector3(num2, num2, num2), colourVariationFromWhite, clientVegetationSetup.StumpFlip && random.NextDouble() < 0.5, RealmRendering.DefaultLayer, default(Vector2));
 			}
 		}
 
