@@ -21,4 +21,12 @@ public static class PowerTypeInfo
             default:                    return ArtifactType.None;
         }
     }
+
+    /// <summary>
+    /// The battle icon of a power, e.g. "BA_power_warcry" for WarCry.
+    /// </summary>
+    public static string GetBattlePowerSpriteName(PowerType powerType)
+    {
+        return "BA_power_" + powerType.ToString().ToLowerInvariant();
+    }
 }

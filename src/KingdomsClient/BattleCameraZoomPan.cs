@@ -185,7 +185,7 @@ namespace KingdomsClient
 		
 		public void Update(float deltaTime)
 		{
-			if (m_cameraManager.State == BattleCameraManager.StateType.ZoomPan)
+			if (m_cameraManager.State == BattleCameraManager.StateType.Main)
 			{
 				m_zoom += (m_cameraManager.Zoom - m_zoom) * Mathf.Min(deltaTime * m_speed, 1.0f);
 				

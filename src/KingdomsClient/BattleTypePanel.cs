@@ -115,18 +115,18 @@ namespace KingdomsClient
 		//
 		//////////////////////////////////////////////////////////////////////////////////////////////
 		private void OnExitClicked          (GameObject button) { GamePanelManager.HideCurrentPanel(); }
-		private void OnMissionsBattleClicked(GameObject button) { GamePanelManager.ShowMissionsBattlePanel(); ClientRealmState.ClearPanelChanges(GamePanelType.MissionsBattlePanel); }
-		private void OnQuestBattleClicked   (GameObject button) { GamePanelManager.ShowQuestBattlePanel();    ClientRealmState.ClearPanelChanges(GamePanelType.QuestBattlePanel); }
+		private void OnMissionsBattleClicked(GameObject button) { GamePanelManager.ShowMissionsBattlePanel(true); ClientRealmState.ClearPanelChanges(GamePanelType.MissionsBattlePanel); }
+		private void OnQuestBattleClicked   (GameObject button) { GamePanelManager.ShowQuestBattlePanel(true);    ClientRealmState.ClearPanelChanges(GamePanelType.QuestBattlePanel); }
 		/// <summary>
 		/// Duels and outposts hide this panel before showing theirs. Missions and quests show their
 		/// panel without hiding this one first.
 		/// </summary>
-		private void OnDuelClicked          (GameObject button) { GamePanelManager.HideCurrentPanel(); GamePanelManager.TryShowDuelBattlePanel();    ClientRealmState.ClearPanelChanges(GamePanelType.DuelBattlePanel); }
+		private void OnDuelClicked          (GameObject button) { GamePanelManager.HideCurrentPanel(); GamePanelManager.TryShowDuelBattlePanel(true);    ClientRealmState.ClearPanelChanges(GamePanelType.DuelBattlePanel); }
 		private void OnVikingOutpostClicked (GameObject button) { GamePanelManager.HideCurrentPanel(); GamePanelManager.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(true));    ClientRealmState.ClearPanelChanges(GamePanelType.VikingOutpostsPanel); }
 
 		private void OnMissionsClickedWhenDisabled(GameObject button)
 		{
-			ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.Missions), tickDownTimer: false);
+			ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.Missions));
 		}
 
 		/// <summary>
@@ -137,22 +137,22 @@ namespace KingdomsClient
 		{
 			if (ClientRealmState.GatedContent.IsUnlocked(GatedContentType.BattleQuests))
 			{
-				ClientRealmState.ShowMessage(LocalizedStringID.BattleQuests_Message_AllComplete, tickDownTimer: false);
+				ClientRealmState.ShowMessage(LocalizedStringID.BattleQuests_Message_AllComplete);
 			}
 			else
 			{
-				ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.BattleQuests), tickDownTimer: false);
+				ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.BattleQuests));
 			}
 		}
 
 		private void OnDuelClickedWhenDisabled(GameObject button)
 		{
-			ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.Dueling), tickDownTimer: false);
+			ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.Dueling));
 		}
 
 		private void OnVikingOutpostClickedWhenDisabled(GameObject button)
 		{
-			ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.VikingOutpost), tickDownTimer: false);
+			ClientRealmState.ShowMessage(ClientRealmState.ClientGatedContent.UnlockRequirementsText(GatedContentType.VikingOutpost));
 		}
 
 		private class Button

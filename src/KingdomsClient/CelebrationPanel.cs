@@ -479,7 +479,7 @@ public class CelebrationPanel : GamePanel
 	    {
 	        if (m_stained == null)
 	        {
-	            m_stained = (Instantiate(Resources.Load<GameObject>("Realm/CelebrationComponents/" + name)) as GameObject).transform;
+	            m_stained = (UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Realm/CelebrationComponents/" + name)) as GameObject).transform;
 	            m_stained.name = name;
 	            Vector3 pos = m_stained.transform.localPosition;
 	            Vector3 scale = m_stained.transform.localScale;
@@ -506,7 +506,7 @@ public class CelebrationPanel : GamePanel
 			var prizeResource = Resources.Load<GameObject>("Realm/CelebrationComponents/Prizes/" + name);
 			if (prizeResource != null)
 			{
-				prizeObj = Instantiate(prizeResource) as GameObject;
+				prizeObj = UnityEngine.Object.Instantiate(prizeResource) as GameObject;
 				prizeObj.name = name;
 				Vector3 pos = prizeObj.transform.localPosition;
 				Vector3 scale = prizeObj.transform.localScale;
@@ -694,7 +694,7 @@ public class CelebrationPanel : GamePanel
 		{
 			if (tx.GetChild(i).name.Contains("smoke"))
 			{
-				Destroy(tx.GetChild(i).gameObject);
+				UnityEngine.Object.Destroy(tx.GetChild(i).gameObject);
 			}
 			else
 			{
@@ -1296,7 +1296,7 @@ public class CelebrationPanel : GamePanel
 
 		if (m_sceneBuilding)
 		{
-			Destroy(m_sceneBuilding);
+			UnityEngine.Object.Destroy(m_sceneBuilding);
 			m_sceneBuilding = null;
 		}
 

@@ -672,7 +672,7 @@ namespace KingdomsClient
             // Forcing the zoom panel to show while its button is inactive gives
             // BattleCameraManager a live button object to hold; the button stays hidden until a
             // phase enables it.
-            m_zoomPanel.Show(forceAlreadyShowing: true);
+            m_zoomPanel.Show(true);
             m_zoomPanel.ZoomButton.SetActive(false);
 
             this.CameraManager = new BattleCameraManager(this, this.BattlefieldView, m_zoomPanel.ZoomButton);
@@ -778,7 +778,7 @@ namespace KingdomsClient
             {
                 NGUITools.SetActive(m_nonModalUIRoot, false);
                 UI3DGroup.SetActive(false);
-                m_surrenderPanel.Show(forceAlreadyShowing: true);
+                m_surrenderPanel.Show(true);
             }
         }
 

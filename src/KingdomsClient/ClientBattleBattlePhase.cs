@@ -197,9 +197,9 @@ public class ClientBattleBattlePhase : ClientBattlePhase
 
 		// Set rechargeable buttons progress
 		foreach (Power power in m_clientBattle.ClientArmyModel.Powers)
-		ButtonsPanel.SetPowerRechargeProgress(power.Type, power.RechargeProgress);
+		ButtonsPanel.SetPowerRechargeProgress(power.Type, (float)power.RechargeProgress);
 		foreach (ArtilleryView artillery in m_clientBattle.ClientArmyView.Artilleries)
-		ButtonsPanel.SetArtilleryRechargeProgress(artillery, artillery.Model.ReloadProgress);
+		ButtonsPanel.SetArtilleryRechargeProgress(artillery, (float)artillery.Model.ReloadProgress);
 
 		// Selected troop icon
 		if (SelectedTroop != null)
@@ -212,12 +212,12 @@ public class ClientBattleBattlePhase : ClientBattlePhase
 			// Selected troop range icon
 			if (unit != null && unit.Model.HasRangeAttack)
 			{
-				float time = unit.Model.DelayToNextVolley;
+				float time = (float)unit.Model.DelayToNextVolley;
 				m_selectedTroopIconProjector.material.SetFloat("_RangeTime", time);
 
 				Vector3 dir = m_clientBattle.IsFriendlyTroop(SelectedTroop) ? new Vector3(1.0f, 0, 0) : new Vector3(-1.0f, 0, 0);
 				dir = ClientBattle.Instance.BattlefieldView.GlobalPosition(dir);
-				float range = unit.Model.RangeRadius;
+				float range = (float)unit.Model.RangeRadius;
 
 				if (unit.Model.IsRangeAttackCrossbow)
 				{

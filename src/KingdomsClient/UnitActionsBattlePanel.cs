@@ -348,7 +348,7 @@ namespace KingdomsClient
 
 			if( m_selectedButton != null )
 			{
-				m_selectedButton.gameObject.GetComponent<BattleButton>().StartFlash();
+				m_selectedButton.gameObject.GetComponent<BattleButton>().StartFlash(false);
 			}
 		}
 	}

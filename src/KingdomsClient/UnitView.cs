@@ -588,8 +588,8 @@ namespace KingdomsClient
             // SpriteAnims[a] and m_categoryNames[a] line up with enum value a, so every category
             // name must appear under "Animations". Frame numbers are stored times 4, e.g. 3
             // becomes 12.
-            m_categoryNames = new string[(int)BattleAnimCategoryType.NUM];
-            for (int a = 0; a < (int)BattleAnimCategoryType.NUM; ++a)
+            m_categoryNames = new string[(int)BattleAnimCategoryType.Count];
+            for (int a = 0; a < (int)BattleAnimCategoryType.Count; ++a)
             {
                 string name = ((BattleAnimCategoryType)a).ToString();
                 DataBlock animationDataBlock = dataBlock["Animations"][name];
@@ -825,7 +825,7 @@ namespace KingdomsClient
 						m_goMesh.transform.localPosition = m_goMesh.transform.position;
 
 						// adjust bounds for charge/ppp idle
-						if ((m_hasDefaultBounds && Model.CurrentState.State > UnitModel.StateType.Locomotion) || Model.CurrentState.InSlotChange)
+						if ((m_hasDefaultBounds && Model.CurrentState.State > UnitModel.StateType.March) || Model.CurrentState.InSlotChange)
 						{
 							SetEnlargedBounds(m_goMesh);
 							SetEnlargedBounds(m_goSubMesh);
@@ -925,7 +925,7 @@ namespace KingdomsClient
                     // has passed 1.0, or when no boost is available outside a charge phase.
                     if (!Model.IsAlive || 
                         (!Model.IsCharging && m_chargeIconValueFadeTime > 1.0f) || 
-                        (!Model.CanChargeBoost && Model.CurrentState.ChargePhase == UnitModel.ChargePhase.None))
+                        (!Model.CanChargeBoost && Model.CurrentState.ChargePhase == UnitModel.ChargePhase.Start))
                     {
                         UnityEngine.GameObject.Destroy(m_chargeBoostLabel.gameObject);
                         m_chargeBoostLabel = null;

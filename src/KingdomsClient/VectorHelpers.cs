@@ -73,7 +73,7 @@ namespace KingdomsClient
             return origin + vector2;
         }
 
-        public static Vector3 ToVector3(Vector2D v)
+        public static Vector3 ToVector3(this Vector2D v)
         {
             return new Vector3((float)v.x, 0, (float)v.y);
         }
