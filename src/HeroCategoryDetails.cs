@@ -6,14 +6,16 @@ using System.IO;
 /// </summary>
 public class HeroCategoryDetails
 {
+	/// <summary>
+	/// Reads a line holding the hero count, then one HeroDetails line for each hero.
+	/// </summary>
 	public HeroCategoryDetails( HeroType heroType, TextReader reader )
 	{
 		HeroType = heroType;
-		// The hero count comes first so the reader knows how many records follow.
-		var length = int.Parse(ParsingHelpers.ReadWord(reader));
+		var length = int.Parse(ParsingHelpers.ReadLine(reader)[0]);
 		for ( int i = 0; i < length; ++i )
 		{
-			m_heroesDetails.Add( new HeroDetails(reader) );
+			m_heroesDetails.Add( HeroDetails.Deserialize(reader.ReadLine()) );
 		}
 	}
 
