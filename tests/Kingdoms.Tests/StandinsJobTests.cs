@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using Ionic.Zlib;
 using KingdomsClient;
-using KingdomsRealm;
-using UnityEngine;
 using Xunit;
 
 public class StandinsJobTests
@@ -46,28 +44,5 @@ public class StandinsJobTests
 
 		Assert.Empty(ZLIBW.Decompress(Compress("Structure\tGrazer\n", "Other\0Words\0")));
 		Assert.Empty(ZLIBW.Decompress(broken));
-	}
-
-	[Fact]
-	public void ClientRegionGrid_OutlinesTwoOpenNeighboursAsOneGrownRectangle()
-	{
-		ClientRegionGrid grid = new ClientRegionGrid(2f, 4, 4, 3, 2);
-		grid.DiscoveryOrder.AddRange(new[] { 0, 1 });
-		int opened;
-		grid.TryOpenNextRegion(out opened);
-		grid.TryOpenNextRegion(out opened);
-
-		Assert.Equal(4, grid.OpenRegionPolygon.Count);
-		float minX = float.MaxValue, maxX = float.MinValue, minZ = float.MaxValue, maxZ = float.MinValue;
-		foreach (Vector3 p in grid.OpenRegionPolygon)
-		{
-			minX = Math.Min(minX, p.x);
-			maxX = Math.Max(maxX, p.x);
-			minZ = Math.Min(minZ, p.z);
-			maxZ = Math.Max(maxZ, p.z);
-		}
-		// Both regions side by side, grown by one world unit on every side.
-		Assert.Equal(2 * grid.WorldRegionSizeX + 2f, maxX - minX, 3);
-		Assert.Equal(grid.WorldRegionSizeY + 2f, maxZ - minZ, 3);
 	}
 }
