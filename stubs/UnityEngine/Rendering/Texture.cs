@@ -145,6 +145,7 @@ namespace UnityEngine
 		public void Release() { m_created = false; }
 		public bool IsCreated() { return m_created; }
 		public void DiscardContents() { }
+		public void DiscardContents(bool discardColor, bool discardDepth) { }
 		public void MarkRestoreExpected() { }
 		public void SetGlobalShaderProperty(string propertyName) { }
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
