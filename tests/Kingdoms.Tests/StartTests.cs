@@ -6,6 +6,9 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
+/// <summary>The engine stand-in is one global player, as Unity's: tests that run it share this collection
+/// so they don't run at the same time.</summary>
+[Collection("Engine")]
 public class StartTests
 {
 	/// <summary>The start: the Player's first scene runs Splash in the engine's loop; Splash shows its
