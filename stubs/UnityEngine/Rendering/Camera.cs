@@ -63,13 +63,17 @@ namespace UnityEngine
 		}
 		public static Camera current { get { return s_current; } }
 		static Camera s_current;
+		static List<Camera> s_cameras = new List<Camera>();
+		public Camera() { s_cameras.Add(this); }
+		/// <summary>The enabled cameras on active objects, in the order they were made.</summary>
 		public static Camera[] allCameras
 		{
 			get
 			{
+				s_cameras.RemoveAll(c => c.m_destroyed);
 				List<Camera> result = new List<Camera>();
-				foreach (Camera c in Object.FindObjectsOfType<Camera>())
-					if (c.isActiveAndEnabled) result.Add(c);
+				foreach (Camera c in s_cameras)
+					if ((object)c.gameObject != null && c.isActiveAndEnabled) result.Add(c);
 				return result.ToArray();
 			}
 		}
