@@ -23,5 +23,6 @@ public enum QualityType
 	Windows1High,
 	Windows2Middle,
 	Windows3Low,
-	Windows4VeryLow
+	Windows4VeryLow,
+	OSXHigh
 }

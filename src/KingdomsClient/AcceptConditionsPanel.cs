@@ -99,7 +99,7 @@ namespace KingdomsClient
         /// </summary>
         private void OnShowTermsClicked(GameObject button)
         {
-            m_panelManager.ShowTermsOfServicePanel(m_agreementOrder);
+            m_panelManager.ShowTermsOfServicePanel(m_agreementOrder, 0);
         }
 
         private void OnAcceptConditionsClicked(GameObject button)

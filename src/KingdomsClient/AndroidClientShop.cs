@@ -63,7 +63,7 @@ namespace KingdomsClient
         public override void Update(float deltaTime)
         {
             // Are we playing the game?
-            if (m_clientRealm.ClientRealmState != null && m_clientRealm.ClientRealmState.RealmMode == RealmMode.Client)
+            if (m_clientRealm.ClientRealmState != null && m_clientRealm.ClientRealmState.RealmMode == RealmModeType.Normal)
             {
                 // Is the billing interface up and running, with no pending inventory request?
                 if (GooglePlayInterface.BillingSupported && !GooglePlayInterface.HasInventoryRequest)

@@ -283,7 +283,7 @@ namespace KingdomsClient
                                                              TermsOfServicePanel.TermsOfServiceSelectionType.TermsOfService,
                                                              TermsOfServicePanel.TermsOfServiceSelectionType.EndUserLicenseAgreement,
                                                              TermsOfServicePanel.TermsOfServiceSelectionType.PrivacyPolicy
-                                                         });
+                                                         }, 0);
         }
 
         private void OnExitClicked(UnityEngine.GameObject button)
