@@ -45,4 +45,31 @@ public class StandinsJobTests
 		Assert.Empty(ZLIBW.Decompress(Compress("Structure\tGrazer\n", "Other\0Words\0")));
 		Assert.Empty(ZLIBW.Decompress(broken));
 	}
+
+	// ClientRegionGrid builds only once the realm client does (ClientRegion, ClientHexGrid and
+	// their grid cells); define CLIENT_REGION_GRID_BUILDS in the test project then.
+#if CLIENT_REGION_GRID_BUILDS
+	[Fact]
+	public void ClientRegionGrid_OutlinesTwoOpenNeighboursAsOneGrownRectangle()
+	{
+		KingdomsRealm.ClientRegionGrid grid = new KingdomsRealm.ClientRegionGrid(2f, 4, 4, 3, 2);
+		grid.DiscoveryOrder.AddRange(new[] { 0, 1 });
+		int opened;
+		grid.TryOpenNextRegion(out opened);
+		grid.TryOpenNextRegion(out opened);
+
+		Assert.Equal(4, grid.OpenRegionPolygon.Count);
+		float minX = float.MaxValue, maxX = float.MinValue, minZ = float.MaxValue, maxZ = float.MinValue;
+		foreach (UnityEngine.Vector3 p in grid.OpenRegionPolygon)
+		{
+			minX = Math.Min(minX, p.x);
+			maxX = Math.Max(maxX, p.x);
+			minZ = Math.Min(minZ, p.z);
+			maxZ = Math.Max(maxZ, p.z);
+		}
+		// Both regions side by side, grown by one world unit on every side.
+		Assert.Equal(2 * grid.WorldRegionSizeX + 2f, maxX - minX, 3);
+		Assert.Equal(grid.WorldRegionSizeY + 2f, maxZ - minZ, 3);
+	}
+#endif
 }
