@@ -437,6 +437,8 @@ public partial class MilitaryConfig
         {
         }
 
+        public bool IsArtillery { get { return UnitTypeInfo.IsArtillery(Type); } }
+
         public int GetSkillRank(int skillIndex)
         {
             return m_skillRanks[skillIndex];

@@ -56,7 +56,7 @@ public struct Vector2D
         var rotations = new Vector2D[RotationCount];
         for (int degrees = 0; degrees < RotationCount; degrees++)
         {
-            Fixed32 radians = (Fixed32)degrees * Fixed32.Deg2Rad;
+            Fixed32 radians = (Fixed32)degrees * Fixed32.TwoPI / RotationCount;
             rotations[degrees] = new Vector2D(Fixed32.Cos(radians), Fixed32.Sin(radians));
         }
         s_rotations = rotations;
