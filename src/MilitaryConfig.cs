@@ -437,7 +437,15 @@ public partial class MilitaryConfig
         {
         }
 
-        public bool IsArtillery { get { return UnitTypeInfo.IsArtillery(Type); } }
+        public bool IsMilitia
+        {
+            get { return UnitTypeInfo.IsMilitia(Type); }
+        }
+
+        public bool IsArtillery
+        {
+            get { return UnitTypeInfo.IsArtillery(Type); }
+        }
 
         public int GetSkillRank(int skillIndex)
         {

@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using Kingdoms.ConfigurationSnapshot;
-using Tact;
 using UnityEngine;
-using CharacterCustomization;
 
 namespace KingdomsClient
 {
@@ -496,6 +493,13 @@ namespace KingdomsClient
             SaveChanges();
         }
 
+        public static void GetRealmCameraInfo(RealmModeType realmMode, string userName, out Vector3 position, out float zoom)
+        {
+            string id = RealmAndUserIdentifier(realmMode, userName);
+            position = new Vector3(PlayerPrefs.GetFloat(PlayerPrefsRealmCameraPositionX + id), PlayerPrefs.GetFloat(PlayerPrefsRealmCameraPositionY + id), PlayerPrefs.GetFloat(PlayerPrefsRealmCameraPositionZ + id));
+            zoom = PlayerPrefs.GetFloat(PlayerPrefsRealmCameraZoom + id);
+        }
+
         public static bool HasRealmCameraInfo(RealmModeType realmMode, string userName)
         {
             string id = RealmAndUserIdentifier(realmMode, userName);
@@ -507,8 +511,8 @@ namespace KingdomsClient
         // PRIVATE METHODS
         private static string RealmAndUserIdentifier(RealmModeType realmMode, string userName)
         {
-            // Standard mode adds no prefix, so keys for Standard are just the encrypted name.
-            string realmModeString = realmMode == RealmModeType.Standard ? string.Empty : realmMode.ToString();
+            // Normal mode adds no prefix, so keys for Normal are just the encrypted name.
+            string realmModeString = realmMode == RealmModeType.Normal ? string.Empty : realmMode.ToString();
             string encryptedName = Encryption.EncryptString(userName);
             return realmModeString + encryptedName;
         }
