@@ -378,8 +378,8 @@ namespace KingdomsClient
             if (IsPvP && !connected)
             {
                 // One of four consecutive localized variants is picked at random. This relies on
-                // the variants being contiguous after Battle_Message_1_PlayerDisconnectAI.
-                LocalizedStringID stringID = (LocalizedStringID)((int)LocalizedStringID.Battle_Message_1_PlayerDisconnectAI + UnityEngine.Random.Range(0, 4));
+                // the variants being contiguous from Battle_Message_PlayerDisconnect1.
+                LocalizedStringID stringID = (LocalizedStringID)((int)LocalizedStringID.Battle_Message_PlayerDisconnect1 + UnityEngine.Random.Range(0, 4));
                 string format = LanguageManager.GetLocalizedString(stringID);
                 // The opponent is the side that is not the local client.
                 MessageBar.QueueMessage(string.Format(format, LocalClientID == 0 ? m_rightName : m_leftName));

@@ -65,8 +65,8 @@ public static class NGUIHelpers
 
     public static void SetLocalizedName(this UIButton button, LocalizedStringID tabNameID, String additionalInfo = "")
     {
-        // NONE leaves the label unchanged, additional info included.
-        if (tabNameID != LocalizedStringID.NONE)
+        // None leaves the label unchanged, additional info included.
+        if (tabNameID != LocalizedStringID.None)
             button.SetName(Client.Instance.LanguageManager.GetLocalizedString(tabNameID) + additionalInfo);
     }
 

@@ -1247,7 +1247,7 @@ namespace KingdomsClient
                 else
                 {
                     // Undefined falls back to the generic build label.
-                    var popupLabel = capabilityDetails.PopupConfirmLabel == LocalizedStringID.Undefined ? LocalizedStringID.Structure_Build : capabilityDetails.PopupConfirmLabel;
+                    var popupLabel = capabilityDetails.PopupConfirmLabel == LocalizedStringID.None ? LocalizedStringID.Structure_Build : capabilityDetails.PopupConfirmLabel;
 
                     SoundEngine.TriggerUISound("realm_ui_generic_click");
                     this.GamePanelManager.ConstructionPopupPanel.ShowBetween((ClientGridCell)primaryCell, (ClientGridCell)secondaryCell, capabilityDetails.ButtonLabel, capabilityDetails.ActionCost, capabilityDetails.ActionSeconds, popupLabel, this.PopupConfirmAlwaysActive, (int _) =>
