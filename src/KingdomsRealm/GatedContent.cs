@@ -14,10 +14,9 @@ namespace KingdomsRealm
 		protected readonly RealmState m_realmState;
 		protected readonly List<GatedContentType> m_lastUnlocked = new List<GatedContentType>();
 		/// <summary>
-		/// Indexed by the GatedContentType value cast to int, so every type that can be stored here
-		/// must have an underlying value below 113.
+		/// Indexed by the GatedContentType value cast to int, one slot for every type below Count.
 		/// </summary>
-		protected readonly bool[] m_unlockedContent = new bool[113];
+		protected readonly bool[] m_unlockedContent = new bool[(int)GatedContentType.Count];
 	
 		protected GatedContent(RealmState realmState)
 		{
@@ -33,7 +32,7 @@ namespace KingdomsRealm
 			m_realmState = realmState;
 			// Re-created here so that a loaded realm starts with everything locked, whatever the
 			// field initialiser did.
-			m_unlockedContent = new bool[113];
+			m_unlockedContent = new bool[(int)GatedContentType.Count];
 
 			int unlockedContentCount = int.Parse(ParsingHelpers.ReadWord(reader));
 			for (int i = 0; i < unlockedContentCount; i++)
