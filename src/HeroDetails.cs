@@ -1,45 +1,71 @@
-using System;
-using System.IO;
-
 /// <summary>
-/// One player on a heroes table: who they are, how they look and what they did.
+/// Implements the details of one hero of the decade: a player listed in a hero category with the
+/// count of actions (pledges made or duels won) that placed them there.
 /// </summary>
 public class HeroDetails
 {
-	public HeroDetails( TextReader reader )
-	{
-		// Underscores stand for spaces, so a name reads as a single word.
-		Name = ParsingHelpers.ReadWord(reader).Replace("_", " ");
-		CrestAttributes = ReadIntArray(reader);
-		PortraitAttributes = ReadIntArray(reader);
-		ActionCount = int.Parse(ParsingHelpers.ReadWord(reader));
-		PvPRank = int.Parse(ParsingHelpers.ReadWord(reader));
-	}
+    /// <summary>
+    /// The user name.
+    /// </summary>
+    public string Name;
 
-	public string Name { get; private set; }
-	public int[] CrestAttributes { get; private set; }
-	public int[] PortraitAttributes { get; private set; }
-	/// <summary>
-	/// Pledges made for a saint protector, duels won for a greatest duelist.
-	/// </summary>
-	public int ActionCount { get; private set; }
-	public int PvPRank { get; private set; }
+    /// <summary>
+    /// The serialized portrait config.
+    /// </summary>
+    public string PortraitSerialized;
 
-	/// <summary>
-	/// A count followed by that many values; a negative count is rejected.
-	/// </summary>
-	private static int[] ReadIntArray( TextReader reader )
-	{
-		var length = int.Parse(ParsingHelpers.ReadWord(reader));
-		if ( length < 0 )
-		{
-			throw new FormatException();
-		}
-		var values = new int[length];
-		for ( int i = 0; i < length; ++i )
-		{
-			values[i] = int.Parse(ParsingHelpers.ReadWord(reader));
-		}
-		return values;
-	}
+    /// <summary>
+    /// The serialized crest config.
+    /// </summary>
+    public string CrestSerialized;
+
+    /// <summary>
+    /// The pledges made or duels won, depending on the hero category.
+    /// </summary>
+    public int ActionCount;
+
+    /// <summary>
+    /// The serialized PVP rank.
+    /// </summary>
+    public string PVPRankSerialized;
+
+    /// <summary>
+    /// Gets an array of portrait attribute indices.
+    /// </summary>
+    public int[] PortraitAttributes { get { return PortraitSerialized != null ? PortraitConfig.Deserialize(PortraitSerialized).AttributeValues : null; } }
+
+    /// <summary>
+    /// Gets an array of crest attribute indices.
+    /// </summary>
+    public int[] CrestAttributes { get { return CrestSerialized != null ? CrestConfig.Deserialize(CrestSerialized).AttributeValues : null; } }
+
+    /// <summary>
+    /// Gets the PVP rank. (20 if no rank is set)
+    /// </summary>
+    public int PvPRank { get { return PVPRankSerialized != null ? PVPRank.Deserialize(PVPRankSerialized).Rank : 20; } }
+
+    /// <summary>
+    /// Layout is "v,Name,Portrait,Crest,ActionCount,PVPRank", or "x" for null. Strings are encoded
+    /// as in FriendDetails: "x" is null and semicolons stand for commas.
+    /// </summary>
+    public static HeroDetails Deserialize(string s)
+    {
+        string[] words = s.Trim().Split(',');
+        if (words[0] == "x")
+            return null;
+
+        int i = 1;
+        var o = new HeroDetails();
+        o.Name = DecodeString(words[i++]);
+        o.PortraitSerialized = DecodeString(words[i++]);
+        o.CrestSerialized = DecodeString(words[i++]);
+        o.ActionCount = int.Parse(words[i++]);
+        o.PVPRankSerialized = DecodeString(words[i++]);
+        return o;
+    }
+
+    private static string DecodeString(string s)
+    {
+        return (s == "x") ? null : s.Replace(';', ',');
+    }
 }
