@@ -107,7 +107,7 @@ namespace KingdomsClient {
             m_targetCollector = targetCollector;
             foreach (var rp in m_resourcePackages) {
                 // Chest reward specific
-                if ((rp.Type & ResourceType.ReinforcementsDailyReward0) > 0) {
+                if ((rp.Type & ResourceType.Treasure) > 0) {
                     foreach (var kvp in m_packageIconsPairs) {
                         var gridCellIcons = kvp.Value;
                         var visible = kvp.Key.Visible;
@@ -126,7 +126,7 @@ namespace KingdomsClient {
                         this.m_uiManager.GamePanelManager.TryShowDailyRewardPanel(new DailyRewardPanelInitialiser(this.GridCell, totalUnits));
                     } else {
                         // Strips the chest flag so the panel gets the plain resource type name.
-                        var resourceType = rp.Type & ~ResourceType.ReinforcementsDailyReward0;
+                        var resourceType = rp.Type & ~ResourceType.Treasure;
                         this.m_uiManager.GamePanelManager.TryShowCelebrationDailyRewardPanel(resourceType.ToString(), rp.UnitCount, this.GridCell);
                     }
 
@@ -190,7 +190,7 @@ namespace KingdomsClient {
         /// </summary>
         private int GetUnitsCount(ResourcePackage resourcePackage) {
             var key = resourcePackage.Type;
-            if ((key & ResourceType.ReinforcementsDailyReward0) > 0) {
+            if ((key & ResourceType.Treasure) > 0) {
                 return 1;
             } else {
                 return resourcePackage.UnitCount;
@@ -199,7 +199,7 @@ namespace KingdomsClient {
 
         private IconType GetSpriteName(ResourcePackage resourcePackage) {
             var key = resourcePackage.Type;
-            if ((key & ResourceType.ReinforcementsDailyReward0) > 0) {
+            if ((key & ResourceType.Treasure) > 0) {
                 return IconType.Treasure;
             }
             return IconTypeInfo.GetIconType(key);

@@ -3368,7 +3368,7 @@ namespace KingdomsClient
 				UnlockedCrestAttributeCount = realmState.TotalUnlockedCrestAttributesCount (true);
 				UnlockedPortraitAttributeCount = realmState.TotalUnlockedPortraitAttributesCount (true);
 				
-				for (int i = (int)GatedContentType.ArmySlot2; i <= (int)GatedContentType.ArmySlot5; ++i)
+				for (int i = (int)GatedContentType.ArmySlot6; i <= (int)GatedContentType.ArmySlot9; ++i)
 				{
 					if (realmState.GatedContent.IsUnlocked ((GatedContentType)i))
 					{

@@ -345,7 +345,7 @@ namespace KingdomsClient
 			// A cell that used to be water has no previous surface worth comparing against. So it
 			// is always re-displaced and re-textured, and it is registered with whichever water,
 			// wetland or crop renderer now applies.
-			if (oldType == GridCellType.Water)
+			if (oldType == GridCellType.Riverbed)
 			{
 				m_realmRenderer.MasterGrid.Displace(cell.X, cell.Y, TerrainTriangle.DisplacementType.Power, cell.Level);
 				TextureType cellTextureType = TerrainRendering.GetCellTextureType(cell.CellType, cell.Level, cell.IsWetLand);
