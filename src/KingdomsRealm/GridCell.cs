@@ -907,7 +907,7 @@ namespace KingdomsRealm {
       var oldLockType = LockType;
       // A manual lock always wins. After that, sea cells, cells above the level limit and water
       // sources are locked before region and border rules apply.
-      if(HexGrid.ManualLockType(this) != GridCellLockingType.Unlocked) {
+      if(HexGrid.ManualLockType(this) != GridCellLockingType.None) {
         LockType = HexGrid.ManualLockType(this);
       }
       else if(IsSea || Level > HexGrid.MaxCellLevel) {
