@@ -4,7 +4,6 @@ using KingdomsRealm;
 using UnityEngine;
 using Color = UnityEngine.Color;
 using Random = UnityEngine.Random;
-using static UnityEngine.Object;
 
 namespace KingdomsClient
 {

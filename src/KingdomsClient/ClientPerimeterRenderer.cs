@@ -492,7 +492,7 @@ namespace KingdomsClient
             GameObject model = m_wallModels[perimeterKey].Model;
             if (layer != model.layer)
             {
-                model.SetLayerRecursively(layer);
+                GameObjectHelpers.SetLayerRecursively(model, layer);
             }
         }
 
@@ -626,7 +626,7 @@ namespace KingdomsClient
             {
                 if (cellA.CanReflection(1) || cellB.CanReflection(1) || cellC.CanReflection(1))
                 {
-                    jointModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
+                    GameObjectHelpers.SetLayerRecursively(jointModel, RealmRendering.ReflectionLayer);
                 }
             }   
 
@@ -657,7 +657,7 @@ namespace KingdomsClient
             GameObject model = m_jointModels[jointKey].Model;
             if (layer != model.layer)
             {
-                model.SetLayerRecursively(layer);
+                GameObjectHelpers.SetLayerRecursively(model, layer);
             }
         }
 

@@ -1083,9 +1083,9 @@ namespace KingdomsClient
 				{
 					if(!Client.PlatformQualitySettings.HighQuality)
 					{
-						towerModel.RecursiveShadowsOff();
+						GameObjectHelpers.RecursiveShadowsOff(towerModel);
 					}
-					towerModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
+					GameObjectHelpers.SetLayerRecursively(towerModel, RealmRendering.ReflectionLayer);
 					towerModel.transform.parent = parent;
 					// Midpoint of the two cell centres. The height is then replaced so every tower
 					// sits at one level, whatever the terrain under either cell.
@@ -1131,9 +1131,9 @@ namespace KingdomsClient
 						GameObject towerModel = UnityEngine.Object.Instantiate(model) as GameObject;
 						if(!Client.PlatformQualitySettings.HighQuality)
 						{
-							towerModel.RecursiveShadowsOff();
+							GameObjectHelpers.RecursiveShadowsOff(towerModel);
 						}
-						towerModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
+						GameObjectHelpers.SetLayerRecursively(towerModel, RealmRendering.ReflectionLayer);
 						
 						// When either end is still being built and the old tower hangs under that
 						// structure's model, the new tower is darkened the same way as

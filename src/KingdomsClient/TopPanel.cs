@@ -245,8 +245,7 @@ namespace KingdomsClient
 
             // The localized text receives the current amount as {0}.
             ClientRealmState.ShowMessage(
-                string.Format(LanguageManager.GetLocalizedString(id), amount),
-                doBeepSound: false);
+                string.Format(LanguageManager.GetLocalizedString(id), amount));
         }
 
         private void OnSeasonButtonClicked(GameObject button)
