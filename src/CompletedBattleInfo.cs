@@ -41,6 +41,19 @@ public class CompletedBattleInfo
 
     public int DecadeIndex;
 
+    /// <summary>
+    /// A duel side's player, by avatar ID. Only duel results have them; the client's reading of a
+    /// result leaves both null.
+    /// </summary>
+    public class Player
+    {
+        public int AvatarID;
+    }
+
+    public Player LeftPlayer;
+
+    public Player RightPlayer;
+
     public bool UsedOrders
     {
         get

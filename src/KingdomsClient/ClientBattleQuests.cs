@@ -40,6 +40,29 @@ namespace KingdomsClient
         }
 
         /// <summary>
+        /// Battle quests are played in the order of the battle quest setups, so every quest before
+        /// the active one is complete, and the active one too once it is. With none active, no
+        /// quest is complete while battle quests are locked, and all of them are afterwards.
+        /// </summary>
+        public int CompletedQuestCount
+        {
+            get
+            {
+                var setups = m_realmState.BattleQuestsSetup;
+                if (ActiveBattleQuest == null)
+                {
+                    return m_realmState.GatedContent.IsUnlocked(GatedContentType.BattleQuests) ? setups.Length : 0;
+                }
+                int index = 0;
+                while (index < setups.Length && (setups[index] == null || setups[index].NameStringID != ActiveBattleQuest.Name))
+                {
+                    ++index;
+                }
+                return ActiveBattleQuest.Complete ? index + 1 : index;
+            }
+        }
+
+        /// <summary>
         /// Packs progress as collected&lt;&lt;32 | time&lt;&lt;16 | total. The fields overlap if
         /// time or total reach 65536, or if collected needs more than 32 bits, so this only works
         /// as a change-detection value.

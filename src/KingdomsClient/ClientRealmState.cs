@@ -40,6 +40,7 @@ namespace KingdomsClient
 		UIManager m_uiManager;
 		CompletedBattleInfo m_lastBattleResults;
 		int m_matchmakingFriendID;
+		readonly HashSet<int> m_pendingPledgeUpdatePlayerIDs = new HashSet<int>();
 		int m_loginDayRewardIndex;
 		int m_highestLoginDayRewardIndex;
 
@@ -3655,6 +3656,14 @@ namespace KingdomsClient
 		public void IssueVikingOutpostBuyInOrder (int buyInIndex)
 		{
 			m_realm.SendClientMessage(RealmClientOrderType.SaveOutpostOptin + ";" + buyInIndex);
+		}
+
+		/// <summary>
+		/// Keeps the players whose pledges changed in a friendly duel, each once.
+		/// </summary>
+		public void AddPendingPledgeUpdatePlayerID (int playerID)
+		{
+			m_pendingPledgeUpdatePlayerIDs.Add (playerID);
 		}
 
 		public void IssueUpdateFriendsOrder ()
