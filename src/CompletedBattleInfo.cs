@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using UnityEngine;
 
 public class CompletedBattleInfo
 {
@@ -41,6 +40,19 @@ public class CompletedBattleInfo
     public bool Friendly;
 
     public int DecadeIndex;
+
+    /// <summary>
+    /// A duel side's player, by avatar ID. Only duel results have them; the client's reading of a
+    /// result leaves both null.
+    /// </summary>
+    public class Player
+    {
+        public int AvatarID;
+    }
+
+    public Player LeftPlayer;
+
+    public Player RightPlayer;
 
     public bool UsedOrders
     {

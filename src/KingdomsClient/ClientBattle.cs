@@ -378,8 +378,8 @@ namespace KingdomsClient
             if (IsPvP && !connected)
             {
                 // One of four consecutive localized variants is picked at random. This relies on
-                // the variants being contiguous after Battle_Message_1_PlayerDisconnectAI.
-                LocalizedStringID stringID = (LocalizedStringID)((int)LocalizedStringID.Battle_Message_1_PlayerDisconnectAI + UnityEngine.Random.Range(0, 4));
+                // the variants being contiguous from Battle_Message_PlayerDisconnect1.
+                LocalizedStringID stringID = (LocalizedStringID)((int)LocalizedStringID.Battle_Message_PlayerDisconnect1 + UnityEngine.Random.Range(0, 4));
                 string format = LanguageManager.GetLocalizedString(stringID);
                 // The opponent is the side that is not the local client.
                 MessageBar.QueueMessage(string.Format(format, LocalClientID == 0 ? m_rightName : m_leftName));
@@ -545,7 +545,7 @@ namespace KingdomsClient
             KingdomsBattle.BattleSimulationChargeSetup chargeSetup = KingdomsBattle.BattleSimulationChargeSetup.Deserialize(reader.ReadLine());
             KingdomsBattle.BattleSimulationRangeSetup rangeSetup = KingdomsBattle.BattleSimulationRangeSetup.Deserialize(reader.ReadLine());
             KingdomsBattle.BattleSimulationAISetup aiSetup = KingdomsBattle.BattleSimulationAISetup.Deserialize(reader.ReadLine());
-            KingdomsBattle.BattleSystemSetup systemSetup = BattleSystemSetup.Deserialize(reader.ReadLine());
+            BattleSystemSetup systemSetup = BattleSystemSetup.Deserialize(reader.ReadLine());
             KingdomsBattle.BattleAnimSetup animSetup = KingdomsBattle.BattleAnimSetup.Deserialize(reader.ReadLine());
 
             m_leftName = reader.ReadLine();
@@ -654,7 +654,7 @@ namespace KingdomsClient
 
             // The first argument is true only when the local player is client 1, the right side.
             this.BattlefieldView = new BattlefieldView(LocalClientID == 0 ? false : true, currentSeason, Simulation.Battlefield,
-                                                       LocalClientID == 0 ? KingdomsBattle.SideType.Left : KingdomsBattle.SideType.Right,
+                                                       LocalClientID == 0 ? SideType.Left : SideType.Right,
                                                        m_leftCrestRenderTexture, m_leftArmyColour, m_leftArmySoldierColour,
                                                        m_rightCrestRenderTexture, m_rightArmyColour, m_rightArmySoldierColour);
 
@@ -672,7 +672,7 @@ namespace KingdomsClient
             // Forcing the zoom panel to show while its button is inactive gives
             // BattleCameraManager a live button object to hold; the button stays hidden until a
             // phase enables it.
-            m_zoomPanel.Show(forceAlreadyShowing: true);
+            m_zoomPanel.Show(true);
             m_zoomPanel.ZoomButton.SetActive(false);
 
             this.CameraManager = new BattleCameraManager(this, this.BattlefieldView, m_zoomPanel.ZoomButton);
@@ -778,7 +778,7 @@ namespace KingdomsClient
             {
                 NGUITools.SetActive(m_nonModalUIRoot, false);
                 UI3DGroup.SetActive(false);
-                m_surrenderPanel.Show(forceAlreadyShowing: true);
+                m_surrenderPanel.Show(true);
             }
         }
 
@@ -996,10 +996,10 @@ namespace KingdomsClient
                 LoginClient.LoginCallResult result = m_loginClient.Update();
                 if (result != null)
                 {
-                    // An empty result with no operation is taken as a lost response. The request
-                    // is retried up to five times before it is treated as an error. A successful
-                    // result resets the counter.
-                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == WebRequest.RequestType.NONE)
+                    // An empty result to the realm address request is taken as a lost response. The
+                    // request is retried up to five times before it is treated as an error. A
+                    // successful result resets the counter.
+                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == LoginClient.OperationType.GetRealmServerAddress)
                     {
                         if (m_getRealmServerAddressRetries < 5)
                         {

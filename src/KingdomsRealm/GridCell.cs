@@ -907,7 +907,7 @@ namespace KingdomsRealm {
       var oldLockType = LockType;
       // A manual lock always wins. After that, sea cells, cells above the level limit and water
       // sources are locked before region and border rules apply.
-      if(HexGrid.ManualLockType(this) != GridCellLockingType.Unlocked) {
+      if(HexGrid.ManualLockType(this) != GridCellLockingType.None) {
         LockType = HexGrid.ManualLockType(this);
       }
       else if(IsSea || Level > HexGrid.MaxCellLevel) {
@@ -1451,7 +1451,7 @@ namespace KingdomsRealm {
         if(!isIrrigated && RealmState.AssignedMasters.ContainsKey(MasterType.IrrigationMaster)) {
           var masterDetails = RealmState.AssignedMasters[MasterType.IrrigationMaster];
           var cell = HexGrid.GetCell(masterDetails.CellX, masterDetails.CellY);
-          var map = cell.Structure.GetCapabilityAreaCells();
+          var map = cell.Structure.GetCapabilityAreaCells(false);
           isIrrigated = map.ContainsKey(this);
         }
         return isIrrigated; 
