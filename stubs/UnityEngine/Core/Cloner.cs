@@ -2,7 +2,7 @@
 // components; each component is made anew (its initialisers run) and gets the serialized fields of the
 // original (public or [SerializeField], not [NonSerialized]; every field of the engine's own components),
 // with references into the cloned hierarchy pointed at the clones, arrays, lists and [Serializable]
-// classes copied deeply. Other objects (materials, meshes...) are copied member by member.
+// classes copied deeply. Other objects (materials, meshes, textures...) are copied with their data.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,8 +12,6 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-
 		internal static Object Instantiate(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
 		{
 			if ((object)original == null || original.m_destroyed)
@@ -23,7 +21,7 @@ namespace UnityEngine
 			if ((object)go == null && (object)comp != null) go = comp.gameObject;
 			if ((object)go == null)
 			{
-				Object copy = (Object)s_memberwiseClone.Invoke(original, null);
+				Object copy = original.CloneAsset();
 				copy.NewInstanceId();
 				copy.name = original.name + "(Clone)";
 				return copy;

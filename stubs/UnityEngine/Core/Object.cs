@@ -24,6 +24,10 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
+		/// <summary>A copy for Instantiate of an object that is not a GameObject or Component; assets
+		/// with data of their own copy it.</summary>
+		internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
+
 		public int GetInstanceID() { return m_instanceId; }
 		internal void NewInstanceId() { m_instanceId = s_nextInstanceId++; }
 

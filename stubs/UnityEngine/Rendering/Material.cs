@@ -22,6 +22,8 @@ namespace UnityEngine
 		public Material(string contents) { shader = Shader.Find("Blank"); }
 		internal Material() { shader = Shader.Find("Standard"); }
 
+		internal override Object CloneAsset() { return new Material(this); }
+
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
 		public int passCount { get { return 1; } }

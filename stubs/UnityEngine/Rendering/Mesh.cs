@@ -19,6 +19,14 @@ namespace UnityEngine
 
 		public Mesh() { }
 
+		internal override Object CloneAsset()
+		{
+			Mesh copy = (Mesh)MemberwiseClone();
+			copy.m_submeshes = new List<int[]>();
+			foreach (int[] tris in m_submeshes) copy.m_submeshes.Add((int[])tris.Clone());
+			return copy;
+		}
+
 		public bool isReadable { get { return true; } }
 		public int vertexCount { get { return m_vertices.Length; } }
 		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); } }

@@ -37,6 +37,13 @@ namespace UnityEngine
 		}
 		internal Texture2D() : this(4, 4) { }
 
+		internal override Object CloneAsset()
+		{
+			Texture2D copy = (Texture2D)MemberwiseClone();
+			copy.m_pixels = (Color[])m_pixels.Clone();
+			return copy;
+		}
+
 		public TextureFormat format { get; private set; }
 		public int mipmapCount { get { return 1; } }
 
