@@ -1,5 +1,6 @@
 /// <summary>
-/// Duel is 0: a quest objective that names no battle type reads Duel, meaning any battle that is not a duel.
+/// Duel is 0: a quest objective that names no battle type reads Duel, meaning any battle that is
+/// not a duel.
 /// </summary>
 public enum BattleType
 {

@@ -1,5 +1,6 @@
 /// <summary>
-/// Within each kind the T0 to T3 items are consecutive and rise in quality; the medals are consecutive from St David. The equipment table is indexed by this order.
+/// Within each kind the T0 to T3 items are consecutive and rise in quality; the medals are
+/// consecutive from St David. The equipment table is indexed by this order.
 /// </summary>
 public enum EquipmentItemType
 {

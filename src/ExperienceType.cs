@@ -1,5 +1,6 @@
 /// <summary>
-/// The battle experience categories, in the order of ArmyExperience's count and point arrays; Count is their number.
+/// The battle experience categories, in the order of ArmyExperience's count and point arrays; Count
+/// is their number.
 /// </summary>
 public enum ExperienceType
 {

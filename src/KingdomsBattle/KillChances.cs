@@ -20,7 +20,7 @@ public static class KillChances
     {
     case UnitType.Mangonel:
       {
-        // Mangonel hits use the jar row of the range armour table, e.g. an armour mod of 30 gives a 0.7 chance;
+        // Mangonel hits use the jar armour row, e.g. an armour mod of 30 gives a 0.7 chance;
         // every other engine always kills.
         int armourMod = settings.RangeWeaponAtttackArmourMods[ (int) RangeWeaponType.Jar, (int) defendingSoldier.Unit.Armour];
         Fixed32 chance = Fixed32.One - (Fixed32)armourMod / Fixed32.OneHundred;
