@@ -232,5 +232,250 @@ namespace Kingdoms.Tests
             Assert.False(shear.CanPerform);
             Assert.Equal("Incapable", shear.FirstError);
         }
+
+        [Fact]
+        public void RealmStateEconomyRules()
+        {
+            var realm = BuildRealm();
+            var market = realm.Cell(5, 4);
+
+            // Resources are capped at the common limit; a cost is paid only in full.
+            realm.AddPlayerResource(ResourceType.Silver, 200000);
+            Assert.Equal(100000, realm.GetResourceAmount(ResourceType.Silver));
+            Assert.False(realm.TryDeductPlayerResources(ConstructionCost.Deserialize("v,60,10,0,0,0,0,0")));
+            Assert.Equal(100000, realm.GetResourceAmount(ResourceType.Silver));
+            Assert.True(realm.TryDeductPlayerResources(ConstructionCost.Deserialize("v,50,10,0,0,0,0,0")));
+            Assert.Equal(0, realm.GetResourceAmount(ResourceType.Gold));
+
+            // The market trades only once its five worker slots are filled.
+            Assert.Empty(realm.ActiveMarkets);
+            var workers = new StringWriter();
+            workers.Write("1 5 ");
+            for (int i = 0; i < 5; i++)
+            {
+                workers.Write(new CellAction(realm, CellActionType.WorkerLifetime, CellActionLayer.None, 600f, TimerType.Single, market).Serialize(false));
+            }
+            realm.Read("NonExclusive", workers.ToString());
+            Assert.Single(realm.ActiveMarkets);
+            Assert.Equal(15, realm.CalculateResourceExchangeAmount(realm.ActiveMarkets, ResourceType.Silver, 30, false));
+            Assert.Equal(30, realm.CalculateResourceExchangeAmount(realm.ActiveMarkets, ResourceType.Gold, 30, false));
+
+            // Demolishing pays half the build cost back, more with an economic advisor.
+            Assert.Equal(100, realm.GetDemolishRefund(market).Silver);
+            realm.Settings.AdvisorEffectPercentages[(int)AdvisorEffectType.Economic] = 20;
+            realm.Read("Advisor", EventTimer.Serialize(new EventTimer(3600f), false));
+            Assert.Equal(140, realm.GetDemolishRefund(market).Silver);
+
+            // Seasons scale production times by their percentage.
+            realm.Seasons.CropGrowthTimeModifiers[(int)SeasonType.Winter] = 250;
+            Assert.Equal(2.5f, realm.SeasonalProductionTimeModifier(GridCellType.Crop, SeasonType.Winter));
+            Assert.Equal(1f, realm.SeasonalProductionTimeModifier(GridCellType.Quarry, SeasonType.Winter));
+
+            // Battle rewards: silver by army rank and difficulty, gold missions pay a tenth, PVP by rank.
+            realm.Settings.RewardTable.Silver[0] = 200;
+            realm.Settings.RewardTable.SilverModifier[(int)DifficultyType.Normal] = -30;
+            realm.Settings.Missions = new[] { new BattleSystemSetup.MissionSetup { Name = "M1", ResourceReward = ResourceType.Gold } };
+            realm.Settings.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
+            realm.Settings.PVPSilverRewards = new int[20];
+            realm.Settings.PVPSilverRewards[11] = 90;
+            BattleReward gold = realm.GetBattleReward(DifficultyType.Normal, false, "M1", false, realm.Settings);
+            Assert.Equal(ResourceType.Gold, gold.Type1);
+            Assert.Equal(14, gold.Amount1);
+            Assert.Equal(117, realm.GetBattleReward(DifficultyType.Normal, true, "PVP", false, realm.Settings).Amount1);
+            Assert.Null(realm.GetBattleReward(DifficultyType.Normal, false, "M1", true, realm.Settings));
+        }
+
+        [Fact]
+        public void CraftingCostQualityAndValue()
+        {
+            var realm = BuildRealm();
+            realm.Settings.Equipments = new BattleSystemSetup.EquipmentSetup[Enum.GetValues(typeof(EquipmentItemType)).Length];
+            realm.Settings.Equipments[(int)EquipmentItemType.StAndrewMedal] = new BattleSystemSetup.EquipmentSetup { Cost = 200, Value = 7 };
+            var setup = new BattleSystemSetup.CraftingSetup { Gold = 30 };
+            for (int i = 0; i < setup.Crafts.Length; i++)
+            {
+                setup.Crafts[i] = new BattleSystemSetup.CraftingSetup.Craft { Type = (CraftingItemType)i, CraftingMaterialCount = 10, GoldCostMulitplier = 2, Quality1 = 1, Quality2 = 2, Quality3 = 3 };
+            }
+            setup.StageResources = new[] { ResourceType.Silver, ResourceType.Silver, ResourceType.Food, ResourceType.Food, ResourceType.Wood };
+            setup.CraftingChanceValues = new[] { new BattleSystemSetup.CraftingSetup.CraftingChances { Value = 50 }, new BattleSystemSetup.CraftingSetup.CraftingChances { Value = 100 } };
+            setup.CraftResultBoundaries = new[] { new BattleSystemSetup.CraftingSetup.ResultBoundaries { Value = 10 }, new BattleSystemSetup.CraftingSetup.ResultBoundaries { Value = 20 }, new BattleSystemSetup.CraftingSetup.ResultBoundaries { Value = 30 } };
+            realm.Settings.CraftingSettings = setup;
+            var crafting = new TestCrafting(realm);
+            crafting.SetBattleSystemSettings(realm.Settings);
+
+            ConstructionCost cost = crafting.GetCraftingCost(CraftingManager.CraftingType.Craft, CraftingItemType.Medals, 0, 7);
+            Assert.Equal(200, cost.Wood);
+            Assert.Equal(5, cost.CraftingMaterial);
+            Assert.Equal(400, crafting.GetCraftingCost(CraftingManager.CraftingType.MasterCraft, CraftingItemType.Medals, 0, 0).Silver);
+
+            var item = new CraftingItem { Type = CraftingItemType.Medals, ItemIndex = 0 };
+            item.StageResults[0] = 12f;
+            item.StageResults[1] = 9f;
+            Assert.Equal(CraftingQualityType.Good, crafting.GetCraftingQuality(item));
+            Assert.Equal(2, crafting.GetCraftingQualityBonus(item));
+            Assert.Equal(60, crafting.GetGoldSellingValue(CraftingQualityType.Good));
+            Assert.Equal(0, crafting.GetCraftingQualityBonus(CraftingItemType.Medals, 0, CraftingQualityType.Failed));
+            Assert.Throws<ArgumentOutOfRangeException>(() => crafting.GetGoldSellingValue(CraftingQualityType.Failed));
+        }
+
+        [Fact]
+        public void NeighboursBonusFromAdjacentBuildings()
+        {
+            var realm = BuildRealm();
+            GridCell site = realm.Cell(3, 4);
+
+            int value;
+            HashSet<GridCell> contributors;
+            Assert.Equal(NeighboursBonusType.UnitAttackBonus, NeighboursBonus.Calculate(site, GridCellType.Barracks, out value, out contributors));
+            Assert.Equal(1, value);
+            Assert.Contains(realm.Cell(4, 4), contributors);
+
+            foreach (GridCell neighbour in site.Neighbours)
+            {
+                if (neighbour.CellType == GridCellType.Grass)
+                {
+                    ((TestCell)neighbour).Set(GridCellType.Slums, 2, 0, "Constructable 0 False 0 TownBuilding None 4 4 False 0 0 0 End");
+                }
+            }
+            Assert.Equal(NeighboursBonusType.OrderCooldownBonus, NeighboursBonus.Calculate(site, GridCellType.Church, out value, out contributors));
+            Assert.Equal(5, value);
+            int[] potential;
+            Assert.Equal(NeighboursBonusType.OrderCooldownBonus, NeighboursBonus.PotentialBonuses(site, GridCellType.Church, out potential));
+            Assert.Equal(new[] { 2, 5, 10 }, potential);
+        }
+
+        [Fact]
+        public void GatedContentLocksAndUnlocks()
+        {
+            var realm = BuildRealm();
+            realm.Settings.HonorLevelRewards = new[] { new BattleSystemSetup.HonorLevelReward { RequiredHonor = 0 }, new BattleSystemSetup.HonorLevelReward { RequiredHonor = 100, ContentRewards = new[] { GatedContentType.Market } } };
+
+            Assert.False(realm.Gated.IsUnlocked(GridCellType.Market));
+            int level;
+            Assert.Equal(LocalizedStringID.Unlock_Requirement_Honour, realm.Gated.UnlockRequirementsInfo(GatedContentType.Market, out level));
+            Assert.Equal(2, level);
+            Assert.False(PlayerActionEvaluator.EvaluateConstructionAction(realm, realm.Cell(3, 4), GridCellType.Market).CanPerform);
+
+            realm.Read("Gated", "2 Market HeroOfTheDecadeMale 1 Market");
+            Assert.True(realm.Gated.IsUnlocked(GridCellType.Market));
+            Assert.True(realm.Gated.IsUnlocked(GatedContentType.HeroOfTheDecadeMale));
+            Assert.Equal(new[] { GatedContentType.Market }, realm.Gated.LastUnlocked);
+            Assert.Equal("No error", PlayerActionEvaluator.EvaluateConstructionAction(realm, realm.Cell(3, 4), GridCellType.Market).FirstError);
+        }
+
+        [Fact]
+        public void QuestObjectivesProgressFromGameActionsAndReadBack()
+        {
+            var realm = BuildRealm();
+            QuestObjective tributes = QuestObjective.Create("Realm_Level43_Quest2", QuestObjectiveType.PayRaiderInvaderTributes, 2);
+            var active = new ActiveQuestObjective(tributes);
+            Assert.False(active.HandleGameAction(new GameActionProspectCompleted(1), null, realm));
+            Assert.False(active.HandleGameAction(new GameActionInvaderTributePaid(realm.Cell(3, 5), null), null, realm));
+            Assert.True(active.HandleGameAction(new GameActionInvaderTributePaid(realm.Cell(3, 5), null), null, realm));
+
+            var readBack = new ActiveQuestObjective(QuestObjective.Create("x", QuestObjectiveType.PayRaiderInvaderTributes), new StringReader(active.Serialize()));
+            Assert.True(readBack.Complete);
+            Assert.Equal(2, readBack.Counter);
+            Assert.Equal(2, readBack.TargetCount);
+            Assert.Equal("Realm_Level43_Quest2", readBack.Instruction);
+
+            // A "Have" objective judges the realm when it starts and on each action.
+            var markets = new ActiveQuestObjective(QuestObjective.Create("q", QuestObjectiveType.HaveBuildings, GridCellType.Market, 2));
+            Assert.False(markets.OnBecameActive(realm));
+            Assert.Equal(1, markets.Counter);
+            realm.Cell(3, 5).Set(GridCellType.Market, 2, 0, "Constructable 0 False 0 TownBuilding None 4 4 True 0 0 0 End");
+            Assert.True(markets.HandleGameAction(new GameActionConstructionComplete(GridCellType.Market, 3, 5, 2), null, realm));
+
+            // The realm quests: King's Path stage, then each quest by name with its progress.
+            Assert.DoesNotContain(MainQuestLineObjectiveSets.ObjectivesSets, set => Array.IndexOf(set.Objectives, null) >= 0);
+            var quests = new SharedRealmQuests(realm);
+            quests.Initialise(new StringReader("2 True 1 Realm_Level6_Quest2 1 True False 4"));
+            Assert.Equal(2, quests.KingsPathStage);
+            Assert.True(quests.KingsPathAdvanced);
+            ActiveQuestObjectivesSet army = Assert.Single(quests.ActiveQuests);
+            Assert.True(army.RewardsPending);
+            Assert.Equal(4, army.Objectives[0].Counter);
+            Assert.Equal(QuestObjectiveType.HaveUnitsInArmy, army.Objectives[0].Type);
+            Assert.Throws<InvalidDataException>(() => quests.Initialise(new StringReader("0 False 1 NoSuchQuest 1 False False 0")));
+        }
+
+        [Fact]
+        public void ServerWritersAreReadBackByClientReaders()
+        {
+            var server = BuildRealm();
+            var client = BuildRealm();
+            client.Read("Resources", server.ServerResources());
+            Assert.Equal(server.GetPlayerResources(), client.GetPlayerResources());
+
+            server.Read("Pledging", "4 4 3");
+            client.Read("Pledging", server.ServerPledging());
+            Assert.Same(client.Cell(4, 4), client.PledgingChurchCell);
+            Assert.Equal(3, client.PledgeCount);
+
+            var upgrade = new CellAction(server, CellActionType.Upgrading, CellActionLayer.None, 90f, TimerType.Single, server.Cell(4, 4), server.Cell(5, 4), true, 3);
+            server.StartAction(upgrade);
+            foreach (bool serverData in new[] { true, false })
+            {
+                var reader = BuildRealm();
+                reader.Read("Exclusive", serverData ? server.ServerExclusiveActions() : server.ClientExclusiveActions(), serverData);
+                CellAction read = reader.GetExclusiveCellAction(reader.Cell(4, 4), CellActionType.Upgrading);
+                Assert.Same(reader.Cell(5, 4), read.SourceCell);
+                Assert.True(read.Rushed);
+                Assert.Equal(upgrade.Serialize(serverData), read.Serialize(serverData));
+            }
+            // Nothing changed since the last client delta, so none is sent.
+            Assert.Null(server.ClientExclusiveActions());
+
+            var crafting = new TestCrafting(server);
+            crafting.SetCraftingItemToCell(server.Cell(5, 4), CraftingItemType.Medals, 2);
+            var clientCrafting = new TestCrafting(client);
+            server.Cell(5, 4).Set(GridCellType.Blacksmith, 2, 0, "End");
+            client.Cell(5, 4).Set(GridCellType.Blacksmith, 2, 0, "End");
+            clientCrafting.DeserializeCraftingManager(client, new StringReader(crafting.SerializeCraftingManager()));
+            Assert.Equal(2, clientCrafting.GetCraftingItem(client.Cell(5, 4)).ItemIndex);
+        }
+
+        [Fact]
+        public void StringsAreLookedUpInEachLanguage()
+        {
+            var expected = new Dictionary<Language, string[]>
+            {
+                { Language.English, new[] { "Church", "Peasant leaves in {0}", "en" } },
+                { Language.French, new[] { "Église", "Le paysan partira dans {0}", "fr" } },
+                { Language.German, new[] { "Kirche", "Arbeiter geht in {0}", "de" } },
+                { Language.Spanish, new[] { "Iglesia", "El campesino se irá en {0}", "es" } },
+            };
+            foreach (var language in expected)
+            {
+                var strings = new LanguageManager(language.Key, null);
+                Assert.Equal(language.Value[0], strings.GetLocalizedString(LocalizedStringID.Church_Name));
+                Assert.Equal(language.Value[1], strings.GetLocalizedString("Worker_Message_Age"));
+                Assert.Equal(language.Value[2], strings.LanguageCode);
+            }
+            Assert.Equal(LocalizedStringsEnglish.Strings.Length, LocalizedStringsGerman.Strings.Length);
+            Assert.Equal(Enum.GetValues(typeof(LocalizedStringID)).Length, LocalizedStringsFrench.Strings.Length);
+
+            var manager = new LanguageManager(Language.None, new Dictionary<string, string> { { "Quest_Name", "Server text" } });
+            Assert.Equal("Church", manager.GetLocalizedString("Church_Name"));
+            Assert.Equal("Server text", manager.GetLocalizedString("Quest_Name"));
+            Assert.Equal("M12_Mission", manager.GetLocalizedString("M12_Mission"));
+            Assert.Equal("3", manager.GetLocalizedString("3"));
+            manager.Language = Language.German;
+            Assert.Equal("Kirche", manager.GetLocalizedString(LocalizedStringID.Church_Name));
+            Assert.Equal("-5", manager.GetLocalizedString((LocalizedStringID)(-5)));
+        }
+
+        [Fact]
+        public void TimesAreFormattedAndParsed()
+        {
+            Assert.Equal("01:02:05", TimeHelpers.FormatTime(3725));
+            Assert.Equal("1:01:02", TimeHelpers.FormatTime(90125, true, false));
+            Assert.Equal(93780, TimeHelpers.TimeToSeconds("1:02:03"));
+            Assert.Equal(0, TimeHelpers.TimeToSeconds(null));
+            Assert.Throws<SystemException>(() => TimeHelpers.TimeToSeconds("1:x"));
+            int days, hours, minutes, seconds;
+            TimeHelpers.GetTimeFractions(90125f, out days, out hours, out minutes, out seconds);
+            Assert.Equal(new[] { 1, 2, 2, 5 }, new[] { days, hours, minutes, seconds });
+        }
     }
 }
