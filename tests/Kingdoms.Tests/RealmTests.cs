@@ -78,9 +78,12 @@ namespace Kingdoms.Tests
         private sealed class TestSetup : StructureSetup
         {
             public ResourceType Collected = ResourceType.None;
-            public int Range;
+            public int Range, Min, Max;
             public override ResourceType CollectedResource { get { return Collected; } }
+            public override ResourceType ExtractableResource { get { return Collected; } }
             public override int CollectionRange { get { return Range; } }
+            public override int ExtractionValueMin { get { return Min; } }
+            public override int ExtractionValueMax { get { return Max; } }
         }
 
         private sealed class TestGatedContent : GatedContent
@@ -96,6 +99,24 @@ namespace Kingdoms.Tests
             protected override void ClearAllCraftingItemsInProgress(RealmState realmState) { ActiveCraftingItems.Clear(); }
         }
 
+        private sealed class MissionBattle : CompletedBattleInfo
+        {
+            public override bool WasMissionBattle { get { return true; } }
+            public override int ArtilleryCount { get { return 2; } }
+        }
+
+        private sealed class TestTutorial : SharedRealmTutorial
+        {
+            public TestTutorial(RealmState realm) : base(realm) { }
+
+            public override TutorialState Initialise(TextReader reader)
+            {
+                m_sectionIndex = int.Parse(ParsingHelpers.ReadWord(reader));
+                m_section.Initialise(reader);
+                return TutorialState.Continue;
+            }
+        }
+
         private sealed class TestRealm : RealmState
         {
             private readonly TestHexGrid m_grid;
@@ -109,6 +130,7 @@ namespace Kingdoms.Tests
             public TestRealm(TestHexGrid grid) : base(grid)
             {
                 m_grid = grid;
+                m_regionGrid = grid.RegionGrid;
                 MilitaryConfig = new MilitaryConfig();
                 PVPRank = global::PVPRank.Deserialize("v,12,0");
                 Settings.GoldCosts = new int[(int)GoldCostType.Count];
@@ -476,6 +498,154 @@ namespace Kingdoms.Tests
             int days, hours, minutes, seconds;
             TimeHelpers.GetTimeFractions(90125f, out days, out hours, out minutes, out seconds);
             Assert.Equal(new[] { 1, 2, 2, 5 }, new[] { days, hours, minutes, seconds });
+        }
+
+        // ---- Rules and error paths ----
+
+        [Fact]
+        public void StructureStatesReadTheirWordsOrStartFromTheSetup()
+        {
+            var realm = BuildRealm();
+            realm.Setups[GridCellType.Farm] = new TestSetup { Collected = ResourceType.Food, Range = 2 };
+            TestCell farm = realm.Cell(3, 5);
+            farm.Set(GridCellType.Farm, 2, 0, "Common 4 -1 -1 True Collector 3 True Propagator 770 Path True 5 Extractable Gold 30 50 TownBuilding LastStand -1 -1 True 1 2 3 End");
+            SharedStructure structure = farm.Structure;
+            Assert.Equal(4, structure.Common.Direction);
+            Assert.True(farm.IsBurnt);
+            Assert.Equal(ResourceType.Food, structure.Collector.CollectedResource);
+            Assert.Equal(3, farm.CollectionRange);
+            Assert.True(farm.ShowIdle);
+            Assert.Equal(3, structure.InitialDigCount);
+            structure.InitialDigCount = 5;
+            Assert.Equal(0x502, structure.Propagator.PropagationRange);
+            Assert.Equal(5, structure.Path.ExplicitConnectionMask);
+            Assert.Equal(30, structure.Extractable.ExtractableResourceValue);
+            Assert.Equal(50, structure.Extractable.MaxExtractableResourceValue);
+            Assert.Null(structure.TownBuilding.TownCastleCell);
+            Assert.Equal(PowerType.LastStand, structure.GetPower());
+            Assert.Equal(new[] { 1, 2, 3 }, structure.TownBuilding.SkilledWorkersRequired);
+
+            // A new deposit starts full, at a value drawn within the setup's range.
+            var deposit = new ExtractableState();
+            deposit.Initialise(null, new ExtractableSetup(new TestSetup { Collected = ResourceType.Stone, Min = 10, Max = 12 }), new Random(1));
+            Assert.Equal(ResourceType.Stone, deposit.ExtractableResource);
+            Assert.InRange(deposit.ExtractableResourceValue, 10, 12);
+            Assert.Equal(deposit.ExtractableResourceValue, deposit.MaxExtractableResourceValue);
+
+            Assert.Throws<FormatException>(() => farm.Set(GridCellType.Farm, 2, 0, "Constructable one False 0 End"));
+            Assert.Throws<InvalidDataException>(() => farm.Set(GridCellType.Farm, 2, 0, "Grazer End"));
+        }
+
+        [Fact]
+        public void ParsingHelpersReadBothDialects()
+        {
+            var reader = new StringReader("Upgrading 23 True 1 \n\n  x y\n B\n");
+            Assert.Equal((int)CellActionType.Upgrading, ParsingHelpers.ReadToken<CellActionType>(reader, true));
+            Assert.Equal(23, ParsingHelpers.ReadToken<CellActionType>(reader));
+            Assert.True(ParsingHelpers.ReadTokenBool(reader, true));
+            Assert.True(ParsingHelpers.ReadTokenBool(reader, false));
+            Assert.Equal(new[] { "x", "y" }, ParsingHelpers.ReadLine(reader));
+            Assert.Equal(ClientHexGridSerializationToken.Cell, ParsingHelpers.ReadTokenChar<ClientHexGridSerializationToken>(reader));
+            Assert.Throws<EndOfStreamException>(() => ParsingHelpers.ReadTokenChar<ClientHexGridSerializationToken>(reader));
+            Assert.Throws<EndOfStreamException>(() => ParsingHelpers.ReadLine(reader));
+            Assert.Throws<FormatException>(() => ParsingHelpers.ReadTokenBool(new StringReader("True"), false));
+            Assert.Throws<ArgumentException>(() => ParsingHelpers.ReadToken<CellActionType>(new StringReader("Nothing"), true));
+        }
+
+        [Fact]
+        public void HaveObjectivesJudgeTheRealmAndCountedObjectivesCountActions()
+        {
+            var realm = BuildRealm();
+            realm.Settings.HonorLevelRewards = new[] { new BattleSystemSetup.HonorLevelReward { RequiredHonor = 0 }, new BattleSystemSetup.HonorLevelReward { RequiredHonor = 10 }, new BattleSystemSetup.HonorLevelReward { RequiredHonor = 20 } };
+            realm.LordLevel = 1;
+            realm.BattleQuestsDone = 3;
+            for (int x = 2; x <= 4; x++)
+            {
+                realm.Cell(x, 6).Set(GridCellType.Bridge, 2, 0, "Common 0 -1 -1 False Constructable 0 False 0 Path True 9 End");
+            }
+            realm.Cell(6, 6).Set(GridCellType.Tomb, 2, 0, "End");
+            Func<QuestObjectiveType, object[], bool> starts = (type, data) => new ActiveQuestObjective(QuestObjective.Create("q", type, data)).OnBecameActive(realm);
+            Assert.True(starts(QuestObjectiveType.HaveReachedLevel, new object[] { 2 }));
+            Assert.False(starts(QuestObjectiveType.HaveReachedLevel, new object[] { 3 }));
+            Assert.True(starts(QuestObjectiveType.HaveCompletedBattleQuests, new object[] { 3 }));
+            Assert.False(starts(QuestObjectiveType.HaveOpenedRegion, new object[] { 1 }));
+            Assert.True(starts(QuestObjectiveType.HaveReachedPVPRank, new object[] { 12 }));
+            Assert.False(starts(QuestObjectiveType.HaveReachedPVPRank, new object[] { 11 }));
+            Assert.True(starts(QuestObjectiveType.HaveBridgeOfLength, new object[] { 3 }));
+            Assert.False(starts(QuestObjectiveType.HaveBridgeOfLength, new object[] { 4 }));
+            Assert.True(starts(QuestObjectiveType.DiscoverTomb, new object[0]));
+            Assert.True(starts(QuestObjectiveType.HaveActiveBuildings, new object[] { GridCellType.Base, 1 }));
+            Assert.False(starts(QuestObjectiveType.HaveBuildingsOfRank, new object[] { GridCellType.Base, 2 }));
+            Assert.False(starts(QuestObjectiveType.HaveCompletedAllMasterDemands, new object[0]));
+
+            var craft = new ActiveQuestObjective(QuestObjective.Create("q", QuestObjectiveType.CraftItems, 1));
+            var unfinished = new CraftingItem { CurrentStageIndex = 2 };
+            Assert.False(craft.HandleGameAction(new GameActionCraftingStepCompleted(null, unfinished, "", CraftingQualityType.Good, null), null, realm));
+            Assert.True(craft.HandleGameAction(new GameActionCraftingStepCompleted(null, new CraftingItem { CurrentStageIndex = 5 }, "", CraftingQualityType.Good, null), null, realm));
+            var dam = new ActiveQuestObjective(QuestObjective.Create("q", QuestObjectiveType.FillDam));
+            Assert.True(dam.HandleGameAction(new GameActionDamFilled(3, 3), null, realm));
+            var clear = new ActiveQuestObjective(QuestObjective.Create("q", QuestObjectiveType.Clear, 3, 5));
+            Assert.False(clear.HandleGameAction(new GameActionClearComplete(realm.Cell(3, 5), GridCellType.Ruins), null, realm));
+        }
+
+        [Fact]
+        public void BattleResultsCountAtTheirDifficulty()
+        {
+            var realm = BuildRealm();
+            Func<DifficultyType, GameActionBattleResult> won = difficulty => new GameActionBattleResult(
+                new MissionBattle { PlayerWon = true, Difficulty = difficulty }, null, 0);
+
+            var artillery = new ActiveQuestObjective(QuestObjective.Create("q", QuestObjectiveType.WinBattlesWithArtillery, 2));
+            Assert.False(artillery.HandleGameAction(won(DifficultyType.Challenging), null, realm));
+            Assert.True(artillery.HandleGameAction(won(DifficultyType.Hard), null, realm));
+
+            var battles = new ActiveQuestObjective(QuestObjective.Create("q", QuestObjectiveType.WinNumberOfBattles, 2));
+            battles.HandleGameAction(won(DifficultyType.TutorialWin), null, realm);
+            battles.HandleGameAction(won(DifficultyType.Easy), null, realm);
+            Assert.Equal(1, battles.Counter);
+
+            var master = new MasterObjectiveDetails { MasterType = MasterType.Priest, ObjectiveType = MasterObjectiveType.WinXMissionsChallengingOrHarder, ObjectiveCount = 1 };
+            Assert.False(master.HandleGameAction(won(DifficultyType.Normal), realm));
+            Assert.True(master.HandleGameAction(won(DifficultyType.Brutal), realm));
+
+            var exchange = new ActiveQuestObjective(QuestObjective.Create("q", QuestObjectiveType.PerformExchange, 10));
+            Assert.False(exchange.HandleGameAction(new GameActionCurrencyExchange(ResourceType.Gold, 50), null, realm));
+            Assert.True(exchange.HandleGameAction(new GameActionCurrencyExchange(ResourceType.Wood, 50), null, realm));
+        }
+
+        [Fact]
+        public void BattleQuestsTutorialAndHeroesAreRead()
+        {
+            var realm = BuildRealm();
+            realm.Settings.Missions = new[] { new BattleSystemSetup.MissionSetup { Name = "M1", NameStringID = "M1_Name" } };
+            realm.Settings.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
+            realm.Settings.Quests = new[] { new BattleSystemSetup.QuestSetup { Name = "Q1", NameStringID = "Q1_Name", CompletionReward = 40, MissionNames = new[] { "M1" }, MissionRepeats = new[] { 2 } } };
+            var battleQuests = new SharedBattleQuests(realm);
+            battleQuests.Initialise(new StringReader("Q1_Name 1 False True 1"));
+            Assert.Equal(40, battleQuests.ActiveBattleQuest.Rewards[0].Amount);
+            Assert.True(battleQuests.ActiveBattleQuest.Complete);
+            battleQuests.Initialise(new StringReader("x"));
+            Assert.Null(battleQuests.ActiveBattleQuest);
+            Assert.Throws<InvalidDataException>(() => battleQuests.Initialise(new StringReader("Q9 1 False True 1")));
+
+            var tutorial = new TestTutorial(realm);
+            Assert.False(tutorial.Enabled);
+            tutorial.Initialise(new StringReader("2 10 4 2"));
+            Assert.True(tutorial.Enabled && tutorial.NextAdvisorPanelIsFlowing);
+            tutorial.Initialise(new StringReader("2 10 4 3"));
+            Assert.False(tutorial.NextAdvisorPanelIsFlowing);
+
+            var heroes = new HeroesCategoriesDetails(new StringReader(
+                (TimeHelpers.GetUnixTime() + 7300) + " True\n2\nv,Ann,x,x,9,x\nv,Bob,x,x,4,x\n0\n"));
+            Assert.True(heroes.DecadeEnded);
+            Assert.InRange(heroes.RemainingHoursInDecade, 1, 2);
+            Assert.Equal("Ann", heroes.GetHeroCategoryDetails(HeroType.SaintProtector).TopHeroDetails.Name);
+            Assert.Null(heroes.GetHeroCategoryDetails(HeroType.GreatestDuelist).TopHeroDetails);
+
+            for (PowerType power = PowerType.LastStand; power < PowerType.Count; power++)
+            {
+                Assert.Equal(power, power.GetArtifactType().GetPowerType());
+            }
         }
     }
 }
