@@ -442,6 +442,11 @@ public partial class MilitaryConfig
             get { return UnitTypeInfo.IsMilitia(Type); }
         }
 
+        public bool IsArtillery
+        {
+            get { return UnitTypeInfo.IsArtillery(Type); }
+        }
+
         public int GetSkillRank(int skillIndex)
         {
             return m_skillRanks[skillIndex];
