@@ -117,7 +117,7 @@ namespace Kingdoms.Tests
                 BattleSimulationChargeSetup.Deserialize(BattleSimulationChargeSetup.Serialize(new BattleSimulationChargeSetup())),
                 BattleSimulationRangeSetup.Deserialize(BattleSimulationRangeSetup.Serialize(new BattleSimulationRangeSetup())),
                 BattleSimulationAISetup.Deserialize(BattleSimulationAISetup.Serialize(new BattleSimulationAISetup())),
-                SystemSetup(),
+                BattleSystemSetup.Deserialize(BattleSystemSetup.Serialize(SystemSetup())),
                 BattleAnimSetup.Deserialize(BattleAnimSetup.Serialize(AnimSetup())),
                 MilitaryConfig.Serialize(left ?? Army()), MilitaryConfig.Serialize(right ?? Army(rightAITier)),
                 null, false, 7, "Tester", isPVP);
@@ -174,7 +174,9 @@ namespace Kingdoms.Tests
             Assert.True(RunToWinner(second, 30000, out bool secondLeftWon));
             Assert.Equal(firstLeftWon, secondLeftWon);
             Assert.Equal(Digest(first), Digest(second));
-            Assert.NotEqual(Digest(first), Digest(Battle(54321).Also(b => b.Update(first.TimestepIndex))));
+            var otherSeed = Battle(54321);
+            otherSeed.Update(first.TimestepIndex);
+            Assert.NotEqual(Digest(first), Digest(otherSeed));
         }
 
         [Fact]
@@ -535,15 +537,6 @@ namespace Kingdoms.Tests
             Assert.False(rank.Changed);
             Assert.Equal(20, copy.Rank);
             Assert.Equal("v,19,0", PVPRank.Serialize(rank));
-        }
-    }
-
-    static class TestExtensions
-    {
-        public static T Also<T>(this T value, Action<T> action)
-        {
-            action(value);
-            return value;
         }
     }
 }
