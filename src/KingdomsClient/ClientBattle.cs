@@ -378,8 +378,8 @@ namespace KingdomsClient
             if (IsPvP && !connected)
             {
                 // One of four consecutive localized variants is picked at random. This relies on
-                // the variants being contiguous after Battle_Message_1_PlayerDisconnectAI.
-                LocalizedStringID stringID = (LocalizedStringID)((int)LocalizedStringID.Battle_Message_1_PlayerDisconnectAI + UnityEngine.Random.Range(0, 4));
+                // the variants being contiguous from Battle_Message_PlayerDisconnect1.
+                LocalizedStringID stringID = (LocalizedStringID)((int)LocalizedStringID.Battle_Message_PlayerDisconnect1 + UnityEngine.Random.Range(0, 4));
                 string format = LanguageManager.GetLocalizedString(stringID);
                 // The opponent is the side that is not the local client.
                 MessageBar.QueueMessage(string.Format(format, LocalClientID == 0 ? m_rightName : m_leftName));
@@ -672,7 +672,7 @@ namespace KingdomsClient
             // Forcing the zoom panel to show while its button is inactive gives
             // BattleCameraManager a live button object to hold; the button stays hidden until a
             // phase enables it.
-            m_zoomPanel.Show(forceAlreadyShowing: true);
+            m_zoomPanel.Show(true);
             m_zoomPanel.ZoomButton.SetActive(false);
 
             this.CameraManager = new BattleCameraManager(this, this.BattlefieldView, m_zoomPanel.ZoomButton);
@@ -778,7 +778,7 @@ namespace KingdomsClient
             {
                 NGUITools.SetActive(m_nonModalUIRoot, false);
                 UI3DGroup.SetActive(false);
-                m_surrenderPanel.Show(forceAlreadyShowing: true);
+                m_surrenderPanel.Show(true);
             }
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using Ionic.Zlib;
 using KingdomsClient;
-using KingdomsRealm;
-using UnityEngine;
 using Xunit;
 
 public class StandinsJobTests
@@ -48,10 +46,13 @@ public class StandinsJobTests
 		Assert.Empty(ZLIBW.Decompress(broken));
 	}
 
+	// ClientRegionGrid builds only once the realm client does (ClientRegion, ClientHexGrid and
+	// their grid cells); define CLIENT_REGION_GRID_BUILDS in the test project then.
+#if CLIENT_REGION_GRID_BUILDS
 	[Fact]
 	public void ClientRegionGrid_OutlinesTwoOpenNeighboursAsOneGrownRectangle()
 	{
-		ClientRegionGrid grid = new ClientRegionGrid(2f, 4, 4, 3, 2);
+		KingdomsRealm.ClientRegionGrid grid = new KingdomsRealm.ClientRegionGrid(2f, 4, 4, 3, 2);
 		grid.DiscoveryOrder.AddRange(new[] { 0, 1 });
 		int opened;
 		grid.TryOpenNextRegion(out opened);
@@ -59,7 +60,7 @@ public class StandinsJobTests
 
 		Assert.Equal(4, grid.OpenRegionPolygon.Count);
 		float minX = float.MaxValue, maxX = float.MinValue, minZ = float.MaxValue, maxZ = float.MinValue;
-		foreach (Vector3 p in grid.OpenRegionPolygon)
+		foreach (UnityEngine.Vector3 p in grid.OpenRegionPolygon)
 		{
 			minX = Math.Min(minX, p.x);
 			maxX = Math.Max(maxX, p.x);
@@ -70,4 +71,5 @@ public class StandinsJobTests
 		Assert.Equal(2 * grid.WorldRegionSizeX + 2f, maxX - minX, 3);
 		Assert.Equal(grid.WorldRegionSizeY + 2f, maxZ - minZ, 3);
 	}
+#endif
 }

@@ -37,6 +37,13 @@ namespace UnityEngine
 		}
 		internal Texture2D() : this(4, 4) { }
 
+		internal override Object CloneAsset()
+		{
+			Texture2D copy = (Texture2D)MemberwiseClone();
+			copy.m_pixels = (Color[])m_pixels.Clone();
+			return copy;
+		}
+
 		public TextureFormat format { get; private set; }
 		public int mipmapCount { get { return 1; } }
 
@@ -145,6 +152,7 @@ namespace UnityEngine
 		public void Release() { m_created = false; }
 		public bool IsCreated() { return m_created; }
 		public void DiscardContents() { }
+		public void DiscardContents(bool discardColor, bool discardDepth) { }
 		public void MarkRestoreExpected() { }
 		public void SetGlobalShaderProperty(string propertyName) { }
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
