@@ -40,6 +40,7 @@ namespace KingdomsClient
 		UIManager m_uiManager;
 		CompletedBattleInfo m_lastBattleResults;
 		int m_matchmakingFriendID;
+		readonly HashSet<int> m_pendingPledgeUpdatePlayerIDs = new HashSet<int>();
 		int m_loginDayRewardIndex;
 		int m_highestLoginDayRewardIndex;
 
@@ -1083,9 +1084,9 @@ namespace KingdomsClient
 				{
 					if(!Client.PlatformQualitySettings.HighQuality)
 					{
-						towerModel.RecursiveShadowsOff();
+						GameObjectHelpers.RecursiveShadowsOff(towerModel);
 					}
-					towerModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
+					GameObjectHelpers.SetLayerRecursively(towerModel, RealmRendering.ReflectionLayer);
 					towerModel.transform.parent = parent;
 					// Midpoint of the two cell centres. The height is then replaced so every tower
 					// sits at one level, whatever the terrain under either cell.
@@ -1131,9 +1132,9 @@ namespace KingdomsClient
 						GameObject towerModel = UnityEngine.Object.Instantiate(model) as GameObject;
 						if(!Client.PlatformQualitySettings.HighQuality)
 						{
-							towerModel.RecursiveShadowsOff();
+							GameObjectHelpers.RecursiveShadowsOff(towerModel);
 						}
-						towerModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
+						GameObjectHelpers.SetLayerRecursively(towerModel, RealmRendering.ReflectionLayer);
 						
 						// When either end is still being built and the old tower hangs under that
 						// structure's model, the new tower is darkened the same way as
@@ -3655,6 +3656,14 @@ namespace KingdomsClient
 		public void IssueVikingOutpostBuyInOrder (int buyInIndex)
 		{
 			m_realm.SendClientMessage(RealmClientOrderType.SaveOutpostOptin + ";" + buyInIndex);
+		}
+
+		/// <summary>
+		/// Keeps the players whose pledges changed in a friendly duel, each once.
+		/// </summary>
+		public void AddPendingPledgeUpdatePlayerID (int playerID)
+		{
+			m_pendingPledgeUpdatePlayerIDs.Add (playerID);
 		}
 
 		public void IssueUpdateFriendsOrder ()
