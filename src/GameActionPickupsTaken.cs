@@ -1,14 +1,27 @@
 using System.Collections.Generic;
+using KingdomsRealm;
 
 /// <summary>
 /// Implements a game action for the resource packages picked up from the cell at X, Y.
 /// </summary>
-public partial class GameActionPickupsTaken : GameAction
+public class GameActionPickupsTaken : GameAction
 {
     private readonly Dictionary<ResourceType, int> m_resourceCounts = new Dictionary<ResourceType, int>();
 
     public int X { get; private set; }
     public int Y { get; private set; }
+    public List<ResourcePackage> Packages { get; private set; }
+
+    public GameActionPickupsTaken(int x, int y, List<ResourcePackage> packages)
+    {
+        X = x;
+        Y = y;
+        Packages = packages;
+        foreach (ResourcePackage package in packages)
+        {
+            m_resourceCounts[package.Type] = ResourceCount(package.Type) + package.UnitCount;
+        }
+    }
 
     public override bool CellsChanged
     {
@@ -30,6 +43,11 @@ public partial class GameActionPickupsTaken : GameAction
     {
         int count;
         return m_resourceCounts.TryGetValue(resourceType, out count) ? count : 0;
+    }
+
+    public bool ContainsResourceType(ResourceType resourceType)
+    {
+        return m_resourceCounts.ContainsKey(resourceType);
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using KingdomsRealm;
 
 /// <summary>
 /// A player's military: the units they own, the ones placed in the army grid, the powers they
@@ -8,7 +9,7 @@ using System.Collections.Generic;
 /// preceded by its length (-1 for null) and enums written by name.
 /// </summary>
 [Serializable]
-public partial class MilitaryConfig
+public class MilitaryConfig
 {
     private const string Comma = ",";
 
@@ -200,6 +201,24 @@ public partial class MilitaryConfig
             case 9: return GatedContentType.ArmySlot9;
         }
         return GatedContentType.Count;
+    }
+
+    /// <summary>
+    /// The army grid slots whose gate is still locked.
+    /// </summary>
+    public static IntVector2[] GetLockedArmySlots(GatedContent gatedContent)
+    {
+        List<IntVector2> lockedSlots = new List<IntVector2>();
+        for (int x = 0; x < BattleSystemSetup.ArmySlotCountX; x++)
+        {
+            for (int y = 0; y < BattleSystemSetup.ArmySlotCountY; y++)
+            {
+                GatedContentType gate = GetGatedContentTypeForSlot(new Vector2D(x, y));
+                if (gate != GatedContentType.Count && !gatedContent.IsUnlocked(gate))
+                    lockedSlots.Add(new IntVector2(x, y));
+            }
+        }
+        return lockedSlots.ToArray();
     }
 
     #endregion
