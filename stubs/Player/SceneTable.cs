@@ -109,6 +109,7 @@ namespace KingdomsPlayer
 			}
 			string file = SceneFile(scene);
 			if (file != null) objects.AddRange(Host.ReadSceneFile(file));
+			Console.WriteLine("[Player] scene " + scene);
 			return objects.ToArray();
 		}
 

@@ -35,7 +35,11 @@ namespace UnityEngine
 				clone = CloneHierarchy(go, map);
 				clone.name = go.name + "(Clone)";
 				foreach (KeyValuePair<Object, Object> pair in map)
-					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
+					if (pair.Key is Component && !(pair.Key is Transform))
+					{
+						CopyFields(pair.Key, pair.Value, map);
+						Serialization.FillDefaults(pair.Value);
+					}
 				if (parent != null) clone.transform.SetParent(parent, false);
 				else PlayerLoop.AddRoot(clone);
 				if (placed)

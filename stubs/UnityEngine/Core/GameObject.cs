@@ -87,6 +87,7 @@ namespace UnityEngine
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_gameObject = this;
+			if (m_placeholder) Serialization.FillDefaults(c);
 			m_components.Add(c);
 			PlayerLoop.ComponentAdded(c);
 			return c;
