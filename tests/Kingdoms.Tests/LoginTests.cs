@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using KingdomsClient;
+using Xunit;
+
+namespace Kingdoms.Tests
+{
+    public class LoginTests
+    {
+        /// <summary>
+        /// A login box on loopback: answers each POST from the replies given per path, with its
+        /// status, and records the requests as "path?form".
+        /// </summary>
+        private sealed class LoginBox : IDisposable
+        {
+            private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
+            public readonly List<string> Requests = new List<string>();
+            public readonly Dictionary<string, (int Status, string Body)> Replies = new Dictionary<string, (int, string)>();
+
+            public LoginBox()
+            {
+                m_listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            public string Address { get { return "127.0.0.1:" + ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
+
+            private void Serve()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (TcpClient client = m_listener.AcceptTcpClient())
+                        using (NetworkStream stream = client.GetStream())
+                        {
+                            StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                            string path = reader.ReadLine().Split(' ')[1];
+                            int length = 0;
+                            for (string line = reader.ReadLine(); line != ""; line = reader.ReadLine())
+                            {
+                                if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                                    length = int.Parse(line.Substring(15).Trim());
+                            }
+                            char[] form = new char[length];
+                            for (int read = 0; read < length; read += reader.Read(form, read, length - read)) { }
+                            (int Status, string Body) reply;
+                            lock (Requests)
+                            {
+                                Requests.Add(path + "?" + new string(form));
+                                reply = Replies[path];
+                            }
+                            byte[] body = Encoding.UTF8.GetBytes(reply.Body);
+                            byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + reply.Status + " X\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                            stream.Write(head, 0, head.Length);
+                            stream.Write(body, 0, body.Length);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            public void Dispose()
+            {
+                m_listener.Stop();
+            }
+        }
+
+        private static LoginClient.LoginCallResult NextResult(LoginClient client)
+        {
+            for (int i = 0; i < 500; ++i)
+            {
+                LoginClient.LoginCallResult result = client.Update();
+                if (result != null)
+                    return result;
+                Thread.Sleep(10);
+            }
+            throw new TimeoutException();
+        }
+
+        [Fact]
+        public void TrialStartGivesTheSessionLinesAndTheRealmAddress()
+        {
+            using (LoginBox box = new LoginBox())
+            {
+                box.Replies["/StartTrial"] = (200, "SESSION=s1\nSERVICE_BOX=svc.example\nSAVE_TRIAL_USERNAME=t=1\n");
+                box.Replies["/GetRealmServerAddress"] = (200, "REALM_BOX=realm.example:443\n");
+                LoginClient client = new TWASLoginClient(box.Address);
+
+                client.StartTrial();
+                LoginClient.LoginCallResult trial = NextResult(client);
+                client.GetRealmServerAddress("s 1");
+                LoginClient.LoginCallResult realm = NextResult(client);
+
+                Assert.Equal(LoginClient.ReturnCode.Success, trial.Result);
+                Assert.Equal(LoginClient.OperationType.StartTrial, trial.LastOperation);
+                Assert.Equal("SESSION=s1\nSERVICE_BOX=svc.example\nSAVE_TRIAL_USERNAME=t=1\n", trial.ReturnValue);
+                Assert.Equal("REALM_BOX=realm.example:443\n", realm.ReturnValue);
+                Assert.Equal(new[] { "/StartTrial?", "/GetRealmServerAddress?session=s%201" }, box.Requests);
+            }
+        }
+
+        [Fact]
+        public void LoginAndLinkReportsTheLoginThenLinksItsAccount()
+        {
+            using (LoginBox box = new LoginBox())
+            {
+                box.Replies["/Login"] = (200, "TOKEN=tk\nGUID=g7\n");
+                box.Replies["/Link"] = (200, "GUID=g7\n");
+                LoginClient client = new TWASLoginClient(box.Address);
+
+                client.LoginAndLink(LoginClient.OperationType.Login, "s1", "a@b.example", "pw&1");
+                LoginClient.LoginCallResult login = NextResult(client);
+                LoginClient.LoginCallResult link = NextResult(client);
+
+                Assert.Equal(LoginClient.OperationType.Login, login.LastOperation);
+                Assert.Equal("tk", login.ReturnValue);
+                Assert.Equal(LoginClient.OperationType.Link, link.LastOperation);
+                Assert.Equal("g7", link.ReturnValue);
+                Assert.Equal(new[] { "/Login?email=a%40b.example&password=pw%261", "/Link?session=s1&token=tk&guid=g7" }, box.Requests);
+            }
+        }
+
+        [Fact]
+        public void FailedCallsCarryTheirErrors()
+        {
+            string address;
+            using (LoginBox box = new LoginBox())
+            {
+                address = box.Address;
+                box.Replies["/Validate"] = (403, "ERROR=not_active\nERROR=General_Message_Timeout\n");
+                box.Replies["/RefreshSession"] = (500, "oops");
+                box.Replies["/ResendActivationEmail"] = (200, "ERROR=NO_SUCH_CODE\n");
+                LoginClient client = new TWASLoginClient(box.Address);
+
+                client.Validate("tk");
+                LoginClient.LoginCallResult validate = NextResult(client);
+                client.RefreshSession("s1");
+                LoginClient.LoginCallResult refresh = NextResult(client);
+                client.ResendActivationEmail("a@b.example");
+                LoginClient.LoginCallResult resend = NextResult(client);
+
+                Assert.Equal(LoginClient.ReturnCode.UserIsDisabled, validate.Result);
+                Assert.True(validate.IsUserDisabled);
+                Assert.Equal(new[] { LocalizedStringID.Login_Message_Resp_not_active, LocalizedStringID.General_Message_Timeout }, validate.GetErrorMessages());
+                Assert.Equal(LoginClient.ReturnCode.Unknown, refresh.Result);
+                Assert.Equal(LocalizedStringID.Login_Message_UnknownError, refresh.GetFirstError());
+                Assert.Equal(LocalizedStringID.Login_Message_UnknownError, resend.GetFirstError());
+            }
+
+            LoginClient closed = new TWASLoginClient(address);
+            closed.StartTrial();
+            Assert.Equal(LocalizedStringID.General_Message_Disconnected, NextResult(closed).GetFirstError());
+        }
+    }
+}
