@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using KingdomsBattle;
+using KingdomsClient;
+using KingdomsPlayer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Kingdoms.Tests
+{
+    /// <summary>
+    /// The battle scene as the player runs it (Player scene table, engine loop), with the battle box
+    /// played by the test: its lines reach ClientBattle through the client's own receive path and the
+    /// client's lines are recorded instead of going out over the network.
+    /// </summary>
+    public class ClientBattleTests : IDisposable
+    {
+        private readonly ITestOutputHelper m_output;
+        private readonly List<string> m_log = new List<string>();
+        public ClientBattleTests(ITestOutputHelper output) { m_output = output; Application.logMessageReceived += OnLog; }
+        private void OnLog(string c, string s, LogType t) { m_log.Add(t + ": " + c + "\n" + s); }
+        public void Dispose() { Application.logMessageReceived -= OnLog; foreach (var l in m_log) m_output.WriteLine(l); }
+        // ---- the battle box --------------------------------------------------------------------
+
+        /// <summary>
+        /// Put on the scene after ClientBattle, so its Start runs after ClientBattle's: the client's
+        /// sender is swapped for one that records each "Msg" and acks it, and the keep-alive ping is
+        /// put off.
+        /// </summary>
+        private sealed class BattleBox : MonoBehaviour
+        {
+            private static readonly BindingFlags Member = BindingFlags.Instance | BindingFlags.NonPublic;
+            public readonly List<string> Sent = new List<string>();
+            private ClientBattle m_battle;
+            private int m_nextMessageID;
+
+            public void Start()
+            {
+                m_battle = ClientBattle.Instance;
+                typeof(ClientComponent).GetField("m_lastMobileConnectionKeepAlive", Member).SetValue(m_battle, int.MaxValue / 2);
+                typeof(ClientComponent).GetField("m_ackSendReceive", Member).SetValue(m_battle, new AckSendReceive(0, 5, 0, 0, Record));
+            }
+
+            private void Record(int id, string package)
+            {
+                if (!package.StartsWith("Msg "))
+                    return;
+                string[] lines = package.Split('\n');
+                for (int i = 1; i < lines.Length; i++)
+                    Sent.Add(lines[i].Substring(lines[i].IndexOf(',') + 1));
+                Deliver(package.Substring(0, package.IndexOf('\n')).Replace("Msg", "Ack"));
+            }
+
+            /// <summary>
+            /// One server message, as the network thread hands it to the client.
+            /// </summary>
+            public void Send(string message)
+            {
+                Deliver("Msg " + m_nextMessageID++ + "\n" + message);
+            }
+
+            private void Deliver(string text)
+            {
+                byte[] bytes = Encoding.ASCII.GetBytes(text);
+                var response = new HTTPResponse(bytes.Length) { Bytes = bytes, BytesRead = bytes.Length, Code = 200 };
+                typeof(ClientComponent).GetMethod("OnReceive", Member).Invoke(m_battle, new object[] { text, response });
+            }
+        }
+
+        // ---- test data -------------------------------------------------------------------------
+
+        private static BattleSystemSetup.UnitSetup Unit(UnitType type, int attack, int defence)
+        {
+            return new BattleSystemSetup.UnitSetup
+            {
+                Type = type, MeleeType = MeleeType.Melee, SoldierCountX = 4, SoldierCountY = 2, Attack = attack, Defence = defence,
+                Charge = 20, DisciplinePercent = 70, ContactWeapon = ContactWeaponType.ShortSword, RangeWeapon = RangeWeaponType.None,
+                Shield = ShieldType.Medium, Armour = ArmourType.ChainMail, Skills = new BattleSystemSetup.UnitSetup.SkillSetup[0],
+            };
+        }
+
+        private static int[,] Table(int rows, int columns, int value)
+        {
+            var table = new int[rows, columns];
+            for (int r = 0; r < rows; r++)
+                for (int c = 0; c < columns; c++)
+                    table[r, c] = value;
+            return table;
+        }
+
+        private static BattleSystemSetup SystemSetup()
+        {
+            var s = new BattleSystemSetup { KillChanceMinPercent = 5, KillChanceMaxPercent = 95, ExperienceCap = 1000 };
+            s.Units = new BattleSystemSetup.UnitSetup[(int)UnitType.Count, 4];
+            for (int tier = 0; tier < 4; tier++)
+            {
+                s.Units[(int)UnitType.Swordsmen, tier] = Unit(UnitType.Swordsmen, 60, 40);
+                s.Units[(int)UnitType.Levies, tier] = Unit(UnitType.Levies, 10, 5);
+                // Every army has a mercenary unit in reserve.
+                foreach (UnitType mercenaries in new[] { UnitType.SaxonMercenaries, UnitType.PictMercenaries, UnitType.VikingMercenaries })
+                    s.Units[(int)mercenaries, tier] = Unit(mercenaries, 30, 20);
+            }
+            s.MeleeDefenceMods = Table((int)MeleeType.Count, (int)MeleeType.Count, 100);
+            s.ContactWeaponAtttackMods = Table(11, 7, 0);
+            s.RangeWeaponAtttackArmourMods = Table((int)RangeWeaponType.Count, 7, 10);
+            s.RangeWeaponAtttackShieldMods = Table((int)RangeWeaponType.Count, (int)ShieldType.Count, 10);
+            s.AttackMissChances = new[] { 20, 20, 20, 20, 20, 20 };
+            s.Powers = new BattleSystemSetup.PowerSetup[(int)PowerType.Count];
+            for (int p = 1; p < s.Powers.Length; p++)
+                s.Powers[p] = new BattleSystemSetup.PowerSetup { Index = p, RankValues = new[] { 10, 20, 30 }, ActiveDuration = 10, RefreshDuration = 20 };
+            s.Consumables = new BattleSystemSetup.ConsumableSetup[7];
+            for (int c = 0; c < s.Consumables.Length; c++)
+                s.Consumables[c] = new BattleSystemSetup.ConsumableSetup { Value = 10, Cost = 5 };
+            s.UnitActionRechargeTimes = new[] { 5, 5, 5, 5 };
+            s.SkillValues = Table((int)SkillType.Count, 3, 10);
+            s.SkillDurations = Table((int)SkillType.Count, 3, 10);
+            s.ExperiencePoints = new[] { 100, 150, 200, 20, 10, 50, 30, 40 };
+            s.AdvisorEffectPercentages = new[] { 10, 0, 0, 0 };
+            s.MasterTypeDetails = new BattleSystemSetup.MasterDetails[0];
+            s.Equipments = new BattleSystemSetup.EquipmentSetup[21];
+            s.Missions = s.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
+            return s;
+        }
+
+        private static BattleAnimSetup AnimSetup()
+        {
+            var group = new BattleAnimGroup();
+            for (int c = 0; c < (int)BattleAnimCategoryType.Count; c++)
+                group.Categories[c] = new BattleAnimCategory { Variations = new[] { new BattleAnimInfo { Name = "a" + c, Index = c, LengthInMs = 800, SyncTimeInMs = 400 } } };
+            var setup = new BattleAnimSetup();
+            for (int g = 0; g < setup.Groups.Length; g++)
+                setup.Groups[g] = group;
+            return setup;
+        }
+
+        /// <summary>
+        /// One line for each slot given: (unit type, slot x, slot y).
+        /// </summary>
+        private static string Army(params (UnitType Type, int X, int Y)[] units)
+        {
+            var config = new MilitaryConfig();
+            var assigned = new List<MilitaryConfig.ArmyUnitConfig>();
+            for (int i = 0; i < units.Length; i++)
+            {
+                config.AddUnitToAvailableUnits(new MilitaryConfig.Unit { ID = i + 1, Type = units[i].Type, RankIndex = 1 });
+                assigned.Add(new MilitaryConfig.ArmyUnitConfig { ID = i + 1, SlotX = units[i].X, SlotY = units[i].Y });
+            }
+            config.SetAssignedUnits(assigned);
+            config.SetAssignedPowers(new List<MilitaryConfig.PowerConfig> { new MilitaryConfig.PowerConfig { Type = PowerType.WarCry, Rank = 1 } });
+            return MilitaryConfig.Serialize(config);
+        }
+
+        /// <summary>
+        /// SetupBattle: flags and the server step, the six setup records, then each side's name, rank,
+        /// crest, portrait and army ("x" for the ones it has none of).
+        /// </summary>
+        private static string SetupBattle(bool tutorial, int clients, int localClientID)
+        {
+            return string.Join("\n",
+                "SetupBattle",
+                tutorial + " " + clients + " " + localClientID + " 100 0 7",
+                BattleSimulationGlobalSetup.Serialize(new BattleSimulationGlobalSetup()),
+                BattleSimulationChargeSetup.Serialize(new BattleSimulationChargeSetup()),
+                BattleSimulationRangeSetup.Serialize(new BattleSimulationRangeSetup()),
+                BattleSimulationAISetup.Serialize(new BattleSimulationAISetup()),
+                BattleSystemSetup.Serialize(SystemSetup()),
+                BattleAnimSetup.Serialize(AnimSetup()),
+                "Tester", "x", "x", "x", Army((UnitType.Swordsmen, 0, 0), (UnitType.Swordsmen, 0, 1), (UnitType.Swordsmen, 0, 2)),
+                "AI_Raiders", "x", "x", "x", Army((UnitType.Levies, 0, 1)));
+        }
+
+        /// <summary>
+        /// Loads the battle scene with the box in place and runs the first frame (ClientBattle
+        /// connects).
+        /// </summary>
+        private static (ClientBattle Battle, BattleBox Box) OpenBattleScene()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ClientBattleTests-" + Guid.NewGuid() + ".txt"));
+            Host.Reset();
+            // The quality level the login's benchmark saves.
+            ClientProfile.QualityIndex = 2;
+            SceneTable.Install();
+            Host.LoadFirstScene("BA_grassland_Summer_HQ");
+            Client.ClientSettings.EncryptedRealmInfo = "REALMINFO";
+            BattleBox box = new GameObject("BattleBox").AddComponent<BattleBox>();
+            Host.Step();
+            return (ClientBattle.Instance, box);
+        }
+
+        private static void Steps(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+                Host.Step();
+        }
+
+        // ---- job -------------------------------------------------------------------------------
+
+        /// <summary>
+        /// A PvE battle from the server's lines: the setup builds the field, the consumables choice
+        /// times out, StartBattle starts the simulation, the server's time syncs run it until a side
+        /// is beaten; the client reports the outcome and shows the experience the server sends back.
+        /// </summary>
+        [Fact]
+        public void PvEBattleFromServerLinesRunsToItsOutcomeAndShowsTheExperience()
+        {
+            var (battle, box) = OpenBattleScene();
+            Assert.Equal(new[] { "Connect,REALMINFO" }, box.Sent);
+
+            string setupText = SetupBattle(false, 1, 0);
+
+            battle.ProcessServerBattleSetup(new StringReader(setupText.Substring(setupText.IndexOf('\n') + 1)));
+            Host.Step();
+            Assert.False(battle.IsPvP);
+            Assert.Equal(0, battle.LocalClientID);
+            Assert.Equal(3, battle.ClientArmyModel.Units.Length);
+            Assert.Contains("SetupBattleDone", box.Sent);
+
+            box.Send("StartConsumables\n0.5");
+            Steps(30);
+            Assert.Contains("ConsumablesEnd", box.Sent);
+            Assert.Equal(0, battle.Simulation.TimestepIndex);
+
+            box.Send("StartBattle\nNone\nNone");
+            Host.Step();
+            for (int step = 100; step <= 30000 && !box.Sent.Exists(line => line.StartsWith("BattleEnd")); step += 100)
+            {
+                box.Send("TimeSync\n" + step);
+                Host.Step();
+            }
+            // The outcome shows after the five seconds of the victory scene, then the client reports it.
+            Steps(200);
+            string outcome = box.Sent.Find(line => line.StartsWith("BattleEnd"));
+            Assert.NotNull(outcome);
+            Assert.StartsWith("BattleEnd,0,-1,", outcome);
+            Assert.True(battle.ClientArmyModel.AliveUnits.Count > 0);
+            Assert.Empty(battle.EnemyArmyModel.AliveUnits);
+
+            var experience = new ArmyExperience { Difficulty = DifficultyType.Normal, Won = true };
+            experience.ExperienceCounts[(int)ExperienceType.EnemyUnitKilled] = 1;
+            experience.ExperiencePoints[(int)ExperienceType.EnemyUnitKilled] = 10;
+            experience.ExperiencePoints[(int)ExperienceType.EasyVictory] = 100;
+            box.Send("StartVictory\n0\n-1\n" + ArmyExperience.Serialize(experience));
+            Host.Step();
+            Transform statistics = TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, "StatisticsPanel");
+            Assert.True(statistics.gameObject.activeSelf);
+            Assert.StartsWith("110 ", TransformHelpers.FindIncludingInactive(statistics, "TotalRightLabel").GetComponent<UILabel>().text);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+}
