@@ -42,7 +42,7 @@ namespace Kingdoms.Tests
             public void Start()
             {
                 m_battle = ClientBattle.Instance;
-                typeof(ClientComponent).GetField("m_lastMobileConnectionKeepAlive", Member).SetValue(m_battle, int.MaxValue / 2);
+                typeof(ClientComponent).GetField("m_lastMobileConnectionKeepAlive", Member).SetValue(m_battle, int.MaxValue - 10);
                 typeof(ClientComponent).GetField("m_ackSendReceive", Member).SetValue(m_battle, new AckSendReceive(0, 5, 0, 0, Record));
             }
 
@@ -211,13 +211,11 @@ namespace Kingdoms.Tests
             var (battle, box) = OpenBattleScene();
             Assert.Equal(new[] { "Connect,REALMINFO" }, box.Sent);
 
-            string setupText = SetupBattle(false, 1, 0);
-
-            battle.ProcessServerBattleSetup(new StringReader(setupText.Substring(setupText.IndexOf('\n') + 1)));
+            box.Send(SetupBattle(false, 1, 0));
             Host.Step();
             Assert.False(battle.IsPvP);
             Assert.Equal(0, battle.LocalClientID);
-            Assert.Equal(3, battle.ClientArmyModel.Units.Length);
+            Assert.Equal(SideType.Left, battle.BattlefieldView.PlayerSide);
             Assert.Contains("SetupBattleDone", box.Sent);
 
             box.Send("StartConsumables\n0.5");
