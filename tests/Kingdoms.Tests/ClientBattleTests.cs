@@ -178,15 +178,26 @@ namespace Kingdoms.Tests
         /// Loads the battle scene with the box in place and runs the first frame (ClientBattle
         /// connects).
         /// </summary>
-        private static (ClientBattle Battle, BattleBox Box) OpenBattleScene()
+        private static (ClientBattle Battle, BattleBox Box) OpenBattleScene(List<string> scenesAsked = null)
         {
             Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ClientBattleTests-" + Guid.NewGuid() + ".txt"));
             Host.Reset();
             // The quality level the login's benchmark saves.
             ClientProfile.QualityIndex = 2;
             SceneTable.Install();
-            Host.LoadFirstScene("BA_grassland_Summer_HQ");
+            Func<string, Host.SceneObject[]> table = Host.SceneSource;
+            // A scene the battle leaves for is only noted: the run stops there.
+            Host.SceneSource = name =>
+            {
+                if (name.StartsWith("BA_") || name == "Loading")
+                    return table(name);
+                scenesAsked?.Add(name);
+                return null;
+            };
+            // The client's settings, as the realm leaves them when it loads the battle (a fresh
+            // client when an earlier test's settings objects are gone).
             Client.ClientSettings.EncryptedRealmInfo = "REALMINFO";
+            Host.LoadFirstScene("BA_grassland_Summer_HQ");
             BattleBox box = new GameObject("BattleBox").AddComponent<BattleBox>();
             Host.Step();
             return (ClientBattle.Instance, box);
@@ -196,6 +207,17 @@ namespace Kingdoms.Tests
         {
             for (int i = 0; i < frames; i++)
                 Host.Step();
+        }
+
+        private static Transform UI(string name)
+        {
+            return TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, name);
+        }
+
+        private static void Click(Transform button)
+        {
+            button.GetComponent<UIButtonClick>().OnClick();
+            Host.Step();
         }
 
         // ---- job -------------------------------------------------------------------------------
@@ -247,6 +269,73 @@ namespace Kingdoms.Tests
             Transform statistics = TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, "StatisticsPanel");
             Assert.True(statistics.gameObject.activeSelf);
             Assert.StartsWith("110 ", TransformHelpers.FindIncludingInactive(statistics, "TotalRightLabel").GetComponent<UILabel>().text);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- rules -----------------------------------------------------------------------------
+
+        /// <summary>
+        /// Before the setup a line that names no server message, or StartConsumables, is passed
+        /// over; with no setup by the connect timeout the client goes back to login.
+        /// </summary>
+        [Fact]
+        public void WithoutASetupNothingStartsAndTheConnectTimeoutLeadsBackToLogin()
+        {
+            var scenes = new List<string>();
+            var (battle, box) = OpenBattleScene(scenes);
+
+            box.Send("Welcome\nStartConsumables\n30");
+            Host.Step();
+            Assert.Null(battle.Simulation);
+            Assert.False(UI("ConsumablesPanel").gameObject.activeSelf);
+            Assert.Empty(scenes);
+
+            int frames = 1;
+            for (; scenes.Count == 0 && frames < 1000; frames++)
+                Host.Step();
+            Assert.Equal(new[] { "Transition" }, scenes);
+            Assert.InRange(frames * Host.FrameTime, Client.ClientSettings.ServerConnectTimeout, Client.ClientSettings.ServerConnectTimeout + 0.1f);
+            Assert.Null(battle.Simulation);
+        }
+
+        /// <summary>
+        /// A consumable bought goes to the server at once, before the time is up; StartBattle gives
+        /// the enemy's consumable, then the player's. A PvE surrender ends the battle at once as a
+        /// loss the client reports, and a surrendered battle's statistics say it earned nothing.
+        /// </summary>
+        [Fact]
+        public void BoughtConsumableIsSentAndSurrenderIsReportedAsALoss()
+        {
+            var (battle, box) = OpenBattleScene();
+            box.Send(SetupBattle(false, 1, 0));
+            Host.Step();
+            box.Send("StartConsumables\n30");
+            Host.Step();
+            Assert.True(UI("ConsumablesPanel").gameObject.activeSelf);
+
+            Click(UI("Consumable 0"));
+            Click(UI("BuyButton"));
+            Host.Step();
+            Assert.Equal(new[] { "ConsumableChosen,FlamingArrows", "ConsumablesEnd" }, box.Sent.GetRange(box.Sent.Count - 2, 2));
+
+            box.Send("StartBattle\nSaxonMercenaries\nFlamingArrows");
+            Host.Step();
+            Assert.Equal(ConsumableType.FlamingArrows, battle.ClientArmyModel.Consumable);
+            Assert.Equal(ConsumableType.SaxonMercenaries, battle.EnemyArmyModel.Consumable);
+
+            box.Send("TimeSync\n100");
+            Host.Step();
+            Click(UI("SurrenderButton"));
+            Assert.True(battle.IsSurrenderPanelVisible);
+            Click(UI("Surrender"));
+            Steps(200);
+            Assert.Contains("BattleEnd,1,0,100", box.Sent);
+
+            var experience = new ArmyExperience { Difficulty = DifficultyType.Normal, Surrendered = true };
+            box.Send("StartVictory\n1\n0\n" + ArmyExperience.Serialize(experience));
+            Host.Step();
+            Assert.Equal(Client.Instance.LanguageManager.GetLocalizedString(LocalizedStringID.Experience_NoEXP_Surrendered),
+                UI("CenterLabel").GetComponent<UILabel>().text);
             Assert.Empty(Host.Exceptions);
         }
     }
