@@ -18,6 +18,7 @@ namespace Kingdoms.Tests
     /// played by the test: its lines reach ClientBattle through the client's own receive path and the
     /// client's lines are recorded instead of going out over the network.
     /// </summary>
+    [Collection("Engine")]
     public class ClientBattleTests : IDisposable
     {
         private readonly ITestOutputHelper m_output;
