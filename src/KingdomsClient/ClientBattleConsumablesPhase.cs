@@ -15,7 +15,6 @@ namespace KingdomsClient
 /// </summary>
 public class ClientBattleConsumablesPhase : ClientBattlePhase
 {
-	private readonly BattleButton m_zoomButton;
 	private readonly ConsumablesBattlePanel m_consumablesPanel;
 	private readonly WaitingBattlePanel m_waitingPanel;
 	private bool m_choiceSent;
@@ -24,18 +23,11 @@ public class ClientBattleConsumablesPhase : ClientBattlePhase
 		float duration, int goldAmount, int braceletAmount, bool showConsumables)
 		: base(clientBattle, panelManager, duration)
 	{
-		m_zoomButton = zoomButton;
-
-		m_waitingPanel = m_panelManager.GetPanel<WaitingBattlePanel>();
-		if (m_waitingPanel == null)
-		{
-			m_waitingPanel = new WaitingBattlePanel(TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, "WaitingPanel").gameObject);
-			m_panelManager.AddPanel(m_waitingPanel);
-		}
+		m_waitingPanel = GetWaitingPanel();
 
 		// The intro camera path starts moving now; the zoom button lets the player cut it short.
 		m_clientBattle.CameraManager.AllowPathTransitions = true;
-		m_zoomButton.SetActive(true);
+		zoomButton.SetActive(true);
 
 		if (showConsumables)
 		{

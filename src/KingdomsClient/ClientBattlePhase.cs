@@ -76,6 +76,20 @@ public abstract class ClientBattlePhase
 	{
 		m_clientBattle.OnPhaseDurationEnded();
 	}
+
+	/// <summary>
+	/// The panel shown while the client waits on the server, made the first time a phase asks.
+	/// </summary>
+	protected WaitingBattlePanel GetWaitingPanel()
+	{
+		WaitingBattlePanel waitingPanel = m_panelManager.GetPanel<WaitingBattlePanel>();
+		if (waitingPanel == null)
+		{
+			waitingPanel = new WaitingBattlePanel(TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, "WaitingPanel").gameObject);
+			m_panelManager.AddPanel(waitingPanel);
+		}
+		return waitingPanel;
+	}
 }
 }
 

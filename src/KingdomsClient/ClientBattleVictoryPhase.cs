@@ -21,7 +21,6 @@ public class ClientBattleVictoryPhase : ClientBattlePhase
 	private readonly WaitingBattlePanel m_waitingPanel;
 	private StatisticsBattlePanel m_statisticsPanel;
 	private int m_winningClientID;
-	private int m_surrenderClientID;
 
 	public ClientBattleVictoryPhase(ClientBattle clientBattle, BattlePanelManager panelManager, OutcomeBattlePanel outcomePanel,
 		int pveVictoryTimestep, int winningClientID, int surrenderClientID, bool sendPvEOutcomeMessage, ArmyExperience experience)
@@ -29,14 +28,8 @@ public class ClientBattleVictoryPhase : ClientBattlePhase
 	{
 		m_outcomePanel = outcomePanel;
 		m_winningClientID = winningClientID;
-		m_surrenderClientID = surrenderClientID;
 
-		m_waitingPanel = m_panelManager.GetPanel<WaitingBattlePanel>();
-		if (m_waitingPanel == null)
-		{
-			m_waitingPanel = new WaitingBattlePanel(TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, "WaitingPanel").gameObject);
-			m_panelManager.AddPanel(m_waitingPanel);
-		}
+		m_waitingPanel = GetWaitingPanel();
 
 		// The outcome line reads "BattleEnd,<winner>,<surrendering client or -1>,<timestep>".
 		if (sendPvEOutcomeMessage)
@@ -71,7 +64,8 @@ public class ClientBattleVictoryPhase : ClientBattlePhase
 
 	/// <summary>
 	/// StartVictory gives the winner, the surrendering client and the experience, as in the
-	/// battle phase. No experience (a tutorial) returns to the realm at once.
+	/// battle phase; only the winner and the experience matter here. No experience (a tutorial)
+	/// returns to the realm at once.
 	/// </summary>
 	public override bool ProcessServerMessage(BattleServerMessageType messageType, StringReader reader)
 	{
@@ -79,7 +73,7 @@ public class ClientBattleVictoryPhase : ClientBattlePhase
 			return false;
 
 		m_winningClientID = int.Parse("" + reader.ReadLine());
-		m_surrenderClientID = int.Parse("" + reader.ReadLine());
+		int.Parse("" + reader.ReadLine());
 		ArmyExperience experience = ArmyExperience.Deserialize(reader.ReadLine());
 
 		if (m_statisticsPanel == null)
