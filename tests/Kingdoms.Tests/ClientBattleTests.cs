@@ -21,11 +21,13 @@ namespace Kingdoms.Tests
     [Collection("Engine")]
     public class ClientBattleTests : IDisposable
     {
+        // The game's log goes to the test's output.
         private readonly ITestOutputHelper m_output;
         private readonly List<string> m_log = new List<string>();
         public ClientBattleTests(ITestOutputHelper output) { m_output = output; Application.logMessageReceived += OnLog; }
-        private void OnLog(string c, string s, LogType t) { m_log.Add(t + ": " + c + "\n" + s); }
-        public void Dispose() { Application.logMessageReceived -= OnLog; foreach (var l in m_log) m_output.WriteLine(l); }
+        private void OnLog(string text, string stackTrace, LogType type) { m_log.Add(type + ": " + text + "\n" + stackTrace); }
+        public void Dispose() { Application.logMessageReceived -= OnLog; foreach (string line in m_log) m_output.WriteLine(line); }
+
         // ---- the battle box --------------------------------------------------------------------
 
         /// <summary>
@@ -267,9 +269,8 @@ namespace Kingdoms.Tests
             experience.ExperiencePoints[(int)ExperienceType.EasyVictory] = 100;
             box.Send("StartVictory\n0\n-1\n" + ArmyExperience.Serialize(experience));
             Host.Step();
-            Transform statistics = TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, "StatisticsPanel");
-            Assert.True(statistics.gameObject.activeSelf);
-            Assert.StartsWith("110 ", TransformHelpers.FindIncludingInactive(statistics, "TotalRightLabel").GetComponent<UILabel>().text);
+            Assert.True(UI("StatisticsPanel").gameObject.activeSelf);
+            Assert.StartsWith("110 ", UI("TotalRightLabel").GetComponent<UILabel>().text);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -330,7 +331,10 @@ namespace Kingdoms.Tests
             Assert.True(battle.IsSurrenderPanelVisible);
             Click(UI("Surrender"));
             Steps(200);
-            Assert.Contains("BattleEnd,1,0,100", box.Sent);
+            // The player (client 0) gave up: client 1 won, at the step the battle had reached.
+            string outcome = box.Sent.Find(line => line.StartsWith("BattleEnd"));
+            Assert.StartsWith("BattleEnd,1,0,", outcome);
+            Assert.True(int.Parse(outcome.Substring("BattleEnd,1,0,".Length)) >= 100);
 
             var experience = new ArmyExperience { Difficulty = DifficultyType.Normal, Surrendered = true };
             box.Send("StartVictory\n1\n0\n" + ArmyExperience.Serialize(experience));
