@@ -87,7 +87,8 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		/// <summary>Active scene objects and their enabled and disabled components of that type.</summary>
+		/// <summary>Active scene objects and their enabled and disabled components of that type, in an array
+		/// of that type as Unity's, so callers may cast it.</summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> result = new List<Object>();
@@ -97,7 +98,9 @@ namespace UnityEngine
 				foreach (Component c in go.m_components)
 					if (type.IsInstanceOfType(c)) result.Add(c);
 			}
-			return result.ToArray();
+			Array typed = Array.CreateInstance(type, result.Count);
+			for (int i = 0; i < result.Count; i++) typed.SetValue(result[i], i);
+			return (Object[])typed;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
