@@ -3,14 +3,16 @@ using System;
 public static class SeasonTypeInfo
 {
 	/// <summary>
-	/// Indexed by SeasonType: summer, autumn, winter, spring. Scene and light names are built from
-	/// these, e.g. "RE_Winter_HQ" or "Directional light Winter".
+	/// Indexed by SeasonType: summer, autumn, winter, spring, then None for a realm whose season
+	/// is not known yet. Scene and light names are built from these, e.g. "RE_Winter_HQ" or
+	/// "Directional light Winter".
 	/// </summary>
 	public static readonly string[] SeasonNames = {
 		"Summer",
 		"Autumn",
 		"Winter",
 		"Spring",
+		"None",
 	};
 
 	public static string SeasonName(this SeasonType season)

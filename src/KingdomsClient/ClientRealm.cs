@@ -761,10 +761,10 @@ namespace KingdomsClient
                         //---- Realm packets ----
                         
                         RealmServerMessageType messageType = (RealmServerMessageType)Enum.Parse(typeof(RealmServerMessageType), line);
-                        // Until ClientTuning has arrived and the realm grid exists, any other
-                        // realm packet stops processing. The rest of this message is left unread
-                        // and false is returned.
-                        if(ClientHexGrid == null && messageType != RealmServerMessageType.ClientTuning)
+                        // Until ClientRealm has built the realm grid, any realm packet other than
+                        // ClientTuning and ClientRealm stops processing. The rest of this message
+                        // is left unread and false is returned.
+                        if(ClientHexGrid == null && messageType != RealmServerMessageType.ClientTuning && messageType != RealmServerMessageType.ClientRealm)
                         {
                             //Message receieved before the client was ready.
                             return false;

@@ -2862,6 +2862,11 @@ namespace KingdomsClient
 						break;
 					}
 				}
+				// Text that ends before ClientRealmStateEnd has nothing more to read.
+				catch (EndOfStreamException)
+				{
+					exitLoop = true;
+				}
 				catch (Exception ex)
 				{
 					Debug.LogWarning (ex.Message);
