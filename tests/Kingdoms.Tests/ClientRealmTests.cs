@@ -9,18 +9,28 @@ using KingdomsRealm;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>The realm scene reads the realm box's messages into a realm: ClientRealm builds the
+/// grid, ClientRealmState fills it, and the frames after run without a screen.</summary>
 [Collection("Engine")]
 public class ClientRealmTests
 {
-	readonly ITestOutputHelper m_out;
-	public ClientRealmTests(ITestOutputHelper o) { m_out = o; }
-
 	static string T(ClientRealmStateSerializationToken token) { return ((char)token).ToString(); }
 
-	/// <summary>The realm box's reply to the client's Connect order. There is no realm box here, so
-	/// the failed connection's error is replaced by the reply, as the network layer hands it over.</summary>
+	const string Tuning = "ClientTuning\nBattleSystemSettings\n{0}\nClientTuningEnd\n";
+	// Normal realm, 8x8 cells in regions of 4, GBP; no mobile, structure or system setups; four
+	// regions, the first four owned.
+	const string Realm = "ClientRealm\nNormal True {0}\n{1}\n8 8 4 4 GBP\n0\n0\n0\n\n4 0 1 2 3 -1 0\n";
+	static readonly string State = "ClientRealmState\n" +
+		T(ClientRealmStateSerializationToken.Resources) + " Gold 100 Silver 20 Food 30 Stone 40 Wood 50 CraftingMaterial 0 SilverBracelets 0\n" +
+		T(ClientRealmStateSerializationToken.MilitaryConfig) + " " + MilitaryConfig.Serialize(new MilitaryConfig()) + "\n" +
+		T(ClientRealmStateSerializationToken.LordHonorDetails) + " 3 3 250 200 400 0\n" +
+		T(ClientRealmStateSerializationToken.Season) + " Winter 0.5 86400 0 0\n";
+	static readonly string StateEnd = T(ClientRealmStateSerializationToken.ClientRealmStateEnd) + "\n";
+
+	/// <summary>The realm box's reply to the client's Connect order. There is no realm box here:
+	/// the connection fails at once, and its error is replaced by the reply, handed over as the
+	/// network layer does.</summary>
 	class RealmBoxReply : MonoBehaviour
 	{
 		public static string Reply;
@@ -28,43 +38,63 @@ public class ClientRealmTests
 		void Start()
 		{
 			ClientRealm realm = Camera.main.GetComponent<ClientRealm>();
-			Queue<HTTPResponse> pending = (Queue<HTTPResponse>)typeof(ClientComponent).GetField("m_pendingServerMessages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(realm);
-			pending.Clear();
+			((Queue<HTTPResponse>)typeof(ClientComponent).GetField("m_pendingServerMessages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(realm)).Clear();
 			byte[] bytes = Encoding.ASCII.GetBytes(Reply);
 			HTTPResponse response = HTTPResponse.CreateResponse(200, "OK", bytes.Length);
 			Array.Copy(bytes, response.Bytes, bytes.Length);
 			response.BytesRead = bytes.Length;
 			typeof(ClientComponent).GetMethod("OnReceive", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(realm, new object[] { Reply, response });
+			// Read now, without an error callback: the orders the realm sends while reading fail
+			// for want of a box, and those failures are not the realm's reading.
 			typeof(ClientComponent).GetMethod("ProcessServerMessages", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(realm, new object[] { null });
 		}
 	}
 
-	[Fact]
-	public void Explore()
+	static ClientRealm Run(string reply)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ClientRealmTests-" + Guid.NewGuid() + ".txt"));
 		Host.Reset();
 		SceneTable.Install();
 		ClientProfile.QualityIndex = 1;
-		Host.LoadFirstScene("RealmAndroid");
+		// After a reset the client's settings object is gone; asking for it makes a fresh client,
+		// before the scene so that the realm finds it.
 		Client.ClientSettings.RealmBoxAddress = "realm.invalid:-1";
-		ClientRealm realm = Camera.main.GetComponent<ClientRealm>();
-
-		RealmBoxReply.Reply =
-			"ClientTuning\nBattleSystemSettings\n" + BattleSystemSetup.Serialize(new BattleSystemSetup { HonorLevelRewards = new BattleSystemSetup.HonorLevelReward[0], Quests = new BattleSystemSetup.QuestSetup[0], Missions = new BattleSystemSetup.MissionSetup[0], SpecialMissions = new BattleSystemSetup.MissionSetup[0] }) + "\nClientTuningEnd\n" +
-			"ClientRealm\nNormal True " + PortraitConfig.DefaultSerializedPortraitMale + "\n" + CrestConfig.Serialize(CrestConfig.CreateDefaultSetup()) + "\n" +
-			"8 8 4 4 GBP\n0\n0\n0\n\n4 0 1 2 3 -1 0\n" +
-			"ClientRealmState\n" +
-			T(ClientRealmStateSerializationToken.Resources) + " Gold 100 Silver 20 Food 30 Stone 40 Wood 50 CraftingMaterial 0 SilverBracelets 0\n" +
-			T(ClientRealmStateSerializationToken.MilitaryConfig) + " " + MilitaryConfig.Serialize(new MilitaryConfig()) + "\n" +
-			T(ClientRealmStateSerializationToken.LordHonorDetails) + " 3 3 250 200 400 0\n" +
-			T(ClientRealmStateSerializationToken.Season) + " Summer 0.5 86400 0 0\n" +
-			T(ClientRealmStateSerializationToken.ClientRealmStateEnd) + "\n";
+		Host.LoadFirstScene("RealmAndroid");
+		BattleSystemSetup battle = new BattleSystemSetup { HonorLevelRewards = new BattleSystemSetup.HonorLevelReward[0], Quests = new BattleSystemSetup.QuestSetup[0], Missions = new BattleSystemSetup.MissionSetup[0], SpecialMissions = new BattleSystemSetup.MissionSetup[0] };
+		RealmBoxReply.Reply = string.Format(Tuning, BattleSystemSetup.Serialize(battle)) + reply;
 		new GameObject("RealmBox").AddComponent<RealmBoxReply>();
-		for (int i = 0; i < 30; i++) Host.Step();
+		List<string> errors = new List<string>();
+		Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + stack); };
+		Application.logMessageReceived += onLog;
+		try { for (int i = 0; i < 30; i++) Host.Step(); }
+		finally { Application.logMessageReceived -= onLog; }
+		Assert.Empty(Host.Exceptions);
+		Assert.Empty(errors);
+		return Camera.main.GetComponent<ClientRealm>();
+	}
 
-		foreach (var e in Host.Exceptions) m_out.WriteLine(e.ToString());
-		m_out.WriteLine("state " + (realm.ClientRealmState != null) + " active " + Client.Instance.ActiveComponent);
-		if (realm.ClientRealmState != null) m_out.WriteLine("gold " + realm.ClientRealmState.GetResourceAmount(ResourceType.Gold) + " cells " + realm.ClientRealmState.HexGrid.CellCountX);
+	static string RealmBlock { get { return string.Format(Realm, PortraitConfig.DefaultSerializedPortraitMale, CrestConfig.Serialize(CrestConfig.CreateDefaultSetup())); } }
+
+	[Fact]
+	public void RealmMessagesReadIntoARealm()
+	{
+		ClientRealm realm = Run(RealmBlock + State + StateEnd);
+		ClientRealmState state = realm.ClientRealmState;
+		Assert.Equal(RealmModeType.Normal, state.RealmMode);
+		Assert.Equal(8, realm.ClientHexGrid.CellCountX);
+		Assert.Equal(8, realm.ClientHexGrid.CellCountY);
+		Assert.Equal(100, state.GetResourceAmount(ResourceType.Gold));
+		Assert.Equal(50, state.GetResourceAmount(ResourceType.Wood));
+		Assert.Equal(SeasonType.Winter, state.Season);
+	}
+
+	[Fact]
+	public void RealmStateNeedsTheRealmFirstAndMayEndEarly()
+	{
+		// Before ClientRealm has built the grid, a realm state is not read.
+		Assert.Null(Run(State + StateEnd).ClientRealmState);
+
+		// A state that ends without its end token is read up to there, and the read stops.
+		Assert.Equal(30, Run(RealmBlock + State).ClientRealmState.GetResourceAmount(ResourceType.Food));
 	}
 }
