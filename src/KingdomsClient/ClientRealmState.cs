@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using KingdomsClient;
 using KingdomsRealm;
-using DecalSystem;
 
 namespace KingdomsClient
 {
@@ -57,7 +56,7 @@ namespace KingdomsClient
 			m_realm = realm;
 			m_gatedContent = new ClientGatedContent (this);
 			m_battleStatsTracker = new BattleStatsTracker ();
-			this.AvatarSettings = new AvatarSettings (this);
+			m_avatarSettings = new AvatarSettings (this);
 			this.m_hexGrid = hexGrid;
 			this.m_regionGrid = clientRegionGrid;
 			m_uiManager = new UIManager (this, Client.Instance.LanguageManager);
@@ -322,7 +321,7 @@ namespace KingdomsClient
 		{			
 			this.UIManager.PostRealmDeserialization (ackID, first);
 
-			if (first && this.RealmMode == RealmModeType.MainRealm)
+			if (first && this.RealmMode == RealmModeType.Normal)
 			{
 				this.IssueUpdateFriendsOrder();			
 			}
@@ -740,7 +739,7 @@ namespace KingdomsClient
 		
 		public void ShowAdvisor(string message, AdvisorPanelMode mode)
 		{
-			this.UIManager.GamePanelManager.TryShowTutorialAdvisor(mode, message);
+			this.UIManager.GamePanelManager.TryShowTutorialAdvisor(mode, message, false);
 		}
 		
 		public void HideAdvisor(AdvisorPanelMode mode)
@@ -1404,9 +1403,9 @@ namespace KingdomsClient
 				cellProgressDisplay.transform.localPosition = anchoredPosition;
 				// The fill never drops under 4 px of the bar width. With a width of 100, any
 				// progress below 0.04 shows as 0.04.
-				cellProgressDisplay.value = Mathf.Max(4f / this.ClientRealm.RealmUISettings.UIConstructionProgressBarWidth ,cellAction.Progress);
+				cellProgressDisplay.value = Mathf.Max(4f / ClientRealm.RealmUISettings.UIConstructionProgressBarWidth ,cellAction.Progress);
 				UIFilledSprite fillSprite = cellProgressDisplay.transform.FindIncludingInactive ("Foreground").GetComponent<UIFilledSprite> ();
-				fillSprite.color = ProgressBarColor(this.ClientRealm.RealmUISettings, cellAction.EventTimer.Seconds, false);
+				fillSprite.color = ProgressBarColor(ClientRealm.RealmUISettings, cellAction.EventTimer.Seconds, false);
 			}
 		}
 		
@@ -1422,8 +1421,8 @@ namespace KingdomsClient
 			
 			UISlider instanceSlider = instance.GetComponent<UISlider> ();
 			
-			instanceSlider.backgroundWidget.width = this.ClientRealm.RealmUISettings.UIConstructionProgressBarWidth;
-			instanceSlider.foregroundWidget.width = (this.ClientRealm.RealmUISettings.UIConstructionProgressBarWidth - 4); // the +4 width is down to the background bar having a little outline relative to the fill bar
+			instanceSlider.backgroundWidget.width = ClientRealm.RealmUISettings.UIConstructionProgressBarWidth;
+			instanceSlider.foregroundWidget.width = (ClientRealm.RealmUISettings.UIConstructionProgressBarWidth - 4); // the +4 width is down to the background bar having a little outline relative to the fill bar
 			
 			instance.SetActive (true);
 			
@@ -1477,7 +1476,7 @@ namespace KingdomsClient
 				return;
 			}
 
-			if(this.ClientCraftingManager.GetCraftingQuality(craftingItem) == CraftingQuality.Failed)
+			if(this.ClientCraftingManager.GetCraftingQuality(craftingItem) == CraftingQualityType.Failed)
 			{
 				m_uiManager.GamePanelManager.TryShowCraftingFailedPanel(cell);
 				return;
@@ -2229,7 +2228,7 @@ namespace KingdomsClient
 		/// </summary>
 		public int GetUnitStatsValue (MilitaryConfig.Unit unit)
 		{
-			KingdomsRealm.BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
+			BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
 			
 			return (unitSetup.Attack + unit.AttackBuffTotal + unitSetup.Defence + unit.DefenceBuffTotal +  + unitSetup.Charge + unit.ChargeBuffTotal) +
 				(UnitTypeInfo.IsRangedUnit (unit.Type) ? (unitSetup.RangeAttack + unit.RangeAttackBuffTotal) : 0);
@@ -2237,7 +2236,7 @@ namespace KingdomsClient
 
 		public string GetUnitStatsString (MilitaryConfig.Unit unit)
 		{
-			KingdomsRealm.BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
+			BattleSystemSetup.UnitSetup unitSetup = this.BattleSystemSettings.GetUnitSetup (unit.Type, 0);
 			string unitStatsString = string.Empty;
 			
 			unitStatsString += "<Attack>" + (unitSetup.Attack + unit.AttackBuffTotal);
@@ -2908,7 +2907,7 @@ namespace KingdomsClient
 			{
 				m_isFirstRealmState = false;
 				
-				if(!ClientRealm.AvatarSettings.InitialPortraitSelection)
+				if(!AvatarSettings.InitialPortraitSelection)
 				{
 					this.UIManager.GamePanelManager.UpdateUserAvatar(ClientRealm.AvatarPortraitConfig);
 				}
@@ -3024,7 +3023,7 @@ namespace KingdomsClient
 			int count = int.Parse(ParsingHelpers.ReadWord(reader));
 			for(int i = 0; i < count; ++i)
 			{
-				bool isFreeReward = bool.Parse(ParsingHelpers.ReadWord(reader));
+				bool awarded = bool.Parse(ParsingHelpers.ReadWord(reader));
 				int subRewardCount = int.Parse(ParsingHelpers.ReadWord(reader));
 				List<DailyReward> subRewards = new List<DailyReward>();
 				for(int j = 0; j < subRewardCount; ++j)
@@ -3033,7 +3032,7 @@ namespace KingdomsClient
 					int quantity = int.Parse(ParsingHelpers.ReadWord(reader));
 					subRewards.Add(new DailyReward(resource, quantity));
 				}
-				m_loginDailyRewards.Add(new DailyRewards(i, subRewards, isFreeReward));
+				m_loginDailyRewards.Add(new DailyRewards(i, subRewards, awarded));
 			}
 		}
 
@@ -4037,7 +4036,7 @@ namespace KingdomsClient
 		{
 			if (m_craftingManager != null)
 			{
-				m_craftingManager.UnlockCraftingItem(cell, false);
+				ClientCraftingManager.UnlockCraftingItem(cell);
 				m_realm.SendClientMessage(RealmClientOrderType.CraftingDestroy + ";" + cell.X + ";" + cell.Y);
 			}
 		}		

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using KingdomsShared;
+using KingdomsRealm;
 using UnityEngine;
 
 namespace KingdomsClient
