@@ -442,7 +442,10 @@ public partial class MilitaryConfig
             get { return UnitTypeInfo.IsMilitia(Type); }
         }
 
-        public bool IsArtillery { get { return UnitTypeInfo.IsArtillery(Type); } }
+        public bool IsArtillery
+        {
+            get { return UnitTypeInfo.IsArtillery(Type); }
+        }
 
         public int GetSkillRank(int skillIndex)
         {
