@@ -1,0 +1,35 @@
+// Part of the stand-ins for the game's servers (stubs/GameServer), not their code: a trial player as the
+// stand-ins know them, kept in memory for the run. The login box makes them; the realm and battle boxes find
+// them by session.
+using System;
+
+namespace KingdomsGameServer
+{
+	public sealed class Account
+	{
+		/// <summary>The trial's name, saved by the client (SAVE_TRIAL_USERNAME) to continue the trial.</summary>
+		public string TrialName;
+		/// <summary>The TWAS id (GUID).</summary>
+		public string Guid;
+		/// <summary>The realm id (REALMID): the terms server's user id.</summary>
+		public string RealmId;
+		public string Session;
+		/// <summary>The PvE mission whose battle was handed out and not finished yet, or null.</summary>
+		public string MissionInProgress;
+		/// <summary>The last battle's outcome, told to the realm box by the battle box: winner client id, or -1.</summary>
+		public int LastWinner = -1;
+		public int BattlesFought;
+
+		internal static Account Create(string trialName, string session)
+		{
+			string id = System.Guid.NewGuid().ToString("N");
+			return new Account
+			{
+				TrialName = trialName ?? "trial-" + id.Substring(0, 12),
+				Guid = id,
+				RealmId = "realm-" + id.Substring(12, 8),
+				Session = session ?? "session-" + System.Guid.NewGuid().ToString("N"),
+			};
+		}
+	}
+}

@@ -1,0 +1,116 @@
+// Stand-in for the game's login box (the account service TWASLoginClient talks to), not its code: each call
+// is a form posted to /<operation>, answered with KEY=value lines, or ERROR=<code> lines on failure. It
+// knows trial players only: a new trial, a trial continued by its saved name, a session refreshed, and the
+// realm and battle box addresses for a session. Unknown trials and sessions are taken as new ones of that
+// name (this stand-in forgets everyone when it stops). Registered accounts don't exist here.
+using System.Collections.Generic;
+using System.Text;
+
+namespace KingdomsGameServer
+{
+	public sealed class LoginBox
+	{
+		readonly RealmBox m_realmBox;
+		readonly BattleBox m_battleBox;
+		readonly Dictionary<string, Account> m_bySession = new Dictionary<string, Account>();
+		readonly Dictionary<string, Account> m_byTrialName = new Dictionary<string, Account>();
+
+		public LoginBox(RealmBox realmBox, BattleBox battleBox)
+		{
+			m_realmBox = realmBox;
+			m_battleBox = battleBox;
+		}
+
+		/// <summary>The player with this session, or null.</summary>
+		public Account FindBySession(string session)
+		{
+			lock (m_bySession)
+			{
+				Account account;
+				return session != null && m_bySession.TryGetValue(session, out account) ? account : null;
+			}
+		}
+
+		internal void Handle(HttpConnection connection, HttpRequest request)
+		{
+			string operation = request.Path.TrimStart('/');
+			Dictionary<string, string> form = request.Form();
+			GameServer.Log("login box: " + operation);
+			string reply;
+			switch (operation)
+			{
+				case "StartTrial":
+					reply = LoggedIn(Add(Account.Create(null, null)), true);
+					break;
+				case "ContinueTrial":
+					reply = LoggedIn(FindOrAddTrial(Value(form, "trial")), true);
+					break;
+				case "RefreshSession":
+					reply = LoggedIn(FindOrAddSession(Value(form, "session")), false);
+					break;
+				case "GetRealmServerAddress":
+					FindOrAddSession(Value(form, "session"));
+					reply = "REALM_BOX=" + m_realmBox.Address + "\n";
+					break;
+				case "GetBattleServerAddress":
+					FindOrAddSession(Value(form, "session"));
+					reply = "BATTLE_BOX=" + m_battleBox.Address + "\n";
+					break;
+				case "Login":
+					reply = null;
+					connection.Respond(401, "Unauthorized", "text/plain", "ERROR=BadCredentials\n");
+					break;
+				default:
+					reply = null;
+					connection.Respond(400, "Bad Request", "text/plain", "ERROR=UnknownError\n");
+					break;
+			}
+			if (reply != null) connection.Respond(200, "OK", "text/plain", reply);
+		}
+
+		/// <summary>The session and the service box, which lead the client to ask for the realm box;
+		/// the TWAS id and the realm id, which lead it to the terms.</summary>
+		string LoggedIn(Account account, bool saveTrialName)
+		{
+			StringBuilder reply = new StringBuilder();
+			reply.Append("SESSION=").Append(account.Session).Append('\n');
+			reply.Append("SERVICE_BOX=").Append(m_realmBox.Address).Append('\n');
+			if (saveTrialName) reply.Append("SAVE_TRIAL_USERNAME=").Append(account.TrialName).Append('\n');
+			reply.Append("GUID=").Append(account.Guid).Append('\n');
+			reply.Append("REALMID=").Append(account.RealmId).Append('\n');
+			return reply.ToString();
+		}
+
+		Account Add(Account account)
+		{
+			lock (m_bySession)
+			{
+				m_bySession[account.Session] = account;
+				m_byTrialName[account.TrialName] = account;
+			}
+			GameServer.Log("login box: trial " + account.TrialName + ", session " + account.Session);
+			return account;
+		}
+
+		Account FindOrAddTrial(string trialName)
+		{
+			lock (m_bySession)
+			{
+				Account account;
+				if (trialName != null && m_byTrialName.TryGetValue(trialName, out account)) return account;
+			}
+			return Add(Account.Create(trialName, null));
+		}
+
+		Account FindOrAddSession(string session)
+		{
+			return FindBySession(session) ?? Add(Account.Create(null, session));
+		}
+
+		static string Value(Dictionary<string, string> form, string name)
+		{
+			string value;
+			return form.TryGetValue(name, out value) && value.Length > 0 ? value : null;
+		}
+	}
+}

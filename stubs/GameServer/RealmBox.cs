@@ -1,0 +1,104 @@
+// Stand-in for the game's realm box (the realm server RemoteHTTPRequest talks to), not its code. It answers
+// the crest request of the login (getcrestsetup: CREST=<crest>), and the orders of a realm session
+// (RealmClientOrderType, "<Order>;<arg>;..."): Connect gets the small new realm (NewRealm: ClientTuning,
+// ClientRealm, ClientRealmState); StartMission gets a PvE battle (StartPvEBattle "<mission>;<realm info>",
+// the realm info being this stand-in's own token for the battle box); StartShopTransaction gets a developer
+// payload, and the purchase ends at the store, unpaid. Every other order is acknowledged and changes nothing:
+// the stand-in runs none of the realm's rules.
+using System;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using KingdomsRealm;
+
+namespace KingdomsGameServer
+{
+	public sealed class RealmBox : MessageBox
+	{
+		public RealmBox(X509Certificate2 certificate) : base("realm box", certificate)
+		{
+		}
+
+		/// <summary>The orders received, "<Order>" a line, for anyone watching (tests, logs).</summary>
+		public event Action<string, string> OrderReceived;
+
+		protected override bool IsConnectMessage(string order)
+		{
+			return order.StartsWith("Msg 0\n" + RealmClientOrderType.Connect + ";");
+		}
+
+		protected override bool OnBareOrder(Session session, string order)
+		{
+			if (order == "getcrestsetup")
+			{
+				GameServer.Log("realm box: crest for the login");
+				SendBare(session, "CREST=" + CrestConfig.Serialize(NewRealm.Crest));
+				return true;
+			}
+			return base.OnBareOrder(session, order);
+		}
+
+		protected override void OnMessage(Session session, string message)
+		{
+			string[] parts = message.Split(';');
+			RealmClientOrderType order;
+			if (!Enum.TryParse(parts[0].Trim(), out order))
+			{
+				GameServer.Log("realm box: unknown order " + FirstLine(message));
+				return;
+			}
+			Account account = session.Account ?? Account.Create(null, session.Id);
+			session.Account = account;
+			Action<string, string> received = OrderReceived;
+			if (received != null) received(session.Id, order.ToString());
+			switch (order)
+			{
+				case RealmClientOrderType.Connect:
+					GameServer.Log("realm box: " + account.TrialName + " connects; sending the realm");
+					Send(session, NewRealm.ClientTuning());
+					Send(session, NewRealm.ClientRealm(account));
+					Send(session, NewRealm.ClientRealmState(account));
+					break;
+				case RealmClientOrderType.ConnectCompleted:
+					GameServer.Log("realm box: the client has built the realm (ConnectCompleted)");
+					break;
+				case RealmClientOrderType.StartMission:
+				case RealmClientOrderType.StartNextBattleQuestMission:
+					MissionType missionType = order == RealmClientOrderType.StartMission && parts.Length > 1 ? (MissionType)int.Parse(parts[1]) : MissionType.Normal;
+					account.MissionInProgress = StandInBattle.MissionName(missionType);
+					GameServer.Log("realm box: PvE battle " + account.MissionInProgress);
+					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
+					break;
+				case RealmClientOrderType.StartShopTransaction:
+					GameServer.Log("realm box: shop transaction started");
+					Send(session, RealmServerMessageType.DeveloperPayload + "\n" + Guid.NewGuid().ToString("N") + "\n");
+					break;
+				case RealmClientOrderType.CancelShopTransaction:
+					GameServer.Log("realm box: shop transaction cancelled (unpaid)");
+					break;
+				default:
+					GameServer.Log("realm box: " + order + " acknowledged");
+					break;
+			}
+		}
+
+		/// <summary>The realm info the battle box is given back: the session and the mission.</summary>
+		static string RealmInfo(Account account)
+		{
+			return Convert.ToBase64String(Encoding.UTF8.GetBytes(account.Session + "\n" + account.MissionInProgress));
+		}
+
+		/// <summary>The mission in a realm info, or null.</summary>
+		internal static string MissionOf(string realmInfo)
+		{
+			try
+			{
+				string[] parts = Encoding.UTF8.GetString(Convert.FromBase64String(realmInfo.Trim())).Split('\n');
+				return parts.Length == 2 ? parts[1] : null;
+			}
+			catch (FormatException)
+			{
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,181 @@
+// Part of the stand-ins for the game's servers (stubs/GameServer), not their code: the stand-ins' own small
+// battle data, built with the project's setup classes: a battle system setup with the few units the armies
+// use, three PvE missions (one a mission slot), the lord's army and the missions' enemy armies, and the
+// records of a PvE battle's SetupBattle message (ClientBattle.ProcessServerBattleSetup). The numbers are the
+// stand-in's own, small and even; they are not the game's tuning.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using KingdomsBattle;
+
+namespace KingdomsGameServer
+{
+	public static class StandInBattle
+	{
+		/// <summary>Seconds the client has to buy a consumable before the battle.</summary>
+		public const int ConsumablesSeconds = 5;
+		public const int StartingGold = 50;
+
+		static readonly string[] ms_missionNames = { "StandInRaiders", "StandInBandits", "StandInWarband" };
+
+		static BattleSystemSetup.UnitSetup Unit(UnitType type, MeleeType melee, ContactWeaponType weapon, RangeWeaponType range,
+			ShieldType shield, ArmourType armour, int attack, int defence, int rangeAttack)
+		{
+			return new BattleSystemSetup.UnitSetup
+			{
+				Type = type, MeleeType = melee, SoldierCountX = 4, SoldierCountY = 2, Attack = attack, Defence = defence,
+				RangeAttack = rangeAttack, Charge = 20, DisciplinePercent = 60, ContactWeapon = weapon, RangeWeapon = range,
+				Shield = shield, Armour = armour, Skills = new BattleSystemSetup.UnitSetup.SkillSetup[0],
+			};
+		}
+
+		static int[,] Table(int rows, int columns, int value)
+		{
+			int[,] table = new int[rows, columns];
+			for (int r = 0; r < rows; r++)
+				for (int c = 0; c < columns; c++)
+					table[r, c] = value;
+			return table;
+		}
+
+		public static BattleSystemSetup SystemSetup()
+		{
+			BattleSystemSetup setup = new BattleSystemSetup { KillChanceMinPercent = 10, KillChanceMaxPercent = 90, CavalryDeflectRangeAttackChancePercent = 20, ExperienceCap = 1000 };
+			setup.Units = new BattleSystemSetup.UnitSetup[(int)UnitType.Count, BattleSystemSetup.BuildingTierCount + 1];
+			foreach (BattleSystemSetup.UnitSetup unit in new[]
+			{
+				Unit(UnitType.Levies, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.Cloth, 25, 20, 0),
+				Unit(UnitType.Swordsmen, MeleeType.Melee, ContactWeaponType.ShortSword, RangeWeaponType.None, ShieldType.Medium, ArmourType.ChainMail, 40, 30, 0),
+				Unit(UnitType.Spearmen, MeleeType.Spear, ContactWeaponType.Spear, RangeWeaponType.None, ShieldType.Large, ArmourType.SoftLeather, 30, 40, 0),
+				Unit(UnitType.LongbowArchers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 20, 10, 50),
+				Unit(UnitType.Marauders, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 30, 20, 0),
+				Unit(UnitType.Poachers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 15, 10, 35),
+			})
+			{
+				for (int tier = 0; tier < setup.Units.GetLength(1); tier++)
+					setup.Units[(int)unit.Type, tier] = unit;
+			}
+			setup.MeleeDefenceMods = Table((int)MeleeType.Count, (int)MeleeType.Count, 100);
+			setup.ContactWeaponAtttackMods = Table((int)ContactWeaponType.Spear + 1, (int)ArmourType.SemiPlate + 1, 0);
+			setup.RangeWeaponAtttackArmourMods = Table((int)RangeWeaponType.Count, (int)ArmourType.SemiPlate + 1, 10);
+			setup.RangeWeaponAtttackShieldMods = Table((int)RangeWeaponType.Count, (int)ShieldType.Count, 10);
+			setup.AttackMissChances = new[] { 20, 20, 20, 20, 20, 20 };
+			setup.Powers = new BattleSystemSetup.PowerSetup[(int)PowerType.Count];
+			for (int p = 1; p < setup.Powers.Length; p++)
+				setup.Powers[p] = new BattleSystemSetup.PowerSetup { Index = p, RankValues = new[] { 10, 20, 30 }, ActiveDuration = 10, RefreshDuration = 20 };
+			setup.Consumables = new BattleSystemSetup.ConsumableSetup[(int)ConsumableType.TacticalAdvisor + 1];
+			for (int c = 0; c < setup.Consumables.Length; c++)
+				setup.Consumables[c] = new BattleSystemSetup.ConsumableSetup { Value = 10, Cost = 5 };
+			setup.UnitActionRechargeTimes = new[] { 5, 5, 5, 5 };
+			setup.SkillValues = Table((int)SkillType.Count, BattleSystemSetup.SkillRankCount, 10);
+			setup.SkillDurations = Table((int)SkillType.Count, BattleSystemSetup.SkillRankCount, 10);
+			setup.ExperiencePoints = new[] { 100, 150, 200, 20, 10, 50, 30, 40 };
+			setup.StatExperienceCost = 20;
+			setup.AdvisorEffectPercentages = new[] { 10, 0, 0, 0 };
+			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[0];
+			setup.Equipments = new BattleSystemSetup.EquipmentSetup[Enum.GetValues(typeof(EquipmentItemType)).Length];
+			setup.Missions = Missions();
+			setup.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
+			return setup;
+		}
+
+		static BattleSystemSetup.MissionSetup[] Missions()
+		{
+			UnitType[] enemies = { UnitType.Marauders, UnitType.Poachers, UnitType.Marauders };
+			BattleSystemSetup.MissionSetup[] missions = new BattleSystemSetup.MissionSetup[ms_missionNames.Length];
+			for (int m = 0; m < missions.Length; m++)
+			{
+				BattleSystemSetup.MissionSetup mission = new BattleSystemSetup.MissionSetup
+				{
+					Name = ms_missionNames[m], NameStringID = ms_missionNames[m], ArmyRank = m, AITier = m + 1,
+					Battlefield = BattlefieldType.Grassland, ResourceReward = ResourceType.Silver, CrestConfig = CrestConfig.CreateBlackSetup(),
+				};
+				for (int rank = 0; rank < BattleSystemSetup.UnitRankCount; rank++)
+				{
+					// Three units in the front row, a fourth behind at the harder missions.
+					for (int slot = 0; slot < 3 + (m > 0 ? 1 : 0); slot++)
+						mission.UnitTypes[slot, rank] = slot == 3 ? UnitType.Poachers : enemies[m];
+				}
+				missions[m] = mission;
+			}
+			return missions;
+		}
+
+		/// <summary>The mission of a mission slot (the realm's mission indices are 0, 1, 2).</summary>
+		public static string MissionName(MissionType missionType)
+		{
+			int index = (int)missionType;
+			return ms_missionNames[index >= 0 && index < ms_missionNames.Length ? index : 0];
+		}
+
+		public static BattleAnimSetup AnimSetup()
+		{
+			BattleAnimGroup group = new BattleAnimGroup();
+			for (int c = 0; c < (int)BattleAnimCategoryType.Count; c++)
+				group.Categories[c] = new BattleAnimCategory { Variations = new[] { new BattleAnimInfo { Name = "anim" + c, Index = c, LengthInMs = 800, SyncTimeInMs = 400 } } };
+			BattleAnimSetup setup = new BattleAnimSetup();
+			for (int g = 0; g < setup.Groups.Length; g++)
+				setup.Groups[g] = group;
+			return setup;
+		}
+
+		/// <summary>The lord's army: swordsmen and spearmen in front, archers behind.</summary>
+		public static MilitaryConfig PlayerArmy()
+		{
+			return Army(0, new[] { UnitType.Swordsmen, UnitType.Spearmen, UnitType.Swordsmen, UnitType.LongbowArchers, UnitType.Levies });
+		}
+
+		/// <summary>The mission's army at its army rank, in the mission's slots.</summary>
+		public static MilitaryConfig EnemyArmy(string missionName)
+		{
+			BattleSystemSetup.MissionSetup mission = SystemSetup().GetMission(missionName) ?? SystemSetup().Missions[0];
+			List<UnitType> types = new List<UnitType>();
+			for (int slot = 0; slot < mission.UnitTypes.GetLength(0); slot++)
+				if (mission.UnitTypes[slot, 0] != UnitType.None) types.Add(mission.UnitTypes[slot, 0]);
+			return Army(mission.AITier, types.ToArray());
+		}
+
+		/// <summary>Units in the slots in order: the front row (x 0) left to right, then the next rows.</summary>
+		static MilitaryConfig Army(int aiTier, UnitType[] types)
+		{
+			MilitaryConfig config = new MilitaryConfig { AITier = aiTier };
+			List<MilitaryConfig.ArmyUnitConfig> assigned = new List<MilitaryConfig.ArmyUnitConfig>();
+			for (int i = 0; i < types.Length; i++)
+			{
+				config.AddUnitToAvailableUnits(new MilitaryConfig.Unit { ID = i + 1, Type = types[i], RankIndex = 0 });
+				assigned.Add(new MilitaryConfig.ArmyUnitConfig { ID = i + 1, SlotX = i / BattleSystemSetup.ArmySlotCountY, SlotY = i % BattleSystemSetup.ArmySlotCountY });
+			}
+			config.SetAssignedUnits(assigned);
+			return config;
+		}
+
+		/// <summary>The SetupBattle message's lines: tutorial flag, clients, this client's id, gold,
+		/// bracelets and the server step; the six setup records; then each side's name, PvP rank, crest,
+		/// portrait and army.</summary>
+		public static string SetupBattle(string lordName, string missionName, int seed)
+		{
+			BattleSystemSetup.MissionSetup mission = SystemSetup().GetMission(missionName) ?? SystemSetup().Missions[0];
+			StringBuilder text = new StringBuilder();
+			text.Append("SetupBattle\n");
+			text.Append(false).Append(" 1 0 ").Append(StartingGold).Append(" 0 ").Append(seed).Append('\n');
+			text.Append(BattleSimulationGlobalSetup.Serialize(new BattleSimulationGlobalSetup())).Append('\n');
+			text.Append(BattleSimulationChargeSetup.Serialize(new BattleSimulationChargeSetup())).Append('\n');
+			text.Append(BattleSimulationRangeSetup.Serialize(new BattleSimulationRangeSetup())).Append('\n');
+			text.Append(BattleSimulationAISetup.Serialize(new BattleSimulationAISetup())).Append('\n');
+			text.Append(BattleSystemSetup.Serialize(SystemSetup())).Append('\n');
+			text.Append(BattleAnimSetup.Serialize(AnimSetup())).Append('\n');
+			AppendSide(text, lordName, NewRealm.Crest, PortraitConfig.CreateDefaultSetup(true), PlayerArmy());
+			AppendSide(text, mission.NameStringID, mission.CrestConfig, null, EnemyArmy(missionName));
+			return text.ToString();
+		}
+
+		static void AppendSide(StringBuilder text, string name, CrestConfig crest, PortraitConfig portrait, MilitaryConfig army)
+		{
+			text.Append(name).Append('\n');
+			text.Append(PVPRank.Serialize(new PVPRank())).Append('\n');
+			text.Append(CrestConfig.Serialize(crest)).Append('\n');
+			text.Append(PortraitConfig.Serialize(portrait)).Append('\n');
+			text.Append(MilitaryConfig.Serialize(army)).Append('\n');
+		}
+	}
+}
