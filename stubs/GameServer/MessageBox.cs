@@ -62,6 +62,7 @@ namespace KingdomsGameServer
 		protected override void Handle(HttpConnection connection, HttpRequest request)
 		{
 			string order = request.Field("order");
+			if (Environment.GetEnvironmentVariable("GAMESERVER_TRACE") != null) GameServer.Log(m_name + " <- " + (order ?? request.Path).Replace("\n", "\\n"));
 			if (request.Field("send.c") == null || order == null)
 			{
 				connection.Respond(404, "Not Found", "text/plain", "");
@@ -144,11 +145,12 @@ namespace KingdomsGameServer
 				bytes[1] = (byte)'|';
 				Buffer.BlockCopy(compressed, 0, bytes, 2, compressed.Length);
 			}
+			if (Environment.GetEnvironmentVariable("GAMESERVER_TRACE") != null) GameServer.Log(m_name + " -> " + FirstLine(package) + " (" + bytes.Length + " bytes)");
 			connection.SendChunk(bytes);
 		}
 
 		/// <summary>zlib deflate with the client's preset dictionary.</summary>
-		internal static byte[] Deflate(byte[] input)
+		public static byte[] Deflate(byte[] input)
 		{
 			ZlibCodec codec = new ZlibCodec();
 			codec.InitializeDeflate(CompressionLevel.BestCompression);

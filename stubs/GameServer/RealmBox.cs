@@ -54,9 +54,8 @@ namespace KingdomsGameServer
 			{
 				case RealmClientOrderType.Connect:
 					GameServer.Log("realm box: " + account.TrialName + " connects; sending the realm");
-					Send(session, NewRealm.ClientTuning());
-					Send(session, NewRealm.ClientRealm(account));
-					Send(session, NewRealm.ClientRealmState(account));
+					// One message: the client finishes each message with the realm state it built.
+					Send(session, NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account));
 					break;
 				case RealmClientOrderType.ConnectCompleted:
 					GameServer.Log("realm box: the client has built the realm (ConnectCompleted)");
