@@ -3,6 +3,8 @@
 //   --frames N    stop after N frames
 //   --seconds S   stop after S seconds of game time
 //   --fast        don't hold each frame to real time (by default a frame lasts its game time)
+//   --servers     start the stand-ins for the game's servers (stubs/GameServer) in this process first
+//   --new-user    a new player taps through the flow (NewUser.cs)
 using System;
 using System.Globalization;
 using UnityEngine.StandIn;
@@ -16,6 +18,8 @@ namespace KingdomsPlayer
 			int frames = 0;
 			float seconds = 0f;
 			bool paced = true;
+			bool servers = false;
+			bool newUser = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -23,12 +27,17 @@ namespace KingdomsPlayer
 					case "--frames": frames = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
 					case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
 					case "--fast": paced = false; break;
+					case "--servers": servers = true; break;
+					case "--new-user": newUser = true; break;
 					default:
-						Console.Error.WriteLine("usage: Player [--frames N] [--seconds S] [--fast]");
+						Console.Error.WriteLine("usage: Player [--frames N] [--seconds S] [--fast] [--servers] [--new-user]");
 						return 2;
 				}
 			}
+			// The stand-ins start before anything else here uses TLS (see GameServer.cs).
+			if (servers) KingdomsGameServer.GameServer.Start();
 			SceneTable.Install();
+			if (newUser) NewUser.Create();
 			Host.LoadFirstScene(SceneTable.FirstScene);
 			Host.Run(frames, seconds, paced);
 			return 0;

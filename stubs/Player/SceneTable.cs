@@ -49,8 +49,8 @@ namespace KingdomsPlayer
 				case "Benchmark":
 					return new[] { new Root("Benchmark Camera", null, "UnityEngine.Camera", "KingdomsClient.Benchmark") };
 				case "Intro":
-					// The intro's script is not in the source.
-					return new[] { new Root("Main Camera", MainCamera, "UnityEngine.Camera", null) };
+					// The intro's script is not in the source; IntroScene stands in for it.
+					return new[] { new Root("Main Camera", MainCamera, "UnityEngine.Camera", "KingdomsPlayer.IntroScene") };
 				case "RealmAndroid":
 					return new[] { new Root("Main Camera", MainCamera, "UnityEngine.Camera", "KingdomsClient.ClientRealm") };
 			}
@@ -129,7 +129,7 @@ namespace KingdomsPlayer
 		/// <summary>Finds a type by full name in the game (Kingdoms), the engine and the game's references.</summary>
 		public static Type FindType(string fullName)
 		{
-			List<Assembly> assemblies = new List<Assembly> { typeof(GameObject).Assembly };
+			List<Assembly> assemblies = new List<Assembly> { typeof(GameObject).Assembly, typeof(SceneTable).Assembly };
 			try
 			{
 				Assembly game = Assembly.Load("Kingdoms");

@@ -1,0 +1,119 @@
+// The host's stand-in for the person holding the device, for runs without a screen (--new-user): a new
+// player's taps, in order, each made once what it taps is on screen (an active button whose UIButtonClick
+// takes the click, as NGUI's OnClick): start a trial, accept the terms, pick a PvE mission in the realm,
+// close the battle's statistics, then buy gold in the shop. Each tap is logged. It decides nothing for the
+// game: the game reacts to the taps as it would to a finger.
+using System;
+using System.Collections.Generic;
+using KingdomsClient;
+using UnityEngine;
+
+namespace KingdomsPlayer
+{
+	public class NewUser : MonoBehaviour
+	{
+		class Tap
+		{
+			public string What;
+			/// <summary>The tap to make now, or null while its button isn't there.</summary>
+			public Func<Action> Find;
+		}
+
+		readonly List<Tap> m_taps = new List<Tap>();
+		int m_next;
+		float m_waited;
+
+		/// <summary>Seconds to wait after a tap, as a person does, before looking for the next one.</summary>
+		public float Pause = 0.5f;
+
+		public bool Done { get { return m_next >= m_taps.Count; } }
+
+		/// <summary>Makes the user; it stays across scenes.</summary>
+		public static NewUser Create()
+		{
+			GameObject go = new GameObject("NewUser");
+			DontDestroyOnLoad(go);
+			return go.AddComponent<NewUser>();
+		}
+
+		void Awake()
+		{
+			// The welcome box is up while the device is benchmarked; the start panel waits for it.
+			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
+			Add("accept the terms", () => Click("AcceptButton"));
+			Add("fight a PvE mission", StartMission);
+			Add("close the battle's statistics", () => Click("StatisticsPanel", "Close"));
+			Add("buy gold in the shop", BuyGold);
+		}
+
+		void Add(string what, Func<Action> find)
+		{
+			m_taps.Add(new Tap { What = what, Find = find });
+		}
+
+		void Update()
+		{
+			if (Done) return;
+			m_waited += Time.deltaTime;
+			if (m_waited < Pause) return;
+			Action tap = m_taps[m_next].Find();
+			if (tap != null)
+			{
+				Debug.Log("[NewUser] " + m_taps[m_next].What);
+				m_next++;
+				m_waited = 0f;
+				tap();
+			}
+		}
+
+		/// <summary>A click on the active button of this name (under an object of the parent name, if
+		/// given); null when there is none.</summary>
+		static Action Click(string name, string child = null)
+		{
+			foreach (UIButtonClick button in FindObjectsOfType<UIButtonClick>())
+			{
+				GameObject go = button.gameObject;
+				if (!go.activeInHierarchy || button.OnClicked == null) continue;
+				if (child == null ? go.name != name : go.name != child || !HasAncestor(go.transform, name)) continue;
+				return () => go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
+			return null;
+		}
+
+		static bool IsShown(string name)
+		{
+			GameObject go = GameObject.Find(name);
+			return go != null && go.activeInHierarchy;
+		}
+
+		static bool HasAncestor(Transform t, string name)
+		{
+			for (Transform p = t.parent; p != null; p = p.parent)
+				if (p.name == name) return true;
+			return false;
+		}
+
+		static ClientRealm Realm
+		{
+			get
+			{
+				ClientRealm realm = FindObjectOfType<ClientRealm>();
+				return realm != null && realm.ClientRealmState != null && !realm.HasPendingMessage ? realm : null;
+			}
+		}
+
+		static Action StartMission()
+		{
+			ClientRealm realm = Realm;
+			if (realm == null) return null;
+			return () => realm.ClientRealmState.IssueStartMission(MissionType.Normal);
+		}
+
+		static Action BuyGold()
+		{
+			ClientRealm realm = Realm;
+			if (realm == null || realm.Shop == null) return null;
+			return () => realm.Shop.StartTransaction(ShopItemType.GoldPack0, "Gold");
+		}
+	}
+}
