@@ -46,9 +46,6 @@ public class StandinsJobTests
 		Assert.Empty(ZLIBW.Decompress(broken));
 	}
 
-	// ClientRegionGrid builds only once the realm client does (ClientRegion, ClientHexGrid and
-	// their grid cells); define CLIENT_REGION_GRID_BUILDS in the test project then.
-#if CLIENT_REGION_GRID_BUILDS
 	[Fact]
 	public void ClientRegionGrid_OutlinesTwoOpenNeighboursAsOneGrownRectangle()
 	{
@@ -71,5 +68,4 @@ public class StandinsJobTests
 		Assert.Equal(2 * grid.WorldRegionSizeX + 2f, maxX - minX, 3);
 		Assert.Equal(grid.WorldRegionSizeY + 2f, maxZ - minZ, 3);
 	}
-#endif
 }
