@@ -52,8 +52,7 @@ namespace KingdomsGameServer
 		/// <summary>A message the client sent (the text after the "Msg n" line).</summary>
 		protected abstract void OnMessage(Session session, string message);
 
-		/// <summary>True for the client's first message of a new connection to the box ("Msg 0" and its
-		/// Connect): the session's numbering starts again.</summary>
+		/// <summary>True for the client's first message to the box ("Msg 0" and its Connect).</summary>
 		protected abstract bool IsConnectMessage(string order);
 
 		/// <summary>A bare order ("ping", "getcrestsetup"...); true when handled.</summary>
@@ -72,7 +71,9 @@ namespace KingdomsGameServer
 			lock (session)
 			{
 				if (session.Account == null && LoginBox != null) session.Account = LoginBox.FindBySession(session.Id);
-				if (IsConnectMessage(order)) session.Messages = NewMessages(session);
+				// A Connect on a new connection starts the numbering again; one resent on the same
+				// connection is a repeat, acknowledged again only.
+				if (IsConnectMessage(order) && session.Connection != connection) session.Messages = NewMessages(session);
 				session.Connection = connection;
 				session.Compress = request.Field("compression") == "1";
 				session.Messages.Update((float)session.SinceUpdate.Elapsed.TotalSeconds);

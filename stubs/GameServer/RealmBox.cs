@@ -18,7 +18,7 @@ namespace KingdomsGameServer
 		{
 		}
 
-		/// <summary>The orders received, "<Order>" a line, for anyone watching (tests, logs).</summary>
+		/// <summary>Each order received: the session and the order (RealmClientOrderType name).</summary>
 		public event Action<string, string> OrderReceived;
 
 		protected override bool IsConnectMessage(string order)

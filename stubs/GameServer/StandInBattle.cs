@@ -50,6 +50,10 @@ namespace KingdomsGameServer
 				Unit(UnitType.LongbowArchers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 20, 10, 50),
 				Unit(UnitType.Marauders, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 30, 20, 0),
 				Unit(UnitType.Poachers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 15, 10, 35),
+				// Each army keeps a mercenary unit in reserve, which a consumable brings in.
+				Unit(UnitType.SaxonMercenaries, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 35, 20, 0),
+				Unit(UnitType.PictMercenaries, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 35, 20, 0),
+				Unit(UnitType.VikingMercenaries, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 35, 20, 0),
 			})
 			{
 				for (int tier = 0; tier < setup.Units.GetLength(1); tier++)

@@ -42,7 +42,7 @@ namespace KingdomsPlayer
 			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
 			Add("accept the terms", () => Click("AcceptButton"));
 			Add("fight a PvE mission", StartMission);
-			Add("close the battle's statistics", () => Click("StatisticsPanel", "Close"));
+			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("buy gold in the shop", BuyGold);
 		}
 
