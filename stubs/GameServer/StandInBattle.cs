@@ -78,6 +78,10 @@ namespace KingdomsGameServer
 			setup.AdvisorEffectPercentages = new[] { 10, 0, 0, 0 };
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[0];
 			setup.Equipments = new BattleSystemSetup.EquipmentSetup[Enum.GetValues(typeof(EquipmentItemType)).Length];
+			// The lord's levels: the honour each needs and its gold.
+			setup.HonorLevelRewards = new BattleSystemSetup.HonorLevelReward[5];
+			for (int level = 0; level < setup.HonorLevelRewards.Length; level++)
+				setup.HonorLevelRewards[level] = new BattleSystemSetup.HonorLevelReward { Level = level + 1, RequiredHonor = 100 * level * (level + 1) / 2, GoldReward = 5 * (level + 1), ContentRewards = new GatedContentType[0] };
 			setup.Missions = Missions();
 			setup.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
 			return setup;

@@ -1,8 +1,8 @@
 // The host's stand-in for the person holding the device, for runs without a screen (--new-user): a new
 // player's taps, in order, each made once what it taps is on screen (an active button whose UIButtonClick
 // takes the click, as NGUI's OnClick): start a trial, accept the terms, pick a PvE mission in the realm,
-// close the battle's statistics, then buy gold in the shop. Each tap is logged. It decides nothing for the
-// game: the game reacts to the taps as it would to a finger.
+// close the battle's statistics, then buy gold in the shop and see it end unpaid. Each tap is logged. It
+// decides nothing for the game: the game reacts to the taps as it would to a finger.
 using System;
 using System.Collections.Generic;
 using KingdomsClient;
@@ -44,6 +44,9 @@ namespace KingdomsPlayer
 			Add("fight a PvE mission", StartMission);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("buy gold in the shop", BuyGold);
+			// The store (the billing stand-in) takes no money: once the realm box's payload has gone to it,
+			// no purchase is in flight and none waits to be handed over.
+			Add("see the purchase end unpaid", () => Realm == null || GooglePlayInterface.HasPendingTransaction ? null : (Action)(() => { }));
 		}
 
 		void Add(string what, Func<Action> find)
@@ -102,6 +105,9 @@ namespace KingdomsPlayer
 			}
 		}
 
+		/// <summary>The missions panel's fight button (MissionsBattlePanel), for the first mission slot. The
+		/// panels' art is not in the tree, so the taps that open it are not made: this is what the button
+		/// does.</summary>
 		static Action StartMission()
 		{
 			ClientRealm realm = Realm;
@@ -109,6 +115,7 @@ namespace KingdomsPlayer
 			return () => realm.ClientRealmState.IssueStartMission(MissionType.Normal);
 		}
 
+		/// <summary>The shop panel's buy button for the first gold pack (what the button does, as above).</summary>
 		static Action BuyGold()
 		{
 			ClientRealm realm = Realm;

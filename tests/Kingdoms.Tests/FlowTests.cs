@@ -47,11 +47,11 @@ public class FlowTests
 
 	/// <summary>A new user: Splash, Login (the device benchmarked), a trial started at the login box, the
 	/// terms server's documents accepted, the intro, then the realm: the client connects to the realm
-	/// box, which sends it the new realm.</summary>
+	/// box and builds the new realm it sends (ConnectCompleted).</summary>
 	[Fact]
 	public void NewUserStartsATrialAcceptsTheTermsAndConnectsToTheRealm()
 	{
-		List<string> log = RunPlayer("sending the realm", 60);
+		List<string> log = RunPlayer("(ConnectCompleted)", 60);
 
 		int[] steps =
 		{
@@ -61,6 +61,7 @@ public class FlowTests
 			IndexOf(log, "accepted tos-1"),
 			IndexOf(log, "Intro: seen"),
 			IndexOf(log, "connects; sending the realm"),
+			IndexOf(log, "the client has built the realm (ConnectCompleted)"),
 		};
 		Assert.True(steps.All(i => i >= 0), string.Join("\n", log));
 		Assert.Equal(steps.OrderBy(i => i), steps);
