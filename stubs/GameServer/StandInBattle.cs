@@ -100,9 +100,13 @@ namespace KingdomsGameServer
 				};
 				for (int rank = 0; rank < BattleSystemSetup.UnitRankCount; rank++)
 				{
-					// Three units in the front row, a fourth behind at the harder missions.
-					for (int slot = 0; slot < 3 + (m > 0 ? 1 : 0); slot++)
-						mission.UnitTypes[slot, rank] = slot == 3 ? UnitType.Poachers : enemies[m];
+					// One unit in the front row's middle at the first mission, the row full and a fourth
+					// behind at the harder ones.
+					if (m == 0)
+						mission.UnitTypes[1, rank] = enemies[m];
+					else
+						for (int slot = 0; slot < 4; slot++)
+							mission.UnitTypes[slot, rank] = slot == 3 ? UnitType.Poachers : enemies[m];
 				}
 				missions[m] = mission;
 			}
@@ -137,24 +141,33 @@ namespace KingdomsGameServer
 		public static MilitaryConfig EnemyArmy(string missionName)
 		{
 			BattleSystemSetup.MissionSetup mission = SystemSetup().GetMission(missionName) ?? SystemSetup().Missions[0];
-			List<UnitType> types = new List<UnitType>();
-			for (int slot = 0; slot < mission.UnitTypes.GetLength(0); slot++)
-				if (mission.UnitTypes[slot, 0] != UnitType.None) types.Add(mission.UnitTypes[slot, 0]);
-			return Army(mission.AITier, types.ToArray());
+			UnitType[] slots = new UnitType[mission.UnitTypes.GetLength(0)];
+			for (int slot = 0; slot < slots.Length; slot++)
+				slots[slot] = mission.UnitTypes[slot, 0];
+			return Army(mission.AITier, slots);
 		}
 
-		/// <summary>Units in the slots in order: the front row (x 0) left to right, then the next rows.</summary>
-		static MilitaryConfig Army(int aiTier, UnitType[] types)
+		/// <summary>The units by army slot (slot s is row s / 3, place s % 3; the front row is 0); None
+		/// leaves a slot empty.</summary>
+		static MilitaryConfig Army(int aiTier, UnitType[] slots)
 		{
 			MilitaryConfig config = new MilitaryConfig { AITier = aiTier };
 			List<MilitaryConfig.ArmyUnitConfig> assigned = new List<MilitaryConfig.ArmyUnitConfig>();
-			for (int i = 0; i < types.Length; i++)
+			for (int slot = 0; slot < slots.Length; slot++)
 			{
-				config.AddUnitToAvailableUnits(new MilitaryConfig.Unit { ID = i + 1, Type = types[i], RankIndex = 0 });
-				assigned.Add(new MilitaryConfig.ArmyUnitConfig { ID = i + 1, SlotX = i / BattleSystemSetup.ArmySlotCountY, SlotY = i % BattleSystemSetup.ArmySlotCountY });
+				if (slots[slot] == UnitType.None) continue;
+				int id = assigned.Count + 1;
+				config.AddUnitToAvailableUnits(new MilitaryConfig.Unit { ID = id, Type = slots[slot], RankIndex = 0 });
+				assigned.Add(new MilitaryConfig.ArmyUnitConfig { ID = id, SlotX = slot / BattleSystemSetup.ArmySlotCountY, SlotY = slot % BattleSystemSetup.ArmySlotCountY });
 			}
 			config.SetAssignedUnits(assigned);
 			return config;
+		}
+
+		/// <summary>A small field: the armies start close and their fights are quick.</summary>
+		public static BattleSimulationGlobalSetup GlobalSetup()
+		{
+			return new BattleSimulationGlobalSetup { ArmyDistance = 20, ArmyMarchSpeedCm = 160, ArmyIdleTime = 1, SoldierMeleeKillChanceRollTimeMsec = 300 };
 		}
 
 		/// <summary>The SetupBattle message's lines: tutorial flag, clients, this client's id, gold,
@@ -166,7 +179,7 @@ namespace KingdomsGameServer
 			StringBuilder text = new StringBuilder();
 			text.Append("SetupBattle\n");
 			text.Append(false).Append(" 1 0 ").Append(StartingGold).Append(" 0 ").Append(seed).Append('\n');
-			text.Append(BattleSimulationGlobalSetup.Serialize(new BattleSimulationGlobalSetup())).Append('\n');
+			text.Append(BattleSimulationGlobalSetup.Serialize(GlobalSetup())).Append('\n');
 			text.Append(BattleSimulationChargeSetup.Serialize(new BattleSimulationChargeSetup())).Append('\n');
 			text.Append(BattleSimulationRangeSetup.Serialize(new BattleSimulationRangeSetup())).Append('\n');
 			text.Append(BattleSimulationAISetup.Serialize(new BattleSimulationAISetup())).Append('\n');

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 /// <summary>The client's flows from the start, as the start command runs them: the Player with the
@@ -40,30 +39,29 @@ public class FlowTests
 		lock (log) return new List<string>(log);
 	}
 
-	static int IndexOf(List<string> log, string text)
-	{
-		return log.FindIndex(line => line.Contains(text));
-	}
-
-	/// <summary>A new user: Splash, Login (the device benchmarked), a trial started at the login box, the
-	/// terms server's documents accepted, the intro, then the realm: the client connects to the realm
-	/// box and builds the new realm it sends (ConnectCompleted).</summary>
+	/// <summary>A new user, as the start command runs: Splash, Login (the device benchmarked), a trial
+	/// started at the login box, the terms server's documents accepted, the intro, the realm built from
+	/// the realm box's messages (ConnectCompleted), a PvE mission fought against the battle box (the
+	/// simulation runs to a winner and the outcome goes back), the realm again, and a purchase in the
+	/// shop that the store ends unpaid.</summary>
 	[Fact]
-	public void NewUserStartsATrialAcceptsTheTermsAndConnectsToTheRealm()
+	public void NewUserPlaysFromTheStartThroughABattleBackToTheRealm()
 	{
-		List<string> log = RunPlayer("(ConnectCompleted)", 60);
+		List<string> log = RunPlayer("[NewUser] see the purchase end unpaid", 120);
 
-		int[] steps =
+		string[] steps =
 		{
-			IndexOf(log, "Benchmark FPS"),
-			IndexOf(log, "[NewUser] start a trial"),
-			IndexOf(log, "login box: StartTrial"),
-			IndexOf(log, "accepted tos-1"),
-			IndexOf(log, "Intro: seen"),
-			IndexOf(log, "connects; sending the realm"),
-			IndexOf(log, "the client has built the realm (ConnectCompleted)"),
+			"Benchmark FPS", "[NewUser] start a trial", "login box: StartTrial", "accepted tos-1", "Intro: seen",
+			"(ConnectCompleted)", "[NewUser] fight a PvE mission", "realm box: PvE battle", "battle box: starting the battle",
+			"battle box: battle over", "[NewUser] close the battle's statistics", "(ConnectCompleted)",
+			"realm box: shop transaction started", "[NewUser] see the purchase end unpaid",
 		};
-		Assert.True(steps.All(i => i >= 0), string.Join("\n", log));
-		Assert.Equal(steps.OrderBy(i => i), steps);
+		int at = -1;
+		foreach (string step in steps)
+		{
+			int next = log.FindIndex(at + 1, line => line.Contains(step));
+			Assert.True(next > at, "no \"" + step + "\" after line " + at + ":\n" + string.Join("\n", log));
+			at = next;
+		}
 	}
 }
