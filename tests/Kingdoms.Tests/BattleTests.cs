@@ -50,6 +50,16 @@ namespace Kingdoms.Tests
             })
                 for (int tier = 0; tier < 4; tier++)
                     s.Units[(int)u.Type, tier] = u;
+            SetRules(s);
+            s.StatExperienceCost = 20;
+            s.Equipments[(int)EquipmentItemType.StAndrewMedal] = new BattleSystemSetup.EquipmentSetup { Value = 15, Cost = 3 };
+            s.RewardTable.ArmyVsMissionRanks[10, 0] = 8;
+            return s;
+        }
+
+        /// <summary>The battle rules of the test setups, the same for every unit set.</summary>
+        internal static void SetRules(BattleSystemSetup s)
+        {
             s.MeleeDefenceMods = Table((int)MeleeType.Count, (int)MeleeType.Count, 100);
             s.ContactWeaponAtttackMods = Table(11, 7, 0);
             s.RangeWeaponAtttackArmourMods = Table((int)RangeWeaponType.Count, 7, 10);
@@ -65,17 +75,13 @@ namespace Kingdoms.Tests
             s.SkillValues = Table((int)SkillType.Count, 3, 10);
             s.SkillDurations = Table((int)SkillType.Count, 3, 10);
             s.ExperiencePoints = new[] { 100, 150, 200, 20, 10, 50, 30, 40 };
-            s.StatExperienceCost = 20;
             s.AdvisorEffectPercentages = new[] { 10, 0, 0, 0 };
             s.MasterTypeDetails = new BattleSystemSetup.MasterDetails[0];
             s.Equipments = new BattleSystemSetup.EquipmentSetup[21];
-            s.Equipments[(int)EquipmentItemType.StAndrewMedal] = new BattleSystemSetup.EquipmentSetup { Value = 15, Cost = 3 };
-            s.RewardTable.ArmyVsMissionRanks[10, 0] = 8;
             s.Missions = s.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
-            return s;
         }
 
-        static BattleAnimSetup AnimSetup()
+        internal static BattleAnimSetup AnimSetup()
         {
             var group = new BattleAnimGroup();
             for (int c = 0; c < (int)BattleAnimCategoryType.Count; c++)

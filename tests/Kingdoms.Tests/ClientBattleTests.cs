@@ -87,15 +87,6 @@ namespace Kingdoms.Tests
             };
         }
 
-        private static int[,] Table(int rows, int columns, int value)
-        {
-            var table = new int[rows, columns];
-            for (int r = 0; r < rows; r++)
-                for (int c = 0; c < columns; c++)
-                    table[r, c] = value;
-            return table;
-        }
-
         private static BattleSystemSetup SystemSetup()
         {
             var s = new BattleSystemSetup { KillChanceMinPercent = 5, KillChanceMaxPercent = 95, ExperienceCap = 1000 };
@@ -108,37 +99,8 @@ namespace Kingdoms.Tests
                 foreach (UnitType mercenaries in new[] { UnitType.SaxonMercenaries, UnitType.PictMercenaries, UnitType.VikingMercenaries })
                     s.Units[(int)mercenaries, tier] = Unit(mercenaries, 30, 20);
             }
-            s.MeleeDefenceMods = Table((int)MeleeType.Count, (int)MeleeType.Count, 100);
-            s.ContactWeaponAtttackMods = Table(11, 7, 0);
-            s.RangeWeaponAtttackArmourMods = Table((int)RangeWeaponType.Count, 7, 10);
-            s.RangeWeaponAtttackShieldMods = Table((int)RangeWeaponType.Count, (int)ShieldType.Count, 10);
-            s.AttackMissChances = new[] { 20, 20, 20, 20, 20, 20 };
-            s.Powers = new BattleSystemSetup.PowerSetup[(int)PowerType.Count];
-            for (int p = 1; p < s.Powers.Length; p++)
-                s.Powers[p] = new BattleSystemSetup.PowerSetup { Index = p, RankValues = new[] { 10, 20, 30 }, ActiveDuration = 10, RefreshDuration = 20 };
-            s.Consumables = new BattleSystemSetup.ConsumableSetup[7];
-            for (int c = 0; c < s.Consumables.Length; c++)
-                s.Consumables[c] = new BattleSystemSetup.ConsumableSetup { Value = 10, Cost = 5 };
-            s.UnitActionRechargeTimes = new[] { 5, 5, 5, 5 };
-            s.SkillValues = Table((int)SkillType.Count, 3, 10);
-            s.SkillDurations = Table((int)SkillType.Count, 3, 10);
-            s.ExperiencePoints = new[] { 100, 150, 200, 20, 10, 50, 30, 40 };
-            s.AdvisorEffectPercentages = new[] { 10, 0, 0, 0 };
-            s.MasterTypeDetails = new BattleSystemSetup.MasterDetails[0];
-            s.Equipments = new BattleSystemSetup.EquipmentSetup[21];
-            s.Missions = s.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
+            BattleTests.SetRules(s);
             return s;
-        }
-
-        private static BattleAnimSetup AnimSetup()
-        {
-            var group = new BattleAnimGroup();
-            for (int c = 0; c < (int)BattleAnimCategoryType.Count; c++)
-                group.Categories[c] = new BattleAnimCategory { Variations = new[] { new BattleAnimInfo { Name = "a" + c, Index = c, LengthInMs = 800, SyncTimeInMs = 400 } } };
-            var setup = new BattleAnimSetup();
-            for (int g = 0; g < setup.Groups.Length; g++)
-                setup.Groups[g] = group;
-            return setup;
         }
 
         /// <summary>
@@ -172,7 +134,7 @@ namespace Kingdoms.Tests
                 BattleSimulationRangeSetup.Serialize(new BattleSimulationRangeSetup()),
                 BattleSimulationAISetup.Serialize(new BattleSimulationAISetup()),
                 BattleSystemSetup.Serialize(SystemSetup()),
-                BattleAnimSetup.Serialize(AnimSetup()),
+                BattleAnimSetup.Serialize(BattleTests.AnimSetup()),
                 "Tester", "x", "x", "x", Army((UnitType.Swordsmen, 0, 0), (UnitType.Swordsmen, 0, 1), (UnitType.Swordsmen, 0, 2)),
                 "AI_Raiders", "x", "x", "x", Army((UnitType.Levies, 0, 1)));
         }
