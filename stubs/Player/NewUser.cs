@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace KingdomsPlayer
 {
-	public class NewUser : MonoBehaviour
+	public partial class NewUser : MonoBehaviour
 	{
 		class Tap
 		{
@@ -36,8 +36,16 @@ namespace KingdomsPlayer
 			return go.AddComponent<NewUser>();
 		}
 
+		/// <summary>The flow to tap through: null for the new user's (below); other flows are in NewUser.*.cs.</summary>
+		public static string Flow;
+
 		void Awake()
 		{
+			switch (Flow)
+			{
+				case null: break;
+				default: Debug.LogError("[NewUser] no flow " + Flow); return;
+			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
 			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
 			Add("accept the terms", () => Click("AcceptButton"));

@@ -4,7 +4,7 @@
 //   --seconds S   stop after S seconds of game time
 //   --fast        don't hold each frame to real time (by default a frame lasts its game time)
 //   --servers     start the stand-ins for the game's servers (stubs/GameServer) in this process first
-//   --new-user    a new player taps through the flow (NewUser.cs)
+//   --new-user [F] a new player taps through the flow (NewUser.cs), or through flow F (NewUser.<F>.cs)
 using System;
 using System.Globalization;
 using UnityEngine.StandIn;
@@ -28,9 +28,12 @@ namespace KingdomsPlayer
 					case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
 					case "--fast": paced = false; break;
 					case "--servers": servers = true; break;
-					case "--new-user": newUser = true; break;
+					case "--new-user":
+						newUser = true;
+						if (i + 1 < args.Length && !args[i + 1].StartsWith("--")) NewUser.Flow = args[++i];
+						break;
 					default:
-						Console.Error.WriteLine("usage: Player [--frames N] [--seconds S] [--fast] [--servers] [--new-user]");
+						Console.Error.WriteLine("usage: Player [--frames N] [--seconds S] [--fast] [--servers] [--new-user [flow]]");
 						return 2;
 				}
 			}

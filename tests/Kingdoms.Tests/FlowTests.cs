@@ -10,11 +10,12 @@ using Xunit;
 /// log tells the steps.</summary>
 public class FlowTests
 {
-	/// <summary>Runs the Player until a log line contains `until` or the seconds pass; the log lines.</summary>
-	static List<string> RunPlayer(string until, int seconds)
+	/// <summary>Runs the Player (the new user's taps, or the flow's) until a log line contains `until` or the
+	/// seconds pass; the log lines.</summary>
+	internal static List<string> RunPlayer(string until, int seconds, string flow = null)
 	{
 		string folder = AppContext.BaseDirectory;
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(folder, "Player.dll") + "\" --servers --new-user --seconds " + seconds)
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(folder, "Player.dll") + "\" --servers --new-user " + flow + " --seconds " + seconds)
 		{
 			WorkingDirectory = folder,
 			RedirectStandardOutput = true,
@@ -56,6 +57,12 @@ public class FlowTests
 			"battle box: battle over", "[NewUser] close the battle's statistics", "(ConnectCompleted)",
 			"realm box: shop transaction started", "[NewUser] see the purchase end unpaid",
 		};
+		AssertInOrder(log, steps);
+	}
+
+	/// <summary>Each step is in a log line after the previous step's line.</summary>
+	internal static void AssertInOrder(List<string> log, params string[] steps)
+	{
 		int at = -1;
 		foreach (string step in steps)
 		{
