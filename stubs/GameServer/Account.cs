@@ -1,4 +1,4 @@
-// Part of the stand-ins for the game's servers (stubs/GameServer), not their code: a trial player as the
+// Part of the stand-ins for the game's servers (stubs/GameServer), not their code: a player as the
 // stand-ins know them, kept in memory for the run. The login box makes them; the realm and battle boxes find
 // them by session.
 using System;
@@ -14,6 +14,10 @@ namespace KingdomsGameServer
 		/// <summary>The realm id (REALMID): the terms server's user id.</summary>
 		public string RealmId;
 		public string Session;
+		/// <summary>The e-mail, password and login token once registered (or linked), else null.</summary>
+		public string Email;
+		public string Password;
+		public string Token;
 		/// <summary>The PvE mission whose battle was handed out and not finished yet, or null.</summary>
 		public string MissionInProgress;
 		/// <summary>The last battle's outcome, told to the realm box by the battle box: winner client id, or -1.</summary>

@@ -1,8 +1,10 @@
 // Stand-in for the game's login box (the account service TWASLoginClient talks to), not its code: each call
 // is a form posted to /<operation>, answered with KEY=value lines, or ERROR=<code> lines on failure. It
-// knows trial players only: a new trial, a trial continued by its saved name, a session refreshed, and the
+// knows trial players: a new trial, a trial continued by its saved name, a session refreshed, and the
 // realm and battle box addresses for a session. Unknown trials and sessions are taken as new ones of that
-// name (this stand-in forgets everyone when it stops). Registered accounts don't exist here.
+// name (this stand-in forgets everyone when it stops). An e-mail and password registered (Register) are kept
+// with a token for the run; Link ties them to the trial of a session, and Login with them, then Validate of
+// the token, leads to that trial's realm. A wrong e-mail or password gets BadCredentials.
 using System.Collections.Generic;
 using System.Text;
 
@@ -14,6 +16,7 @@ namespace KingdomsGameServer
 		readonly BattleBox m_battleBox;
 		readonly Dictionary<string, Account> m_bySession = new Dictionary<string, Account>();
 		readonly Dictionary<string, Account> m_byTrialName = new Dictionary<string, Account>();
+		readonly Dictionary<string, Account> m_byEmail = new Dictionary<string, Account>();
 
 		public LoginBox(RealmBox realmBox, BattleBox battleBox)
 		{
@@ -56,9 +59,21 @@ namespace KingdomsGameServer
 					FindOrAddSession(Value(form, "session"));
 					reply = "BATTLE_BOX=" + m_battleBox.Address + "\n";
 					break;
+				case "Register":
+					reply = Register(Value(form, "email"), Value(form, "password"));
+					break;
+				case "Link":
+					reply = Link(FindOrAddSession(Value(form, "session")), FindByToken(Value(form, "token")));
+					if (reply == null) connection.Respond(401, "Unauthorized", "text/plain", "ERROR=unauthorized\n");
+					break;
 				case "Login":
-					reply = null;
-					connection.Respond(401, "Unauthorized", "text/plain", "ERROR=BadCredentials\n");
+					reply = Login(Value(form, "email"), Value(form, "password"));
+					if (reply == null) connection.Respond(401, "Unauthorized", "text/plain", "ERROR=BadCredentials\n");
+					break;
+				case "Validate":
+					Account validated = FindByToken(Value(form, "token"));
+					reply = validated != null ? LoggedIn(validated, false) : null;
+					if (reply == null) connection.Respond(401, "Unauthorized", "text/plain", "ERROR=unauthorized\n");
 					break;
 				default:
 					reply = null;
@@ -79,6 +94,57 @@ namespace KingdomsGameServer
 			reply.Append("GUID=").Append(account.Guid).Append('\n');
 			reply.Append("REALMID=").Append(account.RealmId).Append('\n');
 			return reply.ToString();
+		}
+
+		/// <summary>A new account of this e-mail and password, with a token (the client links it to its
+		/// trial at once).</summary>
+		string Register(string email, string password)
+		{
+			Account account = Account.Create(null, null);
+			account.Email = email;
+			account.Password = password;
+			account.Token = "token-" + account.Guid;
+			lock (m_bySession) m_byEmail[email ?? ""] = account;
+			GameServer.Log("login box: registered " + email);
+			return "GUID=" + account.Guid + "\nTOKEN=" + account.Token + "\n";
+		}
+
+		/// <summary>The registered account (by its token) takes the trial's realm: the trial's account
+		/// keeps the e-mail, password and token from now on.</summary>
+		string Link(Account trial, Account registered)
+		{
+			if (registered == null) return null;
+			lock (m_bySession)
+			{
+				trial.Email = registered.Email;
+				trial.Password = registered.Password;
+				trial.Token = registered.Token;
+				m_byEmail[trial.Email] = trial;
+			}
+			GameServer.Log("login box: " + trial.Email + " linked to trial " + trial.TrialName);
+			return "GUID=" + trial.Guid + "\n";
+		}
+
+		/// <summary>The token to validate, kept by the client as its refresh token too; null for a wrong
+		/// e-mail or password.</summary>
+		string Login(string email, string password)
+		{
+			Account account;
+			lock (m_bySession)
+			{
+				if (email == null || !m_byEmail.TryGetValue(email, out account) || account.Password != password) return null;
+			}
+			return "TOKEN=" + account.Token + "\nREFRESH_TOKEN=" + account.Token + "\nTOKEN_EXPIRY=0\nGUID=" + account.Guid + "\n";
+		}
+
+		Account FindByToken(string token)
+		{
+			lock (m_bySession)
+			{
+				foreach (Account account in m_byEmail.Values)
+					if (account.Token == token) return account;
+			}
+			return null;
 		}
 
 		Account Add(Account account)

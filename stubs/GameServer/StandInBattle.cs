@@ -82,6 +82,8 @@ namespace KingdomsGameServer
 			setup.HonorLevelRewards = new BattleSystemSetup.HonorLevelReward[5];
 			for (int level = 0; level < setup.HonorLevelRewards.Length; level++)
 				setup.HonorLevelRewards[level] = new BattleSystemSetup.HonorLevelReward { Level = level + 1, RequiredHonor = 100 * level * (level + 1) / 2, GoldReward = 5 * (level + 1), ContentRewards = new GatedContentType[0] };
+			// The gold a player is given: to start, on registering, across platforms, on a realm reset.
+			setup.GoldAwardedToPlayers = new[] { 50, 100, 0, 0 };
 			setup.Missions = Missions();
 			setup.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
 			return setup;

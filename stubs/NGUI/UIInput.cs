@@ -4,10 +4,22 @@ using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
-	public UILabel label;
 	public int characterLimit;
 
 	private string m_value = "";
+	private UILabel m_label;
+
+	/// <summary>The label showing the value. A prefab links the input's own child label; the scene and
+	/// prefab files can't link objects, so when none is set it is the first label below the input.</summary>
+	public UILabel label
+	{
+		get
+		{
+			if (m_label == null) m_label = GetComponentInChildren<UILabel>(true);
+			return m_label;
+		}
+		set { m_label = value; }
+	}
 
 	public bool isSelected { get; set; }
 

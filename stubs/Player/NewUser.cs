@@ -44,6 +44,8 @@ namespace KingdomsPlayer
 			switch (Flow)
 			{
 				case null: break;
+				case "returning": AddReturningTaps(); return;
+				case "register": AddRegisterTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.

@@ -11,8 +11,8 @@ using Xunit;
 public class FlowTests
 {
 	/// <summary>Runs the Player (the new user's taps, or the flow's) until a log line contains `until` or the
-	/// seconds pass; the log lines.</summary>
-	internal static List<string> RunPlayer(string until, int seconds, string flow = null)
+	/// seconds pass, with a new PlayerPrefs file or the one given; the log lines.</summary>
+	internal static List<string> RunPlayer(string until, int seconds, string flow = null, string prefs = null)
 	{
 		string folder = AppContext.BaseDirectory;
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(folder, "Player.dll") + "\" --servers --new-user " + flow + " --seconds " + seconds)
@@ -22,7 +22,7 @@ public class FlowTests
 			RedirectStandardError = true,
 			UseShellExecute = false,
 		};
-		start.Environment["UNITY_PLAYERPREFS_PATH"] = Path.Combine(Path.GetTempPath(), "FlowTests-" + Guid.NewGuid() + ".txt");
+		start.Environment["UNITY_PLAYERPREFS_PATH"] = prefs ?? Path.Combine(Path.GetTempPath(), "FlowTests-" + Guid.NewGuid() + ".txt");
 		List<string> log = new List<string>();
 		using (Process player = Process.Start(start))
 		{
