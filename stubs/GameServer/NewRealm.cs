@@ -4,9 +4,15 @@
 // regions) and ClientRealmState (one-character tokens, ClientRealmStateSerializationToken, each followed by
 // its data, ended by ClientRealmStateEnd). Values are written with the project's own writers where it has
 // them (CrestConfig, PortraitConfig, MilitaryConfig, PVPRank, EventTimer, AvatarSettings, BattleSystemSetup,
-// CameraBorders) and in the formats its readers take where it doesn't. The realm is a 16 x 16 meadow in
-// four regions, the first open, with the lord's army in it; nothing else happens there.
+// CameraBorders, ConstructionCost, ActiveQuestObjective) and in the formats its readers take where it doesn't.
+// The realm is a 32 x 16 meadow in two regions, the first open, with the lord's army in it. What a new
+// player's realm starts with by the tutorial script (TutorialCommandSequence: the castle it selects at (4,7)
+// and builds the town around) and the construction rules (town buildings go next to a castle): the castle,
+// its town settings, the first quests of the main quest line (MainQuestLineObjectiveSets) and one raider
+// camp raiding, whose battle the realm box gives as it gives a mission's. The costs, times, rates and
+// modifiers are the stand-in's own small numbers, not the game's tuning.
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using KingdomsRealm;
 
@@ -14,22 +20,153 @@ namespace KingdomsGameServer
 {
 	public static class NewRealm
 	{
-		public const int Width = 16;
+		public const int Width = 32;
 		public const int Height = 16;
-		/// <summary>Cells across and down one region: 2 x 2 regions.</summary>
-		public const int RegionCells = 8;
+		/// <summary>Cells across and down one region: two regions side by side. The open one's cells (1,3) to
+		/// (14,14) are unlocked (GridCell.UpdateLock: not at the map's edge, the first three rows or next to a
+		/// closed region), the tutorial script's places among them.</summary>
+		public const int RegionCells = 16;
 		public const SeasonType Season = SeasonType.Summer;
 		const int SeasonSeconds = 3 * 24 * 3600;
+		const int LordLevel = 1;
+
+		/// <summary>The castle, where the tutorial script has it.</summary>
+		public const int CastleX = 4, CastleY = 7;
+		/// <summary>The raider camp, where the tutorial script spawns its camp.</summary>
+		public const int RaidersX = 12, RaidersY = 9;
+		/// <summary>The camp's mission (ClientRaiderCampStructure.Mission: "Raider" and the invader value's top
+		/// byte): the stand-in's first mission under this name.</summary>
+		public const string RaidersMission = "Raider0";
+		const int RaidersTribute = 40, RaidersLootPercent = 10, RaidingSeconds = 24 * 3600;
+
+		/// <summary>The construction menu's buildings and terrain works (ConstructionOptionsPanel's pages)
+		/// with their costs: silver, food, stone, wood. The buildings (all but the last five) have upgrade
+		/// costs too.</summary>
+		static readonly object[][] ms_costs =
+		{
+			new object[] { GridCellType.Base, 300, 0, 100, 100 },
+			new object[] { GridCellType.Tavern, 60, 0, 10, 20 },
+			new object[] { GridCellType.Market, 80, 0, 20, 30 },
+			new object[] { GridCellType.Blacksmith, 60, 0, 20, 20 },
+			new object[] { GridCellType.Slums, 20, 0, 0, 10 },
+			new object[] { GridCellType.Houses, 40, 0, 0, 20 },
+			new object[] { GridCellType.Mansions, 100, 0, 40, 40 },
+			new object[] { GridCellType.Farm, 20, 0, 0, 10 },
+			new object[] { GridCellType.WoodCutter, 20, 10, 0, 0 },
+			new object[] { GridCellType.Quarry, 30, 0, 0, 20 },
+			new object[] { GridCellType.SheepFarm, 30, 0, 0, 10 },
+			new object[] { GridCellType.CattleFarm, 40, 0, 0, 20 },
+			new object[] { GridCellType.Harbour, 40, 0, 0, 30 },
+			new object[] { GridCellType.Barracks, 50, 0, 20, 20 },
+			new object[] { GridCellType.ArcheryRange, 50, 0, 0, 30 },
+			new object[] { GridCellType.Stables, 60, 0, 10, 30 },
+			new object[] { GridCellType.KnightsQuarters, 100, 0, 40, 40 },
+			new object[] { GridCellType.Workshop, 60, 0, 20, 30 },
+			new object[] { GridCellType.Church, 80, 0, 40, 0 },
+			new object[] { GridCellType.VikingBarracks, 80, 0, 0, 40 },
+			new object[] { GridCellType.Path, 5, 0, 5, 0 },
+			new object[] { GridCellType.Bridge, 20, 0, 0, 20 },
+			new object[] { GridCellType.Dam, 10, 0, 20, 0 },
+			new object[] { GridCellType.Raising, 10, 5, 0, 0 },
+			new object[] { GridCellType.Lowering, 10, 5, 0, 0 },
+		};
+		const int TerrainWorks = 5;
 
 		public static CrestConfig Crest { get { return CrestConfig.CreateDefaultSetup(); } }
 
+		/// <summary>A construction's cost (ms_costs), upgrade tiers 1 and 2 costing two and three times as much.</summary>
+		static ConstructionCost Cost(object[] entry, int times)
+		{
+			return new ConstructionCost(0, times * (int)entry[1], times * (int)entry[2], times * (int)entry[3], times * (int)entry[4]);
+		}
+
+		/// <summary>The tuning sections (ClientRealm.DeserializeTuningParameters).</summary>
 		public static string ClientTuning()
 		{
 			StringBuilder text = new StringBuilder();
 			text.Append(RealmServerMessageType.ClientTuning).Append('\n');
-			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(StandInBattle.SystemSetup())).Append('\n');
+			BattleSystemSetup setup = StandInBattle.SystemSetup();
+			setup.SeasonModifiers = SeasonModifiers();
+			// The raider camp's mission: the stand-in's first mission again, under the camp's name.
+			BattleSystemSetup.MissionSetup raiders = StandInBattle.SystemSetup().Missions[0];
+			raiders.Name = RaidersMission;
+			setup.Missions = new List<BattleSystemSetup.MissionSetup>(setup.Missions) { raiders }.ToArray();
+			// Each master's details, which the realm asks of every structure; none of them goes into a building
+			// here.
+			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
+			for (int master = 0; master < setup.MasterTypeDetails.Length; master++)
+				setup.MasterTypeDetails[master] = new BattleSystemSetup.MasterDetails { MasterType = (MasterType)master, LegalBuildings = new GridCellType[0] };
+			// The honour levels from the second unlock the gated buildings, a few a level.
+			GatedContentType[][] unlocks =
+			{
+				new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm },
+				new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour },
+				new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop },
+				new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks },
+			};
+			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
+				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
+			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(setup)).Append('\n');
+
+			// Demolish time factors, then the construction costs, the upgrade costs (a line a tier) and the
+			// grazers' costs, each count on its own line; a cost line is the type and the cost's words.
+			StringWriter costs = new StringWriter();
+			costs.Write("ConstructionCosts\n1\n0.5\n" + ms_costs.Length + "\n");
+			foreach (object[] entry in ms_costs)
+			{
+				costs.Write(entry[0] + " ");
+				Cost(entry, 1).Serialize(costs);
+				costs.Write('\n');
+			}
+			costs.Write(ms_costs.Length - TerrainWorks + "\n");
+			for (int i = 0; i < ms_costs.Length - TerrainWorks; i++)
+				for (int tier = 1; tier <= 2; tier++)
+				{
+					costs.Write(ms_costs[i][0] + " ");
+					Cost(ms_costs[i], tier + 1).Serialize(costs);
+					costs.Write('\n');
+				}
+			costs.Write("2\n");
+			foreach (MobileType grazer in new[] { MobileType.Sheep, MobileType.Cattle })
+			{
+				costs.Write(grazer + " ");
+				new ConstructionCost(0, 20, 10, 0, 0).Serialize(costs);
+				costs.Write('\n');
+			}
+			text.Append(costs);
+
+			// Seconds by tier and season: a minute, two and four, whatever the season.
+			text.Append("ConstructionTimes\n").Append(ms_costs.Length).Append('\n');
+			foreach (object[] entry in ms_costs)
+			{
+				text.Append(entry[0]);
+				for (int tier = 0; tier < 3; tier++)
+					for (int season = 0; season < (int)SeasonType.Count; season++)
+						text.Append(' ').Append(60 << tier);
+				text.Append('\n');
+			}
+			// By the number of markets: the common resources' rates, then gold's (the first word is
+			// read and dropped).
+			text.Append("MarketExchangeRates\n3 3 50 60 70 20 25 30\n");
+			text.Append("FullSkilledWorkerBonuses\n3 Market 10 Tavern 10 Blacksmith 10\n");
+			// Gold to finish early by seconds left.
+			text.Append("SpeedupCosts\n3 60 1 3600 5 86400 20\n");
 			text.Append(RealmServerMessageType.ClientTuning).Append("End\n");
 			return text.ToString();
+		}
+
+		/// <summary>The seasons change nothing here: every modifier is 100 percent.</summary>
+		static BattleSystemSetup.SeasonModifiersSetup SeasonModifiers()
+		{
+			BattleSystemSetup.SeasonModifiersSetup modifiers = new BattleSystemSetup.SeasonModifiersSetup();
+			foreach (int[] bySeason in new[] { modifiers.CropGrowthTimeModifiers, modifiers.TreeGrowthTimeModifiers, modifiers.GrassGrowthTimeModifiers,
+				modifiers.TavernProductionTimeModifiers, modifiers.BlacksmithProductionTimeModifiers, modifiers.QuarryCollectionTimeModifiers,
+				modifiers.ConstructionTimeModifiers, modifiers.ButcherCattleModifiers })
+			{
+				for (int season = 0; season < bySeason.Length; season++)
+					bySeason[season] = 100;
+			}
+			return modifiers;
 		}
 
 		public static string ClientRealm(Account account)
@@ -42,14 +179,38 @@ namespace KingdomsGameServer
 			text.Append(CrestConfig.Serialize(Crest)).Append('\n');
 			text.Append(Width).Append(' ').Append(Height).Append(' ').Append(RegionCells).Append(' ').Append(RegionCells).Append(' ')
 				.Append(CurrencyType.None).Append('\n');
-			// No mobile, structure or system manager setups: the meadow needs none.
-			text.Append("0\n0\n0\n");
+			// No mobile or system manager setups; the structure setups of the castle and of the quarry, whose
+			// spacing the construction rules take from its collection range.
+			text.Append("0\n2\n");
+			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
+			text.Append(GridCellType.Quarry).Append(' ').Append(StructureSetup(2, ResourceType.Stone)).Append('\n');
+			text.Append("0\n");
 			text.Append(Regions()).Append('\n');
 			return text.ToString();
 		}
 
-		/// <summary>The discovery order of the four regions, the previous progress (none) and the
-		/// current one (the first region open).</summary>
+		/// <summary>A structure setup in ClientStructureSetup's word order: the range its collectors work in
+		/// and what they collect; no production, extraction, upgrades, tributes or dam, and a town of 4, 6 and 8
+		/// buildings by tier.</summary>
+		static string StructureSetup(int collectionRange, ResourceType collected)
+		{
+			StringWriter text = new StringWriter();
+			// Clearing seconds, town range, collection range, collected resource and grazer, decay seconds,
+			// produced resource, collection seconds (plain and rushed) and cost, skilled worker chance.
+			text.Write("60 " + collectionRange + " " + collectionRange + " " + collected + " " + GrazerType.None + " 0 " + ResourceType.None + " 60 30 1 0 ");
+			// Extracted resource, its least, most and seconds, chance groups, market worker age, cattle
+			// trading chance, highest production rank, rank seconds by water distance (five), no rank upgrades.
+			text.Write(ResourceType.None + " 0 0 0 0 0 0 0 60 60 60 60 60 0 ");
+			// Skilled workers and extraction values by tier, prospecting seconds, town sizes and walls by tier,
+			// collection values by tier (plain, then rushed), no tributes, dam filling seconds and cost, path cost.
+			text.Write("0 0 0 0 0 0 0 4 6 8 0 6 12 10 20 30 15 30 45 0 0 ");
+			new ConstructionCost().Serialize(text);
+			new ConstructionCost(0, 5, 0, 5, 0).Serialize(text);
+			return text.ToString().TrimEnd();
+		}
+
+		/// <summary>The discovery order of the regions, the previous progress (none) and the current one (the
+		/// first region open).</summary>
 		static string Regions()
 		{
 			int count = (Width / RegionCells) * (Height / RegionCells);
@@ -83,21 +244,76 @@ namespace KingdomsGameServer
 				.Append((int)MissionType.Normal).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.BattleInProgress).Append(account.MissionInProgress != null).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.RegionDiscovery).Append(Regions()).Append('\n');
+			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
+			// walls and workers.
+			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
+			// Nothing unlocked yet, nothing unlocked last.
+			Token(text, ClientRealmStateSerializationToken.GatedContent).Append("0 0\n");
+			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');
+			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 0\n");
+			Token(text, ClientRealmStateSerializationToken.RealmQuestSystem).Append(Quests()).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)
 				for (int x = 0; x < Width; x++)
 					text.Append(Cell(x, y)).Append('\n');
 			text.Append((char)ClientHexGridSerializationToken.HexGridEnd).Append('\n');
+			// The camp's raid (CellAction's client words): type, structure layer, not paused, the camp, no
+			// source, not rushed, direction, no workers killed, a single timer, no child action.
+			Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
+				.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
+				.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
 		}
 
-		/// <summary>A meadow cell: type, level, grass level, water distance and count, wetted, no mobile,
-		/// no invader, no master, no resident unit.</summary>
+		/// <summary>The King's Path at its first stage and the main quest line's first quests, the King's
+		/// Path's first and the first realm level's: name, save version 1 (progress only),
+		/// no rewards pending, and each objective's progress as a new realm has it (the lord's level for a level
+		/// objective, nothing else done).</summary>
+		static string Quests()
+		{
+			List<QuestObjectivesSet> quests = new List<QuestObjectivesSet>();
+			foreach (QuestObjectivesSet set in MainQuestLineObjectiveSets.ObjectivesSets)
+				if (set.TitleLabel.StartsWith("Kings_Path1_") || set.TitleLabel.StartsWith("Realm_Level2_")) quests.Add(set);
+			StringBuilder text = new StringBuilder("0 ").Append(false).Append(' ').Append(quests.Count);
+			foreach (QuestObjectivesSet set in quests)
+			{
+				text.Append(' ').Append(set.TitleLabel).Append(" 1 ").Append(false).Append(' ');
+				foreach (ActiveQuestObjective objective in new ActiveQuestObjectivesSet(set).Objectives)
+				{
+					if (objective.Type == QuestObjectiveType.HaveReachedLevel) objective.Counter = System.Math.Min(LordLevel, objective.TargetCount);
+					text.Append(objective.Serialize(1));
+				}
+			}
+			return text.ToString().TrimEnd();
+		}
+
+		/// <summary>A cell: type, level, grass level, water distance and count, wetted, mobile, invader, master,
+		/// resident unit, then its structure's states. A meadow cell has none of these; the castle and the raider
+		/// camp have their structures' states (ClientStructure.InitialiseStates).</summary>
 		static string Cell(int x, int y)
 		{
-			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)GridCellType.Grass + " 1 3 9 0 0 " +
-				(int)MobileType.None + " 0 " + (int)MasterType.None + " " + (int)UnitType.None;
+			GridCellType type = GridCellType.Grass;
+			ulong invader = 0;
+			string states = "";
+			if (x == CastleX && y == CastleY)
+			{
+				type = GridCellType.Base;
+				// Facing side 0, no tower or camp, not inspected; collecting in range 2, not idle; tier 0, whole,
+				// no pledges; three workers, no skilled workers, walls, town buildings or connections.
+				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
+					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.TownCastle +
+					" 3 0 0 0 0 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			else if (x == RaidersX && y == RaidersY)
+			{
+				// The camp's value (ClientRaiderCampStructure): tribute, facing, loot percentage, no wall, mission 0.
+				type = GridCellType.RaiderCamp;
+				invader = RaidersTribute | (ulong)RaidersLootPercent << 16;
+				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 0 False " + (char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " +
+				(int)MobileType.None + " " + invader + " " + (int)MasterType.None + " " + (int)UnitType.None + states;
 		}
 
 		static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)

@@ -2,7 +2,8 @@
 // the crest request of the login (getcrestsetup: CREST=<crest>), and the orders of a realm session
 // (RealmClientOrderType, "<Order>;<arg>;..."): Connect gets the small new realm (NewRealm: ClientTuning,
 // ClientRealm, ClientRealmState); StartMission gets a PvE battle (StartPvEBattle "<mission>;<realm info>",
-// the realm info being this stand-in's own token for the battle box); StartShopTransaction gets a developer
+// the realm info being this stand-in's own token for the battle box), and so does Battle (the attack on the
+// new realm's raider camp, "Battle;x;y"); StartShopTransaction gets a developer
 // payload, and the purchase ends at the store, unpaid. Every other order is acknowledged and changes nothing:
 // the stand-in runs none of the realm's rules.
 using System;
@@ -65,6 +66,11 @@ namespace KingdomsGameServer
 					MissionType missionType = order == RealmClientOrderType.StartMission && parts.Length > 1 ? (MissionType)int.Parse(parts[1]) : MissionType.Normal;
 					account.MissionInProgress = StandInBattle.MissionName(missionType);
 					GameServer.Log("realm box: PvE battle " + account.MissionInProgress);
+					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
+					break;
+				case RealmClientOrderType.Battle:
+					account.MissionInProgress = NewRealm.RaidersMission;
+					GameServer.Log("realm box: PvE battle " + account.MissionInProgress + " at the raider camp");
 					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
 					break;
 				case RealmClientOrderType.StartShopTransaction:

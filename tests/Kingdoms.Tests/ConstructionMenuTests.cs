@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using KingdomsClient;
+using KingdomsGameServer;
+using KingdomsPlayer;
+using KingdomsRealm;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The construction menu of a new player's realm as the realm box stand-in sends it: a free
+/// cell selected, the menu lists what may be built there with its costs, and a building the rules
+/// refuse there is refused with the evaluator's message.</summary>
+[Collection("Engine")]
+public class ConstructionMenuTests
+{
+	/// <summary>Hands the realm box's Connect reply to the realm as the network layer does (see
+	/// ClientRealmTests); the orders the realm sends while reading fail for want of a box.</summary>
+	class RealmBoxReply : MonoBehaviour
+	{
+		public static string Reply;
+
+		void Start()
+		{
+			ClientRealm realm = Camera.main.GetComponent<ClientRealm>();
+			((Queue<HTTPResponse>)typeof(ClientComponent).GetField("m_pendingServerMessages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(realm)).Clear();
+			byte[] bytes = Encoding.ASCII.GetBytes(Reply);
+			HTTPResponse response = HTTPResponse.CreateResponse(200, "OK", bytes.Length);
+			Array.Copy(bytes, response.Bytes, bytes.Length);
+			response.BytesRead = bytes.Length;
+			typeof(ClientComponent).GetMethod("OnReceive", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(realm, new object[] { Reply, response });
+			typeof(ClientComponent).GetMethod("ProcessServerMessages", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(realm, new object[] { null });
+		}
+	}
+
+	[Fact]
+	public void AFreeCellListsWhatMayBeBuiltThereWithItsCosts()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ConstructionMenuTests-" + Guid.NewGuid() + ".txt"));
+		Host.Reset();
+		SceneTable.Install();
+		ClientProfile.QualityIndex = 1;
+		Client.ClientSettings.RealmBoxAddress = "realm.invalid:-1";
+		Host.LoadFirstScene("RealmAndroid");
+		Account account = new Account { TrialName = "trial-test" };
+		RealmBoxReply.Reply = NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account);
+		new GameObject("RealmBox").AddComponent<RealmBoxReply>();
+		// A section the realm can't read is logged as a warning and skipped.
+		List<string> problems = new List<string>();
+		Application.LogCallback onLog = (text, stack, type) => { if (type != LogType.Log) problems.Add(text); };
+		Application.logMessageReceived += onLog;
+		for (int i = 0; i < 30; i++) Host.Step();
+		ClientRealmState state = Camera.main.GetComponent<ClientRealm>().ClientRealmState;
+
+		// A tap on the free cell beside the castle (the next row down) opens the menu on its city page.
+		state.FingerUp((ClientGridCell)state.HexGrid.GetCell(NewRealm.CastleX - 1, NewRealm.CastleY - 1));
+		for (int i = 0; i < 5; i++) Host.Step();
+		Application.logMessageReceived -= onLog;
+		Assert.Empty(Host.Exceptions);
+		Assert.Empty(problems);
+		ConstructionOptionsPanel menu = state.UIManager.GamePanelManager.ConstructionOptionsPanel;
+		Assert.True(menu.IsVisible);
+		// The orders the realm sent wait for a box that isn't there; without them the buttons show what
+		// the rules allow.
+		state.ClientRealm.ResetAcksendReceive();
+		menu.PanelFrameStepUpdate(0f);
+		Assert.True(Button(menu, "Houses").isEnabled);
+		Assert.True(Button(menu, "Blacksmith").isEnabled);
+		Assert.False(Button(menu, "Base").isEnabled);
+		Assert.True(Button(menu, "Base").transform.FindIncludingInactive("Lock").gameObject.activeSelf);
+		ConstructionCost houses = state.GetConstructionCost(GridCellType.Houses);
+		Assert.Equal(new[] { 40, 20 }, new[] { houses.Silver, houses.Wood });
+		Assert.True(state.CanAfford(GridCellType.Houses));
+
+		// Far from the town the houses are refused with the rule's message in the player's language, and
+		// the castle for its lock.
+		GridCell far = state.HexGrid.GetCell(10, 12);
+		Assert.Equal(state.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.Town_Condition_NextTo),
+			PlayerActionEvaluator.EvaluateConstructionAction(state, far, GridCellType.Houses).FirstError);
+		Assert.Equal(string.Format(state.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.Unlock_Requirement_Honour), 3),
+			PlayerActionEvaluator.EvaluateConstructionAction(state, far, GridCellType.Base).FirstError);
+		Assert.True(PlayerActionEvaluator.EvaluateConstructionAction(state, far, GridCellType.Farm).CanPerform);
+	}
+
+	static UIButton Button(ConstructionOptionsPanel menu, string name)
+	{
+		return menu.Transform.FindIncludingInactive(name).GetComponent<UIButton>();
+	}
+}
