@@ -46,6 +46,7 @@ namespace KingdomsPlayer
 				case null: break;
 				case "returning": AddReturningTaps(); return;
 				case "register": AddRegisterTaps(); return;
+				case "realmdata": AddRealmDataTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
