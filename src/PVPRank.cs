@@ -3,8 +3,10 @@ using System;
 /// <summary>
 /// A player's duelling rank, from 20 (lowest) to 1 (highest), with the medals won at that rank:
 /// MedalIndex 0 bronze, 1 silver, 2 gold. A won duel earns the next medal, and a won duel with
-/// gold moves one rank up and starts again at bronze; a lost duel takes one medal back but never
-/// a rank.
+/// gold moves one rank up and starts again at bronze. From rank 17 onwards a lost duel strips a
+/// medal: gold or silver goes back one medal, bronze costs the rank (one rank down, with gold),
+/// but never below rank 17, where the bronze is stripped and no medal (-1) is left. Above rank
+/// 17 a lost duel changes nothing.
 /// </summary>
 [Serializable]
 public class PVPRank
@@ -14,6 +16,8 @@ public class PVPRank
     public const int LowestRank = 20;
     public const int HighestRank = 1;
     public const int MedalCount = 3;
+    /// <summary>The rank from which a lost duel strips a medal, and below which it never falls.</summary>
+    public const int LowestLosingRank = 17;
 
     public int Rank = LowestRank;
     public int MedalIndex;
@@ -57,9 +61,17 @@ public class PVPRank
                     MedalIndex = 0;
                 }
             }
-            else if (MedalIndex > 0)
+            else if (Rank <= LowestLosingRank)
             {
-                MedalIndex--;
+                if (MedalIndex > 0 || Rank == LowestLosingRank)
+                {
+                    MedalIndex = Math.Max(MedalIndex - 1, -1);
+                }
+                else
+                {
+                    Rank++;
+                    MedalIndex = MedalCount - 1;
+                }
             }
         }
 

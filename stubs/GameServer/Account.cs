@@ -14,11 +14,16 @@ namespace KingdomsGameServer
 		/// <summary>The realm id (REALMID): the terms server's user id.</summary>
 		public string RealmId;
 		public string Session;
-		/// <summary>The PvE mission whose battle was handed out and not finished yet, or null.</summary>
+		/// <summary>The battle handed out and not finished yet: a PvE mission, or a duel (BattleType Duel or
+		/// FriendlyDuel); null when none.</summary>
 		public string MissionInProgress;
 		/// <summary>The last battle's outcome, told to the realm box by the battle box: winner client id, or -1.</summary>
 		public int LastWinner = -1;
 		public int BattlesFought;
+		/// <summary>The duelling rank, changed by the duels the battle box reports.</summary>
+		public PVPRank PVPRank = new PVPRank();
+		/// <summary>The duel search waiting for the stand-in's opponent, or null.</summary>
+		public System.Threading.Timer DuelSearch;
 
 		internal static Account Create(string trialName, string session)
 		{

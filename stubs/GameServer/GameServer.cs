@@ -52,6 +52,7 @@ namespace KingdomsGameServer
 			server.BattleBox = new BattleBox(certificate);
 			server.LoginBox = new LoginBox(server.RealmBox, server.BattleBox);
 			server.RealmBox.LoginBox = server.LoginBox;
+			server.RealmBox.BattleBox = server.BattleBox;
 			server.BattleBox.LoginBox = server.LoginBox;
 			if (!ClientTlsWorks(certificate))
 				Log("TLS 1.0, which the client asks the realm and battle boxes for, does not work in this process (OpenSSL was set up before the stand-ins started?)");

@@ -67,7 +67,7 @@ namespace KingdomsGameServer
 			// Registered, battle XP multiplier, pending gold reward, reset compensation.
 			Token(text, ClientRealmStateSerializationToken.Miscellaneous).Append(false).Append(" 1 ")
 				.Append(BattleSystemSetup.PlayerGoldRewardTypes.Count).Append(" 0\n");
-			Token(text, ClientRealmStateSerializationToken.PVPRank).Append(PVPRank.Serialize(new PVPRank())).Append('\n');
+			Token(text, ClientRealmStateSerializationToken.PVPRank).Append(PVPRank.Serialize(account.PVPRank)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.Resources)
 				.Append("Food 200 Stone 100 Silver 500 Wood 100 CraftingMaterial 0 SilverBracelets 0 Gold 50\n");
 			Token(text, ClientRealmStateSerializationToken.Season).Append(Season).Append(' ')

@@ -3,11 +3,15 @@
 // (RealmClientOrderType, "<Order>;<arg>;..."): Connect gets the small new realm (NewRealm: ClientTuning,
 // ClientRealm, ClientRealmState); StartMission gets a PvE battle (StartPvEBattle "<mission>;<realm info>",
 // the realm info being this stand-in's own token for the battle box); StartShopTransaction gets a developer
-// payload, and the purchase ends at the store, unpaid. Every other order is acknowledged and changes nothing:
-// the stand-in runs none of the realm's rules.
+// payload, and the purchase ends at the store, unpaid. DuelRequest (a search, or a friend's id for a friendly
+// duel) finds the stand-in's opponent after a short wait and gets StartDuelBattle, unless DuelRequestCancel
+// (answered MatchmakingCancelled) comes first; a duel's result, from the battle box, changes the player's
+// PvP rank by the game's rules (PVPRank). Every other order is acknowledged and changes nothing: the
+// stand-in runs none of the realm's rules.
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading;
 using KingdomsRealm;
 
 namespace KingdomsGameServer
@@ -17,6 +21,12 @@ namespace KingdomsGameServer
 		public RealmBox(X509Certificate2 certificate) : base("realm box", certificate)
 		{
 		}
+
+		/// <summary>Seconds a duel search takes to find the stand-in's opponent.</summary>
+		const int DuelSearchSeconds = 3;
+
+		/// <summary>The battle box, where duels are fought.</summary>
+		public BattleBox BattleBox { get; set; }
 
 		/// <summary>Each order received: the session and the order (RealmClientOrderType name).</summary>
 		public event Action<string, string> OrderReceived;
@@ -74,10 +84,58 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.CancelShopTransaction:
 					GameServer.Log("realm box: shop transaction cancelled (unpaid)");
 					break;
+				case RealmClientOrderType.DuelRequest:
+					StartDuelSearch(session, account, parts.Length > 1 ? int.Parse(parts[1]) : -1);
+					break;
+				case RealmClientOrderType.DuelRequestCancel:
+					StopDuelSearch(account);
+					GameServer.Log("realm box: duel search cancelled (MatchmakingCancelled)");
+					// Not a failed search: the player cancelled it; no friend answered.
+					Send(session, RealmServerMessageType.MatchmakingCancelled + "\n" + false + "\n" + FriendlyDuelResponseType.None + "\n");
+					break;
 				default:
 					GameServer.Log("realm box: " + order + " acknowledged");
 					break;
 			}
+		}
+
+		/// <summary>After the search's wait the stand-in's opponent is found: StartDuelBattle with the battle
+		/// box, the opponent's name, portrait and army, the realm info and a map.</summary>
+		void StartDuelSearch(Session session, Account account, int friendId)
+		{
+			BattleType duel = friendId > 0 ? BattleType.FriendlyDuel : BattleType.Duel;
+			GameServer.Log("realm box: " + (friendId > 0 ? "friendly duel with " + friendId : "duel search") + " started");
+			StopDuelSearch(account);
+			account.DuelSearch = new Timer(state =>
+			{
+				lock (session)
+				{
+					if (account.DuelSearch == null) return;
+					StopDuelSearch(account);
+					account.MissionInProgress = duel.ToString();
+					GameServer.Log("realm box: " + StandInBattle.OpponentName + " found for a " + duel);
+					Send(session, RealmServerMessageType.StartDuelBattle + "\n" + BattleBox.Address + ";" + StandInBattle.OpponentName + ";" +
+						PortraitConfig.Serialize(StandInBattle.OpponentPortrait()) + ";" + MilitaryConfig.Serialize(StandInBattle.OpponentArmy()) + ";" +
+						RealmInfo(account) + ";" + new Random().Next(4) + "\n");
+				}
+			}, null, DuelSearchSeconds * 1000, Timeout.Infinite);
+		}
+
+		static void StopDuelSearch(Account account)
+		{
+			if (account.DuelSearch == null) return;
+			account.DuelSearch.Dispose();
+			account.DuelSearch = null;
+		}
+
+		/// <summary>A duel's result, from the battle box: the player's rank changes by the game's rules (a
+		/// friendly duel changes nothing).</summary>
+		internal static void DuelEnded(Account account, bool won, bool friendly)
+		{
+			string before = PVPRank.Serialize(account.PVPRank);
+			account.PVPRank.Modify(won, friendly);
+			GameServer.Log("realm box: duel result, the lord " + (won ? "won" : "lost") + (friendly ? " (friendly)" : "") +
+				"; PvP rank " + before + " -> " + PVPRank.Serialize(account.PVPRank));
 		}
 
 		/// <summary>The realm info the battle box is given back: the session and the mission.</summary>

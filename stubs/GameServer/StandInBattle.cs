@@ -82,6 +82,11 @@ namespace KingdomsGameServer
 			setup.HonorLevelRewards = new BattleSystemSetup.HonorLevelReward[5];
 			for (int level = 0; level < setup.HonorLevelRewards.Length; level++)
 				setup.HonorLevelRewards[level] = new BattleSystemSetup.HonorLevelReward { Level = level + 1, RequiredHonor = 100 * level * (level + 1) / 2, GoldReward = 5 * (level + 1), ContentRewards = new GatedContentType[0] };
+			// A mission below the army's rank is easy, one up to a rank above it normal, then challenging,
+			// brutal and insane two ranks apart (BattleSystemSetup.GetMissionDifficulty).
+			for (int rank = 0; rank < setup.RewardTable.ArmyVsMissionRanks.GetLength(0); rank++)
+				for (int bound = 0; bound < setup.RewardTable.ArmyVsMissionRanks.GetLength(1); bound++)
+					setup.RewardTable.ArmyVsMissionRanks[rank, bound] = rank - 1 + 2 * bound;
 			setup.Missions = Missions();
 			setup.SpecialMissions = new BattleSystemSetup.MissionSetup[0];
 			return setup;
@@ -170,30 +175,56 @@ namespace KingdomsGameServer
 			return new BattleSimulationGlobalSetup { ArmyDistance = 20, ArmyMarchSpeedCm = 160, ArmyIdleTime = 1, SoldierMeleeKillChanceRollTimeMsec = 300 };
 		}
 
-		/// <summary>The SetupBattle message's lines: tutorial flag, clients, this client's id, gold,
-		/// bracelets and the server step; the six setup records; then each side's name, PvP rank, crest,
-		/// portrait and army.</summary>
+		/// <summary>The stand-in's duel opponent.</summary>
+		public const string OpponentName = "Lord Standin";
+
+		public static PortraitConfig OpponentPortrait()
+		{
+			return PortraitConfig.CreateDefaultSetup(false);
+		}
+
+		/// <summary>The duel opponent's army: two levies, with a free place beside them to move to.</summary>
+		public static MilitaryConfig OpponentArmy()
+		{
+			return Army(0, new[] { UnitType.Levies, UnitType.Levies, UnitType.None });
+		}
+
 		public static string SetupBattle(string lordName, string missionName, int seed)
 		{
 			BattleSystemSetup.MissionSetup mission = SystemSetup().GetMission(missionName) ?? SystemSetup().Missions[0];
+			return Setup(1, seed, lordName, new PVPRank(), mission.NameStringID, mission.CrestConfig, null, EnemyArmy(missionName));
+		}
+
+		/// <summary>A duel's SetupBattle: two clients, this one on the left, the stand-in's opponent on the right.</summary>
+		public static string SetupDuel(string lordName, PVPRank lordRank, int seed)
+		{
+			return Setup(2, seed, lordName, lordRank, OpponentName, CrestConfig.CreateBlackSetup(), OpponentPortrait(), OpponentArmy());
+		}
+
+		/// <summary>The SetupBattle message's lines: tutorial flag, clients, this client's id, gold,
+		/// bracelets and the server step; the six setup records; then each side's name, PvP rank, crest,
+		/// portrait and army.</summary>
+		static string Setup(int clients, int seed, string lordName, PVPRank lordRank, string enemyName, CrestConfig enemyCrest,
+			PortraitConfig enemyPortrait, MilitaryConfig enemyArmy)
+		{
 			StringBuilder text = new StringBuilder();
 			text.Append("SetupBattle\n");
-			text.Append(false).Append(" 1 0 ").Append(StartingGold).Append(" 0 ").Append(seed).Append('\n');
+			text.Append(false).Append(' ').Append(clients).Append(" 0 ").Append(StartingGold).Append(" 0 ").Append(seed).Append('\n');
 			text.Append(BattleSimulationGlobalSetup.Serialize(GlobalSetup())).Append('\n');
 			text.Append(BattleSimulationChargeSetup.Serialize(new BattleSimulationChargeSetup())).Append('\n');
 			text.Append(BattleSimulationRangeSetup.Serialize(new BattleSimulationRangeSetup())).Append('\n');
 			text.Append(BattleSimulationAISetup.Serialize(new BattleSimulationAISetup())).Append('\n');
 			text.Append(BattleSystemSetup.Serialize(SystemSetup())).Append('\n');
 			text.Append(BattleAnimSetup.Serialize(AnimSetup())).Append('\n');
-			AppendSide(text, lordName, NewRealm.Crest, PortraitConfig.CreateDefaultSetup(true), PlayerArmy());
-			AppendSide(text, mission.NameStringID, mission.CrestConfig, null, EnemyArmy(missionName));
+			AppendSide(text, lordName, lordRank, NewRealm.Crest, PortraitConfig.CreateDefaultSetup(true), PlayerArmy());
+			AppendSide(text, enemyName, new PVPRank(), enemyCrest, enemyPortrait, enemyArmy);
 			return text.ToString();
 		}
 
-		static void AppendSide(StringBuilder text, string name, CrestConfig crest, PortraitConfig portrait, MilitaryConfig army)
+		static void AppendSide(StringBuilder text, string name, PVPRank rank, CrestConfig crest, PortraitConfig portrait, MilitaryConfig army)
 		{
 			text.Append(name).Append('\n');
-			text.Append(PVPRank.Serialize(new PVPRank())).Append('\n');
+			text.Append(PVPRank.Serialize(rank)).Append('\n');
 			text.Append(CrestConfig.Serialize(crest)).Append('\n');
 			text.Append(PortraitConfig.Serialize(portrait)).Append('\n');
 			text.Append(MilitaryConfig.Serialize(army)).Append('\n');

@@ -1,0 +1,139 @@
+// The taps of a new player who duels (--new-user duel): start a trial and accept the terms, search for an
+// opponent on the duel panel and cancel the search, search again and fight the duel that the search
+// finds: the player watches two of the opponent's units move (one of its orders arrives late, in the
+// battle's past), moves one of the player's units to a free place beside it, reads and closes the battle's
+// statistics and looks at the duelling rank back in the realm.
+using System;
+using System.Collections.Generic;
+using KingdomsBattle;
+using KingdomsClient;
+using UnityEngine;
+
+namespace KingdomsPlayer
+{
+	public partial class NewUser
+	{
+		void AddDuelTaps()
+		{
+			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
+			Add("accept the terms", () => Click("AcceptButton"));
+			Add("search for an opponent", SearchOrCancel);
+			Add("cancel the search", SearchOrCancel);
+			Add("search for an opponent again", SearchOrCancel);
+			Add("see the duel start", SeeDuelStart);
+			Add("see two of the opponent's units move beside them", () => OpponentUnitsMoved() >= 2 ? (Action)(() => { }) : null);
+			Add("move a unit beside it", MoveUnit);
+			Add("see the unit move", () => m_moved != null && m_moved.CurrentState.Y == m_movedTo ? (Action)(() => { }) : null);
+			Add("read the battle's statistics", ReadStatistics);
+			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
+			Add("see the duelling rank in the realm", SeeRank);
+		}
+
+		UnitModel m_moved;
+		int m_movedTo;
+		readonly Dictionary<int, int> m_opponentPlaces = new Dictionary<int, int>();
+
+		/// <summary>The duel panel's search button, which cancels the search while one is on
+		/// (DuelBattlePanel.OnSearchAbortButtonClicked). The panels' art is not in the tree, so the taps that
+		/// open the panel are not made: this is what the button does.</summary>
+		static Action SearchOrCancel()
+		{
+			ClientRealm realm = Realm;
+			if (realm == null) return null;
+			ClientRealmState state = realm.ClientRealmState;
+			if (!state.HasActiveOpponentSearch) return () => state.StartMatchmaking(-1);
+			return () =>
+			{
+				state.HasActiveOpponentSearch = false;
+				state.IssueOrderDuelRequestCancel();
+			};
+		}
+
+		static ClientBattle Battle
+		{
+			get
+			{
+				ClientBattle battle = FindObjectOfType<ClientBattle>();
+				return battle != null && battle.IsPvP && battle.Simulation != null && !battle.Simulation.Paused ? battle : null;
+			}
+		}
+
+		/// <summary>The unit actions' move, for the first of the player's units with a free place beside it:
+		/// what the ChangeSlot button and the tap on that place do.</summary>
+		Action MoveUnit()
+		{
+			ClientBattle battle = Battle;
+			if (battle == null) return null;
+			foreach (UnitModel unit in battle.ClientArmyModel.AliveUnits)
+			{
+				for (int side = -1; side <= 1; side += 2)
+				{
+					int x = unit.CurrentState.X, y = unit.CurrentState.Y + side;
+					if (!unit.CanChangeSlotTo(x, y) || unit.Army.GetAliveUnit(x, y) != null) continue;
+					return () =>
+					{
+						m_moved = unit;
+						m_movedTo = y;
+						battle.IssueChangeSlotOrder(unit.UniqueID, x, y);
+					};
+				}
+			}
+			return null;
+		}
+
+		/// <summary>The duel's battle on screen: where the opponent's units stand.</summary>
+		Action SeeDuelStart()
+		{
+			ClientBattle battle = Battle;
+			if (battle == null) return null;
+			return () =>
+			{
+				foreach (UnitModel unit in battle.EnemyArmyModel.AliveUnits)
+					m_opponentPlaces[unit.UniqueID] = unit.CurrentState.Y;
+			};
+		}
+
+		/// <summary>The opponent's units standing beside the place they had at the start.</summary>
+		int OpponentUnitsMoved()
+		{
+			ClientBattle battle = Battle;
+			if (battle == null) return 0;
+			int moved = 0;
+			foreach (UnitModel unit in battle.EnemyArmyModel.AliveUnits)
+			{
+				int y;
+				if (m_opponentPlaces.TryGetValue(unit.UniqueID, out y) && unit.CurrentState.Y != y) moved++;
+			}
+			return moved;
+		}
+
+		/// <summary>The statistics panel's header colour (the winner's or the loser's) and its total.</summary>
+		static Action ReadStatistics()
+		{
+			GameObject panel = GameObject.Find("StatisticsPanel");
+			if (panel == null || !panel.activeInHierarchy || Click("StatisticsPanel", "Confirm") == null) return null;
+			bool won = Sprite(panel, "HeaderBackground").color == ClientBattle.UISettings.WinningPanelColorBackground;
+			return () => Debug.Log("[NewUser] the statistics: " + (won ? "won" : "lost") + ", " + Label(panel, "TotalRightLabel").text);
+		}
+
+		static UISprite Sprite(GameObject panel, string name)
+		{
+			return TransformHelpers.FindIncludingInactive(panel.transform, name).GetComponent<UISprite>();
+		}
+
+		static UILabel Label(GameObject panel, string name)
+		{
+			return TransformHelpers.FindIncludingInactive(panel.transform, name).GetComponent<UILabel>();
+		}
+
+		/// <summary>The duelling rank the realm keeps for its pennant (UserInfoPanel.UpdateRank: the label and the
+		/// lit pips).</summary>
+		static Action SeeRank()
+		{
+			ClientRealm realm = Realm;
+			if (realm == null) return null;
+			PVPRank rank = realm.ClientRealmState.PVPRank;
+			return () => Debug.Log("[NewUser] the duelling rank: " + rank.Rank + " with " + (rank.MedalIndex + 1) + " medal(s)");
+		}
+	}
+}
