@@ -10,8 +10,8 @@ using Xunit;
 /// log tells the steps.</summary>
 public class FlowTests
 {
-	/// <summary>Runs the Player (the new user's taps, or the flow's) until a log line contains `until` or the
-	/// seconds pass, with a new PlayerPrefs file or the one given; the log lines.</summary>
+	/// <summary>Runs the Player (the new user's taps, or the flow's) until a log line contains `until` (or, for
+	/// null, until it ends itself) or the seconds pass, with a new PlayerPrefs file or the one given; the log lines.</summary>
 	internal static List<string> RunPlayer(string until, int seconds, string flow = null, string prefs = null)
 	{
 		string folder = AppContext.BaseDirectory;
@@ -32,7 +32,7 @@ public class FlowTests
 			for (string line = player.StandardOutput.ReadLine(); line != null; line = player.StandardOutput.ReadLine())
 			{
 				lock (log) log.Add(line);
-				if (line.Contains(until) || watch.Elapsed.TotalSeconds > seconds + 30) break;
+				if ((until != null && line.Contains(until)) || watch.Elapsed.TotalSeconds > seconds + 30) break;
 			}
 			if (!player.HasExited) player.Kill();
 			player.WaitForExit();

@@ -13,7 +13,8 @@ public class LoginFlowTests
 	public void ReturningPlayerReachesTheRealmThroughTheSavedSessionThenContinueTrial()
 	{
 		string prefs = Path.Combine(Path.GetTempPath(), "LoginFlowTests-" + Guid.NewGuid() + ".txt");
-		List<string> first = FlowTests.RunPlayer("[NewUser] exit the game", 90, "returning", prefs);
+		// The first start ends itself (Exit Game), so nothing it saves is cut short.
+		List<string> first = FlowTests.RunPlayer(null, 90, "returning", prefs);
 		FlowTests.AssertInOrder(first, "login box: StartTrial", "(ConnectCompleted)", "[NewUser] exit the game");
 		// "login box: trial <saved trial name>, session <saved session>"
 		string trial = first.Find(line => line.Contains("login box: trial "));
