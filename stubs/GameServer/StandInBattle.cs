@@ -48,6 +48,7 @@ namespace KingdomsGameServer
 				Unit(UnitType.Swordsmen, MeleeType.Melee, ContactWeaponType.ShortSword, RangeWeaponType.None, ShieldType.Medium, ArmourType.ChainMail, 40, 30, 0),
 				Unit(UnitType.Spearmen, MeleeType.Spear, ContactWeaponType.Spear, RangeWeaponType.None, ShieldType.Large, ArmourType.SoftLeather, 30, 40, 0),
 				Unit(UnitType.LongbowArchers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 20, 10, 50),
+				Unit(UnitType.Ballista, MeleeType.None, ContactWeaponType.None, RangeWeaponType.None, ShieldType.None, ArmourType.None, 0, 0, 0),
 				Unit(UnitType.Marauders, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 30, 20, 0),
 				Unit(UnitType.Poachers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 15, 10, 35),
 				// Each army keeps a mercenary unit in reserve, which a consumable brings in.
@@ -59,6 +60,14 @@ namespace KingdomsGameServer
 				for (int tier = 0; tier < setup.Units.GetLength(1); tier++)
 					setup.Units[(int)unit.Type, tier] = unit;
 			}
+			// The swordsmen's first skill slot is Enrage (a unit with a point in it has it as its active
+			// skill); the ballista fires three bolts every four seconds.
+			setup.Units[(int)UnitType.Swordsmen, 0].Skills = new[] { new BattleSystemSetup.UnitSetup.SkillSetup { Type = SkillType.Enrage, Rank = 1 } };
+			BattleSystemSetup.UnitSetup ballista = setup.Units[(int)UnitType.Ballista, 0];
+			ballista.ArtilleryProjectileCount = 3;
+			ballista.ArtilleryImpactRadius = 3;
+			ballista.ArtilleryDamageRadius = 2;
+			ballista.ArtilleryReloadTime = 4;
 			setup.MeleeDefenceMods = Table((int)MeleeType.Count, (int)MeleeType.Count, 100);
 			setup.ContactWeaponAtttackMods = Table((int)ContactWeaponType.Spear + 1, (int)ArmourType.SemiPlate + 1, 0);
 			setup.RangeWeaponAtttackArmourMods = Table((int)RangeWeaponType.Count, (int)ArmourType.SemiPlate + 1, 10);
@@ -131,10 +140,20 @@ namespace KingdomsGameServer
 			return setup;
 		}
 
-		/// <summary>The lord's army: swordsmen and spearmen in front, archers behind.</summary>
+		/// <summary>The lord's army: swordsmen and spearmen in front, archers and levies behind, a ballista
+		/// at the back; the War Cry power, and the first swordsmen with a point in their skill.</summary>
 		public static MilitaryConfig PlayerArmy()
 		{
-			return Army(0, new[] { UnitType.Swordsmen, UnitType.Spearmen, UnitType.Swordsmen, UnitType.LongbowArchers, UnitType.Levies });
+			MilitaryConfig army = Army(0, new[] { UnitType.Swordsmen, UnitType.Spearmen, UnitType.Swordsmen, UnitType.LongbowArchers, UnitType.Levies,
+				UnitType.None, UnitType.None, UnitType.Ballista });
+			army.SetAssignedPowers(new List<MilitaryConfig.PowerConfig> { new MilitaryConfig.PowerConfig { Type = PowerType.WarCry, Rank = 1 } });
+			// A unit's skill points are only in its text (the unit has no setter for them): after "v" and
+			// its 17 fields come the number of skill slots and each slot's points.
+			string[] words = MilitaryConfig.Unit.Serialize(army.GetUnit(1)).Split(',');
+			words[19] = "1";
+			int word = 0;
+			army.GetAvailableUnits()[0] = MilitaryConfig.Unit.Deserialize(words, ref word);
+			return army;
 		}
 
 		/// <summary>The mission's army at its army rank, in the mission's slots.</summary>

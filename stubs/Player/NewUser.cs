@@ -21,7 +21,8 @@ namespace KingdomsPlayer
 
 		readonly List<Tap> m_taps = new List<Tap>();
 		int m_next;
-		float m_waited;
+		/// <summary>When the last tap was made (real time: a paused game doesn't stop the person).</summary>
+		float m_tappedAt;
 
 		/// <summary>Seconds to wait after a tap, as a person does, before looking for the next one.</summary>
 		public float Pause = 0.5f;
@@ -44,6 +45,7 @@ namespace KingdomsPlayer
 			switch (Flow)
 			{
 				case null: break;
+				case "battleui": AddBattleUITaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
@@ -65,14 +67,13 @@ namespace KingdomsPlayer
 		void Update()
 		{
 			if (Done) return;
-			m_waited += Time.deltaTime;
-			if (m_waited < Pause) return;
+			if (Time.realtimeSinceStartup - m_tappedAt < Pause) return;
 			Action tap = m_taps[m_next].Find();
 			if (tap != null)
 			{
 				Debug.Log("[NewUser] " + m_taps[m_next].What);
 				m_next++;
-				m_waited = 0f;
+				m_tappedAt = Time.realtimeSinceStartup;
 				tap();
 			}
 		}

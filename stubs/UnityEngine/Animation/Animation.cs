@@ -61,9 +61,16 @@ namespace UnityEngine
 		public bool isPlaying { get { foreach (AnimationState s in m_states) if (s.enabled) return true; return false; } }
 		public int GetClipCount() { return m_states.Count; }
 
+		/// <summary>On a placeholder a missing state is made blank (see PlayerLoop.cs).</summary>
 		public AnimationState this[string name]
 		{
-			get { foreach (AnimationState s in m_states) if (s.name == name) return s; return null; }
+			get
+			{
+				foreach (AnimationState s in m_states) if (s.name == name) return s;
+				if (!gameObject.m_placeholder) return null;
+				AddClip(new AnimationClip(), name);
+				return m_states[m_states.Count - 1];
+			}
 		}
 
 		public void AddClip(AnimationClip clip, string newName)

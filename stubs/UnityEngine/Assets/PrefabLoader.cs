@@ -16,6 +16,7 @@
 //                                      "Object ." is the root again
 //   Inactive                           the current object starts inactive
 //   Tag MainCamera                     the current object's tag
+//   Layer Terrain                      the current object's layer, by name (LayerMask.NameToLayer)
 //
 // The root is named after the file. The prefab is a placeholder (see PlayerLoop.cs): lookups on it for
 // children or components it doesn't list make blank ones.
@@ -57,6 +58,7 @@ namespace UnityEngine
 		{
 			go.m_activeSelf = spec.Active;
 			if (spec.Tag != null) go.tag = spec.Tag;
+			if (spec.Layer != null) go.layer = LayerMask.NameToLayer(spec.Layer);
 			if (spec.Components != null)
 				foreach (Type t in spec.Components)
 					if (t != typeof(Transform) && go.GetComponentStrict(t) == null) go.AddComponent(t);
@@ -119,6 +121,10 @@ namespace UnityEngine
 					else if (line.StartsWith("Tag "))
 					{
 						current.Tag = line.Substring(4).Trim();
+					}
+					else if (line.StartsWith("Layer "))
+					{
+						current.Layer = line.Substring(6).Trim();
 					}
 					else
 					{

@@ -10,12 +10,13 @@ namespace UnityEngine.StandIn
 	public static class Host
 	{
 		/// <summary>An object of a scene: its path from the scene root ("Camera/SplashTextFrench"), active
-		/// state, tag and the components it carries. Objects on the path before it are made blank.</summary>
+		/// state, tag, layer and the components it carries. Objects on the path before it are made blank.</summary>
 		public class SceneObject
 		{
 			public string Path;
 			public bool Active = true;
 			public string Tag;
+			public string Layer;
 			public Type[] Components;
 			/// <summary>Field values for its components, read from a scene file.</summary>
 			public List<Setting> Settings = new List<Setting>();
