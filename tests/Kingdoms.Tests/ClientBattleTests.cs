@@ -35,7 +35,7 @@ namespace Kingdoms.Tests
         /// sender is swapped for one that records each "Msg" and acks it, and the keep-alive ping is
         /// put off.
         /// </summary>
-        private sealed class BattleBox : MonoBehaviour
+        internal sealed class BattleBox : MonoBehaviour
         {
             private static readonly BindingFlags Member = BindingFlags.Instance | BindingFlags.NonPublic;
             public readonly List<string> Sent = new List<string>();
@@ -143,7 +143,7 @@ namespace Kingdoms.Tests
         /// Loads the battle scene with the box in place and runs the first frame (ClientBattle
         /// connects).
         /// </summary>
-        private static (ClientBattle Battle, BattleBox Box) OpenBattleScene(List<string> scenesAsked = null)
+        internal static (ClientBattle Battle, BattleBox Box) OpenBattleScene(List<string> scenesAsked = null)
         {
             Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ClientBattleTests-" + Guid.NewGuid() + ".txt"));
             Host.Reset();
@@ -168,18 +168,18 @@ namespace Kingdoms.Tests
             return (ClientBattle.Instance, box);
         }
 
-        private static void Steps(int frames)
+        internal static void Steps(int frames)
         {
             for (int i = 0; i < frames; i++)
                 Host.Step();
         }
 
-        private static Transform UI(string name)
+        internal static Transform UI(string name)
         {
             return TransformHelpers.FindIncludingInactive(ClientComponent.UIRoot, name);
         }
 
-        private static void Click(Transform button)
+        internal static void Click(Transform button)
         {
             button.GetComponent<UIButtonClick>().OnClick();
             Host.Step();

@@ -13,25 +13,33 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
-			bool found = false;
-			foreach (GameObject go in PlayerLoop.AllSceneObjects(true))
+			foreach (GameObject root in PlayerLoop.Roots)
+				Raycast(root.transform, ray, maxDistance, layerMask, ref hitInfo);
+			return hitInfo.collider != null;
+		}
+
+		/// <summary>Casts at the colliders of an active object and its active children, keeping the nearest
+		/// hit so far.</summary>
+		static void Raycast(Transform t, Ray ray, float maxDistance, int layerMask, ref RaycastHit hitInfo)
+		{
+			GameObject go = t.gameObject;
+			if (go.m_destroyed || !go.m_activeSelf) return;
+			if ((layerMask & (1 << go.layer)) != 0)
 			{
-				if ((layerMask & (1 << go.layer)) == 0) continue;
-				foreach (Component c in go.m_components.ToArray())
+				foreach (Component c in go.m_components)
 				{
 					Collider collider = c as Collider;
 					if (collider == null || !collider.enabled) continue;
-					// The ray in the collider's space: a point at distance t along it is the same point there.
-					Transform t = collider.transform;
+					// The ray in the collider's space: a point at distance d along it is the same point there.
 					Vector3 origin = t.InverseTransformPoint(ray.origin);
 					Vector3 direction = t.InverseTransformPoint(ray.origin + ray.direction) - origin;
 					float distance = Hit(collider, origin, direction);
-					if (distance < 0f || distance > maxDistance || (found && distance >= hitInfo.distance)) continue;
+					if (distance < 0f || distance > maxDistance || (hitInfo.collider != null && distance >= hitInfo.distance)) continue;
 					hitInfo = new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = collider };
-					found = true;
 				}
 			}
-			return found;
+			foreach (Transform child in t.m_children)
+				Raycast(child, ray, maxDistance, layerMask, ref hitInfo);
 		}
 
 		/// <summary>Where a ray (in the collider's space) enters a box or the front of a mesh's triangle;
