@@ -49,7 +49,7 @@ namespace KingdomsPlayer
 			};
 		}
 
-		static ClientBattle Battle
+		static ClientBattle DuelBattle
 		{
 			get
 			{
@@ -62,7 +62,7 @@ namespace KingdomsPlayer
 		/// what the ChangeSlot button and the tap on that place do.</summary>
 		Action MoveUnit()
 		{
-			ClientBattle battle = Battle;
+			ClientBattle battle = DuelBattle;
 			if (battle == null) return null;
 			foreach (UnitModel unit in battle.ClientArmyModel.AliveUnits)
 			{
@@ -84,7 +84,7 @@ namespace KingdomsPlayer
 		/// <summary>The duel's battle on screen: where the opponent's units stand.</summary>
 		Action SeeDuelStart()
 		{
-			ClientBattle battle = Battle;
+			ClientBattle battle = DuelBattle;
 			if (battle == null) return null;
 			return () =>
 			{
@@ -96,7 +96,7 @@ namespace KingdomsPlayer
 		/// <summary>The opponent's units standing beside the place they had at the start.</summary>
 		int OpponentUnitsMoved()
 		{
-			ClientBattle battle = Battle;
+			ClientBattle battle = DuelBattle;
 			if (battle == null) return 0;
 			int moved = 0;
 			foreach (UnitModel unit in battle.EnemyArmyModel.AliveUnits)
