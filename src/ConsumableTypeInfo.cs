@@ -1,3 +1,4 @@
+using UnityEngine;
 
 public static class ConsumableTypeInfo
 {

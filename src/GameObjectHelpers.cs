@@ -35,7 +35,7 @@ public static class GameObjectHelpers
 	/// <summary>
 	/// No renderer under the object, inactive ones included, casts or receives shadows.
 	/// </summary>
-	public static void RecursiveShadowsOff(GameObject gameObject)
+	public static void RecursiveShadowsOff(this GameObject gameObject)
 	{
 		foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
 		{
@@ -44,7 +44,7 @@ public static class GameObjectHelpers
 		}
 	}
 
-	public static void SetLayerRecursively(GameObject gameObject, int layer)
+	public static void SetLayerRecursively(this GameObject gameObject, int layer)
 	{
 		gameObject.layer = layer;
 		foreach (Transform child in gameObject.transform)

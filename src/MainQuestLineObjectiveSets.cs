@@ -1,4 +1,5 @@
 using KingdomsRealm;
+using UnityEngine;
 
 /// <summary>
 /// Static table of every objective set in the main quest line: the king's path sets first, then one
@@ -168,21 +169,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level2_Quest1", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Normal, 1)
             },
-            iconType: IconType.NormalBattle),
+            icon: IconType.NormalBattle),
         QuestObjectivesSet.Create("Realm_Level2_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level2_Quest2", QuestObjectiveType.HarvestCrops, 1)
             },
-            iconType: IconType.Harvesting),
+            icon: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level2_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level2_Quest3", QuestObjectiveType.HaveActiveBuildings, GridCellType.Blacksmith, 3)
             },
-            iconType: IconType.Smithing),
+            icon: IconType.Smithing),
 
         QuestObjectivesSet.Create("Realm_Level3_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -190,21 +191,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level3_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.ArcheryRange)
             },
-            iconType: IconType.ArcheryRange),
+            icon: IconType.ArcheryRange),
         QuestObjectivesSet.Create("Realm_Level3_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level3_Quest2", QuestObjectiveType.FellTrees, 1)
             },
-            iconType: IconType.Felling),
+            icon: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level3_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level3_Quest3", QuestObjectiveType.HaveBuildings, GridCellType.Church, 3)
             },
-            iconType: IconType.Church),
+            icon: IconType.Church),
 
         QuestObjectivesSet.Create("Realm_Level4_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -212,21 +213,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level4_Quest1", QuestObjectiveType.HaveBuildings, GridCellType.Slums, 3)
             },
-            iconType: IconType.Slums),
+            icon: IconType.Slums),
         QuestObjectivesSet.Create("Realm_Level4_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level4_Quest2", QuestObjectiveType.CollectResources, 10, ResourceType.Stone, GridCellType.StoneDeposit)
             },
-            iconType: IconType.Mining),
+            icon: IconType.Mining),
         QuestObjectivesSet.Create("Realm_Level4_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level4_Quest3", QuestObjectiveType.RecruitWorkers, 1)
             },
-            iconType: IconType.WorkerSlashSkilled),
+            icon: IconType.WorkerSlashSkilled),
 
         QuestObjectivesSet.Create("Realm_Level5_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -234,21 +235,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level5_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.Stables)
             },
-            iconType: IconType.Stables),
+            icon: IconType.Stables),
         QuestObjectivesSet.Create("Realm_Level5_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level5_Quest2", QuestObjectiveType.BuyBattleConsumable, 1)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level5_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level5_Quest3", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Normal, 3)
             },
-            iconType: IconType.NormalBattle),
+            icon: IconType.NormalBattle),
 
         QuestObjectivesSet.Create("Realm_Level6_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -256,21 +257,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level6_Quest1", QuestObjectiveType.HaveOpenedRegion, 1)
             },
-            iconType: IconType.RegionGrasswell),
+            icon: IconType.RegionGrasswell),
         QuestObjectivesSet.Create("Realm_Level6_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level6_Quest2", QuestObjectiveType.HaveUnitsInArmy, 6)
             },
-            iconType: IconType.Soldier),
+            icon: IconType.Soldier),
         QuestObjectivesSet.Create("Realm_Level6_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level6_Quest3", QuestObjectiveType.ChooseUnitSkill)
             },
-            iconType: IconType.Soldier),
+            icon: IconType.Soldier),
 
         QuestObjectivesSet.Create("Realm_Level7_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -278,21 +279,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level7_Quest1", QuestObjectiveType.HaveBuildings, GridCellType.Base, 2)
             },
-            iconType: IconType.Base),
+            icon: IconType.Base),
         QuestObjectivesSet.Create("Realm_Level7_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level7_Quest2", QuestObjectiveType.HaveConnectedTowns, 2)
             },
-            iconType: IconType.Path),
+            icon: IconType.Path),
         QuestObjectivesSet.Create("Realm_Level7_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level7_Quest3", QuestObjectiveType.MakePerfectCharges, 1)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level8_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -300,21 +301,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level8_Quest1", QuestObjectiveType.WinBattleQuest)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level8_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level8_Quest2", QuestObjectiveType.HaveBuildingsFullOfCraftsmen, 3)
             },
-            iconType: IconType.WorkerSlashSkilled),
+            icon: IconType.WorkerSlashSkilled),
         QuestObjectivesSet.Create("Realm_Level8_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level8_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Food, GridCellType.NaturalFood)
             },
-            iconType: IconType.NaturalFood),
+            icon: IconType.NaturalFood),
 
         QuestObjectivesSet.Create("Realm_Level9_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -322,21 +323,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level9_Quest1", QuestObjectiveType.HaveBuildings, GridCellType.Mansions, 3)
             },
-            iconType: IconType.Mansions),
+            icon: IconType.Mansions),
         QuestObjectivesSet.Create("Realm_Level9_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level9_Quest2", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Challenging, 1)
             },
-            iconType: IconType.ChallengingBattle),
+            icon: IconType.ChallengingBattle),
         QuestObjectivesSet.Create("Realm_Level9_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level9_Quest3", QuestObjectiveType.SlayUnits, 25)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level10_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -344,21 +345,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level10_Quest1", QuestObjectiveType.HaveActiveBuildings, GridCellType.Tavern, 2)
             },
-            iconType: IconType.Tavern),
+            icon: IconType.Tavern),
         QuestObjectivesSet.Create("Realm_Level10_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level10_Quest2", QuestObjectiveType.FindDeposits, GridCellType.StoneDeposit, 1)
             },
-            iconType: IconType.StoneDeposit),
+            icon: IconType.StoneDeposit),
         QuestObjectivesSet.Create("Realm_Level10_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level10_Quest3", QuestObjectiveType.HaveWalls, 15)
             },
-            iconType: IconType.WallBuild),
+            icon: IconType.WallBuild),
 
         QuestObjectivesSet.Create("Realm_Level11_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -366,21 +367,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level11_Quest1", QuestObjectiveType.FillDam)
             },
-            iconType: IconType.Dam),
+            icon: IconType.Dam),
         QuestObjectivesSet.Create("Realm_Level11_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level11_Quest2", QuestObjectiveType.TrainWorkers)
             },
-            iconType: IconType.TrainWorker),
+            icon: IconType.TrainWorker),
         QuestObjectivesSet.Create("Realm_Level11_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level11_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Wood, GridCellType.NaturalWood)
             },
-            iconType: IconType.NaturalWood),
+            icon: IconType.NaturalWood),
 
         QuestObjectivesSet.Create("Realm_Level12_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -388,21 +389,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level12_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.Workshop)
             },
-            iconType: IconType.Workshop),
+            icon: IconType.Workshop),
         QuestObjectivesSet.Create("Realm_Level12_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level12_Quest2", QuestObjectiveType.KillUnitsWithArtillery, 25)
             },
-            iconType: IconType.Workshop),
+            icon: IconType.Workshop),
         QuestObjectivesSet.Create("Realm_Level12_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level12_Quest3", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Normal, 5, BattleType.Mission)
             },
-            iconType: IconType.NormalBattle),
+            icon: IconType.NormalBattle),
 
         QuestObjectivesSet.Create("Realm_Level13_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -410,21 +411,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level13_Quest1", QuestObjectiveType.DiscoverTomb)
             },
-            iconType: IconType.Tomb),
+            icon: IconType.Tomb),
         QuestObjectivesSet.Create("Realm_Level13_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level13_Quest2", QuestObjectiveType.FindDeposits, GridCellType.CoalDeposit, 1)
             },
-            iconType: IconType.CoalDeposit),
+            icon: IconType.CoalDeposit),
         QuestObjectivesSet.Create("Realm_Level13_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level13_Quest3", QuestObjectiveType.TrackHuntingPrey)
             },
-            iconType: IconType.Tracking),
+            icon: IconType.Tracking),
 
         QuestObjectivesSet.Create("Realm_Level14_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -432,21 +433,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level14_Quest1", QuestObjectiveType.RecruitUnitFrom, GridCellType.KnightsQuarters)
             },
-            iconType: IconType.KnightsQuarters),
+            icon: IconType.KnightsQuarters),
         QuestObjectivesSet.Create("Realm_Level14_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level14_Quest2", QuestObjectiveType.HarvestCrops, 15)
             },
-            iconType: IconType.Harvesting),
+            icon: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level14_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level14_Quest3", QuestObjectiveType.ObtainBattleRewards, ResourceType.Silver, 250)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level15_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -454,21 +455,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level15_Quest1", QuestObjectiveType.PlayDuel)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level15_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level15_Quest2", QuestObjectiveType.FindDeposits, GridCellType.SilverDeposit, 1)
             },
-            iconType: IconType.SilverDeposit),
+            icon: IconType.SilverDeposit),
         QuestObjectivesSet.Create("Realm_Level15_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level15_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Stone, GridCellType.NaturalStone)
             },
-            iconType: IconType.NaturalStone),
+            icon: IconType.NaturalStone),
 
         QuestObjectivesSet.Create("Realm_Level16_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -476,21 +477,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level16_Quest1", QuestObjectiveType.Construct, GridCellType.Harbour)
             },
-            iconType: IconType.Harbour),
+            icon: IconType.Harbour),
         QuestObjectivesSet.Create("Realm_Level16_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level16_Quest2", QuestObjectiveType.CollectResources, 100, ResourceType.Food, GridCellType.Fish)
             },
-            iconType: IconType.Fishing),
+            icon: IconType.Fishing),
         QuestObjectivesSet.Create("Realm_Level16_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level16_Quest3", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Challenging, 3)
             },
-            iconType: IconType.ChallengingBattle),
+            icon: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level17_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -498,21 +499,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level17_Quest1", QuestObjectiveType.HaveOpenedRegion, 2)
             },
-            iconType: IconType.RegionWedgeford),
+            icon: IconType.RegionWedgeford),
         QuestObjectivesSet.Create("Realm_Level17_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level17_Quest2", QuestObjectiveType.FellTrees, 15)
             },
-            iconType: IconType.Felling),
+            icon: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level17_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level17_Quest3", QuestObjectiveType.WinNumberOfBattles, 1, BattleType.Invaders)
             },
-            iconType: IconType.Invader),
+            icon: IconType.Invader),
 
         QuestObjectivesSet.Create("Realm_Level18_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -520,21 +521,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level18_Quest1", QuestObjectiveType.PerformExchange, 1)
             },
-            iconType: IconType.Exchange),
+            icon: IconType.Exchange),
         QuestObjectivesSet.Create("Realm_Level18_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level18_Quest2", QuestObjectiveType.WinBattlesWithoutOrders, 1)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level18_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level18_Quest3", QuestObjectiveType.FindDeposits, GridCellType.GoldDeposit, 1)
             },
-            iconType: IconType.GoldDeposit),
+            icon: IconType.GoldDeposit),
 
         QuestObjectivesSet.Create("Realm_Level19_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -542,21 +543,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level19_Quest1", QuestObjectiveType.Construct, GridCellType.CattleFarm)
             },
-            iconType: IconType.Cattle),
+            icon: IconType.Cattle),
         QuestObjectivesSet.Create("Realm_Level19_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level19_Quest2", QuestObjectiveType.HaveFullHerds, MobileType.Cattle, 3)
             },
-            iconType: IconType.CattleMax),
+            icon: IconType.CattleMax),
         QuestObjectivesSet.Create("Realm_Level19_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level19_Quest3", QuestObjectiveType.SkinCattle, 3)
             },
-            iconType: IconType.Skinning),
+            icon: IconType.Skinning),
 
         QuestObjectivesSet.Create("Realm_Level20_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -564,21 +565,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level20_Quest1", QuestObjectiveType.Construct, GridCellType.SheepFarm)
             },
-            iconType: IconType.Sheep),
+            icon: IconType.Sheep),
         QuestObjectivesSet.Create("Realm_Level20_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level20_Quest2", QuestObjectiveType.HaveFullHerds, MobileType.Sheep, 3)
             },
-            iconType: IconType.SheepMax),
+            icon: IconType.SheepMax),
         QuestObjectivesSet.Create("Realm_Level20_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level20_Quest3", QuestObjectiveType.ShearSheep, 3)
             },
-            iconType: IconType.Shearing),
+            icon: IconType.Shearing),
 
         QuestObjectivesSet.Create("Realm_Level21_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -586,21 +587,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level21_Quest1", QuestObjectiveType.CraftItems, 1)
             },
-            iconType: IconType.CraftedItem),
+            icon: IconType.CraftedItem),
         QuestObjectivesSet.Create("Realm_Level21_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level21_Quest2", QuestObjectiveType.HaveWalls, 30)
             },
-            iconType: IconType.WallBuild),
+            icon: IconType.WallBuild),
         QuestObjectivesSet.Create("Realm_Level21_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level21_Quest3", QuestObjectiveType.CollectResources, 200, ResourceType.Silver, GridCellType.NaturalSilver)
             },
-            iconType: IconType.NaturalSilver),
+            icon: IconType.NaturalSilver),
 
         QuestObjectivesSet.Create("Realm_Level22_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -608,21 +609,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level22_Quest1", QuestObjectiveType.FillArmy)
             },
-            iconType: IconType.Soldier),
+            icon: IconType.Soldier),
         QuestObjectivesSet.Create("Realm_Level22_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level22_Quest2", QuestObjectiveType.HaveActiveBuildings, GridCellType.Market, 3)
             },
-            iconType: IconType.Market),
+            icon: IconType.Market),
         QuestObjectivesSet.Create("Realm_Level22_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level22_Quest3", QuestObjectiveType.SlayUnits, 75)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level23_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -630,21 +631,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level23_Quest1", QuestObjectiveType.WinNumberOfBattles, 3, BattleType.PVP)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level23_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level23_Quest2", QuestObjectiveType.PerformProspects, 5)
             },
-            iconType: IconType.Prospect),
+            icon: IconType.Prospect),
         QuestObjectivesSet.Create("Realm_Level23_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level23_Quest3", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Challenging, 3)
             },
-            iconType: IconType.ChallengingBattle),
+            icon: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level24_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -652,21 +653,21 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level24_Quest1", QuestObjectiveType.HaveBridgeOfLength, 3)
             },
-            iconType: IconType.Bridge),
+            icon: IconType.Bridge),
         QuestObjectivesSet.Create("Realm_Level24_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level24_Quest2", QuestObjectiveType.WinNumberOfBattles, 1, BattleType.Raiders)
             },
-            iconType: IconType.Raider),
+            icon: IconType.Raider),
         QuestObjectivesSet.Create("Realm_Level24_Quest3",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level24_Quest3", QuestObjectiveType.RecruitWorkers, 25)
             },
-            iconType: IconType.WorkerSlashSkilled),
+            icon: IconType.WorkerSlashSkilled),
 
         QuestObjectivesSet.Create("Realm_Level25_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -674,14 +675,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level25_Quest1", QuestObjectiveType.CompleteMasterDemands, 1)
             },
-            iconType: IconType.Masters),
+            icon: IconType.Masters),
         QuestObjectivesSet.Create("Realm_Level25_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level25_Quest2", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Brutal, 1)
             },
-            iconType: IconType.BrutalBattle),
+            icon: IconType.BrutalBattle),
 
         QuestObjectivesSet.Create("Realm_Level26_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -689,14 +690,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level26_Quest1", QuestObjectiveType.WinBattlesWithoutRanged, 1)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level26_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level26_Quest2", QuestObjectiveType.HaveBuildingsWithNeighboursBonus, 25)
             },
-            iconType: IconType.Houses),
+            icon: IconType.Houses),
 
         QuestObjectivesSet.Create("Realm_Level27_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -704,14 +705,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level27_Quest1", QuestObjectiveType.FindDeposits, GridCellType.GoldDeposit, 3)
             },
-            iconType: IconType.GoldDeposit),
+            icon: IconType.GoldDeposit),
         QuestObjectivesSet.Create("Realm_Level27_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level27_Quest2", QuestObjectiveType.TrackHuntingPrey, 5)
             },
-            iconType: IconType.Tracking),
+            icon: IconType.Tracking),
 
         QuestObjectivesSet.Create("Realm_Level28_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -719,14 +720,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level28_Quest1", QuestObjectiveType.HarvestCrops, 25)
             },
-            iconType: IconType.Harvesting),
+            icon: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level28_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level28_Quest2", QuestObjectiveType.ButcherSheep, 6)
             },
-            iconType: IconType.Butchering),
+            icon: IconType.Butchering),
 
         QuestObjectivesSet.Create("Realm_Level29_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -734,14 +735,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level29_Quest1", QuestObjectiveType.HaveOpenedRegion, 3)
             },
-            iconType: IconType.RegionBrookshire),
+            icon: IconType.RegionBrookshire),
         QuestObjectivesSet.Create("Realm_Level29_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level29_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Base, 1)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level30_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -749,14 +750,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level30_Quest1", QuestObjectiveType.SlayUnits, 125)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level30_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level30_Quest2", QuestObjectiveType.FellTrees, 25)
             },
-            iconType: IconType.Felling),
+            icon: IconType.Felling),
 
         QuestObjectivesSet.Create("Realm_Level31_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -764,14 +765,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level31_Quest1", QuestObjectiveType.WinNumberOfBattles, 5, BattleType.PVP)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level31_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level31_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.WoodCutter, 1)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level32_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -779,14 +780,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level32_Quest1", QuestObjectiveType.HaveWalls, 60)
             },
-            iconType: IconType.WallBuild),
+            icon: IconType.WallBuild),
         QuestObjectivesSet.Create("Realm_Level32_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level32_Quest2", QuestObjectiveType.TradeCattle, 6)
             },
-            iconType: IconType.Trading),
+            icon: IconType.Trading),
 
         QuestObjectivesSet.Create("Realm_Level33_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -794,14 +795,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level33_Quest1", QuestObjectiveType.HaveIrrigatedCells, GridCellType.Crop, 30)
             },
-            iconType: IconType.Wheat),
+            icon: IconType.Wheat),
         QuestObjectivesSet.Create("Realm_Level33_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level33_Quest2", QuestObjectiveType.UpgradeUnitRank, 2)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level34_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -809,14 +810,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level34_Quest1", QuestObjectiveType.WinBattlesWithoutKnights, 1)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level34_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level34_Quest2", QuestObjectiveType.CollectResources, 500, ResourceType.Food, GridCellType.NaturalFood)
             },
-            iconType: IconType.NaturalFood),
+            icon: IconType.NaturalFood),
 
         QuestObjectivesSet.Create("Realm_Level35_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -824,14 +825,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level35_Quest1", QuestObjectiveType.ObtainBattleRewards, ResourceType.Silver, 500)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level35_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level35_Quest2", QuestObjectiveType.HaveTownBuildingsOfRank, 1, 10)
             },
-            iconType: IconType.Building),
+            icon: IconType.Building),
 
         QuestObjectivesSet.Create("Realm_Level36_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -839,14 +840,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level36_Quest1", QuestObjectiveType.WinBattlesWithArtillery, 3)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level36_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level36_Quest2", QuestObjectiveType.CollectResources, 500, ResourceType.Wood, GridCellType.NaturalWood)
             },
-            iconType: IconType.NaturalWood),
+            icon: IconType.NaturalWood),
 
         QuestObjectivesSet.Create("Realm_Level37_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -854,14 +855,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level37_Quest1", QuestObjectiveType.CollectResources, 500, ResourceType.Food, GridCellType.Fish)
             },
-            iconType: IconType.Fishing),
+            icon: IconType.Fishing),
         QuestObjectivesSet.Create("Realm_Level37_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level37_Quest2", QuestObjectiveType.CollectResources, 10, ResourceType.CraftingMaterial)
             },
-            iconType: IconType.CraftingMaterial),
+            icon: IconType.CraftingMaterial),
 
         QuestObjectivesSet.Create("Realm_Level38_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -869,14 +870,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level38_Quest1", QuestObjectiveType.PerformProspects, 15)
             },
-            iconType: IconType.Prospect),
+            icon: IconType.Prospect),
         QuestObjectivesSet.Create("Realm_Level38_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level38_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Quarry, 1)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level39_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -884,14 +885,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level39_Quest1", QuestObjectiveType.HarvestCrops, 50)
             },
-            iconType: IconType.Harvesting),
+            icon: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level39_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level39_Quest2", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Challenging, 5)
             },
-            iconType: IconType.ChallengingBattle),
+            icon: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level40_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -899,14 +900,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level40_Quest1", QuestObjectiveType.HaveOpenedRegion, 4)
             },
-            iconType: IconType.RegionLeythorpe),
+            icon: IconType.RegionLeythorpe),
         QuestObjectivesSet.Create("Realm_Level40_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level40_Quest2", QuestObjectiveType.HaveUnitWithSkillRank, 2)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level41_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -914,14 +915,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level41_Quest1", QuestObjectiveType.ShearSheep, 15)
             },
-            iconType: IconType.Shearing),
+            icon: IconType.Shearing),
         QuestObjectivesSet.Create("Realm_Level41_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level41_Quest2", QuestObjectiveType.CollectResources, 500, ResourceType.Stone, GridCellType.NaturalStone)
             },
-            iconType: IconType.NaturalStone),
+            icon: IconType.NaturalStone),
 
         QuestObjectivesSet.Create("Realm_Level42_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -929,14 +930,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level42_Quest1", QuestObjectiveType.TrackHuntingPreyLimitedAttempts, 5)
             },
-            iconType: IconType.Tracking),
+            icon: IconType.Tracking),
         QuestObjectivesSet.Create("Realm_Level42_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level42_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Farm, 1)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level43_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -944,14 +945,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level43_Quest1", QuestObjectiveType.FellTrees, 50)
             },
-            iconType: IconType.Felling),
+            icon: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level43_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level43_Quest2", QuestObjectiveType.PayRaiderInvaderTributes, 1)
             },
-            iconType: IconType.Silver),
+            icon: IconType.Silver),
 
         QuestObjectivesSet.Create("Realm_Level44_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -959,14 +960,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level44_Quest1", QuestObjectiveType.CollectResources, 500, ResourceType.Silver, GridCellType.NaturalSilver)
             },
-            iconType: IconType.NaturalSilver),
+            icon: IconType.NaturalSilver),
         QuestObjectivesSet.Create("Realm_Level44_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level44_Quest2", QuestObjectiveType.HaveWalls, 150)
             },
-            iconType: IconType.WallBuild),
+            icon: IconType.WallBuild),
 
         QuestObjectivesSet.Create("Realm_Level45_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -974,14 +975,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level45_Quest1", QuestObjectiveType.WinNumberOfBattles, 3, BattleType.Raiders, BattleType.Invaders)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level45_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level45_Quest2", QuestObjectiveType.HaveIrrigatedCells, GridCellType.Tree, 50)
             },
-            iconType: IconType.TreeSprout),
+            icon: IconType.TreeSprout),
 
         QuestObjectivesSet.Create("Realm_Level46_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -989,14 +990,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level46_Quest1", QuestObjectiveType.WinNumberOfBattles, 10, BattleType.PVP)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level46_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level46_Quest2", QuestObjectiveType.TradeCattle, 9)
             },
-            iconType: IconType.Trading),
+            icon: IconType.Trading),
 
         QuestObjectivesSet.Create("Realm_Level47_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1004,14 +1005,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level47_Quest1", QuestObjectiveType.WinBattlesWithoutCavalry, 1)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level47_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level47_Quest2", QuestObjectiveType.CompleteMasterDemands, 5)
             },
-            iconType: IconType.Masters),
+            icon: IconType.Masters),
 
         QuestObjectivesSet.Create("Realm_Level48_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1019,14 +1020,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level48_Quest1", QuestObjectiveType.SlayUnits, 200)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level48_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level48_Quest2", QuestObjectiveType.WinMissionsOfDifficultyType, DifficultyType.Brutal, 6)
             },
-            iconType: IconType.BrutalBattle),
+            icon: IconType.BrutalBattle),
 
         QuestObjectivesSet.Create("Realm_Level49_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1034,14 +1035,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level49_Quest1", QuestObjectiveType.CollectResources, 25, ResourceType.CraftingMaterial)
             },
-            iconType: IconType.CraftingMaterial),
+            icon: IconType.CraftingMaterial),
         QuestObjectivesSet.Create("Realm_Level49_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level49_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Base, 2)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level50_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1049,14 +1050,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level50_Quest1", QuestObjectiveType.CollectResources, 750, ResourceType.Stone, GridCellType.StoneDeposit)
             },
-            iconType: IconType.Stone),
+            icon: IconType.Stone),
         QuestObjectivesSet.Create("Realm_Level50_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level50_Quest2", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.WoodCutter, 2)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level51_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1064,14 +1065,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level51_Quest1", QuestObjectiveType.HarvestCrops, 100)
             },
-            iconType: IconType.Harvesting),
+            icon: IconType.Harvesting),
         QuestObjectivesSet.Create("Realm_Level51_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level51_Quest2", QuestObjectiveType.UpgradeUnitRank, 3)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level52_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1079,14 +1080,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level52_Quest1", QuestObjectiveType.TrainWorkers, 15)
             },
-            iconType: IconType.TrainWorker),
+            icon: IconType.TrainWorker),
         QuestObjectivesSet.Create("Realm_Level52_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level52_Quest2", QuestObjectiveType.PerformExchange, 2000)
             },
-            iconType: IconType.Exchange),
+            icon: IconType.Exchange),
 
         QuestObjectivesSet.Create("Realm_Level53_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1094,14 +1095,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level53_Quest1", QuestObjectiveType.HaveOpenedRegion, 5)
             },
-            iconType: IconType.RegionAvamore),
+            icon: IconType.RegionAvamore),
         QuestObjectivesSet.Create("Realm_Level53_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level53_Quest2", QuestObjectiveType.TrackHuntingPrey, 10)
             },
-            iconType: IconType.Tracking),
+            icon: IconType.Tracking),
 
         QuestObjectivesSet.Create("Realm_Level54_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1109,14 +1110,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level54_Quest1", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Quarry, 2)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
         QuestObjectivesSet.Create("Realm_Level54_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level54_Quest2", QuestObjectiveType.TradeCattle, 15)
             },
-            iconType: IconType.Trading),
+            icon: IconType.Trading),
 
         QuestObjectivesSet.Create("Realm_Level55_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1124,14 +1125,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level55_Quest1", QuestObjectiveType.FellTrees, 100)
             },
-            iconType: IconType.Felling),
+            icon: IconType.Felling),
         QuestObjectivesSet.Create("Realm_Level55_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level55_Quest2", QuestObjectiveType.WinNumberOfBattles, 20, BattleType.PVP)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level56_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1139,14 +1140,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level56_Quest1", QuestObjectiveType.HaveIrrigatedCells, GridCellType.Crop, 75)
             },
-            iconType: IconType.Wheat),
+            icon: IconType.Wheat),
         QuestObjectivesSet.Create("Realm_Level56_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level56_Quest2", QuestObjectiveType.WinConsecutiveBattlesOfDifficultyType, DifficultyType.Challenging, 10)
             },
-            iconType: IconType.ChallengingBattle),
+            icon: IconType.ChallengingBattle),
 
         QuestObjectivesSet.Create("Realm_Level57_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1154,14 +1155,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level57_Quest1", QuestObjectiveType.HaveBuildingsOfRank, GridCellType.Farm, 2)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
         QuestObjectivesSet.Create("Realm_Level57_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level57_Quest2", QuestObjectiveType.HaveUnitWithSkillRank, 3)
             },
-            iconType: IconType.Upgrade),
+            icon: IconType.Upgrade),
 
         QuestObjectivesSet.Create("Realm_Level58_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1169,14 +1170,14 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level58_Quest1", QuestObjectiveType.SlayUnits, 500)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
         QuestObjectivesSet.Create("Realm_Level58_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level58_Quest2", QuestObjectiveType.WinNumberOfBattles, 10, BattleType.Raiders, BattleType.Invaders)
             },
-            iconType: IconType.Battle),
+            icon: IconType.Battle),
 
         QuestObjectivesSet.Create("Realm_Level59_Quest1",
             QuestObjectivesSetFlowType.Unordered,
@@ -1184,13 +1185,13 @@ public static class MainQuestLineObjectiveSets
             {
                 QuestObjective.Create("Realm_Level59_Quest1", QuestObjectiveType.HaveTownBuildingsOfRank, 2, 25)
             },
-            iconType: IconType.Building),
+            icon: IconType.Building),
         QuestObjectivesSet.Create("Realm_Level59_Quest2",
             QuestObjectivesSetFlowType.Unordered,
             new[]
             {
                 QuestObjective.Create("Realm_Level59_Quest2", QuestObjectiveType.WinNumberOfBattles, 75)
             },
-            iconType: IconType.Battle)
+            icon: IconType.Battle)
     };
 }

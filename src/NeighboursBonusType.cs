@@ -1,3 +1,4 @@
+using UnityEngine;
 
 /// <summary>
 /// None is 0, the default meaning no bonus.

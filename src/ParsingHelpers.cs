@@ -11,7 +11,7 @@ public static class ParsingHelpers
     /// Skips whitespace, then reads up to the next whitespace or the end of the text. At the end
     /// of the text it returns an empty string.
     /// </summary>
-    public static string ReadWord(TextReader reader)
+    public static string ReadWord(this TextReader reader)
     {
         while (reader.Peek() >= 0 && char.IsWhiteSpace((char)reader.Peek()))
             reader.Read();
@@ -20,6 +20,18 @@ public static class ParsingHelpers
         while (reader.Peek() >= 0 && !char.IsWhiteSpace((char)reader.Peek()))
             word.Append((char)reader.Read());
         return word.ToString();
+    }
+
+    /// <summary>
+    /// Reads the next word, which the writer puts there as expected (a brace opening a list);
+    /// another word means the reader is out of step, and throws.
+    /// </summary>
+    public static string ReadWord(TextReader reader, string expected)
+    {
+        string word = ReadWord(reader);
+        if (word != expected)
+            throw new InvalidDataException("Expected '" + expected + "', read '" + word + "'");
+        return word;
     }
 
     /// <summary>

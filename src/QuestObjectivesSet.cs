@@ -278,14 +278,14 @@ public class QuestObjectivesSet
         return Create( quest.NameStringID, QuestObjectivesSetFlowType.Ordered, objectives, rewards, unlockedContent, unique );
     }
 
-    public static QuestObjectivesSet Create( string instructionLabel, QuestObjectivesSetFlowType flowType, QuestObjective[] objectives, IconType iconType )
+    public static QuestObjectivesSet Create( string instructionLabel, QuestObjectivesSetFlowType flowType, QuestObjective[] objectives, IconType icon )
     {
-        return new QuestObjectivesSet( instructionLabel, flowType, objectives ) { IconType = iconType };
+        return new QuestObjectivesSet( instructionLabel, flowType, objectives ) { IconType = icon };
     }
 
-    public static QuestObjectivesSet Create( string instructionLabel, QuestObjectivesSetFlowType flowType, QuestObjective[] objectives, QuestReward[] rewards, IconType iconType )
+    public static QuestObjectivesSet Create( string instructionLabel, QuestObjectivesSetFlowType flowType, QuestObjective[] objectives, QuestReward[] rewards, IconType icon )
     {
-        return new QuestObjectivesSet( instructionLabel, flowType, objectives, rewards ) { IconType = iconType };
+        return new QuestObjectivesSet( instructionLabel, flowType, objectives, rewards ) { IconType = icon };
     }
 
     public static QuestObjectivesSet Create( string questTitle, QuestObjectivesSetFlowType flowType, QuestObjective[] objectives, QuestReward[] rewards = null, GatedContentType[] unlockedContent = null, bool unique = true )

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// None and Any share 14, which is Count, so they lie outside the per-resource range; Treasure is

@@ -1,3 +1,4 @@
+using UnityEngine;
 
 /// <summary>
 /// Count is pinned at 4, equal to None, so a season loop covers only the four real seasons.

@@ -1,4 +1,5 @@
 using System;
+using KingdomsComponent;
 using KingdomsRealm;
 using UnityEngine;
 

@@ -177,10 +177,10 @@ namespace KingdomsClient {
         public void Deserialize(TextReader reader) {
             // Snapshot of pickups before loading so rebuilt ones can inherit animation progress.
             var prevPickups = new Dictionary<GridCell, ClientGridCellPickup>(m_pickupCellPairs);
-            var pickupCount = int.Parse(ParsingHelpers.ReadWord(reader));
+            var pickupCount = int.Parse(reader.ReadWord());
             for (int i = 0; i < pickupCount; i++) {
-                var colCell = int.Parse(ParsingHelpers.ReadWord(reader));
-                var rowCell = int.Parse(ParsingHelpers.ReadWord(reader));
+                var colCell = int.Parse(reader.ReadWord());
+                var rowCell = int.Parse(reader.ReadWord());
                 // Cells that do not resolve to client cells are skipped, but their remaining
                 // package words are not read, so the reader falls out of step.
                 var cell = m_realmState.HexGrid.GetCell(colCell, rowCell) as ClientGridCell;
@@ -188,21 +188,21 @@ namespace KingdomsClient {
                     continue;
                 }
 
-                var numPackages = int.Parse(ParsingHelpers.ReadWord(reader));
+                var numPackages = int.Parse(reader.ReadWord());
                 var resourcePackages = new List<ResourcePackage>();
                 for (int j = 0; j < numPackages; j++) {
-                    var type = (ResourceType)System.Enum.Parse(typeof(ResourceType), ParsingHelpers.ReadWord(reader));
+                    var type = (ResourceType)System.Enum.Parse(typeof(ResourceType), reader.ReadWord());
                     // A Count entry marks an empty package and carries no further fields.
                     if (type != ResourceType.Count) {
-                        var unitCount = int.Parse(ParsingHelpers.ReadWord(reader));
-                        var associatedCol = int.Parse(ParsingHelpers.ReadWord(reader));
-                        var associatedRow = int.Parse(ParsingHelpers.ReadWord(reader));
+                        var unitCount = int.Parse(reader.ReadWord());
+                        var associatedCol = int.Parse(reader.ReadWord());
+                        var associatedRow = int.Parse(reader.ReadWord());
                         GridCell associatedCell = null;
                         // A column of 0 or less means no associated cell.
                         if (associatedCol > 0) {
                             associatedCell = m_realmState.HexGrid.GetCell(associatedCol, associatedRow);
                         }
-                        var cellType = (GridCellType)System.Enum.Parse(typeof(GridCellType), ParsingHelpers.ReadWord(reader));
+                        var cellType = (GridCellType)System.Enum.Parse(typeof(GridCellType), reader.ReadWord());
                         resourcePackages.Add(new ResourcePackage(cellType, type, unitCount, associatedCell));
 
                         if (cellType == GridCellType.Tomb) {

@@ -185,7 +185,7 @@ namespace KingdomsClient
                 switch (token)
                 {
                 case ClientHexGridSerializationToken.ManualLocks:
-                    ParsingHelpers.ReadWord (reader);
+                    ParsingHelpers.ReadWord (reader, "{");
                     DeserializeManualCellLocks (reader);
                     break;
                 case ClientHexGridSerializationToken.Cell:

@@ -492,7 +492,7 @@ namespace KingdomsClient
             GameObject model = m_wallModels[perimeterKey].Model;
             if (layer != model.layer)
             {
-                GameObjectHelpers.SetLayerRecursively(model, layer);
+                model.SetLayerRecursively(layer);
             }
         }
 
@@ -626,7 +626,7 @@ namespace KingdomsClient
             {
                 if (cellA.CanReflection(1) || cellB.CanReflection(1) || cellC.CanReflection(1))
                 {
-                    GameObjectHelpers.SetLayerRecursively(jointModel, RealmRendering.ReflectionLayer);
+                    jointModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
                 }
             }   
 
@@ -657,7 +657,7 @@ namespace KingdomsClient
             GameObject model = m_jointModels[jointKey].Model;
             if (layer != model.layer)
             {
-                GameObjectHelpers.SetLayerRecursively(model, layer);
+                model.SetLayerRecursively(layer);
             }
         }
 

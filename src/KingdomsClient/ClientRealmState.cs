@@ -1084,9 +1084,9 @@ namespace KingdomsClient
 				{
 					if(!Client.PlatformQualitySettings.HighQuality)
 					{
-						GameObjectHelpers.RecursiveShadowsOff(towerModel);
+						towerModel.RecursiveShadowsOff();
 					}
-					GameObjectHelpers.SetLayerRecursively(towerModel, RealmRendering.ReflectionLayer);
+					towerModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
 					towerModel.transform.parent = parent;
 					// Midpoint of the two cell centres. The height is then replaced so every tower
 					// sits at one level, whatever the terrain under either cell.
@@ -1132,9 +1132,9 @@ namespace KingdomsClient
 						GameObject towerModel = UnityEngine.Object.Instantiate(model) as GameObject;
 						if(!Client.PlatformQualitySettings.HighQuality)
 						{
-							GameObjectHelpers.RecursiveShadowsOff(towerModel);
+							towerModel.RecursiveShadowsOff();
 						}
-						GameObjectHelpers.SetLayerRecursively(towerModel, RealmRendering.ReflectionLayer);
+						towerModel.SetLayerRecursively(RealmRendering.ReflectionLayer);
 						
 						// When either end is still being built and the old tower hangs under that
 						// structure's model, the new tower is darkened the same way as
@@ -2862,11 +2862,6 @@ namespace KingdomsClient
 						break;
 					}
 				}
-				// Text that ends before ClientRealmStateEnd has nothing more to read.
-				catch (EndOfStreamException)
-				{
-					exitLoop = true;
-				}
 				catch (Exception ex)
 				{
 					Debug.LogWarning (ex.Message);
@@ -3029,7 +3024,7 @@ namespace KingdomsClient
 			int count = int.Parse(ParsingHelpers.ReadWord(reader));
 			for(int i = 0; i < count; ++i)
 			{
-				bool awarded = bool.Parse(ParsingHelpers.ReadWord(reader));
+				bool isFreeReward = bool.Parse(ParsingHelpers.ReadWord(reader));
 				int subRewardCount = int.Parse(ParsingHelpers.ReadWord(reader));
 				List<DailyReward> subRewards = new List<DailyReward>();
 				for(int j = 0; j < subRewardCount; ++j)
@@ -3038,7 +3033,7 @@ namespace KingdomsClient
 					int quantity = int.Parse(ParsingHelpers.ReadWord(reader));
 					subRewards.Add(new DailyReward(resource, quantity));
 				}
-				m_loginDailyRewards.Add(new DailyRewards(i, subRewards, awarded));
+				m_loginDailyRewards.Add(new DailyRewards(i, subRewards, isFreeReward));
 			}
 		}
 

@@ -291,8 +291,8 @@ namespace KingdomsClient
 			
 			var random = new System.Random(randomSeed);
 			
-			// The jitter is a random amount from 0 up to RiverRandomness. The same seed always
-			// gives the same river shape.
+			// Random.Next excludes its upper bound, so the jitter is a whole number from 0 to
+			// RiverRandomness - 1. The same seed always gives the same river shape.
 			float rand1 = random.Next(ClientRealm.WaterSettings.RiverRandomness);
 
 			Triangles[triangles[(direction2 + 1) % 6]].SetPositionOffset((s + rand1) * riverDirVector);

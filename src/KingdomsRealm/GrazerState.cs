@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 
 namespace KingdomsRealm
 {

@@ -49,8 +49,7 @@ namespace KingdomsPlayer
 				case "Benchmark":
 					return new[] { new Root("Benchmark Camera", null, "UnityEngine.Camera", "KingdomsClient.Benchmark") };
 				case "Intro":
-					// The intro's script is not in the source; IntroScene stands in for it.
-					return new[] { new Root("Main Camera", MainCamera, "UnityEngine.Camera", "KingdomsPlayer.IntroScene") };
+					return new[] { new Root("Main Camera", MainCamera, "UnityEngine.Camera", "KingdomsClient.IntroScene") };
 				case "RealmAndroid":
 					return new[] { new Root("Main Camera", MainCamera, "UnityEngine.Camera", "KingdomsClient.ClientRealm") };
 			}
@@ -63,7 +62,7 @@ namespace KingdomsPlayer
 
 		static readonly string[] s_rootScripts =
 		{
-			"KingdomsClient.Splash", "KingdomsClient.Login", "KingdomsClient.TransitionScene", "KingdomsClient.Benchmark",
+			"KingdomsClient.Splash", "KingdomsClient.Login", "KingdomsClient.TransitionScene", "KingdomsClient.Benchmark", "KingdomsClient.IntroScene",
 			"KingdomsClient.ClientRealm", "KingdomsClient.ClientBattle"
 		};
 

@@ -89,12 +89,9 @@ public class ClientRealmTests
 	}
 
 	[Fact]
-	public void RealmStateNeedsTheRealmFirstAndMayEndEarly()
+	public void RealmStateNeedsTheRealmFirst()
 	{
 		// Before ClientRealm has built the grid, a realm state is not read.
 		Assert.Null(Run(State + StateEnd).ClientRealmState);
-
-		// A state that ends without its end token is read up to there, and the read stops.
-		Assert.Equal(30, Run(RealmBlock + State).ClientRealmState.GetResourceAmount(ResourceType.Food));
 	}
 }
