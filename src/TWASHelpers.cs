@@ -51,7 +51,7 @@ public static class TWASHelpers
               act.EndInvoke(iar);
             };
         // launch
-        asyncWork.BeginInvoke(completedCallback, asyncWork);
+        System.Threading.ThreadPool.QueueUserWorkItem(state => asyncWork());
     }
 
     /// <summary>
@@ -99,6 +99,6 @@ public static class TWASHelpers
               act.EndInvoke(iar);
             };
         // launch
-        asyncWork.BeginInvoke(completedCallback, asyncWork);
+        System.Threading.ThreadPool.QueueUserWorkItem(state => asyncWork());
     }
 }
