@@ -50,7 +50,9 @@ public class ClientRealmTests
 		}
 	}
 
-	static ClientRealm Run(string reply)
+	/// <summary>The realm scene after the realm box's reply (tuning, realm and realm state) and 30
+	/// frames; a reply without its own tuning gets tuning with an empty battle setup.</summary>
+	internal static ClientRealm Run(string reply)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ClientRealmTests-" + Guid.NewGuid() + ".txt"));
 		Host.Reset();
@@ -61,7 +63,7 @@ public class ClientRealmTests
 		Client.ClientSettings.RealmBoxAddress = "realm.invalid:-1";
 		Host.LoadFirstScene("RealmAndroid");
 		BattleSystemSetup battle = new BattleSystemSetup { HonorLevelRewards = new BattleSystemSetup.HonorLevelReward[0], Quests = new BattleSystemSetup.QuestSetup[0], Missions = new BattleSystemSetup.MissionSetup[0], SpecialMissions = new BattleSystemSetup.MissionSetup[0] };
-		RealmBoxReply.Reply = string.Format(Tuning, BattleSystemSetup.Serialize(battle)) + reply;
+		RealmBoxReply.Reply = (reply.StartsWith("ClientTuning") ? "" : string.Format(Tuning, BattleSystemSetup.Serialize(battle))) + reply;
 		new GameObject("RealmBox").AddComponent<RealmBoxReply>();
 		List<string> errors = new List<string>();
 		Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + stack); };
