@@ -8,9 +8,7 @@ public class UICamera : MonoBehaviour
 {
 	public enum ControlScheme
 	{
-		Mouse,
-		Touch,
-		Controller
+		Mouse
 	}
 
 	private static readonly HashSet<string> ms_visibleLayers = new HashSet<string>();

@@ -6,15 +6,9 @@ public class UIWidget : UIRect
 {
 	public enum Pivot
 	{
-		TopLeft,
-		Top,
-		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
-		Bottom,
-		BottomRight
+		Center = 4,
+		BottomLeft = 6,
+		Bottom
 	}
 
 	private Color m_color = Color.white;

@@ -3,9 +3,7 @@ public class GooglePurchase
 {
 	public enum GooglePurchaseState
 	{
-		Purchased,
-		Canceled,
-		Refunded
+		Purchased
 	}
 
 	public string productId;

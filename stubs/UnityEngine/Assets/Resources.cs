@@ -111,18 +111,6 @@ namespace UnityEngine
 			asset.name = name;
 			return asset;
 		}
-
-		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-		public static Object[] LoadAll(string path) { return new Object[0]; }
-		public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync(string path, Type type)
-		{
-			ResourceRequest request = new ResourceRequest();
-			request.m_asset = Load(path, type);
-			request.m_isDone = true;
-			return request;
-		}
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets()
 		{
@@ -130,13 +118,5 @@ namespace UnityEngine
 			op.m_isDone = true;
 			return op;
 		}
-		public static Object[] FindObjectsOfTypeAll(Type type) { return Object.FindObjectsOfType(type); }
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Object.FindObjectsOfType<T>(); }
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		internal Object m_asset;
-		public Object asset { get { return m_asset; } }
 	}
 }

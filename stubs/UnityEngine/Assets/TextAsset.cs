@@ -8,7 +8,6 @@ namespace UnityEngine
 		byte[] m_bytes;
 
 		public TextAsset() { m_bytes = new byte[0]; }
-		public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
 		/// <summary>The text without a UTF-8 byte order mark.</summary>
@@ -20,7 +19,6 @@ namespace UnityEngine
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
 		}
-		public byte[] bytes { get { return m_bytes; } }
 		public override string ToString() { return text; }
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
-		[Obsolete("Application.RegisterLogCallback is deprecated. Use Application.logMessageReceived instead.")]
-		public static void RegisterLogCallback(LogCallback handler) { logMessageReceived += handler; }
 
 		/// <summary>Writes a log line to the console (warnings and errors to stderr) and tells listeners.</summary>
 		internal static void Report(string condition, string stackTrace, LogType type)
@@ -31,33 +29,16 @@ namespace UnityEngine
 		}
 
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
-		public static int loadedLevel { get { return s_loadedLevel; } }
-		public static bool isLoadingLevel { get { return PlayerLoop.IsLoadingLevel; } }
-		public static int levelCount { get { return Host.SceneSource != null ? int.MaxValue : 0; } }
 
 		/// <summary>At the end of the frame: destroys the scene's objects (except DontDestroyOnLoad ones)
 		/// and makes the objects the host lists for that scene.</summary>
 		public static void LoadLevel(string name) { PlayerLoop.RequestLoad(name, false, null); }
-		public static void LoadLevel(int index) { LoadLevel(LevelName(index)); }
 		public static void LoadLevelAdditive(string name) { PlayerLoop.RequestLoad(name, true, null); }
-		public static void LoadLevelAdditive(int index) { LoadLevelAdditive(LevelName(index)); }
-		public static AsyncOperation LoadLevelAsync(string levelName)
-		{
-			AsyncOperation op = new AsyncOperation();
-			PlayerLoop.RequestLoad(levelName, false, op);
-			return op;
-		}
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
 		{
 			AsyncOperation op = new AsyncOperation();
 			PlayerLoop.RequestLoad(levelName, true, op);
 			return op;
-		}
-		static string LevelName(int index)
-		{
-			foreach (System.Collections.Generic.KeyValuePair<string, int> pair in PlayerLoop.LevelIndices)
-				if (pair.Value == index) return pair.Key;
-			return index.ToString();
 		}
 
 		/// <summary>Stops the host's loop after the current frame.</summary>
@@ -66,25 +47,12 @@ namespace UnityEngine
 			Debug.Log("Application.Quit");
 			Host.RequestStop();
 		}
-		public static void CancelQuit() { }
 
 		/// <summary>Nothing is opened; the address is logged.</summary>
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isWebPlayer { get { return false; } }
-		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static string version { get { return "1.0"; } }
-		public static string unityVersion { get { return "5.6.0f1"; } }
-		public static string bundleIdentifier { get { return "com.example.kingdoms"; } }
-		public static string productName { get { return "Kingdoms"; } }
-		public static string companyName { get { return "Kingdoms"; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static ThreadPriority backgroundLoadingPriority { get; set; }
 
 		/// <summary>The language of the machine's UI culture (English when unknown).</summary>
 		public static SystemLanguage systemLanguage
@@ -111,7 +79,6 @@ namespace UnityEngine
 
 		/// <summary>The project's data root: the folder holding Resources/ (see Resources.cs).</summary>
 		public static string dataPath { get { return Resources.ProjectRoot; } }
-		public static string streamingAssetsPath { get { return Path.Combine(Resources.ProjectRoot, "StreamingAssets"); } }
 		/// <summary>UNITY_PERSISTENT_DATA_PATH if set, else "PersistentData" in the working directory.</summary>
 		public static string persistentDataPath
 		{
@@ -123,36 +90,5 @@ namespace UnityEngine
 				return path;
 			}
 		}
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-	}
-
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		WebGLPlayer = 17,
-		WSAPlayerX86 = 18,
-		WSAPlayerX64 = 19,
-		WSAPlayerARM = 20
-	}
-
-	public enum NetworkReachability
-	{
-		NotReachable,
-		ReachableViaCarrierDataNetwork,
-		ReachableViaLocalAreaNetwork
-	}
-
-	public enum ThreadPriority
-	{
-		Low = 0,
-		BelowNormal = 1,
-		Normal = 2,
-		High = 4
 	}
 }

@@ -61,19 +61,10 @@ namespace UnityEngine
 				return parent == null || parent.gameObject.activeInHierarchy;
 			}
 		}
-		[Obsolete("GameObject.active is obsolete. Use GameObject.SetActive(), GameObject.activeSelf or GameObject.activeInHierarchy.")]
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public void SetActive(bool value)
 		{
 			if (m_activeSelf == value) return;
 			m_activeSelf = value;
-			PlayerLoop.RefreshActivation(this);
-		}
-		[Obsolete("gameObject.SetActiveRecursively() is obsolete. Use GameObject.SetActive().")]
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_transform.AllDescendants()) t.gameObject.m_activeSelf = state;
-			SetActive(state);
 			PlayerLoop.RefreshActivation(this);
 		}
 
@@ -93,8 +84,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		[Obsolete("GameObject.AddComponent with string argument has been deprecated.")]
-		public Component AddComponent(string className) { return AddComponent(PlayerLoop.FindType(className)); }
 
 		internal Component GetComponentStrict(Type type)
 		{
@@ -118,14 +107,6 @@ namespace UnityEngine
 			Type t = m_placeholder ? PlayerLoop.FindType(type) : null;
 			return t != null ? GetComponent(t) : null;
 		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> result = new List<Component>();
-			foreach (Component c in m_components)
-				if (type.IsInstanceOfType(c) && !c.m_destroyed) result.Add(c);
-			return result.ToArray();
-		}
 		public T[] GetComponents<T>()
 		{
 			List<T> result = new List<T>();
@@ -133,13 +114,6 @@ namespace UnityEngine
 				if (c is T && !c.m_destroyed) result.Add((T)(object)c);
 			return result.ToArray();
 		}
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
-		}
-
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			foreach (Transform t in m_transform.SelfAndDescendants())
@@ -151,19 +125,6 @@ namespace UnityEngine
 			return m_placeholder ? PlayerLoop.MakeBlankComponent(this, type) : null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> result = new List<Component>();
-			foreach (Transform t in m_transform.SelfAndDescendants())
-			{
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				result.AddRange(t.gameObject.GetComponents(type));
-			}
-			return result.ToArray();
-		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
@@ -174,11 +135,6 @@ namespace UnityEngine
 				result.AddRange(t.gameObject.GetComponents<T>());
 			}
 			return result.ToArray();
-		}
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
 		}
 
 		public Component GetComponentInParent(Type type)
@@ -191,20 +147,6 @@ namespace UnityEngine
 			return m_placeholder ? PlayerLoop.MakeBlankComponent(this, type) : null;
 		}
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> result = new List<T>();
-			for (Transform t = m_transform; t != null; t = t.parent)
-			{
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				result.AddRange(t.gameObject.GetComponents<T>());
-			}
-			return result.ToArray();
-		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -217,21 +159,6 @@ namespace UnityEngine
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			for (Transform t = m_transform; t != null; t = t.parent)
-				t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			foreach (Transform t in m_transform.SelfAndDescendants())
-				if (t.gameObject.activeInHierarchy)
-					t.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>Finds an active object by name, or by path ("A/B/C", a leading "/" for a root). If no
@@ -256,13 +183,6 @@ namespace UnityEngine
 				Transform t = first.transform.Find(parts, 1);
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in PlayerLoop.AllSceneObjects(true))
-				if (go.m_tag == tag) return go;
 			return null;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -20,8 +20,6 @@ namespace UnityEngine
 		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-		public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
-		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min, hi = max;
@@ -31,33 +29,7 @@ namespace UnityEngine
 		{
 			return min.x <= bounds.max.x && max.x >= bounds.min.x && min.y <= bounds.max.y && max.y >= bounds.min.y && min.z <= bounds.max.z && max.z >= bounds.min.z;
 		}
-		public float SqrDistance(Vector3 point) { Vector3 c = ClosestPoint(point); return (c - point).sqrMagnitude; }
 		public Vector3 ClosestPoint(Vector3 point) { return Vector3.Min(Vector3.Max(point, min), max); }
-		public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			Vector3 lo = min, hi = max;
-			for (int i = 0; i < 3; i++)
-			{
-				float o = ray.origin[i], d = ray.direction[i];
-				if (Mathf.Abs(d) < 1E-12f)
-				{
-					if (o < lo[i] || o > hi[i]) { distance = 0f; return false; }
-				}
-				else
-				{
-					float t1 = (lo[i] - o) / d, t2 = (hi[i] - o) / d;
-					if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-					tmin = Mathf.Max(tmin, t1);
-					tmax = Mathf.Min(tmax, t2);
-					if (tmin > tmax) { distance = 0f; return false; }
-				}
-			}
-			if (tmax < 0f) { distance = 0f; return false; }
-			distance = tmin >= 0f ? tmin : 0f;
-			return true;
-		}
 
 		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
 		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }

@@ -47,8 +47,6 @@ namespace UnityEngine
 
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
 		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
 		{
@@ -105,7 +103,6 @@ namespace UnityEngine
 			return m;
 		}
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) { return Translate(pos) * Rotate(q) * Scale(s); }
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
 		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
 		{
@@ -122,17 +119,6 @@ namespace UnityEngine
 			m.m22 = (zFar + zNear) / (zNear - zFar); m.m23 = 2f * zFar * zNear / (zNear - zFar);
 			m.m32 = -1f;
 			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get { Matrix4x4 t = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) t[r, c] = this[c, r]; return t; }
-		}
-		public float determinant { get { return Determinant(this); } }
-		public static float Determinant(Matrix4x4 m)
-		{
-			float[] inv = Cofactors(m);
-			return m.m00 * inv[0] + m.m01 * inv[4] + m.m02 * inv[8] + m.m03 * inv[12];
 		}
 		public Matrix4x4 inverse { get { return Inverse(this); } }
 		/// <summary>General inverse by cofactors; a singular matrix gives zero.</summary>

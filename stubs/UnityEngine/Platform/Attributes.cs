@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's script attributes: SerializeField, HideInInspector, RequireComponent,
-// HeaderAttribute, TooltipAttribute, RangeAttribute, ExecuteInEditMode, AddComponentMenu, ContextMenu...
+// Stand-in for the Unity engine's script attributes: SerializeField, HideInInspector, RequireComponent and
+// HeaderAttribute (with its base, PropertyAttribute).
 using System;
 
 namespace UnityEngine
@@ -17,8 +17,6 @@ namespace UnityEngine
 		public Type m_Type1;
 		public Type m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 
 	public abstract class PropertyAttribute : Attribute { }
@@ -29,62 +27,4 @@ namespace UnityEngine
 		public readonly string header;
 		public HeaderAttribute(string header) { this.header = header; }
 	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TooltipAttribute : PropertyAttribute
-	{
-		public readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : PropertyAttribute
-	{
-		public readonly float min;
-		public readonly float max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class MultilineAttribute : PropertyAttribute
-	{
-		public MultilineAttribute() { }
-		public MultilineAttribute(int lines) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TextAreaAttribute : PropertyAttribute
-	{
-		public TextAreaAttribute() { }
-		public TextAreaAttribute(int minLines, int maxLines) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SpaceAttribute : PropertyAttribute
-	{
-		public SpaceAttribute() { }
-		public SpaceAttribute(float height) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class DisallowMultipleComponent : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public AddComponentMenu(string menuName) { }
-		public AddComponentMenu(string menuName, int order) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-	public sealed class ContextMenu : Attribute
-	{
-		public ContextMenu(string itemName) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Method)]
-	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

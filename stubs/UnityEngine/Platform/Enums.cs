@@ -7,13 +7,6 @@ namespace UnityEngine
 	public enum HideFlags
 	{
 		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
 		HideAndDontSave = 61
 	}
 
@@ -27,8 +20,6 @@ namespace UnityEngine
 	{
 		Sphere = 0,
 		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
 		Plane = 4,
 		Quad = 5
 	}

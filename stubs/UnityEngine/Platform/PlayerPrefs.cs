@@ -113,11 +113,6 @@ namespace UnityEngine
 		{
 			if (Values.Remove(key)) Write();
 		}
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Write();
-		}
 		public static void Save() { Write(); }
 	}
 }

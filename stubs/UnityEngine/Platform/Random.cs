@@ -37,34 +37,5 @@ namespace UnityEngine
 			if (max <= min) return min;
 			return min + (int)(Next() % (uint)(max - min));
 		}
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				Vector2 v;
-				do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do v = insideUnitSphere; while (v.sqrMagnitude < 1E-6f);
-				return v.normalized;
-			}
-		}
-		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
-		public static Color ColorHSV() { return Color.HSVToRGB(value, value, value); }
 	}
 }

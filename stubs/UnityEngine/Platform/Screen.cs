@@ -31,13 +31,6 @@ namespace UnityEngine
 			s_height = height;
 			s_fullScreen = fullscreen;
 		}
-		public static int sleepTimeout { get; set; }
-		public static bool showCursor { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; } = true;
-		public static bool autorotateToLandscapeRight { get; set; } = true;
 	}
 
 	public struct Resolution
@@ -46,22 +39,5 @@ namespace UnityEngine
 		public int height { get; set; }
 		public int refreshRate { get; set; }
 		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
-	}
-
-	public enum ScreenOrientation
-	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5,
-		Landscape = 3
-	}
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 }

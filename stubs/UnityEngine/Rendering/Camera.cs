@@ -13,18 +13,12 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public int eventMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public DepthTextureMode depthTextureMode { get; set; }
-		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 		public bool hdr { get; set; }
-		public bool useOcclusionCulling { get; set; } = true;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public float[] layerCullDistances { get; set; } = new float[32];
-		public bool layerCullSpherical { get; set; }
-		public TransparencySortMode transparencySortMode { get; set; }
 		public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * transform.worldToLocalMatrix; } }
 		public Matrix4x4 projectionMatrix
 		{
@@ -38,10 +32,8 @@ namespace UnityEngine
 			set { m_projection = value; }
 		}
 		Matrix4x4? m_projection;
-		public void ResetProjectionMatrix() { m_projection = null; }
 		public float aspect { get { return m_aspect ?? pixelWidth / (float)pixelHeight; } set { m_aspect = value; } }
 		float? m_aspect;
-		public void ResetAspect() { m_aspect = null; }
 
 		public Rect pixelRect
 		{
@@ -77,13 +69,9 @@ namespace UnityEngine
 				return result.ToArray();
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 		public static void SetupCurrent(Camera cur) { s_current = cur; }
 
 		public void Render() { }
-		public void RenderWithShader(Shader shader, string replacementTag) { }
-		public void SetReplacementShader(Shader shader, string replacementTag) { }
-		public void ResetReplacementShader() { }
 		public void CopyFrom(Camera other)
 		{
 			fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
@@ -118,7 +106,6 @@ namespace UnityEngine
 			return transform.TransformPoint(local);
 		}
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 		public Vector3 ViewportToScreenPoint(Vector3 position)
 		{
 			Rect p = pixelRect;
@@ -145,34 +132,13 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		SolidColor = 2
 	}
 
 	[System.Flags]
 	public enum DepthTextureMode
 	{
 		None = 0,
-		Depth = 1,
-		DepthNormals = 2,
-		MotionVectors = 4
-	}
-
-	public enum RenderingPath
-	{
-		UsePlayerSettings = -1,
-		VertexLit = 0,
-		Forward = 1,
-		DeferredLighting = 2,
-		DeferredShading = 3
-	}
-
-	public enum TransparencySortMode
-	{
-		Default = 0,
-		Perspective = 1,
-		Orthographic = 2
+		Depth = 1
 	}
 }

@@ -26,15 +26,11 @@ namespace UnityEngine
 			foreach (int[] tris in m_submeshes) copy.m_submeshes.Add((int[])tris.Clone());
 			return copy;
 		}
-
-		public bool isReadable { get { return true; } }
-		public int vertexCount { get { return m_vertices.Length; } }
 		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); } }
 		public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = Copy(value); } }
 		public Vector4[] tangents { get { return (Vector4[])m_tangents.Clone(); } set { m_tangents = Copy(value); } }
 		public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = Copy(value); } }
 		public Vector2[] uv2 { get { return (Vector2[])m_uv2.Clone(); } set { m_uv2 = Copy(value); } }
-		public Vector2[] uv1 { get { return uv2; } set { uv2 = value; } }
 		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = Copy(value); } }
 		public Color32[] colors32
 		{
@@ -58,14 +54,6 @@ namespace UnityEngine
 		static T[] Copy<T>(T[] value) { return value != null ? (T[])value.Clone() : new T[0]; }
 
 		public int[] GetTriangles(int submesh) { return (int[])m_submeshes[submesh].Clone(); }
-		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-		public void SetTriangles(int[] triangles, int submesh) { subMeshCount = Mathf.Max(subMeshCount, submesh + 1); m_submeshes[submesh] = Copy(triangles); }
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetTriangles(indices, submesh); }
-		public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-		public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-		public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else uv2 = uvs.ToArray(); }
-		public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-		public void SetTriangles(List<int> inTriangles, int submesh) { SetTriangles(inTriangles.ToArray(), submesh); }
 
 		public void Clear() { Clear(true); }
 		public void Clear(bool keepVertexLayout)
@@ -95,14 +83,9 @@ namespace UnityEngine
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			m_normals = n;
 		}
-		public void RecalculateTangents() { }
-		public void Optimize() { }
-		public void MarkDynamic() { }
-		public void UploadMeshData(bool markNoLogerReadable) { }
 
 		/// <summary>Joins the meshes' vertices (moved by each transform) and triangles.</summary>
 		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
 			List<Vector3> verts = new List<Vector3>();
@@ -141,23 +124,10 @@ namespace UnityEngine
 
 	public struct BoneWeight
 	{
-		public float weight0 { get; set; }
-		public float weight1 { get; set; }
-		public float weight2 { get; set; }
-		public float weight3 { get; set; }
 		public int boneIndex0 { get; set; }
 		public int boneIndex1 { get; set; }
 		public int boneIndex2 { get; set; }
 		public int boneIndex3 { get; set; }
-	}
-
-	public enum MeshTopology
-	{
-		Triangles = 0,
-		Quads = 2,
-		Lines = 3,
-		LineStrip = 4,
-		Points = 5
 	}
 
 	public sealed class MeshFilter : Component

@@ -11,25 +11,13 @@ namespace UnityEngine
 		bool m_paused;
 
 		public bool isPlaying { get { return m_playing; } }
-		public bool isStopped { get { return !m_playing && !m_paused; } }
-		public bool isPaused { get { return m_paused; } }
 		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
-		public float duration { get; set; } = 5f;
 		public float time { get; set; }
-		public float playbackSpeed { get; set; } = 1f;
-		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
-		public float startDelay { get; set; }
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
-		public float startRotation { get; set; }
 		public Color startColor { get; set; } = Color.white;
-		public float gravityModifier { get; set; }
 		public int maxParticles { get; set; } = 1000;
-		public ParticleSystemSimulationSpace simulationSpace { get; set; }
-		public uint randomSeed { get; set; }
 		public int particleCount { get { return m_particles.Count; } }
 
 		public void Play() { Play(true); }
@@ -46,7 +34,6 @@ namespace UnityEngine
 			m_paused = false;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Stop(false);
 		}
-		public void Pause() { Pause(true); }
 		public void Pause(bool withChildren)
 		{
 			if (m_playing) { m_playing = false; m_paused = true; }
@@ -58,10 +45,7 @@ namespace UnityEngine
 			m_particles.Clear();
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Clear(false);
 		}
-		public bool IsAlive() { return IsAlive(true); }
-		public bool IsAlive(bool withChildren) { return m_playing || m_particles.Count > 0; }
 		public void Simulate(float t) { Simulate(t, true, true); }
-		public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
 		public void Simulate(float t, bool withChildren, bool restart)
 		{
 			time = restart ? t : time + t;
@@ -72,11 +56,6 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < count && m_particles.Count < maxParticles; i++)
 				m_particles.Add(new Particle { position = transform.position, color = startColor, size = startSize, lifetime = startLifetime, startLifetime = startLifetime });
-		}
-		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
-		{
-			if (m_particles.Count < maxParticles)
-				m_particles.Add(new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, startLifetime = lifetime, color = color });
 		}
 		public int GetParticles(Particle[] particles)
 		{
@@ -99,31 +78,10 @@ namespace UnityEngine
 		public struct Particle
 		{
 			public Vector3 position { get; set; }
-			public Vector3 velocity { get; set; }
 			public float lifetime { get; set; }
-			public float remainingLifetime { get { return lifetime; } set { lifetime = value; } }
 			public float startLifetime { get; set; }
 			public float size { get; set; }
-			public float startSize { get { return size; } set { size = value; } }
-			public float rotation { get; set; }
-			public float angularVelocity { get; set; }
 			public Color32 color { get; set; }
-			public Color32 startColor { get { return color; } set { color = value; } }
-			public uint randomSeed { get; set; }
 		}
-	}
-
-	public enum ParticleSystemSimulationSpace
-	{
-		Local = 0,
-		World = 1
-	}
-
-	public sealed class ParticleSystemRenderer : Renderer
-	{
-		public float lengthScale { get; set; } = 2f;
-		public float velocityScale { get; set; }
-		public float maxParticleSize { get; set; } = 0.5f;
-		public Mesh mesh { get; set; }
 	}
 }

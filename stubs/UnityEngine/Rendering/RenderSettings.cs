@@ -14,26 +14,14 @@ namespace UnityEngine
 		public static float fogEndDistance { get; set; } = 300f;
 		public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
 		public static float ambientIntensity { get; set; } = 1f;
-		public static Color ambientSkyColor { get; set; }
-		public static Color ambientEquatorColor { get; set; }
-		public static Color ambientGroundColor { get; set; }
-		public static Material skybox { get; set; }
-		public static float haloStrength { get; set; }
-		public static float flareStrength { get; set; }
-		public static float reflectionIntensity { get; set; } = 1f;
 	}
 
 	public sealed class QualitySettings
 	{
 		static int s_level = 3;
 		static readonly string[] s_names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-
-		public static string[] names { get { return (string[])s_names.Clone(); } }
-		public static int GetQualityLevel() { return s_level; }
 		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = Mathf.Clamp(index, 0, s_names.Length - 1); }
-		public static void IncreaseLevel() { SetQualityLevel(s_level + 1); }
-		public static void DecreaseLevel() { SetQualityLevel(s_level - 1); }
 		public static int vSyncCount { get; set; } = 1;
 		public static int antiAliasing { get; set; }
 		public static int masterTextureLimit { get; set; }
@@ -44,39 +32,21 @@ namespace UnityEngine
 		public static int shadowCascades { get; set; } = 4;
 		public static float shadowCascade2Split { get; set; } = 0.333333f;
 		public static Vector3 shadowCascade4Split { get; set; } = new Vector3(0.0667f, 0.2f, 0.4667f);
-		public static float lodBias { get; set; } = 1f;
-		public static int maximumLODLevel { get; set; }
-		public static int pixelLightCount { get; set; } = 4;
-		public static bool softVegetation { get; set; }
-		public static int particleRaycastBudget { get; set; } = 256;
-		public static int maxQueuedFrames { get; set; } = -1;
-		public static ColorSpace activeColorSpace { get { return ColorSpace.Gamma; } }
 	}
 
 	public enum FogMode
 	{
-		Linear = 1,
-		Exponential = 2,
 		ExponentialSquared = 3
 	}
 
 	public enum BlendWeights
 	{
 		OneBone = 1,
-		TwoBones = 2,
 		FourBones = 4
 	}
 
 	public enum ShadowProjection
 	{
-		CloseFit = 0,
 		StableFit = 1
-	}
-
-	public enum ColorSpace
-	{
-		Uninitialized = -1,
-		Gamma = 0,
-		Linear = 1
 	}
 }

@@ -12,19 +12,8 @@ namespace UnityEngine
 		bool m_enabled = true;
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-		public bool isVisible { get { return m_enabled && (object)gameObject != null && gameObject.activeInHierarchy; } }
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-		public bool castShadows { get { return shadowCastingMode != ShadowCastingMode.Off; } set { shadowCastingMode = value ? ShadowCastingMode.On : ShadowCastingMode.Off; } }
 		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int lightmapIndex { get; set; } = -1;
-		public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-		public bool useLightProbes { get; set; }
-		public Transform probeAnchor { get; set; }
-		public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
-		public Matrix4x4 worldToLocalMatrix { get { return transform.worldToLocalMatrix; } }
 
 		/// <summary>A unit box at the object's position, scaled by its world scale.</summary>
 		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
@@ -62,22 +51,9 @@ namespace UnityEngine
 				}
 			m_instanced = true;
 		}
-
-		public void SetPropertyBlock(MaterialPropertyBlock properties) { }
-		public void GetPropertyBlock(MaterialPropertyBlock dest) { }
 	}
 
 	public class MeshRenderer : Renderer
 	{
-		public Mesh additionalVertexStreams { get; set; }
-	}
-
-	public sealed class MaterialPropertyBlock
-	{
-		public void Clear() { }
-		public void SetFloat(string name, float value) { }
-		public void SetColor(string name, Color value) { }
-		public void SetVector(string name, Vector4 value) { }
-		public void SetTexture(string name, Texture value) { }
 	}
 }
