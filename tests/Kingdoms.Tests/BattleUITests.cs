@@ -31,8 +31,8 @@ namespace Kingdoms.Tests
         private static void Tap(Vector3 place)
         {
             UICamera.lastTouchPosition = Camera.main.WorldToScreenPoint(place);
-            UICamera.fallThrough.SendMessage("OnPress", true);
-            UICamera.fallThrough.SendMessage("OnPress", false);
+            UICamera.fallThrough.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
+            UICamera.fallThrough.SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
             Host.Step();
         }
 
