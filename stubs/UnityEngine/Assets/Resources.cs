@@ -96,7 +96,7 @@ namespace UnityEngine
 				foreach (KeyValuePair<string, Type> marker in s_markerTypes)
 					if (File.Exists(file + marker.Key)) { type = marker.Value; break; }
 			}
-			if (untyped || type == typeof(GameObject)) return PrefabLoader.Blank(name);
+			if (type == typeof(Object) || type == typeof(GameObject)) return PrefabLoader.Blank(name);
 			return MakeBlank(type, name);
 		}
 
