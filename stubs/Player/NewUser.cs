@@ -44,6 +44,7 @@ namespace KingdomsPlayer
 			switch (Flow)
 			{
 				case null: break;
+				case "panels": AddPanelsTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
@@ -65,7 +66,7 @@ namespace KingdomsPlayer
 		void Update()
 		{
 			if (Done) return;
-			m_waited += Time.deltaTime;
+			m_waited += Time.unscaledDeltaTime;
 			if (m_waited < Pause) return;
 			Action tap = m_taps[m_next].Find();
 			if (tap != null)

@@ -1,0 +1,177 @@
+// The tapper's "panels" flow (--new-user panels): a new player reaches the realm (a trial, the terms) and opens the
+// realm's screens the way the game opens them: a realm menu button, a cell tapped, a tab, and otherwise the
+// GamePanelManager call that the realm or another panel makes (made here where that panel waits for realm data the
+// realm box doesn't send yet, see the Panels list). Each screen is seen active and closed with its own Close/Back
+// button. Then a realm button's click sound, the options' four languages, and one change each on the crest and the
+// portrait, confirmed. It decides nothing for the game.
+using System;
+using System.Collections.Generic;
+using KingdomsClient;
+using KingdomsRealm;
+using UnityEngine;
+
+namespace KingdomsPlayer
+{
+	public partial class NewUser
+	{
+		/// <summary>The names of the buttons that close a panel, as the panels name them.</summary>
+		static readonly string[] CloseButtons = { "Exit", "Back", "BackOrExit", "ExitOrBack", "Close", "Cancel", "Decline", "Confirm", "OK", "Accept" };
+
+		static readonly Action Nothing = () => { };
+
+		void AddPanelsTaps()
+		{
+			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
+			Add("accept the terms", () => Click("AcceptButton"));
+			Add("see the realm's menu, top and user panels", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) && IsOpen(GamePanelType.TopPanel) && IsOpen(GamePanelType.UserInfoPanel) ? Nothing : null);
+
+			// A realm button's click: the records button posts its click sound and opens the records.
+			Add("tap the realm menu's records button", () => Click("RealmMenuNode", "RecordsButton"));
+			Add("listen", Within(2f, () => AkSoundEngine.PostedEvents.Exists(e => e.Key == "realm_ui_generic_click"), "heard realm_ui_generic_click", "no click sound"));
+			AddSeen(GamePanelType.RecordsPanelGroupPanel);
+			// The heroes tab shows its Exit once the realm box has sent the heroes, which it doesn't yet: the tap
+			// is what that Exit does.
+			AddClose(GamePanelType.RecordsPanelGroupPanel, GamePanelType.HeroesPanel, true);
+
+			// A meadow cell tapped shows its info; a cell of a region not yet open clears the selection.
+			AddScreen(GamePanelType.BattleTypePanel, p => p.TryShowBattleTypePanel());
+			AddScreen(GamePanelType.PowerSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Power));
+			AddScreen(GamePanelType.ShopVoucherPanel, p => p.TryShowFinancesPanelGroupPanel(FinancesPanelGroupTabType.Voucher));
+			AddScreen(GamePanelType.SimpleConfirmationPanel, p => { p.TryShowSimpleConfirmationPanel("?", "?", () => { }, () => { }); return true; });
+			AddScreen(GamePanelType.AdvanceConfirmationPanel, p => p.TryShowConfirmDisbandUnitPanel(new ConfirmDisbandUnitPanelInitialiser("?", "?", "?", UnitType.Levies, 0, b => p.HideCurrentPanel(), b => p.HideCurrentPanel())));
+			AddScreen(GamePanelType.DuelBattlePanel, p => { p.TryShowDuelBattlePanel(false); return true; });
+			AddScreen(GamePanelType.AdvisorPanel, p => p.TryShowTutorialAdvisor(AdvisorPanelMode.Story, "?", false));
+			AddScreen(GamePanelType.WarningPanel, p => p.TryShowWarningPanel(LocalizedStringID.Shop_Message_TransactionFailed));
+			AddScreen(GamePanelType.MotdPanel, p => p.TryShowMotdMessage("?", b => { }));
+			AddScreen(GamePanelType.CourtAdvisorsPanel, p => { p.TryShowCourtAdvisorsPanel(); return true; });
+			// Exit reverts the resolution, which reloads the realm; Confirm keeps it.
+			AddScreen(GamePanelType.ConfirmResolutionPanel, p => p.TryShowConfirmResolutionPanel(), "Confirm");
+			AddScreen(GamePanelType.KingsPathPanel, p => p.TryShowKingsPathPanel(0));
+			AddScreen(GamePanelType.RaidersInvadersPanel, p => p.TryShowRaidersInvadersPanel(new RaiderInvaderEvent(RaiderInvaderEventType.StartsRaiding, true, Realm.ClientRealmState.HexGrid.GetCell(3, 4), "?", 10)));
+			AddScreen(GamePanelType.RateUsPanel, p => p.TryShowRateUsPanel(false));
+			AddScreen(GamePanelType.ConfirmLowerQualityPanel, p => p.TryShowConfirmLowerQualityPanel());
+			AddScreen(GamePanelType.VikingOutpostsPanel, p => p.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false)));
+			AddScreen(GamePanelType.ReturnToRealmPanel, p => p.TryShowPanel(GamePanelType.ReturnToRealmPanel));
+			AddScreen(GamePanelType.OutpostCargoPanel, p => p.TryShowOutpostCargoPanel());
+			AddScreen(GamePanelType.OutpostLeaderboardPanel, p => p.TryShowOutpostLeaderboardPanel(false, false));
+
+			// The crest and the portrait: one attribute each changed with its Next button, then Confirm.
+			AddScreen(GamePanelType.CrestSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Crest), "Confirm", false, "PrimaryColour");
+			AddScreen(GamePanelType.PortraitSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Portrait), "Confirm", false, "Face");
+			// The tutorial's step after the portrait.
+			AddScreen(GamePanelType.NameSetupPanel, p => p.TryShowNameSetupPanel());
+
+			// The options' language buttons: each language applied (the realm reloads) and a label read.
+			AddLanguageTaps();
+			Add("panels done", () => Nothing);
+		}
+
+		static GamePanelManager Panels
+		{
+			get
+			{
+				ClientRealm realm = Realm;
+				return realm != null ? realm.ClientRealmState.UIManager.GamePanelManager : null;
+			}
+		}
+
+		static bool IsOpen(GamePanelType type)
+		{
+			GamePanelManager panels = Panels;
+			return panels != null && panels.IsPanelVisible(type) && panels.GetPanel(type).Active;
+		}
+
+		/// <summary>The step's action once ready (it logs what is seen); after the seconds, one that logs the failure.</summary>
+		Func<Action> Within(float seconds, Func<bool> ready, string seen, string failure)
+		{
+			return () => ready() ? () => Debug.Log("[NewUser] " + seen) : m_waited > seconds ? (Action)(() => Debug.LogError("[NewUser] " + failure)) : null;
+		}
+
+		/// <summary>Opens the panel, sees it, makes the change (a Next button below the named row), and taps
+		/// its close button (the named one, or the first of CloseButtons; hidden: shown only after what the
+		/// stand-ins can't do, so the tap is what the button does).</summary>
+		void AddScreen(GamePanelType type, Func<GamePanelManager, bool> open, string closeButton = null, bool hidden = false, string change = null)
+		{
+			Add("open " + type, () => Panels == null ? null : (Action)(() => open(Panels)));
+			AddSeen(type);
+			if (change != null)
+				Add("change the " + change + " with its Next button", () => Click(change, "Next"));
+			AddClose(type, type, hidden, closeButton);
+		}
+
+		void AddSeen(GamePanelType type)
+		{
+			Add("look for " + type, Within(5f, () => IsOpen(type), type + " is open", type + " did not open"));
+		}
+
+
+		/// <summary>A tap on the close button of the panel (its own, or the tab's that closes a group).</summary>
+		void AddClose(GamePanelType type, GamePanelType closer, bool hidden = false, string closeButton = null)
+		{
+			Add("close " + type, () =>
+			{
+				GamePanelManager panels = Panels;
+				Action tap = panels != null ? TapAction(panels.GetPanel(closer).Transform, closeButton != null ? new[] { closeButton } : CloseButtons, hidden) : null;
+				return tap ?? Within(5f, () => false, "", type + " has no close button")();
+			});
+			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is closed", type + " did not close"));
+		}
+
+		static Action TapAction(Transform node, string[] names, bool hidden = false)
+		{
+			foreach (string name in names)
+				foreach (UIButtonClick button in node.GetComponentsInChildren<UIButtonClick>(hidden))
+					if (button.name == name && button.OnClicked != null)
+					{
+						GameObject go = button.gameObject;
+						return () => go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+					}
+			return null;
+		}
+
+		static bool TapIn(GamePanelManager panels, GamePanelType type, string name)
+		{
+			Action tap = TapAction(panels.GetPanel(type).Transform, new[] { name });
+			if (tap != null) tap();
+			return tap != null;
+		}
+
+
+		ClientRealm m_realmBeforeReload;
+
+		/// <summary>The options (what the game menu's Options button does; the game menu's nodes are issue 10's):
+		/// its Credits and Legal buttons, then English and each next language: Next, Apply (the realm reloads
+		/// in it), and the language row's title read in the options again. Apply closes the options once
+		/// something has changed; Back goes on to the game menu.</summary>
+		void AddLanguageTaps()
+		{
+			Add("open the options", () => Panels == null ? null : (Action)(() => Panels.ShowGameOptionsPanel()));
+			AddSeen(GamePanelType.GameOptionsPanel);
+			Add("tap the options' Credits button", () => Click("GameOptionsNodeMobile", "Credits"));
+			AddSeen(GamePanelType.GameCreditsPanel);
+			// Back shows after a touch on the screen, which the engine stand-in has none of: the tap is
+			// what it does, and it goes back to the options.
+			AddClose(GamePanelType.GameCreditsPanel, GamePanelType.GameCreditsPanel, true, "Back");
+			Add("tap the options' Legal button", () => Click("GameOptionsNodeMobile", "EULA"));
+			AddSeen(GamePanelType.TermsOfServicePanel);
+			AddClose(GamePanelType.TermsOfServicePanel, GamePanelType.TermsOfServicePanel);
+			for (int i = 0; i < 4; i++)
+			{
+				Add("read the language row's title", () => !IsOpen(GamePanelType.GameOptionsPanel) ? null : (Action)(() =>
+					Debug.Log("[NewUser] language " + Client.Instance.LanguageManager.Language + ": " + LanguageTitle())));
+				if (i == 3) break;
+				Add("tap the next language", () => Click("LanguageSetting", "Next"));
+				Add("apply the options", () => { m_realmBeforeReload = Realm; return Click("GameOptionsNodeMobile", "Apply"); });
+				Add("look for " + GamePanelType.GameOptionsPanel, Within(5f, () => !IsOpen(GamePanelType.GameOptionsPanel), GamePanelType.GameOptionsPanel + " is closed", GamePanelType.GameOptionsPanel + " did not close"));
+				Add("see the realm reloaded", () => Realm != null && Realm != m_realmBeforeReload ? Nothing : null);
+				Add("open the options", () => Panels == null ? null : (Action)(() => Panels.ShowGameOptionsPanel()));
+			}
+		}
+
+		static string LanguageTitle()
+		{
+			Transform title = TransformHelpers.FindIncludingInactive(Panels.GetPanel(GamePanelType.GameOptionsPanel).Transform, "LanguageSetting/Title");
+			return title.GetComponent<UILabel>().text;
+		}
+	}
+}
