@@ -60,6 +60,14 @@ namespace KingdomsPlayer
 			AddScreen(GamePanelType.PortraitSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Portrait), "Confirm", false, "Face");
 			// The tutorial's step after the portrait.
 			AddScreen(GamePanelType.NameSetupPanel, p => p.TryShowNameSetupPanel());
+			// After a won duel (PostBattlePanel).
+			AddScreen(GamePanelType.CelebrationPanel, p => p.TryShowCelebrationPanel(CelebrationType.PVP));
+			// The tutorial's instructions: the small advisor, or the very small one over the setups; the
+			// tutorial hides them.
+			AddAdvisor(GamePanelType.AdvisorSmallPanel);
+			Add("open the setups' power tab", () => Panels == null ? null : (Action)(() => Panels.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Power)));
+			AddAdvisor(GamePanelType.AdvisorVerySmallPanel);
+			AddClose(GamePanelType.PowerSetupPanel, GamePanelType.PowerSetupPanel);
 
 			// The options' language buttons: each language applied (the realm reloads) and a label read.
 			AddLanguageTaps();
@@ -97,6 +105,14 @@ namespace KingdomsPlayer
 			if (change != null)
 				Add("change the " + change + " with its Next button", () => Click(change, "Next"));
 			AddClose(type, type, hidden, closeButton);
+		}
+
+		void AddAdvisor(GamePanelType type)
+		{
+			Add("open " + type, () => Panels == null ? null : (Action)(() => Panels.TryShowTutorialAdvisor(AdvisorPanelMode.Instruction, "?", false)));
+			AddSeen(type);
+			Add("hide " + type, () => Panels == null ? null : (Action)(() => Panels.HideAdvisor(AdvisorPanelMode.Instruction)));
+			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is closed", type + " did not close"));
 		}
 
 		void AddSeen(GamePanelType type)
