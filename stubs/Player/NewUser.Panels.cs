@@ -32,6 +32,11 @@ namespace KingdomsPlayer
 			// The heroes tab shows its Exit once the realm box has sent the heroes, which it doesn't yet: the tap
 			// is what that Exit does.
 			AddClose(GamePanelType.RecordsPanelGroupPanel, GamePanelType.HeroesPanel, true);
+			// The records' friends tab.
+			Add("open the records", () => Panels == null ? null : (Action)(() => Panels.TryShowRecordsPanelGroupPanel()));
+			Add("tap the records' friends tab", () => Click("Tab1", "Icon"));
+			AddSeen(GamePanelType.FriendsSetupPanel);
+			AddClose(GamePanelType.FriendsSetupPanel, GamePanelType.FriendsSetupPanel);
 
 			// A meadow cell tapped shows its info; a cell of a region not yet open clears the selection.
 			AddScreen(GamePanelType.BattleTypePanel, p => p.TryShowBattleTypePanel());

@@ -12,7 +12,7 @@ public class RealmPanelsTests
 {
 	static readonly GamePanelType[] Screens =
 	{
-		GamePanelType.RecordsPanelGroupPanel, GamePanelType.BattleTypePanel, GamePanelType.PowerSetupPanel, GamePanelType.ShopVoucherPanel,
+		GamePanelType.RecordsPanelGroupPanel, GamePanelType.FriendsSetupPanel, GamePanelType.BattleTypePanel, GamePanelType.PowerSetupPanel, GamePanelType.ShopVoucherPanel,
 		GamePanelType.SimpleConfirmationPanel, GamePanelType.AdvanceConfirmationPanel, GamePanelType.DuelBattlePanel, GamePanelType.AdvisorPanel,
 		GamePanelType.WarningPanel, GamePanelType.MotdPanel, GamePanelType.CourtAdvisorsPanel, GamePanelType.ConfirmResolutionPanel,
 		GamePanelType.KingsPathPanel, GamePanelType.RaidersInvadersPanel, GamePanelType.RateUsPanel, GamePanelType.ConfirmLowerQualityPanel,
