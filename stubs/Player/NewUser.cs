@@ -50,6 +50,7 @@ namespace KingdomsPlayer
 				case "realmdata": AddRealmDataTaps(); return;
 				case "duel": AddDuelTaps(); return;
 				case "battleui": AddBattleUITaps(); return;
+				case "panels": AddPanelsTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
