@@ -2,6 +2,8 @@
 // stand-ins know them, kept in memory for the run. The login box makes them; the realm and battle boxes find
 // them by session.
 using System;
+using System.Collections.Generic;
+using System.Threading;
 
 namespace KingdomsGameServer
 {
@@ -19,6 +21,17 @@ namespace KingdomsGameServer
 		/// <summary>The last battle's outcome, told to the realm box by the battle box: winner client id, or -1.</summary>
 		public int LastWinner = -1;
 		public int BattlesFought;
+		/// <summary>The battles whose result the client has acknowledged (AcknowledgeBattleResult).</summary>
+		public int BattlesAcknowledged;
+		/// <summary>The user id the realm box's friends lists give this player.</summary>
+		public readonly int UserId = Interlocked.Increment(ref ms_lastUserId);
+		/// <summary>The lord's name the player chose (RequestName), or null for the trial's own.</summary>
+		public string LordName;
+		/// <summary>The players in this player's friends list: RequestSource for a request they sent,
+		/// RequestTarget for one sent to them, InRealm once confirmed.</summary>
+		public readonly Dictionary<Account, FriendStatus> Friends = new Dictionary<Account, FriendStatus>();
+
+		static int ms_lastUserId;
 
 		internal static Account Create(string trialName, string session)
 		{

@@ -31,6 +31,12 @@ namespace KingdomsGameServer
 			}
 		}
 
+		/// <summary>Every player the login box knows.</summary>
+		public List<Account> Accounts()
+		{
+			lock (m_bySession) return new List<Account>(m_bySession.Values);
+		}
+
 		internal void Handle(HttpConnection connection, HttpRequest request)
 		{
 			string operation = request.Path.TrimStart('/');

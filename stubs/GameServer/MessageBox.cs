@@ -113,6 +113,16 @@ namespace KingdomsGameServer
 			Transmit(session, reply);
 		}
 
+		/// <summary>The session of this id, or null when the box has none.</summary>
+		protected Session FindSession(string id)
+		{
+			lock (m_sessions)
+			{
+				Session session;
+				return id != null && m_sessions.TryGetValue(id, out session) ? session : null;
+			}
+		}
+
 		Session GetSession(string id)
 		{
 			lock (m_sessions)

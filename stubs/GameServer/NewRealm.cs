@@ -75,13 +75,13 @@ namespace KingdomsGameServer
 			// Level, last level, honour, honour at this level and at the next, last gold award.
 			Token(text, ClientRealmStateSerializationToken.LordHonorDetails).Append("1 1 0 0 100 0\n");
 			Token(text, ClientRealmStateSerializationToken.MilitaryConfig).Append(MilitaryConfig.Serialize(StandInBattle.PlayerArmy())).Append('\n');
-			AvatarSettings avatar = new AvatarSettings(null) { Name = "Lord_" + account.TrialName.Replace(' ', '_'), NameState = NameState.Valid };
-			Token(text, ClientRealmStateSerializationToken.AvatarSettings).Append(avatar.Serialize(false)).Append('\n');
+			Token(text, ClientRealmStateSerializationToken.AvatarSettings).Append(RealmAnswers.Avatar(account, NameState.Valid)).Append('\n');
 			// The three mission slots: mission indices, cooldown timers (none) and the active slot.
 			Token(text, ClientRealmStateSerializationToken.Missions).Append("0 1 2 ")
 				.Append(EventTimer.Serialize(null, false)).Append(EventTimer.Serialize(null, false)).Append(EventTimer.Serialize(null, false))
 				.Append((int)MissionType.Normal).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.BattleInProgress).Append(account.MissionInProgress != null).Append('\n');
+			text.Append(RealmAnswers.BattleResult(account));
 			Token(text, ClientRealmStateSerializationToken.RegionDiscovery).Append(Regions()).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)

@@ -3,9 +3,15 @@
 // (RealmClientOrderType, "<Order>;<arg>;..."): Connect gets the small new realm (NewRealm: ClientTuning,
 // ClientRealm, ClientRealmState); StartMission gets a PvE battle (StartPvEBattle "<mission>;<realm info>",
 // the realm info being this stand-in's own token for the battle box); StartShopTransaction gets a developer
-// payload, and the purchase ends at the store, unpaid. Every other order is acknowledged and changes nothing:
-// the stand-in runs none of the realm's rules.
+// payload, and the purchase ends at the store, unpaid. The orders whose screens wait for a reply get it
+// (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
+// players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
+// a purchase the store reported. The last battle's result goes in every realm state until acknowledged; the
+// message of the day and the live-ops message (settings below) are sent at each Connect. Every other order is
+// acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
+// second realm) is not answered.
 using System;
+using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using KingdomsRealm;
@@ -17,6 +23,15 @@ namespace KingdomsGameServer
 		public RealmBox(X509Certificate2 certificate) : base("realm box", certificate)
 		{
 		}
+
+		/// <summary>The stand-in's settings: the message of the day and the live-ops message sent at each
+		/// Connect, none when null (GAMESERVER_MOTD, GAMESERVER_LIVEOPS); the voucher codes and their gifts.</summary>
+		public string Motd = Environment.GetEnvironmentVariable("GAMESERVER_MOTD");
+		public string LiveOpsMessage = Environment.GetEnvironmentVariable("GAMESERVER_LIVEOPS");
+		public readonly Dictionary<string, Gift> Vouchers = new Dictionary<string, Gift>
+		{
+			{ "STAND-GOLD1", new Gift { Elements = new[] { new Gift.GiftElement { Type = GiftElementType.Gold, Value = 100 } } } },
+		};
 
 		/// <summary>Each order received: the session and the order (RealmClientOrderType name).</summary>
 		public event Action<string, string> OrderReceived;
@@ -56,6 +71,8 @@ namespace KingdomsGameServer
 					GameServer.Log("realm box: " + account.TrialName + " connects; sending the realm");
 					// One message: the client finishes each message with the realm state it built.
 					Send(session, NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account));
+					if (Motd != null) Send(session, RealmServerMessageType.MotdMessage + "\n" + Motd.Replace("\n", "[ENDLINE]") + "\n");
+					if (LiveOpsMessage != null) Send(session, RealmServerMessageType.LiveOpsMessage + "\n" + LiveOpsMessage + "\n");
 					break;
 				case RealmClientOrderType.ConnectCompleted:
 					GameServer.Log("realm box: the client has built the realm (ConnectCompleted)");
@@ -74,10 +91,127 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.CancelShopTransaction:
 					GameServer.Log("realm box: shop transaction cancelled (unpaid)");
 					break;
+				case RealmClientOrderType.ShopTransactionAuthorizationResult:
+					GameServer.Log("realm box: the store reports a purchase; transaction completed");
+					Send(session, RealmAnswers.ShopTransactionCompleted(parts[1]));
+					break;
+				case RealmClientOrderType.StructureAction:
+				case RealmClientOrderType.GrazerAction:
+					GameServer.Log("realm box: " + order + " OK");
+					Send(session, RealmServerMessageType.OK + "\n");
+					break;
+				case RealmClientOrderType.UpdateFriendsDetails:
+					Send(session, RealmAnswers.FriendsState(account, IsOnline));
+					break;
+				case RealmClientOrderType.AddFriend:
+					AddFriend(session, account, parts[1].Trim());
+					break;
+				case RealmClientOrderType.ConfirmFriend:
+					ConfirmFriend(session, account, int.Parse(parts[1]), (AddFriendStatus)Enum.Parse(typeof(AddFriendStatus), parts[2].Trim()));
+					break;
+				case RealmClientOrderType.RemoveFriend:
+					RemoveFriend(session, account, int.Parse(parts[1]));
+					break;
+				case RealmClientOrderType.UpdateHeroesDetails:
+					Send(session, RealmAnswers.HeroesState(account, Players()));
+					break;
+				case RealmClientOrderType.UpdateVikingOutpostDetails:
+					Send(session, RealmAnswers.OutpostsState(account));
+					break;
+				case RealmClientOrderType.RequestName:
+					string name = parts[1].Trim().Replace(' ', '_');
+					bool taken = Players().Exists(player => player != account && string.Equals(RealmAnswers.LordName(player), name, StringComparison.OrdinalIgnoreCase));
+					if (!taken) account.LordName = name;
+					GameServer.Log("realm box: name " + name + (taken ? " refused (taken)" : " accepted"));
+					Send(session, RealmAnswers.AvatarState(account, taken ? NameState.Invalid : NameState.Valid));
+					break;
+				case RealmClientOrderType.RedeemVoucherCode:
+					string voucher = RealmAnswers.Voucher(Vouchers, parts[1]);
+					GameServer.Log("realm box: voucher " + parts[1].Trim() + ": " + FirstLine(voucher));
+					Send(session, voucher);
+					break;
+				case RealmClientOrderType.AcknowledgeBattleResult:
+					account.BattlesAcknowledged = account.BattlesFought;
+					GameServer.Log("realm box: battle result acknowledged");
+					break;
 				default:
 					GameServer.Log("realm box: " + order + " acknowledged");
 					break;
 			}
+		}
+
+		/// <summary>The login box's players, or none without a login box.</summary>
+		List<Account> Players()
+		{
+			return LoginBox != null ? LoginBox.Accounts() : new List<Account>();
+		}
+
+		bool IsOnline(Account account)
+		{
+			Session session = FindSession(account.Session);
+			return session != null && session.Connection != null && !session.Connection.Closed;
+		}
+
+		/// <summary>Sends to another player's realm session, when it is open.</summary>
+		void SendTo(Account account, string message)
+		{
+			Session session = FindSession(account.Session);
+			if (session == null || !IsOnline(account)) return;
+			lock (session) Send(session, message);
+		}
+
+		static void SetFriend(Account account, Account friend, FriendStatus? status)
+		{
+			lock (account.Friends)
+			{
+				if (status == null) account.Friends.Remove(friend);
+				else account.Friends[friend] = status.Value;
+			}
+		}
+
+		/// <summary>A friend request by lord name: pending when a player has that name (who then sees it
+		/// in their list), not found otherwise.</summary>
+		void AddFriend(Session session, Account account, string name)
+		{
+			Account friend = Players().Find(player => string.Equals(RealmAnswers.LordName(player), name, StringComparison.OrdinalIgnoreCase));
+			AddFriendStatus status = friend == null ? AddFriendStatus.FailedNotFound : friend == account ? AddFriendStatus.FailedItsYou
+				: account.Friends.ContainsKey(friend) ? AddFriendStatus.FailedInFriendsList : AddFriendStatus.SuccessPending;
+			GameServer.Log("realm box: friend request to " + name + ": " + status);
+			Send(session, RealmServerMessageType.AddFriendStatusChanged + "\n" + (friend != null ? friend.UserId : 0) + "\n" + name + "\n" + status + "\n");
+			if (status != AddFriendStatus.SuccessPending) return;
+			SetFriend(account, friend, FriendStatus.RequestTarget);
+			SetFriend(friend, account, FriendStatus.RequestSource);
+			SendTo(friend, RealmServerMessageType.FriendOnlineStatusChanged + "\n");
+		}
+
+		/// <summary>The answer to a request received: accepted (SuccessCompleted), or declined or blocked,
+		/// which drops it. The requester is told the answer.</summary>
+		void ConfirmFriend(Session session, Account account, int requesterId, AddFriendStatus answer)
+		{
+			Account requester = Players().Find(player => player.UserId == requesterId);
+			if (requester != null && account.Friends.ContainsKey(requester))
+			{
+				FriendStatus? status = answer == AddFriendStatus.SuccessCompleted ? FriendStatus.InRealm : (FriendStatus?)null;
+				SetFriend(account, requester, status);
+				SetFriend(requester, account, status);
+				GameServer.Log("realm box: friend request from " + RealmAnswers.LordName(requester) + ": " + answer);
+				SendTo(requester, RealmServerMessageType.AddFriendStatusChanged + "\n" + account.UserId + "\n" + RealmAnswers.LordName(account) + "\n" + answer + "\n");
+			}
+			Send(session, RealmServerMessageType.ConfirmFriendCompleted + "\n" + requesterId + "\n");
+		}
+
+		void RemoveFriend(Session session, Account account, int friendId)
+		{
+			Account friend = Players().Find(player => player.UserId == friendId);
+			bool removed = friend != null && account.Friends.ContainsKey(friend);
+			if (removed)
+			{
+				SetFriend(account, friend, null);
+				SetFriend(friend, account, null);
+				GameServer.Log("realm box: " + RealmAnswers.LordName(friend) + " removed as a friend");
+				SendTo(friend, RealmServerMessageType.RemovedAsFriend + "\n" + account.UserId + "\n");
+			}
+			Send(session, RealmServerMessageType.RemoveFriendCompleted + "\n" + friendId + "\n" + removed + "\n");
 		}
 
 		/// <summary>The realm info the battle box is given back: the session and the mission.</summary>

@@ -1,0 +1,136 @@
+// Part of the stand-ins for the game's servers (stubs/GameServer), not their code: the realm box stand-in's
+// answers to the orders whose screens wait for a reply, in the formats the client's readers take
+// (ClientRealm.ProcessServerMessage, ClientRealmState.DeserializeState): a realm state holding only the
+// friends list, the heroes tables, the outposts data or the avatar settings; the battle result that every
+// realm state carries until the client acknowledges it; a voucher's gift; a purchase's completion. Written
+// with the project's own writers where it has them (FriendsDetails, VikingOutpostDetails, AvatarSettings,
+// CompletedBattleInfo, Gift, ShopTransactionResult); the heroes tables in the form HeroesCategoriesDetails
+// reads. The data is the stand-in's own: its players, a small outposts table, a gold gift.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+using KingdomsRealm;
+
+namespace KingdomsGameServer
+{
+	public static class RealmAnswers
+	{
+		/// <summary>The store's product ids in ShopItemType order (as GooglePlayInterface lists them) and
+		/// the gold the stand-in gives for each.</summary>
+		static readonly string[] ms_products = { "com.dorbetor.twbk.starterpack", "com.dorbetor.twbk.450g", "com.dorbetor.twbk.950g", "com.dorbetor.twbk.2000g", "com.dorbetor.twbk.5500g", "com.dorbetor.twbk.12000g" };
+		static readonly int[] ms_productGold = { 500, 450, 950, 2000, 5500, 12000 };
+
+		/// <summary>The lord's name: the one the player chose, or the trial's own.</summary>
+		public static string LordName(Account account)
+		{
+			return account.LordName ?? "Lord_" + account.TrialName.Replace(' ', '_');
+		}
+
+		/// <summary>A realm state holding the player's friends list; friends are InRealm while their
+		/// realm session is open (online), Offline otherwise.</summary>
+		public static string FriendsState(Account account, Func<Account, bool> online)
+		{
+			List<FriendDetails> friends = new List<FriendDetails>();
+			lock (account.Friends)
+			{
+				foreach (KeyValuePair<Account, FriendStatus> friend in account.Friends)
+				{
+					FriendStatus status = friend.Value != FriendStatus.InRealm ? friend.Value : online(friend.Key) ? FriendStatus.InRealm : FriendStatus.Offline;
+					friends.Add(new FriendDetails
+					{
+						ID = friend.Key.UserId, Name = LordName(friend.Key), PortraitSerialized = PortraitConfig.DefaultSerializedPortraitMale,
+						CrestSerialized = CrestConfig.Serialize(NewRealm.Crest), Honour = 0, PVPRankSerialized = PVPRank.Serialize(new PVPRank()), Status = status,
+					});
+				}
+			}
+			return State(account, ClientRealmStateSerializationToken.Friends, FriendsDetails.Serialize(new FriendsDetails { Friends = friends.ToArray() }));
+		}
+
+		/// <summary>A realm state holding the heroes tables of this decade (it ends in a week): each
+		/// lists the stand-in's players, ranked by the pledges made or duels won, which the stand-in
+		/// counts none of.</summary>
+		public static string HeroesState(Account account, List<Account> players)
+		{
+			players.Sort((a, b) => string.CompareOrdinal(LordName(a), LordName(b)));
+			StringBuilder text = new StringBuilder();
+			text.Append(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 24 * 3600).Append(' ').Append(false).Append('\n');
+			for (int heroType = 0; heroType < (int)HeroType.Count; heroType++)
+			{
+				text.Append(players.Count).Append('\n');
+				foreach (Account player in players)
+				{
+					// HeroDetails' layout: v,Name,Portrait,Crest,ActionCount,PVPRank, commas inside a field as ';'.
+					text.Append("v,").Append(LordName(player)).Append(',').Append(PortraitConfig.DefaultSerializedPortraitMale.Replace(',', ';'))
+						.Append(',').Append(CrestConfig.Serialize(NewRealm.Crest).Replace(',', ';')).Append(",0,")
+						.Append(PVPRank.Serialize(new PVPRank()).Replace(',', ';')).Append('\n');
+				}
+			}
+			return State(account, ClientRealmStateSerializationToken.Heroes, text.ToString().TrimEnd('\n'));
+		}
+
+		/// <summary>A realm state holding the outposts data: the stand-in's one outpost, open for a week,
+		/// no ticket bought, with its shipment and two pathfinders of its own.</summary>
+		public static string OutpostsState(Account account)
+		{
+			List<VikingOutpostPlayerDetails> pathfinders = new List<VikingOutpostPlayerDetails>
+			{
+				new VikingOutpostPlayerDetails(new PlayerProfile { Name = "Sigrid", CrestSettingsSerialized = CrestConfig.Serialize(NewRealm.Crest), PortraitSettingsSerialized = PortraitConfig.DefaultSerializedPortraitMale }, 3),
+				new VikingOutpostPlayerDetails(new PlayerProfile { Name = "Ragnar", CrestSettingsSerialized = CrestConfig.Serialize(NewRealm.Crest), PortraitSettingsSerialized = PortraitConfig.DefaultSerializedPortraitMale }, 1),
+			};
+			VikingOutpostDetails outpost = new VikingOutpostDetails(0, pathfinders, new ConstructionCost(0, 0, 100, 50, 50), false, true,
+				(int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 24 * 3600);
+			return State(account, ClientRealmStateSerializationToken.VikingOutposts, outpost.Serialize());
+		}
+
+		/// <summary>A realm state holding the avatar settings: the lord's name and its state (Valid
+		/// when taken, Invalid when refused).</summary>
+		public static string AvatarState(Account account, NameState nameState)
+		{
+			return State(account, ClientRealmStateSerializationToken.AvatarSettings, Avatar(account, nameState));
+		}
+
+		public static string Avatar(Account account, NameState nameState)
+		{
+			return new AvatarSettings(null) { Name = LordName(account), NameState = nameState }.Serialize(false);
+		}
+
+		/// <summary>The BattleResults token and the last battle's result while the client hasn't
+		/// acknowledged it (AcknowledgeBattleResult); nothing otherwise.</summary>
+		public static string BattleResult(Account account)
+		{
+			if (account.BattlesAcknowledged >= account.BattlesFought) return "";
+			CompletedBattleInfo result = new CompletedBattleInfo { BattleID = "Battle" + account.BattlesFought, PlayerWon = account.LastWinner == 0 };
+			return (char)ClientRealmStateSerializationToken.BattleResults + result.SerializeForClient() + "\n";
+		}
+
+		/// <summary>The voucher's gift, or the error (ErrorInvalid) for a code not listed.</summary>
+		public static string Voucher(Dictionary<string, Gift> vouchers, string code)
+		{
+			Gift gift;
+			if (code != null && vouchers.TryGetValue(code.Trim().ToUpperInvariant(), out gift))
+				return RealmServerMessageType.GiftReceived + "\n" + Gift.Serialize(gift) + "\n";
+			return RealmServerMessageType.RedeemVoucherError + "\n" + RedeemVoucherStatus.ErrorInvalid + "\n";
+		}
+
+		/// <summary>A purchase the store reported (its data: the purchase's JSON, in base64) completed:
+		/// its gold pack and gold, then the client's finalizing. The signature isn't checked.</summary>
+		public static string ShopTransactionCompleted(string purchaseData)
+		{
+			string json = Encoding.UTF8.GetString(Convert.FromBase64String(purchaseData.Trim()));
+			int item = Array.IndexOf(ms_products, Regex.Match(json, "\"productId\"\\s*:\\s*\"([^\"]*)\"").Groups[1].Value);
+			ShopTransactionResult result = item < 0
+				? new ShopTransactionResult(false, 0, 0, ShopType.GooglePlay, LocalizedStringID.Shop_Message_TransactionFailed)
+				: new ShopTransactionResult(true, ms_productGold[item], item, ShopType.GooglePlay);
+			return RealmServerMessageType.ShopTransactionCompleted + "\n" + ShopTransactionResult.Serialize(result) + "\n" +
+				RealmServerMessageType.FinalizeTransaction + "\n";
+		}
+
+		/// <summary>A realm state with one token and its data, and the pending battle result.</summary>
+		static string State(Account account, ClientRealmStateSerializationToken token, string data)
+		{
+			return RealmServerMessageType.ClientRealmState + "\n" + (char)token + data + "\n" + BattleResult(account) +
+				(char)ClientRealmStateSerializationToken.ClientRealmStateEnd + "\n";
+		}
+	}
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using KingdomsClient;
+using KingdomsGameServer;
+using KingdomsPlayer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The realm box stand-in's answers read by the realm scene, in the process: the realm's orders are
+/// taken from its own message sending (AckSendReceive) instead of the network, and the stand-in's realm and
+/// answers are handed to the realm as its network layer hands over a reply (ClientRealm.ProcessServerMessage).
+/// The panels that show the results (post-battle, the gold celebration) wait for their scene nodes, so the
+/// realm is not stepped on after the answer that opens one: these tests stop at the realm's data and orders.</summary>
+[Collection("Engine")]
+public class RealmAnswersTests
+{
+	static readonly BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+	/// <summary>Takes the realm's orders, from its first frame on: the failed connection's error is dropped,
+	/// and each message the realm sends is kept (Orders) and acknowledged on the next frame.</summary>
+	class RealmBoxInProcess : MonoBehaviour
+	{
+		public static readonly List<string> Orders = new List<string>();
+		static readonly List<string> ms_acks = new List<string>();
+
+		void Start()
+		{
+			ClientRealm realm = Camera.main.GetComponent<ClientRealm>();
+			((Queue<HTTPResponse>)typeof(ClientComponent).GetField("m_pendingServerMessages", Private).GetValue(realm)).Clear();
+			object messages = typeof(ClientComponent).GetField("m_ackSendReceive", Private).GetValue(realm);
+			typeof(AckSendReceive).GetField("m_sendPackageFuction", Private).SetValue(messages, (AckSendReceive.SendPackageFuction)((id, package) =>
+			{
+				if (!package.StartsWith("Msg ")) return;
+				Orders.Add(package.Substring(package.IndexOf('\n') + 1));
+				ms_acks.Add("Ack " + package.Substring(4, package.IndexOf('\n') - 4));
+			}));
+		}
+
+		void Update()
+		{
+			List<string> acks = new List<string>(ms_acks);
+			ms_acks.Clear();
+			foreach (string ack in acks) Deliver(Camera.main.GetComponent<ClientRealm>(), ack);
+		}
+	}
+
+	/// <summary>Hands a reply to the realm as its network layer does, and has it read now.</summary>
+	static void Deliver(ClientRealm realm, string reply)
+	{
+		byte[] bytes = Encoding.ASCII.GetBytes(reply);
+		HTTPResponse response = HTTPResponse.CreateResponse(200, "OK", bytes.Length);
+		Array.Copy(bytes, response.Bytes, bytes.Length);
+		response.BytesRead = bytes.Length;
+		typeof(ClientComponent).GetMethod("OnReceive", Private).Invoke(realm, new object[] { reply, response });
+		typeof(ClientComponent).GetMethod("ProcessServerMessages", Private).Invoke(realm, new object[] { null });
+	}
+
+	/// <summary>The realm scene, connected: the stand-in's new realm for the player, as its Connect gets it.</summary>
+	static ClientRealm Connect(Account player)
+	{
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "RealmAnswersTests-" + Guid.NewGuid() + ".txt"));
+		Host.Reset();
+		SceneTable.Install();
+		ClientProfile.QualityIndex = 1;
+		Client.ClientSettings.RealmBoxAddress = "realm.invalid:-1";
+		RealmBoxInProcess.Orders.Clear();
+		Host.LoadFirstScene("RealmAndroid");
+		new GameObject("RealmBox").AddComponent<RealmBoxInProcess>();
+		Host.Step();
+		ClientRealm realm = Camera.main.GetComponent<ClientRealm>();
+		Deliver(realm, NewRealm.ClientTuning() + NewRealm.ClientRealm(player) + NewRealm.ClientRealmState(player));
+		return realm;
+	}
+
+	/// <summary>After a PvE battle (the battle box stand-in has its outcome), the realm state the player
+	/// connects to carries the result; the post-battle panel's Confirm acknowledges it, once.</summary>
+	[Fact]
+	public void RealmAfterABattleCarriesItsResultUntilAcknowledged()
+	{
+		Account player = new Account { TrialName = "trial-after-battle", Session = "session-after-battle", BattlesFought = 1, LastWinner = 0 };
+		ClientRealm realm = Connect(player);
+
+		CompletedBattleInfo result = realm.ClientRealmState.BattleResults;
+		Assert.NotNull(result);
+		Assert.True(result.PlayerWon);
+		Assert.False(result.WasDuelBattle);
+
+		// The post-battle panel's Confirm (PostBattlePanel: its nodes aren't in the scene yet).
+		realm.ClientRealmState.OnUserConfirmedBattleResults();
+		realm.ClientRealmState.OnUserConfirmedBattleResults();
+
+		Assert.Null(realm.ClientRealmState.BattleResults);
+		Assert.Equal(new[] { "AcknowledgeBattleResult;" + result.BattleID }, RealmBoxInProcess.Orders.FindAll(order => order.StartsWith("AcknowledgeBattleResult")));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	/// <summary>The shop's paid path: a purchase the store holds (the test's own, as a paid one would be) is
+	/// consumed and sent to the realm box for authorization; the box's completion gives the gold pack's result
+	/// (the gold celebration's data), the purchase is finalized and TransactionFinished goes back.</summary>
+	[Fact]
+	public void PaidPurchaseIsAuthorizedCompletedAndFinished()
+	{
+		string json = "{\"orderId\":\"test-order\",\"productId\":\"com.dorbetor.twbk.450g\",\"purchaseState\":0}";
+		GoogleIAB.AddPurchaseForTest(new GooglePurchase { productId = "com.dorbetor.twbk.450g", originalJson = json, signature = "test-signature", purchaseState = GooglePurchase.GooglePurchaseState.Purchased });
+		ClientRealm realm = Connect(new Account { TrialName = "trial-buyer", Session = "session-buyer" });
+
+		string authorization = null;
+		for (int frame = 0; frame < 60 && authorization == null; frame++)
+		{
+			Host.Step();
+			authorization = RealmBoxInProcess.Orders.Find(order => order.StartsWith("ShopTransactionAuthorizationResult;"));
+		}
+		Assert.NotNull(authorization);
+		string[] parts = authorization.Split(';');
+		Assert.Equal(json, Encoding.UTF8.GetString(Convert.FromBase64String(parts[1])));
+		Assert.Equal("test-signature", parts[2]);
+		Assert.True(GooglePlayInterface.HasPendingConsume);
+
+		Deliver(realm, RealmAnswers.ShopTransactionCompleted(parts[1]));
+
+		ShopTransactionResult result = realm.ClientRealmState.LastShopTransactionResult;
+		Assert.True(result.Succeeded);
+		Assert.Equal(450, result.Amount);
+		Assert.Equal((int)ShopItemType.GoldPack0, result.ItemIndex);
+		Assert.False(GooglePlayInterface.HasPendingTransaction);
+		Assert.Equal(ShopState.Idle, realm.Shop.State);
+		Assert.Contains("TransactionFinished", RealmBoxInProcess.Orders);
+		Assert.Empty(Host.Exceptions);
+	}
+}
