@@ -44,6 +44,7 @@ namespace KingdomsPlayer
 			switch (Flow)
 			{
 				case null: break;
+				case "friends": AddFriendsTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.

@@ -76,6 +76,24 @@ public class RealmAnswersTests
 		return realm;
 	}
 
+	/// <summary>Two trial players in one run, on the one set of stand-ins (the tapper's friends flow: the player
+	/// on screen and a second player's realm session): a lord name another player has is refused and a free
+	/// one taken; a request to a name no one has is not found; a request to the player reaches their friends
+	/// list, is accepted, and the friend is removed, each side told.</summary>
+	[Fact]
+	public void TwoPlayersNameTheirLordsAndBefriendThenRemove()
+	{
+		List<string> log = FlowTests.RunPlayer("[NewUser] the second player sees they were removed", 120, "friends");
+
+		FlowTests.AssertInOrder(log, "realm box: name Bertha accepted", "realm box: name Bertha refused (taken)", "the lord's name: Lord_",
+			"realm box: name Alfred accepted", "the lord's name: Alfred (Valid)",
+			"the second player gets AddFriendStatusChanged 0 Nobody FailedNotFound",
+			"realm box: friend request to Alfred: SuccessPending", "[NewUser] see Bertha's friend request",
+			"realm box: friend request from Bertha: SuccessCompleted", "[NewUser] see Bertha among the friends",
+			"realm box: Bertha removed as a friend", "[NewUser] see the friends list empty", "[NewUser] the second player sees they were removed");
+		Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
+	}
+
 	/// <summary>After a PvE battle (the battle box stand-in has its outcome), the realm state the player
 	/// connects to carries the result; the post-battle panel's Confirm acknowledges it, once.</summary>
 	[Fact]
