@@ -45,6 +45,7 @@ namespace KingdomsPlayer
 			{
 				case null: break;
 				case "friends": AddFriendsTaps(); return;
+				case "answers": AddAnswersTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
