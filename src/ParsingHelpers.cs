@@ -9,7 +9,8 @@ public static class ParsingHelpers
 {
     /// <summary>
     /// Skips whitespace, then reads up to the next whitespace or the end of the text. At the end
-    /// of the text it returns an empty string.
+    /// of the text it returns an empty string. A word in double quotes (CompletedBattleInfo's
+    /// battle ID) runs to the closing quote and is returned without them.
     /// </summary>
     public static string ReadWord(TextReader reader)
     {
@@ -17,6 +18,14 @@ public static class ParsingHelpers
             reader.Read();
 
         StringBuilder word = new StringBuilder();
+        if (reader.Peek() == '"')
+        {
+            reader.Read();
+            while (reader.Peek() >= 0 && reader.Peek() != '"')
+                word.Append((char)reader.Read());
+            reader.Read();
+            return word.ToString();
+        }
         while (reader.Peek() >= 0 && !char.IsWhiteSpace((char)reader.Peek()))
             word.Append((char)reader.Read());
         return word.ToString();

@@ -21,6 +21,8 @@ namespace KingdomsGameServer
 		/// <summary>The last battle's outcome, told to the realm box by the battle box: winner client id, or -1.</summary>
 		public int LastWinner = -1;
 		public int BattlesFought;
+		/// <summary>The PvE mission of the last battle handed out, or null.</summary>
+		public string LastMission;
 		/// <summary>The battles whose result the client has acknowledged (AcknowledgeBattleResult).</summary>
 		public int BattlesAcknowledged;
 		/// <summary>The user id the realm box's friends lists give this player.</summary>

@@ -100,7 +100,7 @@ namespace KingdomsGameServer
 		public static string BattleResult(Account account)
 		{
 			if (account.BattlesAcknowledged >= account.BattlesFought) return "";
-			CompletedBattleInfo result = new CompletedBattleInfo { BattleID = "Battle" + account.BattlesFought, PlayerWon = account.LastWinner == 0 };
+			CompletedBattleInfo result = new CompletedBattleInfo { BattleID = account.LastMission, PlayerWon = account.LastWinner == 0 };
 			return (char)ClientRealmStateSerializationToken.BattleResults + result.SerializeForClient() + "\n";
 		}
 

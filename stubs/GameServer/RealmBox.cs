@@ -81,6 +81,7 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.StartNextBattleQuestMission:
 					MissionType missionType = order == RealmClientOrderType.StartMission && parts.Length > 1 ? (MissionType)int.Parse(parts[1]) : MissionType.Normal;
 					account.MissionInProgress = StandInBattle.MissionName(missionType);
+					account.LastMission = account.MissionInProgress;
 					GameServer.Log("realm box: PvE battle " + account.MissionInProgress);
 					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
 					break;

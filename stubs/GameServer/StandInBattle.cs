@@ -17,6 +17,9 @@ namespace KingdomsGameServer
 		public const int StartingGold = 50;
 
 		static readonly string[] ms_missionNames = { "StandInRaiders", "StandInBandits", "StandInWarband" };
+		/// <summary>The missions' titles: regular missions' string ids (MT...), as the client picks missions by them
+		/// and its post-battle panel shows them.</summary>
+		static readonly string[] ms_missionTitles = { "MT10", "MT20", "MT30" };
 
 		static BattleSystemSetup.UnitSetup Unit(UnitType type, MeleeType melee, ContactWeaponType weapon, RangeWeaponType range,
 			ShieldType shield, ArmourType armour, int attack, int defence, int rangeAttack)
@@ -95,7 +98,7 @@ namespace KingdomsGameServer
 			{
 				BattleSystemSetup.MissionSetup mission = new BattleSystemSetup.MissionSetup
 				{
-					Name = ms_missionNames[m], NameStringID = ms_missionNames[m], ArmyRank = m, AITier = m + 1,
+					Name = ms_missionNames[m], NameStringID = ms_missionTitles[m], ArmyRank = m, AITier = m + 1,
 					Battlefield = BattlefieldType.Grassland, ResourceReward = ResourceType.Silver, CrestConfig = CrestConfig.CreateBlackSetup(),
 				};
 				for (int rank = 0; rank < BattleSystemSetup.UnitRankCount; rank++)

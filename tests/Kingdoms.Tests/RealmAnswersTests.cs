@@ -99,20 +99,22 @@ public class RealmAnswersTests
 	[Fact]
 	public void RealmAfterABattleCarriesItsResultUntilAcknowledged()
 	{
-		Account player = new Account { TrialName = "trial-after-battle", Session = "session-after-battle", BattlesFought = 1, LastWinner = 0 };
+		Account player = new Account { TrialName = "trial-after-battle", Session = "session-after-battle", LastMission = "StandInRaiders", BattlesFought = 1, LastWinner = 0 };
 		ClientRealm realm = Connect(player);
 
 		CompletedBattleInfo result = realm.ClientRealmState.BattleResults;
 		Assert.NotNull(result);
 		Assert.True(result.PlayerWon);
 		Assert.False(result.WasDuelBattle);
+		// The panel's title: the mission's name string, found by the battle's ID.
+		Assert.Equal(LocalizedStringID.MT10, Enum.Parse<LocalizedStringID>(realm.ClientRealmState.GetMissionIDFromName(result.BattleID)));
 
 		// The post-battle panel's Confirm (PostBattlePanel: its nodes aren't in the scene yet).
 		realm.ClientRealmState.OnUserConfirmedBattleResults();
 		realm.ClientRealmState.OnUserConfirmedBattleResults();
 
 		Assert.Null(realm.ClientRealmState.BattleResults);
-		Assert.Equal(new[] { "AcknowledgeBattleResult;" + result.BattleID }, RealmBoxInProcess.Orders.FindAll(order => order.StartsWith("AcknowledgeBattleResult")));
+		Assert.Equal(new[] { "AcknowledgeBattleResult;StandInRaiders" }, RealmBoxInProcess.Orders.FindAll(order => order.StartsWith("AcknowledgeBattleResult")));
 		Assert.Empty(Host.Exceptions);
 	}
 
