@@ -51,6 +51,8 @@ namespace KingdomsPlayer
 				case "duel": AddDuelTaps(); return;
 				case "battleui": AddBattleUITaps(); return;
 				case "panels": AddPanelsTaps(); return;
+				case "friends": AddFriendsTaps(); return;
+				case "answers": AddAnswersTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
