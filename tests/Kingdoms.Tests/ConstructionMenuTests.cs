@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using System.Text;
 using KingdomsClient;
 using KingdomsGameServer;
-using KingdomsPlayer;
 using KingdomsRealm;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -17,43 +13,15 @@ using Xunit;
 [Collection("Engine")]
 public class ConstructionMenuTests
 {
-	/// <summary>Hands the realm box's Connect reply to the realm as the network layer does (see
-	/// ClientRealmTests); the orders the realm sends while reading fail for want of a box.</summary>
-	class RealmBoxReply : MonoBehaviour
-	{
-		public static string Reply;
-
-		void Start()
-		{
-			ClientRealm realm = Camera.main.GetComponent<ClientRealm>();
-			((Queue<HTTPResponse>)typeof(ClientComponent).GetField("m_pendingServerMessages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(realm)).Clear();
-			byte[] bytes = Encoding.ASCII.GetBytes(Reply);
-			HTTPResponse response = HTTPResponse.CreateResponse(200, "OK", bytes.Length);
-			Array.Copy(bytes, response.Bytes, bytes.Length);
-			response.BytesRead = bytes.Length;
-			typeof(ClientComponent).GetMethod("OnReceive", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(realm, new object[] { Reply, response });
-			typeof(ClientComponent).GetMethod("ProcessServerMessages", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(realm, new object[] { null });
-		}
-	}
-
 	[Fact]
 	public void AFreeCellListsWhatMayBeBuiltThereWithItsCosts()
 	{
-		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ConstructionMenuTests-" + Guid.NewGuid() + ".txt"));
-		Host.Reset();
-		SceneTable.Install();
-		ClientProfile.QualityIndex = 1;
-		Client.ClientSettings.RealmBoxAddress = "realm.invalid:-1";
-		Host.LoadFirstScene("RealmAndroid");
-		Account account = new Account { TrialName = "trial-test" };
-		RealmBoxReply.Reply = NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account);
-		new GameObject("RealmBox").AddComponent<RealmBoxReply>();
 		// A section the realm can't read is logged as a warning and skipped.
 		List<string> problems = new List<string>();
 		Application.LogCallback onLog = (text, stack, type) => { if (type != LogType.Log) problems.Add(text); };
 		Application.logMessageReceived += onLog;
-		for (int i = 0; i < 30; i++) Host.Step();
-		ClientRealmState state = Camera.main.GetComponent<ClientRealm>().ClientRealmState;
+		Account account = new Account { TrialName = "trial-test" };
+		ClientRealmState state = ClientRealmTests.Run(NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account)).ClientRealmState;
 
 		// A tap on the free cell beside the castle (the next row down) opens the menu on its city page.
 		state.FingerUp((ClientGridCell)state.HexGrid.GetCell(NewRealm.CastleX - 1, NewRealm.CastleY - 1));
