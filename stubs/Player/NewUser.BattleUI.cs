@@ -2,7 +2,8 @@
 // The lord's first swordsmen are tapped (the tap goes to the battle's fall-through object as NGUI sends it,
 // at the unit's place on the screen), their skill started from the unit's actions, the ballista fired at
 // the enemy once it is loaded, the War Cry power chosen (its info shows) and given to the swordsmen (the
-// advisor tells of the clipped skill); then the battle ends, its statistics are closed and the realm is back.
+// advisor tells of the clipped skill); then the battle ends, its statistics (the experience) are read and
+// closed and the realm is back.
 // Each "see" step waits until the game shows what the tap did.
 using System;
 using KingdomsClient;
@@ -34,6 +35,7 @@ namespace KingdomsPlayer
 			Add("read the advisor", () => Click("TutorialAdvisorBig", "Confirm"));
 			Add("read on", () => Click("TutorialAdvisorBig", "Confirm"));
 			Add("close the advisor", () => Click("TutorialAdvisorBig", "Confirm"));
+			Add("read the battle's statistics", ReadStatistics);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("see the realm again", () => Realm == null ? null : (Action)(() => { }));
 		}

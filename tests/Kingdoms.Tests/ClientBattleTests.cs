@@ -240,7 +240,8 @@ namespace Kingdoms.Tests
 
         /// <summary>
         /// Before the setup a line that names no server message, or StartConsumables, is passed
-        /// over; with no setup by the connect timeout the client goes back to login.
+        /// over; with no setup by the connect timeout the client goes back to login, and the
+        /// battle scene's buttons, still updating in that frame, throw nothing.
         /// </summary>
         [Fact]
         public void WithoutASetupNothingStartsAndTheConnectTimeoutLeadsBackToLogin()
@@ -260,6 +261,7 @@ namespace Kingdoms.Tests
             Assert.Equal(new[] { "Transition" }, scenes);
             Assert.InRange(frames * Host.FrameTime, Client.ClientSettings.ServerConnectTimeout, Client.ClientSettings.ServerConnectTimeout + 0.1f);
             Assert.Null(battle.Simulation);
+            Assert.Empty(Host.Exceptions);
         }
 
         /// <summary>
