@@ -23,17 +23,13 @@ namespace KingdomsGameServer
 		/// <summary>The battle handed out and not finished yet: a PvE mission, or a duel (BattleType Duel or
 		/// FriendlyDuel); null when none.</summary>
 		public string MissionInProgress;
-		/// <summary>The last battle's outcome, told to the realm box by the battle box: winner client id, or -1.</summary>
-		public int LastWinner = -1;
-		public int BattlesFought;
-		/// <summary>The duelling rank, changed by the duels the battle box reports.</summary>
+		/// <summary>The last battle's result, from the battle box, until the client acknowledges it
+		/// (AcknowledgeBattleResult); null when none.</summary>
+		public CompletedBattleInfo LastResult;
+		/// <summary>The duelling rank, changed by a duel's result once the client acknowledges it.</summary>
 		public PVPRank PVPRank = new PVPRank();
 		/// <summary>The duel search waiting for the stand-in's opponent, or null.</summary>
 		public System.Threading.Timer DuelSearch;
-		/// <summary>The PvE mission of the last battle handed out, or null.</summary>
-		public string LastMission;
-		/// <summary>The battles whose result the client has acknowledged (AcknowledgeBattleResult).</summary>
-		public int BattlesAcknowledged;
 		/// <summary>The user id the realm box's friends lists give this player.</summary>
 		public readonly int UserId = Interlocked.Increment(ref ms_lastUserId);
 		/// <summary>The lord's name the player chose (RequestName), or null for the trial's own.</summary>

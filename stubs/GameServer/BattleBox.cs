@@ -255,20 +255,25 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>The outcome: StartVictory with the winner, the surrendering client and the lord's
-		/// experience from the box's run of the battle; the realm box is told.</summary>
+		/// experience from the box's run of the battle; the result is kept for the realm box.</summary>
 		void End(Session session, Battle battle, int step, int winner, int surrendered)
 		{
 			battle.Over = true;
 			if (battle.Ticker != null) battle.Ticker.Dispose();
-			ArmyExperience experience = Experience(battle, winner == 0, surrendered == 0, surrendered == 1);
+			DifficultyType difficulty;
+			ArmyExperience experience = Experience(battle, winner == 0, surrendered == 0, surrendered == 1, out difficulty);
 			GameServer.Log("battle box: battle over at step " + step + ", " + (winner == 0 ? "the lord won" : "the lord lost") +
 				(surrendered >= 0 ? " (surrendered)" : "") + ", " + experience.TotalExperiencePoints + " XP");
 			if (session.Account != null)
 			{
-				session.Account.LastWinner = winner;
 				session.Account.MissionInProgress = null;
-				session.Account.BattlesFought++;
-				if (battle.IsDuel) RealmBox.DuelEnded(session.Account, winner == 0, battle.Type == BattleType.FriendlyDuel);
+				// As the client reads a result: a duel's battle id is PVP, with its opponent.
+				session.Account.LastResult = new CompletedBattleInfo
+				{
+					BattleID = battle.IsDuel ? "PVP" : battle.Mission, PlayerWon = winner == 0, Surrendered = surrendered >= 0,
+					Experience = experience.TotalExperiencePoints, Difficulty = difficulty,
+					OpponentName = battle.IsDuel ? StandInBattle.OpponentName : "", Friendly = battle.Type == BattleType.FriendlyDuel,
+				};
 			}
 			Send(session, (battle.IsDuel ? BattleServerMessageType.TimeSync + "\n" + step + "\n" : "") +
 				BattleServerMessageType.StartVictory + "\n" + winner + "\n" + surrendered + "\n" + ArmyExperience.Serialize(experience) + "\n");
@@ -276,15 +281,17 @@ namespace KingdomsGameServer
 			if (ended != null) ended(session.Id, winner);
 		}
 
-		/// <summary>The lord's experience by the game's rules (BattleStats) over the box's run of the battle.</summary>
-		static ArmyExperience Experience(Battle battle, bool won, bool surrendered, bool opponentSurrendered)
+		/// <summary>The lord's experience by the game's rules (BattleStats) over the box's run of the battle, and
+		/// the battle's difficulty.</summary>
+		static ArmyExperience Experience(Battle battle, bool won, bool surrendered, bool opponentSurrendered, out DifficultyType difficulty)
 		{
 			BattleSimulation simulation = battle.Simulation;
+			difficulty = DifficultyType.Normal;
 			if (simulation == null) return new ArmyExperience { Won = won, Surrendered = surrendered };
 			BattleSystemSetup settings = simulation.BattleSystemSettings;
 			MilitaryConfig army = simulation.GetMilitaryConfig(true);
 			int armyRank = army.GetArmyRank(settings);
-			DifficultyType difficulty = battle.IsDuel ? settings.GetMissionDifficulty(armyRank, simulation.GetMilitaryConfig(false).GetArmyRank(settings))
+			difficulty = battle.IsDuel ? settings.GetMissionDifficulty(armyRank, simulation.GetMilitaryConfig(false).GetArmyRank(settings))
 				: BattleStats.PvEBattleDifficulty(armyRank, battle.Mission, settings);
 			ArmyModel lord = simulation.Battlefield.LeftArmy;
 			return BattleStats.CalculateExperience(won, surrendered, opponentSurrendered, difficulty, army, lord, Dead(lord), Dead(lord.EnemyArmy),

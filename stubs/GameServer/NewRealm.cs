@@ -87,6 +87,9 @@ namespace KingdomsGameServer
 			text.Append(RealmServerMessageType.ClientTuning).Append('\n');
 			BattleSystemSetup setup = StandInBattle.SystemSetup();
 			setup.SeasonModifiers = SeasonModifiers();
+			// A won duel's silver at each rank (rank 1 first; the post-battle panel's reward), the stand-in's own.
+			setup.PVPSilverRewards = new int[PVPRank.LowestRank];
+			for (int rank = 0; rank < setup.PVPSilverRewards.Length; rank++) setup.PVPSilverRewards[rank] = 250 - 10 * rank;
 			// The raider camp's mission: the stand-in's first mission again, under the camp's name.
 			BattleSystemSetup.MissionSetup raiders = StandInBattle.SystemSetup().Missions[0];
 			raiders.Name = RaidersMission;

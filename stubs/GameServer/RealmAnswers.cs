@@ -99,8 +99,8 @@ namespace KingdomsGameServer
 		/// acknowledged it (AcknowledgeBattleResult); nothing otherwise.</summary>
 		public static string BattleResult(Account account)
 		{
-			if (account.BattlesAcknowledged >= account.BattlesFought) return "";
-			CompletedBattleInfo result = new CompletedBattleInfo { BattleID = account.LastMission, PlayerWon = account.LastWinner == 0 };
+			CompletedBattleInfo result = account.LastResult;
+			if (result == null) return "";
 			return (char)ClientRealmStateSerializationToken.BattleResults + result.SerializeForClient() + "\n";
 		}
 

@@ -7,7 +7,8 @@
 // payload, and the purchase ends at the store, unpaid. DuelRequest (a search, or a friend's id for a friendly
 // duel) finds the stand-in's opponent after a short wait and gets StartDuelBattle, unless DuelRequestCancel
 // (answered MatchmakingCancelled) comes first; a duel's result, from the battle box, changes the player's
-// PvP rank by the game's rules (PVPRank). The orders whose screens wait for a reply get it
+// PvP rank by the game's rules (PVPRank) when the client acknowledges it, as the client changes its own then
+// (so the realm state carries the rank from before the duel with its result). The orders whose screens wait for a reply get it
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported. The last battle's result goes in every realm state until acknowledged; the
@@ -92,7 +93,6 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.StartNextBattleQuestMission:
 					MissionType missionType = order == RealmClientOrderType.StartMission && parts.Length > 1 ? (MissionType)int.Parse(parts[1]) : MissionType.Normal;
 					account.MissionInProgress = StandInBattle.MissionName(missionType);
-					account.LastMission = account.MissionInProgress;
 					GameServer.Log("realm box: PvE battle " + account.MissionInProgress);
 					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
 					break;
@@ -157,8 +157,10 @@ namespace KingdomsGameServer
 					Send(session, voucher);
 					break;
 				case RealmClientOrderType.AcknowledgeBattleResult:
-					account.BattlesAcknowledged = account.BattlesFought;
+					CompletedBattleInfo result = account.LastResult;
+					account.LastResult = null;
 					GameServer.Log("realm box: battle result acknowledged");
+					if (result != null && result.WasDuelBattle) DuelEnded(account, result.PlayerWon, result.Friendly);
 					break;
 				default:
 					GameServer.Log("realm box: " + order + " acknowledged");
@@ -195,9 +197,9 @@ namespace KingdomsGameServer
 			account.DuelSearch = null;
 		}
 
-		/// <summary>A duel's result, from the battle box: the player's rank changes by the game's rules (a
-		/// friendly duel changes nothing).</summary>
-		internal static void DuelEnded(Account account, bool won, bool friendly)
+		/// <summary>A duel's result, acknowledged: the player's rank changes by the game's rules (a friendly
+		/// duel changes nothing).</summary>
+		static void DuelEnded(Account account, bool won, bool friendly)
 		{
 			string before = PVPRank.Serialize(account.PVPRank);
 			account.PVPRank.Modify(won, friendly);

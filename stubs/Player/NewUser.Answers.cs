@@ -38,6 +38,19 @@ namespace KingdomsPlayer
 			Add("read the message bar", () => BarText("MessageBarNode", Client.Instance.LanguageManager.GetLocalizedString(LocalizedStringID.RedeemCode_Message_InvalidCode)));
 		}
 
+		/// <summary>The post-battle panel once its counts are done (the experience counted; a duel's rank
+		/// shown): its title, the battle's name, the experience and a duel's rank.</summary>
+		static Action ReadPostBattle()
+		{
+			GameObject panel = GameObject.Find("PostBattleNode");
+			if (panel == null || !panel.activeInHierarchy || Click("PostBattleNode", "Confirm") == null) return null;
+			UILabel xp = Label(panel, "XPSection/Value"), rank = Label(panel, "PVPSection/Value");
+			bool duel = Label(panel, "PVPSection/Title").gameObject.activeInHierarchy;
+			if (!xp.gameObject.activeInHierarchy || !xp.text.Contains(" ") || (duel && !rank.gameObject.activeInHierarchy)) return null;
+			string read = Label(panel, "Header/Title").text + ", " + Label(panel, "BattleName").text + ", " + xp.text;
+			return () => Debug.Log("[NewUser] the post-battle panel: " + read + (duel ? ", duelling rank " + rank.text : ""));
+		}
+
 		/// <summary>Logs the bar's text once it shows (this text, if given).</summary>
 		static Action BarText(string bar, string text)
 		{

@@ -2,7 +2,8 @@
 // opponent on the duel panel and cancel the search, search again and fight the duel that the search
 // finds: the player watches two of the opponent's units move (one of its orders arrives late, in the
 // battle's past), moves one of the player's units to a free place beside it, reads and closes the battle's
-// statistics and looks at the duelling rank back in the realm.
+// statistics, back in the realm reads the post-battle panel (the rank it foresees) and confirms it, closes the
+// new rank's celebration and looks at the duelling rank.
 using System;
 using System.Collections.Generic;
 using KingdomsBattle;
@@ -26,6 +27,9 @@ namespace KingdomsPlayer
 			Add("see the unit move", () => m_moved != null && m_moved.CurrentState.Y == m_movedTo ? (Action)(() => { }) : null);
 			Add("read the battle's statistics", ReadStatistics);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
+			Add("read the post-battle panel", ReadPostBattle);
+			Add("confirm the post-battle panel", () => Click("PostBattleNode", "Confirm"));
+			Add("close the duelling rank's celebration", () => Click("CelebrationNode", "Confirm"));
 			Add("see the duelling rank in the realm", SeeRank);
 		}
 

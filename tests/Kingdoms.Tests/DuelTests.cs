@@ -7,7 +7,7 @@ public class DuelTests
 	/// <summary>From the start with the duel's taps: a search cancelled (MatchmakingCancelled), a search that finds
 	/// the stand-in's opponent, the duel at the battle box (the opponent's orders, one of them late, in the
 	/// client's past; the lord's order at the box's step), the box's winner and experience on the statistics,
-	/// and the rank it changed back in the realm.</summary>
+	/// back in the realm the duel's result on the post-battle panel, and the rank changed once, when it is confirmed.</summary>
 	[Fact]
 	public void NewUserDuelsFromTheRealmAndWinsAMedal()
 	{
@@ -17,10 +17,12 @@ public class DuelTests
 			"[NewUser] cancel the search", "(MatchmakingCancelled)", "[NewUser] search for an opponent again", "found for a Duel",
 			"connects for a Duel", "battle box: starting the battle", "Lord Standin's order ChangeSlot", "arrives late: stamped at step",
 			"[NewUser] see two of the opponent's units move beside them", "[NewUser] move a unit beside it",
-			"battle box: the lord's order ChangeSlot", "[NewUser] see the unit move", "the lord won",
-			"realm box: duel result, the lord won; PvP rank v,20,0 -> v,20,1", "[NewUser] the statistics: won, ", "(ConnectCompleted)",
+			"battle box: the lord's order ChangeSlot", "[NewUser] see the unit move", "the lord won", "[NewUser] the statistics: won, ",
+			"(ConnectCompleted)", "[NewUser] the post-battle panel: Victory, You defeated Lord Standin, ", "[NewUser] confirm the post-battle panel",
+			"realm box: duel result, the lord won; PvP rank v,20,0 -> v,20,1", "[NewUser] close the duelling rank's celebration",
 			"[NewUser] the duelling rank: 20 with 2 medal(s)");
 		Assert.DoesNotContain(log, line => line.StartsWith("[NewUser] the statistics: won, 0 "));
+		Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
 	}
 
 	/// <summary>Above rank 17 a lost duel changes nothing; from 17 on it strips a medal, and the bronze the rank,

@@ -99,7 +99,8 @@ public class RealmAnswersTests
 	[Fact]
 	public void RealmAfterABattleCarriesItsResultUntilAcknowledged()
 	{
-		Account player = new Account { TrialName = "trial-after-battle", Session = "session-after-battle", LastMission = "StandInRaiders", BattlesFought = 1, LastWinner = 0 };
+		Account player = new Account { TrialName = "trial-after-battle", Session = "session-after-battle",
+			LastResult = new CompletedBattleInfo { BattleID = "StandInRaiders", PlayerWon = true, Experience = 120 } };
 		ClientRealm realm = Connect(player);
 
 		CompletedBattleInfo result = realm.ClientRealmState.BattleResults;
