@@ -90,6 +90,8 @@ namespace KingdomsGameServer
 			// A won duel's silver at each rank (rank 1 first; the post-battle panel's reward), the stand-in's own.
 			setup.PVPSilverRewards = new int[PVPRank.LowestRank];
 			for (int rank = 0; rank < setup.PVPSilverRewards.Length; rank++) setup.PVPSilverRewards[rank] = 250 - 10 * rank;
+			// The heroes tables' gold prizes for the first three places (the heroes panel's tables), the stand-in's own.
+			setup.HOTDGoldRewards = new[] { 100, 50, 25 };
 			// The raider camp's mission: the stand-in's first mission again, under the camp's name.
 			BattleSystemSetup.MissionSetup raiders = StandInBattle.SystemSetup().Missions[0];
 			raiders.Name = RaidersMission;

@@ -70,17 +70,23 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>A realm state holding the outposts data: the stand-in's one outpost, open for a week,
-		/// no ticket bought, with its shipment and two pathfinders of its own.</summary>
+		/// no ticket bought, with its shipment and two pathfinders of its own, and last week's, which Ragnar
+		/// won.</summary>
 		public static string OutpostsState(Account account)
 		{
-			List<VikingOutpostPlayerDetails> pathfinders = new List<VikingOutpostPlayerDetails>
-			{
-				new VikingOutpostPlayerDetails(new PlayerProfile { Name = "Sigrid", CrestSettingsSerialized = CrestConfig.Serialize(NewRealm.Crest), PortraitSettingsSerialized = PortraitConfig.DefaultSerializedPortraitMale }, 3),
-				new VikingOutpostPlayerDetails(new PlayerProfile { Name = "Ragnar", CrestSettingsSerialized = CrestConfig.Serialize(NewRealm.Crest), PortraitSettingsSerialized = PortraitConfig.DefaultSerializedPortraitMale }, 1),
-			};
-			VikingOutpostDetails outpost = new VikingOutpostDetails(0, pathfinders, new ConstructionCost(0, 0, 100, 50, 50), false, true,
-				(int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 24 * 3600);
+			int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			ConstructionCost shipment = new ConstructionCost(0, 0, 100, 50, 50);
+			VikingOutpostDetails lastWeek = new VikingOutpostDetails(0, new List<VikingOutpostPlayerDetails> { Pathfinder("Ragnar", 5), Pathfinder("Sigrid", 2) },
+				shipment, false, false, now - 24 * 3600);
+			VikingOutpostDetails outpost = new VikingOutpostDetails(0, new List<VikingOutpostPlayerDetails> { Pathfinder("Sigrid", 3), Pathfinder("Ragnar", 1) },
+				shipment, false, true, now + 7 * 24 * 3600, lastWeek);
 			return State(account, ClientRealmStateSerializationToken.VikingOutposts, outpost.Serialize());
+		}
+
+		static VikingOutpostPlayerDetails Pathfinder(string name, int shipments)
+		{
+			return new VikingOutpostPlayerDetails(new PlayerProfile { Name = name, CrestSettingsSerialized = CrestConfig.Serialize(NewRealm.Crest),
+				PortraitSettingsSerialized = PortraitConfig.DefaultSerializedPortraitMale }, shipments);
 		}
 
 		/// <summary>A realm state holding the avatar settings: the lord's name and its state (Valid

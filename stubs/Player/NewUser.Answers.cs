@@ -1,11 +1,17 @@
-// The tapper's answers flow (--new-user answers): the realm screens that wait for the realm box's reply.
-// With GAMESERVER_LIVEOPS set, the live-ops bar shows its text at the realm's start; the heroes and outposts
-// panels are opened and their data comes; a voucher code no one listed gets the game's error on the message
-// bar. The panels' art is not in the tree, so opening a panel and its Redeem button do what the game does
-// (HeroesPanel.Show, VikingOutpostsPanel.Show, ShopVoucherPanel's Redeem), saying so; the tapper reads the
-// bars' labels as a person reads the screen.
+// The tapper's answers flow (--new-user answers): the realm screens that wait for the realm box's reply, on
+// screen. With GAMESERVER_MOTD and GAMESERVER_LIVEOPS set, the message of the day's panel is read and
+// accepted and the live-ops bar read at the realm's start. The castle is tapped and one of its actions
+// made: its buttons wait for the box and come back. The records' heroes panel fills, with a table's rows;
+// the battles panel's outposts button (locked for a new lord, so the tap is what the button does) opens the
+// outposts panel, filled. On the finances' voucher tab a code no one listed gets the game's error on the
+// message bar and the listed one its gift's celebration, whose Confirm acknowledges it. Last a PvE mission
+// (what the missions panel's fight button does), and back in the realm the post-battle panel shows its
+// result and its Confirm acknowledges it. The codes are typed into the entry as the keyboard does (the
+// input's value); the tapper reads the panels' labels as a person reads the screen.
 using System;
+using System.Text;
 using KingdomsClient;
+using KingdomsRealm;
 using UnityEngine;
 
 namespace KingdomsPlayer
@@ -16,39 +22,124 @@ namespace KingdomsPlayer
 		{
 			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
 			Add("accept the terms", () => Click("AcceptButton"));
+			if (Environment.GetEnvironmentVariable("GAMESERVER_MOTD") != null)
+			{
+				Add("read the message of the day", () => Realm == null || Click("MotdNode", "Accept") == null ? null : Read("MotdNode", "Info"));
+				Add("accept the message of the day", () => Click("MotdNode", "Accept"));
+			}
 			if (Environment.GetEnvironmentVariable("GAMESERVER_LIVEOPS") != null)
 				Add("read the live-ops bar", () => BarText("LiveOpsMessageBarNode", null));
-			Add("open the heroes panel (what its Show does)", () => Realm == null ? null : (Action)(() => Realm.ClientRealmState.UpdateHeroes(0)));
-			Add("see the heroes", () =>
-			{
-				ClientRealm realm = Realm;
-				if (realm == null || !realm.ClientRealmState.HeroesDetailsAvailable) return null;
-				HeroCategoryDetails heroes = realm.ClientRealmState.GetHeroCategoryDetails(HeroType.SaintProtector);
-				return () => Debug.Log("[NewUser] heroes: " + heroes.HeroesDetails.Count + ", the first " + heroes.TopHeroDetails.Name);
-			});
-			Add("open the outposts panel (what its Show does)", () => Realm == null ? null : (Action)(() => Realm.ClientRealmState.UpdateVikingOutpost(0)));
-			Add("see the outpost", () =>
-			{
-				ClientRealm realm = Realm;
-				if (realm == null || realm.ClientRealmState.VikingOutpostDetails == null) return null;
-				VikingOutpostDetails outpost = realm.ClientRealmState.VikingOutpostDetails;
-				return () => Debug.Log("[NewUser] outpost open: " + outpost.HasOutpostAvailable + ", its first pathfinder " + outpost.TopOutpostDetails.Name);
-			});
-			Add("redeem a code no one listed (the voucher panel's Redeem)", () => Realm == null ? null : (Action)(() => Realm.ClientRealmState.IssueRedeemVoucherCodeOrder("WRONG-CODE1")));
-			Add("read the message bar", () => BarText("MessageBarNode", Client.Instance.LanguageManager.GetLocalizedString(LocalizedStringID.RedeemCode_Message_InvalidCode)));
+
+			Add("tap the castle", () => TapCell(realm => (ClientGridCell)realm.ClientRealmState.HexGrid.GetCell(KingdomsGameServer.NewRealm.CastleX, KingdomsGameServer.NewRealm.CastleY)));
+			Add("read the castle's buttons", () => OptionsButtons("StructureOptionsNode"));
+			// The castle's one action sent to the realm box, Demolish, waits for the castles to unlock; its other
+			// buttons open menus.
+			Add("tap the castle's Demolish", () => Click("StructureOptionsNode", "Demolish"));
+			Add("read the refusal", ReadMessage);
+
+			Add("tap the realm menu's records button", () => Realm == null ? null : Click("RealmMenuNode", "RecordsButton"));
+			Add("read the heroes", () => Read("HeroesNode/MainSection", "SaintProtector/Details/Name", "GreatestDuelist/Details/Name", "TimeLeft/Time"));
+			Add("tap the saint protector's details", () => Click("SaintProtector", "DetailsButton"));
+			Add("read the saint protector's table", () => Rows("HeroesNode/SaintProtectorSection", "Pos", "Name", "Pledges", "Prize"));
+			Add("go back to the heroes", () => Click("SaintProtectorSection", "Back"));
+			Add("close the heroes", () => Click("HeroesNode", "Exit"));
+
+			// The battles menu, where the outposts button is, opens once missions or duels are unlocked, and the
+			// outposts button once the outposts are: neither is for a new lord. The step is what that button does
+			// (BattleTypePanel.OnVikingOutpostClicked).
+			Add("open the outposts panel (what the battles panel's outposts button does)", () => Panels == null ? null : (Action)(() =>
+				Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false))));
+			Add("read the outposts", () => Read("VikingOutpostsNode/MainSection", "ObjectiveBase/Text", "PreviousWinnerSection/Details/Name", "NextOutpostSection/MapFrame/Text"));
+			Add("close the outposts", () => Click("VikingOutpostsNode", "ExitOrBack"));
+			Add("tap the outposts flag beside the lord", () => Click("UserInfoNode", "Flag1"));
+			Add("read the outposts again", () => Read("VikingOutpostsNode/MainSection", "ObjectiveBase/Text"));
+			Add("close the outposts", () => Click("VikingOutpostsNode", "ExitOrBack"));
+
+			// The finances button opens the shop's tab first, whose nodes wait for the shop's data (another
+			// branch's): the step is what the button and then the voucher tab do.
+			Add("open the finances' voucher tab (what the finances button and the tab do)", () => Panels == null ? null : (Action)(() =>
+				Panels.TryShowFinancesPanelGroupPanel(FinancesPanelGroupTabType.Voucher)));
+			Add("type a code no one listed", () => Typing("ShopVoucherNode", "CodeEntry", "WRONG-CODE1"));
+			Add("tap Redeem", () => Click("ShopVoucherNode", "RedeemCodeButton"));
+			Add("read the error", ReadMessage);
+			Add("type the listed code", () => Typing("ShopVoucherNode", "CodeEntry", "STAND-GOLD1"));
+			Add("tap Redeem", () => Click("ShopVoucherNode", "RedeemCodeButton"));
+			Add("read the gift's celebration", () => Read("CelebrationNode", "PanelTitle", "ContentTitle", "VoucherReward1/Value"));
+			Add("confirm the gift", () => Click("CelebrationNode", "Confirm"));
+
+			Add("fight a PvE mission", StartMission);
+			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
+			Add("read the post-battle panel", ReadPostBattle);
+			Add("confirm the post-battle panel", () => Click("PostBattleNode", "Confirm"));
+			Add("answers done", () => Realm == null ? null : (Action)(() => { }));
 		}
 
-		/// <summary>The post-battle panel once its counts are done (the experience counted; a duel's rank
-		/// shown): its title, the battle's name, the experience and a duel's rank.</summary>
-		static Action ReadPostBattle()
+		/// <summary>Typing into the panel's input, as the keyboard does, once the panel is shown.</summary>
+		static Action Typing(string node, string input, string text)
+		{
+			return IsShown(node) ? (Action)(() => Type(node, input, text)) : null;
+		}
+
+		/// <summary>Logs each shown row of the panel's grid: its labels.</summary>
+		static Action Rows(string node, params string[] labels)
+		{
+			GameObject panel = GameObject.Find(node);
+			if (panel == null || !panel.activeInHierarchy) return null;
+			StringBuilder text = new StringBuilder();
+			foreach (Transform row in panel.transform.FindIncludingInactive("Grid"))
+			{
+				if (!row.gameObject.activeSelf) continue;
+				text.Append(" |");
+				foreach (string label in labels) text.Append(' ').Append(Label(row.gameObject, label).text);
+			}
+			if (text.Length == 0) return null;
+			return () => Debug.Log("[NewUser] " + node + ":" + text);
+		}
+
+		/// <summary>Logs the options panel's buttons once they are shown: each one's name, and whether it is
+		/// disabled.</summary>
+		static Action OptionsButtons(string node)
+		{
+			GameObject panel = GameObject.Find(node);
+			if (panel == null || !panel.activeInHierarchy) return null;
+			StringBuilder text = new StringBuilder();
+			foreach (UIButton button in panel.GetComponentsInChildren<UIButton>())
+				if (button.GetComponent<UIButtonClick>() != null && button.GetComponent<UIButtonClick>().OnClicked != null)
+					text.Append(' ').Append(button.name).Append(button.isEnabled ? "" : " (disabled)").Append(',');
+			if (text.Length == 0) return null;
+			return () => Debug.Log("[NewUser] " + node + ":" + text.ToString().TrimEnd(','));
+		}
+
+		/// <summary>Logs labels of the panel once it is shown (their paths below the panel's node).</summary>
+		static Action Read(string node, params string[] labels)
+		{
+			GameObject panel = GameObject.Find(node);
+			if (panel == null || !panel.activeInHierarchy) return null;
+			StringBuilder text = new StringBuilder("[NewUser] " + node);
+			foreach (string label in labels) text.Append(label == labels[0] ? " " : "; ").Append(label).Append(": ").Append(Label(panel, label).text);
+			return () => Debug.Log(text.ToString());
+		}
+
+		string m_postBattleRead;
+		float m_postBattleReadAt;
+
+		/// <summary>The post-battle panel once its counts have stopped (what it shows unchanged for a second and
+		/// a half): its title, the battle's name, the experience, the reward and a duel's rank.</summary>
+		Action ReadPostBattle()
 		{
 			GameObject panel = GameObject.Find("PostBattleNode");
 			if (panel == null || !panel.activeInHierarchy || Click("PostBattleNode", "Confirm") == null) return null;
-			UILabel xp = Label(panel, "XPSection/Value"), rank = Label(panel, "PVPSection/Value");
-			bool duel = Label(panel, "PVPSection/Title").gameObject.activeInHierarchy;
-			if (!xp.gameObject.activeInHierarchy || !xp.text.Contains(" ") || (duel && !rank.gameObject.activeInHierarchy)) return null;
-			string read = Label(panel, "Header/Title").text + ", " + Label(panel, "BattleName").text + ", " + xp.text;
-			return () => Debug.Log("[NewUser] the post-battle panel: " + read + (duel ? ", duelling rank " + rank.text : ""));
+			StringBuilder read = new StringBuilder(Label(panel, "Header/Title").text + ", " + Label(panel, "BattleName").text);
+			foreach (string value in new[] { "XPSection/Value", "RewardsSection/Value1", "PVPSection/Value" })
+				if (Label(panel, value).gameObject.activeInHierarchy) read.Append(", ").Append(value.Substring(0, value.IndexOf("Section"))).Append(' ').Append(Label(panel, value).text);
+			if (read.ToString() != m_postBattleRead)
+			{
+				m_postBattleRead = read.ToString();
+				m_postBattleReadAt = Time.realtimeSinceStartup;
+				return null;
+			}
+			if (Time.realtimeSinceStartup - m_postBattleReadAt < 1.5f) return null;
+			return () => Debug.Log("[NewUser] the post-battle panel: " + read);
 		}
 
 		/// <summary>Logs the bar's text once it shows (this text, if given).</summary>

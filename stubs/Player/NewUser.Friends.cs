@@ -1,11 +1,12 @@
 // The tapper's friends flow (--new-user friends): two trial players in one run, on the one set of server
 // stand-ins in this process. The player on screen starts a trial and reaches the realm; a second player, on
 // another device (SecondPlayer: a trial at the login box and a realm session at the realm box, through the
-// client's own network classes), names their lord Bertha. The player on screen asks for that name and is
-// refused, takes Alfred; the second player asks for a lord no one has (not found), then asks Alfred to be a
-// friend; the player on screen sees the request, accepts it, sees Bertha among the friends and removes her.
-// The name and friends panels' art is not in the tree, so the taps there do what their buttons do
-// (NameSetupPanel's Confirm, FriendsSetupPanel's Accept and Remove), saying so.
+// client's own network classes), names their lord Bertha. On the name panel the player on screen asks for
+// Bertha and is refused, then takes Alfred. On the records' friends panel the player asks for a lord no one
+// has (not found); the second player asks Alfred to be a friend, and the player sees the request, accepts
+// it, sees Bertha among the friends and removes her (confirmed), then asks Bertha and sees the request
+// pending. Logged out, the start panel shows the lord's name. Names are typed into the inputs as the
+// keyboard does (the input's value).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -87,54 +88,72 @@ namespace KingdomsPlayer
 			Add("accept the terms", () => Click("AcceptButton"));
 			Add("a second player starts a trial on another device", () => Realm == null ? null : (Action)(() => m_second = SecondPlayer.Start(Client.ClientSettings.RealmBoxAddress)));
 			Add("the second player names their lord Bertha", () => m_second.Got("ClientTuning") == 0 ? null : (Action)(() => m_second.Send("RequestName;Bertha")));
-			Add("ask for the name Bertha (the name panel's Confirm)", () => m_second.Got("ClientRealmState") == 0 ? null : RequestName("Bertha"));
-			Add("see the name refused", () => NameIs(NameState.Invalid, null));
-			Add("ask for the name Alfred (the name panel's Confirm)", () => RequestName("Alfred"));
-			Add("see the name accepted", () => NameIs(NameState.Valid, "Alfred"));
-			Add("the second player asks for a lord no one has", () => (Action)(() => m_second.Send("AddFriend;Nobody")));
-			Add("the second player is told no one has that name", () => m_second.Got("AddFriendStatusChanged") < 1 ? null : (Action)(() => { }));
+
+			// The name panel is the tutorial's step after the portrait: the portrait is confirmed on its panel (the
+			// setups' portrait tab; the setups button opens the army's tab first, whose nodes wait for the army's
+			// data), then the step is what its Confirm does in the tutorial.
+			Add("open the setups' portrait tab", () => m_second.Got("ClientRealmState") == 0 || Panels == null ? null : (Action)(() =>
+				Panels.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Portrait)));
+			Add("confirm the portrait", () => Click("PortraitSetupNode", "Confirm"));
+			Add("open the name panel (what the portrait's Confirm does in the tutorial)", () =>
+				IsShown("PortraitSetupNode") || Panels == null ? null : (Action)(() => Panels.TryShowNameSetupPanel()));
+			Add("type Bertha", () => Typing("NameSetupNode", "NamePlate", "Bertha"));
+			Add("tap Confirm", () => Click("NameSetupNode", "Confirm"));
+			Add("read the refusal", ReadMessage);
+			Add("type Alfred", () => Typing("NameSetupNode", "NamePlate", "Alfred"));
+			Add("tap Confirm", () => Click("NameSetupNode", "Confirm"));
+			Add("see the name panel close", () => IsShown("NameSetupNode") || Realm == null ? null : (Action)(() =>
+				Debug.Log("[NewUser] the lord's name: " + Realm.ClientRealmState.AvatarSettings.Name + " (" + Realm.ClientRealmState.AvatarSettings.NameState + ")")));
+
+			Add("tap the realm menu's records button", () => Realm == null ? null : Click("RealmMenuNode", "RecordsButton"));
+			Add("tap the records' friends tab", () => Click("Tab1", "Icon"));
+			Add("read the friends", () => Friends(0, null));
+			Add("tap Add", () => Click("FriendsSetupNode", "AddButton"));
+			Add("type Nobody", () => Typing("FriendsNameSetupNode", "NamePlate", "Nobody"));
+			Add("tap Confirm", () => Click("FriendsNameSetupNode", "Confirm"));
+			Add("read the answer", ReadMessage);
 			Add("the second player asks Alfred to be a friend", () => (Action)(() => m_second.Send("AddFriend;Alfred")));
-			Add("see Bertha's friend request", () => Friend(FriendStatus.RequestSource) == null ? null : (Action)(() => { }));
-			Add("accept Bertha's request (the friends panel's Accept)", () =>
-			{
-				FriendDetails bertha = Friend(FriendStatus.RequestSource);
-				return () => Realm.ClientRealmState.IssueConfirmFriendOrder(bertha.ID, AddFriendStatus.SuccessCompleted);
-			});
-			Add("see Bertha among the friends", () => Friend(FriendStatus.InRealm) == null ? null : (Action)(() => { }));
-			Add("remove Bertha (the friends panel's Remove, confirmed)", () =>
-			{
-				FriendDetails bertha = Friend(FriendStatus.InRealm);
-				return () => Realm.ClientRealmState.IssueRemoveFriendOrder(bertha.ID);
-			});
-			Add("see the friends list empty", () => Realm == null || Realm.ClientRealmState.FriendsDetails.Friends.Length > 0 ? null : (Action)(() => { }));
+			Add("see Bertha's request", () => Friends(1, LocalizedStringID.FriendsList_FriendRequest));
+			Add("tap Bertha's row", () => Click("Grid", "0"));
+			Add("tap Accept", () => Click("FriendsSetupNode", "AcceptButton"));
+			Add("see Bertha among the friends", () => Friends(1, LocalizedStringID.FriendsList_Online));
+			Add("tap Remove", () => Click("FriendsSetupNode", "RemoveButton"));
+			Add("confirm the removal", () => Click("ConfirmCancelNode", "Confirm"));
+			Add("see the friends list empty", () => Friends(0, null));
 			Add("the second player sees they were removed", () => m_second.Got("RemovedAsFriend") == 0 ? null : (Action)(() => { }));
+			Add("tap Add", () => Click("FriendsSetupNode", "AddButton"));
+			Add("type Bertha", () => Typing("FriendsNameSetupNode", "NamePlate", "Bertha"));
+			Add("tap Confirm", () => Click("FriendsNameSetupNode", "Confirm"));
+			Add("see the request to Bertha pending", () => Friends(1, LocalizedStringID.FriendsList_Pending));
+			Add("the second player hears of it", () => m_second.Got("FriendOnlineStatusChanged") == 0 ? null : (Action)(() => { }));
+			Add("close the friends", () => Click("FriendsSetupNode", "Exit"));
+
+			// The returning trial's start panel shows the lord's name.
+			Add("open the game menu", OpenGameMenu);
+			Add("log out", () => Click("GameMenuNode", "5LogOut"));
+			Add("read the start panel", () => Click("StartGameNode", "StartGameButton") == null ? null : Read("StartGameNode", "StartGameTitleLabel"));
 		}
 
-		/// <summary>What the name panel's Confirm does (NameSetupPanel.OnConfirmClicked).</summary>
-		static Action RequestName(string name)
+		/// <summary>The friends panel's list once it shows this many rows (the first with this status): logs
+		/// each row's name and status, and the selected friend's name.</summary>
+		static Action Friends(int count, LocalizedStringID? status)
 		{
-			ClientRealm realm = Realm;
-			if (realm == null) return null;
-			return () =>
+			GameObject panel = GameObject.Find("FriendsSetupNode/MainSection");
+			if (panel == null || !panel.activeInHierarchy) return null;
+			StringBuilder text = new StringBuilder("[NewUser] friends:");
+			int rows = 0;
+			string firstStatus = null;
+			foreach (Transform row in panel.transform.FindIncludingInactive("Grid"))
 			{
-				realm.ClientRealmState.IssuePlayerNameRequest(name);
-				realm.ClientRealmState.AvatarSettings.NameState = NameState.Unknown;
-			};
-		}
-
-		static Action NameIs(NameState state, string name)
-		{
-			ClientRealm realm = Realm;
-			if (realm == null || realm.ClientRealmState.AvatarSettings.NameState != state || (name != null && realm.ClientRealmState.AvatarSettings.Name != name)) return null;
-			return () => Debug.Log("[NewUser] the lord's name: " + realm.ClientRealmState.AvatarSettings.Name + " (" + state + ")");
-		}
-
-		/// <summary>Bertha in the friends list with this status, or null.</summary>
-		static FriendDetails Friend(FriendStatus status)
-		{
-			ClientRealm realm = Realm;
-			if (realm == null || realm.ClientRealmState.FriendsDetails == null) return null;
-			return Array.Find(realm.ClientRealmState.FriendsDetails.Friends, friend => friend.Name == "Bertha" && friend.Status == status);
+				if (!row.gameObject.activeSelf) continue;
+				rows++;
+				string rowStatus = Label(row.gameObject, "Status").text;
+				firstStatus = firstStatus ?? rowStatus;
+				text.Append(' ').Append(Label(row.gameObject, "Name").text).Append(" (").Append(rowStatus).Append("),");
+			}
+			if (rows != count || (status != null && firstStatus != Client.Instance.LanguageManager.GetLocalizedString(status.Value))) return null;
+			text.Append(" selected: ").Append(Label(panel, "RightSection/Name").text);
+			return () => Debug.Log(text.ToString());
 		}
 	}
 }

@@ -12,9 +12,7 @@ using Xunit;
 
 /// <summary>The realm box stand-in's answers read by the realm scene, in the process: the realm's orders are
 /// taken from its own message sending (AckSendReceive) instead of the network, and the stand-in's realm and
-/// answers are handed to the realm as its network layer hands over a reply (ClientRealm.ProcessServerMessage).
-/// The panels that show the results (post-battle, the gold celebration) wait for their scene nodes, so the
-/// realm is not stepped on after the answer that opens one: these tests stop at the realm's data and orders.</summary>
+/// answers are handed to the realm as its network layer hands over a reply (ClientRealm.ProcessServerMessage).</summary>
 [Collection("Engine")]
 public class RealmAnswersTests
 {
@@ -77,46 +75,56 @@ public class RealmAnswersTests
 	}
 
 	/// <summary>Two trial players in one run, on the one set of stand-ins (the tapper's friends flow: the player
-	/// on screen and a second player's realm session): a lord name another player has is refused and a free
-	/// one taken; a request to a name no one has is not found; a request to the player reaches their friends
-	/// list, is accepted, and the friend is removed, each side told.</summary>
+	/// on screen and a second player's realm session): on the name panel a lord name another player has is
+	/// refused and a free one taken; on the friends panel a request to a name no one has is not found, the second
+	/// player's request is seen, accepted and the friend removed, each side told; the start panel then shows the
+	/// lord's name.</summary>
 	[Fact]
 	public void TwoPlayersNameTheirLordsAndBefriendThenRemove()
 	{
-		List<string> log = FlowTests.RunPlayer("[NewUser] the second player sees they were removed", 120, "friends");
+		List<string> log = FlowTests.RunPlayer("[NewUser] StartGameNode StartGameTitleLabel", 150, "friends");
 
-		FlowTests.AssertInOrder(log, "realm box: name Bertha accepted", "realm box: name Bertha refused (taken)", "the lord's name: Lord_",
+		FlowTests.AssertInOrder(log, "realm box: name Bertha accepted", "realm box: name Bertha refused (taken)", "the message bar says: This name has already been taken.",
 			"realm box: name Alfred accepted", "the lord's name: Alfred (Valid)",
-			"the second player gets AddFriendStatusChanged 0 Nobody FailedNotFound",
-			"realm box: friend request to Alfred: SuccessPending", "[NewUser] see Bertha's friend request",
-			"realm box: friend request from Bertha: SuccessCompleted", "[NewUser] see Bertha among the friends",
-			"realm box: Bertha removed as a friend", "[NewUser] see the friends list empty", "[NewUser] the second player sees they were removed");
+			"realm box: friend request to Nobody: FailedNotFound", "the message bar says: Nobody not found.",
+			"realm box: friend request to Alfred: SuccessPending", "[NewUser] friends: Bertha (Friend Request)",
+			"realm box: friend request from Bertha: SuccessCompleted", "the second player gets AddFriendStatusChanged 1 Alfred SuccessCompleted",
+			"[NewUser] friends: Bertha (Online)", "realm box: Bertha removed as a friend", "the second player gets RemovedAsFriend",
+			"[NewUser] see the friends list empty", "[NewUser] StartGameNode StartGameTitleLabel: Alfred");
 		Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
 	}
 
-	/// <summary>After a PvE battle (the battle box stand-in has its outcome), the realm state the player
-	/// connects to carries the result; the post-battle panel's Confirm acknowledges it, once.</summary>
+	/// <summary>After a PvE battle (the battle box stand-in has its result), the realm state the player connects to
+	/// carries it: the post-battle panel shows the victory and the mission's name, and its Confirm acknowledges
+	/// the result, once.</summary>
 	[Fact]
-	public void RealmAfterABattleCarriesItsResultUntilAcknowledged()
+	public void PostBattlePanelShowsTheResultAndItsConfirmAcknowledgesIt()
 	{
 		Account player = new Account { TrialName = "trial-after-battle", Session = "session-after-battle",
 			LastResult = new CompletedBattleInfo { BattleID = "StandInRaiders", PlayerWon = true, Experience = 120 } };
 		ClientRealm realm = Connect(player);
 
-		CompletedBattleInfo result = realm.ClientRealmState.BattleResults;
-		Assert.NotNull(result);
-		Assert.True(result.PlayerWon);
-		Assert.False(result.WasDuelBattle);
-		// The panel's title: the mission's name string, found by the battle's ID.
-		Assert.Equal(LocalizedStringID.MT10, Enum.Parse<LocalizedStringID>(realm.ClientRealmState.GetMissionIDFromName(result.BattleID)));
+		GamePanelManager panels = realm.ClientRealmState.UIManager.GamePanelManager;
+		for (int frame = 0; frame < 100 && !panels.IsPanelVisible(GamePanelType.PostBattlePanel); frame++) Host.Step();
+		Assert.True(panels.IsPanelVisible(GamePanelType.PostBattlePanel));
+		GameObject panel = panels.GetPanel(GamePanelType.PostBattlePanel).Transform.gameObject;
+		LanguageManager language = Client.Instance.LanguageManager;
+		Assert.Equal(language.GetLocalizedString(LocalizedStringID.PostBattle_Title_Victory), Text(panel, "Header/Title"));
+		Assert.Equal(language.GetLocalizedString(LocalizedStringID.MT10), Text(panel, "BattleName"));
 
-		// The post-battle panel's Confirm (PostBattlePanel: its nodes aren't in the scene yet).
-		realm.ClientRealmState.OnUserConfirmedBattleResults();
-		realm.ClientRealmState.OnUserConfirmedBattleResults();
+		GameObject confirm = panel.transform.FindIncludingInactive("Confirm").gameObject;
+		confirm.GetComponent<UIButtonClick>().OnClicked(confirm);
+		Host.Step();
 
+		Assert.False(panels.IsPanelVisible(GamePanelType.PostBattlePanel));
 		Assert.Null(realm.ClientRealmState.BattleResults);
 		Assert.Equal(new[] { "AcknowledgeBattleResult;StandInRaiders" }, RealmBoxInProcess.Orders.FindAll(order => order.StartsWith("AcknowledgeBattleResult")));
 		Assert.Empty(Host.Exceptions);
+	}
+
+	static string Text(GameObject panel, string label)
+	{
+		return panel.transform.FindIncludingInactive(label).GetComponent<UILabel>().text;
 	}
 
 	/// <summary>The shop's paid path: a purchase the store holds (the test's own, as a paid one would be) is
