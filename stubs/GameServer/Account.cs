@@ -37,6 +37,8 @@ namespace KingdomsGameServer
 		/// <summary>The players in this player's friends list: RequestSource for a request they sent,
 		/// RequestTarget for one sent to them, InRealm once confirmed.</summary>
 		public readonly Dictionary<Account, FriendStatus> Friends = new Dictionary<Account, FriendStatus>();
+		/// <summary>Whether the realm box has sent this player the message of the day and the live-ops message.</summary>
+		public bool MessagesSent;
 
 		static int ms_lastUserId;
 

@@ -34,6 +34,8 @@ namespace KingdomsGameServer
 		public const int CastleX = 4, CastleY = 7;
 		/// <summary>The raider camp, where the tutorial script spawns its camp.</summary>
 		public const int RaidersX = 12, RaidersY = 9;
+		/// <summary>A quarry, away from the town and the tutorial's places: a structure a new lord may act on.</summary>
+		public const int QuarryX = 13, QuarryY = 4;
 		/// <summary>The camp's mission (ClientRaiderCampStructure.Mission: "Raider" and the invader value's top
 		/// byte): the stand-in's first mission under this name.</summary>
 		public const string RaidersMission = "Raider0";
@@ -294,8 +296,8 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>A cell: type, level, grass level, water distance and count, wetted, mobile, invader, master,
-		/// resident unit, then its structure's states. A meadow cell has none of these; the castle and the raider
-		/// camp have their structures' states (ClientStructure.InitialiseStates).</summary>
+		/// resident unit, then its structure's states. A meadow cell has none of these; the castle, the quarry and the
+		/// raider camp have their structures' states (ClientStructure.InitialiseStates).</summary>
 		static string Cell(int x, int y)
 		{
 			GridCellType type = GridCellType.Grass;
@@ -309,6 +311,13 @@ namespace KingdomsGameServer
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
 					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.TownCastle +
 					" 3 0 0 0 0 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			else if (x == QuarryX && y == QuarryY)
+			{
+				// As the castle's, without the town: facing, no tower or camp; collecting in range 2; tier 0, whole.
+				type = GridCellType.Quarry;
+				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
+					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (x == RaidersX && y == RaidersY)
 			{

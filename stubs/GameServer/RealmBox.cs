@@ -12,7 +12,7 @@
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported. The last battle's result goes in every realm state until acknowledged; the
-// message of the day and the live-ops message (settings below) are sent at each Connect. Every other order is
+// message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
 // acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
 // second realm) is not answered.
 using System;
@@ -36,8 +36,8 @@ namespace KingdomsGameServer
 		/// <summary>The battle box, where duels are fought.</summary>
 		public BattleBox BattleBox { get; set; }
 
-		/// <summary>The stand-in's settings: the message of the day and the live-ops message sent at each
-		/// Connect, none when null (GAMESERVER_MOTD, GAMESERVER_LIVEOPS); the voucher codes and their gifts.</summary>
+		/// <summary>The stand-in's settings: the message of the day and the live-ops message sent at a
+		/// player's first Connect, none when null (GAMESERVER_MOTD, GAMESERVER_LIVEOPS); the voucher codes and their gifts.</summary>
 		public string Motd = Environment.GetEnvironmentVariable("GAMESERVER_MOTD");
 		public string LiveOpsMessage = Environment.GetEnvironmentVariable("GAMESERVER_LIVEOPS");
 		public readonly Dictionary<string, Gift> Vouchers = new Dictionary<string, Gift>
@@ -83,6 +83,8 @@ namespace KingdomsGameServer
 					GameServer.Log("realm box: " + account.TrialName + " connects; sending the realm");
 					// One message: the client finishes each message with the realm state it built.
 					Send(session, NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account));
+					if (account.MessagesSent) break;
+					account.MessagesSent = true;
 					if (Motd != null) Send(session, RealmServerMessageType.MotdMessage + "\n" + Motd.Replace("\n", "[ENDLINE]") + "\n");
 					if (LiveOpsMessage != null) Send(session, RealmServerMessageType.LiveOpsMessage + "\n" + LiveOpsMessage + "\n");
 					break;

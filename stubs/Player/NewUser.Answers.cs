@@ -1,7 +1,7 @@
 // The tapper's answers flow (--new-user answers): the realm screens that wait for the realm box's reply, on
 // screen. With GAMESERVER_MOTD and GAMESERVER_LIVEOPS set, the message of the day's panel is read and
-// accepted and the live-ops bar read at the realm's start. The castle is tapped and one of its actions
-// made: its buttons wait for the box and come back. The records' heroes panel fills, with a table's rows;
+// accepted and the live-ops bar read at the realm's start. The castle's buttons are read; the quarry is
+// tapped and prospected: its buttons wait for the box and come back. The records' heroes panel fills, with a table's rows;
 // the battles panel's outposts button (locked for a new lord, so the tap is what the button does) opens the
 // outposts panel, filled. On the finances' voucher tab a code no one listed gets the game's error on the
 // message bar and the listed one its gift's celebration, whose Confirm acknowledges it. Last a PvE mission
@@ -30,12 +30,22 @@ namespace KingdomsPlayer
 			if (Environment.GetEnvironmentVariable("GAMESERVER_LIVEOPS") != null)
 				Add("read the live-ops bar", () => BarText("LiveOpsMessageBarNode", null));
 
+			// The castle's one action sent to the realm box, Demolish, waits for the castles to unlock: the
+			// quarry's Prospect is the new lord's. Its buttons wait for the box's answer and come back.
 			Add("tap the castle", () => TapCell(realm => (ClientGridCell)realm.ClientRealmState.HexGrid.GetCell(KingdomsGameServer.NewRealm.CastleX, KingdomsGameServer.NewRealm.CastleY)));
 			Add("read the castle's buttons", () => OptionsButtons("StructureOptionsNode"));
-			// The castle's one action sent to the realm box, Demolish, waits for the castles to unlock; its other
-			// buttons open menus.
-			Add("tap the castle's Demolish", () => Click("StructureOptionsNode", "Demolish"));
-			Add("read the refusal", ReadMessage);
+			Add("tap the quarry", () => TapCell(realm => (ClientGridCell)realm.ClientRealmState.HexGrid.GetCell(KingdomsGameServer.NewRealm.QuarryX, KingdomsGameServer.NewRealm.QuarryY)));
+			Add("read the quarry's buttons", () => OptionsButtons("StructureOptionsNode"));
+			Add("tap the quarry's Prospect, and read its buttons", () =>
+			{
+				Action tap = Click("StructureOptionsNode", "Prospect");
+				return tap == null ? null : (Action)(() => { tap(); OptionsButtons("StructureOptionsNode")(); });
+			});
+			Add("see the quarry's buttons come back", () =>
+			{
+				GameObject prospect = GameObject.Find("StructureOptionsNode").transform.FindIncludingInactive("Prospect").gameObject;
+				return prospect.activeInHierarchy && prospect.GetComponent<UIButton>().isEnabled ? OptionsButtons("StructureOptionsNode") : null;
+			});
 
 			Add("tap the realm menu's records button", () => Realm == null ? null : Click("RealmMenuNode", "RecordsButton"));
 			Add("read the heroes", () => Read("HeroesNode/MainSection", "SaintProtector/Details/Name", "GreatestDuelist/Details/Name", "TimeLeft/Time"));

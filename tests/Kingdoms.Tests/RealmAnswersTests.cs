@@ -128,8 +128,8 @@ public class RealmAnswersTests
 	}
 
 	/// <summary>The shop's paid path: a purchase the store holds (the test's own, as a paid one would be) is
-	/// consumed and sent to the realm box for authorization; the box's completion gives the gold pack's result
-	/// (the gold celebration's data), the purchase is finalized and TransactionFinished goes back.</summary>
+	/// consumed and sent to the realm box for authorization; the box's completion gives the gold pack's result,
+	/// the purchase is finalized and TransactionFinished goes back, and the gold celebration shows the pack.</summary>
 	[Fact]
 	public void PaidPurchaseIsAuthorizedCompletedAndFinished()
 	{
@@ -158,6 +158,15 @@ public class RealmAnswersTests
 		Assert.False(GooglePlayInterface.HasPendingTransaction);
 		Assert.Equal(ShopState.Idle, realm.Shop.State);
 		Assert.Contains("TransactionFinished", RealmBoxInProcess.Orders);
+
+		// The gold celebration shows the pack bought.
+		GamePanelManager panels = realm.ClientRealmState.UIManager.GamePanelManager;
+		for (int frame = 0; frame < 60 && !panels.IsPanelVisible(GamePanelType.CelebrationPanel); frame++) Host.Step();
+		GameObject panel = panels.GetPanel(GamePanelType.CelebrationPanel).Transform.gameObject;
+		LanguageManager language = Client.Instance.LanguageManager;
+		Assert.Equal(language.GetLocalizedString(LocalizedStringID.PurchasedGoldTitle), Text(panel, "PanelTitle"));
+		Assert.Equal(language.GetLocalizedString("Shop_Item_" + ShopItemType.GoldPack0), Text(panel, "ContentTitle"));
+		Assert.Null(realm.ClientRealmState.LastShopTransactionResult);
 		Assert.Empty(Host.Exceptions);
 	}
 }
