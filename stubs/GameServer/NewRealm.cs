@@ -34,6 +34,8 @@ namespace KingdomsGameServer
 		public const int CastleX = 4, CastleY = 7;
 		/// <summary>The raider camp, where the tutorial script spawns its camp.</summary>
 		public const int RaidersX = 12, RaidersY = 9;
+		/// <summary>A quarry, away from the town and the tutorial's places: a structure a new lord may act on.</summary>
+		public const int QuarryX = 13, QuarryY = 4;
 		/// <summary>The camp's mission (ClientRaiderCampStructure.Mission: "Raider" and the invader value's top
 		/// byte): the stand-in's first mission under this name.</summary>
 		public const string RaidersMission = "Raider0";
@@ -87,6 +89,11 @@ namespace KingdomsGameServer
 			text.Append(RealmServerMessageType.ClientTuning).Append('\n');
 			BattleSystemSetup setup = StandInBattle.SystemSetup();
 			setup.SeasonModifiers = SeasonModifiers();
+			// A won duel's silver at each rank (rank 1 first; the post-battle panel's reward), the stand-in's own.
+			setup.PVPSilverRewards = new int[PVPRank.LowestRank];
+			for (int rank = 0; rank < setup.PVPSilverRewards.Length; rank++) setup.PVPSilverRewards[rank] = 250 - 10 * rank;
+			// The heroes tables' gold prizes for the first three places (the heroes panel's tables), the stand-in's own.
+			setup.HOTDGoldRewards = new[] { 100, 50, 25 };
 			// The raider camp's mission: the stand-in's first mission again, under the camp's name.
 			BattleSystemSetup.MissionSetup raiders = StandInBattle.SystemSetup().Missions[0];
 			raiders.Name = RaidersMission;
@@ -289,8 +296,8 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>A cell: type, level, grass level, water distance and count, wetted, mobile, invader, master,
-		/// resident unit, then its structure's states. A meadow cell has none of these; the castle and the raider
-		/// camp have their structures' states (ClientStructure.InitialiseStates).</summary>
+		/// resident unit, then its structure's states. A meadow cell has none of these; the castle, the quarry and the
+		/// raider camp have their structures' states (ClientStructure.InitialiseStates).</summary>
 		static string Cell(int x, int y)
 		{
 			GridCellType type = GridCellType.Grass;
@@ -304,6 +311,13 @@ namespace KingdomsGameServer
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
 					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.TownCastle +
 					" 3 0 0 0 0 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			else if (x == QuarryX && y == QuarryY)
+			{
+				// As the castle's, without the town: facing, no tower or camp; collecting in range 2; tier 0, whole.
+				type = GridCellType.Quarry;
+				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
+					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (x == RaidersX && y == RaidersY)
 			{

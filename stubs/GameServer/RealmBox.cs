@@ -7,11 +7,12 @@
 // payload, and the purchase ends at the store, unpaid. DuelRequest (a search, or a friend's id for a friendly
 // duel) finds the stand-in's opponent after a short wait and gets StartDuelBattle, unless DuelRequestCancel
 // (answered MatchmakingCancelled) comes first; a duel's result, from the battle box, changes the player's
-// PvP rank by the game's rules (PVPRank). The orders whose screens wait for a reply get it
+// PvP rank by the game's rules (PVPRank) when the client acknowledges it, as the client changes its own then
+// (so the realm state carries the rank from before the duel with its result). The orders whose screens wait for a reply get it
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported. The last battle's result goes in every realm state until acknowledged; the
-// message of the day and the live-ops message (settings below) are sent at each Connect. Every other order is
+// message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
 // acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
 // second realm) is not answered.
 using System;
@@ -35,8 +36,8 @@ namespace KingdomsGameServer
 		/// <summary>The battle box, where duels are fought.</summary>
 		public BattleBox BattleBox { get; set; }
 
-		/// <summary>The stand-in's settings: the message of the day and the live-ops message sent at each
-		/// Connect, none when null (GAMESERVER_MOTD, GAMESERVER_LIVEOPS); the voucher codes and their gifts.</summary>
+		/// <summary>The stand-in's settings: the message of the day and the live-ops message sent at a
+		/// player's first Connect, none when null (GAMESERVER_MOTD, GAMESERVER_LIVEOPS); the voucher codes and their gifts.</summary>
 		public string Motd = Environment.GetEnvironmentVariable("GAMESERVER_MOTD");
 		public string LiveOpsMessage = Environment.GetEnvironmentVariable("GAMESERVER_LIVEOPS");
 		public readonly Dictionary<string, Gift> Vouchers = new Dictionary<string, Gift>
@@ -82,6 +83,8 @@ namespace KingdomsGameServer
 					GameServer.Log("realm box: " + account.TrialName + " connects; sending the realm");
 					// One message: the client finishes each message with the realm state it built.
 					Send(session, NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account));
+					if (account.MessagesSent) break;
+					account.MessagesSent = true;
 					if (Motd != null) Send(session, RealmServerMessageType.MotdMessage + "\n" + Motd.Replace("\n", "[ENDLINE]") + "\n");
 					if (LiveOpsMessage != null) Send(session, RealmServerMessageType.LiveOpsMessage + "\n" + LiveOpsMessage + "\n");
 					break;
@@ -92,7 +95,6 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.StartNextBattleQuestMission:
 					MissionType missionType = order == RealmClientOrderType.StartMission && parts.Length > 1 ? (MissionType)int.Parse(parts[1]) : MissionType.Normal;
 					account.MissionInProgress = StandInBattle.MissionName(missionType);
-					account.LastMission = account.MissionInProgress;
 					GameServer.Log("realm box: PvE battle " + account.MissionInProgress);
 					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
 					break;
@@ -157,8 +159,10 @@ namespace KingdomsGameServer
 					Send(session, voucher);
 					break;
 				case RealmClientOrderType.AcknowledgeBattleResult:
-					account.BattlesAcknowledged = account.BattlesFought;
+					CompletedBattleInfo result = account.LastResult;
+					account.LastResult = null;
 					GameServer.Log("realm box: battle result acknowledged");
+					if (result != null && result.WasDuelBattle) DuelEnded(account, result.PlayerWon, result.Friendly);
 					break;
 				default:
 					GameServer.Log("realm box: " + order + " acknowledged");
@@ -195,9 +199,9 @@ namespace KingdomsGameServer
 			account.DuelSearch = null;
 		}
 
-		/// <summary>A duel's result, from the battle box: the player's rank changes by the game's rules (a
-		/// friendly duel changes nothing).</summary>
-		internal static void DuelEnded(Account account, bool won, bool friendly)
+		/// <summary>A duel's result, acknowledged: the player's rank changes by the game's rules (a friendly
+		/// duel changes nothing).</summary>
+		static void DuelEnded(Account account, bool won, bool friendly)
 		{
 			string before = PVPRank.Serialize(account.PVPRank);
 			account.PVPRank.Modify(won, friendly);
