@@ -673,6 +673,7 @@ namespace KingdomsClient {
 			m_nonModalPanelShowFilters[GamePanelType.OutpostUserInfoPanel] = showUserInfoPanels && this.ClientRealmState.RealmMode == RealmModeType.Outpost;
 
 			m_nonModalPanelShowFilters[GamePanelType.RealmMenuPanel] = showUserInfoPanels;
+			m_nonModalPanelShowFilters[GamePanelType.CellInfoPanel] = true;
 			// The quests panel keeps showing on large screens even under a big panel; only small
 			// screens apply the force-hide rules to it.
 			m_nonModalPanelShowFilters[GamePanelType.QuestsInfoPanel] = !Client.IsSmallScreen || (!forceHideUserInfoPanels && !forceHideUserInfoPanelsForPanelType);

@@ -91,21 +91,26 @@ namespace KingdomsGameServer
 			BattleSystemSetup.MissionSetup raiders = StandInBattle.SystemSetup().Missions[0];
 			raiders.Name = RaidersMission;
 			setup.Missions = new List<BattleSystemSetup.MissionSetup>(setup.Missions) { raiders }.ToArray();
-			// Each master's details, which the realm asks of every structure; none of them goes into a building
-			// here.
+			// Each master's details, which the realm asks of every structure, and what the master demands before
+			// he comes (the masters panel shows it); none of them goes into a building here.
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
 			for (int master = 0; master < setup.MasterTypeDetails.Length; master++)
-				setup.MasterTypeDetails[master] = new BattleSystemSetup.MasterDetails { MasterType = (MasterType)master, LegalBuildings = new GridCellType[0] };
-			// The honour levels from the second unlock the gated buildings, a few a level.
+				setup.MasterTypeDetails[master] = new BattleSystemSetup.MasterDetails { MasterType = (MasterType)master, LegalBuildings = new GridCellType[0],
+					EffectValue = 10, Objective = new MasterObjective { ObjectiveType = MasterObjectiveType.HaveActiveBuildings, ObjectiveValue = 3 } };
+			// The first honour level opens the missions (the first realm quests ask for a won mission); the
+			// honour levels from the second unlock the gated buildings and the crest, quest battles, masters and
+			// duels, a few a level.
+			setup.HonorLevelRewards[0].ContentRewards = new[] { GatedContentType.Missions };
 			GatedContentType[][] unlocks =
 			{
-				new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm },
-				new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour },
-				new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop },
-				new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks },
+				new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup },
+				new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests },
+				new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
+				new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
 			};
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
 				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
+			PanelSettings(setup);
 			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(setup)).Append('\n');
 
 			// Demolish time factors, then the construction costs, the upgrade costs (a line a tier) and the
@@ -155,6 +160,29 @@ namespace KingdomsGameServer
 			return text.ToString();
 		}
 
+		/// <summary>What the realm's panels read of the settings: the experience a unit's next rank and its
+		/// skill points cost, how far its stats may be raised by rank, the gold prices (the lord's
+		/// portrait and crest parts free), the store's gold packs and the court advisors' days.</summary>
+		static void PanelSettings(BattleSystemSetup setup)
+		{
+			setup.RankExperienceCost = new[] { 0, 100, 250 };
+			setup.SkillExperienceCosts = new[] { 50, 100, 150, 200, 250, 300 };
+			setup.NonchargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 2, 4, 6 } } };
+			setup.ChargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 1, 2, 3 } } };
+			setup.GoldCosts = new int[(int)GoldCostType.Count];
+			setup.GoldCosts[(int)GoldCostType.Speedup] = 1;
+			setup.GoldCosts[(int)GoldCostType.GoldconvertiontoSC] = 10;
+			setup.GoldCosts[(int)GoldCostType.Heal1Unit] = 2;
+			setup.GoldCosts[(int)GoldCostType.Advisor1Day] = 5;
+			setup.GoldCosts[(int)GoldCostType.Advisor7Day] = 25;
+			setup.GoldCosts[(int)GoldCostType.Advisor30Day] = 80;
+			int[] gold = { 500, 450, 950, 2000, 5500, 12000 };
+			setup.ShopPackages = new BattleSystemSetup.ShopPackageSetup[gold.Length];
+			for (int pack = 0; pack < gold.Length; pack++)
+				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = gold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
+			setup.AdvisorDurations = new[] { 24 * 3600, 7 * 24 * 3600, 30 * 24 * 3600 };
+		}
+
 		/// <summary>The seasons change nothing here: every modifier is 100 percent.</summary>
 		static BattleSystemSetup.SeasonModifiersSetup SeasonModifiers()
 		{
@@ -179,12 +207,15 @@ namespace KingdomsGameServer
 			text.Append(CrestConfig.Serialize(Crest)).Append('\n');
 			text.Append(Width).Append(' ').Append(Height).Append(' ').Append(RegionCells).Append(' ').Append(RegionCells).Append(' ')
 				.Append(CurrencyType.None).Append('\n');
-			// No mobile or system manager setups; the structure setups of the castle and of the quarry, whose
-			// spacing the construction rules take from its collection range.
+			// No mobile setups; the structure setups of the castle and of the quarry, whose spacing the
+			// construction rules take from its collection range; the grass's system manager setup (the cell
+			// info reads its regrowth), the base setup's: nothing spawns or grows.
 			text.Append("0\n2\n");
 			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Quarry).Append(' ').Append(StructureSetup(2, ResourceType.Stone)).Append('\n');
-			text.Append("0\n");
+			StringWriter grass = new StringWriter();
+			new SystemManagerSetup().Serialize(grass);
+			text.Append("1 ").Append(SystemManagerType.Grass).Append(' ').Append(grass).Append('\n');
 			text.Append(Regions()).Append('\n');
 			return text.ToString();
 		}
@@ -247,8 +278,8 @@ namespace KingdomsGameServer
 			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
 			// walls and workers.
 			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
-			// Nothing unlocked yet, nothing unlocked last.
-			Token(text, ClientRealmStateSerializationToken.GatedContent).Append("0 0\n");
+			// What the first honour level unlocks, nothing unlocked last.
+			Token(text, ClientRealmStateSerializationToken.GatedContent).Append("1 ").Append(GatedContentType.Missions).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.RealmQuestSystem).Append(Quests()).Append('\n');

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using KingdomsClient;
+using KingdomsGameServer;
 using KingdomsRealm;
 using UnityEngine;
 
@@ -24,35 +25,122 @@ namespace KingdomsPlayer
 			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
 			Add("accept the terms", () => Click("AcceptButton"));
 			Add("see the realm's menu, top and user panels", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) && IsOpen(GamePanelType.TopPanel) && IsOpen(GamePanelType.UserInfoPanel) ? Nothing : null);
+			AddSeen(GamePanelType.QuestsInfoPanel);
 
-			// A realm button's click: the records button posts its click sound and opens the records.
-			Add("tap the realm menu's records button", () => Click("RealmMenuNode", "RecordsButton"));
+			// The castle tapped shows its options and its cell's info; its train workers and advisors buttons.
+			Add("tap the castle", () => TapCell(r => (ClientGridCell)r.ClientRealmState.HexGrid.GetCell(NewRealm.CastleX, NewRealm.CastleY)));
+			AddSeen(GamePanelType.StructureOptionsPanel);
+			AddSeen(GamePanelType.CellInfoPanel);
+			Add("tap the castle's train workers button", () => Click("StructureOptionsNode", "TrainWorkersMenu"));
+			AddSeen(GamePanelType.TrainWorkersPanel);
+			AddClose(GamePanelType.TrainWorkersPanel, GamePanelType.TrainWorkersPanel, false, "Exit");
+			Add("tap the castle's advisors button", () => Click("StructureOptionsNode", "AdvisorsMenu"));
+			AddSeen(GamePanelType.CourtAdvisorsPanel);
+			AddClose(GamePanelType.CourtAdvisorsPanel, GamePanelType.CourtAdvisorsPanel);
+			// A realm quest of the quests panel tapped shows its details.
+			Add("tap the first realm quest", () => Click("QuestsInfoNode", "KingsPath_000:Kings_Path1_Quest1"));
+			AddSeen(GamePanelType.QuestDetailsPanel);
+			AddClose(GamePanelType.QuestDetailsPanel, GamePanelType.QuestDetailsPanel);
+
+			// A realm button's click: the setups button posts its click sound and opens the setups on the army;
+			// the realm menu and the user panel give way to it.
+			Add("tap the realm menu's setups button", () => Click("RealmMenuNode", "SetupsButton"));
 			Add("listen", Within(2f, () => AkSoundEngine.PostedEvents.Exists(e => e.Key == "realm_ui_generic_click"), "heard realm_ui_generic_click", "no click sound"));
-			AddSeen(GamePanelType.RecordsPanelGroupPanel);
-			// The heroes tab shows its Exit once the realm box has sent the heroes, which it doesn't yet: the tap
-			// is what that Exit does.
-			AddClose(GamePanelType.RecordsPanelGroupPanel, GamePanelType.HeroesPanel, true);
-			// The records' friends tab.
-			Add("open the records", () => Panels == null ? null : (Action)(() => Panels.TryShowRecordsPanelGroupPanel()));
-			Add("tap the records' friends tab", () => Click("Tab1", "Icon"));
-			AddSeen(GamePanelType.FriendsSetupPanel);
-			AddClose(GamePanelType.FriendsSetupPanel, GamePanelType.FriendsSetupPanel);
+			AddSeen(GamePanelType.SetupsPanelGroupPanel);
+			AddSeen(GamePanelType.ArmySetupPanel);
+			AddHidden(GamePanelType.RealmMenuPanel);
+			AddHidden(GamePanelType.UserInfoPanel);
+			// A unit of the army list, then its details: the unit's customisation; its skill reset asks first
+			// and comes back to it; its Back goes back to the army.
+			Add("tap the army list's swordsmen", () => ClickRow(GamePanelType.ArmySetupPanel, "Grid", "Swordsmen"));
+			Add("tap the army's Details button", () => Click("ArmySetupNode", "0Details"));
+			AddSeen(GamePanelType.UnitCustomizationPanel);
+			Add("tap the skill's reset button", () => ClickIn(GamePanelType.UnitCustomizationPanel, "ResetSkillButton"));
+			AddSeen(GamePanelType.SimpleConfirmationPanel);
+			AddClose(GamePanelType.SimpleConfirmationPanel, GamePanelType.SimpleConfirmationPanel, false, "Cancel");
+			AddSeen(GamePanelType.UnitCustomizationPanel);
+			AddClose(GamePanelType.UnitCustomizationPanel, GamePanelType.UnitCustomizationPanel, false, "BackOrExit");
+			AddSeen(GamePanelType.ArmySetupPanel);
+			// Disbanding the selected unit asks first.
+			Add("tap the army list's swordsmen", () => ClickRow(GamePanelType.ArmySetupPanel, "Grid", "Swordsmen"));
+			Add("tap the army's Disband button", () => Click("ArmySetupNode", "4Disband"));
+			AddSeen(GamePanelType.AdvanceConfirmationPanel);
+			AddClose(GamePanelType.AdvanceConfirmationPanel, GamePanelType.AdvanceConfirmationPanel, false, "Cancel");
+			AddSeen(GamePanelType.ArmySetupPanel);
+			// The powers tab; the crest's and the masters' tabs are locked for a new player: each says why.
+			Add("tap the setups' powers tab", () => Click("Tab1", "Icon"));
+			AddSeen(GamePanelType.PowerSetupPanel);
+			Add("tap the setups' masters tab", () => Click("Tab4", "Icon"));
+			Add("read the message", ReadMessage);
+			Add("tap the setups' crest tab", () => Click("Tab3", "Icon"));
+			Add("read the message", ReadMessage);
+			AddClose(GamePanelType.SetupsPanelGroupPanel, GamePanelType.PowerSetupPanel);
+			AddSeen(GamePanelType.RealmMenuPanel);
+			AddSeen(GamePanelType.UserInfoPanel);
 
-			// A meadow cell tapped shows its info; a cell of a region not yet open clears the selection.
-			AddScreen(GamePanelType.BattleTypePanel, p => p.TryShowBattleTypePanel());
-			AddScreen(GamePanelType.PowerSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Power));
-			AddScreen(GamePanelType.ShopVoucherPanel, p => p.TryShowFinancesPanelGroupPanel(FinancesPanelGroupTabType.Voucher));
-			AddScreen(GamePanelType.SimpleConfirmationPanel, p => { p.TryShowSimpleConfirmationPanel("?", "?", () => { }, () => { }); return true; });
-			AddScreen(GamePanelType.AdvanceConfirmationPanel, p => p.TryShowConfirmDisbandUnitPanel(new ConfirmDisbandUnitPanelInitialiser("?", "?", "?", UnitType.Levies, 0, b => p.HideCurrentPanel(), b => p.HideCurrentPanel())));
+			// The portrait as the tutorial's avatar step opens it (the user panel's portrait opens it only once a
+			// first portrait is chosen), and the crest as the crest's unlock celebration opens it: one attribute
+			// each changed with its Next button, then Confirm.
+			AddScreen(GamePanelType.PortraitSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Portrait), "Confirm", false, "Face");
+			AddScreen(GamePanelType.CrestSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Crest), "Confirm", false, "PrimaryColour");
+			// The masters, as the quests panel's master quest button opens them.
+			AddScreen(GamePanelType.MastersSetupPanel, p => { p.ShowMastersSetupPanel(); return true; });
+
+			// The finances: the shop, then the gold exchange and voucher tabs.
+			Add("tap the realm menu's finances button", () => Click("RealmMenuNode", "FinancesButton"));
+			AddSeen(GamePanelType.FinancesPanelGroupPanel);
+			AddSeen(GamePanelType.ShopPanel);
+			Add("tap the finances' exchange tab", () => Click("Tab1", "Icon"));
+			AddSeen(GamePanelType.GoldExchangePanel);
+			Add("tap the finances' voucher tab", () => Click("Tab2", "Icon"));
+			AddSeen(GamePanelType.ShopVoucherPanel);
+			AddClose(GamePanelType.FinancesPanelGroupPanel, GamePanelType.ShopVoucherPanel);
+
+			// The battles: the missions; quest battles and duels are locked for a new player: each says why.
+			Add("tap the realm menu's battles button", () => Click("RealmMenuNode", "BattlesButton"));
+			AddSeen(GamePanelType.BattleTypePanel);
+			Add("tap the missions", () => Click("BattleTypeNode", "BattleType0"));
+			AddSeen(GamePanelType.MissionsBattlePanel);
+			AddClose(GamePanelType.MissionsBattlePanel, GamePanelType.MissionsBattlePanel, false, "Exit");
+			AddSeen(GamePanelType.BattleTypePanel);
+			Add("tap the quest battles", () => Click("BattleTypeNode", "BattleType1"));
+			Add("read the message", ReadMessage);
+			Add("tap the duels", () => Click("BattleTypeNode", "BattleType2"));
+			Add("read the message", ReadMessage);
+			AddClose(GamePanelType.BattleTypePanel, GamePanelType.BattleTypePanel, false, "Exit");
+
+			// The seasons from the top panel's wheel: the season's information, then the season to set.
+			Add("tap the top panel's seasons wheel", () => Click("TopNode", "SeasonsWheel"));
+			AddSeen(GamePanelType.SeasonsPanelGroupPanel);
+			AddSeen(GamePanelType.SeasonInfoPanel);
+			Add("tap the seasons' set season tab", () => Click("Tab1", "Icon"));
+			AddSeen(GamePanelType.SetSeasonPanel);
+			AddClose(GamePanelType.SeasonsPanelGroupPanel, GamePanelType.SetSeasonPanel, false, "Exit");
+
+			// The game menu from the realm menu's options button: the registration (it takes the game menu's place).
+			// The rate button shows once rating is unlocked, which it isn't for a new player.
+			Add("tap the realm menu's options button", () => Click("RealmMenuNode", "OptionsButton"));
+			AddSeen(GamePanelType.GameMenuPanel);
+			Add("tap the game menu's register button", () => Click("GameMenuNode", "0Register"));
+			AddSeen(GamePanelType.RegistrationPanel);
+			AddClose(GamePanelType.RegistrationPanel, GamePanelType.RegistrationPanel);
+
+			// Panels the game opens on its own; the tap is the call the game makes.
+			// A friend's duel request (ClientRealmState.OnIncomingFriendlyDuelRequest): declined; the request
+			// the player sent closes when its time runs out.
+			AddScreen(GamePanelType.FriendlyDuelConfirmPanel, p => { p.TryShowFriendlyDuelConfirm(1, 60); return true; }, "Decline");
+			Add("open " + GamePanelType.FriendlyDuelRequestPanel, () => Panels == null ? null : (Action)(() => Panels.TryShowFriendlyDuelRequest(1, 2)));
+			AddSeen(GamePanelType.FriendlyDuelRequestPanel);
+			AddHidden(GamePanelType.FriendlyDuelRequestPanel);
 			AddScreen(GamePanelType.DuelBattlePanel, p => { p.TryShowDuelBattlePanel(false); return true; });
 			AddScreen(GamePanelType.AdvisorPanel, p => p.TryShowTutorialAdvisor(AdvisorPanelMode.Story, "?", false));
 			AddScreen(GamePanelType.WarningPanel, p => p.TryShowWarningPanel(LocalizedStringID.Shop_Message_TransactionFailed));
 			AddScreen(GamePanelType.MotdPanel, p => p.TryShowMotdMessage("?", b => { }));
-			AddScreen(GamePanelType.CourtAdvisorsPanel, p => { p.TryShowCourtAdvisorsPanel(); return true; });
 			// Exit reverts the resolution, which reloads the realm; Confirm keeps it.
 			AddScreen(GamePanelType.ConfirmResolutionPanel, p => p.TryShowConfirmResolutionPanel(), "Confirm");
 			AddScreen(GamePanelType.KingsPathPanel, p => p.TryShowKingsPathPanel(0));
 			AddScreen(GamePanelType.RaidersInvadersPanel, p => p.TryShowRaidersInvadersPanel(new RaiderInvaderEvent(RaiderInvaderEventType.StartsRaiding, true, Realm.ClientRealmState.HexGrid.GetCell(3, 4), "?", 10)));
+			// As the rating's unlock shows it.
 			AddScreen(GamePanelType.RateUsPanel, p => p.TryShowRateUsPanel(false));
 			AddScreen(GamePanelType.ConfirmLowerQualityPanel, p => p.TryShowConfirmLowerQualityPanel());
 			AddScreen(GamePanelType.VikingOutpostsPanel, p => p.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false)));
@@ -60,9 +148,6 @@ namespace KingdomsPlayer
 			AddScreen(GamePanelType.OutpostCargoPanel, p => p.TryShowOutpostCargoPanel());
 			AddScreen(GamePanelType.OutpostLeaderboardPanel, p => p.TryShowOutpostLeaderboardPanel(false, false));
 
-			// The crest and the portrait: one attribute each changed with its Next button, then Confirm.
-			AddScreen(GamePanelType.CrestSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Crest), "Confirm", false, "PrimaryColour");
-			AddScreen(GamePanelType.PortraitSetupPanel, p => p.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Portrait), "Confirm", false, "Face");
 			// The tutorial's step after the portrait.
 			AddScreen(GamePanelType.NameSetupPanel, p => p.TryShowNameSetupPanel());
 			// After a won duel (PostBattlePanel).
@@ -76,6 +161,22 @@ namespace KingdomsPlayer
 
 			// The options' language buttons: each language applied (the realm reloads) and a label read.
 			AddLanguageTaps();
+			// The options' Back goes back to the game menu, and its Exit to the realm.
+			AddClose(GamePanelType.GameOptionsPanel, GamePanelType.GameOptionsPanel, false, "Back");
+			AddSeen(GamePanelType.GameMenuPanel);
+			AddClose(GamePanelType.GameMenuPanel, GamePanelType.GameMenuPanel, false, "Exit");
+			// The records: the heroes tab first.
+			Add("tap the realm menu's records button", () => Click("RealmMenuNode", "RecordsButton"));
+			AddSeen(GamePanelType.RecordsPanelGroupPanel);
+			// The heroes tab shows its Exit once the realm box has sent the heroes, which it doesn't yet: the tap
+			// is what that Exit does.
+			AddClose(GamePanelType.RecordsPanelGroupPanel, GamePanelType.HeroesPanel, true);
+			// The records' friends tab.
+			Add("open the records", () => Panels == null ? null : (Action)(() => Panels.TryShowRecordsPanelGroupPanel()));
+			Add("tap the records' friends tab", () => Click("Tab1", "Icon"));
+			AddSeen(GamePanelType.FriendsSetupPanel);
+			AddClose(GamePanelType.FriendsSetupPanel, GamePanelType.FriendsSetupPanel);
+
 			Add("panels done", () => Nothing);
 		}
 
@@ -118,6 +219,34 @@ namespace KingdomsPlayer
 			AddSeen(type);
 			Add("hide " + type, () => Panels == null ? null : (Action)(() => Panels.HideAdvisor(AdvisorPanelMode.Instruction)));
 			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is closed", type + " did not close"));
+		}
+
+		void AddHidden(GamePanelType type)
+		{
+			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is hidden", type + " did not hide"));
+		}
+
+		/// <summary>A click on the active button of this name inside the panel.</summary>
+		static Action ClickIn(GamePanelType type, string name)
+		{
+			GamePanelManager panels = Panels;
+			return panels != null && IsOpen(type) ? TapAction(panels.GetPanel(type).Transform, new[] { name }) : null;
+		}
+
+		/// <summary>A click on the first active row of the panel's list (the named grid's children), of a
+		/// name ending as given.</summary>
+		static Action ClickRow(GamePanelType type, string grid, string nameEnd = "")
+		{
+			GamePanelManager panels = Panels;
+			Transform list = panels != null && IsOpen(type) ? TransformHelpers.FindIncludingInactive(panels.GetPanel(type).Transform, grid) : null;
+			if (list == null) return null;
+			foreach (Transform row in list)
+			{
+				UIButtonClick button = row.GetComponent<UIButtonClick>();
+				if (row.gameObject.activeInHierarchy && row.name.EndsWith(nameEnd) && button != null && button.OnClicked != null)
+					return () => row.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
+			return null;
 		}
 
 		void AddSeen(GamePanelType type)

@@ -1,44 +1,39 @@
 using System.Collections.Generic;
-using KingdomsClient;
 using Xunit;
 
 /// <summary>The realm's screens, from the start command with the tapper's panels flow (stubs/Player/NewUser.Panels.cs):
-/// each opens the way the game opens it, is active, and closes with its own Close/Back; a realm button's click posts
-/// its sound; the crest and portrait each change one attribute and Confirm sends them; the options' language buttons
-/// switch the game between its four languages. Panels that wait for realm data the realm box doesn't send yet (army,
-/// shop, seasons, missions, structures, quests, outposts...) or for other issues' nodes (game menu, registration,
-/// construction options) are not in the flow.</summary>
+/// each opens the way the game opens it (a cell or a button tapped, a tab, otherwise the GamePanelManager call that the
+/// realm or another panel makes), is active, and closes with its own Close/Back; a realm button's click posts its sound;
+/// the locked tabs and battle types say why; the crest and portrait each change one attribute and Confirm sends them;
+/// the options' language buttons switch the game between its four languages.</summary>
 public class RealmPanelsTests
 {
-	static readonly GamePanelType[] Screens =
-	{
-		GamePanelType.RecordsPanelGroupPanel, GamePanelType.FriendsSetupPanel, GamePanelType.BattleTypePanel, GamePanelType.PowerSetupPanel, GamePanelType.ShopVoucherPanel,
-		GamePanelType.SimpleConfirmationPanel, GamePanelType.AdvanceConfirmationPanel, GamePanelType.DuelBattlePanel, GamePanelType.AdvisorPanel,
-		GamePanelType.WarningPanel, GamePanelType.MotdPanel, GamePanelType.CourtAdvisorsPanel, GamePanelType.ConfirmResolutionPanel,
-		GamePanelType.KingsPathPanel, GamePanelType.RaidersInvadersPanel, GamePanelType.RateUsPanel, GamePanelType.ConfirmLowerQualityPanel,
-		GamePanelType.VikingOutpostsPanel, GamePanelType.ReturnToRealmPanel, GamePanelType.OutpostCargoPanel, GamePanelType.OutpostLeaderboardPanel,
-		GamePanelType.CrestSetupPanel, GamePanelType.PortraitSetupPanel, GamePanelType.NameSetupPanel, GamePanelType.CelebrationPanel,
-		GamePanelType.AdvisorSmallPanel, GamePanelType.AdvisorVerySmallPanel,
-	};
+	/// <summary>What the flow sees, in order ("X" alone: X is open, then X is closed).</summary>
+	const string Seen =
+		"QuestsInfoPanel is open|StructureOptionsPanel is open|CellInfoPanel is open|TrainWorkersPanel|CourtAdvisorsPanel|QuestDetailsPanel|" +
+		"heard realm_ui_generic_click|SetupsPanelGroupPanel is open|ArmySetupPanel is open|RealmMenuPanel is hidden|UserInfoPanel is hidden|" +
+		"UnitCustomizationPanel is open|SimpleConfirmationPanel|UnitCustomizationPanel is closed|AdvanceConfirmationPanel|PowerSetupPanel is open|" +
+		"the message bar says: Reach Lord level 4 to unlock.|the message bar says: Reach Lord level 2 to unlock.|SetupsPanelGroupPanel is closed|" +
+		"RealmMenuPanel is open|UserInfoPanel is open|PortraitSetupPanel|CrestSetupPanel|MastersSetupPanel|FinancesPanelGroupPanel is open|ShopPanel is open|" +
+		"GoldExchangePanel is open|ShopVoucherPanel is open|FinancesPanelGroupPanel is closed|BattleTypePanel is open|MissionsBattlePanel|" +
+		"the message bar says: Reach Lord level 3 to unlock.|the message bar says: Reach Lord level 5 to unlock.|BattleTypePanel is closed|" +
+		"SeasonsPanelGroupPanel is open|SeasonInfoPanel is open|SetSeasonPanel is open|SeasonsPanelGroupPanel is closed|GameMenuPanel is open|" +
+		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is hidden|DuelBattlePanel|AdvisorPanel|" +
+		"WarningPanel|MotdPanel|ConfirmResolutionPanel|KingsPathPanel|RaidersInvadersPanel|RateUsPanel|ConfirmLowerQualityPanel|VikingOutpostsPanel|" +
+		"ReturnToRealmPanel|OutpostCargoPanel|OutpostLeaderboardPanel|NameSetupPanel|CelebrationPanel|AdvisorSmallPanel|AdvisorVerySmallPanel|" +
+		"PowerSetupPanel is closed|GameOptionsPanel is open|GameCreditsPanel|TermsOfServicePanel|language English: Language|GameOptionsPanel is closed|" +
+		"language French: Langue|GameOptionsPanel is closed|language German: Sprache|GameOptionsPanel is closed|language Spanish: Idioma|" +
+		"GameOptionsPanel is closed|GameMenuPanel is open|GameMenuPanel is closed|RecordsPanelGroupPanel is open|RecordsPanelGroupPanel is closed|" +
+		"FriendsSetupPanel|panels done";
 
 	[Fact]
 	public void RealmPanelsOpenAndCloseAsTheGameOpensThem()
 	{
 		List<string> log = FlowTests.RunPlayer("[NewUser] panels done", 400, "panels");
 
-		List<string> steps = new List<string> { "(ConnectCompleted)", "[NewUser] see the realm's menu, top and user panels",
-			"[NewUser] tap the realm menu's records button", "[NewUser] heard realm_ui_generic_click" };
-		foreach (GamePanelType type in Screens)
-		{
-			steps.Add("[NewUser] " + type + " is open");
-			steps.Add("[NewUser] " + type + " is closed");
-		}
-		// The options, its credits and legal documents, then each language applied (the options close) and
-		// the language row's title read again.
-		steps.AddRange(new[] { "GameOptionsPanel is open", "GameCreditsPanel is open", "GameCreditsPanel is closed", "TermsOfServicePanel is open",
-			"TermsOfServicePanel is closed", "[NewUser] language English: Language", "GameOptionsPanel is closed", "[NewUser] language French: Langue",
-			"GameOptionsPanel is closed", "[NewUser] language German: Sprache", "GameOptionsPanel is closed", "[NewUser] language Spanish: Idioma",
-			"[NewUser] panels done" });
+		List<string> steps = new List<string> { "(ConnectCompleted)" };
+		foreach (string seen in Seen.Split('|'))
+			steps.AddRange(seen.Contains(' ') ? new[] { "[NewUser] " + seen } : new[] { "[NewUser] " + seen + " is open", "[NewUser] " + seen + " is closed" });
 		FlowTests.AssertInOrder(log, steps.ToArray());
 		Assert.Contains(log, line => line.Contains("realm box: ApplyCrestSettings acknowledged"));
 		Assert.Contains(log, line => line.Contains("realm box: ApplyPortraitSettings acknowledged"));
