@@ -37,6 +37,9 @@ namespace KingdomsPlayer
 			Add("tap the castle's advisors button", () => Click("StructureOptionsNode", "AdvisorsMenu"));
 			AddSeen(GamePanelType.CourtAdvisorsPanel);
 			AddClose(GamePanelType.CourtAdvisorsPanel, GamePanelType.CourtAdvisorsPanel);
+			Add("tap the castle's upgrade button", () => Click("StructureOptionsNode", "UpgradeBuildingMenu"));
+			AddSeen(GamePanelType.UpgradeBuildingPanel);
+			AddClose(GamePanelType.UpgradeBuildingPanel, GamePanelType.UpgradeBuildingPanel, false, "Exit");
 			// A realm quest of the quests panel tapped shows its details.
 			Add("tap the first realm quest", () => Click("QuestsInfoNode", "KingsPath_000:Kings_Path1_Quest1"));
 			AddSeen(GamePanelType.QuestDetailsPanel);
@@ -132,6 +135,10 @@ namespace KingdomsPlayer
 			Add("open " + GamePanelType.FriendlyDuelRequestPanel, () => Panels == null ? null : (Action)(() => Panels.TryShowFriendlyDuelRequest(1, 2)));
 			AddSeen(GamePanelType.FriendlyDuelRequestPanel);
 			AddHidden(GamePanelType.FriendlyDuelRequestPanel);
+			// A church and a barracks tapped (ClientRealmState.FingerUp): the new realm has neither, so the call is
+			// made on the castle's cell.
+			AddScreen(GamePanelType.ChurchPanel, p => p.TryShowChurchPanel(Castle));
+			AddScreen(GamePanelType.UnitSelectionPanel, p => p.TryShowUnitSelectionPanel(Castle));
 			AddScreen(GamePanelType.DuelBattlePanel, p => { p.TryShowDuelBattlePanel(false); return true; });
 			AddScreen(GamePanelType.AdvisorPanel, p => p.TryShowTutorialAdvisor(AdvisorPanelMode.Story, "?", false));
 			AddScreen(GamePanelType.WarningPanel, p => p.TryShowWarningPanel(LocalizedStringID.Shop_Message_TransactionFailed));
@@ -187,6 +194,11 @@ namespace KingdomsPlayer
 				ClientRealm realm = Realm;
 				return realm != null ? realm.ClientRealmState.UIManager.GamePanelManager : null;
 			}
+		}
+
+		static ClientGridCell Castle
+		{
+			get { return (ClientGridCell)Realm.ClientRealmState.HexGrid.GetCell(NewRealm.CastleX, NewRealm.CastleY); }
 		}
 
 		static bool IsOpen(GamePanelType type)

@@ -10,7 +10,7 @@ public class RealmPanelsTests
 {
 	/// <summary>What the flow sees, in order ("X" alone: X is open, then X is closed).</summary>
 	const string Seen =
-		"QuestsInfoPanel is open|StructureOptionsPanel is open|CellInfoPanel is open|TrainWorkersPanel|CourtAdvisorsPanel|QuestDetailsPanel|" +
+		"QuestsInfoPanel is open|StructureOptionsPanel is open|CellInfoPanel is open|TrainWorkersPanel|CourtAdvisorsPanel|UpgradeBuildingPanel|QuestDetailsPanel|" +
 		"heard realm_ui_generic_click|SetupsPanelGroupPanel is open|ArmySetupPanel is open|RealmMenuPanel is hidden|UserInfoPanel is hidden|" +
 		"UnitCustomizationPanel is open|SimpleConfirmationPanel|UnitCustomizationPanel is closed|AdvanceConfirmationPanel|PowerSetupPanel is open|" +
 		"the message bar says: Reach Lord level 4 to unlock.|the message bar says: Reach Lord level 2 to unlock.|SetupsPanelGroupPanel is closed|" +
@@ -18,7 +18,7 @@ public class RealmPanelsTests
 		"GoldExchangePanel is open|ShopVoucherPanel is open|FinancesPanelGroupPanel is closed|BattleTypePanel is open|MissionsBattlePanel|" +
 		"the message bar says: Reach Lord level 3 to unlock.|the message bar says: Reach Lord level 5 to unlock.|BattleTypePanel is closed|" +
 		"SeasonsPanelGroupPanel is open|SeasonInfoPanel is open|SetSeasonPanel is open|SeasonsPanelGroupPanel is closed|GameMenuPanel is open|" +
-		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is hidden|DuelBattlePanel|AdvisorPanel|" +
+		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is hidden|ChurchPanel|UnitSelectionPanel|DuelBattlePanel|AdvisorPanel|" +
 		"WarningPanel|MotdPanel|ConfirmResolutionPanel|KingsPathPanel|RaidersInvadersPanel|RateUsPanel|ConfirmLowerQualityPanel|VikingOutpostsPanel|" +
 		"ReturnToRealmPanel|OutpostCargoPanel|OutpostLeaderboardPanel|NameSetupPanel|CelebrationPanel|AdvisorSmallPanel|AdvisorVerySmallPanel|" +
 		"PowerSetupPanel is closed|GameOptionsPanel is open|GameCreditsPanel|TermsOfServicePanel|language English: Language|GameOptionsPanel is closed|" +
