@@ -55,7 +55,9 @@ namespace KingdomsGameServer
 					reply = LoggedIn(FindOrAddTrial(Value(form, "trial")), true);
 					break;
 				case "RefreshSession":
-					reply = LoggedIn(FindOrAddSession(Value(form, "session")), false);
+					// The realm refreshes its session to reconnect and reads the realm box's address (the login reads
+					// it too, and asks for the crest).
+					reply = LoggedIn(FindOrAddSession(Value(form, "session")), false).Replace("SERVICE_BOX=", "REALM_BOX=");
 					break;
 				case "GetRealmServerAddress":
 					FindOrAddSession(Value(form, "session"));

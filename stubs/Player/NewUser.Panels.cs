@@ -135,6 +135,9 @@ namespace KingdomsPlayer
 			Add("open " + GamePanelType.FriendlyDuelRequestPanel, () => Panels == null ? null : (Action)(() => Panels.TryShowFriendlyDuelRequest(1, 2)));
 			AddSeen(GamePanelType.FriendlyDuelRequestPanel);
 			AddHidden(GamePanelType.FriendlyDuelRequestPanel);
+			// A realm message lost (ClientRealm's disconnect): its button reconnects and the realm comes back.
+			AddScreen(GamePanelType.DisconnectPanel, p => { p.ShowDisconnectPanel(); return true; }, "ConfirmReconnect");
+			Add("see the realm reconnected", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) ? Nothing : null);
 			// A church and a barracks tapped (ClientRealmState.FingerUp): the new realm has neither, so the call is
 			// made on the castle's cell.
 			AddScreen(GamePanelType.ChurchPanel, p => p.TryShowChurchPanel(Castle));

@@ -18,7 +18,7 @@ public class RealmPanelsTests
 		"GoldExchangePanel is open|ShopVoucherPanel is open|FinancesPanelGroupPanel is closed|BattleTypePanel is open|MissionsBattlePanel|" +
 		"the message bar says: Reach Lord level 3 to unlock.|the message bar says: Reach Lord level 5 to unlock.|BattleTypePanel is closed|" +
 		"SeasonsPanelGroupPanel is open|SeasonInfoPanel is open|SetSeasonPanel is open|SeasonsPanelGroupPanel is closed|GameMenuPanel is open|" +
-		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is hidden|ChurchPanel|UnitSelectionPanel|DuelBattlePanel|AdvisorPanel|" +
+		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is hidden|DisconnectPanel|ChurchPanel|UnitSelectionPanel|DuelBattlePanel|AdvisorPanel|" +
 		"WarningPanel|MotdPanel|ConfirmResolutionPanel|KingsPathPanel|RaidersInvadersPanel|RateUsPanel|ConfirmLowerQualityPanel|VikingOutpostsPanel|" +
 		"ReturnToRealmPanel|OutpostCargoPanel|OutpostLeaderboardPanel|NameSetupPanel|CelebrationPanel|AdvisorSmallPanel|AdvisorVerySmallPanel|" +
 		"PowerSetupPanel is closed|GameOptionsPanel is open|GameCreditsPanel|TermsOfServicePanel|language English: Language|GameOptionsPanel is closed|" +
