@@ -63,7 +63,9 @@ public class TutorialCommand
 			case TutorialCommandType.ShowHighlights:
 				return new ShowHighlights((bool)args[0]);
 			case TutorialCommandType.ShowAdvisorStory:
-				return new ShowAdvisorStoryPanel((bool)args[0], (string)args[1], (AdvisorPanelMode)args[2]);
+				// The flag shows the panel's dismiss button, which the WaitAdvisorDismissed after each story
+				// waits on.
+				return new ShowAdvisorStoryPanel(!(bool)args[0], (string)args[1], (AdvisorPanelMode)args[2]);
 			case TutorialCommandType.ShowAdvisorInstruction:
 				return new ShowAdvisor((bool)args[0], args.Length > 1 ? (string)args[1] : null);
 			case TutorialCommandType.SetNextArmyPanelPage:

@@ -41,19 +41,25 @@ namespace KingdomsGameServer
 		/// <summary>The players in this player's friends list: RequestSource for a request they sent,
 		/// RequestTarget for one sent to them, InRealm once confirmed.</summary>
 		public readonly Dictionary<Account, FriendStatus> Friends = new Dictionary<Account, FriendStatus>();
+		/// <summary>The realm tutorial's place (RealmTutorial): the script's step reached and its section; past
+		/// the script's end when there is none. A new account starts it.</summary>
+		public int TutorialStep = int.MaxValue;
+		public int TutorialSection;
 
 		static int ms_lastUserId;
 
 		internal static Account Create(string trialName, string session)
 		{
 			string id = System.Guid.NewGuid().ToString("N");
-			return new Account
+			Account account = new Account
 			{
 				TrialName = trialName ?? "trial-" + id.Substring(0, 12),
 				Guid = id,
 				RealmId = "realm-" + id.Substring(12, 8),
 				Session = session ?? "session-" + System.Guid.NewGuid().ToString("N"),
 			};
+			RealmTutorial.Start(account);
+			return account;
 		}
 	}
 }

@@ -147,7 +147,7 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>The battle as the client builds it from SetupBattle (ClientBattle.ProcessServerBattleSetup):
-		/// the header's seed, the six setup records, then each side's name, rank, crest, portrait and army.</summary>
+		/// the header's tutorial flag and seed, the six setup records, then each side's name, rank, crest, portrait and army.</summary>
 		static BattleSimulation Simulation(string setup, bool pvp)
 		{
 			string[] lines = setup.Split('\n');
@@ -155,7 +155,7 @@ namespace KingdomsGameServer
 			return new BattleSimulation(false, int.Parse(header[header.Length - 1]),
 				BattleSimulationGlobalSetup.Deserialize(lines[2]), BattleSimulationChargeSetup.Deserialize(lines[3]),
 				BattleSimulationRangeSetup.Deserialize(lines[4]), BattleSimulationAISetup.Deserialize(lines[5]),
-				BattleSystemSetup.Deserialize(lines[6]), BattleAnimSetup.Deserialize(lines[7]), lines[12], lines[17], null, false, 0, lines[8], pvp);
+				BattleSystemSetup.Deserialize(lines[6]), BattleAnimSetup.Deserialize(lines[7]), lines[12], lines[17], null, bool.Parse(header[0]), 0, lines[8], pvp);
 		}
 
 		/// <summary>Runs the duel up to the box's clock, keeping states to take past orders; the step.</summary>

@@ -87,10 +87,13 @@ namespace KingdomsGameServer
 			text.Append(RealmServerMessageType.ClientTuning).Append('\n');
 			BattleSystemSetup setup = StandInBattle.SystemSetup();
 			setup.SeasonModifiers = SeasonModifiers();
-			// The raider camp's mission: the stand-in's first mission again, under the camp's name.
+			// The raider camp's mission and the tutorial's battle at the camp: the stand-in's first mission again,
+			// under their names.
 			BattleSystemSetup.MissionSetup raiders = StandInBattle.SystemSetup().Missions[0];
 			raiders.Name = RaidersMission;
-			setup.Missions = new List<BattleSystemSetup.MissionSetup>(setup.Missions) { raiders }.ToArray();
+			BattleSystemSetup.MissionSetup tutorial = StandInBattle.SystemSetup().Missions[0];
+			tutorial.Name = StandInBattle.TutorialMission;
+			setup.Missions = new List<BattleSystemSetup.MissionSetup>(setup.Missions) { raiders, tutorial }.ToArray();
 			// Each master's details, which the realm asks of every structure; none of them goes into a building
 			// here.
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
@@ -255,13 +258,16 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)
 				for (int x = 0; x < Width; x++)
-					text.Append(Cell(x, y)).Append('\n');
+					text.Append(Cell(x, y, RealmTutorial.Running(account))).Append('\n');
 			text.Append((char)ClientHexGridSerializationToken.HexGridEnd).Append('\n');
 			// The camp's raid (CellAction's client words): type, structure layer, not paused, the camp, no
-			// source, not rushed, direction, no workers killed, a single timer, no child action.
-			Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
-				.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
-				.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
+			// source, not rushed, direction, no workers killed, a single timer, no child action. The tutorial's
+			// bandit camp doesn't raid.
+			if (!RealmTutorial.Running(account))
+				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
+					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
+					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
+			text.Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
 		}
@@ -290,8 +296,9 @@ namespace KingdomsGameServer
 
 		/// <summary>A cell: type, level, grass level, water distance and count, wetted, mobile, invader, master,
 		/// resident unit, then its structure's states. A meadow cell has none of these; the castle and the raider
-		/// camp have their structures' states (ClientStructure.InitialiseStates).</summary>
-		static string Cell(int x, int y)
+		/// camp have their structures' states (ClientStructure.InitialiseStates). While the tutorial runs, the camp
+		/// is the bandit camp its script spawns there (SpawnBanditCamp), which the player attacks.</summary>
+		static string Cell(int x, int y, bool tutorial)
 		{
 			GridCellType type = GridCellType.Grass;
 			ulong invader = 0;
@@ -308,8 +315,8 @@ namespace KingdomsGameServer
 			else if (x == RaidersX && y == RaidersY)
 			{
 				// The camp's value (ClientRaiderCampStructure): tribute, facing, loot percentage, no wall, mission 0.
-				type = GridCellType.RaiderCamp;
-				invader = RaidersTribute | (ulong)RaidersLootPercent << 16;
+				type = tutorial ? GridCellType.BanditCamp : GridCellType.RaiderCamp;
+				invader = tutorial ? 0 : RaidersTribute | (ulong)RaidersLootPercent << 16;
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 0 False " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " +

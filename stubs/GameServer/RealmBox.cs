@@ -3,14 +3,15 @@
 // (RealmClientOrderType, "<Order>;<arg>;..."): Connect gets the small new realm (NewRealm: ClientTuning,
 // ClientRealm, ClientRealmState); StartMission gets a PvE battle (StartPvEBattle "<mission>;<realm info>",
 // the realm info being this stand-in's own token for the battle box), and so does Battle (the attack on the
-// new realm's raider camp, "Battle;x;y"); StartShopTransaction gets a developer
+// new realm's raider camp, "Battle;x;y", or on the tutorial's bandit camp, its Battle action); StartShopTransaction gets a developer
 // payload, and the purchase ends at the store, unpaid. DuelRequest (a search, or a friend's id for a friendly
 // duel) finds the stand-in's opponent after a short wait and gets StartDuelBattle, unless DuelRequestCancel
 // (answered MatchmakingCancelled) comes first; a duel's result, from the battle box, changes the player's
 // PvP rank by the game's rules (PVPRank). The orders whose screens wait for a reply get it
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
-// a purchase the store reported. The last battle's result goes in every realm state until acknowledged; the
+// a purchase the store reported. The player's place in the realm tutorial (RealmTutorial) goes in every realm
+// state while it runs; TutorialAdvance and ClientTutorialComplete move it. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at each Connect. Every other order is
 // acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
 // second realm) is not answered.
@@ -97,7 +98,8 @@ namespace KingdomsGameServer
 					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
 					break;
 				case RealmClientOrderType.Battle:
-					account.MissionInProgress = NewRealm.RaidersMission;
+					// The tutorial's battle at the camp is the battle tutorial's.
+					account.MissionInProgress = RealmTutorial.Running(account) ? StandInBattle.TutorialMission : NewRealm.RaidersMission;
 					GameServer.Log("realm box: PvE battle " + account.MissionInProgress + " at the raider camp");
 					Send(session, RealmServerMessageType.StartPvEBattle + "\n" + account.MissionInProgress + ";" + RealmInfo(account) + "\n");
 					break;
@@ -122,6 +124,9 @@ namespace KingdomsGameServer
 					Send(session, RealmAnswers.ShopTransactionCompleted(parts[1]));
 					break;
 				case RealmClientOrderType.StructureAction:
+					// A bandit camp's Battle is the attack on the camp.
+					if (parts.Length > 1 && parts[1].Trim() == StructureCapability.Battle.ToString()) goto case RealmClientOrderType.Battle;
+					goto case RealmClientOrderType.GrazerAction;
 				case RealmClientOrderType.GrazerAction:
 					GameServer.Log("realm box: " + order + " OK");
 					Send(session, RealmServerMessageType.OK + "\n");
@@ -155,6 +160,16 @@ namespace KingdomsGameServer
 					string voucher = RealmAnswers.Voucher(Vouchers, parts[1]);
 					GameServer.Log("realm box: voucher " + parts[1].Trim() + ": " + FirstLine(voucher));
 					Send(session, voucher);
+					break;
+				case RealmClientOrderType.TutorialAdvance:
+					RealmTutorial.Advance(account);
+					GameServer.Log("realm box: TutorialAdvance to step " + account.TutorialStep + " (section " + account.TutorialSection + ")");
+					Send(session, RealmTutorial.State(account));
+					break;
+				case RealmClientOrderType.ClientTutorialComplete:
+					RealmTutorial.Complete(account);
+					GameServer.Log("realm box: the tutorial is complete");
+					Send(session, RealmTutorial.State(account));
 					break;
 				case RealmClientOrderType.AcknowledgeBattleResult:
 					account.BattlesAcknowledged = account.BattlesFought;

@@ -17,6 +17,8 @@ namespace KingdomsGameServer
 		public const int StartingGold = 50;
 
 		static readonly string[] ms_missionNames = { "StandInRaiders", "StandInBandits", "StandInWarband" };
+		/// <summary>The realm tutorial's battle at the raider camp, which the battle tutorial runs.</summary>
+		public static readonly string TutorialMission = BattleType.Tutorial.ToString();
 		/// <summary>The missions' titles: regular missions' string ids (MT...), as the client picks missions by them
 		/// and its post-battle panel shows them.</summary>
 		static readonly string[] ms_missionTitles = { "MT10", "MT20", "MT30" };
@@ -54,6 +56,9 @@ namespace KingdomsGameServer
 				Unit(UnitType.Ballista, MeleeType.None, ContactWeaponType.None, RangeWeaponType.None, ShieldType.None, ArmourType.None, 0, 0, 0),
 				Unit(UnitType.Marauders, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 30, 20, 0),
 				Unit(UnitType.Poachers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 15, 10, 35),
+				// The battle tutorial's hunters and plunderers.
+				Unit(UnitType.Hunters, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 15, 10, 40),
+				Unit(UnitType.Plunderers, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.Cloth, 20, 15, 0),
 				// Each army keeps a mercenary unit in reserve, which a consumable brings in.
 				Unit(UnitType.SaxonMercenaries, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 35, 20, 0),
 				Unit(UnitType.PictMercenaries, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 35, 20, 0),
@@ -216,31 +221,49 @@ namespace KingdomsGameServer
 		public static string SetupBattle(string lordName, string missionName, int seed)
 		{
 			BattleSystemSetup.MissionSetup mission = SystemSetup().GetMission(missionName) ?? SystemSetup().Missions[0];
-			return Setup(1, seed, lordName, new PVPRank(), mission.NameStringID, mission.CrestConfig, null, EnemyArmy(missionName));
+			if (missionName == TutorialMission)
+				return Setup(true, 1, seed, lordName, new PVPRank(), TutorialArmy(), mission.NameStringID, mission.CrestConfig, null, TutorialEnemyArmy());
+			return Setup(false, 1, seed, lordName, new PVPRank(), PlayerArmy(), mission.NameStringID, mission.CrestConfig, null, EnemyArmy(missionName));
+		}
+
+		/// <summary>The battle tutorial's army (BattleTutorial finds its units by place): levies either side of
+		/// swordsmen in front, hunters behind on the right; the Take Aim power.</summary>
+		static MilitaryConfig TutorialArmy()
+		{
+			MilitaryConfig army = Army(0, new[] { UnitType.Levies, UnitType.Swordsmen, UnitType.Levies, UnitType.None, UnitType.None, UnitType.Hunters });
+			army.SetAssignedPowers(new List<MilitaryConfig.PowerConfig> { new MilitaryConfig.PowerConfig { Type = PowerType.TakeAim, Rank = 1 } });
+			return army;
+		}
+
+		/// <summary>The battle tutorial's enemy: plunderers in front, marauders and poachers behind them.</summary>
+		static MilitaryConfig TutorialEnemyArmy()
+		{
+			return Army(1, new[] { UnitType.None, UnitType.Plunderers, UnitType.None, UnitType.None, UnitType.Marauders, UnitType.None,
+				UnitType.None, UnitType.Poachers });
 		}
 
 		/// <summary>A duel's SetupBattle: two clients, this one on the left, the stand-in's opponent on the right.</summary>
 		public static string SetupDuel(string lordName, PVPRank lordRank, int seed)
 		{
-			return Setup(2, seed, lordName, lordRank, OpponentName, CrestConfig.CreateBlackSetup(), OpponentPortrait(), OpponentArmy());
+			return Setup(false, 2, seed, lordName, lordRank, PlayerArmy(), OpponentName, CrestConfig.CreateBlackSetup(), OpponentPortrait(), OpponentArmy());
 		}
 
 		/// <summary>The SetupBattle message's lines: tutorial flag, clients, this client's id, gold,
 		/// bracelets and the server step; the six setup records; then each side's name, PvP rank, crest,
 		/// portrait and army.</summary>
-		static string Setup(int clients, int seed, string lordName, PVPRank lordRank, string enemyName, CrestConfig enemyCrest,
-			PortraitConfig enemyPortrait, MilitaryConfig enemyArmy)
+		static string Setup(bool tutorial, int clients, int seed, string lordName, PVPRank lordRank, MilitaryConfig lordArmy, string enemyName,
+			CrestConfig enemyCrest, PortraitConfig enemyPortrait, MilitaryConfig enemyArmy)
 		{
 			StringBuilder text = new StringBuilder();
 			text.Append("SetupBattle\n");
-			text.Append(false).Append(' ').Append(clients).Append(" 0 ").Append(StartingGold).Append(" 0 ").Append(seed).Append('\n');
+			text.Append(tutorial).Append(' ').Append(clients).Append(" 0 ").Append(StartingGold).Append(" 0 ").Append(seed).Append('\n');
 			text.Append(BattleSimulationGlobalSetup.Serialize(GlobalSetup())).Append('\n');
 			text.Append(BattleSimulationChargeSetup.Serialize(new BattleSimulationChargeSetup())).Append('\n');
 			text.Append(BattleSimulationRangeSetup.Serialize(new BattleSimulationRangeSetup())).Append('\n');
 			text.Append(BattleSimulationAISetup.Serialize(new BattleSimulationAISetup())).Append('\n');
 			text.Append(BattleSystemSetup.Serialize(SystemSetup())).Append('\n');
 			text.Append(BattleAnimSetup.Serialize(AnimSetup())).Append('\n');
-			AppendSide(text, lordName, lordRank, NewRealm.Crest, PortraitConfig.CreateDefaultSetup(true), PlayerArmy());
+			AppendSide(text, lordName, lordRank, NewRealm.Crest, PortraitConfig.CreateDefaultSetup(true), lordArmy);
 			AppendSide(text, enemyName, new PVPRank(), enemyCrest, enemyPortrait, enemyArmy);
 			return text.ToString();
 		}

@@ -53,6 +53,7 @@ namespace KingdomsPlayer
 				case "panels": AddPanelsTaps(); return;
 				case "friends": AddFriendsTaps(); return;
 				case "answers": AddAnswersTaps(); return;
+				case "tutorial": AddTutorialTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.

@@ -23,6 +23,8 @@ public class FlowTests
 			UseShellExecute = false,
 		};
 		start.Environment["UNITY_PLAYERPREFS_PATH"] = prefs ?? Path.Combine(Path.GetTempPath(), "FlowTests-" + Guid.NewGuid() + ".txt");
+		// The flows other than the tutorial's play a realm past the realm tutorial, as a player who finished it.
+		if (flow != "tutorial") start.Environment["GAMESERVER_TUTORIAL"] = "done";
 		List<string> log = new List<string>();
 		using (Process player = Process.Start(start))
 		{

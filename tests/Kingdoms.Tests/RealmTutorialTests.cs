@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>A new player's realm tutorial from the start (the tapper's flow "tutorial"): the client runs the
+/// script, the realm box stand-in keeps the player's place in it.</summary>
+public class RealmTutorialTests
+{
+	/// <summary>The first sections: the advisor's first texts in the player's language, each closed; the river
+	/// cell asked for, where a tap on the cell beside it moves nothing on; the construction tab, the dam and its
+	/// confirmation; each step taken sent as TutorialAdvance and answered with the next place.</summary>
+	[Fact]
+	public void NewRealmWalksThePlayerThroughTheTutorialsFirstSections()
+	{
+		List<string> log = FlowTests.RunPlayer("Buttons/Raising", 240, "tutorial");
+
+		FlowTests.AssertInOrder(log, "(ConnectCompleted)",
+			"[NewUser] the advisor says: Welcome home", "AdvisorPanel/Confirm", "realm box: TutorialAdvance to step 9",
+			"[NewUser] the advisor says: One of our Dams broke", "AdvisorPanel/Confirm", "realm box: TutorialAdvance to step 12",
+			"[NewUser] the advisor says: It must be rebuilt", "AdvisorPanel/Confirm", "realm box: TutorialAdvance to step 15",
+			"[NewUser] a mistake: tap the cell", "[NewUser] tap the lit cell 3,9", "realm box: TutorialAdvance to step 17",
+			"ConstructionOptionsPanel/3ConstructionTab", "realm box: TutorialAdvance to step 19",
+			"ConstructionOptionsPanel/Buttons/Dam", "realm box: TutorialAdvance to step 21",
+			"ConstructionPopupNode/ActionConfirm", "realm box: TutorialAdvance to step 23",
+			"[NewUser] the advisor says: The Dam will hold", "AdvisorPanel/Confirm", "realm box: TutorialAdvance to step 29");
+		// The tap beside the lit cell takes the tutorial nowhere: the next tap is the lit cell's, with no
+		// TutorialAdvance between.
+		int mistake = log.FindIndex(line => line.Contains("[NewUser] a mistake"));
+		int next = log.FindIndex(mistake + 1, line => line.Contains("[NewUser] tap"));
+		Assert.Contains("tap the lit cell 3,9", log[next]);
+		Assert.DoesNotContain(log.GetRange(mistake, next - mistake), line => line.Contains("TutorialAdvance"));
+		Assert.DoesNotContain(log, line => line.Contains("Exception"));
+	}
+}
