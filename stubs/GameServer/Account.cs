@@ -45,6 +45,8 @@ namespace KingdomsGameServer
 		/// the script's end when there is none. A new account starts it.</summary>
 		public int TutorialStep = int.MaxValue;
 		public int TutorialSection;
+		/// <summary>The gated content the tutorial's honour level unlocked, for the next realm state; else null.</summary>
+		public GatedContentType[] TutorialUnlocks;
 
 		static int ms_lastUserId;
 

@@ -99,14 +99,7 @@ namespace KingdomsGameServer
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
 			for (int master = 0; master < setup.MasterTypeDetails.Length; master++)
 				setup.MasterTypeDetails[master] = new BattleSystemSetup.MasterDetails { MasterType = (MasterType)master, LegalBuildings = new GridCellType[0] };
-			// The honour levels from the second unlock the gated buildings, a few a level.
-			GatedContentType[][] unlocks =
-			{
-				new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm },
-				new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour },
-				new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop },
-				new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks },
-			};
+			GatedContentType[][] unlocks = HonorLevelUnlocks;
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
 				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
 			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(setup)).Append('\n');
@@ -322,6 +315,15 @@ namespace KingdomsGameServer
 			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " +
 				(int)MobileType.None + " " + invader + " " + (int)MasterType.None + " " + (int)UnitType.None + states;
 		}
+
+		/// <summary>The honour levels from the second unlock the gated buildings, a few a level.</summary>
+		public static readonly GatedContentType[][] HonorLevelUnlocks =
+		{
+			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm },
+			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour },
+			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop },
+			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks },
+		};
 
 		static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
 		{

@@ -62,8 +62,13 @@ namespace KingdomsGameServer
 		public static void Advance(Account account)
 		{
 			if (!Running(account)) return;
-			account.TutorialStep++;
+			int from = ++account.TutorialStep;
 			SkipServerSteps(account);
+			// The honour level the script raises the player to unlocks that level's buildings, which the next
+			// state tells (GatedContent: the unlocked, then the newly unlocked, which the client celebrates).
+			for (int step = from; step < account.TutorialStep; step++)
+				if (TutorialCommandSequence.Commands[step].Type == TutorialCommandType.AdvanceHonorLevel)
+					account.TutorialUnlocks = NewRealm.HonorLevelUnlocks[0];
 		}
 
 		/// <summary>ClientTutorialComplete: the place goes past the script's end.</summary>
@@ -99,7 +104,15 @@ namespace KingdomsGameServer
 		/// <summary>The answer to TutorialAdvance and ClientTutorialComplete: a realm state holding the place.</summary>
 		public static string State(Account account)
 		{
-			return RealmServerMessageType.ClientRealmState + "\n" + Token(account) + RealmAnswers.BattleResult(account) +
+			string unlocks = "";
+			if (account.TutorialUnlocks != null)
+			{
+				// The script waits on one celebration: the first is told as newly unlocked.
+				unlocks = (char)ClientRealmStateSerializationToken.GatedContent + account.TutorialUnlocks.Length + " " +
+					string.Join(" ", account.TutorialUnlocks) + " 1 " + account.TutorialUnlocks[0] + "\n";
+				account.TutorialUnlocks = null;
+			}
+			return RealmServerMessageType.ClientRealmState + "\n" + Token(account) + unlocks + RealmAnswers.BattleResult(account) +
 				(char)ClientRealmStateSerializationToken.ClientRealmStateEnd + "\n";
 		}
 	}
