@@ -46,6 +46,13 @@ namespace KingdomsGameServer
 		public static BattleSystemSetup SystemSetup()
 		{
 			BattleSystemSetup setup = new BattleSystemSetup { KillChanceMinPercent = 10, KillChanceMaxPercent = 90, CavalryDeflectRangeAttackChancePercent = 20, ExperienceCap = 1000 };
+			// What the army panel shows of upgrades: the experience a unit's next rank costs (the first is never
+			// read), a stat point's and a skill rank's, and each stat's limit a rank.
+			setup.RankExperienceCost = new[] { 0, 100, 250 };
+			setup.StatExperienceCost = 10;
+			setup.SkillExperienceCosts = new[] { 50, 100, 150 };
+			setup.NonchargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 1000, RankValues = new[] { 10, 20, 30 } } };
+			setup.ChargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 1000, RankValues = new[] { 10, 20, 30 } } };
 			setup.Units = new BattleSystemSetup.UnitSetup[(int)UnitType.Count, BattleSystemSetup.BuildingTierCount + 1];
 			foreach (BattleSystemSetup.UnitSetup unit in new[]
 			{
