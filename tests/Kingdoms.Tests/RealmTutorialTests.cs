@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 
@@ -29,5 +30,23 @@ public class RealmTutorialTests
 		Assert.Contains("tap the lit cell 3,9", log[next]);
 		Assert.DoesNotContain(log.GetRange(mistake, next - mistake), line => line.Contains("TutorialAdvance"));
 		Assert.DoesNotContain(log, line => line.Contains("Exception"));
+	}
+
+	/// <summary>From the restore point before the bandit camp (GAMESERVER_TUTORIAL 16): the camp's battle is the
+	/// battle box's tutorial battle, which the battle tutorial walks through; back in the realm the tutorial
+	/// goes on from the battle's result.</summary>
+	[Fact]
+	public void TheTutorialsBattleRunsTheBattleTutorialAndTheRealmTutorialGoesOn()
+	{
+		List<string> log;
+		Environment.SetEnvironmentVariable("GAMESERVER_TUTORIAL", "16");
+		try { log = FlowTests.RunPlayer("realm box: TutorialAdvance to step 349", 240, "tutorial"); }
+		finally { Environment.SetEnvironmentVariable("GAMESERVER_TUTORIAL", null); }
+
+		FlowTests.AssertInOrder(log, "[NewUser] tap the lit cell 12,9", "StructureOptionsPanel/Battle", "realm box: PvE battle Tutorial",
+			"battle box: starting the battle", "[NewUser] the battle advisor says: The bandits were caught off guard",
+			"[NewUser] tap the flashing UIRoot/GameUI/NonModal/UnitActionsPanel/ButtonGrid/ChangeSlot", "battle box: battle over",
+			"[NewUser] close the battle's statistics", "(ConnectCompleted)", "[NewUser] the advisor says: Well fought",
+			"realm box: TutorialAdvance to step 349");
 	}
 }
