@@ -39,19 +39,27 @@ namespace KingdomsGameServer
 		public readonly Dictionary<Account, FriendStatus> Friends = new Dictionary<Account, FriendStatus>();
 		/// <summary>Whether the realm box has sent this player the message of the day and the live-ops message.</summary>
 		public bool MessagesSent;
+		/// <summary>The realm tutorial's place (RealmTutorial): the script's step reached and its section; past
+		/// the script's end when there is none. A new account starts it.</summary>
+		public int TutorialStep = int.MaxValue;
+		public int TutorialSection;
+		/// <summary>The gated content the tutorial's honour level unlocked, for the next realm state; else null.</summary>
+		public GatedContentType[] TutorialUnlocks;
 
 		static int ms_lastUserId;
 
 		internal static Account Create(string trialName, string session)
 		{
 			string id = System.Guid.NewGuid().ToString("N");
-			return new Account
+			Account account = new Account
 			{
 				TrialName = trialName ?? "trial-" + id.Substring(0, 12),
 				Guid = id,
 				RealmId = "realm-" + id.Substring(12, 8),
 				Session = session ?? "session-" + System.Guid.NewGuid().ToString("N"),
 			};
+			RealmTutorial.Start(account);
+			return account;
 		}
 	}
 }

@@ -94,10 +94,13 @@ namespace KingdomsGameServer
 			for (int rank = 0; rank < setup.PVPSilverRewards.Length; rank++) setup.PVPSilverRewards[rank] = 250 - 10 * rank;
 			// The heroes tables' gold prizes for the first three places (the heroes panel's tables), the stand-in's own.
 			setup.HOTDGoldRewards = new[] { 100, 50, 25 };
-			// The raider camp's mission: the stand-in's first mission again, under the camp's name.
+			// The raider camp's mission and the tutorial's battle at the camp: the stand-in's first mission again,
+			// under their names.
 			BattleSystemSetup.MissionSetup raiders = StandInBattle.SystemSetup().Missions[0];
 			raiders.Name = RaidersMission;
-			setup.Missions = new List<BattleSystemSetup.MissionSetup>(setup.Missions) { raiders }.ToArray();
+			BattleSystemSetup.MissionSetup tutorial = StandInBattle.SystemSetup().Missions[0];
+			tutorial.Name = StandInBattle.TutorialMission;
+			setup.Missions = new List<BattleSystemSetup.MissionSetup>(setup.Missions) { raiders, tutorial }.ToArray();
 			// Each master's details, which the realm asks of every structure, and what the master demands before
 			// he comes (the masters panel shows it); none of them goes into a building here.
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
@@ -108,13 +111,7 @@ namespace KingdomsGameServer
 			// honour levels from the second unlock the gated buildings and the crest, quest battles, masters and
 			// duels, a few a level.
 			setup.HonorLevelRewards[0].ContentRewards = new[] { GatedContentType.Missions };
-			GatedContentType[][] unlocks =
-			{
-				new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup },
-				new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests },
-				new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
-				new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
-			};
+			GatedContentType[][] unlocks = HonorLevelUnlocks;
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
 				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
 			PanelSettings(setup);
@@ -293,13 +290,16 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)
 				for (int x = 0; x < Width; x++)
-					text.Append(Cell(x, y)).Append('\n');
+					text.Append(Cell(x, y, RealmTutorial.Running(account))).Append('\n');
 			text.Append((char)ClientHexGridSerializationToken.HexGridEnd).Append('\n');
 			// The camp's raid (CellAction's client words): type, structure layer, not paused, the camp, no
-			// source, not rushed, direction, no workers killed, a single timer, no child action.
-			Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
-				.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
-				.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
+			// source, not rushed, direction, no workers killed, a single timer, no child action. The tutorial's
+			// bandit camp doesn't raid.
+			if (!RealmTutorial.Running(account))
+				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
+					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
+					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
+			text.Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
 		}
@@ -328,8 +328,9 @@ namespace KingdomsGameServer
 
 		/// <summary>A cell: type, level, grass level, water distance and count, wetted, mobile, invader, master,
 		/// resident unit, then its structure's states. A meadow cell has none of these; the castle, the quarry and the
-		/// raider camp have their structures' states (ClientStructure.InitialiseStates).</summary>
-		static string Cell(int x, int y)
+		/// raider camp have their structures' states (ClientStructure.InitialiseStates). While the tutorial runs, the camp
+		/// is the bandit camp its script spawns there (SpawnBanditCamp), which the player attacks.</summary>
+		static string Cell(int x, int y, bool tutorial)
 		{
 			GridCellType type = GridCellType.Grass;
 			ulong invader = 0;
@@ -353,13 +354,23 @@ namespace KingdomsGameServer
 			else if (x == RaidersX && y == RaidersY)
 			{
 				// The camp's value (ClientRaiderCampStructure): tribute, facing, loot percentage, no wall, mission 0.
-				type = GridCellType.RaiderCamp;
-				invader = RaidersTribute | (ulong)RaidersLootPercent << 16;
+				type = tutorial ? GridCellType.BanditCamp : GridCellType.RaiderCamp;
+				invader = tutorial ? 0 : RaidersTribute | (ulong)RaidersLootPercent << 16;
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 0 False " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " +
 				(int)MobileType.None + " " + invader + " " + (int)MasterType.None + " " + (int)UnitType.None + states;
 		}
+
+		/// <summary>The honour levels from the second unlock the gated buildings and the crest, quest battles, masters
+		/// and duels, a few a level.</summary>
+		public static readonly GatedContentType[][] HonorLevelUnlocks =
+		{
+			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup },
+			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests },
+			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
+			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
+		};
 
 		static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
 		{
