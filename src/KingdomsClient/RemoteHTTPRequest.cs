@@ -157,6 +157,13 @@ namespace KingdomsClient
             m_host = host;
             m_port = port;
             
+            // The timer starts before the connect, so that a connect completing at once stops it.
+            m_connectionTimeoutTimer = new Timer();
+            m_connectionTimeoutTimer.Interval = ConnectionTimeoutInMSec;
+            m_connectionTimeoutTimer.Elapsed += new ElapsedEventHandler(m_connectionTimeoutTimer_Elapsed);
+            m_connectionTimeoutTimer.Enabled = true;
+            m_connectionTimeoutTimer.Start();
+
             try
             {
                 m_tcpClient.ReceiveTimeout = (int)ConnectionTimeoutInMSec;
@@ -164,13 +171,7 @@ namespace KingdomsClient
             }
             catch (Exception)
             {
-                if (m_tcpClient != null)
-                {
-                    m_tcpClient.Close();
-                    m_tcpClient = null;
-                }
-
-                m_connectionState = ConnectionState.Disconnected;
+                ResetNetworkConnectionState();
 
                 if (OnError != null)
                 {
@@ -178,12 +179,6 @@ namespace KingdomsClient
                 }
                 return;
             }
-
-            m_connectionTimeoutTimer = new Timer();
-            m_connectionTimeoutTimer.Interval = ConnectionTimeoutInMSec;
-            m_connectionTimeoutTimer.Elapsed += new ElapsedEventHandler(m_connectionTimeoutTimer_Elapsed);
-            m_connectionTimeoutTimer.Enabled = true;
-            m_connectionTimeoutTimer.Start();
         }
 
         public override void SendQuery(string query)
