@@ -30,12 +30,14 @@ public class FlowTests
 		{
 			player.ErrorDataReceived += (sender, e) => { if (e.Data != null) lock (log) log.Add(e.Data); };
 			player.BeginErrorReadLine();
-			Stopwatch watch = Stopwatch.StartNew();
+			// A Player past its time is stopped even when it prints nothing (its output then ends).
+			System.Threading.Timer stop = new System.Threading.Timer(state => { try { player.Kill(); } catch (Exception) { } }, null, (seconds + 30) * 1000, -1);
 			for (string line = player.StandardOutput.ReadLine(); line != null; line = player.StandardOutput.ReadLine())
 			{
 				lock (log) log.Add(line);
-				if ((until != null && line.Contains(until)) || watch.Elapsed.TotalSeconds > seconds + 30) break;
+				if (until != null && line.Contains(until)) break;
 			}
+			stop.Dispose();
 			if (!player.HasExited) player.Kill();
 			player.WaitForExit();
 		}
