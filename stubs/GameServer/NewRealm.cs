@@ -9,7 +9,8 @@
 // player's realm starts with by the tutorial script (TutorialCommandSequence: the castle it selects at (4,7)
 // and builds the town around) and the construction rules (town buildings go next to a castle): the castle,
 // its town settings, the first quests of the main quest line (MainQuestLineObjectiveSets) and one raider
-// camp raiding, whose battle the realm box gives as it gives a mission's. The costs, times, rates and
+// camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the blacksmith
+// its script prepares beside the castle (RealmTutorial.LayoutAt). The costs, times, rates and
 // modifiers are the stand-in's own small numbers, not the game's tuning.
 using System.Collections.Generic;
 using System.IO;
@@ -350,6 +351,15 @@ namespace KingdomsGameServer
 				type = GridCellType.Quarry;
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
 					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			else if (tutorial && RealmTutorial.LayoutAt(x, y) == GridCellType.Blacksmith)
+			{
+				// The blacksmith the tutorial prepares beside the castle: a town building of the castle's town (no
+				// power, its castle, no walls), needing a skilled worker at each tier.
+				type = GridCellType.Blacksmith;
+				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Constructable +
+					" 0 False 0 " + (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + CastleX + " " + CastleY + " False 1 1 1 " +
+					(char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (x == RaidersX && y == RaidersY)
 			{

@@ -7,7 +7,9 @@
 // the sections and are passed over: the stand-in runs none of them. Each TutorialAdvance moves the place one
 // step on; ClientTutorialComplete ends the tutorial, and a place past the script's end tells the client so.
 using System;
+using System.Collections.Generic;
 using System.Text;
+using KingdomsComponent;
 using KingdomsRealm;
 
 namespace KingdomsGameServer
@@ -24,6 +26,26 @@ namespace KingdomsGameServer
 			TutorialCommandType.SetPlayerResource, TutorialCommandType.StartKingsPath, TutorialCommandType.StartHonorLevelQuests,
 			TutorialCommandType.AwardAdvisor,
 		};
+
+		/// <summary>What a new realm has where the script sends the player before any step builds it, by the
+		/// advice of the step that selects the cell (WaitCellSelected): the blacksmith the script prepares
+		/// (PrepBlacksmith).</summary>
+		static readonly Dictionary<string, GridCellType> ms_layout = new Dictionary<string, GridCellType>
+		{
+			{ "Advisor_Action_SelectBlacksmith", GridCellType.Blacksmith },
+		};
+
+		/// <summary>The script's structure at a cell while the tutorial runs (ms_layout); None elsewhere.</summary>
+		public static GridCellType LayoutAt(int x, int y)
+		{
+			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
+			{
+				WaitCellSelected select = command as WaitCellSelected;
+				if (select != null && select.X == x && select.Y == y && ms_layout.ContainsKey(select.AdvisorText))
+					return ms_layout[select.AdvisorText];
+			}
+			return GridCellType.None;
+		}
 
 		static int Steps { get { return TutorialCommandSequence.Commands.Length; } }
 
@@ -108,7 +130,7 @@ namespace KingdomsGameServer
 			if (account.TutorialUnlocks != null)
 			{
 				// The script waits on one celebration: the first is told as newly unlocked.
-				unlocks = (char)ClientRealmStateSerializationToken.GatedContent + account.TutorialUnlocks.Length + " " +
+				unlocks = (char)ClientRealmStateSerializationToken.GatedContent + "" + account.TutorialUnlocks.Length + " " +
 					string.Join(" ", account.TutorialUnlocks) + " 1 " + account.TutorialUnlocks[0] + "\n";
 				account.TutorialUnlocks = null;
 			}
