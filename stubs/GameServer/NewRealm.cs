@@ -211,12 +211,15 @@ namespace KingdomsGameServer
 			text.Append(CrestConfig.Serialize(Crest)).Append('\n');
 			text.Append(Width).Append(' ').Append(Height).Append(' ').Append(RegionCells).Append(' ').Append(RegionCells).Append(' ')
 				.Append(CurrencyType.None).Append('\n');
-			// No mobile setups; the structure setups of the castle and of the quarry, whose spacing the
-			// construction rules take from its collection range; the grass's system manager setup (the cell
-			// info reads its regrowth), the base setup's: nothing spawns or grows.
-			text.Append("0\n2\n");
+			// No mobile setups; the structure setups of the castle, of the quarry, whose spacing the
+			// construction rules take from its collection range, and of its deposits; the grass's system
+			// manager setup (the cell info reads its regrowth), the base setup's: nothing spawns or grows.
+			text.Append("0\n6\n");
 			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Quarry).Append(' ').Append(StructureSetup(2, ResourceType.Stone)).Append('\n');
+			// The deposits a quarry mines, whose times and yields its cell info reads.
+			foreach (GridCellType deposit in new[] { GridCellType.StoneDeposit, GridCellType.CoalDeposit, GridCellType.SilverDeposit, GridCellType.GoldDeposit })
+				text.Append(deposit).Append(' ').Append(StructureSetup(0, ResourceType.None)).Append('\n');
 			StringWriter grass = new StringWriter();
 			new SystemManagerSetup().Serialize(grass);
 			text.Append("1 ").Append(SystemManagerType.Grass).Append(' ').Append(grass).Append('\n');

@@ -40,6 +40,13 @@ namespace KingdomsPlayer
 			Add("tap the castle's upgrade button", () => Click("StructureOptionsNode", "UpgradeBuildingMenu"));
 			AddSeen(GamePanelType.UpgradeBuildingPanel);
 			AddClose(GamePanelType.UpgradeBuildingPanel, GamePanelType.UpgradeBuildingPanel, false, "Exit");
+			// The quarry tapped shows its options; its demolish button asks first, and Cancel keeps the quarry.
+			Add("tap the quarry", () => TapCell(r => (ClientGridCell)r.ClientRealmState.HexGrid.GetCell(NewRealm.QuarryX, NewRealm.QuarryY)));
+			AddSeen(GamePanelType.StructureOptionsPanel);
+			Add("tap the quarry's demolish button", () => Click("StructureOptionsNode", "Demolish"));
+			AddSeen(GamePanelType.DemolishPanel);
+			AddClose(GamePanelType.DemolishPanel, GamePanelType.DemolishPanel, false, "Cancel");
+			AddSeen(GamePanelType.StructureOptionsPanel);
 			// A realm quest of the quests panel tapped shows its details.
 			Add("tap the first realm quest", () => Click("QuestsInfoNode", "KingsPath_000:Kings_Path1_Quest1"));
 			AddSeen(GamePanelType.QuestDetailsPanel);

@@ -10,7 +10,7 @@ public class RealmPanelsTests
 {
 	/// <summary>What the flow sees, in order ("X" alone: X is open, then X is closed).</summary>
 	const string Seen =
-		"QuestsInfoPanel is open|StructureOptionsPanel is open|CellInfoPanel is open|TrainWorkersPanel|CourtAdvisorsPanel|UpgradeBuildingPanel|QuestDetailsPanel|" +
+		"QuestsInfoPanel is open|StructureOptionsPanel is open|CellInfoPanel is open|TrainWorkersPanel|CourtAdvisorsPanel|UpgradeBuildingPanel|DemolishPanel|QuestDetailsPanel|" +
 		"heard realm_ui_generic_click|SetupsPanelGroupPanel is open|ArmySetupPanel is open|RealmMenuPanel is hidden|UserInfoPanel is hidden|" +
 		"UnitCustomizationPanel is open|SimpleConfirmationPanel|UnitCustomizationPanel is closed|AdvanceConfirmationPanel|PowerSetupPanel is open|" +
 		"the message bar says: Reach Lord level 4 to unlock.|the message bar says: Reach Lord level 2 to unlock.|SetupsPanelGroupPanel is closed|" +
