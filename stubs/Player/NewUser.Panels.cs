@@ -160,7 +160,15 @@ namespace KingdomsPlayer
 			// As the rating's unlock shows it.
 			AddScreen(GamePanelType.RateUsPanel, p => p.TryShowRateUsPanel(false));
 			AddScreen(GamePanelType.ConfirmLowerQualityPanel, p => p.TryShowConfirmLowerQualityPanel());
-			AddScreen(GamePanelType.VikingOutpostsPanel, p => p.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false)));
+			// The outposts: once the realm box's outpost has come, its Join button shows the ships to buy; Back
+			// comes back to the outposts.
+			Add("open " + GamePanelType.VikingOutpostsPanel, () => Panels == null ? null : (Action)(() => Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false))));
+			AddSeen(GamePanelType.VikingOutpostsPanel);
+			Add("tap the outposts' Join button", () => Click("VikingOutpostsNode", "JoinButton"));
+			AddSeen(GamePanelType.JoinOutpostPanel);
+			AddClose(GamePanelType.JoinOutpostPanel, GamePanelType.JoinOutpostPanel, false, "Back");
+			AddSeen(GamePanelType.VikingOutpostsPanel);
+			AddClose(GamePanelType.VikingOutpostsPanel, GamePanelType.VikingOutpostsPanel);
 			AddScreen(GamePanelType.ReturnToRealmPanel, p => p.TryShowPanel(GamePanelType.ReturnToRealmPanel));
 			AddScreen(GamePanelType.OutpostCargoPanel, p => p.TryShowOutpostCargoPanel());
 			AddScreen(GamePanelType.OutpostLeaderboardPanel, p => p.TryShowOutpostLeaderboardPanel(false, false));

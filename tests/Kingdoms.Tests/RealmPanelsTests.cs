@@ -19,7 +19,7 @@ public class RealmPanelsTests
 		"the message bar says: Reach Lord level 3 to unlock.|the message bar says: Reach Lord level 5 to unlock.|BattleTypePanel is closed|" +
 		"SeasonsPanelGroupPanel is open|SeasonInfoPanel is open|SetSeasonPanel is open|SeasonsPanelGroupPanel is closed|GameMenuPanel is open|" +
 		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is hidden|DisconnectPanel|ChurchPanel|UnitSelectionPanel|DuelBattlePanel|AdvisorPanel|" +
-		"WarningPanel|MotdPanel|ConfirmResolutionPanel|KingsPathPanel|RaidersInvadersPanel|RateUsPanel|ConfirmLowerQualityPanel|VikingOutpostsPanel|" +
+		"WarningPanel|MotdPanel|ConfirmResolutionPanel|KingsPathPanel|RaidersInvadersPanel|RateUsPanel|ConfirmLowerQualityPanel|VikingOutpostsPanel is open|JoinOutpostPanel|VikingOutpostsPanel is open|VikingOutpostsPanel is closed|" +
 		"ReturnToRealmPanel|OutpostCargoPanel|OutpostLeaderboardPanel|NameSetupPanel|CelebrationPanel|AdvisorSmallPanel|AdvisorVerySmallPanel|" +
 		"PowerSetupPanel is closed|GameOptionsPanel is open|GameCreditsPanel|TermsOfServicePanel|language English: Language|GameOptionsPanel is closed|" +
 		"language French: Langue|GameOptionsPanel is closed|language German: Sprache|GameOptionsPanel is closed|language Spanish: Idioma|" +
