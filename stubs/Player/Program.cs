@@ -1,7 +1,7 @@
 // The host's part of the Unity player: starts the first scene and runs the engine stand-in's player loop.
 // Output is the game's log. Options:
 //   --frames N    stop after N frames
-//   --seconds S   stop after S seconds of game time
+//   --seconds S   stop after S seconds of unscaled game time
 //   --fast        don't hold each frame to real time (by default a frame lasts its game time)
 //   --servers     start the stand-ins for the game's servers (stubs/GameServer) in this process first
 //   --new-user [F] a new player taps through the flow (NewUser.cs), or through flow F (NewUser.<F>.cs)

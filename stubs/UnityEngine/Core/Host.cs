@@ -69,7 +69,7 @@ namespace UnityEngine.StandIn
 		public static void Step() { PlayerLoop.Step(); }
 
 		/// <summary>Runs frames until a stop is requested, or maxFrames frames (0: no limit) or maxSeconds
-		/// of game time (0: no limit) have passed. When paced, each frame lasts FrameTime of real time.
+		/// of unscaled game time (0: no limit; a pause, timeScale 0, counts) have passed. When paced, each frame lasts FrameTime of real time.
 		/// Returns the number of frames run.</summary>
 		public static int Run(int maxFrames, float maxSeconds, bool paced)
 		{
@@ -78,7 +78,7 @@ namespace UnityEngine.StandIn
 			while (!s_stopRequested)
 			{
 				if (maxFrames > 0 && frames >= maxFrames) break;
-				if (maxSeconds > 0f && Time.time >= maxSeconds) break;
+				if (maxSeconds > 0f && Time.realtimeSinceStartup >= maxSeconds) break;
 				PlayerLoop.Step();
 				frames++;
 				if (paced)
