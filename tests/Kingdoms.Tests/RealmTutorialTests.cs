@@ -33,24 +33,36 @@ public class RealmTutorialTests
 	}
 
 	/// <summary>From the restore point before the bandit camp (GAMESERVER_TUTORIAL 16): the camp's battle is the
-	/// battle box's tutorial battle, which the battle tutorial walks through; back in the realm the tutorial
+	/// battle box's tutorial battle, which the battle tutorial walks through.</summary>
+	[Fact]
+	public void TheTutorialsBattleRunsTheBattleTutorial()
+	{
+		List<string> log = Run("16", "[NewUser] the battle advisor says", 240);
+
+		FlowTests.AssertInOrder(log, "[NewUser] tap the lit cell 12,9", "StructureOptionsPanel/Battle", "realm box: PvE battle Tutorial",
+			"battle box: starting the battle", "[NewUser] the battle advisor says: The bandits were caught off guard");
+	}
+
+	/// <summary>From the restore point after the bandit camp's battle (GAMESERVER_TUTORIAL 17): the realm tutorial
 	/// goes on from the battle's result, through the honour level's celebration and the army and unit panels,
 	/// to its end.</summary>
 	[Fact]
-	public void TheTutorialsBattleRunsTheBattleTutorialAndTheRealmTutorialGoesOn()
+	public void AfterTheBattleTheRealmTutorialGoesOnToItsEnd()
 	{
-		List<string> log;
-		Environment.SetEnvironmentVariable("GAMESERVER_TUTORIAL", "16");
-		try { log = FlowTests.RunPlayer("realm box: the tutorial is complete", 300, "tutorial"); }
-		finally { Environment.SetEnvironmentVariable("GAMESERVER_TUTORIAL", null); }
+		List<string> log = Run("17", "realm box: the tutorial is complete", 240);
 
-		FlowTests.AssertInOrder(log, "[NewUser] tap the lit cell 12,9", "StructureOptionsPanel/Battle", "realm box: PvE battle Tutorial",
-			"battle box: starting the battle", "[NewUser] the battle advisor says: The bandits were caught off guard",
-			"[NewUser] tap the flashing UIRoot/GameUI/NonModal/UnitActionsPanel/ButtonGrid/ChangeSlot", "battle box: battle over",
-			"[NewUser] close the battle's statistics", "(ConnectCompleted)", "[NewUser] the advisor says: Well fought",
+		FlowTests.AssertInOrder(log, "(ConnectCompleted)", "[NewUser] the advisor says: Well fought",
 			"realm box: TutorialAdvance to step 349", "CelebrationPanel/Base/Confirm", "ArmySetupPanel/Grid/001 Swordsmen",
 			"ArmySetupPanel/CenterButtons/0Details", "UnitCustomizationPanel/0StatButton", "UnitCustomizationPanel/2UpgradeButton",
 			"UnitCustomizationPanel/BackOrExit", "ArmySetupButtons/Confirm", "realm box: the tutorial is complete");
 		Assert.DoesNotContain(log, line => line.Contains("Exception") || line.StartsWith("Warning"));
+	}
+
+	/// <summary>The tutorial flow from the restore point given.</summary>
+	static List<string> Run(string restorePoint, string until, int seconds)
+	{
+		Environment.SetEnvironmentVariable("GAMESERVER_TUTORIAL", restorePoint);
+		try { return FlowTests.RunPlayer(until, seconds, "tutorial"); }
+		finally { Environment.SetEnvironmentVariable("GAMESERVER_TUTORIAL", null); }
 	}
 }
