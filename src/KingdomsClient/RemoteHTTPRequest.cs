@@ -216,6 +216,9 @@ namespace KingdomsClient
             
             System.Buffer.BlockCopy(bytes, 0, response.Bytes, 0, bytes.Length);
             
+            // One write at a time: the stored queries go out from the connect's thread while the game
+            // sends from its own, and an SslStream refuses a write begun while another is pending.
+            lock (m_storedQueriesQueueLock)
             try
             {
                 if (m_sslStream != null)

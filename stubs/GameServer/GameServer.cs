@@ -105,9 +105,13 @@ namespace KingdomsGameServer
 			if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux) && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("OPENSSL_CONF")))
 			{
 				string config = Path.Combine(Path.GetTempPath(), "kingdoms-gameserver-openssl.cnf");
-				File.WriteAllText(config,
+				// Written whole under another name and moved into place: Players started side by side (the
+				// flow tests) must never read it half written.
+				string written = config + "." + Environment.ProcessId;
+				File.WriteAllText(written,
 					"openssl_conf = openssl_init\n[openssl_init]\nssl_conf = ssl_sect\n[ssl_sect]\nsystem_default = system_default_sect\n" +
 					"[system_default_sect]\nMinProtocol = TLSv1\nCipherString = DEFAULT@SECLEVEL=0\n");
+				File.Move(written, config, true);
 				Environment.SetEnvironmentVariable("OPENSSL_CONF", config);
 				SetNativeEnvironment("OPENSSL_CONF", config, 1);
 			}
