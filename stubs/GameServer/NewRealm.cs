@@ -10,8 +10,9 @@
 // and builds the town around) and the construction rules (town buildings go next to a castle): the castle,
 // its town settings, the first quests of the main quest line (MainQuestLineObjectiveSets) and one raider
 // camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the blacksmith
-// its script prepares beside the castle (RealmTutorial.LayoutAt). The costs, times, rates and
-// modifiers are the stand-in's own small numbers, not the game's tuning.
+// its script prepares beside the castle (RealmTutorial.LayoutAt); past the tutorial, sheep grazing, an enemy
+// tower joined to the castle by a road and, for a lord of a higher level, a barracks with a master to assign.
+// The costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -29,7 +30,6 @@ namespace KingdomsGameServer
 		public const int RegionCells = 16;
 		public const SeasonType Season = SeasonType.Summer;
 		const int SeasonSeconds = 3 * 24 * 3600;
-		const int LordLevel = 1;
 
 		/// <summary>The castle, where the tutorial script has it.</summary>
 		public const int CastleX = 4, CastleY = 7;
@@ -41,6 +41,73 @@ namespace KingdomsGameServer
 		/// byte): the stand-in's first mission under this name.</summary>
 		public const string RaidersMission = "Raider0";
 		const int RaidersTribute = 40, RaidersLootPercent = 10, RaidingSeconds = 24 * 3600;
+
+		// The realm's content beyond the town, on cells the other flows leave alone (the tutorial's realm has none
+		// of it): a flock of sheep grazing; an enemy tower, joined to the castle by a road; and a lord's level,
+		// the stand-in's setting GAMESERVER_LORDLEVEL (unset: 1). From the level that unlocks a master (the
+		// fourth, HonorLevelUnlocks) the lord has what the levels unlocked, the masters among them assignable (their
+		// demands met), and the barracks the tutorial builds beside the castle, where the overseer may go.
+		static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
+		public const int GrazerX = 7, GrazerY = 11;
+		public const int TowerX = 2, TowerY = 10;
+		public const int BarracksX = 3, BarracksY = 7;
+		/// <summary>The road from the castle to the tower, straight: each cell and the sides it is joined on (bit n
+		/// for side n, GridCell.GetNeighbourPosition), back (5) and on (2).</summary>
+		static readonly int[][] ms_road = { new[] { 3, 8, 1 << 5 | 1 << 2 }, new[] { 3, 9, 1 << 5 | 1 << 2 } };
+		/// <summary>The tower's tribute for opening the next region (the stand-in's own).</summary>
+		static readonly ConstructionCost ms_towerTribute = new ConstructionCost(0, 200, 100, 50, 50);
+
+		/// <summary>The content the lord has unlocked: the first honour level's and those of the levels reached.</summary>
+		static List<GatedContentType> Unlocked()
+		{
+			List<GatedContentType> unlocked = new List<GatedContentType> { GatedContentType.Missions };
+			for (int level = 2; level <= LordLevel && level - 2 < HonorLevelUnlocks.Length; level++)
+				unlocked.AddRange(HonorLevelUnlocks[level - 2]);
+			return unlocked;
+		}
+
+		/// <summary>The masters whose content is unlocked.</summary>
+		static List<MasterType> Masters()
+		{
+			return Unlocked().ConvertAll(GatedContent.ContentToMasterType).FindAll(master => master != MasterType.None);
+		}
+
+		/// <summary>The content's cells: type, mobile and states, as Cell writes them (the structures' as the
+		/// castle's: facing side 0, no tower or camp, then inspected; tier 0, whole, no pledges).</summary>
+		static void ContentCell(int x, int y, ref GridCellType type, ref MobileType mobile, ref string states)
+		{
+			string common = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 ";
+			string whole = " " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0";
+			string end = " " + (char)ClientHexGridSerializationToken.StatesEnd;
+			if (x == GrazerX && y == GrazerY)
+			{
+				// Sheep: no previous cell, a flock of 3 of 6.
+				mobile = MobileType.Sheep;
+				states = " " + (char)ClientHexGridSerializationToken.Common + " " + new CommonMobileState().Serialize(false) +
+					(char)ClientHexGridSerializationToken.Grazer + " " + new GrazerState { GrazerType = GrazerType.Sheep, GroupSize = 3, MaxGroupSize = 6 }.Serialize(false) +
+					(char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			else if (x == TowerX && y == TowerY)
+			{
+				// The tower, already inspected (else the realm pans to it at the start).
+				type = GridCellType.EnemyTower;
+				states = common + "True" + end;
+			}
+			foreach (int[] road in ms_road)
+				if (x == road[0] && y == road[1])
+				{
+					// A road, connected to the castle (the path state: connected, the sides joined).
+					type = GridCellType.Path;
+					states = common + "False" + whole + " " + (char)ClientHexGridSerializationToken.Path + " True " + road[2] + end;
+				}
+			if (x == BarracksX && y == BarracksY && Masters().Count > 0)
+			{
+				// A town building of the castle's town: no power, its castle, no walls, no skilled workers needed.
+				type = GridCellType.Barracks;
+				states = common + "False" + whole + " " + (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + CastleX +
+					" " + CastleY + " False 0 0 0" + end;
+			}
+		}
 
 		/// <summary>The construction menu's buildings and terrain works (ConstructionOptionsPanel's pages)
 		/// with their costs: silver, food, stone, wood. The buildings (all but the last five) have upgrade
@@ -103,11 +170,13 @@ namespace KingdomsGameServer
 			tutorial.Name = StandInBattle.TutorialMission;
 			setup.Missions = new List<BattleSystemSetup.MissionSetup>(setup.Missions) { raiders, tutorial }.ToArray();
 			// Each master's details, which the realm asks of every structure, and what the master demands before
-			// he comes (the masters panel shows it); none of them goes into a building here.
+			// he comes (the masters panel shows it); none but the overseer goes into a building here.
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
 			for (int master = 0; master < setup.MasterTypeDetails.Length; master++)
 				setup.MasterTypeDetails[master] = new BattleSystemSetup.MasterDetails { MasterType = (MasterType)master, LegalBuildings = new GridCellType[0],
 					EffectValue = 10, Objective = new MasterObjective { ObjectiveType = MasterObjectiveType.HaveActiveBuildings, ObjectiveValue = 3 } };
+			// The overseer raises a military building's rank (his effect's text): he may go into those of the town.
+			setup.MasterTypeDetails[(int)MasterType.Overseer].LegalBuildings = new[] { GridCellType.Barracks, GridCellType.ArcheryRange, GridCellType.Stables, GridCellType.KnightsQuarters };
 			// The first honour level opens the missions (the first realm quests ask for a won mission); the
 			// honour levels from the second unlock the gated buildings and the crest, quest battles, masters and
 			// duels, a few a level.
@@ -219,9 +288,10 @@ namespace KingdomsGameServer
 			// No mobile setups; the structure setups of the castle, of the quarry, whose spacing the
 			// construction rules take from its collection range, and of its deposits; the grass's system
 			// manager setup (the cell info reads its regrowth), the base setup's: nothing spawns or grows.
-			text.Append("0\n6\n");
+			text.Append("0\n7\n");
 			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Quarry).Append(' ').Append(StructureSetup(2, ResourceType.Stone)).Append('\n');
+			text.Append(GridCellType.EnemyTower).Append(' ').Append(StructureSetup(0, ResourceType.None, ms_towerTribute)).Append('\n');
 			// The deposits a quarry mines, whose times and yields its cell info reads.
 			foreach (GridCellType deposit in new[] { GridCellType.StoneDeposit, GridCellType.CoalDeposit, GridCellType.SilverDeposit, GridCellType.GoldDeposit })
 				text.Append(deposit).Append(' ').Append(StructureSetup(0, ResourceType.None)).Append('\n');
@@ -232,10 +302,10 @@ namespace KingdomsGameServer
 			return text.ToString();
 		}
 
-		/// <summary>A structure setup in ClientStructureSetup's word order: the range its collectors work in
-		/// and what they collect; no production, extraction, upgrades, tributes or dam, and a town of 4, 6 and 8
-		/// buildings by tier.</summary>
-		static string StructureSetup(int collectionRange, ResourceType collected)
+		/// <summary>A structure setup in ClientStructureSetup's word order: the range its collectors work in,
+		/// what they collect and the tribute asked; no production, extraction, upgrades or dam, and a town of 4, 6
+		/// and 8 buildings by tier.</summary>
+		static string StructureSetup(int collectionRange, ResourceType collected, ConstructionCost tribute = null)
 		{
 			StringWriter text = new StringWriter();
 			// Clearing seconds, town range, collection range, collected resource and grazer, decay seconds,
@@ -245,8 +315,11 @@ namespace KingdomsGameServer
 			// trading chance, highest production rank, rank seconds by water distance (five), no rank upgrades.
 			text.Write(ResourceType.None + " 0 0 0 0 0 0 0 60 60 60 60 60 0 ");
 			// Skilled workers and extraction values by tier, prospecting seconds, town sizes and walls by tier,
-			// collection values by tier (plain, then rushed), no tributes, dam filling seconds and cost, path cost.
-			text.Write("0 0 0 0 0 0 0 4 6 8 0 6 12 10 20 30 15 30 45 0 0 ");
+			// collection values by tier (plain, then rushed), the tribute if any (for the first region's tower),
+			// dam filling seconds and cost, path cost.
+			text.Write("0 0 0 0 0 0 0 4 6 8 0 6 12 10 20 30 15 30 45 " + (tribute != null ? 1 : 0) + " ");
+			if (tribute != null) tribute.Serialize(text);
+			text.Write("0 ");
 			new ConstructionCost().Serialize(text);
 			new ConstructionCost(0, 5, 0, 5, 0).Serialize(text);
 			return text.ToString().TrimEnd();
@@ -277,7 +350,10 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.Season).Append(Season).Append(' ')
 				.Append(EventTimer.Serialize(new EventTimer(SeasonSeconds), false)).Append('\n');
 			// Level, last level, honour, honour at this level and at the next, last gold award.
-			Token(text, ClientRealmStateSerializationToken.LordHonorDetails).Append("1 1 0 0 100 0\n");
+			BattleSystemSetup.HonorLevelReward[] levels = StandInBattle.SystemSetup().HonorLevelRewards;
+			int honour = levels[LordLevel - 1].RequiredHonor;
+			Token(text, ClientRealmStateSerializationToken.LordHonorDetails).Append(LordLevel).Append(' ').Append(LordLevel).Append(' ').Append(honour)
+				.Append(' ').Append(honour).Append(' ').Append(levels[System.Math.Min(LordLevel, levels.Length - 1)].RequiredHonor).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.MilitaryConfig).Append(MilitaryConfig.Serialize(StandInBattle.PlayerArmy())).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.AvatarSettings).Append(RealmAnswers.Avatar(account, NameState.Valid)).Append('\n');
 			// The three mission slots: mission indices, cooldown timers (none) and the active slot.
@@ -290,8 +366,14 @@ namespace KingdomsGameServer
 			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
 			// walls and workers.
 			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
-			// What the first honour level unlocks, nothing unlocked last.
-			Token(text, ClientRealmStateSerializationToken.GatedContent).Append("1 ").Append(GatedContentType.Missions).Append(" 0\n");
+			// What the honour levels reached unlock, nothing unlocked last; the masters among it assignable.
+			Token(text, ClientRealmStateSerializationToken.GatedContent).Append(Unlocked().Count).Append(' ').Append(string.Join(" ", Unlocked())).Append(" 0\n");
+			if (Masters().Count > 0)
+			{
+				Token(text, ClientRealmStateSerializationToken.AssignableMasters).Append(Masters().Count);
+				foreach (MasterType master in Masters()) text.Append(' ').Append(new AssignableMasterDetails(master, null).Serialize(false));
+				text.Append('\n');
+			}
 			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.RealmQuestSystem).Append(Quests()).Append('\n');
@@ -341,16 +423,17 @@ namespace KingdomsGameServer
 		static string Cell(int x, int y, bool tutorial)
 		{
 			GridCellType type = GridCellType.Grass;
+			MobileType mobile = MobileType.None;
 			ulong invader = 0;
 			string states = "";
 			if (x == CastleX && y == CastleY)
 			{
 				type = GridCellType.Base;
 				// Facing side 0, no tower or camp, not inspected; collecting in range 2, not idle; tier 0, whole,
-				// no pledges; three workers, no skilled workers, walls, town buildings or connections.
+				// no pledges; three workers, no skilled workers or walls, the barracks if any, no connections.
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
 					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.TownCastle +
-					" 3 0 0 0 0 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
+					" 3 0 0 " + (!tutorial && Masters().Count > 0 ? 1 : 0) + " 0 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (x == QuarryX && y == QuarryY)
 			{
@@ -375,8 +458,9 @@ namespace KingdomsGameServer
 				invader = tutorial ? 0 : RaidersTribute | (ulong)RaidersLootPercent << 16;
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 0 False " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
+			else if (!tutorial) ContentCell(x, y, ref type, ref mobile, ref states);
 			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " +
-				(int)MobileType.None + " " + invader + " " + (int)MasterType.None + " " + (int)UnitType.None + states;
+				(int)mobile + " " + invader + " " + (int)MasterType.None + " " + (int)UnitType.None + states;
 		}
 
 		/// <summary>The honour levels from the second unlock the gated buildings and the crest, quest battles, masters

@@ -25,6 +25,8 @@ public class FlowTests
 		start.Environment["UNITY_PLAYERPREFS_PATH"] = prefs ?? Path.Combine(Path.GetTempPath(), "FlowTests-" + Guid.NewGuid() + ".txt");
 		// The flows other than the tutorial's play a realm past the realm tutorial, as a player who finished it.
 		if (flow != "tutorial") start.Environment["GAMESERVER_TUTORIAL"] = "done";
+		// The content flow's lord has reached the level that unlocks a master.
+		if (flow == "content") start.Environment["GAMESERVER_LORDLEVEL"] = "4";
 		List<string> log = new List<string>();
 		using (Process player = Process.Start(start))
 		{

@@ -11,6 +11,8 @@
 //   Credits = @Credits                 a reference: Resources.Load("Credits") as the field's type
 //   Names += first                     appends to an array or List field (Names = [] makes it empty)
 //   Inner.Speed = 2                    sets a field of a field ([Serializable] class or struct)
+//   Sections[0].Name = Paths001001     sets a field of an array field's element (made when missing; the
+//                                      index at the array's length adds one)
 //   Icon = null
 //   Object Child/Grandchild            moves to the object at that path below the root (made when missing);
 //                                      "Object ." is the root again
@@ -150,6 +152,26 @@ namespace UnityEngine
 			if (dot > 0)
 			{
 				string head = path.Substring(0, dot);
+				int bracket = head.IndexOf('[');
+				if (bracket > 0)
+				{
+					// An element of an array field: made when missing; an index at the array's length grows it by one.
+					string name = head.Substring(0, bracket);
+					int index = int.Parse(head.Substring(bracket + 1, head.Length - bracket - 2));
+					Type elementType = MemberType(target, name).GetElementType();
+					Array array = (Array)GetMember(target, name) ?? Array.CreateInstance(elementType, 0);
+					if (index == array.Length)
+					{
+						Array grown = Array.CreateInstance(elementType, index + 1);
+						Array.Copy(array, grown, index);
+						array = grown;
+					}
+					object element = array.GetValue(index) ?? Activator.CreateInstance(elementType, true);
+					SetMember(element, path.Substring(dot + 1), text, append);
+					array.SetValue(element, index);
+					SetMemberValue(target, name, array);
+					return;
+				}
 				Type headType = MemberType(target, head);
 				object inner = GetMember(target, head);
 				if (inner == null)
