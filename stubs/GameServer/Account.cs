@@ -45,6 +45,9 @@ namespace KingdomsGameServer
 		public int TutorialSection;
 		/// <summary>The gated content the tutorial's honour level unlocked, for the next realm state; else null.</summary>
 		public GatedContentType[] TutorialUnlocks;
+		/// <summary>Whether the heroes tables tell this player the decade has ended, until accepted (EndOfDecadeAccepted):
+		/// a new account's by the stand-in's setting GAMESERVER_DECADEEND (set: ended; unset: not).</summary>
+		public bool DecadeEnded = Environment.GetEnvironmentVariable("GAMESERVER_DECADEEND") != null;
 
 		static int ms_lastUserId;
 

@@ -29,7 +29,6 @@ namespace KingdomsGameServer
 		public const int RegionCells = 16;
 		public const SeasonType Season = SeasonType.Summer;
 		const int SeasonSeconds = 3 * 24 * 3600;
-		const int LordLevel = 1;
 
 		/// <summary>The castle, where the tutorial script has it.</summary>
 		public const int CastleX = 4, CastleY = 7;
@@ -116,6 +115,7 @@ namespace KingdomsGameServer
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
 				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
 			PanelSettings(setup);
+			setup.Quests = BattleQuests();
 			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(setup)).Append('\n');
 
 			// Demolish time factors, then the construction costs, the upgrade costs (a line a tier) and the
@@ -277,7 +277,7 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.Season).Append(Season).Append(' ')
 				.Append(EventTimer.Serialize(new EventTimer(SeasonSeconds), false)).Append('\n');
 			// Level, last level, honour, honour at this level and at the next, last gold award.
-			Token(text, ClientRealmStateSerializationToken.LordHonorDetails).Append("1 1 0 0 100 0\n");
+			Token(text, ClientRealmStateSerializationToken.LordHonorDetails).Append(LordHonour()).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.MilitaryConfig).Append(MilitaryConfig.Serialize(StandInBattle.PlayerArmy())).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.AvatarSettings).Append(RealmAnswers.Avatar(account, NameState.Valid)).Append('\n');
 			// The three mission slots: mission indices, cooldown timers (none) and the active slot.
@@ -291,7 +291,7 @@ namespace KingdomsGameServer
 			// walls and workers.
 			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
 			// What the first honour level unlocks, nothing unlocked last.
-			Token(text, ClientRealmStateSerializationToken.GatedContent).Append("1 ").Append(GatedContentType.Missions).Append(" 0\n");
+			Token(text, ClientRealmStateSerializationToken.GatedContent).Append(Unlocked()).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.RealmQuestSystem).Append(Quests()).Append('\n');
@@ -307,6 +307,7 @@ namespace KingdomsGameServer
 				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
 					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
 					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
+			text.Append(ReturningLordState());
 			text.Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
@@ -388,6 +389,80 @@ namespace KingdomsGameServer
 			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
 			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
 		};
+
+		// A lord back in his realm, by the stand-in's settings (unset: a new lord's): GAMESERVER_LORDLEVEL, the
+		// lord's honour level, with what the levels up to it unlock and, once quest battles are, the first battle
+		// quest under way; GAMESERVER_LOGINDAY, the day (1 to 6) of the player's run of logins: its daily reward
+		// waits in a chest on the castle, the days before it claimed.
+		static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
+		static readonly int LoginDay = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LOGINDAY") ?? "0");
+
+		/// <summary>The honour at the start of a level (StandInBattle's honour levels).</summary>
+		static int Honour(int level)
+		{
+			return 100 * (level - 1) * level / 2;
+		}
+
+		/// <summary>Level, last level, honour, honour at this level and at the next, last gold award.</summary>
+		static string LordHonour()
+		{
+			return LordLevel + " " + LordLevel + " " + Honour(LordLevel) + " " + Honour(LordLevel) + " " + Honour(LordLevel + 1) + " 0";
+		}
+
+		/// <summary>What the honour levels up to the lord's unlock: the missions, then HonorLevelUnlocks.</summary>
+		static List<GatedContentType> UnlockedContent()
+		{
+			List<GatedContentType> unlocked = new List<GatedContentType> { GatedContentType.Missions };
+			for (int level = 2; level <= LordLevel && level - 2 < HonorLevelUnlocks.Length; level++)
+				unlocked.AddRange(HonorLevelUnlocks[level - 2]);
+			return unlocked;
+		}
+
+		static string Unlocked()
+		{
+			List<GatedContentType> unlocked = UnlockedContent();
+			return unlocked.Count + " " + string.Join(" ", unlocked);
+		}
+
+		/// <summary>The battle quests: one, the stand-in's three missions in order, the second fought twice.</summary>
+		static BattleSystemSetup.QuestSetup[] BattleQuests()
+		{
+			BattleSystemSetup.MissionSetup[] missions = StandInBattle.SystemSetup().Missions;
+			return new[] { new BattleSystemSetup.QuestSetup { Name = "StandInQuest", NameStringID = "StandInQuest", CompletionReward = 20,
+				MissionNames = new[] { missions[0].Name, missions[1].Name, missions[2].Name }, MissionRepeats = new[] { 1, 2, 1 } } };
+		}
+
+		/// <summary>A returning lord's tokens: the first battle quest under way, none of it won, once quest battles
+		/// are unlocked (BattleQuestSystem: name, save version, rewards pending, the objectives); the days' rewards
+		/// (DailyRewards: today's index, the highest reached, the days, each as DailyRewards writes it) and today's
+		/// chest on the castle (Pickups: the cell, its package: a treasure, one, the castle's, from the castle).</summary>
+		static string ReturningLordState()
+		{
+			StringBuilder text = new StringBuilder();
+			if (UnlockedContent().Contains(GatedContentType.BattleQuests))
+			{
+				BattleSystemSetup.QuestSetup quest = BattleQuests()[0];
+				Token(text, ClientRealmStateSerializationToken.BattleQuestSystem).Append(quest.NameStringID).Append(" 1 ").Append(false).Append(' ');
+				for (int i = 0; i < quest.MissionNames.Length; i++)
+					text.Append(new ActiveQuestObjective(new QuestObjectiveWinBattle(quest.MissionNames[i], quest.MissionRepeats[i])).Serialize(1));
+				text.Append('\n');
+			}
+			if (LoginDay > 0)
+			{
+				ResourceType[][] kinds = { new[] { ResourceType.Silver, ResourceType.Food }, new[] { ResourceType.Honour }, new[] { ResourceType.Gold },
+					new[] { ResourceType.Silver, ResourceType.Wood }, new[] { ResourceType.SilverBracelets }, new[] { ResourceType.Gold } };
+				Token(text, ClientRealmStateSerializationToken.DailyRewards).Append(LoginDay - 1).Append(' ').Append(LoginDay - 1).Append(' ').Append(kinds.Length);
+				for (int day = 0; day < kinds.Length; day++)
+				{
+					List<DailyReward> rewards = new List<DailyReward>();
+					foreach (ResourceType kind in kinds[day]) rewards.Add(new DailyReward(kind, 10 * (day + 1)));
+					text.Append(' ').Append(new DailyRewards(day, rewards, day < LoginDay - 1).Serialize().TrimEnd());
+				}
+				Token(text.Append('\n'), ClientRealmStateSerializationToken.Pickups).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 1 ")
+					.Append(ResourceType.Treasure).Append(" 1 ").Append(CastleX).Append(' ').Append(CastleY).Append(' ').Append(GridCellType.Base).Append('\n');
+			}
+			return text.ToString();
+		}
 
 		static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
 		{

@@ -47,14 +47,14 @@ namespace KingdomsGameServer
 			return State(account, ClientRealmStateSerializationToken.Friends, FriendsDetails.Serialize(new FriendsDetails { Friends = friends.ToArray() }));
 		}
 
-		/// <summary>A realm state holding the heroes tables of this decade (it ends in a week): each
-		/// lists the stand-in's players, ranked by the pledges made or duels won, which the stand-in
-		/// counts none of.</summary>
+		/// <summary>A realm state holding the heroes tables of this decade (it ends in a week), and whether the last
+		/// one has ended unseen: each lists the stand-in's players, ranked by the pledges made or duels won, which the
+		/// stand-in counts none of.</summary>
 		public static string HeroesState(Account account, List<Account> players)
 		{
 			players.Sort((a, b) => string.CompareOrdinal(LordName(a), LordName(b)));
 			StringBuilder text = new StringBuilder();
-			text.Append(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 24 * 3600).Append(' ').Append(false).Append('\n');
+			text.Append(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 24 * 3600).Append(' ').Append(account.DecadeEnded).Append('\n');
 			for (int heroType = 0; heroType < (int)HeroType.Count; heroType++)
 			{
 				text.Append(players.Count).Append('\n');

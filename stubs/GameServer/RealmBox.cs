@@ -10,7 +10,7 @@
 // PvP rank by the game's rules (PVPRank) when the client acknowledges it, as the client changes its own then
 // (so the realm state carries the rank from before the duel with its result). The orders whose screens wait for a reply get it
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
-// players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
+// players, their confirming and removal; the heroes tables (with a decade's end until EndOfDecadeAccepted), the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported. The player's place in the realm tutorial (RealmTutorial) goes in every realm
 // state while it runs; TutorialAdvance and ClientTutorialComplete move it. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
@@ -147,6 +147,10 @@ namespace KingdomsGameServer
 					break;
 				case RealmClientOrderType.UpdateHeroesDetails:
 					Send(session, RealmAnswers.HeroesState(account, Players()));
+					break;
+				case RealmClientOrderType.EndOfDecadeAccepted:
+					account.DecadeEnded = false;
+					GameServer.Log("realm box: the decade's end seen");
 					break;
 				case RealmClientOrderType.UpdateVikingOutpostDetails:
 					Send(session, RealmAnswers.OutpostsState(account));

@@ -11,8 +11,9 @@ using Xunit;
 public class FlowTests
 {
 	/// <summary>Runs the Player (the new user's taps, or the flow's) until a log line contains `until` (or, for
-	/// null, until it ends itself) or the seconds pass, with a new PlayerPrefs file or the one given; the log lines.</summary>
-	internal static List<string> RunPlayer(string until, int seconds, string flow = null, string prefs = null)
+	/// null, until it ends itself) or the seconds pass, with a new PlayerPrefs file or the one given and the stand-ins'
+	/// settings given (environment variables of its process only); the log lines.</summary>
+	internal static List<string> RunPlayer(string until, int seconds, string flow = null, string prefs = null, Dictionary<string, string> settings = null)
 	{
 		string folder = AppContext.BaseDirectory;
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(folder, "Player.dll") + "\" --servers --new-user " + flow + " --seconds " + seconds)
@@ -25,6 +26,7 @@ public class FlowTests
 		start.Environment["UNITY_PLAYERPREFS_PATH"] = prefs ?? Path.Combine(Path.GetTempPath(), "FlowTests-" + Guid.NewGuid() + ".txt");
 		// The flows other than the tutorial's play a realm past the realm tutorial, as a player who finished it.
 		if (flow != "tutorial") start.Environment["GAMESERVER_TUTORIAL"] = "done";
+		if (settings != null) foreach (KeyValuePair<string, string> setting in settings) start.Environment[setting.Key] = setting.Value;
 		List<string> log = new List<string>();
 		using (Process player = Process.Start(start))
 		{

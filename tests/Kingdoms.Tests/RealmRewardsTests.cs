@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>The screens a lord coming back to his realm is shown, from the start command with the tapper's rewards
+/// flow (stubs/Player/NewUser.Rewards.cs) and the realm box's settings for such a lord (his login day, honour level 3,
+/// a decade ended): each opens the way the game opens it, is active, and closes with its own button.</summary>
+public class RealmRewardsTests
+{
+	[Fact]
+	public void TheDailyRewardQuestBattleAndDecadeEndScreensOpenAndClose()
+	{
+		Dictionary<string, string> settings = new Dictionary<string, string>
+		{
+			{ "GAMESERVER_LOGINDAY", "3" }, { "GAMESERVER_LORDLEVEL", "3" }, { "GAMESERVER_DECADEEND", "1" },
+		};
+		List<string> log = FlowTests.RunPlayer("[NewUser] rewards done", 200, "rewards", null, settings);
+
+		FlowTests.AssertInOrder(log, "(ConnectCompleted)", "[NewUser] tap the chest on the castle", "[NewUser] DailyRewardPanel is open",
+			"[NewUser] DailyRewardPanel is closed", "[NewUser] the chest is taken", "[NewUser] QuestBattlePanel is open",
+			"[NewUser] QuestBattlePanel is closed", "[NewUser] BattleTypePanel is open", "[NewUser] BattleTypePanel is closed",
+			"[NewUser] HeroesPanel is open", "[NewUser] DecadeEndPanel is open", "[NewUser] DecadeEndPanel is closed", "[NewUser] rewards done");
+		// The chest's Claim sends the pickup, and the decade's Confirm its acceptance.
+		Assert.Contains(log, line => line.Contains("realm box: Pickup acknowledged"));
+		Assert.Contains(log, line => line.Contains("realm box: the decade's end seen"));
+		Assert.DoesNotContain(log, line => line.Contains("Exception") || line.StartsWith("Error: [NewUser]"));
+	}
+}
