@@ -11,7 +11,8 @@
 // its town settings, the first quests of the main quest line (MainQuestLineObjectiveSets) and one raider
 // camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the blacksmith
 // its script prepares beside the castle (RealmTutorial.LayoutAt). The costs, times, rates and
-// modifiers are the stand-in's own small numbers, not the game's tuning.
+// modifiers are the stand-in's own small numbers, not the game's tuning. By the stand-in's settings (ReturningLordState), a
+// lord back in his realm: his honour level and its battle quest, his login day's rewards and chest.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -290,7 +291,7 @@ namespace KingdomsGameServer
 			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
 			// walls and workers.
 			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
-			// What the first honour level unlocks, nothing unlocked last.
+			// What the lord's honour levels unlock (a new lord's: the first's), nothing unlocked last.
 			Token(text, ClientRealmStateSerializationToken.GatedContent).Append(Unlocked()).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 0\n");
