@@ -12,7 +12,8 @@
 // camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the blacksmith
 // its script prepares beside the castle (RealmTutorial.LayoutAt); past the tutorial, sheep grazing, an enemy
 // tower joined to the castle by a road and, for a lord of a higher level, a barracks with a master to assign.
-// The costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning.
+// By the stand-in's settings (ReturningLordState), a lord back in his realm: his battle quest, his login day's
+// rewards and chest. The costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -185,6 +186,7 @@ namespace KingdomsGameServer
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
 				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
 			PanelSettings(setup);
+			setup.Quests = BattleQuests();
 			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(setup)).Append('\n');
 
 			// Demolish time factors, then the construction costs, the upgrade costs (a line a tier) and the
@@ -389,6 +391,7 @@ namespace KingdomsGameServer
 				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
 					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
 					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
+			text.Append(ReturningLordState());
 			text.Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
@@ -472,6 +475,52 @@ namespace KingdomsGameServer
 			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
 			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
 		};
+
+		// A lord back in his realm, by the stand-in's settings (unset: a new lord's): from his level
+		// (GAMESERVER_LORDLEVEL), once quest battles are unlocked, the first battle quest under way;
+		// GAMESERVER_LOGINDAY, the day (1 to 6) of the player's run of logins: its daily reward waits in a chest
+		// on the castle, the days before it claimed.
+		static readonly int LoginDay = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LOGINDAY") ?? "0");
+
+		/// <summary>The battle quests: one, the stand-in's three missions in order, the second fought twice.</summary>
+		static BattleSystemSetup.QuestSetup[] BattleQuests()
+		{
+			BattleSystemSetup.MissionSetup[] missions = StandInBattle.SystemSetup().Missions;
+			return new[] { new BattleSystemSetup.QuestSetup { Name = "StandInQuest", NameStringID = "StandInQuest", CompletionReward = 20,
+				MissionNames = new[] { missions[0].Name, missions[1].Name, missions[2].Name }, MissionRepeats = new[] { 1, 2, 1 } } };
+		}
+
+		/// <summary>A returning lord's tokens: the first battle quest under way, none of it won, once quest battles
+		/// are unlocked (BattleQuestSystem: name, save version, rewards pending, the objectives); the days' rewards
+		/// (DailyRewards: today's index, the highest reached, the days, each as DailyRewards writes it) and today's
+		/// chest on the castle (Pickups: the cell, its package: a treasure, one, the castle's, from the castle).</summary>
+		static string ReturningLordState()
+		{
+			StringBuilder text = new StringBuilder();
+			if (Unlocked().Contains(GatedContentType.BattleQuests))
+			{
+				BattleSystemSetup.QuestSetup quest = BattleQuests()[0];
+				Token(text, ClientRealmStateSerializationToken.BattleQuestSystem).Append(quest.NameStringID).Append(" 1 ").Append(false).Append(' ');
+				for (int i = 0; i < quest.MissionNames.Length; i++)
+					text.Append(new ActiveQuestObjective(new QuestObjectiveWinBattle(quest.MissionNames[i], quest.MissionRepeats[i])).Serialize(1));
+				text.Append('\n');
+			}
+			if (LoginDay > 0)
+			{
+				ResourceType[][] kinds = { new[] { ResourceType.Silver, ResourceType.Food }, new[] { ResourceType.Honour }, new[] { ResourceType.Gold },
+					new[] { ResourceType.Silver, ResourceType.Wood }, new[] { ResourceType.SilverBracelets }, new[] { ResourceType.Gold } };
+				Token(text, ClientRealmStateSerializationToken.DailyRewards).Append(LoginDay - 1).Append(' ').Append(LoginDay - 1).Append(' ').Append(kinds.Length);
+				for (int day = 0; day < kinds.Length; day++)
+				{
+					List<DailyReward> rewards = new List<DailyReward>();
+					foreach (ResourceType kind in kinds[day]) rewards.Add(new DailyReward(kind, 10 * (day + 1)));
+					text.Append(' ').Append(new DailyRewards(day, rewards, day < LoginDay - 1).Serialize().TrimEnd());
+				}
+				Token(text.Append('\n'), ClientRealmStateSerializationToken.Pickups).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 1 ")
+					.Append(ResourceType.Treasure).Append(" 1 ").Append(CastleX).Append(' ').Append(CastleY).Append(' ').Append(GridCellType.Base).Append('\n');
+			}
+			return text.ToString();
+		}
 
 		static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
 		{

@@ -55,6 +55,7 @@ namespace KingdomsPlayer
 				case "answers": AddAnswersTaps(); return;
 				case "tutorial": AddTutorialTaps(); return;
 				case "content": AddContentTaps(); return;
+				case "rewards": AddRewardsTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.

@@ -10,7 +10,8 @@ public class RealmContentTests
 	[Fact]
 	public void ContentPanelsOpenAsTheGameOpensThemAndClose()
 	{
-		List<string> log = FlowTests.RunPlayer("[NewUser] content done", 200, "content");
+		List<string> log = FlowTests.RunPlayer("[NewUser] content done", 200, "content", null,
+			new Dictionary<string, string> { { "GAMESERVER_LORDLEVEL", "4" } });
 
 		FlowTests.AssertInOrder(log, "(ConnectCompleted)", "[NewUser] GrazerOptionsPanel is open", "realm box: GrazerAction OK",
 			"[NewUser] GrazerOptionsPanel is closed", "[NewUser] EnemyTowerPanel is open", "[NewUser] EnemyTowerPanel is closed",
