@@ -45,6 +45,8 @@ namespace KingdomsGameServer
 		public int TutorialSection;
 		/// <summary>The gated content the tutorial's honour level unlocked, for the next realm state; else null.</summary>
 		public GatedContentType[] TutorialUnlocks;
+		/// <summary>The cells ("x,y") of the blacksmiths whose item (RealmBuildings) the player has disposed of.</summary>
+		public readonly HashSet<string> CraftingItemsGone = new HashSet<string>();
 
 		static int ms_lastUserId;
 

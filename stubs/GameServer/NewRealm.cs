@@ -10,7 +10,8 @@
 // and builds the town around) and the construction rules (town buildings go next to a castle): the castle,
 // its town settings, the first quests of the main quest line (MainQuestLineObjectiveSets) and one raider
 // camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the blacksmith
-// its script prepares beside the castle (RealmTutorial.LayoutAt). The costs, times, rates and
+// its script prepares beside the castle (RealmTutorial.LayoutAt); past it, a second town whose buildings open their
+// panels (RealmBuildings). The costs, times, rates and
 // modifiers are the stand-in's own small numbers, not the game's tuning.
 using System.Collections.Generic;
 using System.IO;
@@ -116,6 +117,7 @@ namespace KingdomsGameServer
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
 				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
 			PanelSettings(setup);
+			RealmBuildings.CraftingSettings(setup);
 			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(setup)).Append('\n');
 
 			// Demolish time factors, then the construction costs, the upgrade costs (a line a tier) and the
@@ -161,6 +163,7 @@ namespace KingdomsGameServer
 			text.Append("FullSkilledWorkerBonuses\n3 Market 10 Tavern 10 Blacksmith 10\n");
 			// Gold to finish early by seconds left.
 			text.Append("SpeedupCosts\n3 60 1 3600 5 86400 20\n");
+			text.Append(RealmBuildings.ChurchPledgeValues);
 			text.Append(RealmServerMessageType.ClientTuning).Append("End\n");
 			return text.ToString();
 		}
@@ -217,10 +220,13 @@ namespace KingdomsGameServer
 			text.Append(Width).Append(' ').Append(Height).Append(' ').Append(RegionCells).Append(' ').Append(RegionCells).Append(' ')
 				.Append(CurrencyType.None).Append('\n');
 			// No mobile setups; the structure setups of the castle, of the quarry, whose spacing the
-			// construction rules take from its collection range, and of its deposits; the grass's system
+			// construction rules take from its collection range, and of its deposits; of the market and the
+			// blacksmith, whose production the realm reads (RealmBuildings); the grass's system
 			// manager setup (the cell info reads its regrowth), the base setup's: nothing spawns or grows.
-			text.Append("0\n6\n");
+			text.Append("0\n8\n");
 			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
+			foreach (GridCellType vendor in new[] { GridCellType.Market, GridCellType.Blacksmith })
+				text.Append(vendor).Append(' ').Append(StructureSetup(0, ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Quarry).Append(' ').Append(StructureSetup(2, ResourceType.Stone)).Append('\n');
 			// The deposits a quarry mines, whose times and yields its cell info reads.
 			foreach (GridCellType deposit in new[] { GridCellType.StoneDeposit, GridCellType.CoalDeposit, GridCellType.SilverDeposit, GridCellType.GoldDeposit })
@@ -290,10 +296,12 @@ namespace KingdomsGameServer
 			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
 			// walls and workers.
 			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
-			// What the first honour level unlocks, nothing unlocked last.
-			Token(text, ClientRealmStateSerializationToken.GatedContent).Append("1 ").Append(GatedContentType.Missions).Append(" 0\n");
-			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');
-			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 0\n");
+			// What the first honour level unlocks (past the tutorial, crafting too), nothing unlocked last; the castle
+			// (past the tutorial, the second town's too: RealmBuildings).
+			bool tutorial = RealmTutorial.Running(account);
+			Token(text, ClientRealmStateSerializationToken.GatedContent).Append(RealmBuildings.Unlocked(GatedContentType.Missions, tutorial)).Append(" 0\n");
+			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append(RealmBuildings.Castles(CastleX + " " + CastleY, tutorial)).Append('\n');
+			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append(RealmBuildings.Connections(CastleX + " " + CastleY + " 0", tutorial)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.RealmQuestSystem).Append(Quests()).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)
@@ -307,6 +315,8 @@ namespace KingdomsGameServer
 				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
 					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
 					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
+			if (!tutorial)
+				text.Append(RealmBuildings.State(account));
 			text.Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
@@ -367,6 +377,12 @@ namespace KingdomsGameServer
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Constructable +
 					" 0 False 0 " + (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + CastleX + " " + CastleY + " False 1 1 1 " +
 					(char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			else if (!tutorial && RealmBuildings.At(x, y) != GridCellType.None)
+			{
+				// The second town (RealmBuildings).
+				type = RealmBuildings.At(x, y);
+				states = RealmBuildings.States(x, y);
 			}
 			else if (x == RaidersX && y == RaidersY)
 			{

@@ -11,7 +11,8 @@
 // (so the realm state carries the rank from before the duel with its result). The orders whose screens wait for a reply get it
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
-// a purchase the store reported. The player's place in the realm tutorial (RealmTutorial) goes in every realm
+// a purchase the store reported; an order that disposes of a blacksmith's item gets the realm without it
+// (RealmBuildings). The player's place in the realm tutorial (RealmTutorial) goes in every realm
 // state while it runs; TutorialAdvance and ClientTutorialComplete move it. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
 // acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
@@ -132,6 +133,14 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.GrazerAction:
 					GameServer.Log("realm box: " + order + " OK");
 					Send(session, RealmServerMessageType.OK + "\n");
+					break;
+				case RealmClientOrderType.CraftingDestroy:
+				case RealmClientOrderType.ClearCraftingItemFromCell:
+				case RealmClientOrderType.SellCraftedItem:
+				case RealmClientOrderType.PickupCraftedUnit:
+				case RealmClientOrderType.EquipCraftedItem:
+					GameServer.Log("realm box: " + order + " at " + parts[1] + "," + parts[2].Trim() + "; the item is gone");
+					Send(session, RealmBuildings.Disposed(account, int.Parse(parts[1]), int.Parse(parts[2].Trim())));
 					break;
 				case RealmClientOrderType.UpdateFriendsDetails:
 					Send(session, RealmAnswers.FriendsState(account, IsOnline));

@@ -54,6 +54,7 @@ namespace KingdomsPlayer
 				case "friends": AddFriendsTaps(); return;
 				case "answers": AddAnswersTaps(); return;
 				case "tutorial": AddTutorialTaps(); return;
+				case "buildings": AddBuildingsTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
