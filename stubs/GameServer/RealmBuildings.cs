@@ -138,14 +138,15 @@ namespace KingdomsGameServer
 			return text.Append('\n').Append(Crafting(account)).ToString();
 		}
 
-		/// <summary>The items the player hasn't disposed of (CraftingManager's items: each its cell and CraftingItem's words).</summary>
+		/// <summary>The items the player hasn't disposed of (CraftingManager's items: each its cell and CraftingItem's
+		/// words); none while the tutorial runs.</summary>
 		static string Crafting(Account account)
 		{
 			List<string> items = new List<string>();
 			foreach (object[] entry in ms_items)
 			{
 				int x = (int)entry[0], y = (int)entry[1], stages = (int)entry[3];
-				if (account.CraftingItemsGone.Contains(x + "," + y)) continue;
+				if (account.CraftingItemsGone.Contains(x + "," + y) || RealmTutorial.Running(account)) continue;
 				CraftingItem item = new CraftingItem { Type = (CraftingItemType)entry[2], CurrentStageIndex = stages };
 				for (int stage = 0; stage < stages; stage++) item.StageResults[stage] = (float)entry[4];
 				items.Add(x + " " + y + " " + item.Serialize());
