@@ -48,6 +48,8 @@ namespace KingdomsGameServer
 		/// <summary>Whether the heroes tables tell this player the decade has ended, until accepted (EndOfDecadeAccepted):
 		/// a new account's by the stand-in's setting GAMESERVER_DECADEEND (set: ended; unset: not).</summary>
 		public bool DecadeEnded = Environment.GetEnvironmentVariable("GAMESERVER_DECADEEND") != null;
+		/// <summary>The cells ("x,y") of the blacksmiths whose item (RealmBuildings) the player has disposed of.</summary>
+		public readonly HashSet<string> CraftingItemsGone = new HashSet<string>();
 
 		static int ms_lastUserId;
 

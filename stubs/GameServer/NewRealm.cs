@@ -13,7 +13,8 @@
 // its script prepares beside the castle (RealmTutorial.LayoutAt); past the tutorial, sheep grazing, an enemy
 // tower joined to the castle by a road and, for a lord of a higher level, a barracks with a master to assign.
 // By the stand-in's settings (ReturningLordState), a lord back in his realm: his battle quest, his login day's
-// rewards and chest. The costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning.
+// rewards and chest. Past the tutorial, a second town whose buildings open their panels (RealmBuildings). The
+// costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -187,6 +188,7 @@ namespace KingdomsGameServer
 				setup.HonorLevelRewards[level].ContentRewards = unlocks[level - 1];
 			PanelSettings(setup);
 			setup.Quests = BattleQuests();
+			RealmBuildings.CraftingSettings(setup);
 			text.Append("BattleSystemSettings\n").Append(BattleSystemSetup.Serialize(setup)).Append('\n');
 
 			// Demolish time factors, then the construction costs, the upgrade costs (a line a tier) and the
@@ -232,6 +234,7 @@ namespace KingdomsGameServer
 			text.Append("FullSkilledWorkerBonuses\n3 Market 10 Tavern 10 Blacksmith 10\n");
 			// Gold to finish early by seconds left.
 			text.Append("SpeedupCosts\n3 60 1 3600 5 86400 20\n");
+			text.Append(RealmBuildings.ChurchPledgeValues);
 			text.Append(RealmServerMessageType.ClientTuning).Append("End\n");
 			return text.ToString();
 		}
@@ -288,10 +291,13 @@ namespace KingdomsGameServer
 			text.Append(Width).Append(' ').Append(Height).Append(' ').Append(RegionCells).Append(' ').Append(RegionCells).Append(' ')
 				.Append(CurrencyType.None).Append('\n');
 			// No mobile setups; the structure setups of the castle, of the quarry, whose spacing the
-			// construction rules take from its collection range, and of its deposits; the grass's system
+			// construction rules take from its collection range, and of its deposits; of the market and the
+			// blacksmith, whose production the realm reads (RealmBuildings); the grass's system
 			// manager setup (the cell info reads its regrowth), the base setup's: nothing spawns or grows.
-			text.Append("0\n7\n");
+			text.Append("0\n9\n");
 			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
+			foreach (GridCellType vendor in new[] { GridCellType.Market, GridCellType.Blacksmith })
+				text.Append(vendor).Append(' ').Append(StructureSetup(0, ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Quarry).Append(' ').Append(StructureSetup(2, ResourceType.Stone)).Append('\n');
 			text.Append(GridCellType.EnemyTower).Append(' ').Append(StructureSetup(0, ResourceType.None, ms_towerTribute)).Append('\n');
 			// The deposits a quarry mines, whose times and yields its cell info reads.
@@ -368,16 +374,19 @@ namespace KingdomsGameServer
 			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
 			// walls and workers.
 			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
-			// What the honour levels reached unlock, nothing unlocked last; the masters among it assignable.
-			Token(text, ClientRealmStateSerializationToken.GatedContent).Append(Unlocked().Count).Append(' ').Append(string.Join(" ", Unlocked())).Append(" 0\n");
+			// What the honour levels reached unlock (past the tutorial, crafting too), nothing unlocked last; the
+			// masters among it assignable; the castle (past the tutorial, the second town's too: RealmBuildings).
+			bool tutorial = RealmTutorial.Running(account);
+			List<GatedContentType> unlocked = RealmBuildings.Unlocked(Unlocked(), tutorial);
+			Token(text, ClientRealmStateSerializationToken.GatedContent).Append(unlocked.Count).Append(' ').Append(string.Join(" ", unlocked)).Append(" 0\n");
 			if (Masters().Count > 0)
 			{
 				Token(text, ClientRealmStateSerializationToken.AssignableMasters).Append(Masters().Count);
 				foreach (MasterType master in Masters()) text.Append(' ').Append(new AssignableMasterDetails(master, null).Serialize(false));
 				text.Append('\n');
 			}
-			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');
-			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append(" 0\n");
+			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append(RealmBuildings.Castles(CastleX + " " + CastleY, tutorial)).Append('\n');
+			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append(RealmBuildings.Connections(CastleX + " " + CastleY + " 0", tutorial)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.RealmQuestSystem).Append(Quests()).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)
@@ -392,6 +401,8 @@ namespace KingdomsGameServer
 					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
 					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
 			text.Append(ReturningLordState());
+			if (!tutorial)
+				text.Append(RealmBuildings.State(account));
 			text.Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
@@ -453,6 +464,12 @@ namespace KingdomsGameServer
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Constructable +
 					" 0 False 0 " + (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + CastleX + " " + CastleY + " False 1 1 1 " +
 					(char)ClientHexGridSerializationToken.StatesEnd;
+			}
+			else if (!tutorial && RealmBuildings.At(x, y) != GridCellType.None)
+			{
+				// The second town (RealmBuildings).
+				type = RealmBuildings.At(x, y);
+				states = RealmBuildings.States(x, y);
 			}
 			else if (x == RaidersX && y == RaidersY)
 			{
