@@ -20,8 +20,7 @@ namespace KingdomsPlayer
 	{
 		void AddAnswersTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			if (Environment.GetEnvironmentVariable("GAMESERVER_MOTD") != null)
 			{
 				Add("read the message of the day", () => Realm == null || Click("MotdNode", "Accept") == null ? null : Read("MotdNode", "Info"));

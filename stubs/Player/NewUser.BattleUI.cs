@@ -15,8 +15,7 @@ namespace KingdomsPlayer
 	{
 		void AddBattleUITaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("fight a PvE mission", StartMission);
 			// The battle's bar of powers and artillery is up once the fight starts.
 			Add("tap the lord's swordsmen", () => IsShown("PowerButton WarCry") ? TapUnit(Swordsmen) : null);

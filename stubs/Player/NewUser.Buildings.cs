@@ -16,8 +16,7 @@ namespace KingdomsPlayer
 	{
 		void AddBuildingsTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("see the realm's menu", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) ? Nothing : null);
 
 			// The market's and the church's buttons.

@@ -16,8 +16,7 @@ namespace KingdomsPlayer
 	{
 		void AddContentTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("see the realm", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) ? Nothing : null);
 
 			Add("tap the sheep", () => TapCell(r => (ClientGridCell)r.ClientRealmState.HexGrid.GetCell(NewRealm.GrazerX, NewRealm.GrazerY)));

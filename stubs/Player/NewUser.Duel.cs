@@ -16,8 +16,7 @@ namespace KingdomsPlayer
 	{
 		void AddDuelTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("search for an opponent", SearchOrCancel);
 			Add("cancel the search", SearchOrCancel);
 			Add("search for an opponent again", SearchOrCancel);

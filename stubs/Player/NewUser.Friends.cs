@@ -84,8 +84,7 @@ namespace KingdomsPlayer
 
 		void AddFriendsTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("a second player starts a trial on another device", () => Realm == null ? null : (Action)(() => m_second = SecondPlayer.Start(Client.ClientSettings.RealmBoxAddress)));
 			Add("the second player names their lord Bertha", () => m_second.Got("ClientTuning") == 0 ? null : (Action)(() => m_second.Send("RequestName;Bertha")));
 

@@ -22,8 +22,7 @@ namespace KingdomsPlayer
 
 		void AddPanelsTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("see the realm's menu, top and user panels", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) && IsOpen(GamePanelType.TopPanel) && IsOpen(GamePanelType.UserInfoPanel) ? Nothing : null);
 			AddSeen(GamePanelType.QuestsInfoPanel);
 

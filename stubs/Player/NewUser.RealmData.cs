@@ -18,8 +18,7 @@ namespace KingdomsPlayer
 	{
 		void AddRealmDataTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("read the quests panel", ReadQuests);
 			Add("tap a free cell next to the castle", () => TapCell(NextToTheCastle));
 			Add("read the construction menu", ReadConstructionMenu);

@@ -16,8 +16,7 @@ namespace KingdomsPlayer
 
 		void AddRegisterTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("see the realm", SeeRealm);
 			Add("open the game menu", OpenGameMenu);
 			Add("tap Register", () => Click("GameMenuNode", "0Register"));

@@ -17,8 +17,7 @@ namespace KingdomsPlayer
 		{
 			if (ClientProfile.LastSession == string.Empty)
 			{
-				Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-				Add("accept the terms", () => Click("AcceptButton"));
+				AddTrialTaps();
 				Add("see the realm", SeeRealm);
 				AddExitGameTaps();
 				return;

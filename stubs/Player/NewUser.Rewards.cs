@@ -15,8 +15,7 @@ namespace KingdomsPlayer
 	{
 		void AddRewardsTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("see the realm", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) ? Nothing : null);
 
 			// A finger on the castle, where the day's chest is, takes it (ClientRealm's drag start:

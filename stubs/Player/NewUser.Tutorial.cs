@@ -15,8 +15,7 @@ namespace KingdomsPlayer
 	{
 		void AddTutorialTaps()
 		{
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			AddFollowTutorial();
 		}
 

@@ -60,14 +60,20 @@ namespace KingdomsPlayer
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
-			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
-			Add("accept the terms", () => Click("AcceptButton"));
+			AddTrialTaps();
 			Add("fight a PvE mission", StartMission);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("buy gold in the shop", BuyGold);
 			// The store (the billing stand-in) takes no money: once the realm box's payload has gone to it,
 			// no purchase is in flight and none waits to be handed over.
 			Add("see the purchase end unpaid", () => Realm == null || GooglePlayInterface.HasPendingTransaction ? null : (Action)(() => { }));
+		}
+
+		/// <summary>A new player's first taps, in every flow: a trial started once the welcome box is gone, the terms accepted.</summary>
+		void AddTrialTaps()
+		{
+			Add("start a trial", () => IsShown("WelcomeBoxNode") ? null : Click("StartGameButton"));
+			Add("accept the terms", () => Click("AcceptButton"));
 		}
 
 		void Add(string what, Func<Action> find)
