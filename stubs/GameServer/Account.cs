@@ -45,6 +45,8 @@ namespace KingdomsGameServer
 		public int TutorialSection;
 		/// <summary>The gated content the tutorial's honour level unlocked, for the next realm state; else null.</summary>
 		public GatedContentType[] TutorialUnlocks;
+		/// <summary>The cells the tutorial's orders changed (RealmTutorial.Place), by y * NewRealm.Width + x.</summary>
+		public readonly Dictionary<int, RealmTutorial.Place> TutorialPlaces = new Dictionary<int, RealmTutorial.Place>();
 
 		static int ms_lastUserId;
 

@@ -9,8 +9,8 @@
 // player's realm starts with by the tutorial script (TutorialCommandSequence: the castle it selects at (4,7)
 // and builds the town around) and the construction rules (town buildings go next to a castle): the castle,
 // its town settings, the first quests of the main quest line (MainQuestLineObjectiveSets) and one raider
-// camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the blacksmith
-// its script prepares beside the castle (RealmTutorial.LayoutAt). The costs, times, rates and
+// camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the cells
+// its script has and its orders change (RealmTutorial.Cell). The costs, times, rates and
 // modifiers are the stand-in's own small numbers, not the game's tuning.
 using System.Collections.Generic;
 using System.IO;
@@ -167,7 +167,8 @@ namespace KingdomsGameServer
 
 		/// <summary>What the realm's panels read of the settings: the experience a unit's next rank and its
 		/// skill points cost, how far its stats may be raised by rank, the gold prices (the lord's
-		/// portrait and crest parts free), the store's gold packs, the court advisors' days and the outpost's ships.</summary>
+		/// portrait and crest parts free), the store's gold packs, the court advisors' days, the outpost's ships
+		/// and the craftsmen's speed-up.</summary>
 		static void PanelSettings(BattleSystemSetup setup)
 		{
 			setup.RankExperienceCost = new[] { 0, 100, 250 };
@@ -186,6 +187,8 @@ namespace KingdomsGameServer
 			for (int pack = 0; pack < gold.Length; pack++)
 				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = gold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
 			setup.AdvisorDurations = new[] { 24 * 3600, 7 * 24 * 3600, 30 * 24 * 3600 };
+			// What each craftsman speeds a blacksmith up by (its cell info reads it); nothing to craft.
+			setup.CraftingSettings = new BattleSystemSetup.CraftingSetup { CraftsmanSpeedup = 10 };
 			// The outpost's map (the realm box's outpost is map 0): its ships' gold costs and the prizes' percentages.
 			setup.OutpostSettings = new BattleSystemSetup.OutpostSetup { ResourceCap = 1000, RewardPercentages = new[] { 300, 200, 150, 120, 100 },
 				MapSetups = new[] { new BattleSystemSetup.OutpostSetup.OutpostMapSetup { MapName = "Outpost0", SceneName = "Outpost0", Season = Season,
@@ -219,7 +222,12 @@ namespace KingdomsGameServer
 			// No mobile setups; the structure setups of the castle, of the quarry, whose spacing the
 			// construction rules take from its collection range, and of its deposits; the grass's system
 			// manager setup (the cell info reads its regrowth), the base setup's: nothing spawns or grows.
-			text.Append("0\n6\n");
+			// While the tutorial runs, the setups of the structures its script has and builds too (the woodcutter's
+			// collectors fell wood).
+			List<GridCellType> tutorial = RealmTutorial.Structures(account);
+			text.Append("0\n").Append(6 + tutorial.Count).Append('\n');
+			foreach (GridCellType type in tutorial)
+				text.Append(type).Append(' ').Append(StructureSetup(2, type == GridCellType.WoodCutter ? ResourceType.Wood : ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Quarry).Append(' ').Append(StructureSetup(2, ResourceType.Stone)).Append('\n');
 			// The deposits a quarry mines, whose times and yields its cell info reads.
@@ -298,7 +306,7 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)
 				for (int x = 0; x < Width; x++)
-					text.Append(Cell(x, y, RealmTutorial.Running(account))).Append('\n');
+					text.Append(RealmTutorial.Cell(account, x, y) ?? Cell(x, y, RealmTutorial.Running(account))).Append('\n');
 			text.Append((char)ClientHexGridSerializationToken.HexGridEnd).Append('\n');
 			// The camp's raid (CellAction's client words): type, structure layer, not paused, the camp, no
 			// source, not rushed, direction, no workers killed, a single timer, no child action. The tutorial's
@@ -307,7 +315,7 @@ namespace KingdomsGameServer
 				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
 					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
 					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
-			text.Append(RealmTutorial.Token(account));
+			text.Append(RealmTutorial.Works(account)).Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
 		}
@@ -358,15 +366,6 @@ namespace KingdomsGameServer
 				type = GridCellType.Quarry;
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
 					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
-			}
-			else if (tutorial && RealmTutorial.LayoutAt(x, y) == GridCellType.Blacksmith)
-			{
-				// The blacksmith the tutorial prepares beside the castle: a town building of the castle's town (no
-				// power, its castle, no walls), needing a skilled worker at each tier.
-				type = GridCellType.Blacksmith;
-				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Constructable +
-					" 0 False 0 " + (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + CastleX + " " + CastleY + " False 1 1 1 " +
-					(char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (x == RaidersX && y == RaidersY)
 			{

@@ -78,6 +78,8 @@ namespace KingdomsGameServer
 			session.Account = account;
 			Action<string, string> received = OrderReceived;
 			if (received != null) received(session.Id, order.ToString());
+			// The tutorial's own orders get the states its script waits for.
+			if (RealmTutorial.Answer(account, order, parts, session, reply => Send(session, reply))) return;
 			switch (order)
 			{
 				case RealmClientOrderType.Connect:

@@ -9,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
 using KingdomsComponent;
 using KingdomsRealm;
 
@@ -29,10 +30,13 @@ namespace KingdomsGameServer
 
 		/// <summary>What a new realm has where the script sends the player before any step builds it, by the
 		/// advice of the step that selects the cell (WaitCellSelected): the blacksmith the script prepares
-		/// (PrepBlacksmith).</summary>
+		/// (PrepBlacksmith), the woodcutter and the oak and pine trees it fells.</summary>
 		static readonly Dictionary<string, GridCellType> ms_layout = new Dictionary<string, GridCellType>
 		{
 			{ "Advisor_Action_SelectBlacksmith", GridCellType.Blacksmith },
+			{ "Advisor_Action_SelectWoodCutter", GridCellType.WoodCutter },
+			{ "Advisor_Action_OakTrees", GridCellType.DecidForest },
+			{ "Advisor_Action_PineTrees", GridCellType.PineForest },
 		};
 
 		/// <summary>The script's structure at a cell while the tutorial runs (ms_layout); None elsewhere.</summary>
@@ -45,6 +49,23 @@ namespace KingdomsGameServer
 					return ms_layout[select.AdvisorText];
 			}
 			return GridCellType.None;
+		}
+
+		/// <summary>The structures the script has (ms_layout) and builds (the construction menu's buttons it has
+		/// the player select), while the tutorial runs; none otherwise.</summary>
+		public static List<GridCellType> Structures(Account account)
+		{
+			List<GridCellType> types = new List<GridCellType>();
+			if (!Running(account)) return types;
+			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
+			{
+				WaitHighlightedButtonSelected button = command as WaitHighlightedButtonSelected;
+				GridCellType type;
+				if (button != null && Enum.TryParse(button.ButtonName, out type) && !types.Contains(type)) types.Add(type);
+			}
+			foreach (GridCellType type in ms_layout.Values)
+				if (!types.Contains(type)) types.Add(type);
+			return types;
 		}
 
 		static int Steps { get { return TutorialCommandSequence.Commands.Length; } }
@@ -85,7 +106,7 @@ namespace KingdomsGameServer
 		{
 			if (!Running(account)) return;
 			int from = ++account.TutorialStep;
-			SkipServerSteps(account);
+			if (!Waiting(account)) SkipServerSteps(account);
 			// The honour level the script raises the player to unlocks that level's buildings, which the next
 			// state tells (GatedContent: the unlocked, then the newly unlocked, which the client celebrates).
 			for (int step = from; step < account.TutorialStep; step++)
@@ -136,6 +157,248 @@ namespace KingdomsGameServer
 			}
 			return RealmServerMessageType.ClientRealmState + "\n" + Token(account) + unlocks + RealmAnswers.BattleResult(account) +
 				(char)ClientRealmStateSerializationToken.ClientRealmStateEnd + "\n";
+		}
+
+		// The realm the tutorial's orders change. The script waits for the states its orders would make: a
+		// construction in progress, then done (WaitConstructionOf, a step the server holds until the work is
+		// done), a production to complete with gold, the pickup it leaves, which the player collects. The
+		// stand-in answers the tutorial's own orders with those states, written in the words the client's
+		// readers take (ClientGridCell, CellAction, ClientGridCellPickups), and runs no rule of its own.
+
+		/// <summary>Seconds a work the tutorial's orders start takes (a construction); a production the script
+		/// has the player complete with gold takes longer than the player waits.</summary>
+		const int WorkSeconds = 3, ProductionSeconds = 600;
+
+		/// <summary>The pickups the script has the player collect, by the advice of its step
+		/// (WaitHighlightedPickupTaken), and the work at the cell that leaves each: the residence's settling
+		/// worker, which the script has the player complete with gold, and the construction.</summary>
+		static readonly Dictionary<string, object[]> ms_pickups = new Dictionary<string, object[]>
+		{
+			{ "Advisor_Action_Worker", new object[] { ResourceType.Worker, CellActionType.CreatingWorker } },
+		};
+
+		/// <summary>A cell the tutorial's orders changed: its structure, the work in progress there (its seconds
+		/// and the collector doing it) and the pickup waiting on it (Count for none; the collector's).</summary>
+		public sealed class Place
+		{
+			public int X, Y;
+			public GridCellType Type;
+			public CellActionType Work;
+			public int Seconds;
+			public Place Source;
+			public ResourceType Pickup = ResourceType.Count;
+			public Timer Timer;
+		}
+
+		/// <summary>True while the place is at a step the server holds (WaitConstructionOf) and a
+		/// construction the tutorial's orders started is in progress.</summary>
+		static bool Waiting(Account account)
+		{
+			if (account.TutorialStep >= Steps || TutorialCommandSequence.Commands[account.TutorialStep].Type != TutorialCommandType.WaitConstructionOf)
+				return false;
+			foreach (Place place in account.TutorialPlaces.Values)
+				if (place.Work == CellActionType.Construct) return true;
+			return false;
+		}
+
+		static Place PlaceAt(Account account, int x, int y)
+		{
+			Place place;
+			if (!account.TutorialPlaces.TryGetValue(y * NewRealm.Width + x, out place))
+			{
+				place = new Place { X = x, Y = y, Type = LayoutAt(x, y) != GridCellType.None ? LayoutAt(x, y) : GridCellType.Grass };
+				account.TutorialPlaces.Add(y * NewRealm.Width + x, place);
+			}
+			return place;
+		}
+
+		/// <summary>An order while the tutorial runs: the tutorial's own orders are answered with the state
+		/// they make (send; later, under gate, when a work is done); false for the others.</summary>
+		public static bool Answer(Account account, RealmClientOrderType order, string[] parts, object gate, Action<string> send)
+		{
+			if (!Running(account)) return false;
+			Place place;
+			switch (order)
+			{
+				case RealmClientOrderType.StartConstruction:
+					place = PlaceAt(account, int.Parse(parts[1]), int.Parse(parts[2]));
+					place.Type = (GridCellType)Enum.Parse(typeof(GridCellType), parts[4].Trim());
+					Start(account, place, CellActionType.Construct, WorkSeconds, gate, send);
+					break;
+				case RealmClientOrderType.StructureAction:
+					StructureCapability capability = (StructureCapability)Enum.Parse(typeof(StructureCapability), parts[1].Trim());
+					place = PlaceAt(account, int.Parse(parts[2]), int.Parse(parts[3]));
+					if (capability == StructureCapability.Fell)
+					{
+						// The woodcutter's collectors fell the tree the player picked; the script has the player
+						// complete it with gold.
+						Place tree = PlaceAt(account, int.Parse(parts[4]), int.Parse(parts[5]));
+						tree.Source = place;
+						Start(account, tree, CellActionType.Collecting, ProductionSeconds, gate, send);
+						break;
+					}
+					if (capability != StructureCapability.Complete || place.Work == CellActionType.None) return false;
+					GameServer.Log("realm box: the tutorial's " + place.Work + " at " + place.X + "," + place.Y + " completed with gold");
+					send(Done(account, place));
+					break;
+				case RealmClientOrderType.Pickup:
+					List<Place> taken = new List<Place>();
+					for (int i = 1; i + 1 < parts.Length; i += 2)
+					{
+						place = PlaceAt(account, int.Parse(parts[i]), int.Parse(parts[i + 1]));
+						GameServer.Log("realm box: the tutorial's " + place.Pickup + " at " + place.X + "," + place.Y + " collected");
+						place.Pickup = ResourceType.Count;
+						taken.Add(place);
+					}
+					send(Changes(account, taken));
+					break;
+				default:
+					return false;
+			}
+			return true;
+		}
+
+		/// <summary>A work starts at the place; the state tells it, and when its seconds are over it is done.</summary>
+		static void Start(Account account, Place place, CellActionType work, int seconds, object gate, Action<string> send)
+		{
+			place.Work = work;
+			place.Seconds = seconds;
+			GameServer.Log("realm box: the tutorial's " + work + " of " + place.Type + " at " + place.X + "," + place.Y + " started");
+			send(Changes(account, new[] { place }));
+			if (seconds >= ProductionSeconds) return;
+			place.Timer = new Timer(state =>
+			{
+				lock (gate)
+				{
+					if (place.Work != work) return;
+					GameServer.Log("realm box: the tutorial's " + work + " of " + place.Type + " at " + place.X + "," + place.Y + " done");
+					send(Done(account, place));
+				}
+			}, null, seconds * 1000, Timeout.Infinite);
+		}
+
+		/// <summary>The place's work done: what the script's next steps at the cell wait for follows (ms_pickups),
+		/// and a place held at the work's WaitConstructionOf moves on. The state telling it.</summary>
+		static string Done(Account account, Place place)
+		{
+			CellActionType work = place.Work;
+			place.Work = CellActionType.None;
+			if (work == CellActionType.Collecting)
+			{
+				// A felled tree leaves its stumps and the wood for the woodcutter to collect.
+				place.Type = place.Type == GridCellType.PineForest ? GridCellType.PineStumps : GridCellType.DecidStumps;
+				place.Pickup = ResourceType.Wood;
+			}
+			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
+			{
+				WaitHighlightedPickupTaken pickup = command as WaitHighlightedPickupTaken;
+				if (pickup == null || pickup.X != place.X || pickup.Y != place.Y || !ms_pickups.ContainsKey(pickup.AdvisorText)) continue;
+				CellActionType leaves = (CellActionType)ms_pickups[pickup.AdvisorText][1];
+				if (leaves == work) place.Pickup = (ResourceType)ms_pickups[pickup.AdvisorText][0];
+				else if (work == CellActionType.Construct) { place.Work = leaves; place.Seconds = ProductionSeconds; }
+			}
+			bool held = account.TutorialStep < Steps && TutorialCommandSequence.Commands[account.TutorialStep].Type == TutorialCommandType.WaitConstructionOf;
+			if (held && !Waiting(account))
+			{
+				SkipServerSteps(account);
+				GameServer.Log("realm box: the tutorial moves on to step " + account.TutorialStep + " (section " + account.TutorialSection + ")");
+			}
+			return Changes(account, new[] { place });
+		}
+
+		/// <summary>A realm state telling the places (their cells, works and pickups) and the tutorial's place.</summary>
+		static string Changes(Account account, IEnumerable<Place> places)
+		{
+			StringBuilder text = new StringBuilder().Append(RealmServerMessageType.ClientRealmState).Append('\n');
+			text.Append((char)ClientRealmStateSerializationToken.HexGrid).Append('\n');
+			foreach (Place place in places) text.Append(Cell(account, place.X, place.Y)).Append('\n');
+			text.Append((char)ClientHexGridSerializationToken.HexGridEnd).Append('\n');
+			text.Append(Works(places, true));
+			text.Append(Token(account)).Append((char)ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
+			return text.ToString();
+		}
+
+		/// <summary>The places' works (CellAction's client words: type, structure layer, not paused, the cell, the
+		/// collector doing it or none, not rushed, no direction or count, a single timer, no child action), ended
+		/// ones as None with their cell when all is told; and their pickups (a package: the resource, one unit, the
+		/// collector it goes to or none, the cell's type), none when taken.</summary>
+		static string Works(IEnumerable<Place> places, bool all)
+		{
+			StringBuilder works = new StringBuilder(), pickups = new StringBuilder();
+			int workCount = 0, pickupCount = 0;
+			foreach (Place place in places)
+			{
+				if (place.Work != CellActionType.None)
+				{
+					works.Append(' ').Append((int)place.Work).Append(' ').Append((int)CellActionLayer.Structure).Append(" 0 ").Append(place.X).Append(' ')
+						.Append(place.Y).Append(' ').Append(place.Source != null ? place.Source.X + " " + place.Source.Y : "-1 -1").Append(" 0 0 0 ")
+						.Append((int)TimerType.Single).Append(' ')
+						.Append(EventTimer.Serialize(new EventTimer(place.Seconds), false)).Append((int)CellActionType.None);
+					workCount++;
+				}
+				else if (all)
+				{
+					works.Append(' ').Append(CellActionType.None).Append(' ').Append(place.X).Append(' ').Append(place.Y);
+					workCount++;
+				}
+				if (place.Pickup != ResourceType.Count || all)
+				{
+					pickups.Append(' ').Append(place.X).Append(' ').Append(place.Y);
+					if (place.Pickup == ResourceType.Count) pickups.Append(" 0");
+					else pickups.Append(" 1 ").Append(place.Pickup).Append(" 1 ").Append(place.Source != null ? place.Source.X + " " + place.Source.Y : "0 0")
+						.Append(' ').Append(place.Type);
+					pickupCount++;
+				}
+			}
+			return (char)ClientRealmStateSerializationToken.ExclusiveCellActions + "" + workCount + works + "\n" +
+				(char)ClientRealmStateSerializationToken.Pickups + pickupCount + pickups + "\n";
+		}
+
+		/// <summary>The works and pickups of the places the tutorial's orders changed, for a whole realm state.</summary>
+		public static string Works(Account account)
+		{
+			return Running(account) ? Works(account.TutorialPlaces.Values, false) : "";
+		}
+
+		/// <summary>A cell as the tutorial left it (Place) or has it (LayoutAt), in the words NewRealm writes its
+		/// cells in; null for the others and when the tutorial doesn't run.</summary>
+		public static string Cell(Account account, int x, int y)
+		{
+			Place place;
+			GridCellType type = account.TutorialPlaces.TryGetValue(y * NewRealm.Width + x, out place) ? place.Type : Running(account) ? LayoutAt(x, y) : GridCellType.None;
+			if (place == null && type == GridCellType.None) return null;
+			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " + (int)MobileType.None + " 0 " +
+				(int)MasterType.None + " " + (int)UnitType.None + States(type);
+		}
+
+		/// <summary>A structure's states (ClientStructure.InitialiseStates): its facing; built, whole and at tier 0; a
+		/// town building of the castle's town (no power, no walls; the blacksmith needs a skilled worker at each
+		/// tier); the woodcutter collecting in range 2, not idle; a tree fully grown (rank 1 of 1). Cells with no
+		/// structure have none.</summary>
+		static string States(GridCellType type)
+		{
+			string common = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False ";
+			string built = (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 ";
+			string town = (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + NewRealm.CastleX + " " + NewRealm.CastleY + " False ";
+			string end = "" + (char)ClientHexGridSerializationToken.StatesEnd;
+			switch (type)
+			{
+				case GridCellType.Blacksmith:
+					return common + built + town + "1 1 1 " + end;
+				case GridCellType.Houses:
+					return common + built + town + "0 0 0 " + end;
+				case GridCellType.WoodCutter:
+					return common + built + (char)ClientHexGridSerializationToken.Collector + " 2 False " + end;
+				case GridCellType.DecidForest:
+				case GridCellType.PineForest:
+					return common + (char)ClientHexGridSerializationToken.Producer + " 1 1 " + end;
+				case GridCellType.Grass:
+				case GridCellType.DecidStumps:
+				case GridCellType.PineStumps:
+					return "";
+				default:
+					return common + built + end;
+			}
 		}
 	}
 }

@@ -7,6 +7,7 @@
 using System;
 using System.Linq;
 using KingdomsClient;
+using KingdomsRealm;
 using UnityEngine;
 
 namespace KingdomsPlayer
@@ -63,6 +64,17 @@ namespace KingdomsPlayer
 					lit.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				};
 			}
+			// A lit icon on a cell (an action's icon the tutorial asks for) is tapped.
+			foreach (GridCell iconCell in state.HexGrid.Cells)
+			{
+				GridCellIcon icon = state.UIManager.GetCellActionIcon(iconCell);
+				if (icon == null || !state.UIManager.IsIconHighlighted(icon.GameObject)) continue;
+				return () =>
+				{
+					Debug.Log("[NewUser] tap the lit " + icon.Type + " icon on the cell " + iconCell.X + "," + iconCell.Y);
+					icon.GameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				};
+			}
 			// The portrait the advisor has painted is taken as it is, and the lord named.
 			if (IsShown("PortraitSetupNode"))
 			{
@@ -83,7 +95,7 @@ namespace KingdomsPlayer
 				{
 					Debug.Log("[NewUser] a mistake: tap the cell " + other.X + "," + other.Y + " beside the lit one");
 					ms_mistakeMade = true;
-					state.FingerUp(other);
+					TapCell(state, other);
 				};
 			}
 			if (cell != null && cell != state.SelectedCell)
@@ -95,10 +107,18 @@ namespace KingdomsPlayer
 					if (hold)
 						for (int i = 0; i < 5; i++) state.HandleFingerDownOnCell(cell);
 					else
-						state.FingerUp(cell);
+						TapCell(state, cell);
 				};
 			}
 			return null;
+		}
+
+		/// <summary>A tap on a cell, as the realm has a finger's: down (where a pickup is taken), then up (where the
+		/// cell is selected).</summary>
+		static void TapCell(ClientRealmState state, ClientGridCell cell)
+		{
+			state.HandleFingerDownOnCell(cell);
+			state.FingerUp(cell);
 		}
 
 		/// <summary>The battle tutorial's asks: the flashing button (the advisor's or a battle button), or the

@@ -9,6 +9,8 @@
 //   Offset = 1, 2.5, 0                 Vector2/3/4, Quaternion, Color, Rect: numbers split by ',' or spaces
 //   Title = "  spaced text\n"          quotes keep spaces; \n \t \" \\ are escapes inside quotes
 //   Credits = @Credits                 a reference: Resources.Load("Credits") as the field's type
+//   Bar = &Child/Grandchild            a reference to a node given earlier in the file, by its path below the
+//                                      current object: the node's GameObject, Transform or component of the field's type
 //   Names += first                     appends to an array or List field (Names = [] makes it empty)
 //   Inner.Speed = 2                    sets a field of a field ([Serializable] class or struct)
 //   Icon = null
@@ -67,13 +69,28 @@ namespace UnityEngine
 				try
 				{
 					Component c = setting.Component == typeof(Transform) ? go.transform : go.GetComponentStrict(setting.Component);
-					SetMember(c, setting.Field, setting.Value, setting.Append);
+					if (setting.Value.StartsWith("&"))
+						SetMemberValue(c, setting.Field, Node(go, setting.Value.Substring(1).Trim(), MemberType(c, setting.Field)));
+					else
+						SetMember(c, setting.Field, setting.Value, setting.Append);
 				}
 				catch (Exception e)
 				{
 					Debug.LogError((source ?? go.name) + ": " + setting.Component.Name + "." + setting.Field + ": " + (e.InnerException ?? e).Message);
 				}
 			}
+		}
+
+		/// <summary>The node at the path below go, as the type asked: its GameObject, Transform or component.</summary>
+		static object Node(GameObject go, string path, Type type)
+		{
+			Transform node = go.transform.FindStrict(path.Split('/'), 0);
+			if (node == null) throw new FormatException("no node " + path + " below " + go.name);
+			if (type == typeof(GameObject)) return node.gameObject;
+			if (type == typeof(Transform)) return node;
+			Component component = node.gameObject.GetComponentStrict(type);
+			if (component == null) throw new FormatException(path + " has no " + type.Name);
+			return component;
 		}
 
 		/// <summary>Reads a prefab or scene file into object specs; for a prefab the lines before any
