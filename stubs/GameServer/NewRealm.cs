@@ -222,9 +222,10 @@ namespace KingdomsGameServer
 			// No mobile setups; the structure setups of the castle, of the quarry, whose spacing the
 			// construction rules take from its collection range, and of its deposits; the grass's system
 			// manager setup (the cell info reads its regrowth), the base setup's: nothing spawns or grows.
-			// While the tutorial runs, the setups of the structures its script has and builds too (the woodcutter's
-			// collectors fell wood).
+			// While the tutorial runs, the setups of the other structures its script has and builds too (the
+			// woodcutter's collectors fell wood).
 			List<GridCellType> tutorial = RealmTutorial.Structures(account);
+			tutorial.Remove(GridCellType.Quarry);
 			text.Append("0\n").Append(6 + tutorial.Count).Append('\n');
 			foreach (GridCellType type in tutorial)
 				text.Append(type).Append(' ').Append(StructureSetup(2, type == GridCellType.WoodCutter ? ResourceType.Wood : ResourceType.None)).Append('\n');
@@ -295,9 +296,9 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.BattleInProgress).Append(account.MissionInProgress != null).Append('\n');
 			text.Append(RealmAnswers.BattleResult(account));
 			Token(text, ClientRealmStateSerializationToken.RegionDiscovery).Append(Regions()).Append('\n');
-			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
-			// walls and workers.
-			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
+			// Town settings: castle spacing, markets a town, then by castle tier the town's range (the tutorial
+			// script's town reaches three cells from its castle), buildings, walls and workers.
+			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 3 4 5 3 4 6 8 3 0 6 12 3 3 5 7\n");
 			// What the first honour level unlocks, nothing unlocked last.
 			Token(text, ClientRealmStateSerializationToken.GatedContent).Append("1 ").Append(GatedContentType.Missions).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append("1 ").Append(CastleX).Append(' ').Append(CastleY).Append('\n');

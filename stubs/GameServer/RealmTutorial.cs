@@ -30,25 +30,89 @@ namespace KingdomsGameServer
 
 		/// <summary>What a new realm has where the script sends the player before any step builds it, by the
 		/// advice of the step that selects the cell (WaitCellSelected): the blacksmith the script prepares
-		/// (PrepBlacksmith), the woodcutter and the oak and pine trees it fells.</summary>
+		/// (PrepBlacksmith), the woodcutter and the oak and pine trees it fells, the quarry it prospects with, the
+		/// ruins it clears (Ruins: a residence the flood ruined) and the river's water it dams and bridges.</summary>
 		static readonly Dictionary<string, GridCellType> ms_layout = new Dictionary<string, GridCellType>
 		{
 			{ "Advisor_Action_SelectBlacksmith", GridCellType.Blacksmith },
 			{ "Advisor_Action_SelectWoodCutter", GridCellType.WoodCutter },
 			{ "Advisor_Action_OakTrees", GridCellType.DecidForest },
 			{ "Advisor_Action_PineTrees", GridCellType.PineForest },
+			{ "Advisor_Action_SelectQuarry", GridCellType.Quarry },
+			{ "Advisor_Action_Ruins", GridCellType.Ruins },
+			{ "Advisor_Action_River", GridCellType.Riverbed },
 		};
 
-		/// <summary>The script's structure at a cell while the tutorial runs (ms_layout); None elsewhere.</summary>
+		/// <summary>The script's structure at a cell while the tutorial runs (ms_layout, the road's ends); None
+		/// elsewhere.</summary>
 		public static GridCellType LayoutAt(int x, int y)
 		{
 			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
 			{
 				WaitCellSelected select = command as WaitCellSelected;
-				if (select != null && select.X == x && select.Y == y && ms_layout.ContainsKey(select.AdvisorText))
-					return ms_layout[select.AdvisorText];
+				if (select != null && select.X == x && select.Y == y && ms_layout.ContainsKey(select.AdvisorText)) return ms_layout[select.AdvisorText];
 			}
+			foreach (int[] end in ms_road)
+				if (end[0] == x && end[1] == y) return GridCellType.Path;
 			return GridCellType.None;
+		}
+
+		/// <summary>The neighbours' steps in the grid's skewed coordinates (x + y / 2, y), as GridCell's.</summary>
+		static readonly int[][] ms_steps = { new[] { 1, 0 }, new[] { 1, 1 }, new[] { 0, 1 }, new[] { -1, 0 }, new[] { -1, -1 }, new[] { 0, -1 } };
+
+		static int[] Step(int[] cell, int dq, int dr)
+		{
+			int r = cell[1] + dr;
+			return new[] { cell[0] + cell[1] / 2 + dq - r / 2, r };
+		}
+
+		/// <summary>Cells apart, as GridCell.DistanceTo counts.</summary>
+		static int Distance(int[] a, int[] b)
+		{
+			int dr = b[1] - a[1], dq = b[0] + b[1] / 2 - (a[0] + a[1] / 2);
+			return dr >= 0 && dq >= 0 || dr < 0 && dq < 0 ? Math.Max(Math.Abs(dr), Math.Abs(dq)) : Math.Abs(dr) + Math.Abs(dq);
+		}
+
+		/// <summary>The road the script has the player repair (Realm_Advisor32): its ends, which the path on the
+		/// ruins and the bridge over the river beside them join. It comes to the ruins from the town's side (the
+		/// free neighbour nearest the castle, off the river's banks) and goes on across the river, straight on
+		/// from the ruins (the bridge's two directions, either of which the script lets the player pick).</summary>
+		static readonly int[][] ms_road = Road();
+
+		static int[][] Road()
+		{
+			WaitCellSelected ruinsStep = SelectStep("Advisor_Action_Ruins");
+			int[] ruins = { ruinsStep.X, ruinsStep.Y }, river = null, castle = { NewRealm.CastleX, NewRealm.CastleY }, town = null;
+			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
+			{
+				WaitCellSelected select = command as WaitCellSelected;
+				if (select != null && select.AdvisorText == "Advisor_Action_River" && Distance(ruins, new[] { select.X, select.Y }) == 1)
+					river = new[] { select.X, select.Y };
+			}
+			int[] across = Step(river, river[0] + river[1] / 2 - (ruins[0] + ruins[1] / 2), river[1] - ruins[1]);
+			foreach (int[] step in ms_steps)
+			{
+				int[] near = Step(ruins, step[0], step[1]);
+				bool taken = false;
+				foreach (TutorialCommand command in TutorialCommandSequence.Commands)
+				{
+					WaitCellSelected select = command as WaitCellSelected;
+					taken |= select != null && ms_layout.ContainsKey(select.AdvisorText) && select.X == near[0] && select.Y == near[1];
+				}
+				if (!taken && Distance(near, river) > 1 && (town == null || Distance(near, castle) < Distance(town, castle))) town = near;
+			}
+			return new[] { town, across };
+		}
+
+		/// <summary>The script's first step that asks for a cell with this advice.</summary>
+		static WaitCellSelected SelectStep(string advice)
+		{
+			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
+			{
+				WaitCellSelected select = command as WaitCellSelected;
+				if (select != null && select.AdvisorText == advice) return select;
+			}
+			return null;
 		}
 
 		/// <summary>The structures the script has (ms_layout) and builds (the construction menu's buttons it has
@@ -63,8 +127,11 @@ namespace KingdomsGameServer
 				GridCellType type;
 				if (button != null && Enum.TryParse(button.ButtonName, out type) && !types.Contains(type)) types.Add(type);
 			}
-			foreach (GridCellType type in ms_layout.Values)
-				if (!types.Contains(type)) types.Add(type);
+			foreach (GridCellType layout in new List<GridCellType>(ms_layout.Values) { GridCellType.Path })
+			{
+				GridCellType type = layout == GridCellType.Ruins ? GridCellType.Houses : layout;
+				if (!types.Contains(type) && type != GridCellType.Riverbed) types.Add(type);
+			}
 			return types;
 		}
 
@@ -171,18 +238,24 @@ namespace KingdomsGameServer
 
 		/// <summary>The pickups the script has the player collect, by the advice of its step
 		/// (WaitHighlightedPickupTaken), and the work at the cell that leaves each: the residence's settling
-		/// worker, which the script has the player complete with gold, and the construction.</summary>
+		/// worker, which the script has the player complete with gold; the barracks' soldier and the church's
+		/// artefact, their construction.</summary>
 		static readonly Dictionary<string, object[]> ms_pickups = new Dictionary<string, object[]>
 		{
 			{ "Advisor_Action_Worker", new object[] { ResourceType.Worker, CellActionType.CreatingWorker } },
+			{ "Advisor_Action_Soldier", new object[] { ResourceType.Soldier, CellActionType.Construct } },
+			{ "Advisor_Action_Artefact", new object[] { ResourceType.Church, CellActionType.Construct } },
 		};
 
-		/// <summary>A cell the tutorial's orders changed: its structure, the work in progress there (its seconds
-		/// and the collector doing it) and the pickup waiting on it (Count for none; the collector's).</summary>
+		/// <summary>A cell the tutorial's orders changed: its structure (facing its direction; a church's power), its
+		/// terrain's level and water, the work in progress there (its seconds and the collector doing it, or the quarry of a digsite)
+		/// and the pickup waiting on it (Count for none; the collector's).</summary>
 		public sealed class Place
 		{
 			public int X, Y;
 			public GridCellType Type;
+			public int Direction, Level = 1, Water;
+			public PowerType Power;
 			public CellActionType Work;
 			public int Seconds;
 			public Place Source;
@@ -190,14 +263,14 @@ namespace KingdomsGameServer
 			public Timer Timer;
 		}
 
-		/// <summary>True while the place is at a step the server holds (WaitConstructionOf) and a
-		/// construction the tutorial's orders started is in progress.</summary>
+		/// <summary>True while the place is at a step the server holds (WaitConstructionOf) and a work the
+		/// tutorial's orders started (one that ends by itself: a construction, a clearing, a dig) is in progress.</summary>
 		static bool Waiting(Account account)
 		{
 			if (account.TutorialStep >= Steps || TutorialCommandSequence.Commands[account.TutorialStep].Type != TutorialCommandType.WaitConstructionOf)
 				return false;
 			foreach (Place place in account.TutorialPlaces.Values)
-				if (place.Work == CellActionType.Construct) return true;
+				if (place.Work != CellActionType.None && place.Seconds < ProductionSeconds) return true;
 			return false;
 		}
 
@@ -206,7 +279,7 @@ namespace KingdomsGameServer
 			Place place;
 			if (!account.TutorialPlaces.TryGetValue(y * NewRealm.Width + x, out place))
 			{
-				place = new Place { X = x, Y = y, Type = LayoutAt(x, y) != GridCellType.None ? LayoutAt(x, y) : GridCellType.Grass };
+				place = Layout(x, y) ?? new Place { X = x, Y = y, Type = GridCellType.Grass };
 				account.TutorialPlaces.Add(y * NewRealm.Width + x, place);
 			}
 			return place;
@@ -223,23 +296,47 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.StartConstruction:
 					place = PlaceAt(account, int.Parse(parts[1]), int.Parse(parts[2]));
 					place.Type = (GridCellType)Enum.Parse(typeof(GridCellType), parts[4].Trim());
+					place.Direction = int.Parse(parts[3]);
 					Start(account, place, CellActionType.Construct, WorkSeconds, gate, send);
 					break;
 				case RealmClientOrderType.StructureAction:
 					StructureCapability capability = (StructureCapability)Enum.Parse(typeof(StructureCapability), parts[1].Trim());
 					place = PlaceAt(account, int.Parse(parts[2]), int.Parse(parts[3]));
-					if (capability == StructureCapability.Fell)
+					switch (capability)
 					{
-						// The woodcutter's collectors fell the tree the player picked; the script has the player
-						// complete it with gold.
-						Place tree = PlaceAt(account, int.Parse(parts[4]), int.Parse(parts[5]));
-						tree.Source = place;
-						Start(account, tree, CellActionType.Collecting, ProductionSeconds, gate, send);
-						break;
+						case StructureCapability.Fell:
+							// The woodcutter's collectors fell the tree the player picked; the script has the player
+							// complete it with gold, as it has the quarry's prospecting.
+							Place tree = PlaceAt(account, int.Parse(parts[4]), int.Parse(parts[5]));
+							tree.Source = place;
+							Start(account, tree, CellActionType.Collecting, ProductionSeconds, gate, send);
+							break;
+						case StructureCapability.Prospect:
+							Start(account, place, CellActionType.Prospecting, ProductionSeconds, gate, send);
+							break;
+						case StructureCapability.Dig:
+							Start(account, place, CellActionType.Digging, WorkSeconds, gate, send);
+							break;
+						case StructureCapability.Clear:
+							Start(account, place, CellActionType.Clearing, WorkSeconds, gate, send);
+							break;
+						case StructureCapability.Complete:
+							if (place.Work == CellActionType.None) return false;
+							GameServer.Log("realm box: the tutorial's " + place.Work + " at " + place.X + "," + place.Y + " completed with gold");
+							send(Done(account, place));
+							break;
+						default:
+							return false;
 					}
-					if (capability != StructureCapability.Complete || place.Work == CellActionType.None) return false;
-					GameServer.Log("realm box: the tutorial's " + place.Work + " at " + place.X + "," + place.Y + " completed with gold");
-					send(Done(account, place));
+					break;
+				case RealmClientOrderType.PickupMilitaryUnit:
+				case RealmClientOrderType.UnlockPowerType:
+					// The barracks' soldier, recruited, or the church's artefact, its power chosen: the pickup is taken.
+					place = PlaceAt(account, int.Parse(parts[1]), int.Parse(parts[2]));
+					GameServer.Log("realm box: the tutorial's " + place.Pickup + " at " + place.X + "," + place.Y + " taken: " + parts[3].Trim());
+					place.Pickup = ResourceType.Count;
+					if (order == RealmClientOrderType.UnlockPowerType) place.Power = (PowerType)Enum.Parse(typeof(PowerType), parts[3].Trim());
+					send(Changes(account, new[] { place }));
 					break;
 				case RealmClientOrderType.Pickup:
 					List<Place> taken = new List<Place>();
@@ -283,11 +380,37 @@ namespace KingdomsGameServer
 		{
 			CellActionType work = place.Work;
 			place.Work = CellActionType.None;
-			if (work == CellActionType.Collecting)
+			List<Place> changed = new List<Place> { place };
+			switch (work)
 			{
-				// A felled tree leaves its stumps and the wood for the woodcutter to collect.
-				place.Type = place.Type == GridCellType.PineForest ? GridCellType.PineStumps : GridCellType.DecidStumps;
-				place.Pickup = ResourceType.Wood;
+				case CellActionType.Collecting:
+					// A felled tree leaves its stumps and the wood for the woodcutter to collect.
+					place.Type = place.Type == GridCellType.PineForest ? GridCellType.PineStumps : GridCellType.DecidStumps;
+					place.Pickup = ResourceType.Wood;
+					break;
+				case CellActionType.Prospecting:
+					// The prospectors set up their digsite where the script sends the player (SetDigsiteLocation).
+					WaitCellSelected select = SelectStep("Advisor_Action_Digsite");
+					Place digsite = PlaceAt(account, select.X, select.Y);
+					digsite.Type = GridCellType.Digsite;
+					digsite.Source = place;
+					changed.Add(digsite);
+					break;
+				case CellActionType.Digging:
+					// What the dig unearths: the stone deposit the script's next advice tells of.
+					place.Type = GridCellType.StoneDeposit;
+					break;
+				case CellActionType.Clearing:
+					place.Type = GridCellType.Grass;
+					break;
+				case CellActionType.Construct:
+					// Raised or lowered terrain is the meadow a level up or down.
+					if (place.Type == GridCellType.Raising || place.Type == GridCellType.Lowering)
+					{
+						place.Level += place.Type == GridCellType.Raising ? 1 : -1;
+						place.Type = GridCellType.Grass;
+					}
+					break;
 			}
 			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
 			{
@@ -303,7 +426,7 @@ namespace KingdomsGameServer
 				SkipServerSteps(account);
 				GameServer.Log("realm box: the tutorial moves on to step " + account.TutorialStep + " (section " + account.TutorialSection + ")");
 			}
-			return Changes(account, new[] { place });
+			return Changes(account, changed);
 		}
 
 		/// <summary>A realm state telling the places (their cells, works and pickups) and the tutorial's place.</summary>
@@ -365,34 +488,68 @@ namespace KingdomsGameServer
 		public static string Cell(Account account, int x, int y)
 		{
 			Place place;
-			GridCellType type = account.TutorialPlaces.TryGetValue(y * NewRealm.Width + x, out place) ? place.Type : Running(account) ? LayoutAt(x, y) : GridCellType.None;
-			if (place == null && type == GridCellType.None) return null;
-			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " + (int)MobileType.None + " 0 " +
-				(int)MasterType.None + " " + (int)UnitType.None + States(type);
+			if (!account.TutorialPlaces.TryGetValue(y * NewRealm.Width + x, out place))
+			{
+				place = Running(account) ? Layout(x, y) : null;
+				if (place == null) return null;
+			}
+			GridCellType type = place.Type == GridCellType.Ruins ? GridCellType.Houses : place.Type;
+			// Level, grass, water distance and count, not wetted.
+			string terrain = place.Water > 0 ? " 0 0 " + place.Water + " 0 " : " 3 9 0 0 ";
+			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " " + place.Level + terrain + (int)MobileType.None +
+				" 0 " + (int)MasterType.None + " " + (int)UnitType.None + States(place);
 		}
 
-		/// <summary>A structure's states (ClientStructure.InitialiseStates): its facing; built, whole and at tier 0; a
-		/// town building of the castle's town (no power, no walls; the blacksmith needs a skilled worker at each
-		/// tier); the woodcutter collecting in range 2, not idle; a tree fully grown (rank 1 of 1). Cells with no
-		/// structure have none.</summary>
-		static string States(GridCellType type)
+		/// <summary>The cell as the script has it (LayoutAt), or null: on the meadow's level (NewRealm's) but the road
+		/// and the ruins on it, which are at the level paths are built on; a river's bed has water.</summary>
+		static Place Layout(int x, int y)
 		{
-			string common = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False ";
-			string built = (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 ";
-			string town = (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + NewRealm.CastleX + " " + NewRealm.CastleY + " False ";
+			GridCellType type = LayoutAt(x, y);
+			if (type == GridCellType.None) return null;
+			Place place = new Place { X = x, Y = y, Type = type };
+			if (type == GridCellType.Path || type == GridCellType.Ruins) place.Level = GridCell.PathLevel;
+			if (type == GridCellType.Riverbed) place.Water = 2;
+			return place;
+		}
+
+		/// <summary>A structure's states (ClientStructure.InitialiseStates): its facing; built, at tier 0, whole or
+		/// ruined (and then of no town); a town building of the castle's town (its power, no walls; the blacksmith needs a skilled
+		/// worker at each tier); the woodcutter and the quarry collecting in range 2, not idle; a tree fully grown (rank 1
+		/// of 1); a digsite's quarry (in its propagation range's top bytes), a deposit's stone; a path or bridge not
+		/// connected yet. Cells with no structure have none.</summary>
+		static string States(Place place)
+		{
+			GridCellType type = place.Type;
+			string common = " " + (char)ClientHexGridSerializationToken.Common + " " + place.Direction + " -1 -1 False ";
+			string built = (char)ClientHexGridSerializationToken.Constructable + " 0 " + (type == GridCellType.Ruins) + " 0 ";
+			string collector = (char)ClientHexGridSerializationToken.Collector + " 2 False ";
+			string town = (char)ClientHexGridSerializationToken.TownBuilding + " " + place.Power + " " + NewRealm.CastleX + " " + NewRealm.CastleY + " False ";
 			string end = "" + (char)ClientHexGridSerializationToken.StatesEnd;
 			switch (type)
 			{
 				case GridCellType.Blacksmith:
 					return common + built + town + "1 1 1 " + end;
+				case GridCellType.Ruins:
+					return common + built + end;
 				case GridCellType.Houses:
+				case GridCellType.Barracks:
+				case GridCellType.Church:
 					return common + built + town + "0 0 0 " + end;
 				case GridCellType.WoodCutter:
-					return common + built + (char)ClientHexGridSerializationToken.Collector + " 2 False " + end;
+				case GridCellType.Quarry:
+					return common + collector + built + end;
+				case GridCellType.Digsite:
+					return common + (char)ClientHexGridSerializationToken.Propagator + " " + (place.Source.X << 24 | place.Source.Y << 16) + " " + end;
+				case GridCellType.StoneDeposit:
+					return common + (char)ClientHexGridSerializationToken.Extractable + " " + ResourceType.Stone + " 10 10 " + end;
+				case GridCellType.Path:
+				case GridCellType.Bridge:
+					return common + built + (char)ClientHexGridSerializationToken.Path + " False 0 " + end;
 				case GridCellType.DecidForest:
 				case GridCellType.PineForest:
 					return common + (char)ClientHexGridSerializationToken.Producer + " 1 1 " + end;
 				case GridCellType.Grass:
+				case GridCellType.Riverbed:
 				case GridCellType.DecidStumps:
 				case GridCellType.PineStumps:
 					return "";

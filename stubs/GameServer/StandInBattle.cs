@@ -63,6 +63,9 @@ namespace KingdomsGameServer
 				Unit(UnitType.Ballista, MeleeType.None, ContactWeaponType.None, RangeWeaponType.None, ShieldType.None, ArmourType.None, 0, 0, 0),
 				Unit(UnitType.Marauders, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 30, 20, 0),
 				Unit(UnitType.Poachers, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 15, 10, 35),
+				// The barracks' other units, which its unit selection lists.
+				Unit(UnitType.Axemen, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.SoftLeather, 45, 25, 0),
+				Unit(UnitType.Macemen, MeleeType.Melee, ContactWeaponType.Mace, RangeWeaponType.None, ShieldType.Medium, ArmourType.ChainMail, 45, 30, 0),
 				// The battle tutorial's hunters and plunderers.
 				Unit(UnitType.Hunters, MeleeType.Melee, ContactWeaponType.Dagger, RangeWeaponType.LongBow, ShieldType.None, ArmourType.Cloth, 15, 10, 40),
 				Unit(UnitType.Plunderers, MeleeType.Melee, ContactWeaponType.Axe, RangeWeaponType.None, ShieldType.Small, ArmourType.Cloth, 20, 15, 0),

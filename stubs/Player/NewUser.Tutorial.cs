@@ -64,11 +64,12 @@ namespace KingdomsPlayer
 					lit.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				};
 			}
-			// A lit icon on a cell (an action's icon the tutorial asks for) is tapped.
+			// A lit icon on a cell (an action's icon the tutorial asks for) is tapped; a lit pickup is taken by a tap
+			// on its cell (below).
 			foreach (GridCell iconCell in state.HexGrid.Cells)
 			{
 				GridCellIcon icon = state.UIManager.GetCellActionIcon(iconCell);
-				if (icon == null || !state.UIManager.IsIconHighlighted(icon.GameObject)) continue;
+				if (icon == null || !state.UIManager.IsIconHighlighted(icon.GameObject) || icon.ID.StartsWith("Pickup")) continue;
 				return () =>
 				{
 					Debug.Log("[NewUser] tap the lit " + icon.Type + " icon on the cell " + iconCell.X + "," + iconCell.Y);
@@ -86,8 +87,10 @@ namespace KingdomsPlayer
 				Action name = Click("NameSetupNode", "Confirm");
 				if (name != null) return () => { Debug.Log("[NewUser] name the lord Aldric"); Type("NameSetupNode", "NamePlate", "Aldric"); name(); };
 			}
+			// The lit cell: one to select, to hold or, selected or not, whose pickup to take.
 			ClientGridCell cell = (ClientGridCell)state.TutorialFocusCell;
-			if (cell != null && cell != state.SelectedCell && !ms_mistakeMade)
+			if (cell == state.SelectedCell && !(state.ClientRealmTutorial.IsWaitingForWorldSelection && state.CellHasCollectablePickups(cell))) cell = null;
+			if (cell != null && !ms_mistakeMade)
 			{
 				// Once, a tap on the cell beside the lit one, which the tutorial doesn't take.
 				ClientGridCell other = (ClientGridCell)cell.Neighbours.First(near => near != null);
@@ -98,7 +101,7 @@ namespace KingdomsPlayer
 					TapCell(state, other);
 				};
 			}
-			if (cell != null && cell != state.SelectedCell)
+			if (cell != null)
 			{
 				bool hold = state.ClientRealmTutorial.IsWaitingFingerHeld;
 				return () =>

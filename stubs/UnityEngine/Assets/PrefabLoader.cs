@@ -13,6 +13,7 @@
 //                                      current object: the node's GameObject, Transform or component of the field's type
 //   Names += first                     appends to an array or List field (Names = [] makes it empty)
 //   Inner.Speed = 2                    sets a field of a field ([Serializable] class or struct)
+//   Items[2].Speed = 2                 sets a field of an array's element (the array grows to hold it)
 //   Icon = null
 //   Object Child/Grandchild            moves to the object at that path below the root (made when missing);
 //                                      "Object ." is the root again
@@ -164,6 +165,25 @@ namespace UnityEngine
 		static void SetMember(object target, string path, string text, bool append)
 		{
 			int dot = path.IndexOf('.');
+			int bracket = path.IndexOf('[');
+			if (dot > 0 && bracket > 0 && bracket < dot)
+			{
+				string name = path.Substring(0, bracket);
+				int index = int.Parse(path.Substring(bracket + 1, path.IndexOf(']') - bracket - 1), CultureInfo.InvariantCulture);
+				Type elementType = MemberType(target, name).GetElementType();
+				Array items = (Array)GetMember(target, name) ?? Array.CreateInstance(elementType, 0);
+				if (items.Length <= index)
+				{
+					Array grown = Array.CreateInstance(elementType, index + 1);
+					Array.Copy(items, grown, items.Length);
+					items = grown;
+				}
+				object element = items.GetValue(index) ?? Activator.CreateInstance(elementType, true);
+				SetMember(element, path.Substring(dot + 1), text, append);
+				items.SetValue(element, index);
+				SetMemberValue(target, name, items);
+				return;
+			}
 			if (dot > 0)
 			{
 				string head = path.Substring(0, dot);
