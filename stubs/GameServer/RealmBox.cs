@@ -12,7 +12,8 @@
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables, the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported. The player's place in the realm tutorial (RealmTutorial) goes in every realm
-// state while it runs; TutorialAdvance and ClientTutorialComplete move it. The last battle's result goes in every realm state until acknowledged; the
+// state while it runs; TutorialAdvance and ClientTutorialComplete move it, and the tutorial's own orders (its
+// constructions, structure actions and pickups) get the states its script waits for. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
 // acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
 // second realm) is not answered.

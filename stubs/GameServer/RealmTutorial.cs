@@ -1,11 +1,15 @@
 // Part of the stand-ins for the game's servers (stubs/GameServer), not their code: the realm box stand-in's
-// keeping of a player's place in the realm tutorial. The script is the client's (TutorialCommandSequence);
-// the stand-in keeps, per account, the step the player has reached and sends it in every realm state as the
-// Tutorial token, in the words ClientRealmTutorial.Initialise reads: the section's index, then its first
-// step, its length and the step reached in it (TutorialSection). A section is a run of the steps the client
-// runs itself; the steps it leaves to the server (ClientRealmTutorial.TryProcessPendingCommand) lie between
-// the sections and are passed over: the stand-in runs none of them. Each TutorialAdvance moves the place one
-// step on; ClientTutorialComplete ends the tutorial, and a place past the script's end tells the client so.
+// keeping of a player's place in the realm tutorial, and of the realm its orders change. The script is the
+// client's (TutorialCommandSequence); the stand-in keeps, per account, the step the player has reached and
+// sends it in every realm state as the Tutorial token, in the words ClientRealmTutorial.Initialise reads: the
+// section's index, then its first step, its length and the step reached in it (TutorialSection). A section is
+// a run of the steps the client runs itself; the steps it leaves to the server
+// (ClientRealmTutorial.TryProcessPendingCommand) lie between the sections and are passed over, but for
+// WaitConstructionOf, where the place stays until the work the player ordered is done. Each TutorialAdvance
+// moves the place one step on; ClientTutorialComplete ends the tutorial, and a place past the script's end
+// tells the client so. While the tutorial runs, the realm has what the script sends the player to (its select
+// steps' cells, the road it repairs) and the tutorial's orders are answered with the states the script waits
+// for (Answer, below).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -47,13 +51,19 @@ namespace KingdomsGameServer
 		/// elsewhere.</summary>
 		public static GridCellType LayoutAt(int x, int y)
 		{
+			foreach (int[] end in ms_road)
+				if (end[0] == x && end[1] == y) return GridCellType.Path;
+			return Selected(x, y);
+		}
+
+		/// <summary>The structure at a cell by the advice of a step that selects it (ms_layout); None elsewhere.</summary>
+		static GridCellType Selected(int x, int y)
+		{
 			foreach (TutorialCommand command in TutorialCommandSequence.Commands)
 			{
 				WaitCellSelected select = command as WaitCellSelected;
 				if (select != null && select.X == x && select.Y == y && ms_layout.ContainsKey(select.AdvisorText)) return ms_layout[select.AdvisorText];
 			}
-			foreach (int[] end in ms_road)
-				if (end[0] == x && end[1] == y) return GridCellType.Path;
 			return GridCellType.None;
 		}
 
@@ -93,13 +103,8 @@ namespace KingdomsGameServer
 			foreach (int[] step in ms_steps)
 			{
 				int[] near = Step(ruins, step[0], step[1]);
-				bool taken = false;
-				foreach (TutorialCommand command in TutorialCommandSequence.Commands)
-				{
-					WaitCellSelected select = command as WaitCellSelected;
-					taken |= select != null && ms_layout.ContainsKey(select.AdvisorText) && select.X == near[0] && select.Y == near[1];
-				}
-				if (!taken && Distance(near, river) > 1 && (town == null || Distance(near, castle) < Distance(town, castle))) town = near;
+				if (Selected(near[0], near[1]) == GridCellType.None && Distance(near, river) > 1 && (town == null || Distance(near, castle) < Distance(town, castle)))
+					town = near;
 			}
 			return new[] { town, across };
 		}
@@ -116,7 +121,7 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>The structures the script has (ms_layout) and builds (the construction menu's buttons it has
-		/// the player select), while the tutorial runs; none otherwise.</summary>
+		/// the player select: the road's path too), while the tutorial runs; none otherwise.</summary>
 		public static List<GridCellType> Structures(Account account)
 		{
 			List<GridCellType> types = new List<GridCellType>();
@@ -127,7 +132,7 @@ namespace KingdomsGameServer
 				GridCellType type;
 				if (button != null && Enum.TryParse(button.ButtonName, out type) && !types.Contains(type)) types.Add(type);
 			}
-			foreach (GridCellType layout in new List<GridCellType>(ms_layout.Values) { GridCellType.Path })
+			foreach (GridCellType layout in ms_layout.Values)
 			{
 				GridCellType type = layout == GridCellType.Ruins ? GridCellType.Houses : layout;
 				if (!types.Contains(type) && type != GridCellType.Riverbed) types.Add(type);
@@ -248,8 +253,8 @@ namespace KingdomsGameServer
 		};
 
 		/// <summary>A cell the tutorial's orders changed: its structure (facing its direction; a church's power), its
-		/// terrain's level and water, the work in progress there (its seconds and the collector doing it, or the quarry of a digsite)
-		/// and the pickup waiting on it (Count for none; the collector's).</summary>
+		/// terrain's level and water, the work in progress there (its seconds and the collector doing it, or the
+		/// quarry of a digsite) and the pickup waiting on it (Count for none; the collector's).</summary>
 		public sealed class Place
 		{
 			public int X, Y;
@@ -513,8 +518,8 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>A structure's states (ClientStructure.InitialiseStates): its facing; built, at tier 0, whole or
-		/// ruined (and then of no town); a town building of the castle's town (its power, no walls; the blacksmith needs a skilled
-		/// worker at each tier); the woodcutter and the quarry collecting in range 2, not idle; a tree fully grown (rank 1
+		/// ruined (and then of no town); a town building of the castle's town (its power, no walls; the blacksmith
+		/// needs a skilled worker at each tier); the woodcutter and the quarry collecting in range 2, not idle; a tree fully grown (rank 1
 		/// of 1); a digsite's quarry (in its propagation range's top bytes), a deposit's stone; a path or bridge not
 		/// connected yet. Cells with no structure have none.</summary>
 		static string States(Place place)

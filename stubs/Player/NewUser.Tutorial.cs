@@ -1,9 +1,9 @@
 // The tapper's flow "tutorial" (--new-user tutorial): a new player's realm tutorial, done as it asks. After the
 // trial and the terms, the tapper looks at what the tutorial shows and does it: the advisor's text is read and
-// the advisor closed; a highlighted button is tapped; a highlighted cell is tapped, or held where the hold ring
-// is on it. At the first lit cell it first makes a harmless mistake, a tap on the cell beside it, which the
-// tutorial doesn't take. In the tutorial's battle it taps the flashing button or the ringed unit. Where a panel
-// the script needs isn't in the scene, the tutorial waits (GAMESERVER_TUTORIAL starts it further on).
+// the advisor closed; a highlighted button is tapped, and a highlighted icon on a cell (an action's); a
+// highlighted cell is tapped (selected, or its pickup taken), or held where the hold ring is on it. At the first
+// lit cell it first makes a harmless mistake, a tap on the cell beside it, which the tutorial doesn't take. In
+// the tutorial's battle it taps the flashing button or the ringed unit.
 using System;
 using System.Linq;
 using KingdomsClient;
