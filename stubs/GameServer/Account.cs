@@ -50,6 +50,8 @@ namespace KingdomsGameServer
 		public bool DecadeEnded = Environment.GetEnvironmentVariable("GAMESERVER_DECADEEND") != null;
 		/// <summary>The cells ("x,y") of the blacksmiths whose item (RealmBuildings) the player has disposed of.</summary>
 		public readonly HashSet<string> CraftingItemsGone = new HashSet<string>();
+		/// <summary>The cells the tutorial's orders changed (RealmTutorial.Place), by y * NewRealm.Width + x.</summary>
+		public readonly Dictionary<int, RealmTutorial.Place> TutorialPlaces = new Dictionary<int, RealmTutorial.Place>();
 
 		static int ms_lastUserId;
 

@@ -9,8 +9,8 @@
 // player's realm starts with by the tutorial script (TutorialCommandSequence: the castle it selects at (4,7)
 // and builds the town around) and the construction rules (town buildings go next to a castle): the castle,
 // its town settings, the first quests of the main quest line (MainQuestLineObjectiveSets) and one raider
-// camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the blacksmith
-// its script prepares beside the castle (RealmTutorial.LayoutAt); past the tutorial, sheep grazing, an enemy
+// camp raiding, whose battle the realm box gives as it gives a mission's; while the tutorial runs, the cells
+// its script has and its orders change (RealmTutorial.Cell); past the tutorial, sheep grazing, an enemy
 // tower joined to the castle by a road and, for a lord of a higher level, a barracks with a master to assign.
 // By the stand-in's settings (ReturningLordState), a lord back in his realm: his battle quest, his login day's
 // rewards and chest. Past the tutorial, a second town whose buildings open their panels (RealmBuildings). The
@@ -241,7 +241,8 @@ namespace KingdomsGameServer
 
 		/// <summary>What the realm's panels read of the settings: the experience a unit's next rank and its
 		/// skill points cost, how far its stats may be raised by rank, the gold prices (the lord's
-		/// portrait and crest parts free), the store's gold packs, the court advisors' days and the outpost's ships.</summary>
+		/// portrait and crest parts free), the store's gold packs, the court advisors' days, the outpost's ships
+		/// and the craftsmen's speed-up.</summary>
 		static void PanelSettings(BattleSystemSetup setup)
 		{
 			setup.RankExperienceCost = new[] { 0, 100, 250 };
@@ -260,6 +261,8 @@ namespace KingdomsGameServer
 			for (int pack = 0; pack < gold.Length; pack++)
 				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = gold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
 			setup.AdvisorDurations = new[] { 24 * 3600, 7 * 24 * 3600, 30 * 24 * 3600 };
+			// What each craftsman speeds a blacksmith up by (its cell info reads it); nothing to craft.
+			setup.CraftingSettings = new BattleSystemSetup.CraftingSetup { CraftsmanSpeedup = 10 };
 			// The outpost's map (the realm box's outpost is map 0): its ships' gold costs and the prizes' percentages.
 			setup.OutpostSettings = new BattleSystemSetup.OutpostSetup { ResourceCap = 1000, RewardPercentages = new[] { 300, 200, 150, 120, 100 },
 				MapSetups = new[] { new BattleSystemSetup.OutpostSetup.OutpostMapSetup { MapName = "Outpost0", SceneName = "Outpost0", Season = Season,
@@ -294,7 +297,13 @@ namespace KingdomsGameServer
 			// construction rules take from its collection range, and of its deposits; of the market and the
 			// blacksmith, whose production the realm reads (RealmBuildings); the grass's system
 			// manager setup (the cell info reads its regrowth), the base setup's: nothing spawns or grows.
-			text.Append("0\n9\n");
+			// While the tutorial runs, the setups of the other structures its script has and builds too (the
+			// woodcutter's collectors fell wood).
+			List<GridCellType> tutorial = RealmTutorial.Structures(account);
+			tutorial.RemoveAll(type => type == GridCellType.Quarry || type == GridCellType.Market || type == GridCellType.Blacksmith);
+			text.Append("0\n").Append(9 + tutorial.Count).Append('\n');
+			foreach (GridCellType type in tutorial)
+				text.Append(type).Append(' ').Append(StructureSetup(2, type == GridCellType.WoodCutter ? ResourceType.Wood : ResourceType.None)).Append('\n');
 			text.Append(GridCellType.Base).Append(' ').Append(StructureSetup(2, ResourceType.None)).Append('\n');
 			foreach (GridCellType vendor in new[] { GridCellType.Market, GridCellType.Blacksmith })
 				text.Append(vendor).Append(' ').Append(StructureSetup(0, ResourceType.None)).Append('\n');
@@ -371,9 +380,9 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.BattleInProgress).Append(account.MissionInProgress != null).Append('\n');
 			text.Append(RealmAnswers.BattleResult(account));
 			Token(text, ClientRealmStateSerializationToken.RegionDiscovery).Append(Regions()).Append('\n');
-			// Town settings: castle spacing, markets a town, then by castle tier the town's range, buildings,
-			// walls and workers.
-			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 2 3 4 3 4 6 8 3 0 6 12 3 3 5 7\n");
+			// Town settings: castle spacing, markets a town, then by castle tier the town's range (the tutorial
+			// script's town reaches three cells from its castle), buildings, walls and workers.
+			Token(text, ClientRealmStateSerializationToken.GlobalCitySettings).Append("4 1 3 3 4 5 3 4 6 8 3 0 6 12 3 3 5 7\n");
 			// What the honour levels reached unlock (past the tutorial, crafting too), nothing unlocked last; the
 			// masters among it assignable; the castle (past the tutorial, the second town's too: RealmBuildings).
 			bool tutorial = RealmTutorial.Running(account);
@@ -391,7 +400,7 @@ namespace KingdomsGameServer
 			Token(text, ClientRealmStateSerializationToken.HexGrid).Append('\n');
 			for (int y = 0; y < Height; y++)
 				for (int x = 0; x < Width; x++)
-					text.Append(Cell(x, y, RealmTutorial.Running(account))).Append('\n');
+					text.Append(RealmTutorial.Cell(account, x, y) ?? Cell(x, y, RealmTutorial.Running(account))).Append('\n');
 			text.Append((char)ClientHexGridSerializationToken.HexGridEnd).Append('\n');
 			// The camp's raid (CellAction's client words): type, structure layer, not paused, the camp, no
 			// source, not rushed, direction, no workers killed, a single timer, no child action. The tutorial's
@@ -403,7 +412,7 @@ namespace KingdomsGameServer
 			text.Append(ReturningLordState());
 			if (!tutorial)
 				text.Append(RealmBuildings.State(account));
-			text.Append(RealmTutorial.Token(account));
+			text.Append(RealmTutorial.Works(account)).Append(RealmTutorial.Token(account));
 			Token(text, ClientRealmStateSerializationToken.ClientRealmStateEnd).Append('\n');
 			return text.ToString();
 		}
@@ -455,15 +464,6 @@ namespace KingdomsGameServer
 				type = GridCellType.Quarry;
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Collector +
 					" 2 False " + (char)ClientHexGridSerializationToken.Constructable + " 0 False 0 " + (char)ClientHexGridSerializationToken.StatesEnd;
-			}
-			else if (tutorial && RealmTutorial.LayoutAt(x, y) == GridCellType.Blacksmith)
-			{
-				// The blacksmith the tutorial prepares beside the castle: a town building of the castle's town (no
-				// power, its castle, no walls), needing a skilled worker at each tier.
-				type = GridCellType.Blacksmith;
-				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 -1 False " + (char)ClientHexGridSerializationToken.Constructable +
-					" 0 False 0 " + (char)ClientHexGridSerializationToken.TownBuilding + " " + PowerType.None + " " + CastleX + " " + CastleY + " False 1 1 1 " +
-					(char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (!tutorial && RealmBuildings.At(x, y) != GridCellType.None)
 			{

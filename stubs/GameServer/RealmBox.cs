@@ -13,7 +13,8 @@
 // players, their confirming and removal; the heroes tables (with a decade's end until EndOfDecadeAccepted), the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported; an order that disposes of a blacksmith's item gets the realm without it
 // (RealmBuildings). The player's place in the realm tutorial (RealmTutorial) goes in every realm
-// state while it runs; TutorialAdvance and ClientTutorialComplete move it. The last battle's result goes in every realm state until acknowledged; the
+// state while it runs; TutorialAdvance and ClientTutorialComplete move it, and the tutorial's own orders (its
+// constructions, structure actions and pickups) get the states its script waits for. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
 // acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
 // second realm) is not answered.
@@ -79,6 +80,8 @@ namespace KingdomsGameServer
 			session.Account = account;
 			Action<string, string> received = OrderReceived;
 			if (received != null) received(session.Id, order.ToString());
+			// The tutorial's own orders get the states its script waits for.
+			if (RealmTutorial.Answer(account, order, parts, session, reply => Send(session, reply))) return;
 			switch (order)
 			{
 				case RealmClientOrderType.Connect:

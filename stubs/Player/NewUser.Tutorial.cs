@@ -1,12 +1,13 @@
 // The tapper's flow "tutorial" (--new-user tutorial): a new player's realm tutorial, done as it asks. After the
 // trial and the terms, the tapper looks at what the tutorial shows and does it: the advisor's text is read and
-// the advisor closed; a highlighted button is tapped; a highlighted cell is tapped, or held where the hold ring
-// is on it. At the first lit cell it first makes a harmless mistake, a tap on the cell beside it, which the
-// tutorial doesn't take. In the tutorial's battle it taps the flashing button or the ringed unit. Where a panel
-// the script needs isn't in the scene, the tutorial waits (GAMESERVER_TUTORIAL starts it further on).
+// the advisor closed; a highlighted button is tapped, and a highlighted icon on a cell (an action's); a
+// highlighted cell is tapped (selected, or its pickup taken), or held where the hold ring is on it. At the first
+// lit cell it first makes a harmless mistake, a tap on the cell beside it, which the tutorial doesn't take. In
+// the tutorial's battle it taps the flashing button or the ringed unit.
 using System;
 using System.Linq;
 using KingdomsClient;
+using KingdomsRealm;
 using UnityEngine;
 
 namespace KingdomsPlayer
@@ -62,6 +63,18 @@ namespace KingdomsPlayer
 					lit.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				};
 			}
+			// A lit icon on a cell (an action's icon the tutorial asks for) is tapped; a lit pickup is taken by a tap
+			// on its cell (below).
+			foreach (GridCell iconCell in state.HexGrid.Cells)
+			{
+				GridCellIcon icon = state.UIManager.GetCellActionIcon(iconCell);
+				if (icon == null || !state.UIManager.IsIconHighlighted(icon.GameObject) || icon.ID.StartsWith("Pickup")) continue;
+				return () =>
+				{
+					Debug.Log("[NewUser] tap the lit " + icon.Type + " icon on the cell " + iconCell.X + "," + iconCell.Y);
+					icon.GameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				};
+			}
 			// The portrait the advisor has painted is taken as it is, and the lord named.
 			if (IsShown("PortraitSetupNode"))
 			{
@@ -73,8 +86,10 @@ namespace KingdomsPlayer
 				Action name = Click("NameSetupNode", "Confirm");
 				if (name != null) return () => { Debug.Log("[NewUser] name the lord Aldric"); Type("NameSetupNode", "NamePlate", "Aldric"); name(); };
 			}
+			// The lit cell: one to select, to hold or, selected or not, whose pickup to take.
 			ClientGridCell cell = (ClientGridCell)state.TutorialFocusCell;
-			if (cell != null && cell != state.SelectedCell && !ms_mistakeMade)
+			if (cell == state.SelectedCell && !(state.ClientRealmTutorial.IsWaitingForWorldSelection && state.CellHasCollectablePickups(cell))) cell = null;
+			if (cell != null && !ms_mistakeMade)
 			{
 				// Once, a tap on the cell beside the lit one, which the tutorial doesn't take.
 				ClientGridCell other = (ClientGridCell)cell.Neighbours.First(near => near != null);
@@ -82,10 +97,10 @@ namespace KingdomsPlayer
 				{
 					Debug.Log("[NewUser] a mistake: tap the cell " + other.X + "," + other.Y + " beside the lit one");
 					ms_mistakeMade = true;
-					state.FingerUp(other);
+					TapCell(state, other);
 				};
 			}
-			if (cell != null && cell != state.SelectedCell)
+			if (cell != null)
 			{
 				bool hold = state.ClientRealmTutorial.IsWaitingFingerHeld;
 				return () =>
@@ -94,10 +109,18 @@ namespace KingdomsPlayer
 					if (hold)
 						for (int i = 0; i < 5; i++) state.HandleFingerDownOnCell(cell);
 					else
-						state.FingerUp(cell);
+						TapCell(state, cell);
 				};
 			}
 			return null;
+		}
+
+		/// <summary>A tap on a cell, as the realm has a finger's: down (where a pickup is taken), then up (where the
+		/// cell is selected).</summary>
+		static void TapCell(ClientRealmState state, ClientGridCell cell)
+		{
+			state.HandleFingerDownOnCell(cell);
+			state.FingerUp(cell);
 		}
 
 		/// <summary>The battle tutorial's asks: the flashing button (the advisor's or a battle button), or the

@@ -9,10 +9,11 @@
 //   Offset = 1, 2.5, 0                 Vector2/3/4, Quaternion, Color, Rect: numbers split by ',' or spaces
 //   Title = "  spaced text\n"          quotes keep spaces; \n \t \" \\ are escapes inside quotes
 //   Credits = @Credits                 a reference: Resources.Load("Credits") as the field's type
+//   Bar = &Child/Grandchild            a reference to a node given earlier in the file, by its path below the
+//                                      current object: the node's GameObject, Transform or component of the field's type
 //   Names += first                     appends to an array or List field (Names = [] makes it empty)
 //   Inner.Speed = 2                    sets a field of a field ([Serializable] class or struct)
-//   Sections[0].Name = Paths001001     sets a field of an array field's element (made when missing; the
-//                                      index at the array's length adds one)
+//   Items[2].Speed = 2                 sets a field of an array's element (the array grows to hold it)
 //   Icon = null
 //   Object Child/Grandchild            moves to the object at that path below the root (made when missing);
 //                                      "Object ." is the root again
@@ -69,13 +70,28 @@ namespace UnityEngine
 				try
 				{
 					Component c = setting.Component == typeof(Transform) ? go.transform : go.GetComponentStrict(setting.Component);
-					SetMember(c, setting.Field, setting.Value, setting.Append);
+					if (setting.Value.StartsWith("&"))
+						SetMemberValue(c, setting.Field, Node(go, setting.Value.Substring(1).Trim(), MemberType(c, setting.Field)));
+					else
+						SetMember(c, setting.Field, setting.Value, setting.Append);
 				}
 				catch (Exception e)
 				{
 					Debug.LogError((source ?? go.name) + ": " + setting.Component.Name + "." + setting.Field + ": " + (e.InnerException ?? e).Message);
 				}
 			}
+		}
+
+		/// <summary>The node at the path below go, as the type asked: its GameObject, Transform or component.</summary>
+		static object Node(GameObject go, string path, Type type)
+		{
+			Transform node = go.transform.FindStrict(path.Split('/'), 0);
+			if (node == null) throw new FormatException("no node " + path + " below " + go.name);
+			if (type == typeof(GameObject)) return node.gameObject;
+			if (type == typeof(Transform)) return node;
+			Component component = node.gameObject.GetComponentStrict(type);
+			if (component == null) throw new FormatException(path + " has no " + type.Name);
+			return component;
 		}
 
 		/// <summary>Reads a prefab or scene file into object specs; for a prefab the lines before any
@@ -149,29 +165,28 @@ namespace UnityEngine
 		static void SetMember(object target, string path, string text, bool append)
 		{
 			int dot = path.IndexOf('.');
+			int bracket = path.IndexOf('[');
+			if (dot > 0 && bracket > 0 && bracket < dot)
+			{
+				string name = path.Substring(0, bracket);
+				int index = int.Parse(path.Substring(bracket + 1, path.IndexOf(']') - bracket - 1), CultureInfo.InvariantCulture);
+				Type elementType = MemberType(target, name).GetElementType();
+				Array items = (Array)GetMember(target, name) ?? Array.CreateInstance(elementType, 0);
+				if (items.Length <= index)
+				{
+					Array grown = Array.CreateInstance(elementType, index + 1);
+					Array.Copy(items, grown, items.Length);
+					items = grown;
+				}
+				object element = items.GetValue(index) ?? Activator.CreateInstance(elementType, true);
+				SetMember(element, path.Substring(dot + 1), text, append);
+				items.SetValue(element, index);
+				SetMemberValue(target, name, items);
+				return;
+			}
 			if (dot > 0)
 			{
 				string head = path.Substring(0, dot);
-				int bracket = head.IndexOf('[');
-				if (bracket > 0)
-				{
-					// An element of an array field: made when missing; an index at the array's length grows it by one.
-					string name = head.Substring(0, bracket);
-					int index = int.Parse(head.Substring(bracket + 1, head.Length - bracket - 2));
-					Type elementType = MemberType(target, name).GetElementType();
-					Array array = (Array)GetMember(target, name) ?? Array.CreateInstance(elementType, 0);
-					if (index == array.Length)
-					{
-						Array grown = Array.CreateInstance(elementType, index + 1);
-						Array.Copy(array, grown, index);
-						array = grown;
-					}
-					object element = array.GetValue(index) ?? Activator.CreateInstance(elementType, true);
-					SetMember(element, path.Substring(dot + 1), text, append);
-					array.SetValue(element, index);
-					SetMemberValue(target, name, array);
-					return;
-				}
 				Type headType = MemberType(target, head);
 				object inner = GetMember(target, head);
 				if (inner == null)
