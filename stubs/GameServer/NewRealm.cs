@@ -241,8 +241,8 @@ namespace KingdomsGameServer
 
 		/// <summary>What the realm's panels read of the settings: the experience a unit's next rank and its
 		/// skill points cost, how far its stats may be raised by rank, the gold prices (the lord's
-		/// portrait and crest parts free), the store's gold packs, the court advisors' days, the outpost's ships
-		/// and the craftsmen's speed-up.</summary>
+		/// portrait and crest parts free), the store's gold packs, the court advisors' days and the outpost's
+		/// ships.</summary>
 		static void PanelSettings(BattleSystemSetup setup)
 		{
 			setup.RankExperienceCost = new[] { 0, 100, 250 };
@@ -261,8 +261,6 @@ namespace KingdomsGameServer
 			for (int pack = 0; pack < gold.Length; pack++)
 				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = gold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
 			setup.AdvisorDurations = new[] { 24 * 3600, 7 * 24 * 3600, 30 * 24 * 3600 };
-			// What each craftsman speeds a blacksmith up by (its cell info reads it); nothing to craft.
-			setup.CraftingSettings = new BattleSystemSetup.CraftingSetup { CraftsmanSpeedup = 10 };
 			// The outpost's map (the realm box's outpost is map 0): its ships' gold costs and the prizes' percentages.
 			setup.OutpostSettings = new BattleSystemSetup.OutpostSetup { ResourceCap = 1000, RewardPercentages = new[] { 300, 200, 150, 120, 100 },
 				MapSetups = new[] { new BattleSystemSetup.OutpostSetup.OutpostMapSetup { MapName = "Outpost0", SceneName = "Outpost0", Season = Season,
