@@ -1,9 +1,10 @@
-// The taps of a new player who duels (--new-user duel): start a trial and accept the terms, search for an
-// opponent on the duel panel and cancel the search, search again and fight the duel that the search
+// The taps of a player who duels (--new-user duel, with GAMESERVER_LORDLEVEL=5, the honour level that unlocks
+// duels): start a trial and accept the terms, read the duelling rank on the realm's pennant and tap it, search
+// for an opponent on the duel panel and cancel the search, search again and fight the duel that the search
 // finds: the player watches two of the opponent's units move (one of its orders arrives late, in the
 // battle's past), moves one of the player's units to a free place beside it, reads and closes the battle's
 // statistics, back in the realm reads the post-battle panel (the rank it foresees) and confirms it, closes the
-// new rank's celebration and looks at the duelling rank.
+// new rank's celebration and reads the pennant again.
 using System;
 using System.Collections.Generic;
 using KingdomsBattle;
@@ -17,9 +18,11 @@ namespace KingdomsPlayer
 		void AddDuelTaps()
 		{
 			AddTrialTaps();
-			Add("search for an opponent", SearchOrCancel);
-			Add("cancel the search", SearchOrCancel);
-			Add("search for an opponent again", SearchOrCancel);
+			Add("see the duelling rank in the realm", SeeRank);
+			Add("open the duel panel from the duelling rank's pennant", () => Click("UserInfoNode", "Flag0"));
+			Add("search for an opponent", () => Search(false));
+			Add("cancel the search", () => Search(true));
+			Add("search for an opponent again", () => Search(false));
 			Add("see the duel start", SeeDuelStart);
 			Add("see two of the opponent's units move beside them", () => OpponentUnitsMoved() >= 2 ? (Action)(() => { }) : null);
 			Add("move a unit beside it", MoveUnit);
@@ -36,20 +39,14 @@ namespace KingdomsPlayer
 		int m_movedTo;
 		readonly Dictionary<int, int> m_opponentPlaces = new Dictionary<int, int>();
 
-		/// <summary>The duel panel's search button, which cancels the search while one is on
-		/// (DuelBattlePanel.OnSearchAbortButtonClicked). The panels' art is not in the tree, so the taps that
-		/// open the panel are not made: this is what the button does.</summary>
-		static Action SearchOrCancel()
+		/// <summary>The duel panel's search button once it is enabled, which starts a search or, while one is on,
+		/// cancels it (DuelBattlePanel.OnSearchAbortButtonClicked).</summary>
+		static Action Search(bool searching)
 		{
 			ClientRealm realm = Realm;
-			if (realm == null) return null;
-			ClientRealmState state = realm.ClientRealmState;
-			if (!state.HasActiveOpponentSearch) return () => state.StartMatchmaking(-1);
-			return () =>
-			{
-				state.HasActiveOpponentSearch = false;
-				state.IssueOrderDuelRequestCancel();
-			};
+			if (realm == null || realm.ClientRealmState.HasActiveOpponentSearch != searching || !IsOpen(GamePanelType.DuelBattlePanel)) return null;
+			Transform button = TransformHelpers.FindIncludingInactive(Panels.GetPanel(GamePanelType.DuelBattlePanel).Transform, "Search");
+			return button.GetComponent<UIButton>().isEnabled ? Click("DuelBattleNode", "Search") : null;
 		}
 
 		static ClientBattle DuelBattle
@@ -129,14 +126,17 @@ namespace KingdomsPlayer
 			return TransformHelpers.FindIncludingInactive(panel.transform, name).GetComponent<UILabel>();
 		}
 
-		/// <summary>The duelling rank the realm keeps for its pennant (UserInfoPanel.UpdateRank: the label and the
-		/// lit pips).</summary>
+		/// <summary>The duelling rank on the realm's pennant (UserInfoPanel.UpdateRank): its label and the lit pips.</summary>
 		static Action SeeRank()
 		{
-			ClientRealm realm = Realm;
-			if (realm == null) return null;
-			PVPRank rank = realm.ClientRealmState.PVPRank;
-			return () => Debug.Log("[NewUser] the duelling rank: " + rank.Rank + " with " + (rank.MedalIndex + 1) + " medal(s)");
+			GameObject node = GameObject.Find("UserInfoNode");
+			Transform flag = node != null && Realm != null ? TransformHelpers.FindIncludingInactive(node.transform, "Flag0") : null;
+			if (flag == null || !flag.gameObject.activeInHierarchy) return null;
+			int lit = 0;
+			for (int pip = 0; pip < 3; pip++)
+				if (!Sprite(node, "Pip" + pip).spriteName.EndsWith("_dark")) lit++;
+			string rank = Label(node, "Flag0Label").text;
+			return () => Debug.Log("[NewUser] the duelling rank: " + rank + " with " + lit + " medal(s)");
 		}
 	}
 }

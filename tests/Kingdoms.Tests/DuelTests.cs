@@ -4,16 +4,19 @@ using Xunit;
 /// <summary>Duels: a new user's duel from the realm against the server stand-ins, and the duelling rank's rules.</summary>
 public class DuelTests
 {
-	/// <summary>From the start with the duel's taps: a search cancelled (MatchmakingCancelled), a search that finds
+	/// <summary>From the start with the duel's taps, at the honour level that unlocks duels: the rank on the realm's
+	/// pennant, the duel panel opened from it, a search cancelled (MatchmakingCancelled), a search that finds
 	/// the stand-in's opponent, the duel at the battle box (the opponent's orders, one of them late, in the
 	/// client's past; the lord's order at the box's step), the box's winner and experience on the statistics,
-	/// back in the realm the duel's result on the post-battle panel, and the rank changed once, when it is confirmed.</summary>
+	/// back in the realm the duel's result on the post-battle panel, and the rank changed once, when it is confirmed, on the pennant.</summary>
 	[Fact]
 	public void NewUserDuelsFromTheRealmAndWinsAMedal()
 	{
-		List<string> log = FlowTests.RunPlayer("[NewUser] the duelling rank", 200, "duel");
+		List<string> log = FlowTests.RunPlayer("[NewUser] the duelling rank: 20 with 2", 200, "duel", null,
+			new Dictionary<string, string> { { "GAMESERVER_LORDLEVEL", "5" } });
 
-		FlowTests.AssertInOrder(log, "(ConnectCompleted)", "[NewUser] search for an opponent", "realm box: duel search started",
+		FlowTests.AssertInOrder(log, "(ConnectCompleted)", "[NewUser] the duelling rank: 20 with 1 medal(s)", "[NewUser] open the duel panel",
+			"[NewUser] search for an opponent", "realm box: duel search started",
 			"[NewUser] cancel the search", "(MatchmakingCancelled)", "[NewUser] search for an opponent again", "found for a Duel",
 			"connects for a Duel", "battle box: starting the battle", "Lord Standin's order ChangeSlot", "arrives late: stamped at step",
 			"[NewUser] see two of the opponent's units move beside them", "[NewUser] move a unit beside it",
