@@ -71,13 +71,6 @@ namespace KingdomsGameServer
 			return server;
 		}
 
-		public void Stop()
-		{
-			FrontDoor.Stop();
-			RealmBox.Stop();
-			BattleBox.Stop();
-		}
-
 		static X509Certificate2 MakeCertificate()
 		{
 			using (RSA rsa = RSA.Create(2048))

@@ -129,8 +129,6 @@ namespace KingdomsGameServer
 	{
 		readonly X509Certificate2 m_certificate;
 		TcpListener m_listener;
-		volatile bool m_stopped;
-		readonly List<HttpConnection> m_connections = new List<HttpConnection>();
 
 		protected HttpEndpoint(X509Certificate2 certificate) { m_certificate = certificate; }
 
@@ -140,7 +138,7 @@ namespace KingdomsGameServer
 		/// <summary>Answers one request on its connection.</summary>
 		protected abstract void Handle(HttpConnection connection, HttpRequest request);
 
-		/// <summary>The connection closed (the client went away or the server stopped).</summary>
+		/// <summary>The connection closed (the client went away).</summary>
 		protected virtual void Closed(HttpConnection connection) { }
 
 		public void Start()
@@ -152,21 +150,9 @@ namespace KingdomsGameServer
 			accept.Start();
 		}
 
-		public void Stop()
-		{
-			m_stopped = true;
-			try { m_listener.Stop(); }
-			catch (Exception) { }
-			lock (m_connections)
-			{
-				foreach (HttpConnection connection in m_connections) connection.Close();
-				m_connections.Clear();
-			}
-		}
-
 		void AcceptLoop()
 		{
-			while (!m_stopped)
+			while (true)
 			{
 				TcpClient client;
 				try { client = m_listener.AcceptTcpClient(); }
@@ -190,9 +176,8 @@ namespace KingdomsGameServer
 					stream = ssl;
 				}
 				connection = new HttpConnection(stream);
-				lock (m_connections) m_connections.Add(connection);
 				BufferedStream input = new BufferedStream(stream);
-				while (!m_stopped && !connection.Closed)
+				while (!connection.Closed)
 				{
 					HttpRequest request = ReadRequest(input);
 					if (request == null) break;
@@ -201,13 +186,12 @@ namespace KingdomsGameServer
 			}
 			catch (Exception e)
 			{
-				if (!m_stopped) GameServer.Log(GetType().Name + ": connection ended: " + e.Message);
+				GameServer.Log(GetType().Name + ": connection ended: " + e.Message);
 			}
 			finally
 			{
 				if (connection != null)
 				{
-					lock (m_connections) m_connections.Remove(connection);
 					connection.Close();
 					Closed(connection);
 				}

@@ -25,17 +25,6 @@ namespace KingdomsGameServer
 
 		readonly HashSet<string> m_accepted = new HashSet<string>();
 
-		/// <summary>True once the user accepted every document.</summary>
-		public bool HasAcceptedAll(string userId)
-		{
-			lock (m_accepted)
-			{
-				foreach (Document document in ms_documents)
-					if (!m_accepted.Contains(userId + "/" + document.Id)) return false;
-				return true;
-			}
-		}
-
 		internal void Handle(HttpConnection connection, HttpRequest request)
 		{
 			string[] parts = request.Path.Trim('/').Split('/');

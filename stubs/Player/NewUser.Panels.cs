@@ -308,13 +308,6 @@ namespace KingdomsPlayer
 			return null;
 		}
 
-		static bool TapIn(GamePanelManager panels, GamePanelType type, string name)
-		{
-			Action tap = TapAction(panels.GetPanel(type).Transform, new[] { name });
-			if (tap != null) tap();
-			return tap != null;
-		}
-
 
 		ClientRealm m_realmBeforeReload;
 

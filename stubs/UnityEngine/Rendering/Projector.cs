@@ -4,7 +4,6 @@ namespace UnityEngine
 	public sealed class Projector : Behaviour
 	{
 		public Material material { get; set; }
-		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 10f;
 	}
 }

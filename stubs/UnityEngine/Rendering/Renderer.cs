@@ -15,9 +15,6 @@ namespace UnityEngine
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 		public bool receiveShadows { get; set; } = true;
 
-		/// <summary>A unit box at the object's position, scaled by its world scale.</summary>
-		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-
 		public Material sharedMaterial
 		{
 			get { return m_sharedMaterials.Length > 0 ? m_sharedMaterials[0] : null; }

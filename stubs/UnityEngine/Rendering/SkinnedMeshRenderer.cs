@@ -8,7 +8,6 @@ namespace UnityEngine
 		public Transform[] bones { get; set; } = new Transform[0];
 		public Bounds localBounds { get; set; }
 		public bool updateWhenOffscreen { get; set; }
-		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(localBounds.center), Vector3.Scale(localBounds.size, transform.lossyScale)); } }
 	}
 
 	public sealed class TrailRenderer : Renderer
