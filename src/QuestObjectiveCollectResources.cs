@@ -13,7 +13,8 @@ public class QuestObjectiveCollectResources : QuestObjective
         if (data != null && data.Length > 0)
         {
             TargetCount = (int)data[0];
-            // X defaults to ResourceType.Count, which matches any resource.
+            // X holds a ResourceType; its default is ResourceType.Count (any resource), cast to
+            // int.
             X = data.Length > 1 ? (int)data[1] : (int)ResourceType.Count; // X holds the resource type
             // Y defaults to GridCellType.Count, which matches any origin cell.
             Y = data.Length > 2 ? (int)data[2] : (int)GridCellType.Count; // Y holds the cell type

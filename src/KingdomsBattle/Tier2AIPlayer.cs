@@ -142,8 +142,8 @@ namespace KingdomsBattle
                         continue;
                     else
                     {
-                        // The time is recomputed once the enemy has left its Start charge
-                        // phase, that is once it has boosted.
+                        // The time is recomputed while the enemy is not in its Start charge
+                        // phase.
                         if (enemyUnit.CurrentState.ChargePhase != UnitModel.ChargePhase.Start)
                             recalc = true;
                     }

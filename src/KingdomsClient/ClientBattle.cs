@@ -996,9 +996,9 @@ namespace KingdomsClient
                 LoginClient.LoginCallResult result = m_loginClient.Update();
                 if (result != null)
                 {
-                    // An empty result to the realm address request is taken as a lost response. The
-                    // request is retried up to five times before it is treated as an error. A
-                    // successful result resets the counter.
+                    // An empty result to the realm address request is taken as a lost response. The request
+                    // is retried up to five times before it is treated as an error. A successful
+                    // result resets the counter.
                     if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == LoginClient.OperationType.GetRealmServerAddress)
                     {
                         if (m_getRealmServerAddressRetries < 5)

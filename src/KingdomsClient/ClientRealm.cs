@@ -761,9 +761,9 @@ namespace KingdomsClient
                         //---- Realm packets ----
                         
                         RealmServerMessageType messageType = (RealmServerMessageType)Enum.Parse(typeof(RealmServerMessageType), line);
-                        // Until ClientRealm has built the realm grid, any realm packet other than
-                        // ClientTuning and ClientRealm stops processing. The rest of this message
-                        // is left unread and false is returned.
+                        // Until the ClientRealm packet has built the realm grid, any packet but ClientTuning and that
+                        // realm packet stops processing. The rest of this message is left unread
+                        // and false is returned.
                         if(ClientHexGrid == null && messageType != RealmServerMessageType.ClientTuning && messageType != RealmServerMessageType.ClientRealm)
                         {
                             //Message receieved before the client was ready.

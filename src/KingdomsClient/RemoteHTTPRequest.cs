@@ -171,7 +171,14 @@ namespace KingdomsClient
             }
             catch (Exception)
             {
-                ResetNetworkConnectionState();
+                m_connectionTimeoutTimer.Close();
+                if (m_tcpClient != null)
+                {
+                    m_tcpClient.Close();
+                    m_tcpClient = null;
+                }
+
+                m_connectionState = ConnectionState.Disconnected;
 
                 if (OnError != null)
                 {

@@ -14,7 +14,8 @@ namespace KingdomsRealm
 		protected readonly RealmState m_realmState;
 		protected readonly List<GatedContentType> m_lastUnlocked = new List<GatedContentType>();
 		/// <summary>
-		/// Indexed by the GatedContentType value cast to int, one slot for every type below Count.
+		/// Indexed by the GatedContentType value cast to int, so every type that can be stored here
+		/// must have an underlying value below Count.
 		/// </summary>
 		protected readonly bool[] m_unlockedContent = new bool[(int)GatedContentType.Count];
 	
