@@ -28,6 +28,8 @@ namespace KingdomsGameServer
 		public CompletedBattleInfo LastResult;
 		/// <summary>The duelling rank, changed by a duel's result once the client acknowledges it.</summary>
 		public PVPRank PVPRank = new PVPRank();
+		/// <summary>The duels won (friendly ones aside), by which the heroes tables rank the greatest duellists.</summary>
+		public int DuelsWon;
 		/// <summary>The duel search waiting for the stand-in's opponent, or null.</summary>
 		public System.Threading.Timer DuelSearch;
 		/// <summary>The user id the realm box's friends lists give this player.</summary>

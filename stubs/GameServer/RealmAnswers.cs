@@ -8,6 +8,7 @@
 // reads. The data is the stand-in's own: its players, a small outposts table, a gold gift.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using KingdomsRealm;
@@ -40,7 +41,7 @@ namespace KingdomsGameServer
 					friends.Add(new FriendDetails
 					{
 						ID = friend.Key.UserId, Name = LordName(friend.Key), PortraitSerialized = PortraitConfig.DefaultSerializedPortraitMale,
-						CrestSerialized = CrestConfig.Serialize(NewRealm.Crest), Honour = 0, PVPRankSerialized = PVPRank.Serialize(new PVPRank()), Status = status,
+						CrestSerialized = CrestConfig.Serialize(NewRealm.Crest), Honour = 0, PVPRankSerialized = PVPRank.Serialize(friend.Key.PVPRank), Status = status,
 					});
 				}
 			}
@@ -48,8 +49,8 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>A realm state holding the heroes tables of this decade (it ends in a week), and whether the last
-		/// one has ended unseen: each lists the stand-in's players, ranked by the pledges made or duels won, which the
-		/// stand-in counts none of.</summary>
+		/// one has ended unseen: each lists the stand-in's players, the greatest duellists ranked by duels won, the
+		/// saint protectors by the pledges made, which the stand-in counts none of.</summary>
 		public static string HeroesState(Account account, List<Account> players)
 		{
 			players.Sort((a, b) => string.CompareOrdinal(LordName(a), LordName(b)));
@@ -57,13 +58,14 @@ namespace KingdomsGameServer
 			text.Append(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 24 * 3600).Append(' ').Append(account.DecadeEnded).Append('\n');
 			for (int heroType = 0; heroType < (int)HeroType.Count; heroType++)
 			{
+				bool duels = heroType == (int)HeroType.GreatestDuelist;
 				text.Append(players.Count).Append('\n');
-				foreach (Account player in players)
+				foreach (Account player in players.OrderByDescending(hero => duels ? hero.DuelsWon : 0))
 				{
 					// HeroDetails' layout: v,Name,Portrait,Crest,ActionCount,PVPRank, commas inside a field as ';'.
 					text.Append("v,").Append(LordName(player)).Append(',').Append(PortraitConfig.DefaultSerializedPortraitMale.Replace(',', ';'))
-						.Append(',').Append(CrestConfig.Serialize(NewRealm.Crest).Replace(',', ';')).Append(",0,")
-						.Append(PVPRank.Serialize(new PVPRank()).Replace(',', ';')).Append('\n');
+						.Append(',').Append(CrestConfig.Serialize(NewRealm.Crest).Replace(',', ';')).Append(',').Append(duels ? player.DuelsWon : 0)
+						.Append(',').Append(PVPRank.Serialize(player.PVPRank).Replace(',', ';')).Append('\n');
 				}
 			}
 			return State(account, ClientRealmStateSerializationToken.Heroes, text.ToString().TrimEnd('\n'));

@@ -230,12 +230,13 @@ namespace KingdomsGameServer
 			account.DuelSearch = null;
 		}
 
-		/// <summary>A duel's result, acknowledged: the player's rank changes by the game's rules (a friendly
-		/// duel changes nothing).</summary>
+		/// <summary>A duel's result, acknowledged: the player's rank changes by the game's rules and a win is
+		/// counted (a friendly duel changes nothing).</summary>
 		static void DuelEnded(Account account, bool won, bool friendly)
 		{
 			string before = PVPRank.Serialize(account.PVPRank);
 			account.PVPRank.Modify(won, friendly);
+			if (won && !friendly) account.DuelsWon++;
 			GameServer.Log("realm box: duel result, the lord " + (won ? "won" : "lost") + (friendly ? " (friendly)" : "") +
 				"; PvP rank " + before + " -> " + PVPRank.Serialize(account.PVPRank));
 		}
