@@ -72,7 +72,6 @@ public struct Fixed32 : IEquatable<Fixed32>, IComparable<Fixed32>
 
     public static implicit operator Fixed32(int value) { return FromRaw(value << FractionBits); }
     public static explicit operator Fixed32(float value) { return FromRaw((int)Math.Round(value * OneRaw)); }
-    public static explicit operator Fixed32(double value) { return FromRaw((int)Math.Round(value * OneRaw)); }
 
     /// <summary>
     /// Drops the fraction towards zero, as a float to int cast does: 2.7 gives 2, -2.7 gives -2.

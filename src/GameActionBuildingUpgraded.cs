@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Implements a game action for a building upgraded to a new rank.
 /// </summary>
@@ -20,30 +18,11 @@ public class GameActionBuildingUpgraded : GameAction
         get { return true; }
     }
 
-    public override string MetricsID
-    {
-        get
-        {
-            return "Building_Upgraded";
-        }
-    }
-
     public override GridCellType CellType
     {
         get
         {
             return m_cellType;
-        }
-    }
-
-    public override Dictionary<string, object> MetricsValues
-    {
-        get
-        {
-            var parameters = new Dictionary<string, object>();
-            parameters.Add("Building_Type", m_cellType.ToString());
-            parameters.Add("New_Rank", NewRank);
-            return parameters;
         }
     }
 }

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Implements a game action for hunting prey tracked down, with the number of attempts it took.
 /// </summary>
@@ -15,23 +13,5 @@ public class GameActionHuntingPreyTracked : GameAction
     public override bool CellsChanged
     {
         get { return false; }
-    }
-
-    public override string MetricsID
-    {
-        get
-        {
-            return "Hunting_Prey_Tracked";
-        }
-    }
-
-    public override Dictionary<string, object> MetricsValues
-    {
-        get
-        {
-            var parameters = new Dictionary<string, object>();
-            parameters.Add("Track_Attempts", TrackAttempts);
-            return parameters;
-        }
     }
 }

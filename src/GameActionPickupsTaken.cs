@@ -28,14 +28,6 @@ public class GameActionPickupsTaken : GameAction
         get { return true; }
     }
 
-    public override string MetricsID
-    {
-        get
-        {
-            return "Pickups_Taken";
-        }
-    }
-
     /// <summary>
     /// The total amount of this resource over all the packages, 0 when none was taken.
     /// </summary>
@@ -48,21 +40,5 @@ public class GameActionPickupsTaken : GameAction
     public bool ContainsResourceType(ResourceType resourceType)
     {
         return m_resourceCounts.ContainsKey(resourceType);
-    }
-
-    /// <summary>
-    /// One entry per resource type taken, for example "Pickup_Wood".
-    /// </summary>
-    public override Dictionary<string, object> MetricsValues
-    {
-        get
-        {
-            var parameters = new Dictionary<string, object>();
-            foreach (var resourceCount in m_resourceCounts)
-            {
-                parameters.Add("Pickup_" + resourceCount.Key, resourceCount.Value);
-            }
-            return parameters;
-        }
     }
 }

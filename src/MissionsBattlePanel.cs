@@ -56,7 +56,7 @@ public class MissionsBattlePanel : GamePanel
 				};
 
 				BattlePip pip = item.GetComponent<BattlePip>();
-				// Any pip type other than Land is treated as a beach pip.
+				// Any pip type other than InLand is treated as a beach pip.
 				if(pip.PipType == BattlePip.Type.InLand)
 				{
 					m_landPips.Add(disasterItem);

@@ -41,13 +41,13 @@ public static class TWASHelpers
               }), request);
             };
 
-        // setup the callback to be called when above finishes
+        // the callback BeginInvoke took; unused now that QueueUserWorkItem launches the work
         AsyncCallback completedCallback
             = iar =>
             {
               Action act = (Action)iar.AsyncState;
-              // EndInvoke completes the delegate call started by BeginInvoke; the delegate itself
-              // is passed as state for this.
+              // EndInvoke would complete a call started by BeginInvoke (the delegate passed as
+              // state); the QueueUserWorkItem below needs none, so this is never called.
               act.EndInvoke(iar);
             };
         // launch
@@ -91,7 +91,7 @@ public static class TWASHelpers
               }), request);
             };
 
-        // setup the callback to be called when above finishes
+        // the callback BeginInvoke took; unused now that QueueUserWorkItem launches the work
         AsyncCallback completedCallback
             = iar =>
             {

@@ -474,7 +474,7 @@ namespace KingdomsClient
 				PlatformQualitySettings = null;
 			}
 
-			// QualityType.None leaves PlatformQualitySettings null, and SetQualitySettings then
+			// QualityType.Default leaves PlatformQualitySettings null, and SetQualitySettings then
 			// does nothing.
 			if(ClientSettings.Quality != QualityType.Default)
 			{

@@ -1246,7 +1246,7 @@ namespace KingdomsClient
                 }
                 else
                 {
-                    // Undefined falls back to the generic build label.
+                    // None falls back to the generic build label.
                     var popupLabel = capabilityDetails.PopupConfirmLabel == LocalizedStringID.None ? LocalizedStringID.Structure_Build : capabilityDetails.PopupConfirmLabel;
 
                     SoundEngine.TriggerUISound("realm_ui_generic_click");

@@ -1,7 +1,6 @@
 // Stand-in for NGUI's UICamera (NGUI 3.x UI library: sends touch and mouse events to the UI): not
-// its code. No input is read here; it holds the last event's details and the layers the UI shows
-// and takes input on (VisibleLayer, InputLayer: the game's addition to NGUI).
-using System.Collections.Generic;
+// its code. No input is read here; it holds the last event's details and takes the layers the UI
+// shows and takes input on (VisibleLayer, InputLayer: the game's addition to NGUI).
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -10,8 +9,6 @@ public class UICamera : MonoBehaviour
 	{
 		Mouse
 	}
-
-	private static readonly HashSet<string> ms_visibleLayers = new HashSet<string>();
 
 	public static Vector2 lastTouchPosition;
 	public static int currentTouchID = -1;
@@ -26,21 +23,15 @@ public class UICamera : MonoBehaviour
 	/// <summary>Shows only this layer.</summary>
 	public static string VisibleLayer
 	{
-		set
-		{
-			ms_visibleLayers.Clear();
-			ms_visibleLayers.Add(value);
-		}
+		set { }
 	}
 
 	public static void AddVisibleLayer(string layer)
 	{
-		ms_visibleLayers.Add(layer);
 	}
 
 	public static void RemoveVisibleLayer(string layer)
 	{
-		ms_visibleLayers.Remove(layer);
 	}
 
 	private void OnEnable()

@@ -4,18 +4,14 @@ using System;
 
 public static class AppsFlyer
 {
-	private static string ms_devKey;
-	private static string ms_appID;
 	private static string ms_uid;
 
 	public static void setAppsFlyerKey(string key)
 	{
-		ms_devKey = key;
 	}
 
 	public static void setAppID(string appID)
 	{
-		ms_appID = appID;
 	}
 
 	public static void trackAppLaunch()

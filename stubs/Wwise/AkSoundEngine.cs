@@ -1,7 +1,7 @@
 // Stand-in for Wwise's AkSoundEngine (the sound engine's calls): not its code. No sound is
 // played: a posted event ends at once (its end-of-event callback waits for
-// AkCallbackManager.PostCallbacks), and the posted events, states, switches, RTPC values and
-// loaded banks are kept in the lists below.
+// AkCallbackManager.PostCallbacks), and the posted events and loaded banks are kept in the
+// lists below.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -14,15 +14,8 @@ public static class AkSoundEngine
 
 	/// <summary>Every posted event by name (or by ID when the name was never seen), with its object.</summary>
 	public static readonly List<KeyValuePair<string, GameObject>> PostedEvents = new List<KeyValuePair<string, GameObject>>();
-	/// <summary>State group to state.</summary>
-	public static readonly Dictionary<string, string> States = new Dictionary<string, string>();
-	/// <summary>Switch group on an object to switch.</summary>
-	public static readonly Dictionary<(GameObject, string), string> Switches = new Dictionary<(GameObject, string), string>();
-	/// <summary>RTPC on an object (null: global) to value.</summary>
-	public static readonly Dictionary<(GameObject, string), float> RTPCValues = new Dictionary<(GameObject, string), float>();
 	/// <summary>Loaded bank IDs to bank names.</summary>
 	public static readonly Dictionary<uint, string> LoadedBanks = new Dictionary<uint, string>();
-	public static string CurrentLanguage { get; private set; }
 
 	private static readonly Dictionary<uint, string> ms_names = new Dictionary<uint, string>();
 	private static uint ms_lastPlayingID;
@@ -81,34 +74,28 @@ public static class AkSoundEngine
 		return SetRTPCValue(in_pszRtpcName, in_value, in_gameObjectID, 0);
 	}
 
-	/// <summary>The value is kept at once; the interpolation time is ignored.</summary>
 	public static AKRESULT SetRTPCValue(string in_pszRtpcName, float in_value, GameObject in_gameObjectID, int in_uValueChangeDuration)
 	{
-		RTPCValues[(in_gameObjectID, in_pszRtpcName)] = in_value;
 		return AKRESULT.AK_Success;
 	}
 
 	public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value, GameObject in_gameObjectID, int in_uValueChangeDuration)
 	{
-		string name;
-		return SetRTPCValue(ms_names.TryGetValue(in_rtpcID, out name) ? name : in_rtpcID.ToString(), in_value, in_gameObjectID, in_uValueChangeDuration);
+		return AKRESULT.AK_Success;
 	}
 
 	public static AKRESULT SetState(string in_pszStateGroup, string in_pszState)
 	{
-		States[in_pszStateGroup] = in_pszState;
 		return AKRESULT.AK_Success;
 	}
 
 	public static AKRESULT SetSwitch(string in_pszSwitchGroup, string in_pszSwitchState, GameObject in_gameObjectID)
 	{
-		Switches[(in_gameObjectID, in_pszSwitchGroup)] = in_pszSwitchState;
 		return AKRESULT.AK_Success;
 	}
 
 	public static AKRESULT SetCurrentLanguage(string in_pszLanguageName)
 	{
-		CurrentLanguage = in_pszLanguageName;
 		return AKRESULT.AK_Success;
 	}
 

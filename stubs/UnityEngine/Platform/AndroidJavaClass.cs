@@ -6,8 +6,7 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-		internal string className { get; private set; }
+		public AndroidJavaObject(string className, params object[] args) { }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
 		public void Dispose() { }
 	}

@@ -102,7 +102,7 @@ namespace UnityEngine
 				foreach (Vector3 v in ci.mesh.m_normals) norms.Add(useMatrices ? ci.transform.MultiplyVector(v).normalized : v);
 				uvs.AddRange(ci.mesh.m_uv);
 				cols.AddRange(ci.mesh.m_colors);
-				int[] tris = ci.mesh.GetTriangles(Mathf.Clamp(ci.subMeshIndex, 0, ci.mesh.subMeshCount - 1));
+				int[] tris = ci.mesh.GetTriangles(0);
 				for (int i = 0; i < tris.Length; i++) tris[i] += offset;
 				if (mergeSubMeshes) merged.AddRange(tris); else subs.Add(tris);
 			}
@@ -118,7 +118,6 @@ namespace UnityEngine
 	public struct CombineInstance
 	{
 		public Mesh mesh { get; set; }
-		public int subMeshIndex { get; set; }
 		public Matrix4x4 transform { get; set; }
 	}
 

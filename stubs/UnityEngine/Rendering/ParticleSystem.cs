@@ -8,35 +8,28 @@ namespace UnityEngine
 	{
 		List<Particle> m_particles = new List<Particle>();
 		bool m_playing;
-		bool m_paused;
 
 		public bool isPlaying { get { return m_playing; } }
 		public bool loop { get; set; } = true;
 		public float time { get; set; }
 		public bool enableEmission { get; set; } = true;
-		public float startLifetime { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public int maxParticles { get; set; } = 1000;
 		public int particleCount { get { return m_particles.Count; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
 			m_playing = true;
-			m_paused = false;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Play(false);
 		}
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren)
 		{
 			m_playing = false;
-			m_paused = false;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Stop(false);
 		}
 		public void Pause(bool withChildren)
 		{
-			if (m_playing) { m_playing = false; m_paused = true; }
+			m_playing = false;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Pause(false);
 		}
 		public void Clear() { Clear(true); }
@@ -49,13 +42,11 @@ namespace UnityEngine
 		public void Simulate(float t, bool withChildren, bool restart)
 		{
 			time = restart ? t : time + t;
-			m_paused = true;
 			m_playing = false;
 		}
 		public void Emit(int count)
 		{
-			for (int i = 0; i < count && m_particles.Count < maxParticles; i++)
-				m_particles.Add(new Particle { position = transform.position, color = startColor, size = startSize, lifetime = startLifetime, startLifetime = startLifetime });
+			for (int i = 0; i < count && m_particles.Count < 1000; i++) m_particles.Add(new Particle { color = Color.white });
 		}
 		public int GetParticles(Particle[] particles)
 		{
@@ -77,10 +68,6 @@ namespace UnityEngine
 
 		public struct Particle
 		{
-			public Vector3 position { get; set; }
-			public float lifetime { get; set; }
-			public float startLifetime { get; set; }
-			public float size { get; set; }
 			public Color32 color { get; set; }
 		}
 	}

@@ -75,8 +75,7 @@ namespace UnityEngine
 		public bool generateMips { get; set; }
 		public static RenderTexture active { get { return s_active; } set { s_active = value; } }
 
-		bool m_created;
-		public void Release() { m_created = false; }
+		public void Release() { }
 		public void DiscardContents(bool discardColor, bool discardDepth) { }
 		public void MarkRestoreExpected() { }
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
