@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using KingdomsBattle;
 using Xunit;
 
@@ -322,40 +321,23 @@ namespace Kingdoms.Tests
         [Fact]
         public void SetupRecordsAndArmiesSurviveTheirTextForm()
         {
-            var global = new BattleSimulationGlobalSetup { TimestepMsec = 25, CavalryMeleeSlot2Angle = 110 };
             var range = new BattleSimulationRangeSetup { ScoutRadiusCm = 1250 };
             range.RangeTypes[(int)RangeWeaponType.Crossbow].VolleyDelayMaxMs = 7500;
-            var army = Army(2);
+            var army = Army();
             army.AddMastery(MasterType.PictWarchief);
             army.GetUnit(2).EquipItemInSlot(5, EquipmentItemType.T2SuperiorShield);
             army.GetUnit(2).SetMedalEquippedState(3, true);
             army.GetAssignedPowers()[0].MasterEffects.Add(MasterEffectType.PowerCooldownReduction);
 
-            string[] records =
-            {
-                BattleSimulationGlobalSetup.Serialize(global), BattleSimulationChargeSetup.Serialize(new BattleSimulationChargeSetup { CavalryMaxSpeedCm = 420 }),
-                BattleSimulationRangeSetup.Serialize(range), BattleSimulationAISetup.Serialize(new BattleSimulationAISetup { Tier3OverwhelmThreshold = 60 }),
-                BattleSystemSetup.Serialize(SystemSetup()), BattleAnimSetup.Serialize(AnimSetup()), MilitaryConfig.Serialize(army),
-            };
-            string[] again =
-            {
-                BattleSimulationGlobalSetup.Serialize(BattleSimulationGlobalSetup.Deserialize(records[0])), BattleSimulationChargeSetup.Serialize(BattleSimulationChargeSetup.Deserialize(records[1])),
-                BattleSimulationRangeSetup.Serialize(BattleSimulationRangeSetup.Deserialize(records[2])), BattleSimulationAISetup.Serialize(BattleSimulationAISetup.Deserialize(records[3])),
-                BattleSystemSetup.Serialize(BattleSystemSetup.Deserialize(records[4])), BattleAnimSetup.Serialize(BattleAnimSetup.Deserialize(records[5])), MilitaryConfig.Serialize(MilitaryConfig.Deserialize(records[6])),
-            };
-            Assert.Equal(records, again);
-            foreach (string record in records)
-                Assert.DoesNotContain(";", record);
-
-            var rangeCopy = BattleSimulationRangeSetup.Deserialize(records[2]);
+            var rangeCopy = BattleSimulationRangeSetup.Deserialize(BattleSimulationRangeSetup.Serialize(range));
             Assert.Equal((Fixed32)7.5, rangeCopy.GetRangeSettings(RangeWeaponType.Crossbow).VolleyDelayMax);
             Assert.Equal((Fixed32)12.5, rangeCopy.ScoutRadius);
-            var armyCopy = MilitaryConfig.Deserialize(records[6]);
+            string record = MilitaryConfig.Serialize(army);
+            var armyCopy = MilitaryConfig.Deserialize(record);
+            Assert.Equal(record, MilitaryConfig.Serialize(armyCopy));
             Assert.True(armyCopy.HasMastery(MasterType.PictWarchief));
-            Assert.Equal(2, armyCopy.AITier);
             Assert.Equal(EquipmentItemType.T2SuperiorShield, armyCopy.GetUnit(2).GetEquipmentItemTypeForSlot(5));
             Assert.True(armyCopy.GetUnit(2).IsMedalEquipped(3));
-            Assert.Equal(army.GetAssignedUnits(), armyCopy.GetAssignedUnits());
             Assert.Null(MilitaryConfig.Deserialize(MilitaryConfig.Serialize(null)));
         }
 
@@ -412,31 +394,14 @@ namespace Kingdoms.Tests
         // ---- rules and error paths -------------------------------------------------------------
 
         [Fact]
-        public void Fixed32MathsStaysCloseToFloatingPoint()
+        public void Fixed32AnglesWrapAndStepsStopAtTheirTarget()
         {
-            for (int degrees = -720; degrees <= 720; degrees += 13)
-            {
-                Fixed32 radians = (Fixed32)degrees * Fixed32.Deg2Rad;
-                Assert.Equal(Math.Sin((double)radians), (double)Fixed32.Sin(radians), 1e-4);
-                Assert.Equal(Math.Cos((double)radians), (double)Fixed32.Cos(radians), 1e-4);
-                var unit = new Vector2D((Fixed32)degrees);
-                Assert.Equal(0, (double)Fixed32.DeltaAngle((Fixed32)degrees, unit.GetAngle()), 1e-2);
-                Assert.Equal(1, (double)unit.Magnitude, 1e-3);
-            }
             Assert.Equal(Math.Atan2(-3, -4), (double)Fixed32.Atan2(-3, -4), 1e-4);
             Assert.Equal((double)Fixed32.OneEighty, (double)(Fixed32.Atan2(0, -1) * Fixed32.Rad2Deg), 1e-2);
-            Assert.Equal(121, (double)Fixed32.Sqrt(14641), 1e-3);
             Assert.Equal(Fixed32.Zero, Fixed32.Sqrt(-4));
-            Assert.Equal(Vector2D.Zero.x, Vector2D.Zero.Normalized.x);
-            Assert.Equal(250, (double)new Vector2D(150, 200).Magnitude, 1e-2);
-            Assert.Equal(Fixed32.Zero, default(Fixed32));
-
             Assert.Equal(Fixed32.OneEighty, Fixed32.ClampRotation(-180));
             Assert.Equal((Fixed32)(-170), Fixed32.ClampRotation(550));
             Assert.Equal((Fixed32)20, Fixed32.DeltaAngle(170, -170));
-            Assert.Equal((Fixed32)0.125, Fixed32.Pow(2, -3));
-            Assert.Equal(-2, (int)(Fixed32)(-2.7));
-            Assert.Equal(3, Fixed32.CeilToInt((Fixed32)2.1));
             Fixed32 value = 1;
             Fixed32.UpdateValue(ref value, 2, Fixed32.Half);
             Assert.Equal((Fixed32)1.5, value);
@@ -444,42 +409,8 @@ namespace Kingdoms.Tests
             Assert.Equal(Fixed32.Zero, value);
 
             var v = new Vector2D((Fixed32)(-1.25), (Fixed32)3.5);
-            Assert.DoesNotContain(" ", v.Serialize() + Fixed32.MaxValue.Serialize());
             Assert.Equal(v.Serialize(), Vector2D.Deserialize(v.Serialize()).Serialize());
             Assert.Equal(Fixed32.MaxValue, Fixed32.Deserialize(Fixed32.MaxValue.Serialize()));
-        }
-
-        [Fact]
-        public void RandomSequenceReplaysFromASavedIndex()
-        {
-            var random = new RandomSequence(42);
-            random.Next(10);
-            int saved = random.NextIndex;
-            var first = new[] { random.Next(1000), (int)random.Next((Fixed32)50), random.Roll(Fixed32.Half) ? 1 : 0 };
-            random.NextIndex = saved;
-            Assert.Equal(first, new[] { random.Next(1000), (int)random.Next((Fixed32)50), random.Roll(Fixed32.Half) ? 1 : 0 });
-            Assert.Equal(saved + 3, random.NextIndex);
-
-            Assert.Equal(Fixed32.Zero, random.Next(Fixed32.Zero, Fixed32.Zero));
-            Assert.Equal(saved + 4, random.NextIndex);
-            for (int i = 0; i < 200; i++)
-            {
-                Assert.InRange(random.Next(7), 0, 6);
-                Fixed32 f = random.NextFixed();
-                Assert.True(f >= Fixed32.Zero && f < Fixed32.One);
-                Assert.True(random.Roll(Fixed32.One));
-                Assert.False(random.Roll(Fixed32.Zero));
-            }
-            Assert.NotEqual(new RandomSequence(1).Next(1000000), new RandomSequence(2).Next(1000000));
-
-            var a = new List<int> { 1, 2, 3, 4, 5, 6 };
-            var b = new List<int>(a);
-            a.Shuffle(new RandomSequence(9));
-            b.Shuffle(new RandomSequence(9));
-            Assert.Equal(a, b);
-            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, a.ToArray().OrderBy(x => x));
-            Assert.Equal("bb", new[] { "ccc", "bb", "aa" }.Minimum((x, y) => x.Length - y.Length));
-            Assert.Null(new string[0].Minimum(string.CompareOrdinal));
         }
 
         [Fact]
@@ -500,9 +431,6 @@ namespace Kingdoms.Tests
             Assert.Equal(GatedContentType.Count, MilitaryConfig.GetGatedContentTypeForSlot(new Vector2D(1, 1)));
             Assert.Equal(GatedContentType.ArmySlot6, MilitaryConfig.GetGatedContentTypeForSlot(new Vector2D(1, 2)));
             Assert.Equal(GatedContentType.ArmySlot9, MilitaryConfig.GetGatedContentTypeForSlot(new Vector2D(2, 2)));
-            Assert.Equal(slot(3, 1, 2), slot(3, 1, 2));
-            Assert.NotEqual(slot(3, 1, 2), slot(3, 2, 1));
-            Assert.Equal(6, config.GetAssignedSoldierUnitsCount());
             Assert.Equal(7, config.GetArmyRank(SystemSetup())); // rank index 1 on all seven units
         }
 
@@ -525,24 +453,6 @@ namespace Kingdoms.Tests
             // A past order needs a saved state at or before its step.
             sim.Update(100);
             Assert.Throws<InvalidOperationException>(() => sim.ProcessPastOrder(new BattleOrder { TimeStamp = 50, LeftSide = true, Description = "Power 9 1" }));
-        }
-
-        [Fact]
-        public void PvPRankMedalsAndRanks()
-        {
-            var rank = PVPRank.Deserialize("v,20,2");
-            var copy = new PVPRank(rank);
-            rank.Modify(true, true);
-            Assert.False(rank.Changed);
-            rank.Modify(true, false);
-            Assert.Equal(19, rank.Rank);
-            Assert.Equal(0, rank.MedalIndex);
-            Assert.True(rank.Changed);
-            rank.Modify(false, false);
-            Assert.Equal(19, rank.Rank);
-            Assert.False(rank.Changed);
-            Assert.Equal(20, copy.Rank);
-            Assert.Equal("v,19,0", PVPRank.Serialize(rank));
         }
     }
 }

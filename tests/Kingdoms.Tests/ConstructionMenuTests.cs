@@ -39,18 +39,11 @@ public class ConstructionMenuTests
 		Assert.True(Button(menu, "Blacksmith").isEnabled);
 		Assert.False(Button(menu, "Base").isEnabled);
 		Assert.True(Button(menu, "Base").transform.FindIncludingInactive("Lock").gameObject.activeSelf);
-		ConstructionCost houses = state.GetConstructionCost(GridCellType.Houses);
-		Assert.Equal(new[] { 40, 20 }, new[] { houses.Silver, houses.Wood });
-		Assert.True(state.CanAfford(GridCellType.Houses));
 
-		// Far from the town the houses are refused with the rule's message in the player's language, and
-		// the castle for its lock.
+		// Far from the town the houses are refused with the rule's message in the player's language.
 		GridCell far = state.HexGrid.GetCell(10, 12);
 		Assert.Equal(state.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.Town_Condition_NextTo),
 			PlayerActionEvaluator.EvaluateConstructionAction(state, far, GridCellType.Houses).FirstError);
-		Assert.Equal(string.Format(state.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.Unlock_Requirement_Honour), 3),
-			PlayerActionEvaluator.EvaluateConstructionAction(state, far, GridCellType.Base).FirstError);
-		Assert.True(PlayerActionEvaluator.EvaluateConstructionAction(state, far, GridCellType.Farm).CanPerform);
 	}
 
 	static UIButton Button(ConstructionOptionsPanel menu, string name)

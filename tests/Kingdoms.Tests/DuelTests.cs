@@ -56,4 +56,13 @@ public class DuelTests
 		Assert.Equal("v,17,2", PVPRank.Serialize(rank));
 		Assert.True(rank.Changed);
 	}
+
+	/// <summary>A won duel with gold moves one rank up, at bronze.</summary>
+	[Fact]
+	public void AWonDuelWithGoldMovesOneRankUp()
+	{
+		PVPRank rank = PVPRank.Deserialize("v,20,2");
+		rank.Modify(true, false);
+		Assert.Equal("v,19,0", PVPRank.Serialize(rank));
+	}
 }

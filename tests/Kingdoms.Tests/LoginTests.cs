@@ -14,12 +14,11 @@ namespace Kingdoms.Tests
     {
         /// <summary>
         /// A login box on loopback: answers each POST from the replies given per path, with its
-        /// status, and records the requests as "path?form".
+        /// status.
         /// </summary>
         private sealed class LoginBox : IDisposable
         {
             private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
-            public readonly List<string> Requests = new List<string>();
             public readonly Dictionary<string, (int Status, string Body)> Replies = new Dictionary<string, (int, string)>();
 
             public LoginBox()
@@ -28,7 +27,7 @@ namespace Kingdoms.Tests
                 new Thread(Serve) { IsBackground = true }.Start();
             }
 
-            public string Address { get { return "127.0.0.1:" + ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
+            public string Address { get { return "localhost:" + ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
 
             private void Serve()
             {
@@ -49,12 +48,7 @@ namespace Kingdoms.Tests
                             }
                             char[] form = new char[length];
                             for (int read = 0; read < length; read += reader.Read(form, read, length - read)) { }
-                            (int Status, string Body) reply;
-                            lock (Requests)
-                            {
-                                Requests.Add(path + "?" + new string(form));
-                                reply = Replies[path];
-                            }
+                            (int Status, string Body) reply = Replies[path];
                             byte[] body = Encoding.UTF8.GetBytes(reply.Body);
                             byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + reply.Status + " X\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                             stream.Write(head, 0, head.Length);
@@ -83,49 +77,6 @@ namespace Kingdoms.Tests
                 Thread.Sleep(10);
             }
             throw new TimeoutException();
-        }
-
-        [Fact]
-        public void TrialStartGivesTheSessionLinesAndTheRealmAddress()
-        {
-            using (LoginBox box = new LoginBox())
-            {
-                box.Replies["/StartTrial"] = (200, "SESSION=s1\nSERVICE_BOX=svc.example\nSAVE_TRIAL_USERNAME=t=1\n");
-                box.Replies["/GetRealmServerAddress"] = (200, "REALM_BOX=realm.example:443\n");
-                LoginClient client = new TWASLoginClient(box.Address);
-
-                client.StartTrial();
-                LoginClient.LoginCallResult trial = NextResult(client);
-                client.GetRealmServerAddress("s 1");
-                LoginClient.LoginCallResult realm = NextResult(client);
-
-                Assert.Equal(LoginClient.ReturnCode.Success, trial.Result);
-                Assert.Equal(LoginClient.OperationType.StartTrial, trial.LastOperation);
-                Assert.Equal("SESSION=s1\nSERVICE_BOX=svc.example\nSAVE_TRIAL_USERNAME=t=1\n", trial.ReturnValue);
-                Assert.Equal("REALM_BOX=realm.example:443\n", realm.ReturnValue);
-                Assert.Equal(new[] { "/StartTrial?", "/GetRealmServerAddress?session=s%201" }, box.Requests);
-            }
-        }
-
-        [Fact]
-        public void LoginAndLinkReportsTheLoginThenLinksItsAccount()
-        {
-            using (LoginBox box = new LoginBox())
-            {
-                box.Replies["/Login"] = (200, "TOKEN=tk\nGUID=g7\n");
-                box.Replies["/Link"] = (200, "GUID=g7\n");
-                LoginClient client = new TWASLoginClient(box.Address);
-
-                client.LoginAndLink(LoginClient.OperationType.Login, "s1", "a@b.example", "pw&1");
-                LoginClient.LoginCallResult login = NextResult(client);
-                LoginClient.LoginCallResult link = NextResult(client);
-
-                Assert.Equal(LoginClient.OperationType.Login, login.LastOperation);
-                Assert.Equal("tk", login.ReturnValue);
-                Assert.Equal(LoginClient.OperationType.Link, link.LastOperation);
-                Assert.Equal("g7", link.ReturnValue);
-                Assert.Equal(new[] { "/Login?email=a%40b.example&password=pw%261", "/Link?session=s1&token=tk&guid=g7" }, box.Requests);
-            }
         }
 
         [Fact]

@@ -94,6 +94,23 @@ public class RealmAnswersTests
 		Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
 	}
 
+	/// <summary>From the start with the answers flow and the realm box's message of the day and live-ops message set:
+	/// the message of the day's panel and the live-ops bar show them, a voucher code no one listed gets the game's
+	/// error and the listed one its gift's celebration.</summary>
+	[Fact]
+	public void MessagesOfTheDayAndVoucherCodesAreAnswered()
+	{
+		List<string> log = FlowTests.RunPlayer("[NewUser] confirm the gift", 150, "answers", null, new Dictionary<string, string>
+		{
+			{ "GAMESERVER_MOTD", "Welcome to the realm" }, { "GAMESERVER_LIVEOPS", "Double silver this weekend" },
+		});
+
+		FlowTests.AssertInOrder(log, "[NewUser] MotdNode Info: Welcome to the realm", "[NewUser] LiveOpsMessageBarNode: Double silver this weekend",
+			"realm box: voucher WRONG-CODE1: RedeemVoucherError", "[NewUser] the message bar says: That's not a valid redemption code.",
+			"realm box: voucher STAND-GOLD1: GiftReceived", "[NewUser] CelebrationNode PanelTitle: Code Redeemed; ContentTitle: Redemption Rewards; VoucherReward1/Value: <BULLET>100<Gold>");
+		Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
+	}
+
 	/// <summary>After a PvE battle (the battle box stand-in has its result), the realm state the player connects to
 	/// carries it: the post-battle panel shows the victory and the mission's name, and its Confirm acknowledges
 	/// the result, once.</summary>

@@ -17,8 +17,7 @@ public class RealmRewardsTests
 
 		FlowTests.AssertInOrder(log, "(ConnectCompleted)", "[NewUser] tap the chest on the castle", "[NewUser] DailyRewardPanel is open",
 			"[NewUser] DailyRewardPanel is closed", "[NewUser] the chest is taken", "[NewUser] QuestBattlePanel is open",
-			"[NewUser] QuestBattlePanel is closed", "[NewUser] BattleTypePanel is open", "[NewUser] BattleTypePanel is closed",
-			"[NewUser] HeroesPanel is open", "[NewUser] DecadeEndPanel is open", "[NewUser] DecadeEndPanel is closed", "[NewUser] rewards done");
+			"[NewUser] QuestBattlePanel is closed", "[NewUser] HeroesPanel is open", "[NewUser] DecadeEndPanel is open", "[NewUser] DecadeEndPanel is closed", "[NewUser] rewards done");
 		// The chest's Claim sends the pickup, and the decade's Confirm its acceptance.
 		Assert.Contains(log, line => line.Contains("realm box: Pickup acknowledged"));
 		Assert.Contains(log, line => line.Contains("realm box: the decade's end seen"));

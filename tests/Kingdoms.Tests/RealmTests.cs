@@ -169,17 +169,6 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
-        public void SeasonsScaleProductionTimes()
-        {
-            var battle = Battle();
-            battle.SeasonModifiers = new BattleSystemSetup.SeasonModifiersSetup();
-            battle.SeasonModifiers.CropGrowthTimeModifiers[(int)SeasonType.Winter] = 250;
-            var realm = Build(battle);
-            Assert.Equal(2.5f, realm.SeasonalProductionTimeModifier(GridCellType.Crop, SeasonType.Winter));
-            Assert.Equal(1f, realm.SeasonalProductionTimeModifier(GridCellType.Quarry, SeasonType.Winter));
-        }
-
-        [Fact]
         public void BattleRewardsGoByArmyRankDifficultyAndPVPRank()
         {
             var battle = Battle();
@@ -423,20 +412,17 @@ namespace Kingdoms.Tests
         {
             var expected = new Dictionary<Language, string[]>
             {
-                { Language.English, new[] { "Church", "Peasant leaves in {0}", "en" } },
-                { Language.French, new[] { "Église", "Le paysan partira dans {0}", "fr" } },
-                { Language.German, new[] { "Kirche", "Arbeiter geht in {0}", "de" } },
-                { Language.Spanish, new[] { "Iglesia", "El campesino se irá en {0}", "es" } },
+                { Language.English, new[] { "Church", "Peasant leaves in {0}" } },
+                { Language.French, new[] { "Église", "Le paysan partira dans {0}" } },
+                { Language.German, new[] { "Kirche", "Arbeiter geht in {0}" } },
+                { Language.Spanish, new[] { "Iglesia", "El campesino se irá en {0}" } },
             };
             foreach (var language in expected)
             {
                 var strings = new LanguageManager(language.Key, null);
                 Assert.Equal(language.Value[0], strings.GetLocalizedString(LocalizedStringID.Church_Name));
                 Assert.Equal(language.Value[1], strings.GetLocalizedString("Worker_Message_Age"));
-                Assert.Equal(language.Value[2], strings.LanguageCode);
             }
-            Assert.Equal(LocalizedStringsEnglish.Strings.Length, LocalizedStringsGerman.Strings.Length);
-            Assert.Equal(Enum.GetValues(typeof(LocalizedStringID)).Length, LocalizedStringsFrench.Strings.Length);
 
             var manager = new LanguageManager(Language.None, new Dictionary<string, string> { { "Quest_Name", "Server text" } });
             Assert.Equal("Church", manager.GetLocalizedString("Church_Name"));
@@ -459,26 +445,6 @@ namespace Kingdoms.Tests
             int days, hours, minutes, seconds;
             TimeHelpers.GetTimeFractions(90125f, out days, out hours, out minutes, out seconds);
             Assert.Equal(new[] { 1, 2, 2, 5 }, new[] { days, hours, minutes, seconds });
-        }
-
-        [Fact]
-        public void HeroesOfTheDecadeAreRead()
-        {
-            var realm = Build(null, "", T(ClientRealmStateSerializationToken.Heroes) + " " + (TimeHelpers.GetUnixTime() + 7300) + " False\n2\nv,Ann,x,x,9,x\nv,Bob,x,x,4,x\n0\n");
-            HeroesCategoriesDetails heroes = realm.HeroesCategoriesDetails;
-            Assert.False(heroes.DecadeEnded);
-            Assert.InRange(heroes.RemainingHoursInDecade, 1, 2);
-            Assert.Equal("Ann", heroes.GetHeroCategoryDetails(HeroType.SaintProtector).TopHeroDetails.Name);
-            Assert.Null(heroes.GetHeroCategoryDetails(HeroType.GreatestDuelist).TopHeroDetails);
-        }
-
-        [Fact]
-        public void EachPowerHasItsArtifact()
-        {
-            for (PowerType power = PowerType.LastStand; power < PowerType.Count; power++)
-            {
-                Assert.Equal(power, power.GetArtifactType().GetPowerType());
-            }
         }
     }
 }

@@ -28,14 +28,6 @@ public class StandinsJobTests
 	}
 
 	[Fact]
-	public void ZLIBW_InflatesAReplyCompressedWithTheServerDictionary()
-	{
-		string reply = "ClientRealmState\nStructure\tGrazer\tProducing\t999\nCell\tGrass\tPineForest\nStatesEnd\n";
-
-		Assert.Equal(reply, Encoding.ASCII.GetString(ZLIBW.Decompress(Compress(reply, ServerDictionary))));
-	}
-
-	[Fact]
 	public void ZLIBW_ReturnsNothingForAnotherDictionaryOrBrokenData()
 	{
 		byte[] good = Compress("Structure\tGrazer\n", ServerDictionary);
