@@ -49,9 +49,6 @@ namespace KingdomsGameServer
 		{
 		}
 
-		/// <summary>A battle's outcome: session, winner client id.</summary>
-		public event Action<string, int> BattleEnded;
-
 		protected override bool IsConnectMessage(string order)
 		{
 			return order.StartsWith("Msg 0\n") && order.Contains("," + BattleClientMessageType.Connect + ",");
@@ -83,7 +80,7 @@ namespace KingdomsGameServer
 					if (battle.Mission == BattleType.Duel.ToString() || battle.Mission == BattleType.FriendlyDuel.ToString())
 						battle.Type = (BattleType)Enum.Parse(typeof(BattleType), battle.Mission);
 					session.State = battle;
-					string lord = session.Account != null ? "Lord " + session.Account.TrialName : "Lord";
+					string lord = session.Account != null ? RealmAnswers.LordName(session.Account) : "Lord";
 					GameServer.Log("battle box: " + lord + " connects for " + (battle.IsDuel ? "a " + battle.Type + " with " + StandInBattle.OpponentName : battle.Mission));
 					int seed = Environment.TickCount & 0x7fff;
 					battle.Setup = battle.IsDuel ? StandInBattle.SetupDuel(lord, session.Account != null ? session.Account.PVPRank : new PVPRank(), seed)
@@ -277,8 +274,6 @@ namespace KingdomsGameServer
 			}
 			Send(session, (battle.IsDuel ? BattleServerMessageType.TimeSync + "\n" + step + "\n" : "") +
 				BattleServerMessageType.StartVictory + "\n" + winner + "\n" + surrendered + "\n" + ArmyExperience.Serialize(experience) + "\n");
-			Action<string, int> ended = BattleEnded;
-			if (ended != null) ended(session.Id, winner);
 		}
 
 		/// <summary>The lord's experience by the game's rules (BattleStats) over the box's run of the battle, and

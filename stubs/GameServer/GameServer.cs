@@ -21,54 +21,43 @@ using System.Threading.Tasks;
 
 namespace KingdomsGameServer
 {
-	public sealed class GameServer
+	public static class GameServer
 	{
 		/// <summary>The name RemoteHTTPRequest asks the boxes' certificate for.</summary>
 		public const string CertificateName = "GALDAVIA_Server";
 
-		/// <summary>Where the stand-ins log (Debug.Log of the engine stand-in by default).</summary>
-		public static Action<string> Logger = message => UnityEngine.Debug.Log(message);
-
+		/// <summary>Where the stand-ins log: Debug.Log of the engine stand-in.</summary>
 		internal static void Log(string message)
 		{
-			Action<string> logger = Logger;
-			if (logger != null) logger("[GameServer] " + message);
+			UnityEngine.Debug.Log("[GameServer] " + message);
 		}
 
-		public FrontDoor FrontDoor { get; private set; }
-		public LoginBox LoginBox { get; private set; }
-		public TermsServer TermsServer { get; private set; }
-		public RealmBox RealmBox { get; private set; }
-		public BattleBox BattleBox { get; private set; }
-
 		/// <summary>Starts the four stand-ins and points this process's HTTP requests at them.</summary>
-		public static GameServer Start()
+		public static void Start()
 		{
 			AllowClientTls();
-			GameServer server = new GameServer();
 			X509Certificate2 certificate = MakeCertificate();
-			server.TermsServer = new TermsServer();
-			server.RealmBox = new RealmBox(certificate);
-			server.BattleBox = new BattleBox(certificate);
-			server.LoginBox = new LoginBox(server.RealmBox, server.BattleBox);
-			server.RealmBox.LoginBox = server.LoginBox;
-			server.RealmBox.BattleBox = server.BattleBox;
-			server.BattleBox.LoginBox = server.LoginBox;
+			TermsServer termsServer = new TermsServer();
+			RealmBox realmBox = new RealmBox(certificate);
+			BattleBox battleBox = new BattleBox(certificate);
+			LoginBox loginBox = new LoginBox(realmBox, battleBox);
+			realmBox.LoginBox = loginBox;
+			realmBox.BattleBox = battleBox;
+			battleBox.LoginBox = loginBox;
 			if (!ClientTlsWorks(certificate))
 				Log("TLS 1.0, which the client asks the realm and battle boxes for, does not work in this process (OpenSSL was set up before the stand-ins started?)");
-			server.FrontDoor = new FrontDoor(server.LoginBox, server.TermsServer);
-			server.RealmBox.Start();
-			server.BattleBox.Start();
-			server.FrontDoor.Start();
+			FrontDoor frontDoor = new FrontDoor(loginBox, termsServer);
+			realmBox.Start();
+			battleBox.Start();
+			frontDoor.Start();
 
-			WebProxy proxy = new WebProxy("http://" + server.FrontDoor.Address);
+			WebProxy proxy = new WebProxy("http://" + frontDoor.Address);
 			HttpClient.DefaultProxy = proxy;
 #pragma warning disable SYSLIB0014
 			WebRequest.DefaultWebProxy = proxy;
 #pragma warning restore SYSLIB0014
-			Log("login box and terms server at " + server.FrontDoor.Address + " (the HTTP proxy), realm box at " +
-				server.RealmBox.Address + ", battle box at " + server.BattleBox.Address);
-			return server;
+			Log("login box and terms server at " + frontDoor.Address + " (the HTTP proxy), realm box at " +
+				realmBox.Address + ", battle box at " + battleBox.Address);
 		}
 
 		static X509Certificate2 MakeCertificate()

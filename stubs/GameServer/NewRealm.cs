@@ -239,16 +239,13 @@ namespace KingdomsGameServer
 			return text.ToString();
 		}
 
-		/// <summary>What the realm's panels read of the settings: the experience a unit's next rank and its
-		/// skill points cost, how far its stats may be raised by rank, the gold prices (the lord's
-		/// portrait and crest parts free), the store's gold packs, the court advisors' days and the outpost's
-		/// ships.</summary>
+		/// <summary>The store's gold packs' gold, in ShopItemType order (a completed purchase gives it too).</summary>
+		public static readonly int[] PackGold = { 500, 450, 950, 2000, 5500, 12000 };
+
+		/// <summary>What the realm's panels read of the settings: the gold prices (the lord's portrait and crest
+		/// parts free), the store's gold packs, the court advisors' days and the outpost's ships.</summary>
 		static void PanelSettings(BattleSystemSetup setup)
 		{
-			setup.RankExperienceCost = new[] { 0, 100, 250 };
-			setup.SkillExperienceCosts = new[] { 50, 100, 150, 200, 250, 300 };
-			setup.NonchargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 2, 4, 6 } } };
-			setup.ChargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 1, 2, 3 } } };
 			setup.GoldCosts = new int[(int)GoldCostType.Count];
 			setup.GoldCosts[(int)GoldCostType.Speedup] = 1;
 			setup.GoldCosts[(int)GoldCostType.GoldconvertiontoSC] = 10;
@@ -256,10 +253,9 @@ namespace KingdomsGameServer
 			setup.GoldCosts[(int)GoldCostType.Advisor1Day] = 5;
 			setup.GoldCosts[(int)GoldCostType.Advisor7Day] = 25;
 			setup.GoldCosts[(int)GoldCostType.Advisor30Day] = 80;
-			int[] gold = { 500, 450, 950, 2000, 5500, 12000 };
-			setup.ShopPackages = new BattleSystemSetup.ShopPackageSetup[gold.Length];
-			for (int pack = 0; pack < gold.Length; pack++)
-				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = gold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
+			setup.ShopPackages = new BattleSystemSetup.ShopPackageSetup[PackGold.Length];
+			for (int pack = 0; pack < PackGold.Length; pack++)
+				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = PackGold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
 			setup.AdvisorDurations = new[] { 24 * 3600, 7 * 24 * 3600, 30 * 24 * 3600 };
 			// The outpost's map (the realm box's outpost is map 0): its ships' gold costs and the prizes' percentages.
 			setup.OutpostSettings = new BattleSystemSetup.OutpostSetup { ResourceCap = 1000, RewardPercentages = new[] { 300, 200, 150, 120, 100 },

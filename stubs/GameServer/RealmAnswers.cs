@@ -17,10 +17,9 @@ namespace KingdomsGameServer
 {
 	public static class RealmAnswers
 	{
-		/// <summary>The store's product ids in ShopItemType order (as GooglePlayInterface lists them) and
-		/// the gold the stand-in gives for each.</summary>
+		/// <summary>The store's product ids in ShopItemType order (as GooglePlayInterface lists them); each
+		/// gives its gold pack's gold (NewRealm.PackGold).</summary>
 		static readonly string[] ms_products = { "com.dorbetor.twbk.starterpack", "com.dorbetor.twbk.450g", "com.dorbetor.twbk.950g", "com.dorbetor.twbk.2000g", "com.dorbetor.twbk.5500g", "com.dorbetor.twbk.12000g" };
-		static readonly int[] ms_productGold = { 500, 450, 950, 2000, 5500, 12000 };
 
 		/// <summary>The lord's name: the one the player chose, or the trial's own.</summary>
 		public static string LordName(Account account)
@@ -129,7 +128,7 @@ namespace KingdomsGameServer
 			int item = Array.IndexOf(ms_products, Regex.Match(json, "\"productId\"\\s*:\\s*\"([^\"]*)\"").Groups[1].Value);
 			ShopTransactionResult result = item < 0
 				? new ShopTransactionResult(false, 0, 0, ShopType.GooglePlay, LocalizedStringID.Shop_Message_TransactionFailed)
-				: new ShopTransactionResult(true, ms_productGold[item], item, ShopType.GooglePlay);
+				: new ShopTransactionResult(true, NewRealm.PackGold[item], item, ShopType.GooglePlay);
 			return RealmServerMessageType.ShopTransactionCompleted + "\n" + ShopTransactionResult.Serialize(result) + "\n" +
 				RealmServerMessageType.FinalizeTransaction + "\n";
 		}

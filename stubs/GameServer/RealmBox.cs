@@ -48,9 +48,6 @@ namespace KingdomsGameServer
 			{ "STAND-GOLD1", new Gift { Elements = new[] { new Gift.GiftElement { Type = GiftElementType.Gold, Value = 100 } } } },
 		};
 
-		/// <summary>Each order received: the session and the order (RealmClientOrderType name).</summary>
-		public event Action<string, string> OrderReceived;
-
 		protected override bool IsConnectMessage(string order)
 		{
 			return order.StartsWith("Msg 0\n" + RealmClientOrderType.Connect + ";");
@@ -78,8 +75,6 @@ namespace KingdomsGameServer
 			}
 			Account account = session.Account ?? Account.Create(null, session.Id);
 			session.Account = account;
-			Action<string, string> received = OrderReceived;
-			if (received != null) received(session.Id, order.ToString());
 			// The tutorial's own orders get the states its script waits for.
 			if (RealmTutorial.Answer(account, order, parts, session, reply => Send(session, reply))) return;
 			switch (order)

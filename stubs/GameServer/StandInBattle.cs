@@ -49,10 +49,10 @@ namespace KingdomsGameServer
 			// What the army panel shows of upgrades: the experience a unit's next rank costs (the first is never
 			// read), a stat point's and a skill rank's, and each stat's limit a rank.
 			setup.RankExperienceCost = new[] { 0, 100, 250 };
-			setup.StatExperienceCost = 10;
-			setup.SkillExperienceCosts = new[] { 50, 100, 150 };
-			setup.NonchargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 1000, RankValues = new[] { 10, 20, 30 } } };
-			setup.ChargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 1000, RankValues = new[] { 10, 20, 30 } } };
+			setup.StatExperienceCost = 20;
+			setup.SkillExperienceCosts = new[] { 50, 100, 150, 200, 250, 300 };
+			setup.NonchargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 2, 4, 6 } } };
+			setup.ChargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 1, 2, 3 } } };
 			setup.Units = new BattleSystemSetup.UnitSetup[(int)UnitType.Count, BattleSystemSetup.BuildingTierCount + 1];
 			foreach (BattleSystemSetup.UnitSetup unit in new[]
 			{
@@ -101,7 +101,6 @@ namespace KingdomsGameServer
 			setup.SkillValues = Table((int)SkillType.Count, BattleSystemSetup.SkillRankCount, 10);
 			setup.SkillDurations = Table((int)SkillType.Count, BattleSystemSetup.SkillRankCount, 10);
 			setup.ExperiencePoints = new[] { 100, 150, 200, 20, 10, 50, 30, 40 };
-			setup.StatExperienceCost = 20;
 			setup.AdvisorEffectPercentages = new[] { 10, 0, 0, 0 };
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[0];
 			setup.Equipments = new BattleSystemSetup.EquipmentSetup[Enum.GetValues(typeof(EquipmentItemType)).Length];
