@@ -5,7 +5,7 @@
 // the battles panel's outposts button (locked for a new lord, so the tap is what the button does) opens the
 // outposts panel, filled. On the finances' voucher tab a code no one listed gets the game's error on the
 // message bar and the listed one its gift's celebration, whose Confirm acknowledges it. Last a PvE mission
-// (what the missions panel's fight button does), and back in the realm the post-battle panel shows its
+// from the battles button, and back in the realm the post-battle panel shows its
 // result and its Confirm acknowledges it. The codes are typed into the entry as the keyboard does (the
 // input's value); the tapper reads the panels' labels as a person reads the screen.
 using System;
@@ -53,9 +53,9 @@ namespace KingdomsPlayer
 			Add("go back to the heroes", () => Click("SaintProtectorSection", "Back"));
 			Add("close the heroes", () => Click("HeroesNode", "Exit"));
 
-			// The battles menu, where the outposts button is, opens once missions or duels are unlocked, and the
-			// outposts button once the outposts are: neither is for a new lord. The step is what that button does
-			// (BattleTypePanel.OnVikingOutpostClicked).
+			// The outposts flag beside the lord shows once the outposts' details have come, which only the outposts
+			// panel asks the realm box for; the panel's other way in, the battles panel's outposts button, is locked
+			// for a new lord. So the first step is what that button does (BattleTypePanel.OnVikingOutpostClicked).
 			Add("open the outposts panel (what the battles panel's outposts button does)", () => Panels == null ? null : (Action)(() =>
 				Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false))));
 			Add("read the outposts", () => Read("VikingOutpostsNode/MainSection", "ObjectiveBase/Text", "PreviousWinnerSection/Details/Name", "NextOutpostSection/MapFrame/Text"));
@@ -64,10 +64,9 @@ namespace KingdomsPlayer
 			Add("read the outposts again", () => Read("VikingOutpostsNode/MainSection", "ObjectiveBase/Text"));
 			Add("close the outposts", () => Click("VikingOutpostsNode", "ExitOrBack"));
 
-			// The finances button opens the shop's tab first, whose nodes wait for the shop's data (another
-			// branch's): the step is what the button and then the voucher tab do.
-			Add("open the finances' voucher tab (what the finances button and the tab do)", () => Panels == null ? null : (Action)(() =>
-				Panels.TryShowFinancesPanelGroupPanel(FinancesPanelGroupTabType.Voucher)));
+			// The finances button opens the shop's tab first; then the voucher tab.
+			Add("tap the realm menu's finances button", () => Realm == null ? null : Click("RealmMenuNode", "FinancesButton"));
+			Add("tap the finances' voucher tab", () => IsOpen(GamePanelType.ShopPanel) ? Click("Tab2", "Icon") : null);
 			Add("type a code no one listed", () => Typing("ShopVoucherNode", "CodeEntry", "WRONG-CODE1"));
 			Add("tap Redeem", () => Click("ShopVoucherNode", "RedeemCodeButton"));
 			Add("read the error", ReadMessage);
@@ -76,7 +75,7 @@ namespace KingdomsPlayer
 			Add("read the gift's celebration", () => Read("CelebrationNode", "PanelTitle", "ContentTitle", "VoucherReward1/Value"));
 			Add("confirm the gift", () => Click("CelebrationNode", "Confirm"));
 
-			Add("fight a PvE mission", StartMission);
+			AddMissionTaps();
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("read the post-battle panel", ReadPostBattle);
 			Add("confirm the post-battle panel", () => Click("PostBattleNode", "Confirm"));

@@ -16,7 +16,7 @@ namespace KingdomsPlayer
 		void AddBattleUITaps()
 		{
 			AddTrialTaps();
-			Add("fight a PvE mission", StartMission);
+			AddMissionTaps();
 			// The battle's bar of powers and artillery is up once the fight starts.
 			Add("tap the lord's swordsmen", () => IsShown("PowerButton WarCry") ? TapUnit(Swordsmen) : null);
 			Add("see the swordsmen selected, their actions and info", () => IsShown("UnitActionsPanel") && IsShown("UnitInfoPanel") ? Seen("selected " + Swordsmen.Model) : null);
@@ -58,9 +58,15 @@ namespace KingdomsPlayer
 		/// button takes (UICamera.fallThrough).</summary>
 		static Action TapUnit(UnitView unit)
 		{
+			return TapAt(unit.AliveCentrePositionGlobal);
+		}
+
+		/// <summary>A finger down and up on this place of the battlefield, as above.</summary>
+		static Action TapAt(Vector3 place)
+		{
 			return () =>
 			{
-				UICamera.lastTouchPosition = Camera.main.WorldToScreenPoint(unit.AliveCentrePositionGlobal);
+				UICamera.lastTouchPosition = Camera.main.WorldToScreenPoint(place);
 				UICamera.fallThrough.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 				UICamera.fallThrough.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			};

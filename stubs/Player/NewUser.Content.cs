@@ -24,7 +24,7 @@ namespace KingdomsPlayer
 			Add("tap the sheep's Clear button", () => ClickIn(GamePanelType.GrazerOptionsPanel, "0"));
 			// Another cell selected takes the sheep's options away.
 			Add("tap the tower", () => TapCell(r => (ClientGridCell)r.ClientRealmState.HexGrid.GetCell(NewRealm.TowerX, NewRealm.TowerY)));
-			Add("look for " + GamePanelType.GrazerOptionsPanel, Within(5f, () => !IsOpen(GamePanelType.GrazerOptionsPanel), GamePanelType.GrazerOptionsPanel + " is closed", GamePanelType.GrazerOptionsPanel + " did not close"));
+			AddHidden(GamePanelType.GrazerOptionsPanel);
 			AddSeen(GamePanelType.EnemyTowerPanel);
 			AddClose(GamePanelType.EnemyTowerPanel, GamePanelType.EnemyTowerPanel, false, "Exit");
 

@@ -2,9 +2,9 @@
 // duels): start a trial and accept the terms, read the duelling rank on the realm's pennant and tap it, search
 // for an opponent on the duel panel and cancel the search, search again and fight the duel that the search
 // finds: the player watches two of the opponent's units move (one of its orders arrives late, in the
-// battle's past), moves one of the player's units to a free place beside it, reads and closes the battle's
-// statistics, back in the realm reads the post-battle panel (the rank it foresees) and confirms it, closes the
-// new rank's celebration and reads the pennant again.
+// battle's past), taps one of the player's units, its ChangeSlot action and the free place beside it, reads and
+// closes the battle's statistics, back in the realm reads the post-battle panel (the rank it foresees) and
+// confirms it, closes the new rank's celebration and reads the pennant again.
 using System;
 using System.Collections.Generic;
 using KingdomsBattle;
@@ -25,7 +25,10 @@ namespace KingdomsPlayer
 			Add("search for an opponent again", () => Search(false));
 			Add("see the duel start", SeeDuelStart);
 			Add("see two of the opponent's units move beside them", () => OpponentUnitsMoved() >= 2 ? (Action)(() => { }) : null);
-			Add("move a unit beside it", MoveUnit);
+			Add("tap a unit with a free place beside it", SelectUnitToMove);
+			Add("tap its ChangeSlot action", () => IsShown("UnitActionsPanel") ? Click("UnitActionsPanel", "ChangeSlot") : null);
+			Add("move a unit beside it: tap the free place", () => DuelBattle == null ? null : TapAt(m_moving.Army.Battlefield.GlobalPosition(
+				m_moving.GetSlotPosition(0, m_movedTo - m_moved.CurrentState.Y, DuelBattle.Simulation.GlobalSettings))));
 			Add("see the unit move", () => m_moved != null && m_moved.CurrentState.Y == m_movedTo ? (Action)(() => { }) : null);
 			Add("read the battle's statistics", ReadStatistics);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
@@ -35,6 +38,7 @@ namespace KingdomsPlayer
 			Add("see the duelling rank in the realm", SeeRank);
 		}
 
+		UnitView m_moving;
 		UnitModel m_moved;
 		int m_movedTo;
 		readonly Dictionary<int, int> m_opponentPlaces = new Dictionary<int, int>();
@@ -58,24 +62,23 @@ namespace KingdomsPlayer
 			}
 		}
 
-		/// <summary>The unit actions' move, for the first of the player's units with a free place beside it:
-		/// what the ChangeSlot button and the tap on that place do.</summary>
-		Action MoveUnit()
+		/// <summary>A tap on the first of the player's units with a free place beside it, which selects it.</summary>
+		Action SelectUnitToMove()
 		{
 			ClientBattle battle = DuelBattle;
 			if (battle == null) return null;
-			foreach (UnitModel unit in battle.ClientArmyModel.AliveUnits)
+			foreach (UnitView view in battle.ClientArmyView.Units)
 			{
+				UnitModel unit = view.Model;
+				if (!battle.ClientArmyModel.AliveUnits.Contains(unit)) continue;
 				for (int side = -1; side <= 1; side += 2)
 				{
 					int x = unit.CurrentState.X, y = unit.CurrentState.Y + side;
 					if (!unit.CanChangeSlotTo(x, y) || unit.Army.GetAliveUnit(x, y) != null) continue;
-					return () =>
-					{
-						m_moved = unit;
-						m_movedTo = y;
-						battle.IssueChangeSlotOrder(unit.UniqueID, x, y);
-					};
+					m_moving = view;
+					m_moved = unit;
+					m_movedTo = y;
+					return TapUnit(view);
 				}
 			}
 			return null;

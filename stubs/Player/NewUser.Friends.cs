@@ -89,10 +89,10 @@ namespace KingdomsPlayer
 			Add("the second player names their lord Bertha", () => m_second.Got("ClientTuning") == 0 ? null : (Action)(() => m_second.Send("RequestName;Bertha")));
 
 			// The name panel is the tutorial's step after the portrait: the portrait is confirmed on its panel (the
-			// setups' portrait tab; the setups button opens the army's tab first, whose nodes wait for the army's
-			// data), then the step is what its Confirm does in the tutorial.
-			Add("open the setups' portrait tab", () => m_second.Got("ClientRealmState") == 0 || Panels == null ? null : (Action)(() =>
-				Panels.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Portrait)));
+			// setups button opens the army's tab first, then the portrait tab), then the step is what its Confirm
+			// does in the tutorial.
+			Add("tap the realm menu's setups button", () => m_second.Got("ClientRealmState") == 0 || Realm == null ? null : Click("RealmMenuNode", "SetupsButton"));
+			Add("tap the setups' portrait tab", () => IsOpen(GamePanelType.ArmySetupPanel) ? Click("Tab2", "Icon") : null);
 			Add("confirm the portrait", () => Click("PortraitSetupNode", "Confirm"));
 			Add("open the name panel (what the portrait's Confirm does in the tutorial)", () =>
 				IsShown("PortraitSetupNode") || Panels == null ? null : (Action)(() => Panels.TryShowNameSetupPanel()));

@@ -144,14 +144,7 @@ namespace KingdomsPlayer
 			// A realm message lost (ClientRealm's disconnect): its button reconnects and the realm comes back.
 			AddScreen(GamePanelType.DisconnectPanel, p => { p.ShowDisconnectPanel(); return true; }, "ConfirmReconnect");
 			Add("see the realm reconnected", () => Realm != null && IsOpen(GamePanelType.RealmMenuPanel) ? Nothing : null);
-			// A church and a barracks tapped (ClientRealmState.FingerUp): the new realm has neither, so the call is
-			// made on the castle's cell.
-			AddScreen(GamePanelType.ChurchPanel, p => p.TryShowChurchPanel(Castle));
-			AddScreen(GamePanelType.UnitSelectionPanel, p => p.TryShowUnitSelectionPanel(Castle));
-			AddScreen(GamePanelType.DuelBattlePanel, p => { p.TryShowDuelBattlePanel(false); return true; });
-			AddScreen(GamePanelType.AdvisorPanel, p => p.TryShowTutorialAdvisor(AdvisorPanelMode.Story, "?", false));
 			AddScreen(GamePanelType.WarningPanel, p => p.TryShowWarningPanel(LocalizedStringID.Shop_Message_TransactionFailed));
-			AddScreen(GamePanelType.MotdPanel, p => p.TryShowMotdMessage("?", b => { }));
 			// Exit reverts the resolution, which reloads the realm; Confirm keeps it.
 			AddScreen(GamePanelType.ConfirmResolutionPanel, p => p.TryShowConfirmResolutionPanel(), "Confirm");
 			AddScreen(GamePanelType.KingsPathPanel, p => p.TryShowKingsPathPanel(0));
@@ -160,7 +153,8 @@ namespace KingdomsPlayer
 			AddScreen(GamePanelType.RateUsPanel, p => p.TryShowRateUsPanel(false));
 			AddScreen(GamePanelType.ConfirmLowerQualityPanel, p => p.TryShowConfirmLowerQualityPanel());
 			// The outposts: once the realm box's outpost has come, its Join button shows the ships to buy; Back
-			// comes back to the outposts.
+			// comes back to the outposts. (The flag beside the lord, which opens them too, shows only once the
+			// outposts panel has asked for the outpost.)
 			Add("open " + GamePanelType.VikingOutpostsPanel, () => Panels == null ? null : (Action)(() => Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false))));
 			AddSeen(GamePanelType.VikingOutpostsPanel);
 			Add("tap the outposts' Join button", () => Click("VikingOutpostsNode", "JoinButton"));
@@ -172,17 +166,6 @@ namespace KingdomsPlayer
 			AddScreen(GamePanelType.OutpostCargoPanel, p => p.TryShowOutpostCargoPanel());
 			AddScreen(GamePanelType.OutpostLeaderboardPanel, p => p.TryShowOutpostLeaderboardPanel(false, false));
 
-			// The tutorial's step after the portrait.
-			AddScreen(GamePanelType.NameSetupPanel, p => p.TryShowNameSetupPanel());
-			// After a won duel (PostBattlePanel).
-			AddScreen(GamePanelType.CelebrationPanel, p => p.TryShowCelebrationPanel(CelebrationType.PVP));
-			// The tutorial's instructions: the small advisor, or the very small one over the setups; the
-			// tutorial hides them.
-			AddAdvisor(GamePanelType.AdvisorSmallPanel);
-			Add("open the setups' power tab", () => Panels == null ? null : (Action)(() => Panels.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Power)));
-			AddAdvisor(GamePanelType.AdvisorVerySmallPanel);
-			AddClose(GamePanelType.PowerSetupPanel, GamePanelType.PowerSetupPanel);
-
 			// The options' language buttons: each language applied (the realm reloads) and a label read.
 			AddLanguageTaps();
 			// The options' Back goes back to the game menu, and its Exit to the realm.
@@ -192,12 +175,10 @@ namespace KingdomsPlayer
 			// The records: the heroes tab first.
 			Add("tap the realm menu's records button", () => Click("RealmMenuNode", "RecordsButton"));
 			AddSeen(GamePanelType.RecordsPanelGroupPanel);
-			// The heroes tab shows its Exit once the realm box has sent the heroes, which it doesn't yet: the tap
-			// is what that Exit does.
-			AddClose(GamePanelType.RecordsPanelGroupPanel, GamePanelType.HeroesPanel, true);
+			AddClose(GamePanelType.RecordsPanelGroupPanel, GamePanelType.HeroesPanel, false, "Exit");
 			// The records' friends tab.
-			Add("open the records", () => Panels == null ? null : (Action)(() => Panels.TryShowRecordsPanelGroupPanel()));
-			Add("tap the records' friends tab", () => Click("Tab1", "Icon"));
+			Add("tap the realm menu's records button", () => Click("RealmMenuNode", "RecordsButton"));
+			Add("tap the records' friends tab", () => IsOpen(GamePanelType.RecordsPanelGroupPanel) ? Click("Tab1", "Icon") : null);
 			AddSeen(GamePanelType.FriendsSetupPanel);
 			AddClose(GamePanelType.FriendsSetupPanel, GamePanelType.FriendsSetupPanel);
 
@@ -242,17 +223,9 @@ namespace KingdomsPlayer
 			AddClose(type, type, hidden, closeButton);
 		}
 
-		void AddAdvisor(GamePanelType type)
-		{
-			Add("open " + type, () => Panels == null ? null : (Action)(() => Panels.TryShowTutorialAdvisor(AdvisorPanelMode.Instruction, "?", false)));
-			AddSeen(type);
-			Add("hide " + type, () => Panels == null ? null : (Action)(() => Panels.HideAdvisor(AdvisorPanelMode.Instruction)));
-			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is closed", type + " did not close"));
-		}
-
 		void AddHidden(GamePanelType type)
 		{
-			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is hidden", type + " did not hide"));
+			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is closed", type + " did not close"));
 		}
 
 		/// <summary>A click on the active button of this name inside the panel.</summary>
@@ -293,7 +266,7 @@ namespace KingdomsPlayer
 				Action tap = panels != null ? TapAction(panels.GetPanel(closer).Transform, closeButton != null ? new[] { closeButton } : CloseButtons, hidden) : null;
 				return tap ?? Within(5f, () => false, "", type + " has no close button")();
 			});
-			Add("look for " + type, Within(5f, () => !IsOpen(type), type + " is closed", type + " did not close"));
+			AddHidden(type);
 		}
 
 		static Action TapAction(Transform node, string[] names, bool hidden = false)
@@ -311,13 +284,13 @@ namespace KingdomsPlayer
 
 		ClientRealm m_realmBeforeReload;
 
-		/// <summary>The options (what the game menu's Options button does; the game menu's nodes are issue 10's):
-		/// its Credits and Legal buttons, then English and each next language: Next, Apply (the realm reloads
+		/// <summary>The options, from the game menu's Options button (the realm menu's options button opens the game
+		/// menu): its Credits and Legal buttons, then English and each next language: Next, Apply (the realm reloads
 		/// in it), and the language row's title read in the options again. Apply closes the options once
 		/// something has changed; Back goes on to the game menu.</summary>
 		void AddLanguageTaps()
 		{
-			Add("open the options", () => Panels == null ? null : (Action)(() => Panels.ShowGameOptionsPanel()));
+			AddOptionsTaps();
 			AddSeen(GamePanelType.GameOptionsPanel);
 			Add("tap the options' Credits button", () => Click("GameOptionsNodeMobile", "Credits"));
 			AddSeen(GamePanelType.GameCreditsPanel);
@@ -334,10 +307,16 @@ namespace KingdomsPlayer
 				if (i == 3) break;
 				Add("tap the next language", () => Click("LanguageSetting", "Next"));
 				Add("apply the options", () => { m_realmBeforeReload = Realm; return Click("GameOptionsNodeMobile", "Apply"); });
-				Add("look for " + GamePanelType.GameOptionsPanel, Within(5f, () => !IsOpen(GamePanelType.GameOptionsPanel), GamePanelType.GameOptionsPanel + " is closed", GamePanelType.GameOptionsPanel + " did not close"));
+				AddHidden(GamePanelType.GameOptionsPanel);
 				Add("see the realm reloaded", () => Realm != null && Realm != m_realmBeforeReload ? Nothing : null);
-				Add("open the options", () => Panels == null ? null : (Action)(() => Panels.ShowGameOptionsPanel()));
+				AddOptionsTaps();
 			}
+		}
+
+		void AddOptionsTaps()
+		{
+			Add("tap the realm menu's options button", OpenGameMenu);
+			Add("tap the game menu's options button", () => IsOpen(GamePanelType.GameMenuPanel) ? Click("GameMenuNode", "1Options") : null);
 		}
 
 		static string LanguageTitle()

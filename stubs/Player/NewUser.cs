@@ -1,7 +1,7 @@
 // The host's stand-in for the person holding the device, for runs without a screen (--new-user): a new
 // player's taps, in order, each made once what it taps is on screen (an active button whose UIButtonClick
-// takes the click, as NGUI's OnClick): start a trial, accept the terms, pick a PvE mission in the realm,
-// close the battle's statistics, then buy gold in the shop and see it end unpaid. Each tap is logged. It
+// takes the click, as NGUI's OnClick): start a trial, accept the terms, pick a PvE mission from the battles button,
+// close the battle's statistics, confirm its result, then buy gold in the shop and see it end unpaid. Each tap is logged. It
 // decides nothing for the game: the game reacts to the taps as it would to a finger.
 using System;
 using System.Collections.Generic;
@@ -61,9 +61,12 @@ namespace KingdomsPlayer
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
 			AddTrialTaps();
-			Add("fight a PvE mission", StartMission);
+			AddMissionTaps();
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
-			Add("buy gold in the shop", BuyGold);
+			Add("confirm the post-battle panel", () => IsOpen(GamePanelType.PostBattlePanel) ? Click("PostBattleNode", "Confirm") : null);
+			// The finances button opens the shop's tab first; its grid shows once the shop is ready.
+			Add("tap the realm menu's finances button", () => Realm == null ? null : Click("RealmMenuNode", "FinancesButton"));
+			Add("buy gold in the shop", () => IsOpen(GamePanelType.ShopPanel) ? Click("GoldPack0", "CostButton") : null);
 			// The store (the billing stand-in) takes no money: once the realm box's payload has gone to it,
 			// no purchase is in flight and none waits to be handed over.
 			Add("see the purchase end unpaid", () => Realm == null || GooglePlayInterface.HasPendingTransaction ? null : (Action)(() => { }));
@@ -131,22 +134,13 @@ namespace KingdomsPlayer
 			}
 		}
 
-		/// <summary>The missions panel's fight button (MissionsBattlePanel), for the first mission slot. The
-		/// panels' art is not in the tree, so the taps that open it are not made: this is what the button
-		/// does.</summary>
-		static Action StartMission()
+		/// <summary>A PvE mission: the realm menu's battles button, the missions, and the missions panel's Battle
+		/// button (for the mission it selects first).</summary>
+		void AddMissionTaps()
 		{
-			ClientRealm realm = Realm;
-			if (realm == null) return null;
-			return () => realm.ClientRealmState.IssueStartMission(MissionType.Normal);
-		}
-
-		/// <summary>The shop panel's buy button for the first gold pack (what the button does, as above).</summary>
-		static Action BuyGold()
-		{
-			ClientRealm realm = Realm;
-			if (realm == null || realm.Shop == null) return null;
-			return () => realm.Shop.StartTransaction(ShopItemType.GoldPack0, "Gold");
+			Add("tap the realm menu's battles button", () => Realm == null ? null : Click("RealmMenuNode", "BattlesButton"));
+			Add("tap the missions", () => IsOpen(GamePanelType.BattleTypePanel) ? Click("BattleTypeNode", "BattleType0") : null);
+			Add("fight a PvE mission", () => IsOpen(GamePanelType.MissionsBattlePanel) ? Click("MissionsBattleNode", "BattleButton") : null);
 		}
 	}
 }

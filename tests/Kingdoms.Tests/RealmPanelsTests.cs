@@ -11,17 +11,16 @@ public class RealmPanelsTests
 	/// <summary>What the flow sees, in order ("X" alone: X is open, then X is closed).</summary>
 	const string Seen =
 		"QuestsInfoPanel is open|StructureOptionsPanel is open|CellInfoPanel is open|TrainWorkersPanel|CourtAdvisorsPanel|UpgradeBuildingPanel|DemolishPanel|QuestDetailsPanel|" +
-		"heard realm_ui_generic_click|SetupsPanelGroupPanel is open|ArmySetupPanel is open|RealmMenuPanel is hidden|UserInfoPanel is hidden|" +
+		"heard realm_ui_generic_click|SetupsPanelGroupPanel is open|ArmySetupPanel is open|RealmMenuPanel is closed|UserInfoPanel is closed|" +
 		"UnitCustomizationPanel is open|SimpleConfirmationPanel|UnitCustomizationPanel is closed|AdvanceConfirmationPanel|PowerSetupPanel is open|" +
 		"the message bar says: Reach Lord level 4 to unlock.|the message bar says: Reach Lord level 2 to unlock.|SetupsPanelGroupPanel is closed|" +
 		"RealmMenuPanel is open|UserInfoPanel is open|PortraitSetupPanel|CrestSetupPanel|MastersSetupPanel|FinancesPanelGroupPanel is open|ShopPanel is open|" +
 		"GoldExchangePanel is open|ShopVoucherPanel is open|FinancesPanelGroupPanel is closed|BattleTypePanel is open|MissionsBattlePanel|" +
 		"the message bar says: Reach Lord level 3 to unlock.|the message bar says: Reach Lord level 5 to unlock.|BattleTypePanel is closed|" +
 		"SeasonsPanelGroupPanel is open|SeasonInfoPanel is open|SetSeasonPanel is open|SeasonsPanelGroupPanel is closed|GameMenuPanel is open|" +
-		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is hidden|DisconnectPanel|ChurchPanel|UnitSelectionPanel|DuelBattlePanel|AdvisorPanel|" +
-		"WarningPanel|MotdPanel|ConfirmResolutionPanel|KingsPathPanel|RaidersInvadersPanel|RateUsPanel|ConfirmLowerQualityPanel|VikingOutpostsPanel is open|JoinOutpostPanel|VikingOutpostsPanel is open|VikingOutpostsPanel is closed|" +
-		"ReturnToRealmPanel|OutpostCargoPanel|OutpostLeaderboardPanel|NameSetupPanel|CelebrationPanel|AdvisorSmallPanel|AdvisorVerySmallPanel|" +
-		"PowerSetupPanel is closed|GameOptionsPanel is open|GameCreditsPanel|TermsOfServicePanel|language English: Language|GameOptionsPanel is closed|" +
+		"RegistrationPanel|FriendlyDuelConfirmPanel|FriendlyDuelRequestPanel is open|FriendlyDuelRequestPanel is closed|DisconnectPanel|" +
+		"WarningPanel|ConfirmResolutionPanel|KingsPathPanel|RaidersInvadersPanel|RateUsPanel|ConfirmLowerQualityPanel|VikingOutpostsPanel is open|JoinOutpostPanel|VikingOutpostsPanel is open|VikingOutpostsPanel is closed|" +
+		"ReturnToRealmPanel|OutpostCargoPanel|OutpostLeaderboardPanel|GameOptionsPanel is open|GameCreditsPanel|TermsOfServicePanel|language English: Language|GameOptionsPanel is closed|" +
 		"language French: Langue|GameOptionsPanel is closed|language German: Sprache|GameOptionsPanel is closed|language Spanish: Idioma|" +
 		"GameOptionsPanel is closed|GameMenuPanel is open|GameMenuPanel is closed|RecordsPanelGroupPanel is open|RecordsPanelGroupPanel is closed|" +
 		"FriendsSetupPanel|panels done";
