@@ -4,16 +4,16 @@ using UnityEngine;
 public class CrestConfig
 {
     /// <summary>
-    /// Positions in AttributeValues, in the order of CrestAttributeType.
+    /// Positions in AttributeValues: the CrestAttributeType of each.
     /// </summary>
     public enum ConfigIndex
     {
-        BACKGROUND_PATTERN,
-        PORTRAIT_PRIMARY_COLOUR,
-        PORTRAIT_SECONDARY_COLOUR,
-        SYMBOL_PRIMARY,
-        SYMBOL_BACKGROUND_COLOUR,
-        FRAME
+        BACKGROUND_PATTERN = CrestAttributeType.Background,
+        PORTRAIT_PRIMARY_COLOUR = CrestAttributeType.PrimaryColour,
+        PORTRAIT_SECONDARY_COLOUR = CrestAttributeType.SecondaryColour,
+        SYMBOL_PRIMARY = CrestAttributeType.Emblem,
+        SYMBOL_BACKGROUND_COLOUR = CrestAttributeType.EmblemColour,
+        FRAME = CrestAttributeType.Layout
     }
 
     private const string Comma = ",";
