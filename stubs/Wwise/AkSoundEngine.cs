@@ -1,7 +1,7 @@
 // Stand-in for Wwise's AkSoundEngine (the sound engine's calls): not its code. No sound is
 // played: a posted event ends at once (its end-of-event callback waits for
-// AkCallbackManager.PostCallbacks), and the posted events and loaded banks are kept in the
-// lists below.
+// AkCallbackManager.PostCallbacks), and the posted events, the global RTPC values and the
+// loaded banks are kept in the lists below.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -14,6 +14,8 @@ public static class AkSoundEngine
 
 	/// <summary>Every posted event by name (or by ID when the name was never seen), with its object.</summary>
 	public static readonly List<KeyValuePair<string, GameObject>> PostedEvents = new List<KeyValuePair<string, GameObject>>();
+	/// <summary>Each RTPC's global value (set by name with no game object: the volumes, say).</summary>
+	public static readonly Dictionary<string, float> RTPCValues = new Dictionary<string, float>();
 	/// <summary>Loaded bank IDs to bank names.</summary>
 	public static readonly Dictionary<uint, string> LoadedBanks = new Dictionary<uint, string>();
 
@@ -76,6 +78,7 @@ public static class AkSoundEngine
 
 	public static AKRESULT SetRTPCValue(string in_pszRtpcName, float in_value, GameObject in_gameObjectID, int in_uValueChangeDuration)
 	{
+		if (in_gameObjectID == null) RTPCValues[in_pszRtpcName] = in_value;
 		return AKRESULT.AK_Success;
 	}
 

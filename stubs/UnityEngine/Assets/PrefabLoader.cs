@@ -13,7 +13,8 @@
 //                                      current object: the node's GameObject, Transform or component of the field's type
 //   Names += first                     appends to an array or List field (Names = [] makes it empty)
 //   Inner.Speed = 2                    sets a field of a field ([Serializable] class or struct)
-//   Items[2].Speed = 2                 sets a field of an array's element (the array grows to hold it)
+//   Items[2].Speed = 2                 sets a field of an array's or a List's element (grown to hold it);
+//                                      a reference (&) may be set so too
 //   Icon = null
 //   Object Child/Grandchild            moves to the object at that path below the root (made when missing);
 //                                      "Object ." is the root again
@@ -70,10 +71,7 @@ namespace UnityEngine
 				try
 				{
 					Component c = setting.Component == typeof(Transform) ? go.transform : go.GetComponentStrict(setting.Component);
-					if (setting.Value.StartsWith("&"))
-						SetMemberValue(c, setting.Field, Node(go, setting.Value.Substring(1).Trim(), MemberType(c, setting.Field)));
-					else
-						SetMember(c, setting.Field, setting.Value, setting.Append);
+					SetMember(c, setting.Field, setting.Value, setting.Append, go);
 				}
 				catch (Exception e)
 				{
@@ -162,7 +160,8 @@ namespace UnityEngine
 			return specs;
 		}
 
-		static void SetMember(object target, string path, string text, bool append)
+		/// <summary>Sets the field at the path below target from the text (a reference names a node below go).</summary>
+		static void SetMember(object target, string path, string text, bool append, GameObject go)
 		{
 			int dot = path.IndexOf('.');
 			int bracket = path.IndexOf('[');
@@ -170,7 +169,19 @@ namespace UnityEngine
 			{
 				string name = path.Substring(0, bracket);
 				int index = int.Parse(path.Substring(bracket + 1, path.IndexOf(']') - bracket - 1), CultureInfo.InvariantCulture);
-				Type elementType = MemberType(target, name).GetElementType();
+				Type listType = MemberType(target, name);
+				if (!listType.IsArray)
+				{
+					// A List's element: the list grows to hold it.
+					IList list = (IList)GetMember(target, name) ?? (IList)Activator.CreateInstance(listType);
+					while (list.Count <= index) list.Add(Activator.CreateInstance(listType.GetGenericArguments()[0], true));
+					object item = list[index];
+					SetMember(item, path.Substring(dot + 1), text, append, go);
+					list[index] = item;
+					SetMemberValue(target, name, list);
+					return;
+				}
+				Type elementType = listType.GetElementType();
 				Array items = (Array)GetMember(target, name) ?? Array.CreateInstance(elementType, 0);
 				if (items.Length <= index)
 				{
@@ -179,7 +190,7 @@ namespace UnityEngine
 					items = grown;
 				}
 				object element = items.GetValue(index) ?? Activator.CreateInstance(elementType, true);
-				SetMember(element, path.Substring(dot + 1), text, append);
+				SetMember(element, path.Substring(dot + 1), text, append, go);
 				items.SetValue(element, index);
 				SetMemberValue(target, name, items);
 				return;
@@ -193,7 +204,7 @@ namespace UnityEngine
 				{
 					inner = Activator.CreateInstance(headType, true);
 				}
-				SetMember(inner, path.Substring(dot + 1), text, append);
+				SetMember(inner, path.Substring(dot + 1), text, append, go);
 				SetMemberValue(target, head, inner);
 				return;
 			}
@@ -218,7 +229,7 @@ namespace UnityEngine
 				}
 				return;
 			}
-			SetMemberValue(target, path, Parse(text, type));
+			SetMemberValue(target, path, text.StartsWith("&") ? Node(go, text.Substring(1).Trim(), type) : Parse(text, type));
 		}
 
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
