@@ -10,7 +10,8 @@
 //   Title = "  spaced text\n"          quotes keep spaces; \n \t \" \\ are escapes inside quotes
 //   Credits = @Credits                 a reference: Resources.Load("Credits") as the field's type
 //   Bar = &Child/Grandchild            a reference to a node given earlier in the file, by its path below the
-//                                      current object: the node's GameObject, Transform or component of the field's type
+//                                      current object (& alone: the object itself): the node's GameObject, Transform or
+//                                      component of the field's type (the first one)
 //   Names += first                     appends to an array or List field (Names = [] makes it empty)
 //   Inner.Speed = 2                    sets a field of a field ([Serializable] class or struct)
 //   Items[2].Speed = 2                 sets a field of an array's or a List's element (grown to hold it);
