@@ -14,7 +14,8 @@
 // tower joined to the castle by a road and, for a lord of a higher level, a barracks with a master to assign.
 // By the stand-in's settings (ReturningLordState), a lord back in his realm: his battle quest, his login day's
 // rewards and chest. Past the tutorial, a second town whose buildings open their panels (RealmBuildings). The
-// costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning.
+// costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning. What a lord back
+// in his realm has completed: RealmCompleted.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -48,7 +49,8 @@ namespace KingdomsGameServer
 		// of it): a flock of sheep grazing; an enemy tower, joined to the castle by a road; and a lord's level,
 		// the stand-in's setting GAMESERVER_LORDLEVEL (unset: 1). From the level that unlocks a master (the
 		// fourth, HonorLevelUnlocks) the lord has what the levels unlocked, the masters among them assignable (their
-		// demands met), and the barracks the tutorial builds beside the castle, where the overseer may go.
+		// demands met; the fifth level's not: RealmCompleted), and the barracks the tutorial builds beside the castle,
+		// where the overseer may go.
 		static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
 		public const int GrazerX = 7, GrazerY = 11;
 		public const int TowerX = 2, TowerY = 10;
@@ -68,10 +70,10 @@ namespace KingdomsGameServer
 			return unlocked;
 		}
 
-		/// <summary>The masters whose content is unlocked.</summary>
+		/// <summary>The masters whose content is unlocked and whose demands are met (all but RealmCompleted's).</summary>
 		static List<MasterType> Masters()
 		{
-			return Unlocked().ConvertAll(GatedContent.ContentToMasterType).FindAll(master => master != MasterType.None);
+			return Unlocked().ConvertAll(GatedContent.ContentToMasterType).FindAll(master => master != MasterType.None && master != RealmCompleted.DemandsNotMet);
 		}
 
 		/// <summary>The content's cells: type, mobile and states, as Cell writes them (the structures' as the
@@ -176,7 +178,7 @@ namespace KingdomsGameServer
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
 			for (int master = 0; master < setup.MasterTypeDetails.Length; master++)
 				setup.MasterTypeDetails[master] = new BattleSystemSetup.MasterDetails { MasterType = (MasterType)master, LegalBuildings = new GridCellType[0],
-					EffectValue = 10, Objective = new MasterObjective { ObjectiveType = MasterObjectiveType.HaveActiveBuildings, ObjectiveValue = 3 } };
+					EffectValue = 10, Objective = RealmCompleted.Demand() };
 			// The overseer raises a military building's rank (his effect's text): he may go into those of the town.
 			setup.MasterTypeDetails[(int)MasterType.Overseer].LegalBuildings = new[] { GridCellType.Barracks, GridCellType.ArcheryRange, GridCellType.Stables, GridCellType.KnightsQuarters };
 			// The first honour level opens the missions (the first realm quests ask for a won mission); the
@@ -386,7 +388,7 @@ namespace KingdomsGameServer
 			{
 				Token(text, ClientRealmStateSerializationToken.AssignableMasters).Append(Masters().Count);
 				foreach (MasterType master in Masters()) text.Append(' ').Append(new AssignableMasterDetails(master, null).Serialize(false));
-				text.Append('\n');
+				text.Append('\n').Append(RealmCompleted.LastCompletedMasters(Masters()));
 			}
 			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append(RealmBuildings.Castles(CastleX + " " + CastleY, tutorial)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append(RealmBuildings.Connections(CastleX + " " + CastleY + " 0", tutorial)).Append('\n');
@@ -412,9 +414,9 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>The King's Path at its first stage and the main quest line's first quests, the King's
-		/// Path's first and the first realm level's: name, save version 1 (progress only),
-		/// no rewards pending, and each objective's progress as a new realm has it (the lord's level for a level
-		/// objective, nothing else done).</summary>
+		/// Path's first and the first realm level's: name, save version 1 (progress only), rewards pending (those of
+		/// a quest RealmCompleted completes), and each objective's progress as a new realm has it (the lord's level
+		/// for a level objective, nothing else done).</summary>
 		static string Quests()
 		{
 			List<QuestObjectivesSet> quests = new List<QuestObjectivesSet>();
@@ -423,12 +425,11 @@ namespace KingdomsGameServer
 			StringBuilder text = new StringBuilder("0 ").Append(false).Append(' ').Append(quests.Count);
 			foreach (QuestObjectivesSet set in quests)
 			{
-				text.Append(' ').Append(set.TitleLabel).Append(" 1 ").Append(false).Append(' ');
-				foreach (ActiveQuestObjective objective in new ActiveQuestObjectivesSet(set).Objectives)
-				{
+				ActiveQuestObjectivesSet quest = new ActiveQuestObjectivesSet(set);
+				foreach (ActiveQuestObjective objective in quest.Objectives)
 					if (objective.Type == QuestObjectiveType.HaveReachedLevel) objective.Counter = System.Math.Min(LordLevel, objective.TargetCount);
-					text.Append(objective.Serialize(1));
-				}
+				text.Append(' ').Append(set.TitleLabel).Append(" 1 ").Append(RealmCompleted.RewardsPending(quest)).Append(' ');
+				foreach (ActiveQuestObjective objective in quest.Objectives) text.Append(objective.Serialize(1));
 			}
 			return text.ToString().TrimEnd();
 		}
@@ -484,7 +485,7 @@ namespace KingdomsGameServer
 			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup },
 			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests },
 			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
-			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
+			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling, GatedContentType.MasterKnightInstructor },
 		};
 
 		// A lord back in his realm, by the stand-in's settings (unset: a new lord's): from his level
@@ -501,19 +502,20 @@ namespace KingdomsGameServer
 				MissionNames = new[] { missions[0].Name, missions[1].Name, missions[2].Name }, MissionRepeats = new[] { 1, 2, 1 } } };
 		}
 
-		/// <summary>A returning lord's tokens: the first battle quest under way, none of it won, once quest battles
-		/// are unlocked (BattleQuestSystem: name, save version, rewards pending, the objectives); the days' rewards
-		/// (DailyRewards: today's index, the highest reached, the days, each as DailyRewards writes it) and today's
-		/// chest on the castle (Pickups: the cell, its package: a treasure, one, the castle's, from the castle).</summary>
+		/// <summary>A returning lord's tokens: the first battle quest under way, none of it won (all of it with
+		/// RealmCompleted's setting), once quest battles are unlocked (BattleQuestSystem: name, save version, rewards
+		/// pending, the objectives); the days' rewards (DailyRewards: today's index, the highest reached, the days, each
+		/// as DailyRewards writes it) and today's chest on the castle (Pickups: the cell, its package: a treasure, one,
+		/// the castle's, from the castle).</summary>
 		static string ReturningLordState()
 		{
 			StringBuilder text = new StringBuilder();
 			if (Unlocked().Contains(GatedContentType.BattleQuests))
 			{
 				BattleSystemSetup.QuestSetup quest = BattleQuests()[0];
-				Token(text, ClientRealmStateSerializationToken.BattleQuestSystem).Append(quest.NameStringID).Append(" 1 ").Append(false).Append(' ');
+				Token(text, ClientRealmStateSerializationToken.BattleQuestSystem).Append(quest.NameStringID).Append(" 1 ").Append(RealmCompleted.Set).Append(' ');
 				for (int i = 0; i < quest.MissionNames.Length; i++)
-					text.Append(new ActiveQuestObjective(new QuestObjectiveWinBattle(quest.MissionNames[i], quest.MissionRepeats[i])).Serialize(1));
+					text.Append(RealmCompleted.Won(new ActiveQuestObjective(new QuestObjectiveWinBattle(quest.MissionNames[i], quest.MissionRepeats[i]))).Serialize(1));
 				text.Append('\n');
 			}
 			if (LoginDay > 0)

@@ -135,7 +135,7 @@ namespace KingdomsGameServer
 
 		/// <summary>A realm state with one token and its data, the pending battle result and the tutorial's place
 		/// (the client ends a tutorial a realm state leaves out).</summary>
-		static string State(Account account, ClientRealmStateSerializationToken token, string data)
+		internal static string State(Account account, ClientRealmStateSerializationToken token, string data)
 		{
 			return RealmServerMessageType.ClientRealmState + "\n" + (char)token + data + "\n" + BattleResult(account) + RealmTutorial.Token(account) +
 				(char)ClientRealmStateSerializationToken.ClientRealmStateEnd + "\n";

@@ -12,7 +12,7 @@
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables (with a decade's end until EndOfDecadeAccepted), the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported; an order that disposes of a blacksmith's item gets the realm without it
-// (RealmBuildings). The player's place in the realm tutorial (RealmTutorial) goes in every realm
+// (RealmBuildings); a master's objective started, the objective under way (RealmCompleted). The player's place in the realm tutorial (RealmTutorial) goes in every realm
 // state while it runs; TutorialAdvance and ClientTutorialComplete move it, and the tutorial's own orders (its
 // constructions, structure actions and pickups) get the states its script waits for. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
@@ -183,6 +183,10 @@ namespace KingdomsGameServer
 					RealmTutorial.Complete(account);
 					GameServer.Log("realm box: the tutorial is complete");
 					Send(session, RealmTutorial.State(account));
+					break;
+				case RealmClientOrderType.StartMasterObjective:
+					GameServer.Log("realm box: " + parts[1].Trim() + "'s objective under way");
+					Send(session, RealmCompleted.ObjectiveStarted(account, (MasterType)Enum.Parse(typeof(MasterType), parts[1].Trim())));
 					break;
 				case RealmClientOrderType.AcknowledgeBattleResult:
 					CompletedBattleInfo result = account.LastResult;
