@@ -58,8 +58,7 @@ namespace KingdomsPlayer
 		/// logs first.</summary>
 		Action TakeCelebration()
 		{
-			ClientRealm realm = Realm;
-			Action confirm = realm != null ? ClickIn(GamePanelType.CelebrationPanel, "Confirm") : null;
+			Action confirm = ClickIn(GamePanelType.CelebrationPanel, "Confirm");
 			if (confirm == null) return null;
 			Transform panel = Panels.GetPanel(GamePanelType.CelebrationPanel).Transform;
 			string offered = Label(panel, "ContentTitle");
@@ -73,6 +72,7 @@ namespace KingdomsPlayer
 			};
 		}
 
+		/// <summary>Whether the masters panel's Fulfil Demand button is enabled (for the master selected).</summary>
 		static bool StartObjectiveEnabled()
 		{
 			return IsOpen(GamePanelType.MastersSetupPanel) && Panels.GetPanel(GamePanelType.MastersSetupPanel).Transform.FindIncludingInactive("StartObjective").GetComponent<UIButton>().isEnabled;
