@@ -50,6 +50,8 @@ namespace KingdomsGameServer
 		/// <summary>Whether the heroes tables tell this player the decade has ended, until accepted (EndOfDecadeAccepted):
 		/// a new account's by the stand-in's setting GAMESERVER_DECADEEND (set: ended; unset: not).</summary>
 		public bool DecadeEnded = Environment.GetEnvironmentVariable("GAMESERVER_DECADEEND") != null;
+		/// <summary>Whether the player has bought a ticket to the Viking outpost (SaveOutpostOptin).</summary>
+		public bool OutpostTicket;
 		/// <summary>The cells ("x,y") of the blacksmiths whose item (RealmBuildings) the player has disposed of.</summary>
 		public readonly HashSet<string> CraftingItemsGone = new HashSet<string>();
 		/// <summary>The cells the tutorial's orders changed (RealmTutorial.Place), by y * NewRealm.Width + x.</summary>

@@ -49,7 +49,7 @@ namespace KingdomsGameServer
 		// the stand-in's setting GAMESERVER_LORDLEVEL (unset: 1). From the level that unlocks a master (the
 		// fourth, HonorLevelUnlocks) the lord has what the levels unlocked, the masters among them assignable (their
 		// demands met), and the barracks the tutorial builds beside the castle, where the overseer may go.
-		static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
+		internal static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
 		public const int GrazerX = 7, GrazerY = 11;
 		public const int TowerX = 2, TowerY = 10;
 		public const int BarracksX = 3, BarracksY = 7;
@@ -180,8 +180,8 @@ namespace KingdomsGameServer
 			// The overseer raises a military building's rank (his effect's text): he may go into those of the town.
 			setup.MasterTypeDetails[(int)MasterType.Overseer].LegalBuildings = new[] { GridCellType.Barracks, GridCellType.ArcheryRange, GridCellType.Stables, GridCellType.KnightsQuarters };
 			// The first honour level opens the missions (the first realm quests ask for a won mission); the
-			// honour levels from the second unlock the gated buildings and the crest, quest battles, masters and
-			// duels, a few a level.
+			// honour levels from the second unlock the gated buildings and the crest, quest battles, masters,
+			// duels and the outposts, a few a level.
 			setup.HonorLevelRewards[0].ContentRewards = new[] { GatedContentType.Missions };
 			GatedContentType[][] unlocks = HonorLevelUnlocks;
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
@@ -316,7 +316,7 @@ namespace KingdomsGameServer
 		/// <summary>A structure setup in ClientStructureSetup's word order: the range its collectors work in,
 		/// what they collect and the tribute asked; no production, extraction, upgrades or dam, and a town of 4, 6
 		/// and 8 buildings by tier.</summary>
-		static string StructureSetup(int collectionRange, ResourceType collected, ConstructionCost tribute = null)
+		internal static string StructureSetup(int collectionRange, ResourceType collected, ConstructionCost tribute = null)
 		{
 			StringWriter text = new StringWriter();
 			// Clearing seconds, town range, collection range, collected resource and grazer, decay seconds,
@@ -473,18 +473,25 @@ namespace KingdomsGameServer
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 0 False " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (!tutorial) ContentCell(x, y, ref type, ref mobile, ref states);
+			return Cell(x, y, type, mobile, invader, states);
+		}
+
+		/// <summary>A cell's words: type, level 1, grass level 3, water 9 cells away, none near, not wetted, the mobile
+		/// and invader, no master or resident unit, then the states (the outpost's cells too, OutpostRealm).</summary>
+		internal static string Cell(int x, int y, GridCellType type, MobileType mobile, ulong invader, string states)
+		{
 			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " +
 				(int)mobile + " " + invader + " " + (int)MasterType.None + " " + (int)UnitType.None + states;
 		}
 
 		/// <summary>The honour levels from the second unlock the gated buildings and the crest, quest battles, masters
-		/// and duels, a few a level.</summary>
+		/// and duels and the Viking outposts, a few a level.</summary>
 		public static readonly GatedContentType[][] HonorLevelUnlocks =
 		{
 			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup },
 			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests },
 			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
-			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
+			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling, GatedContentType.VikingOutpost },
 		};
 
 		// A lord back in his realm, by the stand-in's settings (unset: a new lord's): from his level
@@ -533,7 +540,7 @@ namespace KingdomsGameServer
 			return text.ToString();
 		}
 
-		static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
+		internal static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
 		{
 			return text.Append((char)token);
 		}

@@ -1,7 +1,7 @@
 // Part of the stand-ins for the game's servers (stubs/GameServer), not their code: the realm box stand-in's
 // answers to the orders whose screens wait for a reply, in the formats the client's readers take
 // (ClientRealm.ProcessServerMessage, ClientRealmState.DeserializeState): a realm state holding only the
-// friends list, the heroes tables, the outposts data or the avatar settings; the battle result that every
+// friends list, the heroes tables, the outposts data (the outpost realm's too) or the avatar settings; the battle result that every
 // realm state carries until the client acknowledges it; a voucher's gift; a purchase's completion. Written
 // with the project's own writers where it has them (FriendsDetails, VikingOutpostDetails, AvatarSettings,
 // CompletedBattleInfo, Gift, ShopTransactionResult); the heroes tables in the form HeroesCategoriesDetails
@@ -70,18 +70,23 @@ namespace KingdomsGameServer
 			return State(account, ClientRealmStateSerializationToken.Heroes, text.ToString().TrimEnd('\n'));
 		}
 
-		/// <summary>A realm state holding the outposts data: the stand-in's one outpost, open for a week,
-		/// no ticket bought, with its shipment and two pathfinders of its own, and last week's, which Ragnar
-		/// won.</summary>
+		/// <summary>A realm state holding the outposts data (Outpost).</summary>
 		public static string OutpostsState(Account account)
+		{
+			return State(account, ClientRealmStateSerializationToken.VikingOutposts, Outpost(account).Serialize());
+		}
+
+		/// <summary>The stand-in's one outpost, open for a week (by the setting GAMESERVER_OUTPOSTENDED, ended an hour
+		/// ago: OutpostRealm.Ended), its ticket bought once the player has bought it, with its shipment and two
+		/// pathfinders of its own, and last week's, which Ragnar won.</summary>
+		public static VikingOutpostDetails Outpost(Account account)
 		{
 			int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			ConstructionCost shipment = new ConstructionCost(0, 0, 100, 50, 50);
 			VikingOutpostDetails lastWeek = new VikingOutpostDetails(0, new List<VikingOutpostPlayerDetails> { Pathfinder("Ragnar", 5), Pathfinder("Sigrid", 2) },
 				shipment, false, false, now - 24 * 3600);
-			VikingOutpostDetails outpost = new VikingOutpostDetails(0, new List<VikingOutpostPlayerDetails> { Pathfinder("Sigrid", 3), Pathfinder("Ragnar", 1) },
-				shipment, false, true, now + 7 * 24 * 3600, lastWeek);
-			return State(account, ClientRealmStateSerializationToken.VikingOutposts, outpost.Serialize());
+			return new VikingOutpostDetails(0, new List<VikingOutpostPlayerDetails> { Pathfinder("Sigrid", 3), Pathfinder("Ragnar", 1) },
+				shipment, account.OutpostTicket, true, OutpostRealm.Ended ? now - 3600 : now + 7 * 24 * 3600, lastWeek);
 		}
 
 		static VikingOutpostPlayerDetails Pathfinder(string name, int shipments)

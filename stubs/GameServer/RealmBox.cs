@@ -16,8 +16,9 @@
 // state while it runs; TutorialAdvance and ClientTutorialComplete move it, and the tutorial's own orders (its
 // constructions, structure actions and pickups) get the states its script waits for. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
-// acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
-// second realm) is not answered.
+// acknowledged and changes nothing: the stand-in runs none of the realm's rules. A visit to the Viking outpost
+// (VisitOutpost) gets AlternativeRealmCreated with the outpost's session, whose Connect gets the outpost realm
+// (OutpostRealm); SaveOutpostOptin keeps the player's ticket for the outposts data.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
@@ -73,13 +74,20 @@ namespace KingdomsGameServer
 				GameServer.Log("realm box: unknown order " + FirstLine(message));
 				return;
 			}
-			Account account = session.Account ?? Account.Create(null, session.Id);
+			Account account = session.Account ?? OutpostRealm.Visitor(Players(), session.Id) ?? Account.Create(null, session.Id);
 			session.Account = account;
+			bool outpost = session.Id == OutpostRealm.Session(account);
 			// The tutorial's own orders get the states its script waits for.
 			if (RealmTutorial.Answer(account, order, parts, session, reply => Send(session, reply))) return;
 			switch (order)
 			{
 				case RealmClientOrderType.Connect:
+					if (outpost)
+					{
+						GameServer.Log("realm box: " + account.TrialName + " connects to the outpost; sending the outpost realm");
+						Send(session, OutpostRealm.Connect(account));
+						break;
+					}
 					GameServer.Log("realm box: " + account.TrialName + " connects; sending the realm");
 					// One message: the client finishes each message with the realm state it built.
 					Send(session, NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account));
@@ -89,7 +97,7 @@ namespace KingdomsGameServer
 					if (LiveOpsMessage != null) Send(session, RealmServerMessageType.LiveOpsMessage + "\n" + LiveOpsMessage + "\n");
 					break;
 				case RealmClientOrderType.ConnectCompleted:
-					GameServer.Log("realm box: the client has built the realm (ConnectCompleted)");
+					GameServer.Log("realm box: the client has built the " + (outpost ? "outpost" : "realm") + " (ConnectCompleted)");
 					break;
 				case RealmClientOrderType.StartMission:
 				case RealmClientOrderType.StartNextBattleQuestMission:
@@ -161,6 +169,14 @@ namespace KingdomsGameServer
 					break;
 				case RealmClientOrderType.UpdateVikingOutpostDetails:
 					Send(session, RealmAnswers.OutpostsState(account));
+					break;
+				case RealmClientOrderType.SaveOutpostOptin:
+					account.OutpostTicket = true;
+					GameServer.Log("realm box: outpost ticket bought (SaveOutpostOptin " + parts[1].Trim() + ")");
+					break;
+				case RealmClientOrderType.VisitOutpost:
+					GameServer.Log("realm box: outpost visit; its session (AlternativeRealmCreated)");
+					Send(session, RealmServerMessageType.AlternativeRealmCreated + "\n" + OutpostRealm.Session(account) + "\n");
 					break;
 				case RealmClientOrderType.RequestName:
 					string name = parts[1].Trim().Replace(' ', '_');
