@@ -175,7 +175,7 @@ namespace KingdomsGameServer
 					GameServer.Log("realm box: outpost ticket bought (SaveOutpostOptin " + parts[1].Trim() + ")");
 					break;
 				case RealmClientOrderType.VisitOutpost:
-					GameServer.Log("realm box: outpost visit; its session (AlternativeRealmCreated)");
+					GameServer.Log("realm box: outpost visit; its session " + OutpostRealm.Session(account) + " (AlternativeRealmCreated)");
 					Send(session, RealmServerMessageType.AlternativeRealmCreated + "\n" + OutpostRealm.Session(account) + "\n");
 					break;
 				case RealmClientOrderType.RequestName:

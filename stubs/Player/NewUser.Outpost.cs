@@ -3,7 +3,8 @@
 // button, and on the join panel a longship bought (the buy-in); back on the outposts panel the ticket held, and
 // Go to outpost. In the outpost realm the discovered panel is read and confirmed; the outpost's Cargo button opens
 // the cargo panel, where a shipment is made; its Leaderboard button opens the leaderboard, read; the outpost's
-// user info is read and its flag opens the return to the realm, confirmed: the home realm comes back. With the
+// user info is read and its flag opens the return to the realm: cancelled, the player stays; opened again and
+// confirmed, the home realm comes back. With the
 // realm box's setting GAMESERVER_OUTPOSTENDED the outpost has ended: after Go to outpost the complete panel is
 // read, and its Confirm brings the home realm back.
 using System;
@@ -49,6 +50,8 @@ namespace KingdomsPlayer
 			Add("close the leaderboard", () => Click("OutpostLeaderboardNode", "Exit"));
 			Add("read the outpost's user info", () => IsOpen(GamePanelType.OutpostLeaderboardPanel) ? null : Read("OutpostUserInfoNode", "Flag/Label"));
 			Add("tap the user info's flag", () => Click("OutpostUserInfoNode", "Flag"));
+			Add("cancel the return: stay in the outpost", () => IsOpen(GamePanelType.ReturnToRealmPanel) ? Click("ReturnToRealmNode", "Cancel") : null);
+			Add("tap the user info's flag again", () => IsOpen(GamePanelType.ReturnToRealmPanel) ? null : Click("OutpostUserInfoNode", "Flag"));
 			Add("return to the realm", () => IsOpen(GamePanelType.ReturnToRealmPanel) ? Click("ReturnToRealmNode", "Confirm") : null);
 			AddHomeAgain();
 		}
