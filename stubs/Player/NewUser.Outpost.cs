@@ -4,9 +4,8 @@
 // Go to outpost. In the outpost realm the discovered panel is read and confirmed; the outpost's Cargo button opens
 // the cargo panel, where a shipment is made; its Leaderboard button opens the leaderboard, read; the outpost's
 // user info is read and its flag opens the return to the realm: cancelled, the player stays; opened again and
-// confirmed, the home realm comes back. With the
-// realm box's setting GAMESERVER_OUTPOSTENDED the outpost has ended: after Go to outpost the complete panel is
-// read, and its Confirm brings the home realm back.
+// confirmed, the home realm comes back. With the realm box's setting GAMESERVER_OUTPOSTENDED the outpost has ended:
+// after Go to outpost the complete panel is read, and its Confirm brings the home realm back.
 using System;
 using KingdomsClient;
 using KingdomsGameServer;
