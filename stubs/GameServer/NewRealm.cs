@@ -365,7 +365,7 @@ namespace KingdomsGameServer
 			int honour = levels[LordLevel - 1].RequiredHonor;
 			Token(text, ClientRealmStateSerializationToken.LordHonorDetails).Append(LordLevel).Append(' ').Append(LordLevel).Append(' ').Append(honour)
 				.Append(' ').Append(honour).Append(' ').Append(levels[System.Math.Min(LordLevel, levels.Length - 1)].RequiredHonor).Append(" 0\n");
-			Token(text, ClientRealmStateSerializationToken.MilitaryConfig).Append(MilitaryConfig.Serialize(StandInBattle.PlayerArmy())).Append('\n');
+			Token(text, ClientRealmStateSerializationToken.MilitaryConfig).Append(MilitaryConfig.Serialize(RealmArmy.Army())).Append('\n').Append(RealmArmy.State());
 			Token(text, ClientRealmStateSerializationToken.AvatarSettings).Append(RealmAnswers.Avatar(account, NameState.Valid)).Append('\n');
 			// The three mission slots: mission indices, cooldown timers (none) and the active slot.
 			Token(text, ClientRealmStateSerializationToken.Missions).Append("0 1 2 ")
@@ -478,13 +478,13 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>The honour levels from the second unlock the gated buildings and the crest, quest battles, masters
-		/// and duels, a few a level.</summary>
+		/// and duels, a few a level, and an army slot each (the sixth to the ninth).</summary>
 		public static readonly GatedContentType[][] HonorLevelUnlocks =
 		{
-			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup },
-			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests },
-			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
-			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
+			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup, GatedContentType.ArmySlot6 },
+			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests, GatedContentType.ArmySlot7 },
+			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer, GatedContentType.ArmySlot8 },
+			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling, GatedContentType.ArmySlot9 },
 		};
 
 		// A lord back in his realm, by the stand-in's settings (unset: a new lord's): from his level

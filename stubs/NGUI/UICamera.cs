@@ -13,6 +13,8 @@ public class UICamera : MonoBehaviour
 	public static Vector2 lastTouchPosition;
 	public static int currentTouchID = -1;
 	public static ControlScheme currentScheme = ControlScheme.Mouse;
+	/// <summary>The object under the finger (where a drag ends).</summary>
+	public static GameObject hoveredObject;
 	/// <summary>Gets the events that no UI object takes.</summary>
 	public static GameObject fallThrough;
 	/// <summary>The camera of the UI that sends the events: the first UICamera enabled.</summary>

@@ -1,0 +1,60 @@
+// Part of the stand-ins for the game's servers (stubs/GameServer), not their code: the lord's army as the realm box
+// sends it (ClientRealmState's MilitaryConfig and UnitsHealingTimers tokens), written with the project's own
+// writers. A new lord's is the battle's (StandInBattle.PlayerArmy), with no experience and no one wounded; a lord
+// back in his realm (GAMESERVER_LORDLEVEL set, as NewRealm's other settings for him) has experience to spend on
+// every unit but the ballista, a second power of his own (the Shield Wall, not assigned) and his spearmen wounded.
+// The numbers are the stand-in's own.
+using System;
+using System.Text;
+using KingdomsRealm;
+
+namespace KingdomsGameServer
+{
+	public static class RealmArmy
+	{
+		/// <summary>A lord back in his realm: the realm box's setting of his level is set.</summary>
+		static readonly bool ms_returning = Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") != null;
+
+		/// <summary>The experience each of a returning lord's units has to spend.</summary>
+		public const int Experience = 300;
+		/// <summary>The returning lord's wounded unit (the spearmen) and the seconds it takes to heal.</summary>
+		public const int WoundedUnitID = 2;
+		const int HealingSeconds = 3600;
+
+		/// <summary>The lord's army as the realm sends it.</summary>
+		public static MilitaryConfig Army()
+		{
+			MilitaryConfig army = StandInBattle.PlayerArmy();
+			if (!ms_returning) return army;
+			foreach (MilitaryConfig.Unit unit in army.GetAvailableUnits())
+				if (!unit.IsArtillery) unit.Experience = Experience;
+			return WithPowers(army, new[] { PowerType.WarCry, PowerType.ShieldWall }, new[] { PowerType.WarCry });
+		}
+
+		/// <summary>The tokens that follow the army: a returning lord's wounded unit (UnitsHealingTimers: the count,
+		/// then each unit's ID and timer); nothing for a new lord.</summary>
+		public static string State()
+		{
+			if (!ms_returning) return "";
+			return (char)ClientRealmStateSerializationToken.UnitsHealingTimers + "1 " + WoundedUnitID + " " +
+				EventTimer.Serialize(new EventTimer(HealingSeconds), false) + "\n";
+		}
+
+		/// <summary>The army with these powers his (at rank 1) and these assigned. The powers a lord has are only in
+		/// the army's text (MilitaryConfig has no setter for them): its last words are the powers he has, those
+		/// assigned and the masteries.</summary>
+		public static MilitaryConfig WithPowers(MilitaryConfig army, PowerType[] available, PowerType[] assigned)
+		{
+			army.ClearAssignedPowers();
+			string text = MilitaryConfig.Serialize(army);
+			StringBuilder powers = new StringBuilder(text.Substring(0, text.Length - ",0,0,0".Length));
+			foreach (PowerType[] list in new[] { available, assigned })
+			{
+				powers.Append(',').Append(list.Length);
+				foreach (PowerType power in list)
+					powers.Append(',').Append(MilitaryConfig.PowerConfig.Serialize(new MilitaryConfig.PowerConfig { Type = power, Rank = 1 }));
+			}
+			return MilitaryConfig.Deserialize(powers.Append(",0").ToString());
+		}
+	}
+}
