@@ -2,7 +2,9 @@
 // sends it (ClientRealmState's MilitaryConfig and UnitsHealingTimers tokens), written with the project's own
 // writers. A new lord's is the battle's (StandInBattle.PlayerArmy), with no experience and no one wounded; a lord
 // back in his realm (GAMESERVER_LORDLEVEL set, as NewRealm's other settings for him) has experience to spend on
-// every unit but the ballista, a second power of his own (the Shield Wall, not assigned) and his spearmen wounded.
+// every unit but the ballista, which are stationed at the second town's castle (RealmBuildings, of the tier that lets
+// a unit reach the third rank), his first swordsmen at the second rank, a second power of his own (the Shield Wall,
+// not assigned), his spearmen wounded and an artefact waiting at that town's church (a power to unlock).
 // The numbers are the stand-in's own.
 using System;
 using System.Text;
@@ -27,26 +29,42 @@ namespace KingdomsGameServer
 			MilitaryConfig army = StandInBattle.PlayerArmy();
 			if (!ms_returning) return army;
 			foreach (MilitaryConfig.Unit unit in army.GetAvailableUnits())
-				if (!unit.IsArtillery) unit.Experience = Experience;
+				if (!unit.IsArtillery)
+				{
+					unit.Experience = Experience;
+					unit.GridCellX = RealmBuildings.CastleX;
+					unit.GridCellY = RealmBuildings.CastleY;
+				}
+			// The first swordsmen have reached the second rank, their point in the skill and ten stat upgrades (the
+			// least before the next rank, BattleSystemSetup.MinimumStatBeforeUpgradingRank), the attack not at its limit.
+			MilitaryConfig.Unit first = army.GetUnit(1);
+			first.RankIndex = 1;
+			first.AttackBuffUpgrade = 4;
+			first.DefenceBuffUpgrade = 6;
 			return WithPowers(army, new[] { PowerType.WarCry, PowerType.ShieldWall }, new[] { PowerType.WarCry });
 		}
 
-		/// <summary>The tokens that follow the army: a returning lord's wounded unit (UnitsHealingTimers: the count,
-		/// then each unit's ID and timer); nothing for a new lord.</summary>
+		/// <summary>The tokens that follow the army, for a returning lord (nothing for a new lord): his wounded unit
+		/// (UnitsHealingTimers: the count, then each unit's ID and timer) and the artefact waiting at the second town's
+		/// church, whose power he may unlock (Pickups: the cell, its package: the church's, one, from the church).</summary>
 		public static string State()
 		{
 			if (!ms_returning) return "";
+			string church = RealmBuildings.ChurchX + " " + RealmBuildings.ChurchY;
 			return (char)ClientRealmStateSerializationToken.UnitsHealingTimers + "1 " + WoundedUnitID + " " +
-				EventTimer.Serialize(new EventTimer(HealingSeconds), false) + "\n";
+				EventTimer.Serialize(new EventTimer(HealingSeconds), false) + "\n" +
+				(char)ClientRealmStateSerializationToken.Pickups + "1 " + church + " 1 " + ResourceType.Church + " 1 " + church + " " + GridCellType.Church + "\n";
 		}
 
-		/// <summary>The army with these powers his (at rank 1) and these assigned. The powers a lord has are only in
-		/// the army's text (MilitaryConfig has no setter for them): its last words are the powers he has, those
-		/// assigned and the masteries.</summary>
+		/// <summary>The army's units and slots with these powers his (at rank 1) and these assigned. The powers a lord
+		/// has are only in the army's text (MilitaryConfig has no setter for them): its last words are the powers he
+		/// has, those assigned and the masteries (none here).</summary>
 		public static MilitaryConfig WithPowers(MilitaryConfig army, PowerType[] available, PowerType[] assigned)
 		{
-			army.ClearAssignedPowers();
-			string text = MilitaryConfig.Serialize(army);
+			MilitaryConfig units = new MilitaryConfig { AITier = army.AITier };
+			foreach (MilitaryConfig.Unit unit in army.GetAvailableUnits()) units.AddUnitToAvailableUnits(unit);
+			units.SetAssignedUnits(army.GetAssignedUnits());
+			string text = MilitaryConfig.Serialize(units);
 			StringBuilder powers = new StringBuilder(text.Substring(0, text.Length - ",0,0,0".Length));
 			foreach (PowerType[] list in new[] { available, assigned })
 			{

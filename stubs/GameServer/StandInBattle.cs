@@ -51,7 +51,7 @@ namespace KingdomsGameServer
 			setup.RankExperienceCost = new[] { 0, 100, 250 };
 			setup.StatExperienceCost = 20;
 			setup.SkillExperienceCosts = new[] { 50, 100, 150, 200, 250, 300 };
-			setup.NonchargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 2, 4, 6 } } };
+			setup.NonchargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 3, 6, 9 } } };
 			setup.ChargeStatLimits = new[] { new BattleSystemSetup.StatLimitSetup { Max = 100, RankValues = new[] { 1, 2, 3 } } };
 			setup.Units = new BattleSystemSetup.UnitSetup[(int)UnitType.Count, BattleSystemSetup.BuildingTierCount + 1];
 			foreach (BattleSystemSetup.UnitSetup unit in new[]
@@ -92,8 +92,9 @@ namespace KingdomsGameServer
 			setup.RangeWeaponAtttackShieldMods = Table((int)RangeWeaponType.Count, (int)ShieldType.Count, 10);
 			setup.AttackMissChances = new[] { 20, 20, 20, 20, 20, 20 };
 			setup.Powers = new BattleSystemSetup.PowerSetup[(int)PowerType.Count];
+			// Each power at its place in the powers' 3 x 3 lists (BattleSystemSetup.GetPowerType), 0 to 8.
 			for (int p = 1; p < setup.Powers.Length; p++)
-				setup.Powers[p] = new BattleSystemSetup.PowerSetup { Index = p, RankValues = new[] { 10, 20, 30 }, ActiveDuration = 10, RefreshDuration = 20 };
+				setup.Powers[p] = new BattleSystemSetup.PowerSetup { Index = p - 1, RankValues = new[] { 10, 20, 30 }, ActiveDuration = 10, RefreshDuration = 20 };
 			setup.Consumables = new BattleSystemSetup.ConsumableSetup[(int)ConsumableType.TacticalAdvisor + 1];
 			for (int c = 0; c < setup.Consumables.Length; c++)
 				setup.Consumables[c] = new BattleSystemSetup.ConsumableSetup { Value = 10, Cost = 5 };

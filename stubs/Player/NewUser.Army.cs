@@ -5,9 +5,12 @@
 // game's message). A lord back in his realm (GAMESERVER_LORDLEVEL set: his units have experience, his spearmen are
 // wounded, the Shield Wall is his) heals the spearmen and all, upgrades his first swordsmen's attack, skill and rank,
 // resets their skills and buys equipment, disbands his second swordsmen, and on the powers tab gives the Shield Wall
-// a slot, removes the War Cry and confirms. It decides nothing for the game.
+// a slot (a power not his tapped first: the game's message), removes the War Cry and confirms; then he unlocks a
+// power at the second town's church, where an artefact waits. Which lord the realm box makes him (its setting, read
+// here) decides which of the two the person taps; it decides nothing for the game.
 using System;
 using KingdomsClient;
+using KingdomsGameServer;
 using UnityEngine;
 
 namespace KingdomsPlayer
@@ -46,7 +49,7 @@ namespace KingdomsPlayer
 			Add("read the message", ReadMessage);
 		}
 
-		/// <summary>A returning lord's heals, upgrades, disband and powers.</summary>
+		/// <summary>A returning lord's heals, upgrades, disband, powers and the church's power.</summary>
 		void AddReturningArmyTaps()
 		{
 			Add("tap the army list's spearmen", () => ClickRow(GamePanelType.ArmySetupPanel, "Grid", "Spearmen"));
@@ -57,11 +60,11 @@ namespace KingdomsPlayer
 			Add("tap the army's Details button", () => Click("ArmySetupNode", "0Details"));
 			AddSeen(GamePanelType.UnitCustomizationPanel);
 			Add("tap the attack", () => ClickIn(GamePanelType.UnitCustomizationPanel, "0StatButton"));
-			Add("tap Upgrade", () => ClickIn(GamePanelType.UnitCustomizationPanel, "2UpgradeButton"));
+			Add("tap Upgrade for the attack", () => ClickIn(GamePanelType.UnitCustomizationPanel, "2UpgradeButton"));
 			Add("tap the first skill", () => ClickIn(GamePanelType.UnitCustomizationPanel, "0SkillButton"));
-			Add("tap Upgrade", () => ClickIn(GamePanelType.UnitCustomizationPanel, "2UpgradeButton"));
+			Add("tap Upgrade for the skill", () => ClickIn(GamePanelType.UnitCustomizationPanel, "2UpgradeButton"));
 			Add("tap the rank", () => ClickIn(GamePanelType.UnitCustomizationPanel, "RankButton"));
-			Add("tap Upgrade", () => ClickIn(GamePanelType.UnitCustomizationPanel, "2UpgradeButton"));
+			Add("tap Upgrade for the rank", () => ClickIn(GamePanelType.UnitCustomizationPanel, "2UpgradeButton"));
 			Add("tap the skills' reset button", () => ClickIn(GamePanelType.UnitCustomizationPanel, "ResetSkillButton"));
 			AddSeen(GamePanelType.SimpleConfirmationPanel);
 			AddClose(GamePanelType.SimpleConfirmationPanel, GamePanelType.SimpleConfirmationPanel, false, "Confirm");
@@ -78,10 +81,24 @@ namespace KingdomsPlayer
 
 			Add("tap the setups' powers tab", () => Click("Tab1", "Icon"));
 			AddSeen(GamePanelType.PowerSetupPanel);
-			Add("tap the Shield Wall", () => PowerItem(PowerType.ShieldWall, true));
+			Add("tap a power not his, the Swarm", () => PowerItem(PowerType.Swarm));
+			Add("read the message", ReadMessage);
+			Add("tap the Shield Wall", () => PowerItem(PowerType.ShieldWall));
 			Add("tap the second power slot", () => IsOpen(GamePanelType.PowerSetupPanel) ? Click("2RightPanel", "Item1") : null);
 			Add("tap the War Cry's remove button", () => IsOpen(GamePanelType.PowerSetupPanel) ? Click("Item0", "Remove") : null);
 			AddClose(GamePanelType.PowerSetupPanel, GamePanelType.PowerSetupPanel, false, "Confirm");
+
+			// A finger on the second town's church, where the artefact waits (ClientRealm's drag start:
+			// HandleFingerDownOnCell), shows the church's powers; the first chosen and confirmed.
+			Add("tap the church", () =>
+			{
+				ClientRealm realm = Realm;
+				if (realm == null || realm.HasBlockingPendingMessage || realm.ClientRealmState.RealmCamera.PanIsBlocking) return null;
+				return () => realm.ClientRealmState.HandleFingerDownOnCell(Cell(realm, RealmBuildings.ChurchX, RealmBuildings.ChurchY));
+			});
+			AddSeen(GamePanelType.ChurchPanel);
+			Add("tap the church's first artefact", () => ClickIn(GamePanelType.ChurchPanel, "Option1"));
+			AddClose(GamePanelType.ChurchPanel, GamePanelType.ChurchPanel, false, "Confirm");
 		}
 
 		/// <summary>A click on the army card (card0 to card8, under the army's grid).</summary>
@@ -106,12 +123,12 @@ namespace KingdomsPlayer
 			};
 		}
 
-		/// <summary>A click on the power's item in the powers tab's list (left: the powers; else the slots).</summary>
-		static Action PowerItem(PowerType power, bool left)
+		/// <summary>A click on the power's item in the powers tab's list of powers.</summary>
+		static Action PowerItem(PowerType power)
 		{
 			if (!IsOpen(GamePanelType.PowerSetupPanel)) return null;
 			foreach (PowerDragDropItem item in Panels.GetPanel(GamePanelType.PowerSetupPanel).Transform.GetComponentsInChildren<PowerDragDropItem>(false))
-				if (item.Type == power && item.Left == left)
+				if (item.Type == power && item.Left)
 				{
 					GameObject go = item.gameObject;
 					return () => go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
