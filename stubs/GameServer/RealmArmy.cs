@@ -1,12 +1,14 @@
 // Part of the stand-ins for the game's servers (stubs/GameServer), not their code: the lord's army as the realm box
 // sends it (ClientRealmState's MilitaryConfig and UnitsHealingTimers tokens), written with the project's own
-// writers. A new lord's is the battle's (StandInBattle.PlayerArmy), with no experience and no one wounded; a lord
+// writers. It is the battle's (StandInBattle.PlayerArmy) in the slots the lord's level has unlocked (a new lord's
+// ballista, at the back, is out of the army); a new lord's has no experience and no one wounded; a lord
 // back in his realm (GAMESERVER_LORDLEVEL set, as NewRealm's other settings for him) has experience to spend on
 // every unit but the ballista, which are stationed at the second town's castle (RealmBuildings, of the tier that lets
 // a unit reach the third rank), his first swordsmen at the second rank, a second power of his own (the Shield Wall,
-// not assigned), his spearmen wounded and an artefact waiting at that town's church (a power to unlock).
+// not assigned), wounded spearmen out of the army and an artefact waiting at that town's church (a power to unlock).
 // The numbers are the stand-in's own.
 using System;
+using System.Collections.Generic;
 using System.Text;
 using KingdomsRealm;
 
@@ -16,18 +18,31 @@ namespace KingdomsGameServer
 	{
 		/// <summary>A lord back in his realm: the realm box's setting of his level is set.</summary>
 		static readonly bool ms_returning = Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") != null;
+		static readonly int ms_lordLevel = int.Parse(Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
 
 		/// <summary>The experience each of a returning lord's units has to spend.</summary>
 		public const int Experience = 300;
-		/// <summary>The returning lord's wounded unit (the spearmen) and the seconds it takes to heal.</summary>
-		public const int WoundedUnitID = 2;
+		/// <summary>The returning lord's wounded unit (his second spearmen, after the battle's units) and the seconds it
+		/// takes to heal.</summary>
+		public const int WoundedUnitID = 7;
 		const int HealingSeconds = 3600;
 
-		/// <summary>The lord's army as the realm sends it.</summary>
+		/// <summary>The lord's army as the realm sends it: the battle's, a unit in a slot his honour level hasn't unlocked
+		/// (MilitaryConfig.GetGatedContentTypeForSlot, NewRealm.HonorLevelUnlocks) out of the army but his.</summary>
 		public static MilitaryConfig Army()
 		{
 			MilitaryConfig army = StandInBattle.PlayerArmy();
+			List<GatedContentType> unlocked = new List<GatedContentType>();
+			for (int level = 2; level <= ms_lordLevel && level - 2 < NewRealm.HonorLevelUnlocks.Length; level++)
+				unlocked.AddRange(NewRealm.HonorLevelUnlocks[level - 2]);
+			army.SetAssignedUnits(army.GetAssignedUnits().FindAll(slot =>
+			{
+				GatedContentType gate = MilitaryConfig.GetGatedContentTypeForSlot(new Vector2D((Fixed32)slot.SlotX, (Fixed32)slot.SlotY));
+				return gate == GatedContentType.Count || unlocked.Contains(gate);
+			}));
 			if (!ms_returning) return army;
+			// The wounded unit, spearmen out of the army (a wounded unit in it would keep the army from battle).
+			army.AddUnitToAvailableUnits(new MilitaryConfig.Unit { ID = WoundedUnitID, Type = UnitType.Spearmen });
 			foreach (MilitaryConfig.Unit unit in army.GetAvailableUnits())
 				if (!unit.IsArtillery)
 				{

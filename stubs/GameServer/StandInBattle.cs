@@ -165,13 +165,12 @@ namespace KingdomsGameServer
 			return setup;
 		}
 
-		/// <summary>The lord's army, in the slots a new lord has unlocked (the army slots from the sixth are gated,
-		/// MilitaryConfig.GetGatedContentTypeForSlot): swordsmen and spearmen in front, archers and a ballista behind,
-		/// levies out of the army; the War Cry power, his and assigned, and the first swordsmen with a point in their skill.</summary>
+		/// <summary>The lord's army: swordsmen and spearmen in front, archers and levies behind, a ballista
+		/// at the back; the War Cry power, his and assigned, and the first swordsmen with a point in their skill.</summary>
 		public static MilitaryConfig PlayerArmy()
 		{
-			MilitaryConfig army = Army(0, new[] { UnitType.Swordsmen, UnitType.Spearmen, UnitType.Swordsmen, UnitType.LongbowArchers, UnitType.Ballista });
-			army.AddUnitToAvailableUnits(new MilitaryConfig.Unit { ID = army.GetAvailableUnits().Count + 1, Type = UnitType.Levies });
+			MilitaryConfig army = Army(0, new[] { UnitType.Swordsmen, UnitType.Spearmen, UnitType.Swordsmen, UnitType.LongbowArchers, UnitType.Levies,
+				UnitType.None, UnitType.None, UnitType.Ballista });
 			// A unit's skill points are only in its text (the unit has no setter for them): after "v" and
 			// its 17 fields come the number of skill slots and each slot's points.
 			string[] words = MilitaryConfig.Unit.Serialize(army.GetUnit(1)).Split(',');

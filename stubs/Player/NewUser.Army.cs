@@ -2,8 +2,8 @@
 // tapped to the order it sends. A new lord (the realm box's GAMESERVER_LORDLEVEL unset) arranges his army on the
 // army tab: a locked slot tapped (its message), the archers' remove button, the archers from the list put back in
 // the empty slot, the swordsmen dragged onto the spearmen (swapped); then a stat upgrade without the experience (the
-// game's message). A lord back in his realm (GAMESERVER_LORDLEVEL set: his units have experience, his spearmen are
-// wounded, the Shield Wall is his) heals the spearmen and all, upgrades his first swordsmen's attack, skill and rank,
+// game's message). A lord back in his realm (GAMESERVER_LORDLEVEL set: his units have experience, his second spearmen
+// are wounded, the Shield Wall is his) heals his wounded spearmen and all, upgrades his first swordsmen's attack, skill and rank,
 // resets their skills and buys equipment, disbands his second swordsmen, and on the powers tab gives the Shield Wall
 // a slot (a power not his tapped first: the game's message), removes the War Cry and confirms; then he unlocks a
 // power at the second town's church, where an artefact waits. Which lord the realm box makes him (its setting, read
@@ -52,7 +52,7 @@ namespace KingdomsPlayer
 		/// <summary>A returning lord's heals, upgrades, disband, powers and the church's power.</summary>
 		void AddReturningArmyTaps()
 		{
-			Add("tap the army list's spearmen", () => ClickRow(GamePanelType.ArmySetupPanel, "Grid", "Spearmen"));
+			Add("tap the army list's wounded spearmen", () => ClickRow(GamePanelType.ArmySetupPanel, "Grid", "07 Spearmen"));
 			Add("tap the army's Heal button", () => Click("ArmySetupNode", "2Heal"));
 			Add("tap the army's Heal All button", () => Click("ArmySetupNode", "3HealAll"));
 

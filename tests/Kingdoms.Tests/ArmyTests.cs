@@ -33,7 +33,8 @@ public class ArmyTests
 	public void TheArmyIsArrangedByTapsAndALockedSlotSaysWhy()
 	{
 		List<string> log = ms_newLord.Value;
-		// ArmyConfig: the count, then each unit's ID and slot (x, y). The army starts 1 (0,0), 2 (0,1), 3 (0,2), 4 (1,0), 5 (1,1).
+		// ArmyConfig: the count, then each unit's ID and slot (x, y). The army starts 1 (0,0), 2 (0,1), 3 (0,2), 4 (1,0), 5 (1,1)
+		// (the ballista, 6, is out of it: its slot at the back is locked for a new lord).
 		FlowTests.AssertInOrder(log, "[NewUser] tap the locked slot (1,2)", "the message bar says: Reach Lord level 2 to unlock.",
 			"[NewUser] tap the remove button of the archers at (1,0)", "ArmyConfig;4;1;0;0;2;0;1;3;0;2;5;1;1",
 			"[NewUser] tap the empty slot (1,0)", "ArmyConfig;5;1;0;0;2;0;1;3;0;2;5;1;1;4;1;0",
@@ -44,7 +45,7 @@ public class ArmyTests
 	[Fact]
 	public void DisbandAndHealsSendTheirOrders()
 	{
-		FlowTests.AssertInOrder(ms_returningLord.Value, "[NewUser] tap the army's Heal button", "HealUnit;2",
+		FlowTests.AssertInOrder(ms_returningLord.Value, "[NewUser] tap the army's Heal button", "HealUnit;7",
 			"[NewUser] tap the army's Heal All button", "HealAllUnits",
 			"[NewUser] close AdvanceConfirmationPanel", "DisbandUnitFromBuilding;5;12;3");
 	}
