@@ -60,7 +60,7 @@ namespace KingdomsGameServer
 		static readonly ConstructionCost ms_towerTribute = new ConstructionCost(0, 200, 100, 50, 50);
 
 		/// <summary>The content the lord has unlocked: the first honour level's and those of the levels reached.</summary>
-		static List<GatedContentType> Unlocked()
+		internal static List<GatedContentType> Unlocked()
 		{
 			List<GatedContentType> unlocked = new List<GatedContentType> { GatedContentType.Missions };
 			for (int level = 2; level <= LordLevel && level - 2 < HonorLevelUnlocks.Length; level++)

@@ -1,5 +1,5 @@
 // Part of the stand-ins for the game's servers (stubs/GameServer), not their code: the lord's army as the realm box
-// sends it (ClientRealmState's MilitaryConfig and UnitsHealingTimers tokens), written with the project's own
+// sends it (ClientRealmState's MilitaryConfig, UnitsHealingTimers and a Pickups token), written with the project's own
 // writers. It is the battle's (StandInBattle.PlayerArmy) in the slots the lord's level has unlocked (a new lord's
 // ballista, at the back, is out of the army); a new lord's has no experience and no one wounded; a lord
 // back in his realm (GAMESERVER_LORDLEVEL set, as NewRealm's other settings for him) has experience to spend on
@@ -18,7 +18,6 @@ namespace KingdomsGameServer
 	{
 		/// <summary>A lord back in his realm: the realm box's setting of his level is set.</summary>
 		static readonly bool ms_returning = Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") != null;
-		static readonly int ms_lordLevel = int.Parse(Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
 
 		/// <summary>The experience each of a returning lord's units has to spend.</summary>
 		public const int Experience = 300;
@@ -28,13 +27,11 @@ namespace KingdomsGameServer
 		const int HealingSeconds = 3600;
 
 		/// <summary>The lord's army as the realm sends it: the battle's, a unit in a slot his honour level hasn't unlocked
-		/// (MilitaryConfig.GetGatedContentTypeForSlot, NewRealm.HonorLevelUnlocks) out of the army but his.</summary>
+		/// (MilitaryConfig.GetGatedContentTypeForSlot, NewRealm.Unlocked) out of the army but his.</summary>
 		public static MilitaryConfig Army()
 		{
 			MilitaryConfig army = StandInBattle.PlayerArmy();
-			List<GatedContentType> unlocked = new List<GatedContentType>();
-			for (int level = 2; level <= ms_lordLevel && level - 2 < NewRealm.HonorLevelUnlocks.Length; level++)
-				unlocked.AddRange(NewRealm.HonorLevelUnlocks[level - 2]);
+			List<GatedContentType> unlocked = NewRealm.Unlocked();
 			army.SetAssignedUnits(army.GetAssignedUnits().FindAll(slot =>
 			{
 				GatedContentType gate = MilitaryConfig.GetGatedContentTypeForSlot(new Vector2D((Fixed32)slot.SlotX, (Fixed32)slot.SlotY));
