@@ -2,12 +2,12 @@
 // tapped to the order it sends. A new lord (the realm box's GAMESERVER_LORDLEVEL unset) arranges his army on the
 // army tab: a locked slot tapped (its message), the archers' remove button, the archers from the list put back in
 // the empty slot, the swordsmen dragged onto the spearmen (swapped); then a stat upgrade without the experience (the
-// game's message). A lord back in his realm (GAMESERVER_LORDLEVEL set: his units have experience, his second spearmen
-// are wounded, the Shield Wall is his) heals his wounded spearmen and all, upgrades his first swordsmen's attack, skill and rank,
-// resets their skills and buys equipment, disbands his second swordsmen, and on the powers tab gives the Shield Wall
-// a slot (a power not his tapped first: the game's message), removes the War Cry and confirms; then he unlocks a
-// power at the second town's church, where an artefact waits. Which lord the realm box makes him (its setting, read
-// here) decides which of the two the person taps; it decides nothing for the game.
+// game's message). A lord back in his realm (GAMESERVER_LORDLEVEL set: his units have experience, his second
+// spearmen are wounded, the Shield Wall is his) heals his wounded spearmen and all, upgrades his first swordsmen's
+// attack, skill and rank, resets their skills and buys equipment, disbands his second swordsmen, and on the powers
+// tab gives the Shield Wall a slot (a power not his tapped first: the game's message), removes the War Cry and
+// confirms; then he unlocks a power at the second town's church, where an artefact waits. Which lord the realm box
+// makes him (its setting, read here) decides which of the two the person taps; it decides nothing for the game.
 using System;
 using KingdomsClient;
 using KingdomsGameServer;
@@ -111,8 +111,8 @@ namespace KingdomsPlayer
 		/// to the card pressed, its end with the other card under the finger.</summary>
 		static Action Drag(int from, int to)
 		{
-			Transform grid = IsOpen(GamePanelType.ArmySetupPanel) ? TransformHelpers.FindIncludingInactive(Panels.GetPanel(GamePanelType.ArmySetupPanel).Transform, "RightGrid") : null;
-			if (grid == null) return null;
+			if (!IsOpen(GamePanelType.ArmySetupPanel)) return null;
+			Transform grid = TransformHelpers.FindIncludingInactive(Panels.GetPanel(GamePanelType.ArmySetupPanel).Transform, "RightGrid");
 			GameObject pressed = grid.Find("card" + from).gameObject, under = grid.Find("card" + to).gameObject;
 			return () =>
 			{
@@ -127,7 +127,8 @@ namespace KingdomsPlayer
 		static Action PowerItem(PowerType power)
 		{
 			if (!IsOpen(GamePanelType.PowerSetupPanel)) return null;
-			foreach (PowerDragDropItem item in Panels.GetPanel(GamePanelType.PowerSetupPanel).Transform.GetComponentsInChildren<PowerDragDropItem>(false))
+			Transform panel = Panels.GetPanel(GamePanelType.PowerSetupPanel).Transform;
+			foreach (PowerDragDropItem item in panel.GetComponentsInChildren<PowerDragDropItem>(false))
 				if (item.Type == power && item.Left)
 				{
 					GameObject go = item.gameObject;
