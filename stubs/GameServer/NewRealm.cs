@@ -50,6 +50,8 @@ namespace KingdomsGameServer
 		// fourth, HonorLevelUnlocks) the lord has what the levels unlocked, the masters among them assignable (their
 		// demands met), and the barracks the tutorial builds beside the castle, where the overseer may go.
 		static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
+		/// <summary>The lord's honour: the least of his level's (every lord's, as the realm state says).</summary>
+		public static int LordHonour { get { return StandInBattle.SystemSetup().HonorLevelRewards[LordLevel - 1].RequiredHonor; } }
 		public const int GrazerX = 7, GrazerY = 11;
 		public const int TowerX = 2, TowerY = 10;
 		public const int BarracksX = 3, BarracksY = 7;
@@ -235,6 +237,7 @@ namespace KingdomsGameServer
 			// Gold to finish early by seconds left.
 			text.Append("SpeedupCosts\n3 60 1 3600 5 86400 20\n");
 			text.Append(RealmBuildings.ChurchPledgeValues);
+			text.Append("DuelValues\n").Append(RealmBox.FriendlyDuelAnswerSeconds).Append('\n');
 			text.Append(RealmServerMessageType.ClientTuning).Append("End\n");
 			return text.ToString();
 		}

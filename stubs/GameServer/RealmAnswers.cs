@@ -28,7 +28,7 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>A realm state holding the player's friends list; friends are InRealm while their
-		/// realm session is open (online), Offline otherwise.</summary>
+		/// realm session is open (online), Offline otherwise, each with the honour of the lords' level.</summary>
 		public static string FriendsState(Account account, Func<Account, bool> online)
 		{
 			List<FriendDetails> friends = new List<FriendDetails>();
@@ -40,7 +40,7 @@ namespace KingdomsGameServer
 					friends.Add(new FriendDetails
 					{
 						ID = friend.Key.UserId, Name = LordName(friend.Key), PortraitSerialized = PortraitConfig.DefaultSerializedPortraitMale,
-						CrestSerialized = CrestConfig.Serialize(NewRealm.Crest), Honour = 0, PVPRankSerialized = PVPRank.Serialize(friend.Key.PVPRank), Status = status,
+						CrestSerialized = CrestConfig.Serialize(NewRealm.Crest), Honour = NewRealm.LordHonour, PVPRankSerialized = PVPRank.Serialize(friend.Key.PVPRank), Status = status,
 					});
 				}
 			}

@@ -4,9 +4,10 @@
 // ClientRealm, ClientRealmState); StartMission gets a PvE battle (StartPvEBattle "<mission>;<realm info>",
 // the realm info being this stand-in's own token for the battle box), and so does Battle (the attack on the
 // new realm's raider camp, "Battle;x;y", or on the tutorial's bandit camp, its Battle action); StartShopTransaction gets a developer
-// payload, and the purchase ends at the store, unpaid. DuelRequest (a search, or a friend's id for a friendly
-// duel) finds the stand-in's opponent after a short wait and gets StartDuelBattle, unless DuelRequestCancel
-// (answered MatchmakingCancelled) comes first; a duel's result, from the battle box, changes the player's
+// payload, and the purchase ends at the store, unpaid. DuelRequest (a search) finds the stand-in's opponent
+// after a short wait and gets StartDuelBattle, unless DuelRequestCancel (answered MatchmakingCancelled) comes
+// first; with a friend's id it asks the friend, whose answer starts a friendly duel or ends the search
+// (RealmBox.FriendlyDuel.cs); a duel's result, from the battle box, changes the player's
 // PvP rank by the game's rules (PVPRank) when the client acknowledges it, as the client changes its own then
 // (so the realm state carries the rank from before the duel with its result). The orders whose screens wait for a reply get it
 // (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
@@ -27,7 +28,7 @@ using KingdomsRealm;
 
 namespace KingdomsGameServer
 {
-	public sealed class RealmBox : MessageBox
+	public sealed partial class RealmBox : MessageBox
 	{
 		public RealmBox(X509Certificate2 certificate) : base("realm box", certificate)
 		{
@@ -112,7 +113,12 @@ namespace KingdomsGameServer
 					GameServer.Log("realm box: shop transaction cancelled (unpaid)");
 					break;
 				case RealmClientOrderType.DuelRequest:
-					StartDuelSearch(session, account, parts.Length > 1 ? int.Parse(parts[1]) : -1);
+					int friendId = parts.Length > 1 ? int.Parse(parts[1]) : -1;
+					if (friendId > 0) AskFriendToDuel(session, account, friendId);
+					else StartDuelSearch(session, account);
+					break;
+				case RealmClientOrderType.DuelRequestConfirm:
+					AnswerFriendlyDuel(session, account, (FriendlyDuelResponseType)Enum.Parse(typeof(FriendlyDuelResponseType), parts[1].Trim()));
 					break;
 				case RealmClientOrderType.DuelRequestCancel:
 					StopDuelSearch(account);
@@ -196,12 +202,10 @@ namespace KingdomsGameServer
 			}
 		}
 
-		/// <summary>After the search's wait the stand-in's opponent is found: StartDuelBattle with the battle
-		/// box, the opponent's name, portrait and army, the realm info and a map.</summary>
-		void StartDuelSearch(Session session, Account account, int friendId)
+		/// <summary>After the search's wait the stand-in's opponent is found (StartDuel).</summary>
+		void StartDuelSearch(Session session, Account account)
 		{
-			BattleType duel = friendId > 0 ? BattleType.FriendlyDuel : BattleType.Duel;
-			GameServer.Log("realm box: " + (friendId > 0 ? "friendly duel with " + friendId : "duel search") + " started");
+			GameServer.Log("realm box: duel search started");
 			StopDuelSearch(account);
 			account.DuelSearch = new Timer(state =>
 			{
@@ -209,13 +213,20 @@ namespace KingdomsGameServer
 				{
 					if (account.DuelSearch == null) return;
 					StopDuelSearch(account);
-					account.MissionInProgress = duel.ToString();
-					GameServer.Log("realm box: " + StandInBattle.OpponentName + " found for a " + duel);
-					Send(session, RealmServerMessageType.StartDuelBattle + "\n" + BattleBox.Address + ";" + StandInBattle.OpponentName + ";" +
-						PortraitConfig.Serialize(StandInBattle.OpponentPortrait()) + ";" + MilitaryConfig.Serialize(StandInBattle.OpponentArmy()) + ";" +
-						RealmInfo(account) + ";" + new Random().Next(4) + "\n");
+					StartDuel(session, account, BattleType.Duel);
 				}
 			}, null, DuelSearchSeconds * 1000, Timeout.Infinite);
+		}
+
+		/// <summary>StartDuelBattle against the stand-in's opponent: the battle box, the opponent's name, portrait
+		/// and army, the realm info and a map.</summary>
+		void StartDuel(Session session, Account account, BattleType duel)
+		{
+			account.MissionInProgress = duel.ToString();
+			GameServer.Log("realm box: " + StandInBattle.OpponentName + " found for a " + duel + " of " + RealmAnswers.LordName(account));
+			Send(session, RealmServerMessageType.StartDuelBattle + "\n" + BattleBox.Address + ";" + StandInBattle.OpponentName + ";" +
+				PortraitConfig.Serialize(StandInBattle.OpponentPortrait()) + ";" + MilitaryConfig.Serialize(StandInBattle.OpponentArmy()) + ";" +
+				RealmInfo(account) + ";" + new Random().Next(4) + "\n");
 		}
 
 		static void StopDuelSearch(Account account)

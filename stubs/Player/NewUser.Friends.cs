@@ -22,7 +22,7 @@ namespace KingdomsPlayer
 	{
 		/// <summary>A second trial player, as the stand-ins see one on another device: it sends realm orders
 		/// and keeps the messages it gets (logged); it has no realm of its own.</summary>
-		class SecondPlayer
+		partial class SecondPlayer
 		{
 			readonly List<string> m_messages = new List<string>();
 			HTTPRequest m_request;
