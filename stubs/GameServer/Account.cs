@@ -30,7 +30,7 @@ namespace KingdomsGameServer
 		public PVPRank PVPRank = new PVPRank();
 		/// <summary>The duels won (friendly ones aside), by which the heroes tables rank the greatest duellists.</summary>
 		public int DuelsWon;
-		/// <summary>The duel search waiting for the stand-in's opponent, or null.</summary>
+		/// <summary>The duel search waiting for the stand-in's opponent, or for a friend's answer (RealmBox.FriendlyDuel.cs), or null.</summary>
 		public System.Threading.Timer DuelSearch;
 		/// <summary>The user id the realm box's friends lists give this player.</summary>
 		public readonly int UserId = Interlocked.Increment(ref ms_lastUserId);

@@ -105,7 +105,7 @@ namespace KingdomsPlayer
 
 			// 1. Bertha asks; the player accepts, and both fight.
 			Add("Bertha asks the player to a friendly duel", () => m_second.Last("AddFriendStatusChanged") == null ? null
-				: (Action)(() => m_second.Send("DuelRequest;" + m_second.Last("AddFriendStatusChanged").Split('\n')[1])));
+				: (Action)(() => m_second.Send(RealmClientOrderType.DuelRequest + ";" + PlayerId)));
 			Add("read the confirm panel", () => IsOpen(GamePanelType.FriendlyDuelConfirmPanel) ? Read("FriendlyDuelConfirmNode", "Message", "TimeTitle", "Time") : null);
 			Add("tap Accept", () => Click("FriendlyDuelConfirmNode", "Accept"));
 			Add("the second player goes to the duel", () => m_second.Got("StartDuelBattle") == 0 ? null : (Action)(() => m_second.Duel()));
@@ -133,12 +133,19 @@ namespace KingdomsPlayer
 			Add("take a unit out of the army", () => IsOpen(GamePanelType.ArmySetupPanel) ? RemoveButton() : null);
 			Add("close the army", () => Click("ArmySetupButtons", "Confirm"));
 			Add("Bertha asks the player to a friendly duel again", () => IsOpen(GamePanelType.ArmySetupPanel) ? null
-				: (Action)(() => m_second.Send("DuelRequest;" + m_second.Last("AddFriendStatusChanged").Split('\n')[1])));
+				: (Action)(() => m_second.Send(RealmClientOrderType.DuelRequest + ";" + PlayerId)));
 			Add("read the confirm panel", () => IsOpen(GamePanelType.FriendlyDuelConfirmPanel) ? Read("FriendlyDuelConfirmNode", "Message", "Time") : null);
 			Add("tap Accept, disabled", () => AcceptDisabled() ? Click("FriendlyDuelConfirmNode", "Accept") : null);
 			Add("read the message", ReadMessage);
 			Add("tap Not ready", () => Click("FriendlyDuelConfirmNode", "NotReady"));
 			Add("Bertha hears the answer", () => m_second.Got("MatchmakingCancelled") == 0 ? null : (Action)(() => { }));
+		}
+
+		/// <summary>The player's user id, as the realm box told the second player when the player accepted them
+		/// (AddFriendStatusChanged: the id, the name, the status).</summary>
+		string PlayerId
+		{
+			get { return m_second.Last(RealmServerMessageType.AddFriendStatusChanged.ToString()).Split('\n')[1]; }
 		}
 
 		/// <summary>The records' friends tab, from the realm menu's records button.</summary>
