@@ -61,6 +61,7 @@ namespace KingdomsPlayer
 				case "progress": AddProgressTaps(); return;
 				case "outpost": AddOutpostTaps(); return;
 				case "army": AddArmyTaps(); return;
+				case "friendlyduel": AddFriendlyDuelTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
