@@ -130,7 +130,7 @@ namespace KingdomsPlayer
 
 			// 3. A unit taken out of the army; Bertha asks again.
 			Add("tap the realm menu's setups button", () => Realm == null ? null : Click("RealmMenuNode", "SetupsButton"));
-			Add("take a unit out of the army", () => IsOpen(GamePanelType.ArmySetupPanel) ? RemoveButton() : null);
+			Add("take the swordsmen at (0,0) out of the army", () => IsOpen(GamePanelType.ArmySetupPanel) ? Click("card8", "remove8") : null);
 			Add("close the army", () => Click("ArmySetupButtons", "Confirm"));
 			Add("Bertha asks the player to a friendly duel again", () => IsOpen(GamePanelType.ArmySetupPanel) ? null
 				: (Action)(() => m_second.Send(RealmClientOrderType.DuelRequest + ";" + PlayerId)));
@@ -153,17 +153,6 @@ namespace KingdomsPlayer
 		{
 			Add("tap the realm menu's records button", () => Realm == null ? null : Click("RealmMenuNode", "RecordsButton"));
 			Add("tap the records' friends tab", () => Click("Tab1", "Icon"));
-		}
-
-		/// <summary>A tap on the first shown remove button of the army's cards.</summary>
-		static Action RemoveButton()
-		{
-			for (int card = 0; card < 9; card++)
-			{
-				Action tap = Click("ArmySetupNode", "remove" + card);
-				if (tap != null) return tap;
-			}
-			return null;
 		}
 
 		/// <summary>Whether the confirm panel's Accept is disabled.</summary>

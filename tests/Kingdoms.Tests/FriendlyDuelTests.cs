@@ -27,7 +27,7 @@ public class FriendlyDuelTests
 			"[NewUser] tap Duel", "\\nDuelRequest;2", "[NewUser] the second player gets FriendlyDuelRequest 1 60",
 			"[NewUser] FriendlyDuelRequestNode Message: Now waiting for Bertha to respond to your request.",
 			"\\nDuelRequestConfirm;Decline", "[NewUser] the message bar says: Bertha declined your request.",
-			"[NewUser] take a unit out of the army", "\\nArmyConfig;", "[NewUser] read the confirm panel", "[NewUser] tap Accept, disabled",
+			"[NewUser] take the swordsmen at (0,0) out of the army", "\\nArmyConfig;", "[NewUser] read the confirm panel", "[NewUser] tap Accept, disabled",
 			"[NewUser] the message bar says: Your army must contain at least 5 non artillery units.",
 			"[NewUser] tap Not ready", "\\nDuelRequestConfirm;Postpone", "[NewUser] the second player gets MatchmakingCancelled False Postpone");
 		Assert.DoesNotContain(log, line => line.Contains("(friendly); PvP rank") && !line.Contains("v,20,0 -> v,20,0"));
