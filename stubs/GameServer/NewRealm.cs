@@ -243,7 +243,7 @@ namespace KingdomsGameServer
 		public static readonly int[] PackGold = { 500, 450, 950, 2000, 5500, 12000 };
 
 		/// <summary>What the realm's panels read of the settings: the gold prices (the lord's portrait and crest
-		/// parts free), the store's gold packs, the court advisors' days and the outpost's ships.</summary>
+		/// parts free but two, RealmProgress), the store's gold packs, the court advisors' days and the outpost's ships.</summary>
 		static void PanelSettings(BattleSystemSetup setup)
 		{
 			setup.GoldCosts = new int[(int)GoldCostType.Count];
@@ -253,6 +253,7 @@ namespace KingdomsGameServer
 			setup.GoldCosts[(int)GoldCostType.Advisor1Day] = 5;
 			setup.GoldCosts[(int)GoldCostType.Advisor7Day] = 25;
 			setup.GoldCosts[(int)GoldCostType.Advisor30Day] = 80;
+			RealmProgress.UnlockCosts(setup);
 			setup.ShopPackages = new BattleSystemSetup.ShopPackageSetup[PackGold.Length];
 			for (int pack = 0; pack < PackGold.Length; pack++)
 				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = PackGold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
@@ -357,7 +358,7 @@ namespace KingdomsGameServer
 				.Append(BattleSystemSetup.PlayerGoldRewardTypes.Count).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.PVPRank).Append(PVPRank.Serialize(account.PVPRank)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.Resources)
-				.Append("Food 200 Stone 100 Silver 500 Wood 100 CraftingMaterial 0 SilverBracelets 0 Gold 50\n");
+				.Append("Food 200 Stone 100 Silver 500 Wood 100 ").Append(RealmProgress.Resources(LordLevel)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.Season).Append(Season).Append(' ')
 				.Append(EventTimer.Serialize(new EventTimer(SeasonSeconds), false)).Append('\n');
 			// Level, last level, honour, honour at this level and at the next, last gold award.
@@ -403,7 +404,7 @@ namespace KingdomsGameServer
 				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
 					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
 					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
-			text.Append(ReturningLordState());
+			text.Append(ReturningLordState()).Append(RealmProgress.WaterSources());
 			if (!tutorial)
 				text.Append(RealmBuildings.State(account));
 			text.Append(RealmTutorial.Works(account)).Append(RealmTutorial.Token(account));
