@@ -4,7 +4,7 @@
 // the cells the other flows tap: a market with its five workers (ActiveMarkets), a church at the tier that pledges,
 // and four blacksmiths, each holding an item in one of the states the crafting panels show (CraftingManager's items,
 // which the client reads as a list, one a cell): a weapon, an amulet and a medal made (the medal came out as scrap)
-// and not yet seen, and a weapon chosen and not yet begun. Crafting is open. The realm's crafting cell is the first
+// and not yet seen, and a weapon chosen and not yet begun, its blacksmith staffed (five workers) for its stages. Crafting is open. The realm's crafting cell is the first
 // item's (the game crafts one at a time), so an item the player gives up, sells, picks up or gives to a unit is gone
 // from the realm: the realm box keeps that per player and tells the client with a realm state. Written in the formats
 // ClientRealmState's readers take, the items with CraftingItem.Serialize; the numbers (settings, costs, results) are
@@ -124,18 +124,23 @@ namespace KingdomsGameServer
 			new object[] { ChosenSmithX, ChosenSmithY, CraftingItemType.Troopsequipments, 0, 0f },
 		};
 
-		/// <summary>The tokens that follow the grid: the market, its workers (a worker's life a cell action, in
-		/// CellAction's client words: type, layer, not paused, the market, no source, not rushed, direction, the
-		/// worker's index, a single timer, no child action), then the blacksmiths' items.</summary>
+		/// <summary>The tokens that follow the grid: the market, its workers and the chosen weapon's blacksmith's (five
+		/// each, which its crafting stages need; a worker's life a cell action, in CellAction's client words: type, layer,
+		/// not paused, the building, no source, not rushed, direction, the worker's index, a single timer, no child
+		/// action), then the blacksmiths' items.</summary>
 		public static string State(Account account)
 		{
 			StringBuilder text = new StringBuilder();
 			text.Append((char)ClientRealmStateSerializationToken.ConstructedMarkets).Append("1 ").Append(MarketX).Append(' ').Append(MarketY).Append('\n');
-			text.Append((char)ClientRealmStateSerializationToken.NonExclusiveCellActions).Append("1 ").Append(MarketWorkers);
-			for (int worker = 0; worker < MarketWorkers; worker++)
-				text.Append(' ').Append((int)CellActionType.WorkerLifetime).Append(' ').Append((int)CellActionLayer.None).Append(" 0 ").Append(MarketX).Append(' ')
-					.Append(MarketY).Append(" -1 -1 0 0 ").Append(worker).Append(' ').Append((int)TimerType.Single).Append(' ')
-					.Append(EventTimer.Serialize(new EventTimer(WorkerSeconds), false)).Append((int)CellActionType.None);
+			text.Append((char)ClientRealmStateSerializationToken.NonExclusiveCellActions).Append("2");
+			foreach (int[] cell in new[] { new[] { MarketX, MarketY }, new[] { ChosenSmithX, ChosenSmithY } })
+			{
+				text.Append(' ').Append(MarketWorkers);
+				for (int worker = 0; worker < MarketWorkers; worker++)
+					text.Append(' ').Append((int)CellActionType.WorkerLifetime).Append(' ').Append((int)CellActionLayer.None).Append(" 0 ").Append(cell[0]).Append(' ')
+						.Append(cell[1]).Append(" -1 -1 0 0 ").Append(worker).Append(' ').Append((int)TimerType.Single).Append(' ')
+						.Append(EventTimer.Serialize(new EventTimer(WorkerSeconds), false)).Append((int)CellActionType.None);
+			}
 			return text.Append('\n').Append(Crafting(account)).ToString();
 		}
 

@@ -1,7 +1,7 @@
 // Part of the stand-ins for the game's servers (stubs/GameServer), not their code: what the realm box stand-in's
 // realm holds for the progress and crafting actions to be offered, which a new realm can't have. The gold
-// prices of one portrait background (the next after the default lord's) and of the crest charges but the
-// default crest's (so that a Next shows their Buy buttons), more than a new lord's gold; a lord back in his realm (GAMESERVER_LORDLEVEL above
+// prices of one portrait background and one crest charge (each the next after the new lord's, so that a
+// Next shows its Buy button), more than a new lord's gold; a lord back in his realm (GAMESERVER_LORDLEVEL above
 // 1) has the gold they cost and the crafting material a blacksmith's stages take; with the setting
 // GAMESERVER_WATERBLOCKED (any value), a water source, blocked. The client's orders for them (the unlocks, a
 // crafting stage, the unblocking) are only acknowledged: the stand-in runs none of the realm's rules. Written
@@ -14,9 +14,9 @@ namespace KingdomsGameServer
 	{
 		/// <summary>Gold an unlock costs: more than a new lord has (NewRealm's resources), less than a lord back has.</summary>
 		public const int UnlockGold = 100;
-		/// <summary>The unlocks priced: the default male portrait's next background; every crest charge but the default
-		/// crest's.</summary>
-		public const GoldCostType PortraitUnlock = GoldCostType.Portrait_Background_03, CrestCharge = GoldCostType.CR_Charge_07;
+		/// <summary>The unlocks priced: the default male portrait's next background; the crest's first charge, the next
+		/// after the crest's (its last).</summary>
+		public const GoldCostType PortraitUnlock = GoldCostType.Portrait_Background_03, CrestUnlock = GoldCostType.CR_Charge_01;
 		/// <summary>The blocked water source's cell, away from the cells the other flows tap.</summary>
 		public const int WaterSourceX = 9, WaterSourceY = 4;
 		static readonly bool ms_waterBlocked = System.Environment.GetEnvironmentVariable("GAMESERVER_WATERBLOCKED") != null;
@@ -25,8 +25,7 @@ namespace KingdomsGameServer
 		public static void UnlockCosts(BattleSystemSetup setup)
 		{
 			setup.GoldCosts[(int)PortraitUnlock] = UnlockGold;
-			foreach (GoldCostType cost in System.Enum.GetValues(typeof(GoldCostType)))
-				if (cost.ToString().StartsWith("CR_Charge_") && cost != CrestCharge) setup.GoldCosts[(int)cost] = UnlockGold;
+			setup.GoldCosts[(int)CrestUnlock] = UnlockGold;
 		}
 
 		/// <summary>The lord's crafting material and gold: a new lord's none and 50, a lord back's 100 and 500.</summary>

@@ -1,11 +1,11 @@
 // The tapper's "crafting" flow (--new-user crafting): a lord back in his realm, as the realm box's settings make
 // him (GAMESERVER_LORDLEVEL 3, GAMESERVER_WATERBLOCKED; stubs/GameServer/RealmProgress.cs), does the realm's progress
 // and crafting actions by their buttons: the blocked water source's icon, unblocked; on the setups' portrait and
-// crest, the next background bought (Next, Buy; on a new realm, without the gold, the game's message shows), then
-// Previous and Confirm; the missions' challenging mission changed, and the next quest battle fought to its result;
-// the blacksmiths (stubs/GameServer/RealmBuildings.cs): the weapon made given to the first unit listed, the amulet
-// picked up, the scrap given up, and the weapon not yet begun given up for the crafting menu's first equipment,
-// whose crafting panel starts a stage and a master's stage. It decides nothing for the game.
+// crest, the next background bought (Next, Buy; on a new realm, without the gold, the game shows the shop's
+// shortcuts), then Previous and Confirm; the missions' challenging mission changed, and the next quest battle fought
+// to its result; the blacksmiths (stubs/GameServer/RealmBuildings.cs): the weapon made given to the first unit
+// listed, the amulet picked up, the scrap given up, and the weapon not yet begun given up for the crafting menu's
+// first equipment, whose crafting panel starts a stage and a master's stage. It decides nothing for the game.
 using System;
 using KingdomsClient;
 using KingdomsGameServer;
@@ -58,6 +58,9 @@ namespace KingdomsPlayer
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("confirm the post-battle panel", () => IsOpen(GamePanelType.PostBattlePanel) ? Click("PostBattleNode", "Confirm") : null);
 			AddHidden(GamePanelType.PostBattlePanel);
+			// The realm, loaded again, tells of the water source still blocked (the realm box only acknowledged).
+			AddSeen(GamePanelType.AdvisorPanel);
+			AddClose(GamePanelType.AdvisorPanel, GamePanelType.AdvisorPanel, false, "Confirm");
 
 			// The blacksmiths, each in turn the realm's crafting cell: the weapon made, given to the first unit listed.
 			AddCraftButton("weapon", RealmBuildings.WeaponSmithX, RealmBuildings.WeaponSmithY);
@@ -84,11 +87,14 @@ namespace KingdomsPlayer
 			Add("tap the Craft button", () => ClickIn(GamePanelType.CraftingItemPanel, "CraftButton"));
 			Add("tap the Master Craft button", () => ClickIn(GamePanelType.CraftingItemPanel, "MasterCraftButton"));
 
+			Add("tap the crafting item's Back button", () => ClickIn(GamePanelType.CraftingItemPanel, "Back"));
+			AddClose(GamePanelType.CraftingMenuPanel, GamePanelType.CraftingMenuPanel, false, "Exit");
+
 			Add("crafting done", () => Nothing);
 		}
 
 		/// <summary>The row's Next (the next variation), its Buy (its price said), what the game answers (a message, or
-		/// none within two seconds), and Previous (the variation before, so Confirm keeps it).</summary>
+		/// none within two seconds), and its Previous (the variation before, so Confirm takes it).</summary>
 		void AddBuy(GamePanelType panel, string row)
 		{
 			Add("tap the " + row + "'s Next button", () => ClickAt(panel, row + "/Next"));
@@ -102,7 +108,8 @@ namespace KingdomsPlayer
 					buy();
 				};
 			});
-			Add("see the game's answer", () => ReadMessage() ?? (Time.realtimeSinceStartup - m_tappedAt > 2f ? () => Debug.Log("[NewUser] no message") : null));
+			Add("see the game's answer", () => IsShown("ShopShortcutsNode") ? () => Debug.Log("[NewUser] the shop's shortcuts show")
+				: ReadMessage() ?? (Time.realtimeSinceStartup - m_tappedAt > 2f ? () => Debug.Log("[NewUser] no message") : null));
 			Add("tap the " + row + "'s Previous button", () => ClickAt(panel, row + "/Previous"));
 		}
 
