@@ -62,6 +62,7 @@ namespace KingdomsPlayer
 				case "outpost": AddOutpostTaps(); return;
 				case "army": AddArmyTaps(); return;
 				case "friendlyduel": AddFriendlyDuelTaps(); return;
+				case "crafting": AddCraftingTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
