@@ -43,7 +43,20 @@ namespace KingdomsPlayer
 			AddClose(GamePanelType.EquipmentCraftingResultPanel, GamePanelType.EquipmentCraftingResultPanel, false, "Sell");
 			AddSeen(GamePanelType.SellCraftingItemPanel);
 			AddClose(GamePanelType.SellCraftingItemPanel, GamePanelType.SellCraftingItemPanel, false, "Confirm");
-			// The amulet made, picked up; the scrap, given up.
+			// The amulet made, picked up; the scrap, given up; the weapon not yet begun: Back gives it up and shows the
+			// crafting menu, where an item chosen and Start show its crafting panel again; Back, then the menu's Exit.
+			AddAmuletScrapAndChosenWeaponTaps();
+			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Back");
+			AddSeen(GamePanelType.CraftingMenuPanel);
+			AddClose(GamePanelType.CraftingMenuPanel, GamePanelType.CraftingMenuPanel, false, "Exit");
+
+			Add("buildings done", () => Nothing);
+		}
+
+		/// <summary>The amulet made, picked up; the scrap, given up; the weapon not yet begun, given up (Back) for the
+		/// crafting menu, where its first equipment chosen and Start show its crafting panel.</summary>
+		void AddAmuletScrapAndChosenWeaponTaps()
+		{
 			AddCraftButton("amulet", RealmBuildings.AmuletSmithX, RealmBuildings.AmuletSmithY);
 			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Confirm");
 			AddSeen(GamePanelType.CraftingResultPanel);
@@ -52,19 +65,12 @@ namespace KingdomsPlayer
 			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Confirm");
 			AddSeen(GamePanelType.CraftingFailedPanel);
 			AddClose(GamePanelType.CraftingFailedPanel, GamePanelType.CraftingFailedPanel, false, "Confirm");
-			// The weapon not yet begun: Back gives it up and shows the crafting menu, where an item chosen and Start
-			// show its crafting panel again; Back, then the menu's Exit.
 			AddCraftButton("chosen weapon", RealmBuildings.ChosenSmithX, RealmBuildings.ChosenSmithY);
 			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Back");
 			AddSeen(GamePanelType.CraftingMenuPanel);
 			Add("tap the crafting menu's first equipment", () => ClickRow(GamePanelType.CraftingMenuPanel, "EquipmentsGrid"));
 			Add("tap the crafting menu's Start button", () => ClickIn(GamePanelType.CraftingMenuPanel, "Start"));
 			AddSeen(GamePanelType.CraftingItemPanel);
-			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Back");
-			AddSeen(GamePanelType.CraftingMenuPanel);
-			AddClose(GamePanelType.CraftingMenuPanel, GamePanelType.CraftingMenuPanel, false, "Exit");
-
-			Add("buildings done", () => Nothing);
 		}
 
 		static ClientGridCell Cell(ClientRealm realm, int x, int y)

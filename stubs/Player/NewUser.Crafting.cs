@@ -68,22 +68,9 @@ namespace KingdomsPlayer
 			AddSeen(GamePanelType.EquipmentCraftingResultPanel);
 			Add("tap the first unit listed", () => ClickRow(GamePanelType.EquipmentCraftingResultPanel, "Grid"));
 			AddClose(GamePanelType.EquipmentCraftingResultPanel, GamePanelType.EquipmentCraftingResultPanel, false, "Equip");
-			// The amulet made, picked up; the scrap, given up.
-			AddCraftButton("amulet", RealmBuildings.AmuletSmithX, RealmBuildings.AmuletSmithY);
-			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Confirm");
-			AddSeen(GamePanelType.CraftingResultPanel);
-			AddClose(GamePanelType.CraftingResultPanel, GamePanelType.CraftingResultPanel, false, "Confirm");
-			AddCraftButton("scrap", RealmBuildings.ScrapSmithX, RealmBuildings.ScrapSmithY);
-			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Confirm");
-			AddSeen(GamePanelType.CraftingFailedPanel);
-			AddClose(GamePanelType.CraftingFailedPanel, GamePanelType.CraftingFailedPanel, false, "Confirm");
-			// The weapon not yet begun, given up for the crafting menu's first equipment: a stage and a master's stage.
-			AddCraftButton("chosen weapon", RealmBuildings.ChosenSmithX, RealmBuildings.ChosenSmithY);
-			AddClose(GamePanelType.CraftingItemPanel, GamePanelType.CraftingItemPanel, false, "Back");
-			AddSeen(GamePanelType.CraftingMenuPanel);
-			Add("tap the crafting menu's first equipment", () => ClickRow(GamePanelType.CraftingMenuPanel, "EquipmentsGrid"));
-			Add("tap the crafting menu's Start button", () => ClickIn(GamePanelType.CraftingMenuPanel, "Start"));
-			AddSeen(GamePanelType.CraftingItemPanel);
+			// The amulet made, picked up; the scrap, given up; the weapon not yet begun, given up for the crafting menu's
+			// first equipment: a stage and a master's stage.
+			AddAmuletScrapAndChosenWeaponTaps();
 			Add("tap the Craft button", () => ClickIn(GamePanelType.CraftingItemPanel, "CraftButton"));
 			Add("tap the Master Craft button", () => ClickIn(GamePanelType.CraftingItemPanel, "MasterCraftButton"));
 
