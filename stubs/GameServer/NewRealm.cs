@@ -49,7 +49,7 @@ namespace KingdomsGameServer
 		// the stand-in's setting GAMESERVER_LORDLEVEL (unset: 1). From the level that unlocks a master (the
 		// fourth, HonorLevelUnlocks) the lord has what the levels unlocked, the masters among them assignable (their
 		// demands met), and the barracks the tutorial builds beside the castle, where the overseer may go.
-		static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
+		public static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
 		public const int GrazerX = 7, GrazerY = 11;
 		public const int TowerX = 2, TowerY = 10;
 		public const int BarracksX = 3, BarracksY = 7;
@@ -253,6 +253,7 @@ namespace KingdomsGameServer
 			setup.GoldCosts[(int)GoldCostType.Advisor1Day] = 5;
 			setup.GoldCosts[(int)GoldCostType.Advisor7Day] = 25;
 			setup.GoldCosts[(int)GoldCostType.Advisor30Day] = 80;
+			setup.GoldCosts[(int)GoldCostType.AstrologerCard] = 20;
 			setup.ShopPackages = new BattleSystemSetup.ShopPackageSetup[PackGold.Length];
 			for (int pack = 0; pack < PackGold.Length; pack++)
 				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = PackGold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };

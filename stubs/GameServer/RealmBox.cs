@@ -9,7 +9,9 @@
 // (answered MatchmakingCancelled) comes first; a duel's result, from the battle box, changes the player's
 // PvP rank by the game's rules (PVPRank) when the client acknowledges it, as the client changes its own then
 // (so the realm state carries the rank from before the duel with its result). The orders whose screens wait for a reply get it
-// (RealmAnswers): structure and grazer actions OK; the friends list, friend requests between the login box's
+// (RealmAnswers): structure and grazer actions OK, and so the buildings' services (training workers, an advisor,
+// an upgrade, a season, an exchange), whose panels wait for an answer; the church's pledge and its cancel, the realm
+// state with and without the pledge (RealmServices); the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables (with a decade's end until EndOfDecadeAccepted), the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported; an order that disposes of a blacksmith's item gets the realm without it
 // (RealmBuildings). The player's place in the realm tutorial (RealmTutorial) goes in every realm
@@ -129,6 +131,11 @@ namespace KingdomsGameServer
 					if (parts.Length > 1 && parts[1].Trim() == StructureCapability.Battle.ToString()) goto case RealmClientOrderType.Battle;
 					goto case RealmClientOrderType.GrazerAction;
 				case RealmClientOrderType.GrazerAction:
+				case RealmClientOrderType.TrainWorkers:
+				case RealmClientOrderType.BuyAdvisor:
+				case RealmClientOrderType.UpgradeStructure:
+				case RealmClientOrderType.SetSeason:
+				case RealmClientOrderType.CurrencyExchange:
 					GameServer.Log("realm box: " + order + " OK");
 					Send(session, RealmServerMessageType.OK + "\n");
 					break;
@@ -139,6 +146,11 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.EquipCraftedItem:
 					GameServer.Log("realm box: " + order + " at " + parts[1] + "," + parts[2].Trim() + "; the item is gone");
 					Send(session, RealmBuildings.Disposed(account, int.Parse(parts[1]), int.Parse(parts[2].Trim())));
+					break;
+				case RealmClientOrderType.ChurchPledge:
+				case RealmClientOrderType.CancelChurchPledge:
+					GameServer.Log("realm box: " + order + " at " + parts[1] + "," + parts[2].Trim());
+					Send(session, RealmServices.Pledge(int.Parse(parts[1]), int.Parse(parts[2].Trim()), order == RealmClientOrderType.ChurchPledge));
 					break;
 				case RealmClientOrderType.UpdateFriendsDetails:
 					Send(session, RealmAnswers.FriendsState(account, IsOnline));

@@ -97,7 +97,7 @@ namespace KingdomsGameServer
 
 		/// <summary>The states of the second town's structure at the cell (ClientStructure.InitialiseStates): all face
 		/// side 0, no tower or camp, not inspected, whole, no pledges. The castle collects in range 2, at its tier,
-		/// with three workers and the town's six buildings; the town buildings belong to it (no power, no walls)
+		/// with its peasants (RealmServices) and the town's six buildings; the town buildings belong to it (no power, no walls)
 		/// and need no skilled workers, the market and the blacksmiths producing at rank 0 of 1, the church at its tier.</summary>
 		public static string States(int x, int y)
 		{
@@ -106,7 +106,7 @@ namespace KingdomsGameServer
 			string end = Token(ClientHexGridSerializationToken.StatesEnd).ToString();
 			if (type == GridCellType.Base)
 				return common + Token(ClientHexGridSerializationToken.Collector) + " 2 False " + Token(ClientHexGridSerializationToken.Constructable) + " " +
-					CastleTier + " False 0 " + Token(ClientHexGridSerializationToken.TownCastle) + " 3 0 0 " + ms_buildings.Length + " 0 0 " + end;
+					CastleTier + " False 0 " + Token(ClientHexGridSerializationToken.TownCastle) + " " + RealmServices.Peasants + " 0 0 " + ms_buildings.Length + " 0 0 " + end;
 			string town = Token(ClientHexGridSerializationToken.TownBuilding) + " " + PowerType.None + " " + CastleX + " " + CastleY + " False 0 0 0 ";
 			string constructable = Token(ClientHexGridSerializationToken.Constructable) + " " + (type == GridCellType.Church ? ChurchTier : 0) + " False 0 ";
 			string producer = type == GridCellType.Church ? "" : Token(ClientHexGridSerializationToken.Producer) + " 0 1 ";

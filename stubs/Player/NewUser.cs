@@ -57,6 +57,7 @@ namespace KingdomsPlayer
 				case "content": AddContentTaps(); return;
 				case "rewards": AddRewardsTaps(); return;
 				case "buildings": AddBuildingsTaps(); return;
+				case "services": AddServicesTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
 			// The welcome box is up while the device is benchmarked; the start panel waits for it.
