@@ -4,8 +4,9 @@
 // with no peasants chosen (it says why), then two groups chosen with More and trained, and an advisor bought for a
 // week; the quarry upgraded; from the top panel's seasons wheel, the fortune teller's four cards read, Buy with no
 // card chosen (it says why), then the winter card bought; gold exchanged for food in the finances' exchange tab,
-// silver for stone at the market; a pledge made at the church, then cancelled. What the panels show is logged. It
-// decides nothing for the game.
+// silver for stone at the market; a pledge made at the church, then cancelled. What the panels show is logged. On a
+// new realm (no GAMESERVER_LORDLEVEL) the castle hasn't the peasants: More and Train say so, the panel stays and the
+// flow goes no further. It decides nothing for the game.
 using System;
 using KingdomsClient;
 using KingdomsGameServer;
@@ -34,7 +35,7 @@ namespace KingdomsPlayer
 			Add("tap More", () => ClickIn(GamePanelType.TrainWorkersPanel, "MoreButton"));
 			Add("read the peasants chosen", () => Read("TrainWorkersNode", "InAmountLabel", "OutAmountLabel"));
 			Add("tap Train", () => ClickIn(GamePanelType.TrainWorkersPanel, "TrainButton"));
-			AddHidden(GamePanelType.TrainWorkersPanel);
+			Add("see the train workers panel close", Within(5f, () => !IsOpen(GamePanelType.TrainWorkersPanel), "TrainWorkersPanel is closed", "TrainWorkersPanel did not close"));
 			// Its court advisors: the buy buttons read, the week's bought.
 			Add("tap the castle's advisors button", () => Click("StructureOptionsNode", "AdvisorsMenu"));
 			AddSeen(GamePanelType.CourtAdvisorsPanel);
