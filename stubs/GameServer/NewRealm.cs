@@ -49,7 +49,7 @@ namespace KingdomsGameServer
 		// the stand-in's setting GAMESERVER_LORDLEVEL (unset: 1). From the level that unlocks a master (the
 		// fourth, HonorLevelUnlocks) the lord has what the levels unlocked, the masters among them assignable (their
 		// demands met), and the barracks the tutorial builds beside the castle, where the overseer may go.
-		public static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
+		internal static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
 		public const int GrazerX = 7, GrazerY = 11;
 		public const int TowerX = 2, TowerY = 10;
 		public const int BarracksX = 3, BarracksY = 7;
