@@ -30,7 +30,7 @@ namespace KingdomsGameServer
 		public PVPRank PVPRank = new PVPRank();
 		/// <summary>The duels won (friendly ones aside), by which the heroes tables rank the greatest duellists.</summary>
 		public int DuelsWon;
-		/// <summary>The duel search waiting for the stand-in's opponent, or null.</summary>
+		/// <summary>The duel search waiting for the stand-in's opponent, or for a friend's answer (RealmBox.FriendlyDuel.cs), or null.</summary>
 		public System.Threading.Timer DuelSearch;
 		/// <summary>The user id the realm box's friends lists give this player.</summary>
 		public readonly int UserId = Interlocked.Increment(ref ms_lastUserId);
@@ -50,6 +50,8 @@ namespace KingdomsGameServer
 		/// <summary>Whether the heroes tables tell this player the decade has ended, until accepted (EndOfDecadeAccepted):
 		/// a new account's by the stand-in's setting GAMESERVER_DECADEEND (set: ended; unset: not).</summary>
 		public bool DecadeEnded = Environment.GetEnvironmentVariable("GAMESERVER_DECADEEND") != null;
+		/// <summary>Whether the player has bought a ticket to the Viking outpost (SaveOutpostOptin).</summary>
+		public bool OutpostTicket;
 		/// <summary>The cells ("x,y") of the blacksmiths whose item (RealmBuildings) the player has disposed of.</summary>
 		public readonly HashSet<string> CraftingItemsGone = new HashSet<string>();
 		/// <summary>The cells the tutorial's orders changed (RealmTutorial.Place), by y * NewRealm.Width + x.</summary>

@@ -14,7 +14,8 @@
 // tower joined to the castle by a road and, for a lord of a higher level, a barracks with a master to assign.
 // By the stand-in's settings (ReturningLordState), a lord back in his realm: his battle quest, his login day's
 // rewards and chest. Past the tutorial, a second town whose buildings open their panels (RealmBuildings). The
-// costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning.
+// costs, times, rates and modifiers are the stand-in's own small numbers, not the game's tuning. What a lord back
+// in his realm has completed: RealmCompleted.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -48,8 +49,11 @@ namespace KingdomsGameServer
 		// of it): a flock of sheep grazing; an enemy tower, joined to the castle by a road; and a lord's level,
 		// the stand-in's setting GAMESERVER_LORDLEVEL (unset: 1). From the level that unlocks a master (the
 		// fourth, HonorLevelUnlocks) the lord has what the levels unlocked, the masters among them assignable (their
-		// demands met), and the barracks the tutorial builds beside the castle, where the overseer may go.
+		// demands met; the fifth level's not: RealmCompleted), and the barracks the tutorial builds beside the castle,
+		// where the overseer may go.
 		internal static readonly int LordLevel = int.Parse(System.Environment.GetEnvironmentVariable("GAMESERVER_LORDLEVEL") ?? "1");
+		/// <summary>The lord's honour: the least of his level's (every lord's, as the realm state says).</summary>
+		public static int LordHonour { get { return StandInBattle.SystemSetup().HonorLevelRewards[LordLevel - 1].RequiredHonor; } }
 		public const int GrazerX = 7, GrazerY = 11;
 		public const int TowerX = 2, TowerY = 10;
 		public const int BarracksX = 3, BarracksY = 7;
@@ -60,7 +64,7 @@ namespace KingdomsGameServer
 		static readonly ConstructionCost ms_towerTribute = new ConstructionCost(0, 200, 100, 50, 50);
 
 		/// <summary>The content the lord has unlocked: the first honour level's and those of the levels reached.</summary>
-		static List<GatedContentType> Unlocked()
+		internal static List<GatedContentType> Unlocked()
 		{
 			List<GatedContentType> unlocked = new List<GatedContentType> { GatedContentType.Missions };
 			for (int level = 2; level <= LordLevel && level - 2 < HonorLevelUnlocks.Length; level++)
@@ -68,10 +72,10 @@ namespace KingdomsGameServer
 			return unlocked;
 		}
 
-		/// <summary>The masters whose content is unlocked.</summary>
+		/// <summary>The masters whose content is unlocked and whose demands are met (all but RealmCompleted's).</summary>
 		static List<MasterType> Masters()
 		{
-			return Unlocked().ConvertAll(GatedContent.ContentToMasterType).FindAll(master => master != MasterType.None);
+			return Unlocked().ConvertAll(GatedContent.ContentToMasterType).FindAll(master => master != MasterType.None && master != RealmCompleted.DemandsNotMet);
 		}
 
 		/// <summary>The content's cells: type, mobile and states, as Cell writes them (the structures' as the
@@ -176,12 +180,12 @@ namespace KingdomsGameServer
 			setup.MasterTypeDetails = new BattleSystemSetup.MasterDetails[(int)MasterType.Count];
 			for (int master = 0; master < setup.MasterTypeDetails.Length; master++)
 				setup.MasterTypeDetails[master] = new BattleSystemSetup.MasterDetails { MasterType = (MasterType)master, LegalBuildings = new GridCellType[0],
-					EffectValue = 10, Objective = new MasterObjective { ObjectiveType = MasterObjectiveType.HaveActiveBuildings, ObjectiveValue = 3 } };
+					EffectValue = 10, Objective = RealmCompleted.Demand() };
 			// The overseer raises a military building's rank (his effect's text): he may go into those of the town.
 			setup.MasterTypeDetails[(int)MasterType.Overseer].LegalBuildings = new[] { GridCellType.Barracks, GridCellType.ArcheryRange, GridCellType.Stables, GridCellType.KnightsQuarters };
 			// The first honour level opens the missions (the first realm quests ask for a won mission); the
-			// honour levels from the second unlock the gated buildings and the crest, quest battles, masters and
-			// duels, a few a level.
+			// honour levels from the second unlock the gated buildings and the crest, quest battles, masters,
+			// duels and the outposts, a few a level.
 			setup.HonorLevelRewards[0].ContentRewards = new[] { GatedContentType.Missions };
 			GatedContentType[][] unlocks = HonorLevelUnlocks;
 			for (int level = 1; level < setup.HonorLevelRewards.Length && level <= unlocks.Length; level++)
@@ -235,6 +239,7 @@ namespace KingdomsGameServer
 			// Gold to finish early by seconds left.
 			text.Append("SpeedupCosts\n3 60 1 3600 5 86400 20\n");
 			text.Append(RealmBuildings.ChurchPledgeValues);
+			text.Append("DuelValues\n").Append(RealmBox.FriendlyDuelAnswerSeconds).Append('\n');
 			text.Append(RealmServerMessageType.ClientTuning).Append("End\n");
 			return text.ToString();
 		}
@@ -243,7 +248,7 @@ namespace KingdomsGameServer
 		public static readonly int[] PackGold = { 500, 450, 950, 2000, 5500, 12000 };
 
 		/// <summary>What the realm's panels read of the settings: the gold prices (the lord's portrait and crest
-		/// parts free), the store's gold packs, the court advisors' days and the outpost's ships.</summary>
+		/// parts free but two, RealmProgress), the store's gold packs, the court advisors' days and the outpost's ships.</summary>
 		static void PanelSettings(BattleSystemSetup setup)
 		{
 			setup.GoldCosts = new int[(int)GoldCostType.Count];
@@ -254,6 +259,7 @@ namespace KingdomsGameServer
 			setup.GoldCosts[(int)GoldCostType.Advisor7Day] = 25;
 			setup.GoldCosts[(int)GoldCostType.Advisor30Day] = 80;
 			setup.GoldCosts[(int)GoldCostType.AstrologerCard] = 20;
+			RealmProgress.UnlockCosts(setup);
 			setup.ShopPackages = new BattleSystemSetup.ShopPackageSetup[PackGold.Length];
 			for (int pack = 0; pack < PackGold.Length; pack++)
 				setup.ShopPackages[pack] = new BattleSystemSetup.ShopPackageSetup { GoldAmount = PackGold[pack], CostCentsInUsd = 99 + 200 * pack, CostCentsInGbp = 79 + 160 * pack, CostCentsInEur = 89 + 180 * pack };
@@ -317,7 +323,7 @@ namespace KingdomsGameServer
 		/// <summary>A structure setup in ClientStructureSetup's word order: the range its collectors work in,
 		/// what they collect and the tribute asked; no production, extraction, upgrades or dam, and a town of 4, 6
 		/// and 8 buildings by tier.</summary>
-		static string StructureSetup(int collectionRange, ResourceType collected, ConstructionCost tribute = null)
+		internal static string StructureSetup(int collectionRange, ResourceType collected, ConstructionCost tribute = null)
 		{
 			StringWriter text = new StringWriter();
 			// Clearing seconds, town range, collection range, collected resource and grazer, decay seconds,
@@ -358,7 +364,7 @@ namespace KingdomsGameServer
 				.Append(BattleSystemSetup.PlayerGoldRewardTypes.Count).Append(" 0\n");
 			Token(text, ClientRealmStateSerializationToken.PVPRank).Append(PVPRank.Serialize(account.PVPRank)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.Resources)
-				.Append("Food 200 Stone 100 Silver 500 Wood 100 CraftingMaterial 0 SilverBracelets 0 Gold 50\n");
+				.Append("Food 200 Stone 100 Silver 500 Wood 100 ").Append(RealmProgress.Resources(LordLevel)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.Season).Append(Season).Append(' ')
 				.Append(EventTimer.Serialize(new EventTimer(SeasonSeconds), false)).Append('\n');
 			// Level, last level, honour, honour at this level and at the next, last gold award.
@@ -366,7 +372,7 @@ namespace KingdomsGameServer
 			int honour = levels[LordLevel - 1].RequiredHonor;
 			Token(text, ClientRealmStateSerializationToken.LordHonorDetails).Append(LordLevel).Append(' ').Append(LordLevel).Append(' ').Append(honour)
 				.Append(' ').Append(honour).Append(' ').Append(levels[System.Math.Min(LordLevel, levels.Length - 1)].RequiredHonor).Append(" 0\n");
-			Token(text, ClientRealmStateSerializationToken.MilitaryConfig).Append(MilitaryConfig.Serialize(StandInBattle.PlayerArmy())).Append('\n');
+			Token(text, ClientRealmStateSerializationToken.MilitaryConfig).Append(MilitaryConfig.Serialize(RealmArmy.Army())).Append('\n').Append(RealmArmy.State());
 			Token(text, ClientRealmStateSerializationToken.AvatarSettings).Append(RealmAnswers.Avatar(account, NameState.Valid)).Append('\n');
 			// The three mission slots: mission indices, cooldown timers (none) and the active slot.
 			Token(text, ClientRealmStateSerializationToken.Missions).Append("0 1 2 ")
@@ -387,7 +393,7 @@ namespace KingdomsGameServer
 			{
 				Token(text, ClientRealmStateSerializationToken.AssignableMasters).Append(Masters().Count);
 				foreach (MasterType master in Masters()) text.Append(' ').Append(new AssignableMasterDetails(master, null).Serialize(false));
-				text.Append('\n');
+				text.Append('\n').Append(RealmCompleted.LastCompletedMasters(Masters()));
 			}
 			Token(text, ClientRealmStateSerializationToken.ConstructedCastles).Append(RealmBuildings.Castles(CastleX + " " + CastleY, tutorial)).Append('\n');
 			Token(text, ClientRealmStateSerializationToken.CastleConnections).Append(RealmBuildings.Connections(CastleX + " " + CastleY + " 0", tutorial)).Append('\n');
@@ -404,7 +410,7 @@ namespace KingdomsGameServer
 				Token(text, ClientRealmStateSerializationToken.ExclusiveCellActions).Append("1 ").Append((int)CellActionType.Raiding).Append(' ')
 					.Append((int)CellActionLayer.Structure).Append(" 0 ").Append(RaidersX).Append(' ').Append(RaidersY).Append(" -1 -1 0 0 0 ")
 					.Append((int)TimerType.Single).Append(' ').Append(EventTimer.Serialize(new EventTimer(RaidingSeconds), false)).Append((int)CellActionType.None).Append('\n');
-			text.Append(ReturningLordState());
+			text.Append(ReturningLordState()).Append(RealmProgress.WaterSources());
 			if (!tutorial)
 				text.Append(RealmBuildings.State(account));
 			text.Append(RealmTutorial.Works(account)).Append(RealmTutorial.Token(account));
@@ -413,9 +419,9 @@ namespace KingdomsGameServer
 		}
 
 		/// <summary>The King's Path at its first stage and the main quest line's first quests, the King's
-		/// Path's first and the first realm level's: name, save version 1 (progress only),
-		/// no rewards pending, and each objective's progress as a new realm has it (the lord's level for a level
-		/// objective, nothing else done).</summary>
+		/// Path's first and the first realm level's: name, save version 1 (progress only), rewards pending (those of
+		/// a quest RealmCompleted completes), and each objective's progress as a new realm has it (the lord's level
+		/// for a level objective, nothing else done).</summary>
 		static string Quests()
 		{
 			List<QuestObjectivesSet> quests = new List<QuestObjectivesSet>();
@@ -424,12 +430,11 @@ namespace KingdomsGameServer
 			StringBuilder text = new StringBuilder("0 ").Append(false).Append(' ').Append(quests.Count);
 			foreach (QuestObjectivesSet set in quests)
 			{
-				text.Append(' ').Append(set.TitleLabel).Append(" 1 ").Append(false).Append(' ');
-				foreach (ActiveQuestObjective objective in new ActiveQuestObjectivesSet(set).Objectives)
-				{
+				ActiveQuestObjectivesSet quest = new ActiveQuestObjectivesSet(set);
+				foreach (ActiveQuestObjective objective in quest.Objectives)
 					if (objective.Type == QuestObjectiveType.HaveReachedLevel) objective.Counter = System.Math.Min(LordLevel, objective.TargetCount);
-					text.Append(objective.Serialize(1));
-				}
+				text.Append(' ').Append(set.TitleLabel).Append(" 1 ").Append(RealmCompleted.RewardsPending(quest)).Append(' ');
+				foreach (ActiveQuestObjective objective in quest.Objectives) text.Append(objective.Serialize(1));
 			}
 			return text.ToString().TrimEnd();
 		}
@@ -474,18 +479,25 @@ namespace KingdomsGameServer
 				states = " " + (char)ClientHexGridSerializationToken.Common + " 0 -1 0 False " + (char)ClientHexGridSerializationToken.StatesEnd;
 			}
 			else if (!tutorial) ContentCell(x, y, ref type, ref mobile, ref states);
+			return Cell(x, y, type, mobile, invader, states);
+		}
+
+		/// <summary>A cell's words: type, level 1, grass level 3, water 9 cells away, none near, not wetted, the mobile
+		/// and invader, no master or resident unit, then the states (the outpost's cells too, OutpostRealm).</summary>
+		internal static string Cell(int x, int y, GridCellType type, MobileType mobile, ulong invader, string states)
+		{
 			return (char)ClientHexGridSerializationToken.Cell + " " + x + " " + y + " " + (int)type + " 1 3 9 0 0 " +
 				(int)mobile + " " + invader + " " + (int)MasterType.None + " " + (int)UnitType.None + states;
 		}
 
 		/// <summary>The honour levels from the second unlock the gated buildings and the crest, quest battles, masters
-		/// and duels, a few a level.</summary>
+		/// and duels and the Viking outposts, a few a level, and an army slot each (the sixth to the ninth).</summary>
 		public static readonly GatedContentType[][] HonorLevelUnlocks =
 		{
-			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup },
-			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests },
-			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer },
-			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling },
+			new[] { GatedContentType.Tavern, GatedContentType.Slums, GatedContentType.SheepFarm, GatedContentType.CrestSetup, GatedContentType.ArmySlot6 },
+			new[] { GatedContentType.Castle, GatedContentType.Market, GatedContentType.ArcheryRange, GatedContentType.Harbour, GatedContentType.BattleQuests, GatedContentType.ArmySlot7 },
+			new[] { GatedContentType.Mansions, GatedContentType.CattleFarm, GatedContentType.Stable, GatedContentType.Workshop, GatedContentType.MasterOverseer, GatedContentType.ArmySlot8 },
+			new[] { GatedContentType.KnightsManor, GatedContentType.VikingBarracks, GatedContentType.Dueling, GatedContentType.MasterKnightInstructor, GatedContentType.VikingOutpost, GatedContentType.ArmySlot9 },
 		};
 
 		// A lord back in his realm, by the stand-in's settings (unset: a new lord's): from his level
@@ -502,19 +514,20 @@ namespace KingdomsGameServer
 				MissionNames = new[] { missions[0].Name, missions[1].Name, missions[2].Name }, MissionRepeats = new[] { 1, 2, 1 } } };
 		}
 
-		/// <summary>A returning lord's tokens: the first battle quest under way, none of it won, once quest battles
-		/// are unlocked (BattleQuestSystem: name, save version, rewards pending, the objectives); the days' rewards
-		/// (DailyRewards: today's index, the highest reached, the days, each as DailyRewards writes it) and today's
-		/// chest on the castle (Pickups: the cell, its package: a treasure, one, the castle's, from the castle).</summary>
+		/// <summary>A returning lord's tokens: the first battle quest under way, none of it won (all of it with
+		/// RealmCompleted's setting), once quest battles are unlocked (BattleQuestSystem: name, save version, rewards
+		/// pending, the objectives); the days' rewards (DailyRewards: today's index, the highest reached, the days, each
+		/// as DailyRewards writes it) and today's chest on the castle (Pickups: the cell, its package: a treasure, one,
+		/// the castle's, from the castle).</summary>
 		static string ReturningLordState()
 		{
 			StringBuilder text = new StringBuilder();
 			if (Unlocked().Contains(GatedContentType.BattleQuests))
 			{
 				BattleSystemSetup.QuestSetup quest = BattleQuests()[0];
-				Token(text, ClientRealmStateSerializationToken.BattleQuestSystem).Append(quest.NameStringID).Append(" 1 ").Append(false).Append(' ');
+				Token(text, ClientRealmStateSerializationToken.BattleQuestSystem).Append(quest.NameStringID).Append(" 1 ").Append(RealmCompleted.Set).Append(' ');
 				for (int i = 0; i < quest.MissionNames.Length; i++)
-					text.Append(new ActiveQuestObjective(new QuestObjectiveWinBattle(quest.MissionNames[i], quest.MissionRepeats[i])).Serialize(1));
+					text.Append(RealmCompleted.Won(new ActiveQuestObjective(new QuestObjectiveWinBattle(quest.MissionNames[i], quest.MissionRepeats[i]))).Serialize(1));
 				text.Append('\n');
 			}
 			if (LoginDay > 0)
@@ -534,7 +547,7 @@ namespace KingdomsGameServer
 			return text.ToString();
 		}
 
-		static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
+		internal static StringBuilder Token(StringBuilder text, ClientRealmStateSerializationToken token)
 		{
 			return text.Append((char)token);
 		}

@@ -4,9 +4,10 @@
 // ClientRealm, ClientRealmState); StartMission gets a PvE battle (StartPvEBattle "<mission>;<realm info>",
 // the realm info being this stand-in's own token for the battle box), and so does Battle (the attack on the
 // new realm's raider camp, "Battle;x;y", or on the tutorial's bandit camp, its Battle action); StartShopTransaction gets a developer
-// payload, and the purchase ends at the store, unpaid. DuelRequest (a search, or a friend's id for a friendly
-// duel) finds the stand-in's opponent after a short wait and gets StartDuelBattle, unless DuelRequestCancel
-// (answered MatchmakingCancelled) comes first; a duel's result, from the battle box, changes the player's
+// payload, and the purchase ends at the store, unpaid. DuelRequest (a search) finds the stand-in's opponent
+// after a short wait and gets StartDuelBattle, unless DuelRequestCancel (answered MatchmakingCancelled) comes
+// first; with a friend's id it asks the friend, whose answer starts a friendly duel or ends the search
+// (RealmBox.FriendlyDuel.cs); a duel's result, from the battle box, changes the player's
 // PvP rank by the game's rules (PVPRank) when the client acknowledges it, as the client changes its own then
 // (so the realm state carries the rank from before the duel with its result). The orders whose screens wait for a reply get it
 // (RealmAnswers): structure and grazer actions OK, and so the buildings' services (training workers, an advisor,
@@ -14,12 +15,13 @@
 // state with and without the pledge (RealmServices); the friends list, friend requests between the login box's
 // players, their confirming and removal; the heroes tables (with a decade's end until EndOfDecadeAccepted), the outposts data, a lord's name, a voucher's gift,
 // a purchase the store reported; an order that disposes of a blacksmith's item gets the realm without it
-// (RealmBuildings). The player's place in the realm tutorial (RealmTutorial) goes in every realm
+// (RealmBuildings); a master's objective started, the objective under way (RealmCompleted). The player's place in the realm tutorial (RealmTutorial) goes in every realm
 // state while it runs; TutorialAdvance and ClientTutorialComplete move it, and the tutorial's own orders (its
 // constructions, structure actions and pickups) get the states its script waits for. The last battle's result goes in every realm state until acknowledged; the
 // message of the day and the live-ops message (settings below) are sent at a player's first Connect. Every other order is
-// acknowledged and changes nothing: the stand-in runs none of the realm's rules. Visiting an outpost (a
-// second realm) is not answered.
+// acknowledged and changes nothing: the stand-in runs none of the realm's rules. A visit to the Viking outpost
+// (VisitOutpost) gets AlternativeRealmCreated with the outpost's session, whose Connect gets the outpost realm
+// (OutpostRealm); SaveOutpostOptin keeps the player's ticket for the outposts data.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
@@ -29,7 +31,7 @@ using KingdomsRealm;
 
 namespace KingdomsGameServer
 {
-	public sealed class RealmBox : MessageBox
+	public sealed partial class RealmBox : MessageBox
 	{
 		public RealmBox(X509Certificate2 certificate) : base("realm box", certificate)
 		{
@@ -75,13 +77,20 @@ namespace KingdomsGameServer
 				GameServer.Log("realm box: unknown order " + FirstLine(message));
 				return;
 			}
-			Account account = session.Account ?? Account.Create(null, session.Id);
+			Account account = session.Account ?? OutpostRealm.Visitor(Players(), session.Id) ?? Account.Create(null, session.Id);
 			session.Account = account;
+			bool outpost = session.Id == OutpostRealm.Session(account);
 			// The tutorial's own orders get the states its script waits for.
 			if (RealmTutorial.Answer(account, order, parts, session, reply => Send(session, reply))) return;
 			switch (order)
 			{
 				case RealmClientOrderType.Connect:
+					if (outpost)
+					{
+						GameServer.Log("realm box: " + account.TrialName + " connects to the outpost; sending the outpost realm");
+						Send(session, OutpostRealm.Connect(account));
+						break;
+					}
 					GameServer.Log("realm box: " + account.TrialName + " connects; sending the realm");
 					// One message: the client finishes each message with the realm state it built.
 					Send(session, NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account));
@@ -91,7 +100,7 @@ namespace KingdomsGameServer
 					if (LiveOpsMessage != null) Send(session, RealmServerMessageType.LiveOpsMessage + "\n" + LiveOpsMessage + "\n");
 					break;
 				case RealmClientOrderType.ConnectCompleted:
-					GameServer.Log("realm box: the client has built the realm (ConnectCompleted)");
+					GameServer.Log("realm box: the client has built the " + (outpost ? "outpost" : "realm") + " (ConnectCompleted)");
 					break;
 				case RealmClientOrderType.StartMission:
 				case RealmClientOrderType.StartNextBattleQuestMission:
@@ -114,7 +123,12 @@ namespace KingdomsGameServer
 					GameServer.Log("realm box: shop transaction cancelled (unpaid)");
 					break;
 				case RealmClientOrderType.DuelRequest:
-					StartDuelSearch(session, account, parts.Length > 1 ? int.Parse(parts[1]) : -1);
+					int friendId = parts.Length > 1 ? int.Parse(parts[1]) : -1;
+					if (friendId > 0) AskFriendToDuel(session, account, friendId);
+					else StartDuelSearch(session, account);
+					break;
+				case RealmClientOrderType.DuelRequestConfirm:
+					AnswerFriendlyDuel(session, account, (FriendlyDuelResponseType)Enum.Parse(typeof(FriendlyDuelResponseType), parts[1].Trim()));
 					break;
 				case RealmClientOrderType.DuelRequestCancel:
 					StopDuelSearch(account);
@@ -174,6 +188,14 @@ namespace KingdomsGameServer
 				case RealmClientOrderType.UpdateVikingOutpostDetails:
 					Send(session, RealmAnswers.OutpostsState(account));
 					break;
+				case RealmClientOrderType.SaveOutpostOptin:
+					account.OutpostTicket = true;
+					GameServer.Log("realm box: outpost ticket bought (SaveOutpostOptin " + parts[1].Trim() + ")");
+					break;
+				case RealmClientOrderType.VisitOutpost:
+					GameServer.Log("realm box: outpost visit; its session " + OutpostRealm.Session(account) + " (AlternativeRealmCreated)");
+					Send(session, RealmServerMessageType.AlternativeRealmCreated + "\n" + OutpostRealm.Session(account) + "\n");
+					break;
 				case RealmClientOrderType.RequestName:
 					string name = parts[1].Trim().Replace(' ', '_');
 					bool taken = Players().Exists(player => player != account && string.Equals(RealmAnswers.LordName(player), name, StringComparison.OrdinalIgnoreCase));
@@ -196,6 +218,10 @@ namespace KingdomsGameServer
 					GameServer.Log("realm box: the tutorial is complete");
 					Send(session, RealmTutorial.State(account));
 					break;
+				case RealmClientOrderType.StartMasterObjective:
+					GameServer.Log("realm box: " + parts[1].Trim() + "'s objective under way");
+					Send(session, RealmCompleted.ObjectiveStarted(account, (MasterType)Enum.Parse(typeof(MasterType), parts[1].Trim())));
+					break;
 				case RealmClientOrderType.AcknowledgeBattleResult:
 					CompletedBattleInfo result = account.LastResult;
 					account.LastResult = null;
@@ -208,12 +234,10 @@ namespace KingdomsGameServer
 			}
 		}
 
-		/// <summary>After the search's wait the stand-in's opponent is found: StartDuelBattle with the battle
-		/// box, the opponent's name, portrait and army, the realm info and a map.</summary>
-		void StartDuelSearch(Session session, Account account, int friendId)
+		/// <summary>After the search's wait the stand-in's opponent is found (StartDuel).</summary>
+		void StartDuelSearch(Session session, Account account)
 		{
-			BattleType duel = friendId > 0 ? BattleType.FriendlyDuel : BattleType.Duel;
-			GameServer.Log("realm box: " + (friendId > 0 ? "friendly duel with " + friendId : "duel search") + " started");
+			GameServer.Log("realm box: duel search started");
 			StopDuelSearch(account);
 			account.DuelSearch = new Timer(state =>
 			{
@@ -221,13 +245,20 @@ namespace KingdomsGameServer
 				{
 					if (account.DuelSearch == null) return;
 					StopDuelSearch(account);
-					account.MissionInProgress = duel.ToString();
-					GameServer.Log("realm box: " + StandInBattle.OpponentName + " found for a " + duel);
-					Send(session, RealmServerMessageType.StartDuelBattle + "\n" + BattleBox.Address + ";" + StandInBattle.OpponentName + ";" +
-						PortraitConfig.Serialize(StandInBattle.OpponentPortrait()) + ";" + MilitaryConfig.Serialize(StandInBattle.OpponentArmy()) + ";" +
-						RealmInfo(account) + ";" + new Random().Next(4) + "\n");
+					StartDuel(session, account, BattleType.Duel);
 				}
 			}, null, DuelSearchSeconds * 1000, Timeout.Infinite);
+		}
+
+		/// <summary>StartDuelBattle against the stand-in's opponent: the battle box, the opponent's name, portrait
+		/// and army, the realm info and a map.</summary>
+		void StartDuel(Session session, Account account, BattleType duel)
+		{
+			account.MissionInProgress = duel.ToString();
+			GameServer.Log("realm box: " + StandInBattle.OpponentName + " found for a " + duel + " of " + RealmAnswers.LordName(account));
+			Send(session, RealmServerMessageType.StartDuelBattle + "\n" + BattleBox.Address + ";" + StandInBattle.OpponentName + ";" +
+				PortraitConfig.Serialize(StandInBattle.OpponentPortrait()) + ";" + MilitaryConfig.Serialize(StandInBattle.OpponentArmy()) + ";" +
+				RealmInfo(account) + ";" + new Random().Next(4) + "\n");
 		}
 
 		static void StopDuelSearch(Account account)

@@ -57,6 +57,12 @@ namespace KingdomsPlayer
 				case "content": AddContentTaps(); return;
 				case "rewards": AddRewardsTaps(); return;
 				case "buildings": AddBuildingsTaps(); return;
+				case "loginmenu": AddLoginMenuTaps(); return;
+				case "progress": AddProgressTaps(); return;
+				case "outpost": AddOutpostTaps(); return;
+				case "army": AddArmyTaps(); return;
+				case "friendlyduel": AddFriendlyDuelTaps(); return;
+				case "crafting": AddCraftingTaps(); return;
 				case "services": AddServicesTaps(); return;
 				default: Debug.LogError("[NewUser] no flow " + Flow); return;
 			}
