@@ -258,6 +258,7 @@ namespace KingdomsGameServer
 			setup.GoldCosts[(int)GoldCostType.Advisor1Day] = 5;
 			setup.GoldCosts[(int)GoldCostType.Advisor7Day] = 25;
 			setup.GoldCosts[(int)GoldCostType.Advisor30Day] = 80;
+			setup.GoldCosts[(int)GoldCostType.AstrologerCard] = 20;
 			RealmProgress.UnlockCosts(setup);
 			setup.ShopPackages = new BattleSystemSetup.ShopPackageSetup[PackGold.Length];
 			for (int pack = 0; pack < PackGold.Length; pack++)
