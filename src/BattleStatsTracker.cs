@@ -11,11 +11,13 @@ public class BattleStatsTracker
     readonly Dictionary<ResourceType , int> m_rewardsObtained = new Dictionary<ResourceType , int>();
 
     /// <summary>
-    /// All counters and best ranks start at zero. An all-time rank of 0 is only replaced by a duel
-    /// at rank 0 or below, so callers may need ResetCurrentHeroesStats or a loaded record first.
+    /// All counters, scores and the current best rank start at zero, and the all-time best rank
+    /// starts at 20. A current rank of 0 is only replaced by a duel at rank 0 or below, so callers
+    /// may need ResetCurrentHeroesStats or a loaded record first.
     /// </summary>
     public BattleStatsTracker()
     {
+        AllTimeBestHeroesRank = 20;
     }
 
     public BattleStatsTracker(TextReader reader)

@@ -349,11 +349,11 @@ namespace Kingdoms.Tests
             var rank = PVPRank.Deserialize("v,16,0");
             var duel = new CompletedBattleInfo { OpponentName = "Rival", PlayerWon = true, KilledEnemyUnitCount = 4, KilledEnemyPictsCount = 1 };
             tracker.UpdateCompletedBattleDetails(null, duel, rank, Army());
-            Assert.Equal("0 1 0 1 0 1 0 4 16 1 0 0 ", tracker.Serialize());
+            Assert.Equal("0 1 0 1 0 1 0 4 16 1 16 1 ", tracker.Serialize());
 
             // A lost duel at rank 15 or above breaks the streak.
             tracker.UpdateCompletedBattleDetails(null, new CompletedBattleInfo { OpponentName = "Rival" }, rank, Army());
-            Assert.Equal("0 0 0 1 0 1 1 4 16 1 0 0 ", tracker.Serialize());
+            Assert.Equal("0 0 0 1 0 1 1 4 16 1 16 1 ", tracker.Serialize());
             Assert.Equal(tracker.Serialize(), new BattleStatsTracker(new System.IO.StringReader(tracker.Serialize())).Serialize());
 
             tracker.OnRewardsObtained(ResourceType.Gold, 5, ResourceType.Gold, 3);
