@@ -62,7 +62,7 @@ public class ClientPerimetersLoad
 					{
 						// The range starts at 1 so a randomized pick never takes variation 0, the
 						// default; a one-entry array still yields 0.
-						variationNumber = new Random(seed).Next(1, m_perimetersSetupOnDemand.SlopeVariationsE.Length);
+						variationNumber = new Random(seed).Next(1, m_perimetersSetupOnDemand.SlopeVariationsE.Length) % m_perimetersSetupOnDemand.SlopeVariationsE.Length;
 					}
 					requiredPrefab = m_perimetersSetupOnDemand.SlopeVariationsE[variationNumber];
 					break;
@@ -71,7 +71,7 @@ public class ClientPerimetersLoad
 				{
 					if (randomize)
 					{
-						variationNumber = new Random(seed).Next(1, m_perimetersSetupOnDemand.InnerWallVariationsE.Length);
+						variationNumber = new Random(seed).Next(1, m_perimetersSetupOnDemand.InnerWallVariationsE.Length) % m_perimetersSetupOnDemand.InnerWallVariationsE.Length;
 					}
 					requiredPrefab = m_perimetersSetupOnDemand.InnerWallVariationsE[variationNumber];
 					break;
@@ -80,7 +80,7 @@ public class ClientPerimetersLoad
 				{
 					if (randomize)
 					{
-						variationNumber = new Random(seed).Next(1, m_perimetersSetupOnDemand.OuterWallVariationsE.Length);
+						variationNumber = new Random(seed).Next(1, m_perimetersSetupOnDemand.OuterWallVariationsE.Length) % m_perimetersSetupOnDemand.OuterWallVariationsE.Length;
 					}
 					requiredPrefab = m_perimetersSetupOnDemand.OuterWallVariationsE[variationNumber];
 					break;
