@@ -77,7 +77,7 @@ public class DataBlock
     {
         // Parsing through decimal lets text like "3.7" convert; the cast then truncates toward
         // zero, giving 3.
-        return (m_data == null) ? def : (int)System.Convert.ToDecimal(m_data);
+        return (m_data == null) ? def : (int)System.Convert.ToDecimal(m_data, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     //
@@ -85,7 +85,7 @@ public class DataBlock
     //
     public float AsFloat(float def = 0)
     {
-        return (m_data == null) ? def : System.Convert.ToSingle(System.Convert.ToDouble(m_data));
+        return (m_data == null) ? def : System.Convert.ToSingle(System.Convert.ToDouble(m_data, System.Globalization.CultureInfo.InvariantCulture));
     }
 
     //
