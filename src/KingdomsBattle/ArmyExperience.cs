@@ -31,7 +31,7 @@ namespace KingdomsBattle
           var baseExp = BaseExperiencePoints;
           // The bonus is rounded up; with 105 base and 10 percent, 115.5 becomes 116, so the bonus
           // is 11.
-          var advisorBonus = (float)(baseExp * (1f + ((float)MilitaryAdvisorBonusPercent / 100f)));
+          var advisorBonus = baseExp * (100m + MilitaryAdvisorBonusPercent) / 100m;
           return (int)Math.Ceiling(advisorBonus) - baseExp;
         }
         return 0;

@@ -316,6 +316,10 @@ namespace Kingdoms.Tests
             // A surrender earns nothing; a loss counts as a defeat.
             Assert.Equal(0, BattleStats.CalculateExperience(false, true, false, DifficultyType.Brutal, config, sim.Battlefield.LeftArmy, 2, 0, false, false, false, 1, false, settings).TotalExperiencePoints);
             Assert.Equal(1, BattleStats.CalculateExperience(false, false, false, DifficultyType.Brutal, config, sim.Battlefield.LeftArmy, 2, 0, false, false, false, 1, false, settings).ExperienceCounts[(int)ExperienceType.Defeat]);
+
+            // A won Normal battle with a unit lost is 100 base; a 7% advisor adds exactly 7.
+            settings.AdvisorEffectPercentages[(int)AdvisorEffectType.Military] = 7;
+            Assert.Equal(7, BattleStats.CalculateExperience(true, false, false, DifficultyType.Normal, config, sim.Battlefield.LeftArmy, 1, 0, false, false, false, 1, true, settings).AdvisorBonusExperiencePoints);
         }
 
         [Fact]
