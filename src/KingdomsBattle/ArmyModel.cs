@@ -536,7 +536,7 @@ namespace KingdomsBattle
 
 			// Add some position in forward towards enemy when spawning from reserves
 			if (slotX >= 3)
-				pos.x -= ForwardX*Fixed32.Ten; // Walked 10 units towards enemy
+				pos.x += ForwardX*Fixed32.Ten; // Walked 10 units towards enemy
 
 			return pos;
 		}
