@@ -61,7 +61,7 @@ namespace KingdomsBattle
 			if (CurrentState.RechargeTimeLeft > Fixed32.Zero)
 			{
 				// Change to an instantaneous return from 100% to 0 in ms_instantRechargeTime seconds.
-				CurrentState.RechargeTimeLeft = (ms_instantRechargeTime / CurrentState.RechargeTime) * ms_instantRechargeTime;
+				CurrentState.RechargeTimeLeft = (CurrentState.RechargeTimeLeft / CurrentState.RechargeTime) * ms_instantRechargeTime;
 				CurrentState.RechargeTime = ms_instantRechargeTime;
 			}
 		}

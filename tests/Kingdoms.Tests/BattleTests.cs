@@ -261,6 +261,21 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
+        public void OverwhelmKeepsTheRechargeProgressOfPowers()
+        {
+            var config = Army();
+            config.GetAssignedPowers().Add(new MilitaryConfig.PowerConfig { Type = PowerType.Overwhelm, Rank = 1 });
+            var sim = Battle(8, left: config);
+            var left = sim.Battlefield.LeftArmy;
+            Assert.True(RunUntil(sim, () => !left.IsPowerRecharging(PowerType.Overwhelm)));
+            sim.ExecuteOrder(Order(BattleOrderType.Power, (int)PowerType.WarCry, 1), true);
+            sim.ExecuteOrder(Order(BattleOrderType.Power, (int)PowerType.Overwhelm), true);
+            // A recharge that had just started stays at zero and now takes one second.
+            Assert.True(left.IsPowerRecharging(PowerType.Overwhelm));
+            Assert.Equal(Fixed32.Zero, left.GetPower(PowerType.WarCry).RechargeProgress);
+        }
+
+        [Fact]
         public void InputRecordingReplaysToTheSameBattle()
         {
             var sim = Battle(5);
