@@ -190,6 +190,7 @@ namespace KingdomsBattle
                         if (m_chargeTimes.ContainsKey(unit.UniqueID)) m_chargeTimes.Remove(unit.UniqueID);
                         if (m_recalculated.ContainsKey(unit.UniqueID)) m_recalculated.Remove(unit.UniqueID);
                         unit.StartChargeBoost();
+                        continue;
                     }
                     if (m_chargeTimes.ContainsKey(unit.UniqueID))
                     {
