@@ -466,10 +466,11 @@ namespace KingdomsBattle
                     }
                     // Start a charge
                     unit.StartChargeBoost();
+                    continue;
                 }
 
-                // After a charge starts the time is stored again as a new key, so the next tick
-                // finds a stored time with no quality entry. The quality lookup only runs when a
+                // After a charge starts nothing is stored, so the next tick rolls a new quality
+                // and recalculates the timing. The quality lookup only runs when a
                 // recalculation is forced.
                 if (m_chargeTimes.ContainsKey(unit.UniqueID))
                 {
