@@ -86,6 +86,9 @@ namespace KingdomsBattle
 
 			foreach (ArmyUnit ourUnit in possibleTargets.GetAllEntries())
 			{
+				if (ourUnit.Type == MeleeType.None)
+					continue;
+
 				foreach (ArmyUnit onBattlefield in GetPossibleSwaps(ourUnit))
 				{
 					Fixed32 scoreBefore1 = EvaluateUnitInCurrentSetup(ourUnit.X, ourUnit.Y);
