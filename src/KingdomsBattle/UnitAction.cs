@@ -42,7 +42,7 @@ namespace KingdomsBattle {
 		public void ChangeToInstantRecharge() {
             // A finished recharge is left as it is.
             if (CurrentState.RechargeTimeLeft > Fixed32.Zero) {
-                CurrentState.RechargeTimeLeft = ms_instantRechargeTime / CurrentState.RechargeTimeTotal * ms_instantRechargeTime;
+                CurrentState.RechargeTimeLeft = CurrentState.RechargeTimeLeft / CurrentState.RechargeTimeTotal * ms_instantRechargeTime;
                 CurrentState.RechargeTimeTotal = ms_instantRechargeTime;
             }
         }

@@ -261,7 +261,7 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
-        public void OverwhelmKeepsTheRechargeProgressOfPowers()
+        public void OverwhelmKeepsTheRechargeProgressOfPowersAndUnitActions()
         {
             var config = Army();
             config.GetAssignedPowers().Add(new MilitaryConfig.PowerConfig { Type = PowerType.Overwhelm, Rank = 1 });
@@ -269,10 +269,12 @@ namespace Kingdoms.Tests
             var left = sim.Battlefield.LeftArmy;
             Assert.True(RunUntil(sim, () => !left.IsPowerRecharging(PowerType.Overwhelm)));
             sim.ExecuteOrder(Order(BattleOrderType.Power, (int)PowerType.WarCry, 1), true);
+            sim.ExecuteOrder(Order(BattleOrderType.ChangeSlot, 4, 1, 1), true);
             sim.ExecuteOrder(Order(BattleOrderType.Power, (int)PowerType.Overwhelm), true);
-            // A recharge that had just started stays at zero and now takes one second.
+            // Both recharges had just started, so they stay at zero and now take one second.
             Assert.True(left.IsPowerRecharging(PowerType.Overwhelm));
             Assert.Equal(Fixed32.Zero, left.GetPower(PowerType.WarCry).RechargeProgress);
+            Assert.Equal(Fixed32.Zero, left.UnitActions[(int)UnitActionType.Move].RechargeProgress);
         }
 
         [Fact]
