@@ -2044,8 +2044,8 @@ namespace KingdomsBattle
 							{
 								// In mixed fights the cavalry soldier keeps slot 0 and candidates
 								// are made for each free infantry slot.
-								SoldierModel cavalrySoldier = IsCavalry ? soldier2 : soldier1;
-								SoldierModel infantrySoldier = IsCavalry ? soldier1 : soldier2;
+								SoldierModel cavalrySoldier = IsCavalry ? soldier1 : soldier2;
+								SoldierModel infantrySoldier = IsCavalry ? soldier2 : soldier1;
 
 								for (int slot2Index = 0; slot2Index < infantrySoldier.MeleeFightSlotCount(); slot2Index++)
 								{
@@ -2781,7 +2781,7 @@ namespace KingdomsBattle
 			if (enemyUnitToSwapTo != null)
 			{
 				newFrontPosition.y = enemyUnitToSwapTo.CurrentState.FrontPosition.y;
-				newFrontPosition.x = enemyUnitToSwapTo.Side == SideType.Right ? enemyUnitToSwapTo.CurrentState.AliveBoundingBoxMax.x : enemyUnitToSwapTo.CurrentState.AliveBoundingBoxMin.x;
+				newFrontPosition.x = enemyUnitToSwapTo.Side == SideType.Right ? enemyUnitToSwapTo.CurrentState.AliveBoundingBoxMin.x : enemyUnitToSwapTo.CurrentState.AliveBoundingBoxMax.x;
 			}
 			else
 			{
