@@ -39,7 +39,8 @@ namespace KingdomsClient
             // merged object exists at a time.
             if (m_lastObject!=null)
             {
-                UnityEngine.Object.Destroy(m_lastObject.GetComponent<MeshRenderer>().material);
+                UnityEngine.Object.Destroy(m_lastObject.GetComponent<MeshRenderer>().sharedMaterial);
+                UnityEngine.Object.Destroy(m_lastObject.GetComponent<MeshFilter>().mesh);
                 UnityEngine.Object.Destroy(m_lastObject);
                 m_lastObject = null;
             }
@@ -117,7 +118,8 @@ namespace KingdomsClient
         {
             if (m_lastObject!=null)
             {
-                UnityEngine.Object.Destroy(m_lastObject.GetComponent<MeshRenderer>().material);
+                UnityEngine.Object.Destroy(m_lastObject.GetComponent<MeshRenderer>().sharedMaterial);
+                UnityEngine.Object.Destroy(m_lastObject.GetComponent<MeshFilter>().mesh);
                 UnityEngine.Object.Destroy(m_lastObject);
             }
         }
