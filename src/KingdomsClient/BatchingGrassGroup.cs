@@ -60,6 +60,7 @@ namespace KingdomsClient
 				// The mesh is destroyed separately because the instance made by reading .mesh is
 				// not freed with the object.
 				UnityEngine.Object.Destroy(this.m_lastObject.GetComponent<MeshFilter>().mesh);
+				UnityEngine.Object.Destroy(this.m_lastObject.GetComponent<MeshRenderer>().sharedMaterial);
 				UnityEngine.Object.Destroy(this.m_lastObject);
 			}
 			this.Dirty = true;
@@ -87,14 +88,13 @@ namespace KingdomsClient
 						// Each vertex is re-expressed along the camera axes so blades face the
 						// camera. extraUp tilts the up axis.
 						Vector3 vector2 = vector.x * camera.transform.right + vector.y * (camera.transform.up + extraUp).normalized + vector.z * camera.transform.forward;
-						zero += vector2;
+						zero += pair.Second.transform.position + vector2;
 						list.Add(pair.Second.transform.position + vector2);
 						// Vertices at or below local y 0 are black and the rest white, which marks
 						// base versus tip in vertex colour.
 						list2.Add((mesh.vertices[j].y <= 0f) ? Color.black : Color.white);
 						list3.Add(mesh.uv[j]);
 					}
-					zero /= (float)mesh.vertices.Length;
 					for (int k = 0; k < mesh.triangles.Length; k += 3)
 					{
 						BatchingGrassGroup.FaceSort faceSort = new BatchingGrassGroup.FaceSort();
@@ -107,6 +107,7 @@ namespace KingdomsClient
 						list5.Add(faceSort);
 					}
 				}
+				zero /= (float)list.Count;
 				list5.Sort(new Comparison<BatchingGrassGroup.FaceSort>(this.FaceSortComparison));
 				foreach (BatchingGrassGroup.FaceSort faceSort2 in list5)
 				{
@@ -121,7 +122,7 @@ namespace KingdomsClient
 				meshRenderer.material = material;
 				// Queue 4000 plus a view-depth term places grass after the standard queues and
 				// orders groups by distance along the view.
-				meshRenderer.material.renderQueue = 4000 + (int)Vector3.Dot(zero - camera.transform.position, camera.transform.forward);
+				material.renderQueue = 4000 + (int)Vector3.Dot(zero - camera.transform.position, camera.transform.forward);
 				mesh2.vertices = list.ToArray();
 				mesh2.colors = list2.ToArray();
 				mesh2.uv = list3.ToArray();
