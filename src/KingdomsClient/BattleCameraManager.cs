@@ -873,11 +873,11 @@ namespace KingdomsClient
             }
 
             /// <summary>
-            /// The upper bound passed to System.Random is max - 1, and that bound is exclusive.
+            /// The upper bound max is passed to System.Random as is, and that bound is exclusive.
             /// </summary>
             public int Range(int min, int max)
             {
-                return _random.Next(min, max - 1);
+                return _random.Next(min, max);
             }
 
             public float Range(float min, float max)
