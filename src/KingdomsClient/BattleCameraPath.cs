@@ -142,7 +142,7 @@ namespace KingdomsClient
 								nodeInfo = m_nodes[m_nodeIndex].GetComponent<CameraInfo>();
 								// A node with zero wait and zero time is passed straight over; the
 								// loop stops before the last node so the index stays in range.
-								cont = nodeInfo.Time + nodeInfo.WaitTime == 0 && m_nodeIndex + 1 < m_nodes.Count;
+								cont = nodeInfo.Time + nodeInfo.WaitTime == 0 && m_nodeIndex + 1 < m_nodes.Count-1;
 								
 							} while (cont);
 						}
