@@ -24,10 +24,10 @@ namespace KingdomsClient
 
         public override void Show( bool show )
         {
-            // The page stays hidden when there is no battle quest, but BuildDisplay still runs
-            // whenever show is true, so it relies on a quest being present.
+            // The page stays hidden when there is no battle quest, and BuildDisplay runs only
+            // when show is true and a quest is present.
             base.Show( show && ClientRealmState.ActiveBattleQuest != null );
-            if( show )
+            if( show && ClientRealmState.ActiveBattleQuest != null )
             {
                 BuildDisplay();
             }
