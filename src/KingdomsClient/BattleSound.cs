@@ -263,6 +263,11 @@ namespace KingdomsClient
             int rand = UnityEngine.Random.Range(0, count);
             foreach (Pair<SoldierView, AnimationSound> soldierSoundPair in mAnimationSoldiers)
             {
+                if (!soldierCheck(soldierSoundPair.First))
+                {
+                    continue;
+                }
+
                 if (rand == 0)
                 {
                     AkSoundEngine.PostEvent(soundEvent, soldierSoundPair.Second.gameObject);
@@ -1377,7 +1382,7 @@ namespace KingdomsClient
                         if (split.Length == 2)
                         {
                             AnimationSound.Data.Tag tag = new AnimationSound.Data.Tag();
-                            tag.time = float.Parse(split[0]);
+                            tag.time = float.Parse(split[0], System.Globalization.CultureInfo.InvariantCulture);
                             tag.type = (AnimationSound.TagType)Enum.Parse(typeof(AnimationSound.TagType), split[1], true);
                             tags.Add(tag);
                         }
