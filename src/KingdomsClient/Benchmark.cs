@@ -144,15 +144,15 @@ namespace KingdomsClient
         private void Updatebenchmark()
         {
             // extra 1 sec for skiping first frames (some transition)
-            if (m_stopwatch.Elapsed.Seconds > m_extraTime)
+            if (m_stopwatch.Elapsed.TotalSeconds > m_extraTime)
             {
                 m_frameCount++;
 
-                if (m_stopwatch.Elapsed.Seconds >= BenchmarkTime + m_extraTime)
+                if (m_stopwatch.Elapsed.TotalSeconds >= BenchmarkTime + m_extraTime)
                 {
-                    // Divides by BenchmarkTime*0.5. With the default 5, 200 frames gives 200/2.5 =
-                    // 80 FPS.
-                    FramesPerSecond = (int) (m_frameCount/(BenchmarkTime*.5f));
+                    // Divides by BenchmarkTime, the length of the counting window. With the default 5,
+                    // 200 frames gives 200/5 = 40 FPS.
+                    FramesPerSecond = (int) (m_frameCount/BenchmarkTime);
                     // Low-memory Android devices are forced to the lowest tier whatever the
                     // measured rate.
                     if (FramesPerSecond < 20 || Client.IsOneGigOrLowerAndroidDevice)
