@@ -106,7 +106,7 @@ namespace KingdomsClient
             // Keeps the turn to under half a circle so the yaw blend takes the short way round.
             if (Mathf.Abs(m_ang2 - m_ang) > 180f)
             {
-                m_ang2 -= 360f;
+                m_ang2 = m_ang + Mathf.DeltaAngle(m_ang, m_ang2);
             }
             m_model.transform.position = m_fromPos;
             m_rotations[0] = m_rotations[1];

@@ -36,12 +36,13 @@ namespace UnityEngine
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-		public static float LerpAngle(float a, float b, float t)
+		public static float DeltaAngle(float current, float target)
 		{
-			float delta = Repeat(b - a, 360f);
+			float delta = Repeat(target - current, 360f);
 			if (delta > 180f) delta -= 360f;
-			return a + delta * Clamp01(t);
+			return delta;
 		}
+		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
 		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
 		public static bool Approximately(float a, float b)
 		{
