@@ -1200,6 +1200,10 @@ public class CelebrationPanel : GamePanel
 			} break;
 		}
 
+		if (m_animState != State.StainedWait)
+		{
+			ShowComponent(m_button.name);
+		}
 		m_stainedRadius = 0f;
 		m_time = 0;
 		if (m_sceneBuilding != null)

@@ -1,9 +1,15 @@
 using System.Collections.Generic;
+using KingdomsClient;
+using KingdomsGameServer;
+using KingdomsRealm;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>The screens a lord coming back to his realm is shown, from the start command with the tapper's rewards
 /// flow (stubs/Player/NewUser.Rewards.cs) and the realm box's settings for such a lord (his login day, honour level 3,
 /// a decade ended): each opens the way the game opens it, is active, and closes with its own button.</summary>
+[Collection("Engine")]
 public class RealmRewardsTests
 {
 	[Fact]
@@ -22,5 +28,21 @@ public class RealmRewardsTests
 		Assert.Contains(log, line => line.Contains("realm box: Pickup acknowledged"));
 		Assert.Contains(log, line => line.Contains("realm box: the decade's end seen"));
 		Assert.DoesNotContain(log, line => line.Contains("Exception") || line.StartsWith("Error: [NewUser]"));
+	}
+
+	/// <summary>A duel's new rank celebrated while the lord's level-up waits: the celebration's Confirm shows, so it
+	/// can be closed.</summary>
+	[Fact]
+	public void ARankCelebratedWithALevelUpPendingCanBeConfirmed()
+	{
+		Account account = new Account { TrialName = "trial-rank" };
+		ClientRealmState state = ClientRealmTests.Run(NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account)).ClientRealmState;
+		state.ShowLevelUpPending = true;
+
+		GamePanelManager panels = state.UIManager.GamePanelManager;
+		panels.TryShowCelebrationPanel(CelebrationType.PVP);
+		for (int i = 0; i < 5; i++) Host.Step();
+		Assert.True(panels.GetPanel(GamePanelType.CelebrationPanel).Transform.FindIncludingInactive("Confirm").gameObject.activeSelf);
+		Assert.Empty(Host.Exceptions);
 	}
 }
