@@ -1565,8 +1565,8 @@ namespace KingdomsClient
 
                     float mod;
                     
-                    // The herd counts are scaled per grazer type. m_mobile must be set here, since
-                    // HerdSize is chosen from the cell's grazers.
+                    // The herd counts are scaled per grazer type. m_mobile is set here, since
+                    // HerdSize is chosen only for a selected herd on a cell with grazers.
                     switch ( m_mobile.Grazer.GrazerType )
                     {
                         case GrazerType.Sheep:
@@ -3455,7 +3455,7 @@ namespace KingdomsClient
 
                     if ( m_cell != null && !m_cell.IsRuined )
                     {
-                        if ( m_cell.HasGrazers )
+                        if ( m_cell.HasGrazers && m_mobile != null )
                         {
                             type = MinizedInfoType.HerdSize;
                         }
@@ -3563,18 +3563,20 @@ namespace KingdomsClient
         #region External API
 
         /// <summary>
-        /// A new selection swaps to the other copy. The new copy takes the view state from the old
-        /// one through InactivePanel.Maximized.
+        /// A new selection swaps to the other copy. The view state is read from the shown copy
+        /// before any swap, so the copy shown next keeps it.
         /// </summary>
         public void Setup( SelectionItem selectionItem )
         {
+            bool maximize = ActivePanel.Maximized;
+
             if ( selectionItem != m_selectionItem )
             {
                 m_selectionItem = selectionItem;
                 SwitchPanels();
             }
 
-            ActivePanel.Setup( selectionItem, InactivePanel.Maximized );
+            ActivePanel.Setup( selectionItem, maximize );
         }
 
         #endregion
