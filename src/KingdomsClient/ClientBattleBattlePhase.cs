@@ -774,13 +774,13 @@ public class ClientBattleBattlePhase : ClientBattlePhase
 	private void FinishSelectingSwapSlotInteraction(TroopView friendlyTroop, Vector3 hitPosition)
 	{
 		// This runs only while a troop is selected in SelectingSwapSlot. The cast assumes the
-		// selected troop is a unit and the tapped friendly troop is too.
+		// selected troop is a unit.
 		UnitView unit = SelectedTroop as UnitView;
 		Vector3 targetPosition = Vector3.zero;
 		int targetX = unit.Model.CurrentState.X, targetY = unit.Model.CurrentState.Y;
 
 		// Clicking directly on a friendly unit
-		if (friendlyTroop != null)
+		if (friendlyTroop is UnitView)
 		{
 			var friendlyUnit = friendlyTroop as UnitView;
 			targetX = friendlyUnit.Model.CurrentState.X;

@@ -89,6 +89,29 @@ namespace Kingdoms.Tests
         }
 
         /// <summary>
+        /// While the swordsmen's change of slot waits for a place, a tap on their own ballista is taken
+        /// as a tap on the field and throws nothing.
+        /// </summary>
+        [Fact]
+        public void ATapOnTheBallistaWhileChoosingASlotThrowsNothing()
+        {
+            var (battle, box) = OpenBattleScene();
+            box.Send(StandInBattle.SetupBattle("Lord", StandInBattle.MissionName(MissionType.Normal), 7));
+            Host.Step();
+            box.Send("StartConsumables\n0.1");
+            Steps(10);
+            box.Send("StartBattle\nNone\nNone");
+            Steps(10);
+            UnitView swordsmen = battle.ClientArmyView.Units[0];
+
+            Tap(swordsmen.AliveCentrePositionGlobal);
+            Assert.True(UI("UnitActionsPanel").gameObject.activeSelf);
+            Click(UI("ChangeSlot"));
+            Tap(battle.BattlefieldView.GlobalPosition(battle.ClientArmyView.Artilleries[0].CentrePosition));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        /// <summary>
         /// After a battle's statistics the client asks for the realm's address and, given it, leaves
         /// for the realm; the battle's scene updates on while the next loads, and nothing in it throws.
         /// </summary>
