@@ -115,8 +115,8 @@ namespace KingdomsClient
             GridCell backCell = cell.NeighboursIncludingHardLocked[direction];
             GridCell frontcell = cell.NeighboursIncludingHardLocked[HexDirection.Opposite(direction)];
 
-            // The back check does not test Structure for null, unlike the front check.
-            bool backCellSameMaterial = backCell != null && backCell.CellType == GridCellType.Bridge && backCell.Structure.Path != null && (backCell.PathDirection == direction || backCell.PathDirection == HexDirection.Opposite(direction));
+            // Both checks test Structure for null before reading its path.
+            bool backCellSameMaterial = backCell != null && backCell.CellType == GridCellType.Bridge && backCell.Structure != null && backCell.Structure.Path != null && (backCell.PathDirection == direction || backCell.PathDirection == HexDirection.Opposite(direction));
             bool frontCellSameMaterial = frontcell != null && frontcell.CellType == GridCellType.Bridge && frontcell.Structure != null && frontcell.Structure.Path != null && (frontcell.PathDirection == direction || frontcell.PathDirection == HexDirection.Opposite(direction));
 
             // A missing neighbour, a level-2 cell or a town counts as land the bridge attaches to.
