@@ -135,7 +135,7 @@ namespace KingdomsClient
             var posBehaviour = m_path[index].GetComponent<PosBehaviour>();
             // Stands when the chosen index equals the current one, or after a walk when a 0-100
             // roll falls under StandbyPercentage.
-            if (posBehaviour && index == m_pathIndex || m_subState == SubStateType.Walk && posBehaviour.StandbyPercentage > Random.Range(0,100))
+            if (posBehaviour && (index == m_pathIndex || m_subState == SubStateType.Walk && posBehaviour.StandbyPercentage > Random.Range(0,100)))
             {
                 // A single-point path has no walk to end on, so its position comes straight from
                 // the one transform.
