@@ -125,9 +125,8 @@ namespace KingdomsClient {
 				float length = animation.Lenght;
 				// A zero length gives NaN here, and the frame cast below is then undefined.
 				float normalizedTime = Mathf.Repeat(time, length) / length;
-				// Multiplies by Length-1, so the last frame is hit only when normalizedTime
-				// reaches exactly 1.
-				int frame = (int)(normalizedTime * (animation.Frames.Length - 1));
+				// Multiplies by Length so each frame gets an equal share of the cycle.
+				int frame = Mathf.Min((int)(normalizedTime * animation.Frames.Length), animation.Frames.Length - 1);
 				// Splits the heading into six 60 degree sectors; adding 720 keeps the cast value
 				// positive for angles down to -600. For ang 90, (90-90+30+720)%360 is 30, giving
 				// sector 0.
