@@ -297,8 +297,12 @@ namespace KingdomsClient
         /// </summary>
         public override bool Contains(Vector3 groundPosition)
         {
-            // This throws when the group is empty, for example when the size multiplier rounds the
-            // group down to zero.
+            // An empty group, for example when the size multiplier rounds the group down to zero,
+            // contains nothing.
+            if (m_grazers.Count == 0)
+            {
+                return false;
+            }
             Bounds b = m_grazers[0].Bounds;
             for (int i = 1; i < m_grazers.Count; ++i)
             {
