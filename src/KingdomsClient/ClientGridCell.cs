@@ -462,10 +462,10 @@ namespace KingdomsClient
 
 			if (count != 2) return -1;
 			// Count = 2
-			if (Neighbours[(riverNeighbourDirection1 + 1) % 6].IsActiveDam) return -1;
-			if (Neighbours[(riverNeighbourDirection1 + 5) % 6].IsActiveDam) return -1;
-			if (Neighbours[(riverNeighbourDirection2 + 1) % 6].IsActiveDam) return -1;
-			if (Neighbours[(riverNeighbourDirection2 + 5) % 6].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection1 + 1) % 6] != null && Neighbours[(riverNeighbourDirection1 + 1) % 6].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection1 + 5) % 6] != null && Neighbours[(riverNeighbourDirection1 + 5) % 6].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection2 + 1) % 6] != null && Neighbours[(riverNeighbourDirection2 + 1) % 6].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection2 + 5) % 6] != null && Neighbours[(riverNeighbourDirection2 + 5) % 6].IsActiveDam) return -1;
 
 			// Opposite directions differ by 3, so the two water sides lie on a straight line
 			// through the cell.
