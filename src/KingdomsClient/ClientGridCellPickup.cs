@@ -112,13 +112,18 @@ namespace KingdomsClient {
                         var gridCellIcons = kvp.Value;
                         var visible = kvp.Key.Visible;
                         if (visible) {
-                            // Only index 0 is read because a chest package counts as one unit;
-                            // this assumes every visible package's first slot is filled, which
-                            // holds only for the first package in the list.
-                            var fx = gridCellIcons[0].GameObject.transform.Find("Bright").gameObject;
-                            fx.GetComponent<UISprite>().alpha = 0;
-                            fx.transform.localRotation = Quaternion.Euler(0, 0, Random.Range(0, 360));
-                            fx.SetActive(true);
+                            // Only the first filled slot is read because a chest package counts
+                            // as one unit; slots owned by other packages are null and skipped.
+                            foreach (var gridCellIcon in gridCellIcons) {
+                                if (gridCellIcon == null) {
+                                    continue;
+                                }
+                                var fx = gridCellIcon.GameObject.transform.Find("Bright").gameObject;
+                                fx.GetComponent<UISprite>().alpha = 0;
+                                fx.transform.localRotation = Quaternion.Euler(0, 0, Random.Range(0, 360));
+                                fx.SetActive(true);
+                                break;
+                            }
                         }
                     }
                     int totalUnits;
