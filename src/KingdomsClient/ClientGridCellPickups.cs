@@ -107,8 +107,10 @@ namespace KingdomsClient {
         /// </summary>
         public void Update() {
             if (m_removeCell != null) {
-                // Throws if the queued cell's pickup was removed in the meantime.
-                m_pickupCellPairs[m_removeCell].StartAnimation();
+                // Skipped if the queued cell's pickup was removed in the meantime.
+                if (m_pickupCellPairs.ContainsKey(m_removeCell)) {
+                    m_pickupCellPairs[m_removeCell].StartAnimation();
+                }
                 m_removeCell = null;
             }
 
@@ -181,12 +183,9 @@ namespace KingdomsClient {
             for (int i = 0; i < pickupCount; i++) {
                 var colCell = int.Parse(reader.ReadWord());
                 var rowCell = int.Parse(reader.ReadWord());
-                // Cells that do not resolve to client cells are skipped, but their remaining
-                // package words are not read, so the reader falls out of step.
+                // Cells that do not resolve to client cells are skipped after their remaining
+                // package words are read, so the reader stays in step.
                 var cell = m_realmState.HexGrid.GetCell(colCell, rowCell) as ClientGridCell;
-                if (cell == null) {
-                    continue;
-                }
 
                 var numPackages = int.Parse(reader.ReadWord());
                 var resourcePackages = new List<ResourcePackage>();
@@ -205,10 +204,13 @@ namespace KingdomsClient {
                         var cellType = (GridCellType)System.Enum.Parse(typeof(GridCellType), reader.ReadWord());
                         resourcePackages.Add(new ResourcePackage(cellType, type, unitCount, associatedCell));
 
-                        if (cellType == GridCellType.Tomb) {
+                        if (cellType == GridCellType.Tomb && cell != null) {
                             SoundEngine.TriggerOneShotSound("realm_ambience_oneshot_tomb_positive", cell.Position);
                         }
                     }
+                }
+                if (cell == null) {
+                    continue;
                 }
                 if (resourcePackages.Count > 0) {
                     var prevPickup = prevPickups.ContainsKey(cell) ? prevPickups[cell] : null;
