@@ -988,10 +988,10 @@ namespace KingdomsClient
                 throw e;
             }
 
-            // After every processed message the battle settings are pushed to the crafting manager
-            // and the state runs its post-deserialization step. m_firstPanelSetup is true only for
-            // the first call.
-            if(!Destroyed)
+            // After every processed message, once the realm state exists, the battle settings are
+            // pushed to the crafting manager and the state runs its post-deserialization step.
+            // m_firstPanelSetup is true only for the first call.
+            if(!Destroyed && ClientRealmState != null)
             {
                 if(ClientRealmState.ClientCraftingManager != null)
                 {
@@ -1549,8 +1549,8 @@ namespace KingdomsClient
         {
             // The block layout is: normal demolish factor, ruined demolish factor, building costs,
             // upgrade costs, then mobile costs. Each count sits on its own line.
-            m_demolishNormalTimeFactor = float.Parse(ParsingHelpers.ReadLine(reader)[0]);
-            m_demolishRuinedTimeFactor = float.Parse(ParsingHelpers.ReadLine(reader)[0]);
+            m_demolishNormalTimeFactor = float.Parse(ParsingHelpers.ReadLine(reader)[0], System.Globalization.CultureInfo.InvariantCulture);
+            m_demolishRuinedTimeFactor = float.Parse(ParsingHelpers.ReadLine(reader)[0], System.Globalization.CultureInfo.InvariantCulture);
             m_constructionCosts.Clear();
             m_mobileCosts.Clear();
             m_upgradeCosts.Clear();

@@ -95,5 +95,7 @@ public class ClientRealmTests
 	{
 		// Before ClientRealm has built the grid, a realm state is not read.
 		Assert.Null(Run(State + StateEnd).ClientRealmState);
+		// A message of tuning and session lines alone is read before there is a realm state.
+		Assert.Null(Run("SESSION=s1\n").ClientRealmState);
 	}
 }
