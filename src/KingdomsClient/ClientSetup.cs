@@ -601,7 +601,7 @@ namespace KingdomsClient
         }
 
         /// <summary>
-        /// Inverse of GetWindowsQuality and GetAndroidQuality. Types outside that mapping give -1.
+        /// Inverse of GetWindowsQuality and GetAndroidQuality; OSXHigh also gives 3. Other types give -1.
         /// </summary>
         public static int GetQualityIndex(QualityType quality)
         {
@@ -612,6 +612,7 @@ namespace KingdomsClient
                     return 4;
                 case QualityType.Android1High:
                 case QualityType.Windows1High:
+                case QualityType.OSXHigh:
                     return 3;
                 case QualityType.Android2Middle:
                 case QualityType.Windows2Middle:
