@@ -65,9 +65,9 @@ namespace KingdomsClient
       path2.Insert(0, end2);
       Vector3 pos;
       // A path of count 1 holds only the inserted end cell, which means no water route was found.
-      if (path1.Count > 1 && path2.Count > 1)
+      if (path1.Count > 1 || path2.Count > 1)
       {
-        SetPath(path1.Count == path2.Count ?  random.NextDouble() > 0.5f ? path1 : path2 : path1.Count < path2.Count ? path1 : path2);
+        SetPath(path1.Count <= 1 ? path2 : path2.Count <= 1 ? path1 : path1.Count == path2.Count ?  random.NextDouble() > 0.5f ? path1 : path2 : path1.Count < path2.Count ? path1 : path2);
         Vector3 dir1 = OrientateModel();
 
         if (action == CellActionType.Construct)
@@ -106,7 +106,7 @@ namespace KingdomsClient
       {
         m_boat = CreateVikingBoat(SeasonType.None, pos, m_ang);
       }
-      else if (!ClientGridCell.HasWater && m_path != null)
+      else if (!ClientGridCell.HasWater && m_path != null && BoatWaterNeighbour != null)
         m_boat = CreateVikingBoat(RealmState.Season, pos, m_ang);
       
 
