@@ -87,6 +87,7 @@ namespace KingdomsClient
             // AddConsumableToGrid reads the costs from it.
             m_simulation = simulation;
             m_selectedConsumable = null;
+            ChosenConsumable = ConsumableType.None;
 
             ClearAllConsumableItems();
             foreach(ConsumableType consumable in consumables)
