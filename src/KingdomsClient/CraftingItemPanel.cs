@@ -517,9 +517,9 @@ namespace KingdomsClient
 
         private void OnDestroyCanceled(GameObject button)
         {
-            // Cancelling reopens this panel with craftStart false, keeping the original starting
-            // item and back target so the back button works the same as before.
-            GamePanelManager.TryShowCraftingItemMenuPanel(m_cell, false, m_startingItemType, m_startingItemIndex, m_customizingUnit, m_unitSelectionCell);
+            // Cancelling reopens this panel with craftStart false and no starting item, so the
+            // item in the cell is kept, and with the same back target as before.
+            GamePanelManager.TryShowCraftingItemMenuPanel(m_cell, false, CraftingItemType.None, m_startingItemIndex, m_customizingUnit, m_unitSelectionCell);
         }
 
         private void OnDestroyClickedWhenDisabled(GameObject button)

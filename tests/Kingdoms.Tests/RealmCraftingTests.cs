@@ -1,10 +1,16 @@
 using System.Collections.Generic;
+using KingdomsClient;
+using KingdomsGameServer;
+using KingdomsRealm;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>The realm's progress and crafting actions by their buttons, from the start command with the tapper's crafting
 /// flow (stubs/Player/NewUser.Crafting.cs) and the realm box's settings for a lord back in his realm (honour level 3, a
 /// blocked water source): each sends its order with the values chosen; on a new realm, without the gold, the portrait's
 /// Buy shows the shop's shortcuts and sends nothing.</summary>
+[Collection("Engine")]
 public class RealmCraftingTests
 {
 	[Fact]
@@ -33,5 +39,33 @@ public class RealmCraftingTests
 		FlowTests.AssertInOrder(log, "[NewUser] buy Background Blue Drape for 100", "[NewUser] the shop's shortcuts show", "[NewUser] tap the Background's Previous button");
 		Assert.DoesNotContain(log, line => line.Contains("UnlockPortraitAttribute"));
 		Assert.DoesNotContain(log, line => line.Contains("Exception"));
+	}
+
+	/// <summary>A unit's crafting, started as the unit selection starts it, with its first stage paid: the destroy
+	/// asked and cancelled keeps the item at its stage.</summary>
+	[Fact]
+	public void ACancelledDestroyKeepsTheItemsStage()
+	{
+		Account account = new Account { TrialName = "trial-crafting" };
+		ClientRealmState state = ClientRealmTests.Run(NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account)).ClientRealmState;
+		GridCell smith = state.GetBestCraftingBlacksmith();
+		GamePanelManager panels = state.UIManager.GamePanelManager;
+		panels.TryShowCraftingItemMenuPanel(smith, true, CraftingItemType.MilitaryUnit, (int)UnitType.Swordsmen, null, state.HexGrid.GetCell(NewRealm.CastleX, NewRealm.CastleY));
+		// The realm box's answer to the first Craft: the item at its second stage.
+		state.ClientCraftingManager.GetCraftingItem(smith).CurrentStageIndex = 1;
+		Host.Step();
+
+		Click(panels, GamePanelType.CraftingItemPanel, "DestroyButton");
+		Click(panels, GamePanelType.AdvanceConfirmationPanel, "Cancel");
+		Host.Step();
+		Assert.True(panels.IsPanelVisible(GamePanelType.CraftingItemPanel));
+		Assert.Equal(1, state.ClientCraftingManager.GetCraftingItem(smith).CurrentStageIndex);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	static void Click(GamePanelManager panels, GamePanelType panel, string button)
+	{
+		GameObject buttonObject = panels.GetPanel(panel).Transform.FindIncludingInactive(button).gameObject;
+		buttonObject.GetComponent<UIButtonClick>().OnClicked(buttonObject);
 	}
 }
