@@ -88,7 +88,7 @@ namespace KingdomsClient
       m_pulsingBanner = null;
       // InitialiseDaySection fills m_bannerAnims, m_rewardAnim and m_pulsingBanner, so the resets
       // above must happen before this loop.
-      for (int day = 0; day < ClientRealmState.LoginDailyRewards.Count; day++)
+      for (int day = 0; day < 6; day++)
         InitialiseDaySection(day, dayIndex);
       // dayIndex is -1 when no day is being shown. In that case Claim stays visible and the reward
       // title and text are left empty.
@@ -248,6 +248,7 @@ namespace KingdomsClient
           daySectionTransform.gameObject.SetActive(false);
         return;
       }
+      daySectionTransform.gameObject.SetActive(true);
       bool isTodaysReward = dayReward == dayIndex;
 
       if (isTodaysReward)

@@ -45,4 +45,24 @@ public class RealmRewardsTests
 		Assert.True(panels.GetPanel(GamePanelType.CelebrationPanel).Transform.FindIncludingInactive("Confirm").gameObject.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	/// <summary>With three days' rewards listed, the daily rewards show three days; the other sections are hidden,
+	/// so none of them can be tapped for a reward that isn't there.</summary>
+	[Fact]
+	public void DaysWithoutARewardAreHidden()
+	{
+		Account account = new Account { TrialName = "trial-rewards" };
+		ClientRealmState state = ClientRealmTests.Run(NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account)).ClientRealmState;
+		for (int day = 0; day < 3; day++)
+			state.LoginDailyRewards.Add(new DailyRewards(day, new List<DailyReward> { new DailyReward(ResourceType.Gold, 10) }, day == 0));
+
+		GamePanelManager panels = state.UIManager.GamePanelManager;
+		panels.TryShowDailyRewardPanel(new DailyRewardPanelInitialiser(state.HexGrid.GetCell(NewRealm.CastleX, NewRealm.CastleY), 1));
+		Host.Step();
+		Transform panel = panels.GetPanel(GamePanelType.DailyRewardPanel).Transform;
+		Assert.True(panel.FindIncludingInactive("Day3").gameObject.activeSelf);
+		Assert.False(panel.FindIncludingInactive("Day4").gameObject.activeSelf);
+		Assert.False(panel.FindIncludingInactive("Day6").gameObject.activeSelf);
+		Assert.Empty(Host.Exceptions);
+	}
 }
