@@ -102,6 +102,10 @@ namespace KingdomsClient
         public void StopTutorialFlash()
         {
             TutorialFlashingButton = null;
+            if (m_tutorialFlashTimeLeft > 0)
+            {
+                StopFlash();
+            }
             m_flashDuration = DefaultFlashDuration;
             m_tutorialFlashTimeLeft = 0.0f;
             m_tutorialNoFlashTimeLeft = 0.0f;
