@@ -704,6 +704,15 @@ namespace KingdomsClient
                     ms_textureBufferIndex ^= 1;
                     ms_bufferSwitchTick = Time.frameCount;
 
+                    if (CrestTextures[ms_textureBufferIndex] != null)
+                    {
+                        CrestTextures[ms_textureBufferIndex].Destroy();
+                    }
+                    if (PortraitTextures[ms_textureBufferIndex] != null)
+                    {
+                        PortraitTextures[ms_textureBufferIndex].Destroy();
+                    }
+
                     CrestTextures[ms_textureBufferIndex] = m_textureManager.CreateTexture(CreateCrestImage);
                     PortraitTextures[ms_textureBufferIndex] = m_textureManager.CreateTexture(CreatePortraitImage);
                 }
