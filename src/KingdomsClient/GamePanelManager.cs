@@ -460,9 +460,9 @@ namespace KingdomsClient {
 		}
 
 		/// <summary>
-		/// Any panel in the active slots is cleared from the slot that matches its overlay kind,
-		/// even when it is not the one currently on top. Input and visibility return to the base
-		/// layer only when it was the top panel.
+		/// A panel in one of the active slots is cleared from that slot, even when it is not the
+		/// one currently on top; any other panel leaves both slots as they are. Input and
+		/// visibility return to the base layer only when it was the top panel.
 		/// </summary>
 		private void HidePanel(GamePanel panel)
 		{
@@ -488,11 +488,11 @@ namespace KingdomsClient {
 			panel.RemoveUnlockHighlight();
 			panel.Hide();
 
-			if(panel.IsOverlay)
+			if(panel == m_activeOverlayPanel)
 			{
 				m_activeOverlayPanel = null;
 			}
-			else
+			else if(panel == m_activeNormalPanel)
 			{
 				m_activeNormalPanel = null;
 			}
