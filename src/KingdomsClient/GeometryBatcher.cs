@@ -84,7 +84,7 @@ namespace KingdomsClient
                     
                     // The stored base colour is multiplied by the tint while alpha is kept. Color
                     // channels range from 0 to 1, so the result stays within byte range.
-                    colours[(i.m_startVert + v)] = new Color32((byte)(i.m_colors[v].r * colour.r),
+                    colours[(i.m_startVert + v) % 65000] = new Color32((byte)(i.m_colors[v].r * colour.r),
                         (byte)(i.m_colors[v].g * colour.g),
                         (byte)(i.m_colors[v].b * colour.b),
                         i.m_colors[v].a);
