@@ -182,7 +182,7 @@ namespace KingdomsClient
 
         /// <summary>
         /// All of these are unit vectors on the XZ plane, with +Z taken as north. The diagonals lie
-        /// at 60 degrees from north, and the ENE, WNW, WSW and ESE tangents lie at 30 degrees from
+        /// at 30 degrees from north, and the ENE, WNW, WSW and ESE tangents lie at 30 degrees from
         /// east or west.
         /// </summary>
         public static readonly Vector3 TangentEast = new Vector3(1, 0, 0);
@@ -228,15 +228,15 @@ namespace KingdomsClient
                 case HexagonalDirection.North:
                     return TangentNorth;
                 case HexagonalDirection.NorthEast:
-                    return TangentNorthEast;
+                    return TangentENE;
                 case HexagonalDirection.NorthWest:
-                    return TangentNorthWest;
+                    return TangentWNW;
                 case HexagonalDirection.South:
                     return TangentSouth;
                 case HexagonalDirection.SouthWest:
-                    return TangentSouthWest;
+                    return TangentWSW;
                 case HexagonalDirection.SouthEast:
-                    return TangentSouthEast;
+                    return TangentESE;
                 default:
                     return TangentNorth;
             }
