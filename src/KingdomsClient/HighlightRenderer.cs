@@ -58,6 +58,7 @@ namespace KingdomsClient
         public static CellHighlight CreateCellHighlight(ClientGridCell cell)
         {
             var highlight = CreateCellHighlight();
+            highlight.GameObject.transform.position = cell.Position;
             return highlight;
         }
 
