@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace KingdomsClient
@@ -222,7 +223,7 @@ namespace KingdomsClient
             int pivotCount = int.Parse(words[index++]);
 
             for (int i = 0; i < pivotCount; ++i)
-                HairColorPivots.Add(float.Parse(words[index++]));
+                HairColorPivots.Add(float.Parse(words[index++], CultureInfo.InvariantCulture));
 
             HairColors.Clear();
 
@@ -230,7 +231,7 @@ namespace KingdomsClient
 
             for (int i = 0; i < colorCount; ++i)
             {
-                var color = new Color(float.Parse(words[index++]), float.Parse(words[index++]), float.Parse(words[index++]));
+                var color = new Color(float.Parse(words[index++], CultureInfo.InvariantCulture), float.Parse(words[index++], CultureInfo.InvariantCulture), float.Parse(words[index++], CultureInfo.InvariantCulture));
                 HairColors.Add(color);
             }
 
