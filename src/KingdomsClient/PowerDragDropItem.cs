@@ -63,11 +63,13 @@ namespace KingdomsClient
 
         protected override void OnDragDropMove( Vector3 delta )
         {
-            // An empty slot moves without notifying the panel, and the base move is never called.
+            // An empty slot moves without notifying the panel; the base move runs for every item.
             if( Type != PowerType.None )
             {
                 PowerSetupPanel.OnLeftItemDragMove( this );
             }
+
+            base.OnDragDropMove( delta );
         }
     }
 }
