@@ -713,8 +713,11 @@ namespace KingdomsClient
         /// </summary>
         private void ApplyChanges(bool sendToServer = true)
         {
-            RemoveUnlockHighlight();
-            ClientRealmState.ClearPanelChanges(GamePanelType.PowerSetupPanel);
+            if (sendToServer)
+            {
+                RemoveUnlockHighlight();
+                ClientRealmState.ClearPanelChanges(GamePanelType.PowerSetupPanel);
+            }
             ClientRealmState.MilitaryConfig.ClearAssignedPowers();
             foreach (UIPowerItem rightItem in m_rightItems)
             {
