@@ -78,9 +78,9 @@ namespace KingdomsClient
 
 				// Position
 				GameObject.transform.parent = panel.transform;
-				// Sets the raw scale, not the product worked out above. The Scale setter applies
+				// Sets the product worked out above. The Scale setter applies
 				// the product of OriginalScale and the given value.
-				GameObject.transform.localScale = scale;
+				GameObject.transform.localScale = targetScale;
 				Angle = angle;
 				Offset = offset;
 		
