@@ -38,7 +38,7 @@ namespace KingdomsClient
         private bool m_dragEnable;
         private float m_damperMod;
         private GameObject m_groundDepth;
-        private readonly ScreenOverlayFakeFog m_fakeFog;
+        private ScreenOverlayFakeFog m_fakeFog;
         private readonly ClientRealmState m_realmState;
         private bool m_zoomUsed;
         private float m_zoomTime;
@@ -468,6 +468,10 @@ namespace KingdomsClient
                 m_zoomDelta = 0;
             }
 
+            if (!m_fakeFog)
+            {
+                m_fakeFog = m_camera.gameObject.GetComponent<ScreenOverlayFakeFog>();
+            }
             if (m_fakeFog)
             {
                 m_fakeFog.amount = NormalisedZoom;
