@@ -220,7 +220,8 @@ namespace KingdomsClient
 	        VegetationRenderer.Destroy();
 	        VegetationRenderer = null;
 
-			// Only the reference is dropped here. ChangeSeason creates a new instance.
+			// ChangeSeason creates a new instance.
+			TerrainBankContourRenderer.Destroy();
 			TerrainBankContourRenderer = null;
 
 			WaterLiliesRenderer.Destroy();
