@@ -586,6 +586,7 @@ namespace KingdomsClient
 
         List<RealmSound.RequiredSound>[] mRequiredSounds = new List<RequiredSound>[(int)SoundType.Count];
         HashSet<ClientGridCell> mVisitedGroupedCells = new HashSet<ClientGridCell>();
+        HashSet<ClientGridCell> mVisitedPanicCells = new HashSet<ClientGridCell>();
 
         List<Sound>[] mSounds = new List<Sound>[(int)SoundType.Count];
 
@@ -1023,6 +1024,7 @@ namespace KingdomsClient
                     // Grouped fires and towns are visited at most once per cycle. Clearing the
                     // list here lets each connected group be counted again in the new cycle.
                     mVisitedGroupedCells.Clear();
+                    mVisitedPanicCells.Clear();
                     for (int i = 0; i < mRequiredSounds.Length; ++i)
                     {
                         mRequiredSounds[i] = null;
@@ -1129,13 +1131,12 @@ namespace KingdomsClient
                             });
 
                         // A burning cell has already been marked visited by the FireCity group
-                        // above, so any TownPanic group started from it is registered as just this
-                        // single cell.
+                        // above, so TownPanic groups keep their own visited set.
                         if (cell.IsTown && !cell.IsRuined)
                         {
                             AddGroupedRequiredSound(
                                 mRequiredSounds,
-                                mVisitedGroupedCells,
+                                mVisitedPanicCells,
                                 cell,
                                 SoundType.TownPanic,
                                 (ClientGridCell c) =>
