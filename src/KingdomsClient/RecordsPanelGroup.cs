@@ -187,8 +187,8 @@ namespace KingdomsClient
 
 			GamePanel panel = m_tabPanels[m_currentTab];
 
-			ShowTabs(true);
 			UpdateTabVisibility();
+			ShowTabs(!hideTabs);
 			
 			return panel.PanelType;
 		}
