@@ -197,6 +197,7 @@ namespace KingdomsClient
             // Unlike TryRegister, this does not set m_waitingResponse, so the controls stay
             // enabled while the call is pending.
             m_panelState = RegistrationPanel.PanelState.WaitingGuid;
+            m_username = email;
             m_loginClient.LoginAndLink(LoginClient.OperationType.Login, Client.ClientSettings.SessionID, email, password, acceptsMarketing);
         }
 
