@@ -101,6 +101,10 @@ namespace KingdomsClient
 
         bool m_connectMessageSent;
 
+        bool m_connectPending;
+
+        int m_contentLength;
+
         const int IncomingBufferSize = 1024*256;
 
         public RemoteHTTPRequest()
@@ -150,7 +154,11 @@ namespace KingdomsClient
                 return;
             }
 
-            m_connectionState = ConnectionState.Connecting;
+            lock (m_connectionStateLock)
+            {
+                m_connectionState = ConnectionState.Connecting;
+                m_connectPending = true;
+            }
 
             m_tcpClient = new TcpClient();
 
@@ -257,6 +265,15 @@ namespace KingdomsClient
                 m_connectionTimeoutTimer = timer;
             }
             
+            lock (m_connectionStateLock)
+            {
+                if (!m_connectPending)
+                {
+                    return;
+                }
+                m_connectPending = false;
+            }
+
             if (m_attemptedConnections < MaximumConnectionAttempts)
             {
                 ++m_attemptedConnections;
@@ -282,7 +299,28 @@ namespace KingdomsClient
                 return;
             }
             
-            request.m_tcpClient.EndConnect(ar);
+            lock (request.m_connectionStateLock)
+            {
+                if (!request.m_connectPending)
+                {
+                    return;
+                }
+                request.m_connectPending = false;
+            }
+
+            try
+            {
+                request.m_tcpClient.EndConnect(ar);
+            }
+            catch (Exception)
+            {
+                request.Disconnect();
+                if (request.OnError != null)
+                {
+                    request.OnError.Invoke("General_Message_Disconnected", HTTPResponse.CreateResponse(500, "General_Message_Disconnected", 0));
+                }
+                return;
+            }
 
             if (!request.m_tcpClient.Connected)
             {
@@ -302,7 +340,20 @@ namespace KingdomsClient
 
                 request.m_sslStream = new SslStream(request.m_netStream, true, CertificatePolicy.ServerCertificateValidationCallback);
                 request.m_sslStream.ReadTimeout = (int)ConnectionTimeoutInMSec;
-                request.m_sslStream.AuthenticateAsClient("GALDAVIA_Server", null, SslProtocols.Tls, false);
+                try
+                {
+                    request.m_sslStream.AuthenticateAsClient("GALDAVIA_Server", null, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
+                }
+                catch (Exception)
+                {
+                    request.Disconnect();
+
+                    if (request.OnError != null)
+                    {
+                        request.OnError.Invoke("General_Message_SSL_Auth_Error", HTTPResponse.CreateResponse(500, "General_Message_SSL_Auth_Error", 0));
+                    }
+                    return;
+                }
 
                 if (!request.m_sslStream.IsSigned || !request.m_sslStream.IsEncrypted || !request.m_sslStream.IsAuthenticated)
                 {
@@ -557,6 +608,7 @@ namespace KingdomsClient
 
             string[] headerLines = header.Split('\n');
             bool lastPacket = false;
+            m_contentLength = 0;
             for (int i = 0; i < headerLines.Length; ++i)
             {
                 if (i == 0 && headerLines[0].Substring(0, 4) == "HTTP")
@@ -572,6 +624,10 @@ namespace KingdomsClient
                 else
                 {
                     string lowLine = headerLines[i].Trim().ToLower();
+                    if (lowLine.StartsWith("content-length:"))
+                    {
+                        Int32.TryParse(lowLine.Substring(15).Trim(), out m_contentLength);
+                    }
                     if (lowLine.Contains("transfer-encoding") && lowLine.Contains("chunked"))
                     {
                         lastPacket = true;
@@ -602,6 +658,11 @@ namespace KingdomsClient
 
             if (!chunked)
             {
+                while (response.BytesRead < position + m_contentLength && response.BytesRead < response.Bytes.Length)
+                {
+                    ReadMore(response);
+                }
+
                 HTTPResponse newResponse = new HTTPResponse(response.BytesRead - position);
                 
                 newResponse.BytesRead = newResponse.Bytes.Length;
@@ -619,13 +680,21 @@ namespace KingdomsClient
             }
 
             // chunked data
-            int endPacketInformationPosition = position;
-            for (int i = position; i < response.BytesRead-2; ++i)
+            int endPacketInformationPosition = -1;
+            while (endPacketInformationPosition < 0)
             {
-                if (response.Bytes[i] == 13 && response.Bytes[i + 1] == 10)
+                for (int i = position; i < response.BytesRead-1; ++i)
                 {
-                    endPacketInformationPosition = i;
-                    break;
+                    if (response.Bytes[i] == 13 && response.Bytes[i + 1] == 10)
+                    {
+                        endPacketInformationPosition = i;
+                        break;
+                    }
+                }
+
+                if (endPacketInformationPosition < 0)
+                {
+                    ReadMore(response);
                 }
             }
 
@@ -650,7 +719,7 @@ namespace KingdomsClient
             {
                 try
                 {
-                    while (response.BytesRead < (position + byteLength))
+                    while (response.BytesRead < (position + byteLength + 2))
                     {
                         int read;
                         if (m_sslStream != null)
@@ -701,6 +770,26 @@ namespace KingdomsClient
             return position;
         }
 
+        private void ReadMore(HTTPResponse response)
+        {
+            int read;
+            if (m_sslStream != null)
+            {
+                read = m_sslStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
+            }
+            else
+            {
+                read = m_netStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
+            }
+
+            if (read <= 0)
+            {
+                throw new Exception("Connection lost, read 0 bytes");
+            }
+
+            response.BytesRead += read;
+        }
+
          private void ResetNetworkConnectionState()
         {
             lock(m_connectionStateLock)
@@ -733,6 +822,7 @@ namespace KingdomsClient
                 }
 
                 m_connectMessageSent = false;
+                m_connectPending = false;
             }
         }
     }

@@ -170,9 +170,9 @@ namespace KingdomsGameServer
 				Stream stream = client.GetStream();
 				if (m_certificate != null)
 				{
-					// The client asks for TLS 1.0 (RemoteHTTPRequest); the newer ones are offered too.
+					// RemoteHTTPRequest offers TLS 1.0 to 1.2.
 					SslStream ssl = new SslStream(stream, false);
-					ssl.AuthenticateAsServer(m_certificate, false, SslProtocols.Tls | SslProtocols.Tls12 | SslProtocols.Tls13, false);
+					ssl.AuthenticateAsServer(m_certificate, false, SslProtocols.Tls12 | SslProtocols.Tls13, false);
 					stream = ssl;
 				}
 				connection = new HttpConnection(stream);

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Collections.Concurrent;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using KingdomsClient;
@@ -109,6 +113,60 @@ namespace Kingdoms.Tests
             LoginClient closed = new TWASLoginClient(address);
             closed.StartTrial();
             Assert.Equal(LocalizedStringID.General_Message_Disconnected, NextResult(closed).GetFirstError());
+        }
+
+        /// <summary>A realm box connection (HTTPRequest) to a port where no box listens reports the
+        /// failed connect as an error.</summary>
+        [Fact]
+        public void ARefusedBoxConnectionIsReportedAsAnError()
+        {
+            TcpListener box = new TcpListener(IPAddress.Loopback, 0);
+            box.Start();
+            int port = ((IPEndPoint)box.LocalEndpoint).Port;
+            box.Stop();
+            BlockingCollection<string> errors = new BlockingCollection<string>();
+            HTTPRequest request = HTTPRequest.Create();
+            request.OnError = (message, response) => errors.Add(message);
+
+            request.Connect("localhost", port);
+
+            string error;
+            Assert.True(errors.TryTake(out error, 10000));
+            Assert.Equal("General_Message_Disconnected", error);
+        }
+
+        /// <summary>A box's reply whose body comes in two writes reaches the client whole.</summary>
+        [Fact]
+        public void ABoxReplyInTwoWritesIsReceivedWhole()
+        {
+            TcpListener box = new TcpListener(IPAddress.Loopback, 0);
+            box.Start();
+            new Thread(() =>
+            {
+                using (RSA rsa = RSA.Create(2048))
+                using (X509Certificate2 made = new CertificateRequest("CN=GALDAVIA_Server", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)))
+                using (TcpClient client = box.AcceptTcpClient())
+                using (SslStream ssl = new SslStream(client.GetStream()))
+                {
+                    ssl.AuthenticateAsServer(X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null));
+                    foreach (string part in new[] { "HTTP/1.1 200 OK\r\nContent-Length: 10\r\n\r\nhello", "world" })
+                    {
+                        ssl.Write(Encoding.ASCII.GetBytes(part));
+                        ssl.Flush();
+                        Thread.Sleep(500);
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            BlockingCollection<string> received = new BlockingCollection<string>();
+            HTTPRequest request = HTTPRequest.Create();
+            request.OnReceive = (message, response) => received.Add(Encoding.ASCII.GetString(response.Bytes, 0, response.BytesRead));
+
+            request.Connect("127.0.0.1", ((IPEndPoint)box.LocalEndpoint).Port);
+
+            string body;
+            Assert.True(received.TryTake(out body, 10000));
+            Assert.Equal("helloworld", body);
+            box.Stop();
         }
     }
 }
