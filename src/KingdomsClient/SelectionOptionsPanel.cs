@@ -226,10 +226,9 @@ namespace KingdomsClient
                 // Show the action cells if we have any ( e.g. haven't already taken something )
                 if( m_selectedCell.HasStructure )
                 {
-                    // The passed set is kept as is, not copied, and a null set leaves
-                    // m_activeActionCells null, which ShowActionIcons and ClearActionIcons would
-                    // then iterate.
-                    m_activeActionCells = cells;
+                    // The passed set is kept as is, not copied; a null set is replaced by an
+                    // empty one.
+                    m_activeActionCells = cells ?? new HashSet<GridCell>();
                     m_actionCellsIconType = actionIcon;
                     ShowActionIcons();
                 }
