@@ -230,6 +230,7 @@ namespace KingdomsClient
                     Transform.gameObject.SetActive(true);
                     break;
                 case PlatformQualitySettings.ESoldiersTech.Sprites:
+                    m_enabled = true;
                     Transform.gameObject.SetActive(true);
                     break;
                 
