@@ -620,8 +620,8 @@ namespace KingdomsClient
                 this.ReturnToMainState();
             }
 
-            // This is reset on every path so the next finger-up is processed normally.
-            this.ClientRealmState.DismissNextFingerUp = false;
+            // The next finger-up is dismissed only while the action mode continues.
+            this.ClientRealmState.DismissNextFingerUp = dismissTouchChange;
             return validOrder;
         }
 
