@@ -310,9 +310,9 @@ namespace KingdomsClient
 				newNode.transform.parent = cell.GroupNode;
 				newNode.transform.position = basePos + item.Key.transform.position;
 				m_effectsLists[cell][(int)showCondition, direction].Add(newNode);
-				// The marker child is consumed once the effect replaces it, so calling this again
-				// on the same model finds no markers to use.
-				UnityEngine.Object.Destroy(item.Key);
+				// The marker child is hidden once the effect replaces it, so calling this again
+				// on the same model still finds its markers.
+				item.Key.SetActive(false);
 			}
 		}
 
