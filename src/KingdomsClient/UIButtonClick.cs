@@ -81,8 +81,9 @@ namespace KingdomsClient
                 return;
             }
             // With ParentProxy set, the parent handles the event and this button does nothing.
-            if (TryPassToParent)
+            if (ParentProxy && transform.parent != null && transform.parent.GetComponent<UIButtonClick> () != null)
             {
+                transform.parent.GetComponent<UIButtonClick> ().OnPress (down);
                 return;
             }
             ClientRealm clientRealm = Camera.main != null ? Camera.main.GetComponent<ClientRealm> () : null;
