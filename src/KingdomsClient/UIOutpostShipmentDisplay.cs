@@ -55,9 +55,8 @@ namespace KingdomsClient
 
                 if (!childAlreadyExists)
                 {
-                    // Add throws if the same resource type was already added as a clone in an
-                    // earlier call.
-                    m_createdItems.Add(resourceType, item);
+                    // The same resource type may already be recorded from an earlier call.
+                    m_createdItems[resourceType] = item;
                 }
                 else
                 {
