@@ -660,6 +660,27 @@ namespace KingdomsClient
 			    soldierView.Destroy();
 
 			DestroySwarmObjects(false);
+
+			UnityEngine.Object.Destroy(m_bannerTransform.gameObject);
+			UnityEngine.Object.Destroy(m_highlightIcon.gameObject);
+
+			if (m_chargingIcon != null)
+			{
+				UnityEngine.Object.Destroy(m_chargingIcon.gameObject);
+				m_chargingIcon = null;
+			}
+
+			if (m_chargeBoostLabel != null)
+			{
+				UnityEngine.Object.Destroy(m_chargeBoostLabel.gameObject);
+				m_chargeBoostLabel = null;
+			}
+
+			if (m_chargeBoostSprite != null)
+			{
+				UnityEngine.Object.Destroy(m_chargeBoostSprite.gameObject);
+				m_chargeBoostSprite = null;
+			}
 		}
 
 		/// <summary>
@@ -952,7 +973,8 @@ namespace KingdomsClient
             {
                 if (Model.Frightened)
                 {
-                    m_bannerEffectWarcry = Army.Battlefield.SoldierEffectManager.AddWarcry2Banner(m_bannerPennant);
+                    if (m_bannerEffectWarcry == null)
+                        m_bannerEffectWarcry = Army.Battlefield.SoldierEffectManager.AddWarcry2Banner(m_bannerPennant);
                 }
                 else if (m_bannerEffectWarcry != null)
                 {
