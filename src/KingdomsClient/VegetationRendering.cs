@@ -651,7 +651,7 @@ namespace KingdomsClient
 				return;
 			}
 			//Billboard
-			if (random.NextDouble() > typePlaceElement.ChanceIsBillboardPercent / 100f)
+			if (random.NextDouble() < typePlaceElement.ChanceIsBillboardPercent / 100f)
 			{
 				if (typePlaceElement.BillboardInfos.Length > 0)
 				{
