@@ -74,6 +74,11 @@ namespace KingdomsClient
 		/// </summary>
 		public void Update(Transform parent)
 		{
+			foreach (GameObject go in m_waterfalls)
+			{
+				UnityEngine.Object.Destroy(go);
+			}
+			m_waterfalls.Clear();
 			CreateMesh(parent);
 		}
 
