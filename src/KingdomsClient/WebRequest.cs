@@ -100,6 +100,10 @@ namespace KingdomsClient
             {
                 onError.Invoke("Invalid query", HTTPResponse.CreateResponse(500, "Invalid query", 0));
             }
+            if (host == null)
+            {
+                return;
+            }
             Send(host, port, query, onError, onReceive, onSend);
         }
 
