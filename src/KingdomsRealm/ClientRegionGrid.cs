@@ -214,6 +214,11 @@ namespace KingdomsRealm
 			// they merge into one outline. Only polys[0] is kept, which is the first result
 			// polygon.
 			polys = ClipperLib.Clipper.OffsetPolygons(polys, ClipperScale, ClipperLib.JoinType.jtMiter);
+			if (polys.Count == 0)
+			{
+				OpenRegionPolygon = new List<Vector3>();
+				return;
+			}
 			OpenRegionPolygon = KingdomsClient.TerrainUtilities.CreatePolygonFromVertices(polys[0], (int)ClipperScale);
 		}
 	}
