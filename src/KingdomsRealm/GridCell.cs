@@ -451,11 +451,12 @@ namespace KingdomsRealm {
         }
         int neighbourIndex = neighbour.DirectionTo(this, false);
         if(neighbourIndex >= 0) {
-          // The loop variable d is never used, so each matching neighbour adds 6 to the count
-          // instead of 1.
+          // The loop variable d is never used; the loop stops at the first match, so each
+          // matching neighbour adds 1 to the count.
           for(int d = 0; d < 6; ++d) {
             if(neighbour.HasExplicitConnection(neighbourIndex)) {
               count++;
+              break;
             }
           }
         }
