@@ -614,7 +614,8 @@ namespace KingdomsRealm
             // table. The last level is then refreshed so the change is not reported as a level-up.
             set
             {
-                m_lordHonor = BattleSystemSettings.HonorLevelRewards[Math.Min(BattleSystemSettings.HonorLevelRewards.Length - 1, value)].RequiredHonor;
+                int index = Math.Min(BattleSystemSettings.HonorLevelRewards.Length, value) - 1;
+                m_lordHonor = index >= 0 ? BattleSystemSettings.HonorLevelRewards[index].RequiredHonor : 0;
                 m_lastLordHonorLevel = LordLevel;
             }
         }
@@ -1421,7 +1422,7 @@ namespace KingdomsRealm
 
         /// <summary>
         /// The table index is the active market count minus 1, capped to the last entry of the gold
-        /// table. With no active markets the index is -1. The skilled-worker bonus is added as
+        /// table. With no active markets the index is 0. The skilled-worker bonus is added as
         /// whole percentage points. The count always comes from ActiveMarkets, while the bonus uses
         /// the list passed in.
         /// </summary>
@@ -1431,7 +1432,7 @@ namespace KingdomsRealm
             bool gold = currency == ResourceType.Gold;
             // The index limit comes from the gold table, so the common-resource table must have at
             // least as many entries.
-            int index = Math.Min(MarketCountGoldExchangeRates.Length - 1, marketCount - 1);
+            int index = Math.Max(0, Math.Min(MarketCountGoldExchangeRates.Length - 1, marketCount - 1));
             int exchangeRate = gold ? MarketCountGoldExchangeRates[index] : MarketCountExchangeRates[index];
             if (useBonuses)
             {
@@ -1458,11 +1459,11 @@ namespace KingdomsRealm
 
         /// <summary>
         /// Only churches, markets and knights' quarters have a base limit. Other types start at
-        /// int.MaxValue, so a master bonus added to them would overflow.
+        /// int.MaxValue, and a master bonus added to them leaves them at int.MaxValue.
         /// </summary>
         public int GetCellTypeLimit(GridCellType cellType)
         {
-            int limit = int.MaxValue;
+            long limit = int.MaxValue;
             switch (cellType)
             {
                 case GridCellType.Church:
@@ -1501,7 +1502,7 @@ namespace KingdomsRealm
                         break;
                 }
             }
-            return limit;
+            return (int)Math.Min(int.MaxValue, limit);
         }
 
         public bool AnyCastleInRange(GridCell from, int range)

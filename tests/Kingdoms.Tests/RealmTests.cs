@@ -123,6 +123,12 @@ namespace Kingdoms.Tests
             var shear = PlayerActionEvaluator.EvaluateGrazerAction(realm, grass, GrazerCapability.Clear);
             Assert.False(shear.CanPerform);
             Assert.Equal("Incapable", shear.FirstError);
+
+            // A master raising the woodcutters' limit leaves them unlimited.
+            var battle = Battle();
+            battle.MasterTypeDetails = new[] { new BattleSystemSetup.MasterDetails(MasterType.Surveyor, null, MasterEffectType.IncreaseWoodcutterLimit, 2, new List<GridCellType> { GridCellType.WoodCutter }) };
+            realm = Build(battle, "", T(ClientRealmStateSerializationToken.AssignedMasters) + " 1 Surveyor 4 4\n");
+            Assert.True(PlayerActionEvaluator.EvaluateConstructionAction(realm, realm.HexGrid.GetCell(3, 5), GridCellType.WoodCutter).CanPerform);
         }
 
         [Fact]
