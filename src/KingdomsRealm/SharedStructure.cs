@@ -239,9 +239,9 @@ public abstract class SharedStructure {
     public Dictionary<GridCell, int> GetPropagationCellsAndDistances(bool sameLevel) {
         var cellsAndDistances = new Dictionary<GridCell, int>();
         if(GridCell.IsPropagator) {
-            // PropagationRange is used whole here, so any dig count stored in bits 8-15 by
-            // InitialDigCount would widen the range.
-            var possibleCellsAndDistances = GridCell.GetCellsInRange(Propagator.PropagationRange, false);
+            // Only the low byte of PropagationRange is the range, because bits 8-15 hold the dig
+            // count stored by InitialDigCount.
+            var possibleCellsAndDistances = GridCell.GetCellsInRange(Propagator.PropagationRange & 0xFF, false);
             // This master effect bypasses the IsFertile check for every candidate cell.
             var treatWheatFarmFieldsAsFertile = GridCell.AssignedMasterEffectType == MasterEffectType.AllWheatFieldsConsideredFertile;
             foreach(var cell in possibleCellsAndDistances.Keys) {
