@@ -25,9 +25,9 @@ public class MasterObjectiveDetails
 	{
 		get
 		{
-			// A ProgressCount2 of zero or below counts as having no secondary goal, so only
-			// ProgressCount1 has to reach the target.
-			return ProgressCount1 >= ObjectiveCount && (ProgressCount2 <= 0 || ProgressCount2 >= ObjectiveCount);
+			// Without a secondary goal only ProgressCount1 has to reach the target; with one,
+			// ProgressCount2 has to reach it as well.
+			return ProgressCount1 >= ObjectiveCount && (!HasSecondaryObjective || ProgressCount2 >= ObjectiveCount);
 		}
 	}
 

@@ -236,6 +236,8 @@ namespace Kingdoms.Tests
             Assert.False(master.HandleGameAction(won(DifficultyType.Challenging), realm));
             Assert.True(master.HandleGameAction(won(DifficultyType.Brutal), realm));
             Assert.Equal(5, master.ProgressCount1);
+            // An objective with a secondary goal is complete only when both counts reach the target.
+            Assert.False(Build(null, "", T(ClientRealmStateSerializationToken.MasterTypeObjective) + " v,Surveyor,HaveVeryHighAndVeryLowCells,5,5,0\n").ActiveMasterObjective.IsComplete);
         }
 
         [Fact]
