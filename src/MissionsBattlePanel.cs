@@ -237,9 +237,10 @@ public class MissionsBattlePanel : GamePanel
 
 	private void UpdateEnemyArmyUI(bool autoSelect)
 	{
-		// Indexing m_battleDictionary directly requires the selected type to be one of the three
-		// keys. It is not valid while the selection is still MissionType.None.
-		BattleSystemSetup.MissionSetup missionSetup = m_battleDictionary[m_selectedMissionType];
+		// A selection that is not one of the three keys, such as MissionType.None, passes no
+		// mission.
+		BattleSystemSetup.MissionSetup missionSetup;
+		m_battleDictionary.TryGetValue(m_selectedMissionType, out missionSetup);
 		UIArmyLayout.UpdateEnemyArmyStands(ClientRealmState, Transform, 
 			m_unitStands, missionSetup, m_unitSelectionLabel, m_selectedEnemyUnitIndex, autoSelect);
 	}
@@ -297,6 +298,14 @@ public class MissionsBattlePanel : GamePanel
 		if(battlePipItem != null)
 		{
 			NGUITools.SetActive(battlePipItem.Transform.gameObject, false);
+			// The old marker is released so the search below may pick it again.
+			m_battlePipItems[(int) missionType] = null;
+		}
+
+		// A type with no current mission keeps no marker.
+		if(m_battleDictionary[missionType] == null)
+		{
+			return;
 		}
 
 		// Seeding from the mission's name gives the same starting pip each time a given mission is
