@@ -6,7 +6,7 @@ public class QuestObjectiveCatchFish : QuestObjective
     public QuestObjectiveCatchFish(string instructionLabel, params object[] data)
         : base(instructionLabel)
     {
-        if (data != null)
+        if (data != null && data.Length > 0)
         {
             this.TargetCount = (int)data[0];
         }
