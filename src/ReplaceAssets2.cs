@@ -24,6 +24,7 @@ public class ReplaceAssets2 : MonoBehaviour {
 		}
 	
 	public void AlingItems(){
+		if (ReplaceAssetsGroup==null){ return; }
 		foreach(ReplaceAssetsGroup2 Asset in ReplaceAssetsGroup){
 			if (Asset.Objects==null){
 				Asset.Objects = new ReplaceAssetsGroupObject2[Items];
