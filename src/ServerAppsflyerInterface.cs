@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -27,7 +28,7 @@ public static class ServerAppsflyerInterface
 				// every other parameter value is written as a string.
 				if( param.Key == "af_revenue" )
 				{
-					eventParams[i++] = "\"" + param.Key + "\": " + param.Value;
+					eventParams[i++] = "\"" + param.Key + "\": " + Convert.ToString( param.Value, CultureInfo.InvariantCulture );
 				}
 				else
 				{
