@@ -150,9 +150,9 @@ public class ServerMilitary
             int numOfMatches = 0;
             foreach( var checkConfig in powerConfigs )
             {
-                // The comparison is by reference, so only the same instance listed twice counts as
-                // a duplicate; two equal configs do not.
-                if( (object)powerConfig == (object)checkConfig )
+                // The comparison is by power type, so two entries of the same non-None type count
+                // as a duplicate; empty slots may repeat.
+                if( powerConfig.Type != PowerType.None && powerConfig.Type == checkConfig.Type )
                     ++numOfMatches;
             }
 

@@ -404,6 +404,7 @@ namespace Kingdoms.Tests
             var swarm = new MilitaryConfig.PowerConfig { Type = PowerType.Swarm, Rank = 1 };
             var none = new MilitaryConfig.PowerConfig { Type = PowerType.None };
             Assert.False(military.TrySetPowerConfig(new List<MilitaryConfig.PowerConfig> { swarm, swarm }, out _)); // the same entry twice
+            Assert.False(military.TrySetPowerConfig(new List<MilitaryConfig.PowerConfig> { swarm, new MilitaryConfig.PowerConfig { Type = PowerType.Swarm, Rank = 1 } }, out _)); // the same power twice
             Assert.False(military.TrySetPowerConfig(new List<MilitaryConfig.PowerConfig> { new MilitaryConfig.PowerConfig { Type = PowerType.Reinforce, Rank = 1 } }, out _)); // locked
             Assert.Equal(PowerType.WarCry, military.PowersConfig[0].Type);
             Assert.True(military.TrySetPowerConfig(new List<MilitaryConfig.PowerConfig> { new MilitaryConfig.PowerConfig { Type = PowerType.WarCry, Rank = 2 }, swarm, none }, out List<PowerType> added));
