@@ -124,8 +124,8 @@ public class TerrainBankCountourRenderer
                 vectorCache = p2[d2] - p1[rngDir];  // Cache between 2 points IE: start of edge on p1 and end of edge on p2
                 
                 // Fraction of the way up the slope where the water line meets it; for example a
-                // depth of 2 over a rise of 8 gives 0.25. A zero rise makes this divide by zero.
-                float mid = waterPoolDif / vectorCache.y;
+                // depth of 2 over a rise of 8 gives 0.25. A non-positive depth or rise gives 0.
+                float mid = waterPoolDif > 0 && vectorCache.y > 0 ? waterPoolDif / vectorCache.y : 0;
 
                 float opMeanThingy = 1f - mid; // 1 - mid
                 Vector3 normal = new Vector3(vectorCache.x, 0, vectorCache.z).normalized;
@@ -134,9 +134,9 @@ public class TerrainBankCountourRenderer
 
                 hasEdge = true;
             }
-            else 
+            else if (cell.NeighboursIncludingHardLocked[(startDirection + 1) % 6] != null)
             {
-                // This neighbour lookup is not null-checked, so a missing neighbour here throws.
+                // Only reached when the following neighbour exists; otherwise no start edge is set.
                 var beyondCell = (KingdomsClient.ClientGridCell)cell.NeighboursIncludingHardLocked[(startDirection + 1) % 6];
                 List<UnityEngine.Vector3> p1b = GetPolygon(beyondCell);
                 int rngDir = (startDirection + 5) % 6;

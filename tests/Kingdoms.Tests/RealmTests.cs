@@ -386,6 +386,15 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
+        public void WaterAtTheMapBorderIsRendered()
+        {
+            // Water at (7, 3) and (7, 2), unlocked by the realm box: (7, 3) has no east neighbour.
+            string water = (char)ClientHexGridSerializationToken.Cell + " 7 {0} " + (int)GridCellType.Grass + " 2 3 0 2 0 " + (int)MobileType.None + " 0 " + (int)MasterType.None + " " + (int)UnitType.None + "\n";
+            var realm = Build(null, "", "", string.Format(water, 3) + (char)ClientHexGridSerializationToken.ManualLocks + " { 7 3 Unlocked 7 2 Unlocked }\n", string.Format(water, 2));
+            Assert.True(realm.HexGrid.GetCell(7, 3).HasWater);
+        }
+
+        [Fact]
         public void ServerWritersAreReadBackByClientReaders()
         {
             var realm = Build();
