@@ -83,6 +83,7 @@ public class TextParse
                     if ((text[pos] == '\n') || (text[pos] == '\t')) break;
                     pos++;
                 }
+                if (IsEnd()) break;
             }
             else if (!SkipChar(re, skipChars))
                 break;
@@ -169,6 +170,7 @@ public class TextParse
     public string GetLine()
     {
         int i = pos;
+        int len = -1;
         //
         // найти конец строки
         //
@@ -177,14 +179,15 @@ public class TextParse
             char c = text[pos];
             if ((c == '\n') || (c == '\r'))
             {
+                len = pos - i;
                 pos++;
                 break;
             }
             pos++;
         }
-        // The substring drops the first character and the consumed line break, so "a\nb" read from
-        // position 0 yields an empty string.
-        return text.Substring(i + 1, pos - i - 2);
+        // The substring excludes the consumed line break, so "a\nb" read from
+        // position 0 yields "a".
+        return text.Substring(i, len < 0 ? pos - i : len);
     }
 
     //
