@@ -183,8 +183,8 @@ public static class UIArmyLayout
             {
                 int index = (row * 3) + column;
 
-                UnitType unitType = missionSetup.UnitTypes[row, column];
-                int unitTierIndex = missionSetup.UnitTiers[row, column];
+                UnitType unitType = missionSetup != null ? missionSetup.UnitTypes[row, column] : UnitType.None;
+                int unitTierIndex = missionSetup != null ? missionSetup.UnitTiers[row, column] : -1;
 
                 if (unitType != UnitType.None)
                 {
