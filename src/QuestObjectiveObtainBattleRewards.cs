@@ -6,7 +6,7 @@ public class QuestObjectiveObtainBattleRewards : QuestObjective
     public QuestObjectiveObtainBattleRewards(string instructionLabel, params object[] data)
         : base(instructionLabel)
     {
-        if (data != null)
+        if (data != null && data.Length > 1)
         {
             // Data must hold the resource type as an int first and the target count second.
             this.ResourceType = (ResourceType)((int)data[0]);
