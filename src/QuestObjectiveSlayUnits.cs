@@ -9,9 +9,8 @@ public class QuestObjectiveSlayUnits : QuestObjective
 	public QuestObjectiveSlayUnits(string instructionLabel, params object[] data)
 		: base(instructionLabel)
 	{
-		if (data != null)
+		if (data != null && data.Length > 0)
 		{
-			// Guards only null, so an empty data array fails here.
 			TargetCount = (int)data[0];
 		}
 	}
