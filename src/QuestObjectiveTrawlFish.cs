@@ -7,7 +7,7 @@ public class QuestObjectiveTrawlFish : QuestObjective
     public QuestObjectiveTrawlFish(string instructionLabel, params object[] data)
         : base(instructionLabel)
     {
-        if (data != null)
+        if (data != null && data.Length > 0)
         {
             this.TargetCount = (int)data[0];
         }
