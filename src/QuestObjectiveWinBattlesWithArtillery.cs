@@ -8,7 +8,7 @@ public class QuestObjectiveWinBattlesWithArtillery : QuestObjective
 	public QuestObjectiveWinBattlesWithArtillery(string instructionLabel, params object[] data)
 		: base(instructionLabel)
 	{
-		if (data != null)
+		if (data != null && data.Length > 0)
 		{
 			ArtilleryCount = (int)data[0];
 		}
