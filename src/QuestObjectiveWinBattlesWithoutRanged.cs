@@ -9,7 +9,7 @@ public class QuestObjectiveWinBattlesWithoutRanged : QuestObjective
 	public QuestObjectiveWinBattlesWithoutRanged(string instructionLabel, params object[] data)
 		: base(instructionLabel)
 	{
-		if (data != null)
+		if (data != null && data.Length > 0)
 		{
 			TargetCount = (int)data[0];
 		}
