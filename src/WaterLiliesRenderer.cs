@@ -39,7 +39,7 @@ public class WaterLiliesRenderer
         for (int i = 0; i < 6; i++)
         {
             var neighbour = (ClientGridCell)cell.NeighboursIncludingHardLocked[i];
-            if (neighbour.HasWater)
+            if (neighbour != null && neighbour.HasWater)
             {
                 lakeIndex = i;
                 break;
@@ -55,7 +55,7 @@ public class WaterLiliesRenderer
         for (int i = 0; i < 6; i++)
         {
             var lake = (ClientGridCell)cell.NeighboursIncludingHardLocked[(lakeIndex + i) % 6];
-            if (lake.Height < cell.Height || lake.HasWater && lake.WaterPoolHeight != cell.WaterPoolHeight)
+            if (lake == null || lake.Height < cell.Height || lake.HasWater && lake.WaterPoolHeight != cell.WaterPoolHeight)
             {
                 lakeAmount = 0;
                 break;
