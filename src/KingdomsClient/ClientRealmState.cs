@@ -929,7 +929,7 @@ namespace KingdomsClient
 				if(oCell != null)
 				{
 					bool isBridge = oCell.CellType == GridCellType.Bridge;
-					bool isConnected = isBridge && oCell.Structure.Path != null;
+					bool isConnected = isBridge && oCell.Structure != null && oCell.Structure.Path != null;
 					bool faceSame = oCell.PathDirection == path.PathDirection;
 					bool faceOpposite = oCell.PathDirection == HexDirection.Opposite(path.PathDirection);
 					
@@ -956,11 +956,11 @@ namespace KingdomsClient
 			GridCell neighbourNeg = path.Neighbours[HexDirection.Opposite(path.PathDirection)];
 			
 			bool canDoBridgeTowers = neighbourPos != null && neighbourPos.CellType == GridCellType.Bridge;
-			canDoBridgeTowers &= neighbourPos != null && neighbourPos.Structure.Path != null;
+			canDoBridgeTowers &= neighbourPos != null && neighbourPos.Structure != null && neighbourPos.Structure.Path != null;
 			canDoBridgeTowers &= neighbourPos != null && (neighbourPos.PathDirection == path.PathDirection || neighbourPos.PathDirection == HexDirection.Opposite(path.PathDirection));
 
 			bool canDoBridgeTowersNeg = neighbourNeg != null && neighbourNeg.CellType == GridCellType.Bridge;
-			canDoBridgeTowersNeg &= neighbourNeg != null && neighbourNeg.Structure.Path != null;
+			canDoBridgeTowersNeg &= neighbourNeg != null && neighbourNeg.Structure != null && neighbourNeg.Structure.Path != null;
 			canDoBridgeTowersNeg &= neighbourNeg != null && (neighbourNeg.PathDirection == path.PathDirection || neighbourNeg.PathDirection == HexDirection.Opposite(path.PathDirection));
 			
 			if(canDoBridgeTowers && !BridgeTowerConnectionAlreadyExists(path, (ClientGridCell)neighbourPos))
