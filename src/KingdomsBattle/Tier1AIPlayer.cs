@@ -1,16 +1,6 @@
 namespace KingdomsBattle
 {
 	/// <summary>
-	/// Tier 0 keeps the AIPlayer base behaviour unchanged.
-	/// </summary>
-	class Tier0AIPlayer : AIPlayer
-	{
-		public Tier0AIPlayer(ArmyModel army, BattleSimulation simulation) : base(army, simulation, ConsumableType.None)
-		{
-		}
-	}
-
-	/// <summary>
 	/// Tier 1 is a computer opponent that acts at random. Each action has its own countdown and a
 	/// chance roll made through the simulation's seeded random.
 	/// </summary>
