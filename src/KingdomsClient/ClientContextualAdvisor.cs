@@ -275,7 +275,7 @@ namespace KingdomsClient
                     contextualEvent = new DuelingUnlockedEvent();
                     break;
                 case ContextualAdvisorEventType.TrackingAvailable:
-                    contextualEvent = new TrackingAvailabelEvent();
+                    contextualEvent = new TrackingAvailableEvent();
                     break;
                 case ContextualAdvisorEventType.TownBuildingConstruct:
                     contextualEvent = new TownBuildingNeighbourBonusesEvent();

@@ -6,9 +6,9 @@ namespace KingdomsClient
     /// <summary>
     /// All four pages keep the same Track button highlighted while the advisor text changes.
     /// </summary>
-    public class TrackingAvailabelEvent : ClientContextualAdvisorEvent
+    public class TrackingAvailableEvent : ClientContextualAdvisorEvent
     {
-        public TrackingAvailabelEvent()
+        public TrackingAvailableEvent()
             : base()
         {
         }
