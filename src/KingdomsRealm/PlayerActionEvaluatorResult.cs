@@ -3,24 +3,6 @@ using System.Collections.Generic;
 namespace KingdomsRealm
 {
     /// <summary>
-    /// Immutable outcome of a single condition check; values are fixed at construction.
-    /// </summary>
-    public class EvaluatorConditionResult
-    {
-        public EvaluatorConditionResult(LocalizedStringID errorID, string formattedError, bool passed)
-        {
-            ErrorID = errorID;
-            Passed = passed;
-            FormattedError = formattedError;
-        }
-
-        public LocalizedStringID ErrorID            { get; private set; }
-        public bool Passed                          { get; private set; }
-        public string FormattedError                { get; private set; }
-    }
-
-
-    /// <summary>
     /// Snapshot of one evaluation: every property is copied from the evaluator right after Evaluate
     /// runs, so later changes to the evaluator are not seen here.
     /// </summary>
