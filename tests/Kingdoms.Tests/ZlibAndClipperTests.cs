@@ -4,7 +4,7 @@ using Ionic.Zlib;
 using KingdomsClient;
 using Xunit;
 
-public class StandinsJobTests
+public class ZlibAndClipperTests
 {
 	// The preset dictionary the realm server compresses its replies with (as in ZLIBW).
 	private const string ServerDictionary = "Grazer\0Grazing\0Mobile\0Church\0Mansions\0Market\0WaitingToCallIdle\0Sheep\0BlackSmith\0Collector\0Silver\0CreatingWorker\0Houses\0WorkerLifeTime\0SkilledWorkerLifetime\0Barren\0Producing\0Food\0Sand\0TownBuilding\0Single\0Crop\0Sea\0Slope\0Path\0OuterWall\0Recurring\0True\0Constructable\0Structure\0Perimeter\0None\0Riverbed\0Grass\0DecidForest\0Wood\0PineForest\0Producer\0999\0Structure\0Common\0StatesEnd\0False\03\02\01\010\0999\0Cell\0\t\t\0{\0}\00\0";
