@@ -168,7 +168,7 @@ namespace Kingdoms.Tests
             return type + " " + string.Join(" ", args);
         }
 
-        // ---- jobs ------------------------------------------------------------------------------
+        // ---- main behaviour --------------------------------------------------------------------
 
         [Fact]
         public void SeededBattleRunsToAWinnerTheSameTwice()

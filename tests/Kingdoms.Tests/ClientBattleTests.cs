@@ -185,7 +185,7 @@ namespace Kingdoms.Tests
             Host.Step();
         }
 
-        // ---- job -------------------------------------------------------------------------------
+        // ---- main behaviour --------------------------------------------------------------------
 
         /// <summary>
         /// A PvE battle from the server's lines: the setup builds the field, the consumables choice

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
-/// <summary>The login jobs from the start, as the start command runs them with the returning and the
+/// <summary>The login steps from the start, as the start command runs them with the returning and the
 /// registering player's taps (stubs/Player/NewUser.Returning.cs, NewUser.Register.cs).</summary>
 public class LoginFlowTests
 {

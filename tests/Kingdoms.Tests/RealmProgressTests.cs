@@ -8,7 +8,7 @@ using Xunit;
 /// the realm box's trace (GAMESERVER_TRACE=1), and the panels' harmless mistakes, a message and no order.</summary>
 public class RealmProgressTests
 {
-	/// <summary>One run of the flow serves each job's test.</summary>
+	/// <summary>One run of the flow serves every test.</summary>
 	static readonly Lazy<List<string>> ms_log = new Lazy<List<string>>(() => FlowTests.RunPlayer("[NewUser] progress done", 200, "progress", null,
 		new Dictionary<string, string> { { "GAMESERVER_TRACE", "1" }, { "GAMESERVER_LORDLEVEL", "5" }, { "GAMESERVER_COMPLETED", "1" } }));
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>The castle's, the buildings' and the fortune teller's services, from the start command with the tapper's
-/// services flow (stubs/Player/NewUser.Services.cs) and every message traced: each job's order with the values chosen
+/// services flow (stubs/Player/NewUser.Services.cs) and every message traced: each service's order with the values chosen
 /// by taps, for a lord back in his realm (one run serves them all), and the harmless mistakes, which show the game's
 /// message and send nothing.</summary>
 public class RealmServicesTests : IClassFixture<RealmServicesTests.LordBackInHisRealm>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Kingdoms.Tests
 {
     /// <summary>
-    /// The realm's jobs on the realm the program builds from the realm box's text: ClientRealm reads the
+    /// The realm's behaviour on the realm the program builds from the realm box's text: ClientRealm reads the
     /// tuning and the realm, ClientRealmState the realm state (ClientRealmTests.Run).
     /// </summary>
     [Collection("Engine")]
@@ -100,8 +100,6 @@ namespace Kingdoms.Tests
         {
             return (string)typeof(RealmState).GetMethod(writer, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(realm, data);
         }
-
-        // ---- Jobs ----
 
         [Fact]
         public void ConstructionStructureAndGrazerRulesAreChecked()
