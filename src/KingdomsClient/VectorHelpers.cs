@@ -46,30 +46,30 @@ namespace KingdomsClient
             // 0.017453292 is pi/180, converting degrees to radians; for example 90 degrees gives
             // about 1.5708.
             float a = 0.017453292f * antiClockwiseAngleInDegrees;
-            float num1 = Mathf.Cos(a);
-            float num2 = Mathf.Sin(a);
+            float cos = Mathf.Cos(a);
+            float sin = Mathf.Sin(a);
             // Rotation about Y in the XZ plane; y is kept. With 90 degrees, (1,0,0) becomes
             // (0,0,1).
-            return new Vector3(v.x * num1 - v.z * num2, v.y, v.x * num2 + v.z * num1);
+            return new Vector3(v.x * cos - v.z * sin, v.y, v.x * sin + v.z * cos);
         }
 
         public static Vector2 Rotate(this Vector2 v, float antiClockwiseAngleInDegrees)
         {
             float a = 0.017453292f * antiClockwiseAngleInDegrees;
-            float num1 = Mathf.Cos(a);
-            float num2 = Mathf.Sin(a);
-            return new Vector2(v.x * num1 - v.y * num2, v.x * num2 + v.y * num1);
+            float cos = Mathf.Cos(a);
+            float sin = Mathf.Sin(a);
+            return new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos);
         }
 
         public static Vector2 Rotate(this Vector2 v, Vector2 origin, float antiClockwiseAngleInDegrees)
         {
             float a = 0.017453292f * antiClockwiseAngleInDegrees;
-            float num1 = Mathf.Cos(a);
-            float num2 = Mathf.Sin(a);
+            float cos = Mathf.Cos(a);
+            float sin = Mathf.Sin(a);
             // Shifting to the origin first makes the rotation pivot on origin rather than on
             // (0,0).
             v -= origin;
-            Vector2 vector2 = new Vector2(v.x * num1 - v.y * num2, v.x * num2 + v.y * num1);
+            Vector2 vector2 = new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos);
             return origin + vector2;
         }
 
@@ -81,9 +81,9 @@ namespace KingdomsClient
         {
             // Gives a unit direction on the XZ plane: 0 degrees is +X, 90 degrees is +Z.
             float a = (float)antiClockwiseAngleInDegrees * Mathf.Deg2Rad;
-            float num1 = Mathf.Cos(a);
-            float num2 = Mathf.Sin(a);
-            return new Vector3(num1, 0, num2);
+            float cos = Mathf.Cos(a);
+            float sin = Mathf.Sin(a);
+            return new Vector3(cos, 0, sin);
         }
     }
 }
