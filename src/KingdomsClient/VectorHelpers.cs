@@ -69,8 +69,7 @@ namespace KingdomsClient
             // Shifting to the origin first makes the rotation pivot on origin rather than on
             // (0,0).
             v -= origin;
-            Vector2 vector2 = new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos);
-            return origin + vector2;
+            return origin + new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos);
         }
 
         public static Vector3 ToVector3(this Vector2D v)
