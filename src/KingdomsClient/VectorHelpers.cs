@@ -43,9 +43,8 @@ namespace KingdomsClient
 
         public static Vector3 RotateY(this Vector3 v, float antiClockwiseAngleInDegrees)
         {
-            // 0.017453292 is pi/180, converting degrees to radians; for example 90 degrees gives
-            // about 1.5708.
-            float a = 0.017453292f * antiClockwiseAngleInDegrees;
+            // Degrees to radians; for example 90 degrees gives about 1.5708.
+            float a = Mathf.Deg2Rad * antiClockwiseAngleInDegrees;
             float cos = Mathf.Cos(a);
             float sin = Mathf.Sin(a);
             // Rotation about Y in the XZ plane; y is kept. With 90 degrees, (1,0,0) becomes
@@ -55,7 +54,7 @@ namespace KingdomsClient
 
         public static Vector2 Rotate(this Vector2 v, float antiClockwiseAngleInDegrees)
         {
-            float a = 0.017453292f * antiClockwiseAngleInDegrees;
+            float a = Mathf.Deg2Rad * antiClockwiseAngleInDegrees;
             float cos = Mathf.Cos(a);
             float sin = Mathf.Sin(a);
             return new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos);
@@ -63,7 +62,7 @@ namespace KingdomsClient
 
         public static Vector2 Rotate(this Vector2 v, Vector2 origin, float antiClockwiseAngleInDegrees)
         {
-            float a = 0.017453292f * antiClockwiseAngleInDegrees;
+            float a = Mathf.Deg2Rad * antiClockwiseAngleInDegrees;
             float cos = Mathf.Cos(a);
             float sin = Mathf.Sin(a);
             // Shifting to the origin first makes the rotation pivot on origin rather than on
