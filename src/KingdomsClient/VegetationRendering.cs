@@ -496,34 +496,34 @@ namespace KingdomsClient
 			ClientVegetationSetup clientVegetationSettings = ClientRealm.VegetationSettings;
 			float cellTotalWidth = ClientRealm.TerrainSettings.CellTotalWidth;
 			// Hex rows overlap, so the row pitch is three quarters of the cell's middle height.
-			float num = 0.75f * hexGrid.CellHeightMiddle;
-			float num2 = cellTotalWidth * (0.5f + (float)hexGrid.CellCountX);
-			float num3 = num * (float)hexGrid.CellCountY + 0.5f * hexGrid.CellHeightSide;
-			float num4 = cellTotalWidth / (float)clientVegetationSettings.VegetationPointsPerCell;
-			float num5 = num4;
-			Vector3 vector = new Vector3(-0.5f * cellTotalWidth, 0f, -0.5f * hexGrid.CellHeightSide);
-			Vector3 vector2 = vector + new Vector3(0.5f * num2, 0f, 0.5f * num3);
-			float num6 = Mathf.Cos(0.017453292f * clientVegetationSettings.VegetationPointsRotation);
-			float num7 = Mathf.Sin(0.017453292f * clientVegetationSettings.VegetationPointsRotation);
+			float rowPitch = 0.75f * hexGrid.CellHeightMiddle;
+			float mapSizeX = cellTotalWidth * (0.5f + (float)hexGrid.CellCountX);
+			float mapSizeZ = rowPitch * (float)hexGrid.CellCountY + 0.5f * hexGrid.CellHeightSide;
+			float pointSpacingX = cellTotalWidth / (float)clientVegetationSettings.VegetationPointsPerCell;
+			float pointSpacingZ = pointSpacingX;
+			Vector3 mapCorner = new Vector3(-0.5f * cellTotalWidth, 0f, -0.5f * hexGrid.CellHeightSide);
+			Vector3 mapCentre = mapCorner + new Vector3(0.5f * mapSizeX, 0f, 0.5f * mapSizeZ);
+			float cos = Mathf.Cos(0.017453292f * clientVegetationSettings.VegetationPointsRotation);
+			float sin = Mathf.Sin(0.017453292f * clientVegetationSettings.VegetationPointsRotation);
 			// Grows the sampling rectangle to the bounding box of the rotated map, so every cell
 			// is still covered once the points are rotated back.
-			float num8 = num2 * num6 + num3 * num7;
-			float num9 = num2 * num7 + num3 * num6;
+			float rotatedSizeX = mapSizeX * cos + mapSizeZ * sin;
+			float rotatedSizeZ = mapSizeX * sin + mapSizeZ * cos;
 			// A fixed seed gives the same point layout on every rebuild, including after lock
 			// changes.
 			System.Random r = new System.Random(12345);
 			// Rotates the points about the map centre: translate to the centre, rotate, translate
 			// back.
-			Matrix4x4 matrix4x = Matrix4x4.TRS(vector2, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, -clientVegetationSettings.VegetationPointsRotation, 0f), Vector3.one) * Matrix4x4.TRS(-vector2, Quaternion.identity, Vector3.one);
-			List<GridCellVegetationPoint.Influence> list = new List<GridCellVegetationPoint.Influence>();
-			float num10 = vector2.z - 0.5f * num9;
-			float num12 = clientVegetationSettings.VegetationPointsPositionRandomPercent / 100f;
-			while (num10 <= vector2.z + 0.5f * num9)
+			Matrix4x4 rotationAboutCentre = Matrix4x4.TRS(mapCentre, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, -clientVegetationSettings.VegetationPointsRotation, 0f), Vector3.one) * Matrix4x4.TRS(-mapCentre, Quaternion.identity, Vector3.one);
+			List<GridCellVegetationPoint.Influence> influences = new List<GridCellVegetationPoint.Influence>();
+			float z = mapCentre.z - 0.5f * rotatedSizeZ;
+			float randomFraction = clientVegetationSettings.VegetationPointsPositionRandomPercent / 100f;
+			while (z <= mapCentre.z + 0.5f * rotatedSizeZ)
 			{
-				for (float num13 = vector2.x - 0.5f * num8; num13 <= vector2.x + 0.5f * num8; num13 += num4)
+				for (float x = mapCentre.x - 0.5f * rotatedSizeX; x <= mapCentre.x + 0.5f * rotatedSizeX; x += pointSpacingX)
 				{
-					Vector3 position = new Vector3(num13, 0f, num10) + new Vector3(r.Next(num12) * num4, 0f, r.Next(num12) * num5);
-					position = matrix4x.MultiplyPoint(position);
+					Vector3 position = new Vector3(x, 0f, z) + new Vector3(r.Next(randomFraction) * pointSpacingX, 0f, r.Next(randomFraction) * pointSpacingZ);
+					position = rotationAboutCentre.MultiplyPoint(position);
 					ClientGridCell cell = hexGrid.GetCell(position);
 					if (cell != null)
 					{
@@ -535,46 +535,46 @@ namespace KingdomsClient
 						{
 							Position = position
 						};
-						list.Clear();
+						influences.Clear();
 						float magnitude = (cell.Position2D - position).magnitude;
 						// Weight falls linearly from 1 at the cell centre to 0 at one middle
 						// height away. The own cell is always added, even with weight 0.
-						float num14 = Mathf.Max(1f - magnitude / hexGrid.CellHeightMiddle, 0f);
-						list.Add(new GridCellVegetationPoint.Influence
+						float weight = Mathf.Max(1f - magnitude / hexGrid.CellHeightMiddle, 0f);
+						influences.Add(new GridCellVegetationPoint.Influence
 						{
 							Cell = cell,
-							Amount = num14
+							Amount = weight
 						});
-						gridCellVegetationPoint.TotalInfluence += num14;
+						gridCellVegetationPoint.TotalInfluence += weight;
 						for (int i = 0; i < 6; i++)
 						{
-							ClientGridCell clientGridCell2 = (ClientGridCell)cell.Neighbours[i];
-							if (clientGridCell2 != null)
+							ClientGridCell neighbour = (ClientGridCell)cell.Neighbours[i];
+							if (neighbour != null)
 							{
-								magnitude = (clientGridCell2.Position2D - position).magnitude;
-								num14 = 1f - magnitude / hexGrid.CellHeightMiddle;
-								if (num14 > 0f)
+								magnitude = (neighbour.Position2D - position).magnitude;
+								weight = 1f - magnitude / hexGrid.CellHeightMiddle;
+								if (weight > 0f)
 								{
-									list.Add(new GridCellVegetationPoint.Influence
+									influences.Add(new GridCellVegetationPoint.Influence
 									{
-										Cell = clientGridCell2,
-										Amount = num14
+										Cell = neighbour,
+										Amount = weight
 									});
-									gridCellVegetationPoint.TotalInfluence += num14;
+									gridCellVegetationPoint.TotalInfluence += weight;
 									// At most four influences are kept per point: the own cell
 									// plus up to three neighbours.
-									if (list.Count >= 4)
+									if (influences.Count >= 4)
 									{
 										break;
 									}
 								}
 							}
 						}
-						gridCellVegetationPoint.Influences = list.ToArray();
+						gridCellVegetationPoint.Influences = influences.ToArray();
 						cell.VegetationPoints.Add(gridCellVegetationPoint);
 					}
 				}
-				num10 += num5;
+				z += pointSpacingZ;
 			}
 			GridCell[,] cells2 = hexGrid.Cells;
 			int length3 = cells2.GetLength(0);
