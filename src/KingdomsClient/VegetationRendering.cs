@@ -499,8 +499,7 @@ namespace KingdomsClient
 			float rowPitch = 0.75f * hexGrid.CellHeightMiddle;
 			float mapSizeX = cellTotalWidth * (0.5f + (float)hexGrid.CellCountX);
 			float mapSizeZ = rowPitch * (float)hexGrid.CellCountY + 0.5f * hexGrid.CellHeightSide;
-			float pointSpacingX = cellTotalWidth / (float)clientVegetationSettings.VegetationPointsPerCell;
-			float pointSpacingZ = pointSpacingX;
+			float pointSpacing = cellTotalWidth / (float)clientVegetationSettings.VegetationPointsPerCell;
 			Vector3 mapCorner = new Vector3(-0.5f * cellTotalWidth, 0f, -0.5f * hexGrid.CellHeightSide);
 			Vector3 mapCentre = mapCorner + new Vector3(0.5f * mapSizeX, 0f, 0.5f * mapSizeZ);
 			float cos = Mathf.Cos(0.017453292f * clientVegetationSettings.VegetationPointsRotation);
@@ -520,9 +519,9 @@ namespace KingdomsClient
 			float randomFraction = clientVegetationSettings.VegetationPointsPositionRandomPercent / 100f;
 			while (z <= mapCentre.z + 0.5f * rotatedSizeZ)
 			{
-				for (float x = mapCentre.x - 0.5f * rotatedSizeX; x <= mapCentre.x + 0.5f * rotatedSizeX; x += pointSpacingX)
+				for (float x = mapCentre.x - 0.5f * rotatedSizeX; x <= mapCentre.x + 0.5f * rotatedSizeX; x += pointSpacing)
 				{
-					Vector3 position = new Vector3(x, 0f, z) + new Vector3(r.Next(randomFraction) * pointSpacingX, 0f, r.Next(randomFraction) * pointSpacingZ);
+					Vector3 position = new Vector3(x, 0f, z) + new Vector3(r.Next(randomFraction) * pointSpacing, 0f, r.Next(randomFraction) * pointSpacing);
 					position = rotationAboutCentre.MultiplyPoint(position);
 					ClientGridCell cell = hexGrid.GetCell(position);
 					if (cell != null)
@@ -574,7 +573,7 @@ namespace KingdomsClient
 						cell.VegetationPoints.Add(gridCellVegetationPoint);
 					}
 				}
-				z += pointSpacingZ;
+				z += pointSpacing;
 			}
 			GridCell[,] cells2 = hexGrid.Cells;
 			int length3 = cells2.GetLength(0);
