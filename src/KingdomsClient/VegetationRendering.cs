@@ -502,8 +502,8 @@ namespace KingdomsClient
 			float pointSpacing = cellTotalWidth / (float)clientVegetationSettings.VegetationPointsPerCell;
 			Vector3 mapCorner = new Vector3(-0.5f * cellTotalWidth, 0f, -0.5f * hexGrid.CellHeightSide);
 			Vector3 mapCentre = mapCorner + new Vector3(0.5f * mapSizeX, 0f, 0.5f * mapSizeZ);
-			float cos = Mathf.Cos(0.017453292f * clientVegetationSettings.VegetationPointsRotation);
-			float sin = Mathf.Sin(0.017453292f * clientVegetationSettings.VegetationPointsRotation);
+			float cos = Mathf.Cos(Mathf.Deg2Rad * clientVegetationSettings.VegetationPointsRotation);
+			float sin = Mathf.Sin(Mathf.Deg2Rad * clientVegetationSettings.VegetationPointsRotation);
 			// Grows the sampling rectangle to the bounding box of the rotated map, so every cell
 			// is still covered once the points are rotated back.
 			float rotatedSizeX = mapSizeX * cos + mapSizeZ * sin;
