@@ -72,55 +72,55 @@ namespace KingdomsClient
         public PowerSetupPanel(PanelManager panelManager) : base(panelManager, GamePanelType.PowerSetupPanel)
         {
             Transform.FindIncludingInactive("PowerSetupPanel").GetComponent<UIButtonClick>().OnClicked = OnBackgroundClicked;
-            Transform transform = Transform.FindIncludingInactive("1LeftPanel");
-            m_leftGrid = transform.FindIncludingInactive("Grid").GetComponent<UIGridExtended>();
-            m_leftItemTemplate = transform.FindIncludingInactive("Item");
-            transform.FindIncludingInactive("LeftHeaderLabel").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.OrderSetup_AvailableOrders);
-            Transform transform2 = Transform.FindIncludingInactive("2RightPanel");
-            Transform transform3 = Transform.FindIncludingInactive("InfoSection");
-            m_title = transform3.FindIncludingInactive("InfoTitleLabel").GetComponent<UILabel>();
-            m_powerDescriptionLabel = transform3.FindIncludingInactive("InfoDescriptionLabel").GetComponent<UILabel>();
-            transform2.FindIncludingInactive("RightTitleLabel").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.OrderSetup_SelectedOrders);
-            Transform transform4 = transform2.FindIncludingInactive("Grid");
-            Transform transform5 = transform2.FindIncludingInactive("Item");
-            transform2.FindIncludingInactive("RankTitleLabel").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Header_Rank);
-            m_rankSection = transform2.FindIncludingInactive("RankSection");
+            Transform leftPanel = Transform.FindIncludingInactive("1LeftPanel");
+            m_leftGrid = leftPanel.FindIncludingInactive("Grid").GetComponent<UIGridExtended>();
+            m_leftItemTemplate = leftPanel.FindIncludingInactive("Item");
+            leftPanel.FindIncludingInactive("LeftHeaderLabel").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.OrderSetup_AvailableOrders);
+            Transform rightPanel = Transform.FindIncludingInactive("2RightPanel");
+            Transform infoSection = Transform.FindIncludingInactive("InfoSection");
+            m_title = infoSection.FindIncludingInactive("InfoTitleLabel").GetComponent<UILabel>();
+            m_powerDescriptionLabel = infoSection.FindIncludingInactive("InfoDescriptionLabel").GetComponent<UILabel>();
+            rightPanel.FindIncludingInactive("RightTitleLabel").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.OrderSetup_SelectedOrders);
+            Transform rightGrid = rightPanel.FindIncludingInactive("Grid");
+            Transform rightItemTemplate = rightPanel.FindIncludingInactive("Item");
+            rightPanel.FindIncludingInactive("RankTitleLabel").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Header_Rank);
+            m_rankSection = rightPanel.FindIncludingInactive("RankSection");
             // Exactly three right slots and three rank lines are made. Other loops and m_rankLines
             // assume this count.
             for (int i = 0; i < 3; i++)
             {
-                UIPowerItem uIPowerItem = new UIPowerItem();
-                uIPowerItem.Transform = NGUITools.AddChild(transform4.gameObject, transform5.gameObject).transform;
-                uIPowerItem.Transform.name = "Item" + i;
+                UIPowerItem rightItem = new UIPowerItem();
+                rightItem.Transform = NGUITools.AddChild(rightGrid.gameObject, rightItemTemplate.gameObject).transform;
+                rightItem.Transform.name = "Item" + i;
                 // Slots draw one panel-depth above this panel so their icons appear over the
                 // background.
-                uIPowerItem.Transform.GetComponent<UIPanel>().depth = Transform.GetComponent<UIPanel>().depth + 1;
-                NGUITools.SetActive(uIPowerItem.Transform.gameObject, state: true);
-                uIPowerItem.Item = uIPowerItem.Transform.GetComponent<PowerDragDropItem>();
-                uIPowerItem.Item.Type = PowerType.None;
-                uIPowerItem.Item.PowerSetupPanel = this;
-                uIPowerItem.Item.Left = false;
-                uIPowerItem.IconSprite = uIPowerItem.Transform.FindIncludingInactive("Icon").GetComponent<UISprite>();
-                uIPowerItem.IconSprite.spriteName = string.Empty;
-                uIPowerItem.HightlightSprite = uIPowerItem.Transform.FindIncludingInactive("Highlight").GetComponent<UISprite>();
+                rightItem.Transform.GetComponent<UIPanel>().depth = Transform.GetComponent<UIPanel>().depth + 1;
+                NGUITools.SetActive(rightItem.Transform.gameObject, state: true);
+                rightItem.Item = rightItem.Transform.GetComponent<PowerDragDropItem>();
+                rightItem.Item.Type = PowerType.None;
+                rightItem.Item.PowerSetupPanel = this;
+                rightItem.Item.Left = false;
+                rightItem.IconSprite = rightItem.Transform.FindIncludingInactive("Icon").GetComponent<UISprite>();
+                rightItem.IconSprite.spriteName = string.Empty;
+                rightItem.HightlightSprite = rightItem.Transform.FindIncludingInactive("Highlight").GetComponent<UISprite>();
                 // On small screens the remove buttons are scaled by a display setting so they stay
                 // easy to tap.
-                float num = Client.IsSmallScreen ? Client.DisplaySettings.SmallScreenSettings.AdditionalSetupRemoveButtonScale : 1f;
-                Transform transform6 = uIPowerItem.Transform.FindIncludingInactive("Remove");
-                transform6.localScale = Vector3.one * num;
-                uIPowerItem.RemoveButton = uIPowerItem.Transform.FindIncludingInactive("Remove").GetComponent<UIButton>();
-                uIPowerItem.RemoveButton.GetComponent<UIButtonClick>().OnClicked = OnRemovePowerClicked;
-                uIPowerItem.Transform.GetComponent<UIButtonClick>().OnClicked = OnIconItemClicked;
-                uIPowerItem.Transform.GetComponent<PowerButton>().Setup(this, uIPowerItem);
-                m_rightItems.Add(uIPowerItem);
+                float removeButtonScale = Client.IsSmallScreen ? Client.DisplaySettings.SmallScreenSettings.AdditionalSetupRemoveButtonScale : 1f;
+                Transform removeTransform = rightItem.Transform.FindIncludingInactive("Remove");
+                removeTransform.localScale = Vector3.one * removeButtonScale;
+                rightItem.RemoveButton = rightItem.Transform.FindIncludingInactive("Remove").GetComponent<UIButton>();
+                rightItem.RemoveButton.GetComponent<UIButtonClick>().OnClicked = OnRemovePowerClicked;
+                rightItem.Transform.GetComponent<UIButtonClick>().OnClicked = OnIconItemClicked;
+                rightItem.Transform.GetComponent<PowerButton>().Setup(this, rightItem);
+                m_rightItems.Add(rightItem);
                 m_rankLines[i] = new RankLine
                 {
-                    RankLabel = transform2.FindIncludingInactive("RankStarsLabel" + i).GetComponent<UILabel>(),
-                    DescriptionLabel = transform2.FindIncludingInactive("RankDescriptionLabel" + i).GetComponent<UILabel>()
+                    RankLabel = rightPanel.FindIncludingInactive("RankStarsLabel" + i).GetComponent<UILabel>(),
+                    DescriptionLabel = rightPanel.FindIncludingInactive("RankDescriptionLabel" + i).GetComponent<UILabel>()
                 };
             }
             // The right template is hidden after cloning, so only the three copies show.
-            NGUITools.SetActive(transform5.gameObject, state: false);
+            NGUITools.SetActive(rightItemTemplate.gameObject, state: false);
             Transform.FindIncludingInactive("Confirm").GetComponent<UIButtonClick>().OnClicked = OnExitClicked;
             m_buildingTransform = Transform.FindIncludingInactive("0Building");
             m_buildingTransform.FindIncludingInactive("Label").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.OrderSetup_Action_ShowChurch);
@@ -286,11 +286,11 @@ namespace KingdomsClient
             base.PanelFrameStepUpdate(deltaTime);
             CorrectDraggedItemParenting();
             PowerType selectedPower = GetSelectedPower();
-            bool flag = ClientRealmState.HasPanelChanged(GamePanelType.PowerSetupPanel);
+            bool panelChanged = ClientRealmState.HasPanelChanged(GamePanelType.PowerSetupPanel);
             // Unlock highlights are only redrawn while the panel still has unseen changes and the
             // left selection has moved. With nothing chosen and every slot empty, the left items
             // pulse to invite a pick.
-            if (flag && m_previousLeftSelection != m_leftSelection)
+            if (panelChanged && m_previousLeftSelection != m_leftSelection)
             {
                 foreach (UIPowerItem leftItem in m_leftItems)
                 {
@@ -304,7 +304,7 @@ namespace KingdomsClient
             }
             // Right slots pulse once a left power is picked and all slots are empty, pointing at
             // where to place it.
-            if (m_updateRightHighlight && flag)
+            if (m_updateRightHighlight && panelChanged)
             {
                 foreach (UIPowerItem rightItem in m_rightItems)
                 {
@@ -312,73 +312,73 @@ namespace KingdomsClient
                 }
                 m_updateRightHighlight = false;
             }
-            foreach (UIPowerItem leftItem2 in m_leftItems)
+            foreach (UIPowerItem leftItem in m_leftItems)
             {
                 // During the tutorial, colliders follow the tutorial's disabled-button list so
                 // only the guided item can be pressed.
                 if (ClientRealmState.TutorialActive)
                 {
-                    bool enabled = !ClientRealmState.UIManager.IsButtonDisabled(leftItem2.Transform.gameObject);
-                    leftItem2.Transform.GetComponent<Collider>().enabled = enabled;
+                    bool enabled = !ClientRealmState.UIManager.IsButtonDisabled(leftItem.Transform.gameObject);
+                    leftItem.Transform.GetComponent<Collider>().enabled = enabled;
                 }
                 else
                 {
-                    leftItem2.Transform.GetComponent<Collider>().enabled = true;
+                    leftItem.Transform.GetComponent<Collider>().enabled = true;
                 }
-                if (ClientRealmState.MilitaryConfig.IsPowerUnlocked(leftItem2.Item.Type))
+                if (ClientRealmState.MilitaryConfig.IsPowerUnlocked(leftItem.Item.Type))
                 {
                     // Powers already placed in a slot are dimmed to 0.6, except the currently
                     // selected one. Locked items use the darker 0.2 tint from LockItem.
-                    leftItem2.IconSprite.color = (IsPowerBeingUsed(leftItem2.Item.Type) && leftItem2.Item.Type != m_leftSelection) ? new Color(0.6f, 0.6f, 0.6f, 1f) : Color.white;
-                    NGUITools.SetActive(leftItem2.HightlightSprite.gameObject, leftItem2.Item.Type == m_leftSelection);
+                    leftItem.IconSprite.color = (IsPowerBeingUsed(leftItem.Item.Type) && leftItem.Item.Type != m_leftSelection) ? new Color(0.6f, 0.6f, 0.6f, 1f) : Color.white;
+                    NGUITools.SetActive(leftItem.HightlightSprite.gameObject, leftItem.Item.Type == m_leftSelection);
                 }
                 else
                 {
-                    LockItem(leftItem2);
+                    LockItem(leftItem);
                 }
             }
-            foreach (UIPowerItem rightItem2 in m_rightItems)
+            foreach (UIPowerItem rightItem in m_rightItems)
             {
                 if (ClientRealmState.TutorialActive)
                 {
-                    bool flag2 = !ClientRealmState.UIManager.IsButtonDisabled(rightItem2.Transform.gameObject);
-                    rightItem2.Transform.GetComponent<Collider>().enabled = flag2;
-                    rightItem2.RemoveButton.GetComponent<Collider>().enabled = flag2;
+                    bool enabled = !ClientRealmState.UIManager.IsButtonDisabled(rightItem.Transform.gameObject);
+                    rightItem.Transform.GetComponent<Collider>().enabled = enabled;
+                    rightItem.RemoveButton.GetComponent<Collider>().enabled = enabled;
                 }
                 else
                 {
                     // Outside the tutorial an empty slot only takes clicks while a left power is
                     // waiting to be placed, and its remove button only works while it holds a
                     // power.
-                    rightItem2.Transform.GetComponent<Collider>().enabled = (rightItem2.Item.Type != PowerType.None || m_leftSelection != PowerType.None);
-                    rightItem2.RemoveButton.GetComponent<Collider>().enabled = (rightItem2.Item.Type != PowerType.None);
+                    rightItem.Transform.GetComponent<Collider>().enabled = (rightItem.Item.Type != PowerType.None || m_leftSelection != PowerType.None);
+                    rightItem.RemoveButton.GetComponent<Collider>().enabled = (rightItem.Item.Type != PowerType.None);
                 }
-                if (rightItem2.Item.Type != PowerType.None && ClientRealmState.MilitaryConfig.IsPowerUnlocked(rightItem2.Item.Type))
+                if (rightItem.Item.Type != PowerType.None && ClientRealmState.MilitaryConfig.IsPowerUnlocked(rightItem.Item.Type))
                 {
                     PowerType powerType = PowerType.None;
                     if (m_draggedItem != null)
                     {
                         powerType = m_draggedItem.Type;
                     }
-                    rightItem2.IconSprite.spriteName = PowerTypeInfo.GetRealmPowerSpriteName(rightItem2.Item.Type);
-                    rightItem2.IconSprite.color = Color.white;
+                    rightItem.IconSprite.spriteName = PowerTypeInfo.GetRealmPowerSpriteName(rightItem.Item.Type);
+                    rightItem.IconSprite.color = Color.white;
                     // The slot whose power is being dragged hides its icon and remove button, so
                     // the power appears to have left the slot.
-                    NGUITools.SetActive(rightItem2.IconSprite.gameObject, powerType != rightItem2.Item.Type);
-                    NGUITools.SetActive(rightItem2.RemoveButton.gameObject, powerType != rightItem2.Item.Type);
-                    NGUITools.SetActive(rightItem2.HightlightSprite.gameObject, rightItem2.Item.Type == m_rightSelection);
+                    NGUITools.SetActive(rightItem.IconSprite.gameObject, powerType != rightItem.Item.Type);
+                    NGUITools.SetActive(rightItem.RemoveButton.gameObject, powerType != rightItem.Item.Type);
+                    NGUITools.SetActive(rightItem.HightlightSprite.gameObject, rightItem.Item.Type == m_rightSelection);
                 }
                 else
                 {
-                    NGUITools.SetActive(rightItem2.IconSprite.gameObject, state: false);
-                    NGUITools.SetActive(rightItem2.RemoveButton.gameObject, state: false);
-                    NGUITools.SetActive(rightItem2.HightlightSprite.gameObject, state: false);
+                    NGUITools.SetActive(rightItem.IconSprite.gameObject, state: false);
+                    NGUITools.SetActive(rightItem.RemoveButton.gameObject, state: false);
+                    NGUITools.SetActive(rightItem.HightlightSprite.gameObject, state: false);
                 }
                 // While a power is dragged or picked on the left, every slot highlights to show it
                 // is a drop target, overriding the per-slot highlight set above.
                 if (m_draggedItem != null || m_leftSelection != PowerType.None)
                 {
-                    NGUITools.SetActive(rightItem2.HightlightSprite.gameObject, selectedPower != PowerType.None);
+                    NGUITools.SetActive(rightItem.HightlightSprite.gameObject, selectedPower != PowerType.None);
                 }
             }
             if (selectedPower != PowerType.None)
@@ -395,10 +395,10 @@ namespace KingdomsClient
                 m_title.text = LanguageManager.GetLocalizedString(LocalizedStringID.OrderSetup_SelectOrder);
                 m_powerDescriptionLabel.text = string.Empty;
             }
-            bool enabled2 = TutorialEnabled(m_buildingTransform);
+            bool tutorialAllowsBuilding = TutorialEnabled(m_buildingTransform);
             // The building button only works for a selected, unlocked power that the tutorial
             // allows. Clicks while it is disabled go to OnBuildingClickedWhenDisabled.
-            m_buildingTransform.GetComponent<UIButton>().isEnabled = (enabled2 && selectedPower != PowerType.None && ClientRealmState.MilitaryConfig.IsPowerUnlocked(selectedPower));
+            m_buildingTransform.GetComponent<UIButton>().isEnabled = (tutorialAllowsBuilding && selectedPower != PowerType.None && ClientRealmState.MilitaryConfig.IsPowerUnlocked(selectedPower));
             UpdateRankSection();
             // Only one finished flash is removed per frame, and the loop breaks at once because
             // removing from a List during foreach would throw. Icons later in the list skip their
@@ -431,19 +431,19 @@ namespace KingdomsClient
         {
             m_leftItems.Clear();
             m_iconDictionary.Clear();
-            List<Transform> list = new List<Transform>();
+            List<Transform> oldItems = new List<Transform>();
             for (int i = 0; i < m_leftGrid.transform.childCount; i++)
             {
                 Transform child = m_leftGrid.transform.GetChild(i);
                 if (!(child == m_leftItemTemplate))
                 {
-                    list.Add(child);
+                    oldItems.Add(child);
                 }
             }
             // Children are collected first and destroyed afterwards so the loop never walks a
             // child list that is changing. The template is skipped because it must survive for the
             // next rebuild.
-            foreach (Transform item in list)
+            foreach (Transform item in oldItems)
             {
                 NGUITools.Destroy(item.gameObject);
             }
@@ -456,37 +456,37 @@ namespace KingdomsClient
                     // k+3(2-j). For example, j=0,k=0 gives settings index 0 named "Item6", and
                     // j=2,k=2 gives index 8 named "Item2". The names decide grid order after
                     // Reposition.
-                    int num = 3 * k + j;
-                    int num2 = k + 3 * (2 - j);
-                    PowerType powerType = m_clientRealm.BattleSystemSettings.GetPowerType(num);
+                    int settingsIndex = 3 * k + j;
+                    int nameIndex = k + 3 * (2 - j);
+                    PowerType powerType = m_clientRealm.BattleSystemSettings.GetPowerType(settingsIndex);
                     // None and Count are sentinel values, so empty or unused settings entries
                     // produce no button and the left list can hold fewer than nine items.
                     if (powerType == PowerType.None || powerType == PowerType.Count)
                     {
                         continue;
                     }
-                    UIPowerItem uIPowerItem = new UIPowerItem();
-                    uIPowerItem.Transform = NGUITools.AddChild(m_leftGrid.gameObject, m_leftItemTemplate.gameObject).transform;
-                    uIPowerItem.Transform.name = "Item" + num2;
-                    NGUITools.SetActive(uIPowerItem.Transform.gameObject, state: true);
-                    uIPowerItem.Item = uIPowerItem.Transform.GetComponent<PowerDragDropItem>();
-                    uIPowerItem.Item.Type = powerType;
-                    uIPowerItem.Item.PowerSetupPanel = this;
-                    uIPowerItem.Item.Left = true;
-                    uIPowerItem.IconSprite = uIPowerItem.Transform.FindIncludingInactive("Icon").GetComponent<UISprite>();
-                    uIPowerItem.IconSprite.spriteName = PowerTypeInfo.GetRealmPowerSpriteName(powerType);
-                    uIPowerItem.HightlightSprite = uIPowerItem.Transform.FindIncludingInactive("Highlight").GetComponent<UISprite>();
-                    uIPowerItem.LockSprite = uIPowerItem.Transform.FindIncludingInactive("Lock").GetComponent<UISprite>();
-                    uIPowerItem.Transform.GetComponent<UIButtonClick>().OnClicked = OnLeftItemClicked;
-                    m_leftItems.Add(uIPowerItem);
-                    m_iconDictionary.Add(uIPowerItem.Item, uIPowerItem);
+                    UIPowerItem leftItem = new UIPowerItem();
+                    leftItem.Transform = NGUITools.AddChild(m_leftGrid.gameObject, m_leftItemTemplate.gameObject).transform;
+                    leftItem.Transform.name = "Item" + nameIndex;
+                    NGUITools.SetActive(leftItem.Transform.gameObject, state: true);
+                    leftItem.Item = leftItem.Transform.GetComponent<PowerDragDropItem>();
+                    leftItem.Item.Type = powerType;
+                    leftItem.Item.PowerSetupPanel = this;
+                    leftItem.Item.Left = true;
+                    leftItem.IconSprite = leftItem.Transform.FindIncludingInactive("Icon").GetComponent<UISprite>();
+                    leftItem.IconSprite.spriteName = PowerTypeInfo.GetRealmPowerSpriteName(powerType);
+                    leftItem.HightlightSprite = leftItem.Transform.FindIncludingInactive("Highlight").GetComponent<UISprite>();
+                    leftItem.LockSprite = leftItem.Transform.FindIncludingInactive("Lock").GetComponent<UISprite>();
+                    leftItem.Transform.GetComponent<UIButtonClick>().OnClicked = OnLeftItemClicked;
+                    m_leftItems.Add(leftItem);
+                    m_iconDictionary.Add(leftItem.Item, leftItem);
                 }
             }
             // Right slots are added after the left items so one dictionary maps both left and
             // right drag items to their UI records; drop and click handlers look slots up here.
-            foreach (UIPowerItem item2 in m_rightItems)
+            foreach (UIPowerItem rightItem in m_rightItems)
             {
-                m_iconDictionary.Add(item2.Item, item2);
+                m_iconDictionary.Add(rightItem.Item, rightItem);
             }
             m_leftGrid.Reposition();
         }
