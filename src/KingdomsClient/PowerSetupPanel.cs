@@ -106,8 +106,7 @@ namespace KingdomsClient
                 // On small screens the remove buttons are scaled by a display setting so they stay
                 // easy to tap.
                 float removeButtonScale = Client.IsSmallScreen ? Client.DisplaySettings.SmallScreenSettings.AdditionalSetupRemoveButtonScale : 1f;
-                Transform removeTransform = rightItem.Transform.FindIncludingInactive("Remove");
-                removeTransform.localScale = Vector3.one * removeButtonScale;
+                rightItem.Transform.FindIncludingInactive("Remove").localScale = Vector3.one * removeButtonScale;
                 rightItem.RemoveButton = rightItem.Transform.FindIncludingInactive("Remove").GetComponent<UIButton>();
                 rightItem.RemoveButton.GetComponent<UIButtonClick>().OnClicked = OnRemovePowerClicked;
                 rightItem.Transform.GetComponent<UIButtonClick>().OnClicked = OnIconItemClicked;
