@@ -59,13 +59,13 @@ namespace KingdomsClient
 			// These are the section counts across the whole grid, rounded up so that a partial
 			// section at the far edge still counts. For example, 130 cells with a section size of
 			// 32 gives 5 columns.
-			int num = Mathf.CeilToInt((float)m_realmRenderer.HexGrid.CellCountX / (float)m_sectionSize);
-			int num2 = Mathf.CeilToInt((float)m_realmRenderer.HexGrid.CellCountY / (float)m_sectionSize);
+			int sectionColumns = Mathf.CeilToInt((float)m_realmRenderer.HexGrid.CellCountX / (float)m_sectionSize);
+			int sectionRows = Mathf.CeilToInt((float)m_realmRenderer.HexGrid.CellCountY / (float)m_sectionSize);
 			// Sections are numbered row by row starting from the top row (highest y), so the value
 			// grows downward and then rightward. For example, with 4 columns and 3 rows, section
 			// (x=1, y=2) gets (3-1-2)*4+1 = 1, and section (1,0) gets 9. The batchers use this
 			// value to order alpha drawing between sections.
-			m_queueAlpha = (num2 - 1 - y) * num + x;
+			m_queueAlpha = (sectionRows - 1 - y) * sectionColumns + x;
 			CreateTerrain();
 			// CreateTerrain must run before this loop and before any Clear or Destroy call,
 			// because those methods dereference m_terrainGameObject.
@@ -368,25 +368,25 @@ namespace KingdomsClient
 				cell.Dirty = false;
 				return;
 			}
-			bool flag = cell.Level != oldLevel;
-			if (flag)
+			bool levelChanged = cell.Level != oldLevel;
+			if (levelChanged)
 			{
 				m_realmRenderer.MasterGrid.Displace(cell.X, cell.Y, TerrainTriangle.DisplacementType.Power, cell.Level);
 			}
-			bool flag2 = false;
+			bool textureChanged = false;
 			// The cell counts as changed if its type, level or grass changed, if it moved between
 			// having no water and having water, or if its wetland state flipped. Any of these
 			// forces a structure change and a comparison of the old texture with the new one.
-			if (oldType != cell.CellType || flag || cell.GrassLevel != oldGrassLevel || (cell.WaterCount == 0) != (oldLocalWaterLevel == 0) || oldWetLand != cell.IsWetLand)
+			if (oldType != cell.CellType || levelChanged || cell.GrassLevel != oldGrassLevel || (cell.WaterCount == 0) != (oldLocalWaterLevel == 0) || oldWetLand != cell.IsWetLand)
 			{
 				// Setting this parameter here guarantees that the batch check further down runs.
 				structureChanged = true;
-				TextureType cellTextureType2 = TerrainRendering.GetCellTextureType(oldType, oldLevel, oldWetLand);
-				TextureType cellTextureType3 = TerrainRendering.GetCellTextureType(cell.CellType, cell.Level, cell.IsWetLand);
-				flag2 = (cellTextureType2 != cellTextureType3 || oldGrassLevel != cell.GrassLevel);
-				if (flag2)
+				TextureType oldTextureType = TerrainRendering.GetCellTextureType(oldType, oldLevel, oldWetLand);
+				TextureType newTextureType = TerrainRendering.GetCellTextureType(cell.CellType, cell.Level, cell.IsWetLand);
+				textureChanged = (oldTextureType != newTextureType || oldGrassLevel != cell.GrassLevel);
+				if (textureChanged)
 				{
-					SetTextureSurfaces(cell, cellTextureType3);
+					SetTextureSurfaces(cell, newTextureType);
 				}
 			}
 			if (Client.PlatformQualitySettings.WheatHighQuality)
@@ -411,9 +411,9 @@ namespace KingdomsClient
 					}
 				}
 			}
-			bool flag3 = cell.WaterCount != oldLocalWaterLevel;
-			bool flag4 = (cell.CellType == GridCellType.Dam || oldType == GridCellType.Dam) && cell.CellType != oldType;
-			if (flag3 || flag4)
+			bool waterCountChanged = cell.WaterCount != oldLocalWaterLevel;
+			bool damChanged = (cell.CellType == GridCellType.Dam || oldType == GridCellType.Dam) && cell.CellType != oldType;
+			if (waterCountChanged || damChanged)
 			{
 				// The water state is marked dirty both before and after the pool change.
 				// ChangeWaterCell therefore runs twice, once on each side of the pool update.
@@ -449,13 +449,13 @@ namespace KingdomsClient
 				}
 				SetWetDirty(cell);
 			}
-			if (flag2)
+			if (textureChanged)
 			{
 				// Neighbouring water is refreshed only when the level did not change. The flag
 				// passed is the inverse of the level-changed flag.
-				SetTerrainDirty(cell, !flag);
+				SetTerrainDirty(cell, !levelChanged);
 			}
-			if (wasRuined != cell.IsRuined || cell.ProductionRank != oldProductionRank || flag || cell.GrassLevel != oldGrassLevel || flag3 || flag2 || structureChanged)
+			if (wasRuined != cell.IsRuined || cell.ProductionRank != oldProductionRank || levelChanged || cell.GrassLevel != oldGrassLevel || waterCountChanged || textureChanged || structureChanged)
 			{
 				SetBatchesDirty(cell);
 			}
@@ -568,7 +568,7 @@ namespace KingdomsClient
 			case TextureType.Grass4:
 			case TextureType.Grass5:
 			{
-				bool flag = TerrainRendering.GetCellTerrainType(cell.CellType) == TerrainType.DirtLight;
+				bool lightDirt = TerrainRendering.GetCellTerrainType(cell.CellType) == TerrainType.DirtLight;
 				float secondaryMaterialAmount = GetSecondaryMaterialAmount(cell);
 				// On low-quality grass settings, cells that would be mostly secondary material are
 				// drawn entirely with the barren texture.
@@ -580,7 +580,7 @@ namespace KingdomsClient
 				{
 					m_realmRenderer.MasterGrid.SetTexture(cell.X, cell.Y, newSurfaceTextureIndex, TerrainRendering.GetCellTextureType(GridCellType.Barren, cell.Level, cell.IsWetLand));
 					// Cells on light dirt terrain always use the full secondary amount.
-					m_realmRenderer.MasterGrid.SetSecondaryTexture(cell.X, cell.Y, flag ? 1f : secondaryMaterialAmount);
+					m_realmRenderer.MasterGrid.SetSecondaryTexture(cell.X, cell.Y, lightDirt ? 1f : secondaryMaterialAmount);
 				}
 				break;
 			}
