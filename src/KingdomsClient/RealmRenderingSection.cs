@@ -104,14 +104,12 @@ namespace KingdomsClient
 			// creates new batchers.
 			foreach (KeyValuePair<string, GeometryBatcher> batcher in m_batchers)
 			{
-				GeometryBatcher value = batcher.Value;
-				value.ClearBatchedModels();
+				batcher.Value.ClearBatchedModels();
 			}
 			m_batchers.Clear();
 			foreach (KeyValuePair<string, GeometryBatcher> reflectionBatcher in m_reflectionBatchers)
 			{
-				GeometryBatcher value2 = reflectionBatcher.Value;
-				value2.ClearBatchedModels();
+				reflectionBatcher.Value.ClearBatchedModels();
 			}
 			m_reflectionBatchers.Clear();
 			ClientGridCell[] cells = m_cells;
@@ -157,13 +155,11 @@ namespace KingdomsClient
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> item in m_batchers)
 			{
-				GeometryBatcher value = item.Value;
-				value.FinishBatching();
+				item.Value.FinishBatching();
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> reflectionBatcher in m_reflectionBatchers)
 			{
-				GeometryBatcher value2 = reflectionBatcher.Value;
-				value2.FinishBatching();
+				reflectionBatcher.Value.FinishBatching();
 			}
 		}
 
@@ -210,13 +206,11 @@ namespace KingdomsClient
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> batcher in m_batchers)
 			{
-				GeometryBatcher value = batcher.Value;
-				value.ClearBatchedModels();
+				batcher.Value.ClearBatchedModels();
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> reflectionBatcher in m_reflectionBatchers)
 			{
-				GeometryBatcher value2 = reflectionBatcher.Value;
-				value2.ClearBatchedModels();
+				reflectionBatcher.Value.ClearBatchedModels();
 			}
 			ClientGridCell[] cells2 = m_cells;
 			foreach (ClientGridCell clientGridCell2 in cells2)
@@ -228,13 +222,11 @@ namespace KingdomsClient
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> item in m_batchers)
 			{
-				GeometryBatcher value3 = item.Value;
-				value3.FinishBatching();
+				item.Value.FinishBatching();
 			}
-			foreach (KeyValuePair<string, GeometryBatcher> reflectionBatcher2 in m_reflectionBatchers)
+			foreach (KeyValuePair<string, GeometryBatcher> reflectionBatcher in m_reflectionBatchers)
 			{
-				GeometryBatcher value4 = reflectionBatcher2.Value;
-				value4.FinishBatching();
+				reflectionBatcher.Value.FinishBatching();
 			}
 			DirtyBatches = false;
 		}
