@@ -153,9 +153,9 @@ namespace KingdomsClient
 					UpdateCellBatches(clientGridCell);
 				}
 			}
-			foreach (KeyValuePair<string, GeometryBatcher> item in m_batchers)
+			foreach (KeyValuePair<string, GeometryBatcher> batcher in m_batchers)
 			{
-				item.Value.FinishBatching();
+				batcher.Value.FinishBatching();
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> reflectionBatcher in m_reflectionBatchers)
 			{
@@ -220,9 +220,9 @@ namespace KingdomsClient
 					UpdateCellBatches(clientGridCell2);
 				}
 			}
-			foreach (KeyValuePair<string, GeometryBatcher> item in m_batchers)
+			foreach (KeyValuePair<string, GeometryBatcher> batcher in m_batchers)
 			{
-				item.Value.FinishBatching();
+				batcher.Value.FinishBatching();
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> reflectionBatcher in m_reflectionBatchers)
 			{
