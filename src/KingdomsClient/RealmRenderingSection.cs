@@ -112,8 +112,7 @@ namespace KingdomsClient
 				reflectionBatcher.Value.ClearBatchedModels();
 			}
 			m_reflectionBatchers.Clear();
-			ClientGridCell[] cells = m_cells;
-			foreach (ClientGridCell clientGridCell in cells)
+			foreach (ClientGridCell clientGridCell in m_cells)
 			{
 				// Cells that are hard-locked keep their structures, just as they are skipped when
 				// batches are rebuilt.
@@ -141,8 +140,7 @@ namespace KingdomsClient
 		{
 			MeshRenderer component = m_terrainGameObject.GetComponent<MeshRenderer>();
 			component.material = ClientRealm.TerrainMaterialSettings.TerrainMaterial;
-			ClientGridCell[] cells = m_cells;
-			foreach (ClientGridCell clientGridCell in cells)
+			foreach (ClientGridCell clientGridCell in m_cells)
 			{
 				if (clientGridCell.LockType != GridCellLockingType.HardLocked)
 				{
@@ -175,8 +173,7 @@ namespace KingdomsClient
 			if (m_dirtyWater && type == UpdateType.Water)
 			{
 				m_realmRenderer.WaterRenderer.UpdateSection(m_x, m_y);
-				ClientGridCell[] cells = m_cells;
-				foreach (ClientGridCell clientGridCell in cells)
+				foreach (ClientGridCell clientGridCell in m_cells)
 				{
 					if (clientGridCell.LockType != GridCellLockingType.HardLocked && clientGridCell.ClientStructure != null)
 					{
@@ -212,12 +209,11 @@ namespace KingdomsClient
 			{
 				reflectionBatcher.Value.ClearBatchedModels();
 			}
-			ClientGridCell[] cells2 = m_cells;
-			foreach (ClientGridCell clientGridCell2 in cells2)
+			foreach (ClientGridCell clientGridCell in m_cells)
 			{
-				if (clientGridCell2.LockType != GridCellLockingType.HardLocked)
+				if (clientGridCell.LockType != GridCellLockingType.HardLocked)
 				{
-					UpdateCellBatches(clientGridCell2);
+					UpdateCellBatches(clientGridCell);
 				}
 			}
 			foreach (KeyValuePair<string, GeometryBatcher> batcher in m_batchers)
