@@ -71,63 +71,63 @@ namespace KingdomsClient
 			this.Dirty = false;
 			if (this.m_listGrass.Count > 0)
 			{
-				List<Vector3> list = new List<Vector3>();
-				List<Color> list2 = new List<Color>();
-				List<Vector2> list3 = new List<Vector2>();
-				List<int> list4 = new List<int>();
+				List<Vector3> vertices = new List<Vector3>();
+				List<Color> colors = new List<Color>();
+				List<Vector2> uvs = new List<Vector2>();
+				List<int> triangles = new List<int>();
 				Material material = UnityEngine.Object.Instantiate<Material>(this.m_listGrass[0].Second.GetComponent<Renderer>().material);
-				List<BatchingGrassGroup.FaceSort> list5 = new List<BatchingGrassGroup.FaceSort>();
-				Vector3 zero = Vector3.zero;
+				List<BatchingGrassGroup.FaceSort> faces = new List<BatchingGrassGroup.FaceSort>();
+				Vector3 centre = Vector3.zero;
 				foreach (Pair<float, GameObject> pair in this.m_listGrass)
 				{
 					Mesh mesh = pair.Second.GetComponent<MeshFilter>().mesh;
-					int count = list.Count;
+					int vertexOffset = vertices.Count;
 					for (int j = 0; j < mesh.vertices.Length; j++)
 					{
-						Vector3 vector = mesh.vertices[j];
+						Vector3 localVertex = mesh.vertices[j];
 						// Each vertex is re-expressed along the camera axes so blades face the
 						// camera. extraUp tilts the up axis.
-						Vector3 vector2 = vector.x * camera.transform.right + vector.y * (camera.transform.up + extraUp).normalized + vector.z * camera.transform.forward;
-						zero += pair.Second.transform.position + vector2;
-						list.Add(pair.Second.transform.position + vector2);
+						Vector3 facingVertex = localVertex.x * camera.transform.right + localVertex.y * (camera.transform.up + extraUp).normalized + localVertex.z * camera.transform.forward;
+						centre += pair.Second.transform.position + facingVertex;
+						vertices.Add(pair.Second.transform.position + facingVertex);
 						// Vertices at or below local y 0 are black and the rest white, which marks
 						// base versus tip in vertex colour.
-						list2.Add((mesh.vertices[j].y <= 0f) ? Color.black : Color.white);
-						list3.Add(mesh.uv[j]);
+						colors.Add((mesh.vertices[j].y <= 0f) ? Color.black : Color.white);
+						uvs.Add(mesh.uv[j]);
 					}
 					for (int k = 0; k < mesh.triangles.Length; k += 3)
 					{
 						BatchingGrassGroup.FaceSort faceSort = new BatchingGrassGroup.FaceSort();
-						faceSort.indices[0] = mesh.triangles[k] + count;
-						faceSort.indices[1] = mesh.triangles[k + 1] + count;
-						faceSort.indices[2] = mesh.triangles[k + 2] + count;
+						faceSort.indices[0] = mesh.triangles[k] + vertexOffset;
+						faceSort.indices[1] = mesh.triangles[k + 1] + vertexOffset;
+						faceSort.indices[2] = mesh.triangles[k + 2] + vertexOffset;
 						// Viewport z is depth from the camera. Faces are sorted on it so blended
 						// blades draw far to near.
-						faceSort.averageZ = (camera.WorldToViewportPoint(list[faceSort.indices[0]]).z + camera.WorldToViewportPoint(list[faceSort.indices[1]]).z + camera.WorldToViewportPoint(list[faceSort.indices[2]]).z) / 3f;
-						list5.Add(faceSort);
+						faceSort.averageZ = (camera.WorldToViewportPoint(vertices[faceSort.indices[0]]).z + camera.WorldToViewportPoint(vertices[faceSort.indices[1]]).z + camera.WorldToViewportPoint(vertices[faceSort.indices[2]]).z) / 3f;
+						faces.Add(faceSort);
 					}
 				}
-				zero /= (float)list.Count;
-				list5.Sort(new Comparison<BatchingGrassGroup.FaceSort>(this.FaceSortComparison));
-				foreach (BatchingGrassGroup.FaceSort faceSort2 in list5)
+				centre /= (float)vertices.Count;
+				faces.Sort(new Comparison<BatchingGrassGroup.FaceSort>(this.FaceSortComparison));
+				foreach (BatchingGrassGroup.FaceSort faceSort in faces)
 				{
-					list4.Add(faceSort2.indices[0]);
-					list4.Add(faceSort2.indices[1]);
-					list4.Add(faceSort2.indices[2]);
+					triangles.Add(faceSort.indices[0]);
+					triangles.Add(faceSort.indices[1]);
+					triangles.Add(faceSort.indices[2]);
 				}
-				GameObject gameObject = new GameObject("Grass_" + camera.gameObject.name);
-				Mesh mesh2 = gameObject.AddComponent<MeshFilter>().mesh;
-				MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+				GameObject grassObject = new GameObject("Grass_" + camera.gameObject.name);
+				Mesh grassMesh = grassObject.AddComponent<MeshFilter>().mesh;
+				MeshRenderer meshRenderer = grassObject.AddComponent<MeshRenderer>();
 				meshRenderer.shadowCastingMode = ShadowCastingMode.Off;
 				meshRenderer.material = material;
 				// Queue 4000 plus a view-depth term places grass after the standard queues and
 				// orders groups by distance along the view.
-				material.renderQueue = 4000 + (int)Vector3.Dot(zero - camera.transform.position, camera.transform.forward);
-				mesh2.vertices = list.ToArray();
-				mesh2.colors = list2.ToArray();
-				mesh2.uv = list3.ToArray();
-				mesh2.triangles = list4.ToArray();
-				this.m_lastObject = gameObject;
+				material.renderQueue = 4000 + (int)Vector3.Dot(centre - camera.transform.position, camera.transform.forward);
+				grassMesh.vertices = vertices.ToArray();
+				grassMesh.colors = colors.ToArray();
+				grassMesh.uv = uvs.ToArray();
+				grassMesh.triangles = triangles.ToArray();
+				this.m_lastObject = grassObject;
 				this.m_lastObject.GetComponent<MeshRenderer>().receiveShadows = this.m_shadows;
 			}
 			else
