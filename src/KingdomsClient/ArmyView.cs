@@ -123,9 +123,9 @@ namespace KingdomsClient
 			{
 				// The marker is shown only while scout time remains and the army has not finished.
 				// It is re-evaluated every frame.
-				bool flag = this.Model.CurrentState.ScoutPowerTimeLeft > Fixed32.Zero && !this.Model.IsFinished;
-				this.m_scoutTargetIcon.SetActive(flag);
-				if (flag)
+				bool showScoutTarget = this.Model.CurrentState.ScoutPowerTimeLeft > Fixed32.Zero && !this.Model.IsFinished;
+				this.m_scoutTargetIcon.SetActive(showScoutTarget);
+				if (showScoutTarget)
 				{
 					Vector3 loc = this.GetLocalTerrainPosition(VectorHelpers.ToVector3(this.Model.CurrentState.ScoutPowerTargetUnit.AliveCentrePosition));
 					// ProjectorOffset moves the projector away from the terrain point so it can
@@ -193,22 +193,22 @@ namespace KingdomsClient
 		/// </summary>
 		public UnitView GetBestAliveContainingUnit(Vector3 position, float padding)
 		{
-			float num = 9999f;
-			UnitView unitView = null;
-			Vector2 b = VectorHelpers.XZ(position);
-			foreach (UnitView unitView2 in this.Units)
+			float nearestDistance = 9999f;
+			UnitView nearestUnit = null;
+			Vector2 position2D = VectorHelpers.XZ(position);
+			foreach (UnitView unitView in this.Units)
 			{
-				if (unitView2.Model.IsAlive && unitView2.Contains2DPosition(b, padding))
+				if (unitView.Model.IsAlive && unitView.Contains2DPosition(position2D, padding))
 				{
-					float magnitude = (unitView2.CentrePosition - position).magnitude;
-					if (magnitude < num)
+					float magnitude = (unitView.CentrePosition - position).magnitude;
+					if (magnitude < nearestDistance)
 					{
-						num = magnitude;
-						unitView = unitView2;
+						nearestDistance = magnitude;
+						nearestUnit = unitView;
 					}
 				}
 			}
-			return unitView;
+			return nearestUnit;
 		}
 
 		/// <summary>
@@ -217,15 +217,15 @@ namespace KingdomsClient
 		/// </summary>
 		public ArtilleryView GetBestContainingArtillery(Vector3 position)
 		{
-			float num = 9999f;
+			float nearestDistance = 9999f;
 			ArtilleryView result = null;
-			Vector2D a = new Vector2D((Fixed32)position.x, (Fixed32)position.z);
+			Vector2D position2D = new Vector2D((Fixed32)position.x, (Fixed32)position.z);
 			foreach (ArtilleryView artilleryView in this.Artilleries)
 			{
-				float num2 = (float)(artilleryView.Model.Position - a).Magnitude;
-				if (num2 < num && num2 < 0.75f * this.Model.Battlefield.Simulation.GlobalSettings.UnitSizeX)
+				float distance = (float)(artilleryView.Model.Position - position2D).Magnitude;
+				if (distance < nearestDistance && distance < 0.75f * this.Model.Battlefield.Simulation.GlobalSettings.UnitSizeX)
 				{
-					num = num2;
+					nearestDistance = distance;
 					result = artilleryView;
 				}
 			}
@@ -240,25 +240,25 @@ namespace KingdomsClient
 		public GameObject GetSoldierPrefabInstance(UnitModel unitModel)
 		{
 			int type = (int)unitModel.Type;
-			GameObject gameObject = this.m_soldierPrefabs[type];
-			if (gameObject == null)
+			GameObject prefab = this.m_soldierPrefabs[type];
+			if (prefab == null)
 			{
-				GameObject gameObject2 = ArmyView.LoadUnitResource(unitModel.Type);
-				gameObject = (GameObject)UnityEngine.Object.Instantiate(gameObject2);
-				gameObject.name = gameObject2.name;
-				this.SetSoldierColour(gameObject);
-				this.SetSoldierTexture(gameObject);
-				if (gameObject.GetComponent<Animation>() != null)
+				GameObject resource = ArmyView.LoadUnitResource(unitModel.Type);
+				prefab = (GameObject)UnityEngine.Object.Instantiate(resource);
+				prefab.name = resource.name;
+				this.SetSoldierColour(prefab);
+				this.SetSoldierTexture(prefab);
+				if (prefab.GetComponent<Animation>() != null)
 				{
 					// AlwaysAnimate keeps the animation running even when the renderer is off
 					// screen.
-					gameObject.GetComponent<Animation>().cullingType = AnimationCullingType.AlwaysAnimate;
+					prefab.GetComponent<Animation>().cullingType = AnimationCullingType.AlwaysAnimate;
 				}
-				this.m_soldierPrefabs[type] = gameObject;
+				this.m_soldierPrefabs[type] = prefab;
 			}
-			GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(gameObject);
-			gameObject3.name = gameObject.name;
-			return gameObject3;
+			GameObject instance = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			instance.name = prefab.name;
+			return instance;
 		}
 
 		public void SetSoldierColour(GameObject soldierObject)
