@@ -264,10 +264,9 @@ namespace KingdomsClient
 		public void SetSoldierColour(GameObject soldierObject)
 		{
 			// Only direct children are visited. Deeper renderers are not tinted.
-			foreach (object obj in soldierObject.transform)
+			foreach (Transform child in soldierObject.transform)
 			{
-				Transform transform = (Transform)obj;
-				SkinnedMeshRenderer component = transform.GetComponent<SkinnedMeshRenderer>();
+				SkinnedMeshRenderer component = child.GetComponent<SkinnedMeshRenderer>();
 				if (component != null)
 				{
 					// Reading .material gives the renderer its own material instance, so the tint
@@ -414,10 +413,9 @@ namespace KingdomsClient
 
 		private void SetSoldierTexture(GameObject soldierObject)
 		{
-			foreach (object obj in soldierObject.transform)
+			foreach (Transform child in soldierObject.transform)
 			{
-				Transform transform = (Transform)obj;
-				SkinnedMeshRenderer component = transform.GetComponent<SkinnedMeshRenderer>();
+				SkinnedMeshRenderer component = child.GetComponent<SkinnedMeshRenderer>();
 				if (component != null)
 				{
 					Material material = component.material;
