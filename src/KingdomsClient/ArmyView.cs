@@ -266,12 +266,12 @@ namespace KingdomsClient
 			// Only direct children are visited. Deeper renderers are not tinted.
 			foreach (Transform child in soldierObject.transform)
 			{
-				SkinnedMeshRenderer component = child.GetComponent<SkinnedMeshRenderer>();
-				if (component != null)
+				SkinnedMeshRenderer skinnedRenderer = child.GetComponent<SkinnedMeshRenderer>();
+				if (skinnedRenderer != null)
 				{
 					// Reading .material gives the renderer its own material instance, so the tint
 					// does not reach the shared asset.
-					Material material = component.material;
+					Material material = skinnedRenderer.material;
 					material.SetColor("_CharacterColor", this.m_soldierColour);
 				}
 			}
@@ -415,10 +415,10 @@ namespace KingdomsClient
 		{
 			foreach (Transform child in soldierObject.transform)
 			{
-				SkinnedMeshRenderer component = child.GetComponent<SkinnedMeshRenderer>();
-				if (component != null)
+				SkinnedMeshRenderer skinnedRenderer = child.GetComponent<SkinnedMeshRenderer>();
+				if (skinnedRenderer != null)
 				{
-					Material material = component.material;
+					Material material = skinnedRenderer.material;
 					// Only materials that expose a shield texture slot receive the crest.
 					if (material.HasProperty("_ShieldDiffuseTex"))
 					{
