@@ -244,7 +244,7 @@ namespace KingdomsClient
 			if (prefab == null)
 			{
 				GameObject resource = ArmyView.LoadUnitResource(unitModel.Type);
-				prefab = (GameObject)UnityEngine.Object.Instantiate(resource);
+				prefab = UnityEngine.Object.Instantiate(resource);
 				prefab.name = resource.name;
 				this.SetSoldierColour(prefab);
 				this.SetSoldierTexture(prefab);
@@ -256,7 +256,7 @@ namespace KingdomsClient
 				}
 				this.m_soldierPrefabs[type] = prefab;
 			}
-			GameObject instance = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			GameObject instance = UnityEngine.Object.Instantiate(prefab);
 			instance.name = prefab.name;
 			return instance;
 		}
