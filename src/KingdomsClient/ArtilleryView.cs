@@ -122,13 +122,13 @@ namespace KingdomsClient
 			{
 				// The marker follows the first projectile still found on the battlefield, and it
 				// is hidden if none is found.
-				bool flag = false;
+				bool projectileFound = false;
 				foreach (int projectileID in this.Model.CurrentState.ActiveProjectileIDs)
 				{
 					ProjectileModel projectile = this.Model.Army.Battlefield.GetProjectile(projectileID);
 					if (projectile != null)
 					{
-						flag = true;
+						projectileFound = true;
 						// The target is the aimed-at soldier if there is one. Otherwise ballista
 						// bolts use the piece's target position and other shots use their own
 						// ToPosition.
@@ -143,7 +143,7 @@ namespace KingdomsClient
 						break;
 					}
 				}
-				this.m_impactIcon.SetActive(flag);
+				this.m_impactIcon.SetActive(projectileFound);
 			}
 		}
 
@@ -155,16 +155,16 @@ namespace KingdomsClient
 		{
 			if (this.Model.Type == UnitType.Ballista)
 			{
-				int num = 0;
-				foreach (int num2 in this.Model.CurrentState.ActiveProjectileIDs)
+				int index = 0;
+				foreach (int activeProjectileID in this.Model.CurrentState.ActiveProjectileIDs)
 				{
-					if (num2 == projectileID)
+					if (activeProjectileID == projectileID)
 					{
 						break;
 					}
-					num++;
+					index++;
 				}
-				return this.m_projectilesTransform[num % this.m_projectilesTransform.Length];
+				return this.m_projectilesTransform[index % this.m_projectilesTransform.Length];
 			}
 			return this.m_projectilesTransform[0];
 		}
