@@ -289,7 +289,7 @@ namespace KingdomsClient
         /// </summary>
         public void AddDirtyTerrainCells (ClientGridCell cell)
         {
-            HashSet< ClientGridCell > local = new HashSet< ClientGridCell > { cell };
+            HashSet< ClientGridCell > riverCells = new HashSet< ClientGridCell > { cell };
         
             m_dirtyRiverCells.Add (cell);
             
@@ -297,16 +297,16 @@ namespace KingdomsClient
             {
                 if (neighbour.HasWater) 
                 {
-                    local.Add (neighbour);
+                    riverCells.Add (neighbour);
                     m_dirtyRiverCells.Add (neighbour);
                 }
             }
             
-            foreach (ClientGridCell local2 in local)
+            foreach (ClientGridCell riverCell in riverCells)
             {
-                m_dirtyGeometryCells.Add (local2);
+                m_dirtyGeometryCells.Add (riverCell);
             
-                foreach (ClientGridCell neighbour in local2.Neighbours)
+                foreach (ClientGridCell neighbour in riverCell.Neighbours)
                 {
                     m_dirtyGeometryCells.Add (neighbour);
                 }
