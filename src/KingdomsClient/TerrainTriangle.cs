@@ -72,38 +72,38 @@ namespace KingdomsClient
 
 		public TerrainTriangle(int subdivisions, bool inverted, HexagonalDirection terrainEdgeX, HexagonalDirection terrainEdgeY, HexagonalDirection terrainEdgeZ, float verticalDisplacementScale, TerrainTriangleHelper triangleHelper, Vector2 displacementNormal, float scale, Vector3 position)
 		{
-			// 0.28867513 is 1/(2*sqrt(3)) and 0.8660254 is sqrt(3)/2, so num is the inradius and
-			// num2 the height of an equilateral triangle with side subdivisions - 1 in unit steps.
-			float num = ((float)subdivisions - 1f) * 0.28867513f;
-			float num2 = ((float)subdivisions - 1f) * 0.8660254f;
+			// 0.28867513 is 1/(2*sqrt(3)) and 0.8660254 is sqrt(3)/2, giving the inradius and height
+			// of an equilateral triangle with side subdivisions - 1 in unit steps.
+			float inradius = ((float)subdivisions - 1f) * 0.28867513f;
+			float height = ((float)subdivisions - 1f) * 0.8660254f;
 			// Vertex count of a triangular grid with `subdivisions` rows, n(n+1)/2; for 5
 			// subdivisions this is ceil(12.5 + 2.5) = 15.
-			int num3 = Mathf.CeilToInt((float)(subdivisions * subdivisions) / 2f + (float)subdivisions / 2f);
+			int vertexCount = Mathf.CeilToInt((float)(subdivisions * subdivisions) / 2f + (float)subdivisions / 2f);
 			// Shifts rows so the triangle's centroid sits at z = 0: an upright triangle's centroid
 			// lies height - inradius above its apex row, an inverted one's lies inradius above its
 			// wide row.
-			m_halfSubdivisions = (inverted ? num : (num2 - num));
+			m_halfSubdivisions = (inverted ? inradius : (height - inradius));
 			m_position = position;
 			m_triangleHelper = triangleHelper;
 			m_inverted = inverted;
 			m_subdivisions = subdivisions;
 			m_verticalDisplacementScale = verticalDisplacementScale;
-			m_originalVertices = new List<Vector3>(num3);
-			m_verticesCopy = new List<Vector3>(num3);
-			Vertices = new List<Vector3>(num3);
-			Normals = new List<Vector3>(num3);
-			m_directions2D = new List<Vector2>(num3);
-			Indices = new List<int>(num3);
-			AtlasCoordinates1 = new List<Vector2>(num3);
-			AtlasCoordinates2 = new List<Vector2>(num3);
-			AtlasCoordinates3 = new List<Vector2>(num3);
-			TextureBlending = new List<Color>(num3);
-			Colors = new List<Vector4>(num3);
+			m_originalVertices = new List<Vector3>(vertexCount);
+			m_verticesCopy = new List<Vector3>(vertexCount);
+			Vertices = new List<Vector3>(vertexCount);
+			Normals = new List<Vector3>(vertexCount);
+			m_directions2D = new List<Vector2>(vertexCount);
+			Indices = new List<int>(vertexCount);
+			AtlasCoordinates1 = new List<Vector2>(vertexCount);
+			AtlasCoordinates2 = new List<Vector2>(vertexCount);
+			AtlasCoordinates3 = new List<Vector2>(vertexCount);
+			TextureBlending = new List<Color>(vertexCount);
+			Colors = new List<Vector4>(vertexCount);
 			// Starts flat so index building and GetIndex take the three-corner shortcut until
 			// MakeDisplacement runs.
 			IsFlat = true;
 			// The alpha channel (w) of Colors starts at 0 and is only raised by the blend methods.
-			for (int i = 0; i < num3; i++)
+			for (int i = 0; i < vertexCount; i++)
 			{
 				Colors.Add(new Vector4(1f, 1f, 1f, 0f));
 			}
@@ -124,14 +124,14 @@ namespace KingdomsClient
 			}
 			else
 			{
-				int columnMax2 = subdivisions;
+				int columnMax = subdivisions;
 				for (int l = 0; l < subdivisions; l++)
 				{
 					for (int m = 0; m < m_subdivisions - l; m++)
 					{
-						AddPoint(m, l, columnMax2, terrainEdgeX, terrainEdgeY, terrainEdgeZ);
+						AddPoint(m, l, columnMax, terrainEdgeX, terrainEdgeY, terrainEdgeZ);
 					}
-					columnMax2--;
+					columnMax--;
 				}
 			}
 			// Scaling happens after all points exist, and all three copies must be scaled
@@ -168,106 +168,106 @@ namespace KingdomsClient
 			float w = Colors[index2].w;
 			float w2 = Colors[index3].w;
 			// Channel picks test r, then g, then b; if all three are zero the pick stays 0 (red).
-			int num = 0;
+			int channel = 0;
 			if (color.r > 0f)
 			{
-				num = 0;
+				channel = 0;
 			}
 			else if (color.g > 0f)
 			{
-				num = 1;
+				channel = 1;
 			}
 			else if (color.b > 0f)
 			{
-				num = 2;
+				channel = 2;
 			}
-			int num2 = 0;
+			int channel2 = 0;
 			if (color2.r > 0f)
 			{
-				num2 = 0;
+				channel2 = 0;
 			}
 			else if (color2.g > 0f)
 			{
-				num2 = 1;
+				channel2 = 1;
 			}
 			else if (color2.b > 0f)
 			{
-				num2 = 2;
+				channel2 = 2;
 			}
-			int num3 = 0;
+			int channel3 = 0;
 			if (color3.r > 0f)
 			{
-				num3 = 0;
+				channel3 = 0;
 			}
 			else if (color3.g > 0f)
 			{
-				num3 = 1;
+				channel3 = 1;
 			}
 			else if (color3.b > 0f)
 			{
-				num3 = 2;
+				channel3 = 2;
 			}
 			for (int i = 0; i < m_subdivisions; i++)
 			{
 				for (int j = 0; j < m_triangleHelper.CountItemsInRow(terrainEdge, i); j++)
 				{
-					int index4 = m_triangleHelper.GetIndex(terrainEdge, i, j);
-					switch (num)
+					int vertexIndex = m_triangleHelper.GetIndex(terrainEdge, i, j);
+					switch (channel)
 					{
 					case 0:
-						AtlasCoordinates1[index4] = new Vector2((float)textureType, AtlasCoordinates1[index4].y);
-						AtlasCoordinates2[index4] = new Vector2(AtlasCoordinates2[index4].x, (float)subTextureType);
+						AtlasCoordinates1[vertexIndex] = new Vector2((float)textureType, AtlasCoordinates1[vertexIndex].y);
+						AtlasCoordinates2[vertexIndex] = new Vector2(AtlasCoordinates2[vertexIndex].x, (float)subTextureType);
 						break;
 					case 1:
-						AtlasCoordinates1[index4] = new Vector2(AtlasCoordinates1[index4].x, (float)textureType);
-						AtlasCoordinates3[index4] = new Vector2((float)subTextureType, AtlasCoordinates3[index4].y);
+						AtlasCoordinates1[vertexIndex] = new Vector2(AtlasCoordinates1[vertexIndex].x, (float)textureType);
+						AtlasCoordinates3[vertexIndex] = new Vector2((float)subTextureType, AtlasCoordinates3[vertexIndex].y);
 						break;
 					case 2:
-						AtlasCoordinates2[index4] = new Vector2((float)textureType, AtlasCoordinates2[index4].y);
-						AtlasCoordinates3[index4] = new Vector2(AtlasCoordinates3[index4].x, (float)subTextureType);
+						AtlasCoordinates2[vertexIndex] = new Vector2((float)textureType, AtlasCoordinates2[vertexIndex].y);
+						AtlasCoordinates3[vertexIndex] = new Vector2(AtlasCoordinates3[vertexIndex].x, (float)subTextureType);
 						break;
 					}
 					// The new alpha is the other two corners' alpha weighted by their own channel,
 					// so a vertex nearer a corner takes more of that corner's alpha; the edge's
 					// own corner contributes nothing here.
-					float num4 = 0f;
-					float num5 = 0f;
-					switch (num2)
+					float alphaFromColor2 = 0f;
+					float wFromColor2 = 0f;
+					switch (channel2)
 					{
 					case 0:
-						num4 = a * TextureBlending[index4].r;
-						num5 = w * TextureBlending[index4].r;
+						alphaFromColor2 = a * TextureBlending[vertexIndex].r;
+						wFromColor2 = w * TextureBlending[vertexIndex].r;
 						break;
 					case 1:
-						num4 = a * TextureBlending[index4].g;
-						num5 = w * TextureBlending[index4].g;
+						alphaFromColor2 = a * TextureBlending[vertexIndex].g;
+						wFromColor2 = w * TextureBlending[vertexIndex].g;
 						break;
 					case 2:
-						num4 = a * TextureBlending[index4].b;
-						num5 = w * TextureBlending[index4].b;
+						alphaFromColor2 = a * TextureBlending[vertexIndex].b;
+						wFromColor2 = w * TextureBlending[vertexIndex].b;
 						break;
 					}
-					float num6 = 0f;
-					float num7 = 0f;
-					switch (num3)
+					float alphaFromColor3 = 0f;
+					float wFromColor3 = 0f;
+					switch (channel3)
 					{
 					case 0:
-						num6 = a2 * TextureBlending[index4].r;
-						num7 = w2 * TextureBlending[index4].r;
+						alphaFromColor3 = a2 * TextureBlending[vertexIndex].r;
+						wFromColor3 = w2 * TextureBlending[vertexIndex].r;
 						break;
 					case 1:
-						num6 = a2 * TextureBlending[index4].g;
-						num7 = w2 * TextureBlending[index4].g;
+						alphaFromColor3 = a2 * TextureBlending[vertexIndex].g;
+						wFromColor3 = w2 * TextureBlending[vertexIndex].g;
 						break;
 					case 2:
-						num6 = a2 * TextureBlending[index4].b;
-						num7 = w2 * TextureBlending[index4].b;
+						alphaFromColor3 = a2 * TextureBlending[vertexIndex].b;
+						wFromColor3 = w2 * TextureBlending[vertexIndex].b;
 						break;
 					}
-					float num8 = num4 + num6;
-					float num9 = num5 + num7;
-					TextureBlending[index4] = new Color(TextureBlending[index4].r, TextureBlending[index4].g, TextureBlending[index4].b, num8);
-					Colors[index4] = new Vector4(Colors[index4].x, Colors[index4].y, Colors[index4].z, num9);
+					float newAlpha = alphaFromColor2 + alphaFromColor3;
+					float newW = wFromColor2 + wFromColor3;
+					TextureBlending[vertexIndex] = new Color(TextureBlending[vertexIndex].r, TextureBlending[vertexIndex].g, TextureBlending[vertexIndex].b, newAlpha);
+					Colors[vertexIndex] = new Vector4(Colors[vertexIndex].x, Colors[vertexIndex].y, Colors[vertexIndex].z, newW);
 				}
 			}
 		}
@@ -289,105 +289,105 @@ namespace KingdomsClient
 			float a2 = TextureBlending[index3].a;
 			float w = Colors[index2].w;
 			float w2 = Colors[index3].w;
-			int num = 0;
+			int channel = 0;
 			if (color.r > 0f)
 			{
-				num = 0;
+				channel = 0;
 			}
 			else if (color.g > 0f)
 			{
-				num = 1;
+				channel = 1;
 			}
 			else if (color.b > 0f)
 			{
-				num = 2;
+				channel = 2;
 			}
-			int num2 = 0;
+			int channel2 = 0;
 			if (color2.r > 0f)
 			{
-				num2 = 0;
+				channel2 = 0;
 			}
 			else if (color2.g > 0f)
 			{
-				num2 = 1;
+				channel2 = 1;
 			}
 			else if (color2.b > 0f)
 			{
-				num2 = 2;
+				channel2 = 2;
 			}
-			int num3 = 0;
+			int channel3 = 0;
 			if (color3.r > 0f)
 			{
-				num3 = 0;
+				channel3 = 0;
 			}
 			else if (color3.g > 0f)
 			{
-				num3 = 1;
+				channel3 = 1;
 			}
 			else if (color3.b > 0f)
 			{
-				num3 = 2;
+				channel3 = 2;
 			}
 			for (int i = 0; i < m_subdivisions; i++)
 			{
 				for (int j = 0; j < m_triangleHelper.CountItemsInRow(terrainEdge, i); j++)
 				{
-					int index4 = m_triangleHelper.GetIndex(terrainEdge, i, j);
-					float num4 = 0f;
-					float num5 = 0f;
-					switch (num)
+					int vertexIndex = m_triangleHelper.GetIndex(terrainEdge, i, j);
+					float alphaFromColor = 0f;
+					float wFromColor = 0f;
+					switch (channel)
 					{
 					case 0:
-						num4 = TextureBlending[index4].r;
-						num5 = blendWeight * TextureBlending[index4].r;
+						alphaFromColor = TextureBlending[vertexIndex].r;
+						wFromColor = blendWeight * TextureBlending[vertexIndex].r;
 						break;
 					case 1:
-						num4 = TextureBlending[index4].g;
-						num5 = blendWeight * TextureBlending[index4].g;
+						alphaFromColor = TextureBlending[vertexIndex].g;
+						wFromColor = blendWeight * TextureBlending[vertexIndex].g;
 						break;
 					case 2:
-						num4 = TextureBlending[index4].b;
-						num5 = blendWeight * TextureBlending[index4].b;
+						alphaFromColor = TextureBlending[vertexIndex].b;
+						wFromColor = blendWeight * TextureBlending[vertexIndex].b;
 						break;
 					}
-					float num6 = 0f;
-					float num7 = 0f;
-					switch (num2)
+					float alphaFromColor2 = 0f;
+					float wFromColor2 = 0f;
+					switch (channel2)
 					{
 					case 0:
-						num6 = a * TextureBlending[index4].r;
-						num7 = w * TextureBlending[index4].r;
+						alphaFromColor2 = a * TextureBlending[vertexIndex].r;
+						wFromColor2 = w * TextureBlending[vertexIndex].r;
 						break;
 					case 1:
-						num6 = a * TextureBlending[index4].g;
-						num7 = w * TextureBlending[index4].g;
+						alphaFromColor2 = a * TextureBlending[vertexIndex].g;
+						wFromColor2 = w * TextureBlending[vertexIndex].g;
 						break;
 					case 2:
-						num6 = a * TextureBlending[index4].b;
-						num7 = w * TextureBlending[index4].b;
+						alphaFromColor2 = a * TextureBlending[vertexIndex].b;
+						wFromColor2 = w * TextureBlending[vertexIndex].b;
 						break;
 					}
-					float num8 = 0f;
-					float num9 = 0f;
-					switch (num3)
+					float alphaFromColor3 = 0f;
+					float wFromColor3 = 0f;
+					switch (channel3)
 					{
 					case 0:
-						num8 = a2 * TextureBlending[index4].r;
-						num9 = w2 * TextureBlending[index4].r;
+						alphaFromColor3 = a2 * TextureBlending[vertexIndex].r;
+						wFromColor3 = w2 * TextureBlending[vertexIndex].r;
 						break;
 					case 1:
-						num8 = a2 * TextureBlending[index4].g;
-						num9 = w2 * TextureBlending[index4].g;
+						alphaFromColor3 = a2 * TextureBlending[vertexIndex].g;
+						wFromColor3 = w2 * TextureBlending[vertexIndex].g;
 						break;
 					case 2:
-						num8 = a2 * TextureBlending[index4].b;
-						num9 = w2 * TextureBlending[index4].b;
+						alphaFromColor3 = a2 * TextureBlending[vertexIndex].b;
+						wFromColor3 = w2 * TextureBlending[vertexIndex].b;
 						break;
 					}
-					float num10 = num4 + num6 + num8;
-					float num11 = num5 + num7 + num9;
-					TextureBlending[index4] = new Color(TextureBlending[index4].r, TextureBlending[index4].g, TextureBlending[index4].b, num10);
-					Colors[index4] = new Vector4(Colors[index4].x, Colors[index4].y, Colors[index4].z, num11);
+					float newAlpha = alphaFromColor + alphaFromColor2 + alphaFromColor3;
+					float newW = wFromColor + wFromColor2 + wFromColor3;
+					TextureBlending[vertexIndex] = new Color(TextureBlending[vertexIndex].r, TextureBlending[vertexIndex].g, TextureBlending[vertexIndex].b, newAlpha);
+					Colors[vertexIndex] = new Vector4(Colors[vertexIndex].x, Colors[vertexIndex].y, Colors[vertexIndex].z, newW);
 				}
 			}
 		}
@@ -406,75 +406,75 @@ namespace KingdomsClient
 			float a2 = TextureBlending[index2].a;
 			float w = Colors[index].w;
 			float w2 = Colors[index2].w;
-			int num = 0;
+			int channel = 0;
 			if (color.r > 0f)
 			{
-				num = 0;
+				channel = 0;
 			}
 			else if (color.g > 0f)
 			{
-				num = 1;
+				channel = 1;
 			}
 			else if (color.b > 0f)
 			{
-				num = 2;
+				channel = 2;
 			}
-			int num2 = 0;
+			int channel2 = 0;
 			if (color2.r > 0f)
 			{
-				num2 = 0;
+				channel2 = 0;
 			}
 			else if (color2.g > 0f)
 			{
-				num2 = 1;
+				channel2 = 1;
 			}
 			else if (color2.b > 0f)
 			{
-				num2 = 2;
+				channel2 = 2;
 			}
 			for (int i = 0; i < m_subdivisions; i++)
 			{
 				for (int j = 0; j < m_triangleHelper.CountItemsInRow(terrainEdge, i); j++)
 				{
-					int index3 = m_triangleHelper.GetIndex(terrainEdge, i, j);
-					float num3 = 0f;
-					float num4 = 0f;
-					switch (num)
+					int vertexIndex = m_triangleHelper.GetIndex(terrainEdge, i, j);
+					float alphaFromColor = 0f;
+					float wFromColor = 0f;
+					switch (channel)
 					{
 					case 0:
-						num3 = a * TextureBlending[index3].r;
-						num4 = w * TextureBlending[index3].r;
+						alphaFromColor = a * TextureBlending[vertexIndex].r;
+						wFromColor = w * TextureBlending[vertexIndex].r;
 						break;
 					case 1:
-						num3 = a * TextureBlending[index3].g;
-						num4 = w * TextureBlending[index3].g;
+						alphaFromColor = a * TextureBlending[vertexIndex].g;
+						wFromColor = w * TextureBlending[vertexIndex].g;
 						break;
 					case 2:
-						num3 = a * TextureBlending[index3].b;
-						num4 = w * TextureBlending[index3].b;
+						alphaFromColor = a * TextureBlending[vertexIndex].b;
+						wFromColor = w * TextureBlending[vertexIndex].b;
 						break;
 					}
-					float num5 = 0f;
-					float num6 = 0f;
-					switch (num2)
+					float alphaFromColor2 = 0f;
+					float wFromColor2 = 0f;
+					switch (channel2)
 					{
 					case 0:
-						num5 = a2 * TextureBlending[index3].r;
-						num6 = w2 * TextureBlending[index3].r;
+						alphaFromColor2 = a2 * TextureBlending[vertexIndex].r;
+						wFromColor2 = w2 * TextureBlending[vertexIndex].r;
 						break;
 					case 1:
-						num5 = a2 * TextureBlending[index3].g;
-						num6 = w2 * TextureBlending[index3].g;
+						alphaFromColor2 = a2 * TextureBlending[vertexIndex].g;
+						wFromColor2 = w2 * TextureBlending[vertexIndex].g;
 						break;
 					case 2:
-						num5 = a2 * TextureBlending[index3].b;
-						num6 = w2 * TextureBlending[index3].b;
+						alphaFromColor2 = a2 * TextureBlending[vertexIndex].b;
+						wFromColor2 = w2 * TextureBlending[vertexIndex].b;
 						break;
 					}
-					float num7 = num3 + num5;
-					float num8 = num4 + num6;
-					TextureBlending[index3] = new Color(TextureBlending[index3].r, TextureBlending[index3].g, TextureBlending[index3].b, num7);
-					Colors[index3] = new Vector4(Colors[index3].x, Colors[index3].y, Colors[index3].z, num8);
+					float newAlpha = alphaFromColor + alphaFromColor2;
+					float newW = wFromColor + wFromColor2;
+					TextureBlending[vertexIndex] = new Color(TextureBlending[vertexIndex].r, TextureBlending[vertexIndex].g, TextureBlending[vertexIndex].b, newAlpha);
+					Colors[vertexIndex] = new Vector4(Colors[vertexIndex].x, Colors[vertexIndex].y, Colors[vertexIndex].z, newW);
 				}
 			}
 		}
@@ -532,114 +532,114 @@ namespace KingdomsClient
 		/// </summary>
 		public IEnumerable<Vector3> GetExternalVertices()
 		{
-			List<Vector3> list = new List<Vector3>();
+			List<Vector3> corners = new List<Vector3>();
 			if (m_inverted)
 			{
-				list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
-				list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
-				list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
-				return list;
+				corners.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				corners.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				corners.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return corners;
 			}
-			list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
-			list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
-			list.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
-			return list;
+			corners.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			corners.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			corners.Add(Vertices[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return corners;
 		}
 
 		public IEnumerable<Vector3> GetExternalNormals()
 		{
-			List<Vector3> list = new List<Vector3>();
+			List<Vector3> corners = new List<Vector3>();
 			if (m_inverted)
 			{
-				list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
-				list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
-				list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
-				return list;
+				corners.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				corners.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				corners.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return corners;
 			}
-			list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
-			list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
-			list.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
-			return list;
+			corners.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			corners.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			corners.Add(Normals[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return corners;
 		}
 
 		public IEnumerable<Vector2> GetExternalAtlasCoordinates1()
 		{
-			List<Vector2> list = new List<Vector2>();
+			List<Vector2> corners = new List<Vector2>();
 			if (m_inverted)
 			{
-				list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
-				list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
-				list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
-				return list;
+				corners.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				corners.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				corners.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return corners;
 			}
-			list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
-			list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
-			list.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
-			return list;
+			corners.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			corners.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			corners.Add(AtlasCoordinates1[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return corners;
 		}
 
 		public IEnumerable<Vector2> GetExternalAtlasCoordinates2()
 		{
-			List<Vector2> list = new List<Vector2>();
+			List<Vector2> corners = new List<Vector2>();
 			if (m_inverted)
 			{
-				list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
-				list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
-				list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
-				return list;
+				corners.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				corners.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				corners.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return corners;
 			}
-			list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
-			list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
-			list.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
-			return list;
+			corners.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			corners.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			corners.Add(AtlasCoordinates2[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return corners;
 		}
 
 		public IEnumerable<Vector2> GetExternalAtlasCoordinates3()
 		{
-			List<Vector2> list = new List<Vector2>();
+			List<Vector2> corners = new List<Vector2>();
 			if (m_inverted)
 			{
-				list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
-				list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
-				list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
-				return list;
+				corners.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				corners.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				corners.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return corners;
 			}
-			list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
-			list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
-			list.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
-			return list;
+			corners.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			corners.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			corners.Add(AtlasCoordinates3[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return corners;
 		}
 
 		public IEnumerable<Color> GetExternalTextureBlending()
 		{
-			List<Color> list = new List<Color>();
+			List<Color> corners = new List<Color>();
 			if (m_inverted)
 			{
-				list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
-				list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
-				list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
-				return list;
+				corners.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				corners.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				corners.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return corners;
 			}
-			list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
-			list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
-			list.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
-			return list;
+			corners.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			corners.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			corners.Add(TextureBlending[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return corners;
 		}
 
 		public IEnumerable<Vector4> GetExternalColors()
 		{
-			List<Vector4> list = new List<Vector4>();
+			List<Vector4> corners = new List<Vector4>();
 			if (m_inverted)
 			{
-				list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
-				list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
-				list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
-				return list;
+				corners.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.NorthWest, 0, 0)]);
+				corners.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.NorthEast, 0, 0)]);
+				corners.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.South, 0, 0)]);
+				return corners;
 			}
-			list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
-			list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
-			list.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
-			return list;
+			corners.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.North, 0, 0)]);
+			corners.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.SouthWest, 0, 0)]);
+			corners.Add(Colors[m_triangleHelper.GetIndex(HexagonalDirection.SouthEast, 0, 0)]);
+			return corners;
 		}
 
 		/// <summary>
@@ -648,8 +648,8 @@ namespace KingdomsClient
 		/// </summary>
 		public List<int> BuildIndicesSafeThreading(int offset)
 		{
-			List<int> list = new List<int>();
-			list.Clear();
+			List<int> indices = new List<int>();
+			indices.Clear();
 			if (!m_inverted)
 			{
 				// A flat triangle is drawn as a single triangle over three corner vertices; the
@@ -657,27 +657,27 @@ namespace KingdomsClient
 				// case.
 				if (IsFlat)
 				{
-					list.Add(0 + offset);
-					list.Add(2 + offset);
-					list.Add(1 + offset);
-					return list;
+					indices.Add(0 + offset);
+					indices.Add(2 + offset);
+					indices.Add(1 + offset);
+					return indices;
 				}
 				// Each cell adds one triangle pointing one way and, except at the row end, a
 				// second triangle pointing the other way, so a row of n points adds 2n - 1
 				// triangles.
 				for (int i = 0; i < m_subdivisions - 1; i++)
 				{
-					int num = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, i);
-					for (int j = 0; j < num; j++)
+					int itemsInRow = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, i);
+					for (int j = 0; j < itemsInRow; j++)
 					{
-						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
-						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j) + offset);
-						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
-						if (j + 1 < num)
+						indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
+						indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j) + offset);
+						indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
+						if (j + 1 < itemsInRow)
 						{
-							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j + 1) + offset);
-							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
-							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
+							indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j + 1) + offset);
+							indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
+							indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
 						}
 					}
 				}
@@ -686,31 +686,31 @@ namespace KingdomsClient
 			{
 				if (IsFlat)
 				{
-					list.Add(0 + offset);
-					list.Add(1 + offset);
-					list.Add(2 + offset);
-					return list;
+					indices.Add(0 + offset);
+					indices.Add(1 + offset);
+					indices.Add(2 + offset);
+					return indices;
 				}
 				for (int k = 0; k < m_subdivisions - 1; k++)
 				{
-					int num2 = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, k);
+					int itemsInRow = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, k);
 					// Rows of an inverted triangle shrink, so each row's cells stop one point
 					// early and the filler triangle needs two points to its right.
-					for (int l = 0; l < num2 - 1; l++)
+					for (int l = 0; l < itemsInRow - 1; l++)
 					{
-						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
-						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l) + offset);
-						list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
-						if (l + 2 < num2)
+						indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
+						indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l) + offset);
+						indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
+						if (l + 2 < itemsInRow)
 						{
-							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
-							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
-							list.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l + 1) + offset);
+							indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
+							indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
+							indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l + 1) + offset);
 						}
 					}
 				}
 			}
-			return list;
+			return indices;
 		}
 
 		/// <summary>
@@ -732,13 +732,13 @@ namespace KingdomsClient
 				}
 				for (int i = 0; i < m_subdivisions - 1; i++)
 				{
-					int num = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, i);
-					for (int j = 0; j < num; j++)
+					int itemsInRow = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, i);
+					for (int j = 0; j < itemsInRow; j++)
 					{
 						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
 						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j) + offset);
 						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i + 1, j + 1) + offset);
-						if (j + 1 < num)
+						if (j + 1 < itemsInRow)
 						{
 							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j + 1) + offset);
 							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, i, j) + offset);
@@ -758,13 +758,13 @@ namespace KingdomsClient
 				}
 				for (int k = 0; k < m_subdivisions - 1; k++)
 				{
-					int num2 = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, k);
-					for (int l = 0; l < num2 - 1; l++)
+					int itemsInRow = m_triangleHelper.CountItemsInRow(HexagonalDirection.North, k);
+					for (int l = 0; l < itemsInRow - 1; l++)
 					{
 						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
 						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l) + offset);
 						Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
-						if (l + 2 < num2)
+						if (l + 2 < itemsInRow)
 						{
 							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k, l + 1) + offset);
 							Indices.Add(m_triangleHelper.GetIndex(HexagonalDirection.North, k + 1, l) + offset);
