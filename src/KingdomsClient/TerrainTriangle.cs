@@ -485,8 +485,7 @@ namespace KingdomsClient
 		/// </summary>
 		public void DisplaceLevel(HexagonalDirection terrainEdge, int level)
 		{
-			int num = (int)terrainEdge;
-			m_levels[num % 3] = level;
+			m_levels[(int)terrainEdge % 3] = level;
 		}
 
 		/// <summary>
