@@ -810,7 +810,7 @@ namespace KingdomsClient
 		{
 			if (m_levels[0] == m_levels[1])
 			{
-				bool flag = m_levels[0] > m_levels[2];
+				bool equalPairHigher = m_levels[0] > m_levels[2];
 				if (m_inverted)
 				{
 					TerrainTriangle leftNeighbour = GetLeftNeighbour(HexagonalDirection.NorthWest);
@@ -820,23 +820,23 @@ namespace KingdomsClient
 						m_directionLeft = leftNeighbour.m_verticesCopy[0] - m_verticesCopy[GetLastIndexOfRow(HexagonalDirection.North, 0)];
 						m_directionLeft.y = 0f;
 						m_directionLeft = Vector3.Normalize(m_directionLeft);
-						Vector3 vector = Vector3.Cross(m_directionLeft, Vector3.up);
+						Vector3 leftPerpendicular = Vector3.Cross(m_directionLeft, Vector3.up);
 						m_directionRight = rightNeighbour.m_verticesCopy[rightNeighbour.GetIndex(HexagonalDirection.South, 0, 0)] - m_verticesCopy[0];
 						m_directionRight.y = 0f;
 						m_directionRight = Vector3.Normalize(m_directionRight);
-						Vector3 vector2 = Vector3.Cross(m_directionRight, Vector3.up);
-						if (flag)
+						Vector3 rightPerpendicular = Vector3.Cross(m_directionRight, Vector3.up);
+						if (equalPairHigher)
 						{
-							m_tangentLeft = vector2;
-							m_tangentRight = -vector;
+							m_tangentLeft = rightPerpendicular;
+							m_tangentRight = -leftPerpendicular;
 						}
 						else
 						{
-							m_tangentLeft = -vector2;
-							m_tangentRight = vector;
+							m_tangentLeft = -rightPerpendicular;
+							m_tangentRight = leftPerpendicular;
 						}
 					}
-					else if (flag)
+					else if (equalPairHigher)
 					{
 						m_tangentLeft = TerrainUtilities.TangentEast;
 						m_tangentRight = TerrainUtilities.TangentSouthEast;
@@ -849,30 +849,30 @@ namespace KingdomsClient
 				}
 				else
 				{
-					TerrainTriangle leftNeighbour2 = GetLeftNeighbour(HexagonalDirection.SouthEast);
-					TerrainTriangle rightNeighbour2 = GetRightNeighbour(HexagonalDirection.SouthEast);
-					if (leftNeighbour2 != null && rightNeighbour2 != null)
+					TerrainTriangle leftNeighbour = GetLeftNeighbour(HexagonalDirection.SouthEast);
+					TerrainTriangle rightNeighbour = GetRightNeighbour(HexagonalDirection.SouthEast);
+					if (leftNeighbour != null && rightNeighbour != null)
 					{
-						m_directionLeft = leftNeighbour2.m_verticesCopy[leftNeighbour2.GetLastIndexOfRow(HexagonalDirection.North, 0)] - m_verticesCopy[0];
+						m_directionLeft = leftNeighbour.m_verticesCopy[leftNeighbour.GetLastIndexOfRow(HexagonalDirection.North, 0)] - m_verticesCopy[0];
 						m_directionLeft.y = 0f;
 						m_directionLeft = Vector3.Normalize(m_directionLeft);
-						Vector3 vector3 = Vector3.Cross(m_directionLeft, Vector3.up);
-						m_directionRight = rightNeighbour2.m_verticesCopy[0] - m_verticesCopy[GetIndex(HexagonalDirection.South, 0, 0)];
+						Vector3 leftPerpendicular = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour.m_verticesCopy[0] - m_verticesCopy[GetIndex(HexagonalDirection.South, 0, 0)];
 						m_directionRight.y = 0f;
 						m_directionRight = Vector3.Normalize(m_directionRight);
-						Vector3 vector4 = Vector3.Cross(m_directionRight, Vector3.up);
-						if (flag)
+						Vector3 rightPerpendicular = Vector3.Cross(m_directionRight, Vector3.up);
+						if (equalPairHigher)
 						{
-							m_tangentLeft = -vector3;
-							m_tangentRight = vector4;
+							m_tangentLeft = -leftPerpendicular;
+							m_tangentRight = rightPerpendicular;
 						}
 						else
 						{
-							m_tangentLeft = vector3;
-							m_tangentRight = -vector4;
+							m_tangentLeft = leftPerpendicular;
+							m_tangentRight = -rightPerpendicular;
 						}
 					}
-					else if (flag)
+					else if (equalPairHigher)
 					{
 						m_tangentLeft = TerrainUtilities.TangentNorthWest;
 						m_tangentRight = TerrainUtilities.TangentWest;
@@ -886,33 +886,33 @@ namespace KingdomsClient
 			}
 			else if (m_levels[0] == m_levels[2])
 			{
-				bool flag2 = m_levels[0] > m_levels[1];
+				bool equalPairHigher = m_levels[0] > m_levels[1];
 				if (m_inverted)
 				{
-					TerrainTriangle leftNeighbour3 = GetLeftNeighbour(HexagonalDirection.NorthEast);
-					TerrainTriangle rightNeighbour3 = GetRightNeighbour(HexagonalDirection.NorthEast);
-					if (leftNeighbour3 != null && rightNeighbour3 != null)
+					TerrainTriangle leftNeighbour = GetLeftNeighbour(HexagonalDirection.NorthEast);
+					TerrainTriangle rightNeighbour = GetRightNeighbour(HexagonalDirection.NorthEast);
+					if (leftNeighbour != null && rightNeighbour != null)
 					{
-						m_directionLeft = leftNeighbour3.m_verticesCopy[leftNeighbour3.GetIndex(HexagonalDirection.South, 0, 0)] - m_verticesCopy[0];
+						m_directionLeft = leftNeighbour.m_verticesCopy[leftNeighbour.GetIndex(HexagonalDirection.South, 0, 0)] - m_verticesCopy[0];
 						m_directionLeft.y = 0f;
 						m_directionLeft = Vector3.Normalize(m_directionLeft);
-						Vector3 vector5 = Vector3.Cross(m_directionLeft, Vector3.up);
-						m_directionRight = rightNeighbour3.m_verticesCopy[0] - m_verticesCopy[0];
+						Vector3 leftPerpendicular = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour.m_verticesCopy[0] - m_verticesCopy[0];
 						m_directionRight.y = 0f;
 						m_directionRight = Vector3.Normalize(m_directionRight);
-						Vector3 vector6 = Vector3.Cross(m_directionRight, Vector3.up);
-						if (flag2)
+						Vector3 rightPerpendicular = Vector3.Cross(m_directionRight, Vector3.up);
+						if (equalPairHigher)
 						{
-							m_tangentLeft = -vector5;
-							m_tangentRight = vector6;
+							m_tangentLeft = -leftPerpendicular;
+							m_tangentRight = rightPerpendicular;
 						}
 						else
 						{
-							m_tangentLeft = vector5;
-							m_tangentRight = -vector6;
+							m_tangentLeft = leftPerpendicular;
+							m_tangentRight = -rightPerpendicular;
 						}
 					}
-					else if (flag2)
+					else if (equalPairHigher)
 					{
 						m_tangentLeft = TerrainUtilities.TangentWest;
 						m_tangentRight = TerrainUtilities.TangentSouthWest;
@@ -925,30 +925,30 @@ namespace KingdomsClient
 				}
 				else
 				{
-					TerrainTriangle leftNeighbour4 = GetLeftNeighbour(HexagonalDirection.SouthWest);
-					TerrainTriangle rightNeighbour4 = GetRightNeighbour(HexagonalDirection.SouthWest);
-					if (leftNeighbour4 != null && rightNeighbour4 != null)
+					TerrainTriangle leftNeighbour = GetLeftNeighbour(HexagonalDirection.SouthWest);
+					TerrainTriangle rightNeighbour = GetRightNeighbour(HexagonalDirection.SouthWest);
+					if (leftNeighbour != null && rightNeighbour != null)
 					{
-						m_directionLeft = leftNeighbour4.m_verticesCopy[0] - m_verticesCopy[GetIndex(HexagonalDirection.South, 0, 0)];
+						m_directionLeft = leftNeighbour.m_verticesCopy[0] - m_verticesCopy[GetIndex(HexagonalDirection.South, 0, 0)];
 						m_directionLeft.y = 0f;
 						m_directionLeft = Vector3.Normalize(m_directionLeft);
-						Vector3 vector7 = Vector3.Cross(m_directionLeft, Vector3.up);
-						m_directionRight = rightNeighbour4.m_verticesCopy[0] - m_verticesCopy[0];
+						Vector3 leftPerpendicular = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour.m_verticesCopy[0] - m_verticesCopy[0];
 						m_directionRight.y = 0f;
 						m_directionRight = Vector3.Normalize(m_directionRight);
-						Vector3 vector8 = Vector3.Cross(m_directionRight, Vector3.up);
-						if (flag2)
+						Vector3 rightPerpendicular = Vector3.Cross(m_directionRight, Vector3.up);
+						if (equalPairHigher)
 						{
-							m_tangentLeft = vector8;
-							m_tangentRight = -vector7;
+							m_tangentLeft = rightPerpendicular;
+							m_tangentRight = -leftPerpendicular;
 						}
 						else
 						{
-							m_tangentLeft = -vector8;
-							m_tangentRight = vector7;
+							m_tangentLeft = -rightPerpendicular;
+							m_tangentRight = leftPerpendicular;
 						}
 					}
-					else if (flag2)
+					else if (equalPairHigher)
 					{
 						m_tangentLeft = TerrainUtilities.TangentNorthEast;
 						m_tangentRight = TerrainUtilities.TangentEast;
@@ -962,33 +962,33 @@ namespace KingdomsClient
 			}
 			else if (m_levels[1] == m_levels[2])
 			{
-				bool flag3 = m_levels[1] > m_levels[0];
+				bool equalPairHigher = m_levels[1] > m_levels[0];
 				if (m_inverted)
 				{
-					TerrainTriangle leftNeighbour5 = GetLeftNeighbour(HexagonalDirection.South);
-					TerrainTriangle rightNeighbour5 = GetRightNeighbour(HexagonalDirection.South);
-					if (leftNeighbour5 != null && rightNeighbour5 != null)
+					TerrainTriangle leftNeighbour = GetLeftNeighbour(HexagonalDirection.South);
+					TerrainTriangle rightNeighbour = GetRightNeighbour(HexagonalDirection.South);
+					if (leftNeighbour != null && rightNeighbour != null)
 					{
-						m_directionLeft = leftNeighbour5.m_verticesCopy[0] - m_verticesCopy[0];
+						m_directionLeft = leftNeighbour.m_verticesCopy[0] - m_verticesCopy[0];
 						m_directionLeft.y = 0f;
 						m_directionLeft = Vector3.Normalize(m_directionLeft);
-						Vector3 vector9 = Vector3.Cross(m_directionLeft, Vector3.up);
-						m_directionRight = rightNeighbour5.m_verticesCopy[0] - m_verticesCopy[GetLastIndexOfRow(HexagonalDirection.North, 0)];
+						Vector3 leftPerpendicular = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour.m_verticesCopy[0] - m_verticesCopy[GetLastIndexOfRow(HexagonalDirection.North, 0)];
 						m_directionRight.y = 0f;
 						m_directionRight = Vector3.Normalize(m_directionRight);
-						Vector3 vector10 = Vector3.Cross(m_directionRight, Vector3.up);
-						if (flag3)
+						Vector3 rightPerpendicular = Vector3.Cross(m_directionRight, Vector3.up);
+						if (equalPairHigher)
 						{
-							m_tangentLeft = -vector9;
-							m_tangentRight = vector10;
+							m_tangentLeft = -leftPerpendicular;
+							m_tangentRight = rightPerpendicular;
 						}
 						else
 						{
-							m_tangentLeft = vector9;
-							m_tangentRight = -vector10;
+							m_tangentLeft = leftPerpendicular;
+							m_tangentRight = -rightPerpendicular;
 						}
 					}
-					else if (flag3)
+					else if (equalPairHigher)
 					{
 						m_tangentLeft = TerrainUtilities.TangentNorthEast;
 						m_tangentRight = TerrainUtilities.TangentNorthWest;
@@ -1001,30 +1001,30 @@ namespace KingdomsClient
 				}
 				else
 				{
-					TerrainTriangle leftNeighbour6 = GetLeftNeighbour(HexagonalDirection.North);
-					TerrainTriangle rightNeighbour6 = GetRightNeighbour(HexagonalDirection.North);
-					if (leftNeighbour6 != null && rightNeighbour6 != null)
+					TerrainTriangle leftNeighbour = GetLeftNeighbour(HexagonalDirection.North);
+					TerrainTriangle rightNeighbour = GetRightNeighbour(HexagonalDirection.North);
+					if (leftNeighbour != null && rightNeighbour != null)
 					{
-						m_directionLeft = leftNeighbour6.m_verticesCopy[0] - m_verticesCopy[0];
+						m_directionLeft = leftNeighbour.m_verticesCopy[0] - m_verticesCopy[0];
 						m_directionLeft.y = 0f;
 						m_directionLeft = Vector3.Normalize(m_directionLeft);
-						Vector3 vector11 = Vector3.Cross(m_directionLeft, Vector3.up);
-						m_directionRight = rightNeighbour6.m_verticesCopy[rightNeighbour6.GetLastIndexOfRow(HexagonalDirection.North, 0)] - m_verticesCopy[0];
+						Vector3 leftPerpendicular = Vector3.Cross(m_directionLeft, Vector3.up);
+						m_directionRight = rightNeighbour.m_verticesCopy[rightNeighbour.GetLastIndexOfRow(HexagonalDirection.North, 0)] - m_verticesCopy[0];
 						m_directionRight.y = 0f;
 						m_directionRight = Vector3.Normalize(m_directionRight);
-						Vector3 vector12 = Vector3.Cross(m_directionRight, Vector3.up);
-						if (flag3)
+						Vector3 rightPerpendicular = Vector3.Cross(m_directionRight, Vector3.up);
+						if (equalPairHigher)
 						{
-							m_tangentLeft = vector12;
-							m_tangentRight = -vector11;
+							m_tangentLeft = rightPerpendicular;
+							m_tangentRight = -leftPerpendicular;
 						}
 						else
 						{
-							m_tangentLeft = -vector12;
-							m_tangentRight = vector11;
+							m_tangentLeft = -rightPerpendicular;
+							m_tangentRight = leftPerpendicular;
 						}
 					}
-					else if (flag3)
+					else if (equalPairHigher)
 					{
 						m_tangentLeft = TerrainUtilities.TangentSouthEast;
 						m_tangentRight = TerrainUtilities.TangentSouthWest;
@@ -1037,32 +1037,32 @@ namespace KingdomsClient
 				}
 			}
 			// Heights of the slope's start corner and of the next level slot; their difference
-			// num3 is the full rise across the triangle.
-			float num = (float)m_levels[(int)m_triangleDirection % 3] * m_verticalDisplacementScale;
-			float num2 = (float)m_levels[((int)m_triangleDirection + 1) % 3] * m_verticalDisplacementScale;
-			float num3 = num2 - num;
-			int index = m_triangleHelper.GetIndex(m_triangleDirection, 0, 0);
-			Vector3 vector13 = m_verticesCopy[index];
-			if (num3 != 0f)
+			// is the full rise across the triangle.
+			float startHeight = (float)m_levels[(int)m_triangleDirection % 3] * m_verticalDisplacementScale;
+			float nextHeight = (float)m_levels[((int)m_triangleDirection + 1) % 3] * m_verticalDisplacementScale;
+			float rise = nextHeight - startHeight;
+			int startIndex = m_triangleHelper.GetIndex(m_triangleDirection, 0, 0);
+			Vector3 startCorner = m_verticesCopy[startIndex];
+			if (rise != 0f)
 			{
-				float num4 = Vector3.Angle(m_directionLeft, m_directionRight);
+				float neighbourAngle = Vector3.Angle(m_directionLeft, m_directionRight);
 				// Maps the angle between the neighbour directions to a radial pull amount: 120
 				// degrees gives 1, 150 gives 0.5, 180 gives 0.
-				float num5 = -(num4 / 60f) + 3f;
-				Vector3 vector14 = Vector3.Cross(m_directionLeft, m_directionRight);
-				int direction = ((vector14.y > 0f) ? 1 : -1);
-				float num6 = Mathf.Sign(num3);
+				float radialPull = -(neighbourAngle / 60f) + 3f;
+				Vector3 directionsCross = Vector3.Cross(m_directionLeft, m_directionRight);
+				int direction = ((directionsCross.y > 0f) ? 1 : -1);
+				float riseSign = Mathf.Sign(rise);
 				// Normal y is 1 / CellLevelHeight so steeper curve steps tilt the normal further
 				// from up.
-				float num7 = 1f / (float)ClientRealm.TerrainSettings.CellLevelHeight;
+				float normalY = 1f / (float)ClientRealm.TerrainSettings.CellLevelHeight;
 				for (int i = 0; i < m_subdivisions; i++)
 				{
-					int index2 = m_triangleHelper.GetIndex(m_triangleDirection, i, 0);
-					float num8 = Vector3.Distance(vector13, m_verticesCopy[index2]);
-					int num9 = m_triangleHelper.CountItemsInRow(m_triangleDirection, i);
-					for (int j = 0; j < num9; j++)
+					int rowStartIndex = m_triangleHelper.GetIndex(m_triangleDirection, i, 0);
+					float rowRadius = Vector3.Distance(startCorner, m_verticesCopy[rowStartIndex]);
+					int itemsInRow = m_triangleHelper.CountItemsInRow(m_triangleDirection, i);
+					for (int j = 0; j < itemsInRow; j++)
 					{
-						int index3 = m_triangleHelper.GetIndex(m_triangleDirection, i, j);
+						int vertexIndex = m_triangleHelper.GetIndex(m_triangleDirection, i, j);
 						float t = (float)j / (float)(m_triangleHelper.CountItemsInRow(m_triangleDirection, i) - 1);
 						Vector3 normal = Vector3.up;
 						// The first and last rows sit on the flat levels and keep an upward normal
@@ -1071,34 +1071,34 @@ namespace KingdomsClient
 						{
 							Vector3 tangent = new Vector3(Mathf.Lerp(m_tangentLeft.x, m_tangentRight.x, t), 0f, Mathf.Lerp(m_tangentLeft.z, m_tangentRight.z, t));
 							tangent.Normalize();
-							normal = new Vector3(-TerrainMasterGrid.CurveTangentSteps[i] * num6, num7, 0f).normalized;
-							normal = tangent * -normal.x * Mathf.Sign(num3) + new Vector3(0f, normal.y, 0f);
+							normal = new Vector3(-TerrainMasterGrid.CurveTangentSteps[i] * riseSign, normalY, 0f).normalized;
+							normal = tangent * -normal.x * Mathf.Sign(rise) + new Vector3(0f, normal.y, 0f);
 						}
-						Normals[index3] = normal;
+						Normals[vertexIndex] = normal;
 						// CurveSteps[i] gives the fraction of the rise reached at row i, so row
 						// heights follow the curve shared by all triangles.
-						float num10 = num + num3 * TerrainMasterGrid.CurveSteps[i];
+						float rowHeight = startHeight + rise * TerrainMasterGrid.CurveSteps[i];
 						// Every vertex is rebuilt from the untouched original, so repeated
 						// UpdateShape calls do not pile up offsets.
-						Vertices[index3] = m_position + m_positionOffset + m_originalVertices[index3];
-						m_verticesCopy[index3] = m_position + m_positionOffset + m_originalVertices[index3];
-						Vector3 vector15 = m_verticesCopy[index3] - vector13;
-						m_directions2D[index3] = new Vector2(vector15.x, vector15.z).normalized;
+						Vertices[vertexIndex] = m_position + m_positionOffset + m_originalVertices[vertexIndex];
+						m_verticesCopy[vertexIndex] = m_position + m_positionOffset + m_originalVertices[vertexIndex];
+						Vector3 fromStart = m_verticesCopy[vertexIndex] - startCorner;
+						m_directions2D[vertexIndex] = new Vector2(fromStart.x, fromStart.z).normalized;
 						// Only on convex turns, and only for inner points of a row, are points
 						// pulled toward the circle around the start corner; row end points stay
 						// put to meet neighbours exactly.
-						if (direction > 0 && j > 0 && j < num9 - 1)
+						if (direction > 0 && j > 0 && j < itemsInRow - 1)
 						{
-							Vector3 vector16 = Vector3.Normalize(m_verticesCopy[index3] - vector13) * num8;
-							Vector3 vector17 = new Vector3(vector13.x + vector16.x, 0f, vector13.z + vector16.z);
-							Vector3 vector18 = vector17 - m_verticesCopy[index3];
-							float num11 = Mathf.Lerp(0f, vector18.x, num5);
-							float num12 = Mathf.Lerp(0f, vector18.z, num5);
-							Vertices[index3] = new Vector3(m_verticesCopy[index3].x + (float)direction * num11, num10, m_verticesCopy[index3].z + (float)direction * num12);
+							Vector3 radialOffset = Vector3.Normalize(m_verticesCopy[vertexIndex] - startCorner) * rowRadius;
+							Vector3 circlePoint = new Vector3(startCorner.x + radialOffset.x, 0f, startCorner.z + radialOffset.z);
+							Vector3 toCircle = circlePoint - m_verticesCopy[vertexIndex];
+							float pullX = Mathf.Lerp(0f, toCircle.x, radialPull);
+							float pullZ = Mathf.Lerp(0f, toCircle.z, radialPull);
+							Vertices[vertexIndex] = new Vector3(m_verticesCopy[vertexIndex].x + (float)direction * pullX, rowHeight, m_verticesCopy[vertexIndex].z + (float)direction * pullZ);
 						}
 						else
 						{
-							Vertices[index3] = new Vector3(m_verticesCopy[index3].x, num10, m_verticesCopy[index3].z);
+							Vertices[vertexIndex] = new Vector3(m_verticesCopy[vertexIndex].x, rowHeight, m_verticesCopy[vertexIndex].z);
 						}
 					}
 				}
@@ -1107,17 +1107,17 @@ namespace KingdomsClient
 			{
 				for (int k = 0; k < m_subdivisions; k++)
 				{
-					int num13 = m_triangleHelper.CountItemsInRow(m_triangleDirection, k);
-					for (int l = 0; l < num13; l++)
+					int itemsInRow = m_triangleHelper.CountItemsInRow(m_triangleDirection, k);
+					for (int l = 0; l < itemsInRow; l++)
 					{
-						int index4 = m_triangleHelper.GetIndex(m_triangleDirection, k, l);
-						Normals[index4] = Vector3.up;
-						float y = num;
-						Vertices[index4] = m_position + m_positionOffset + m_originalVertices[index4];
-						m_verticesCopy[index4] = m_position + m_positionOffset + m_originalVertices[index4];
-						Vector3 vector19 = m_verticesCopy[index4] - vector13;
-						m_directions2D[index4] = new Vector2(vector19.x, vector19.z).normalized;
-						Vertices[index4] = new Vector3(m_verticesCopy[index4].x, y, m_verticesCopy[index4].z);
+						int vertexIndex = m_triangleHelper.GetIndex(m_triangleDirection, k, l);
+						Normals[vertexIndex] = Vector3.up;
+						float y = startHeight;
+						Vertices[vertexIndex] = m_position + m_positionOffset + m_originalVertices[vertexIndex];
+						m_verticesCopy[vertexIndex] = m_position + m_positionOffset + m_originalVertices[vertexIndex];
+						Vector3 fromStart = m_verticesCopy[vertexIndex] - startCorner;
+						m_directions2D[vertexIndex] = new Vector2(fromStart.x, fromStart.z).normalized;
+						Vertices[vertexIndex] = new Vector3(m_verticesCopy[vertexIndex].x, y, m_verticesCopy[vertexIndex].z);
 					}
 				}
 			}
@@ -1133,41 +1133,41 @@ namespace KingdomsClient
 				Vector3 p2 = m_originalVertices[lastIndexInRow] - m_originalVertices[index5];
 				p.Normalize();
 				p2.Normalize();
-				Vector3 p3 = (p + p2) * 0.5f;
-				Vector3 p4 = (m_tangentLeft + m_tangentRight) * 0.5f;
-				p4.Normalize();
+				Vector3 bisector = (p + p2) * 0.5f;
+				Vector3 meanTangent = (m_tangentLeft + m_tangentRight) * 0.5f;
+				meanTangent.Normalize();
 				// Flips the bisector when it points away from the tangents so the angle stays at
 				// or below 90 degrees.
-				if (Vector3.Angle(p3, p4) > 90f)
+				if (Vector3.Angle(bisector, meanTangent) > 90f)
 				{
 					p = -p;
 					p2 = -p2;
 				}
 				Vector3 lhs = p;
 				Vector3 rhs = p2;
-				Vector3 lhs2 = Vector3.Cross(p, p4);
+				Vector3 lhs2 = Vector3.Cross(p, meanTangent);
 				if (lhs2.y > 0f)
 				{
 					p = rhs;
 					p2 = lhs;
 				}
-				p3 = (p + p2) * 0.5f;
-				p3.Normalize();
-				float num14 = 1f;
-				if (Vector3.Cross(p3, p4).y > 0f)
+				bisector = (p + p2) * 0.5f;
+				bisector.Normalize();
+				float yawSign = 1f;
+				if (Vector3.Cross(bisector, meanTangent).y > 0f)
 				{
-					num14 = -1f;
+					yawSign = -1f;
 				}
 				// Signed yaw in degrees; the sign follows which side of the tangent the bisector
 				// lies on.
-				float y2 = num14 * Vector3.Angle(p3, p4);
+				float yaw = yawSign * Vector3.Angle(bisector, meanTangent);
 				for (int m = 0; m < m_subdivisions; m++)
 				{
-					int num15 = m_triangleHelper.CountItemsInRow(m_triangleDirection, m);
-					for (int n = 0; n < num15; n++)
+					int itemsInRow = m_triangleHelper.CountItemsInRow(m_triangleDirection, m);
+					for (int n = 0; n < itemsInRow; n++)
 					{
-						int index7 = m_triangleHelper.GetIndex(m_triangleDirection, m, n);
-						Vertices[index7] = RotatePointAroundPivot(Vertices[index7], vector13, new Vector3(0f, -y2, 0f));
+						int vertexIndex = m_triangleHelper.GetIndex(m_triangleDirection, m, n);
+						Vertices[vertexIndex] = RotatePointAroundPivot(Vertices[vertexIndex], startCorner, new Vector3(0f, -yaw, 0f));
 					}
 				}
 			}
@@ -1224,23 +1224,23 @@ namespace KingdomsClient
 		{
 			// Column is centred on the row's midpoint and the row is spaced sqrt(3)/2 apart,
 			// giving an equilateral grid of unit side.
-			Vector3 vector = new Vector3((float)column - ((float)columnMax - 1f) * 0.5f, 0f, (float)row * 0.8660254f - m_halfSubdivisions);
-			Vertices.Add(vector);
+			Vector3 point = new Vector3((float)column - ((float)columnMax - 1f) * 0.5f, 0f, (float)row * 0.8660254f - m_halfSubdivisions);
+			Vertices.Add(point);
 			m_directions2D.Add(Vector2.zero);
-			m_verticesCopy.Add(vector);
-			m_originalVertices.Add(vector);
+			m_verticesCopy.Add(point);
+			m_originalVertices.Add(point);
 			Normals.Add(new Vector3(0f, 1f, 0f));
-			Color item = default(Color);
+			Color blending = default(Color);
 			// Each channel is the point's distance from one corner over the edge length in steps,
 			// from 0 at that corner to 1 at the far side; with 1 subdivision this divides by zero.
-			item.r = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeX, column, row, columnMax) / ((float)m_subdivisions - 1f);
-			item.g = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeY, column, row, columnMax) / ((float)m_subdivisions - 1f);
-			item.b = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeZ, column, row, columnMax) / ((float)m_subdivisions - 1f);
-			item.a = 0f;
+			blending.r = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeX, column, row, columnMax) / ((float)m_subdivisions - 1f);
+			blending.g = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeY, column, row, columnMax) / ((float)m_subdivisions - 1f);
+			blending.b = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeZ, column, row, columnMax) / ((float)m_subdivisions - 1f);
+			blending.a = 0f;
 			AtlasCoordinates1.Add(new Vector2(0f, 0f));
 			AtlasCoordinates2.Add(new Vector2(0f, 0f));
 			AtlasCoordinates3.Add(new Vector2(0f, 0f));
-			TextureBlending.Add(item);
+			TextureBlending.Add(blending);
 		}
 
 		/// <summary>
@@ -1248,9 +1248,9 @@ namespace KingdomsClient
 		/// </summary>
 		private static Vector3 RotatePointAroundPivot(Vector3 point, Vector3 pivot, Vector3 angles)
 		{
-			Vector3 a = point - pivot;
-			a = Quaternion.Euler(angles) * a;
-			point = a + pivot;
+			Vector3 offset = point - pivot;
+			offset = Quaternion.Euler(angles) * offset;
+			point = offset + pivot;
 			return point;
 		}
 
