@@ -127,8 +127,8 @@ public class ClientSoundSettings : MonoBehaviour
 																//
 								public bool ShowButtonSounds = false;
 																/// <summary>
-																/// Static, so it is shared by every instance; the
-																/// shown code never assigns it.
+																/// Static, so it is shared by every instance; nothing
+																/// assigns it.
 																/// </summary>
 																private static bool ms_showButtonSounds;
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public static class CurrencyTypeInfo
 {
     /// <summary>
-    /// This field is never read or written by the methods shown.
+    /// This field is never read or written.
     /// </summary>
     private static Dictionary<string, int> s_dict;
 

@@ -228,7 +228,7 @@ namespace KingdomsClient
             }
 
             /// <summary>
-            /// The returned noise value is ignored by the only caller shown here; only
+            /// The returned noise value is ignored by its only caller; only
             /// generatedSeed is used, and it is used to pick the prefab.
             /// </summary>
             public static float GetPositionNoiseWithNextRandomSeed(ClientGridCell cell, int index, float time, out int generatedSeed)
