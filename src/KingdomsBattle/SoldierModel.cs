@@ -1488,7 +1488,7 @@ namespace KingdomsBattle
 		{
 		}
 		
-		public void ResolveColllisions ( IEnumerable<MeleeFight> meleeFights )
+		public void ResolveCollisions ( IEnumerable<MeleeFight> meleeFights )
 		{
 			// Soldiers with zero radius, such as the dying or fighting, are never pushed.
 			if ( Radius == Fixed32.Zero )
@@ -2792,7 +2792,7 @@ namespace KingdomsBattle
 			}
 			else
 			{
-				ResolveColllisions ( Unit.Army.Battlefield.MeleeFights );
+				ResolveCollisions ( Unit.Army.Battlefield.MeleeFights );
 			}
 		}
 

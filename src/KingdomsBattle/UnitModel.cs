@@ -1051,7 +1051,7 @@ namespace KingdomsBattle
 		#endregion
 
 		#region Collisions
-		void ResolveCollisons(UnitModel collidingUnit, Fixed32 strength)
+		void ResolveCollisions(UnitModel collidingUnit, Fixed32 strength)
 		{
 			foreach (SoldierModel soldier in Soldiers)
 			{
@@ -1950,11 +1950,11 @@ namespace KingdomsBattle
 			bool resolveFriendlyUnit = (((Army.Battlefield.Simulation.TimestepIndex >> 1) & 1) == 0);
 			if (resolveFriendlyUnit)
 			{
-				ResolveCollisons(this, Fixed32.One);
+				ResolveCollisions(this, Fixed32.One);
 			}
 			else
 			{
-				ResolveCollisons(CurrentState.Enemy, Fixed32.One);
+				ResolveCollisions(CurrentState.Enemy, Fixed32.One);
 			}
 		}
 
@@ -2243,7 +2243,7 @@ namespace KingdomsBattle
 			else
 			{
 				// Keep units in melee apart so they don't get crushed forever to a point if killing off their enemy.
-				ResolveCollisons(this, Fixed32.One);
+				ResolveCollisions(this, Fixed32.One);
 
 				CreateReinforcements();
 
@@ -2584,7 +2584,7 @@ namespace KingdomsBattle
 			}
 			else
 			{
-				ResolveCollisons(this, Fixed32.One);
+				ResolveCollisions(this, Fixed32.One);
 			}
 		}
 
@@ -2869,8 +2869,8 @@ namespace KingdomsBattle
 
 			if (CurrentState.SwapUnit != null)
 			{
-				ResolveCollisons(this, Fixed32.OneTenth);
-				ResolveCollisons(CurrentState.SwapUnit, Fixed32.OneTenth);
+				ResolveCollisions(this, Fixed32.OneTenth);
+				ResolveCollisions(CurrentState.SwapUnit, Fixed32.OneTenth);
 			}
 
 			if (!AnySoldiersInSlotChange)
