@@ -24,7 +24,7 @@ public class BattleSystemSetup
     public const int PowerRankCount           = 3;
     public const int EquipmentTypeCount       = 5;
     public const int EquipmentRowCount        = 4;
-    public const int MiniminStatUpgradesPerRank = 5;
+    public const int MinimumStatUpgradesPerRank = 5;
     public const int PlayerMaxPowerCount      = 3;
     public const int MinimumSoldierUnitCountForBattle = 5;
     public const int CraftingStageCount       = 5;
@@ -336,9 +336,9 @@ public class BattleSystemSetup
         totalStats += unit.ChargeBuffUpgrade;
         totalStats += unit.RangeAttackBuffUpgrade;
 
-        if (unit.RankIndex < UnitRankCount && totalStats >= unit.RankIndex * MiniminStatUpgradesPerRank && totalStats < (unit.RankIndex + 1) * MiniminStatUpgradesPerRank)
+        if (unit.RankIndex < UnitRankCount && totalStats >= unit.RankIndex * MinimumStatUpgradesPerRank && totalStats < (unit.RankIndex + 1) * MinimumStatUpgradesPerRank)
         {
-            return (unit.RankIndex + 1) * MiniminStatUpgradesPerRank - totalStats;
+            return (unit.RankIndex + 1) * MinimumStatUpgradesPerRank - totalStats;
         }
 
         return -1;
