@@ -165,7 +165,7 @@ namespace KingdomsBattle
                         AddPossibleWarCryTarget(targets);
                         break;
                     case PowerType.ShieldWall:
-                        AddPossibleShieldWallTragets(targets);
+                        AddPossibleShieldWallTargets(targets);
                         break;
                     case PowerType.Swarm:
                         AddPossibleSwarmTargets(targets);
@@ -900,7 +900,7 @@ namespace KingdomsBattle
             }
         }
 
-        private void AddPossibleShieldWallTragets(Tier3AiPossibleTargetList<Tier3AiUnitMatchup> matchups)
+        private void AddPossibleShieldWallTargets(Tier3AiPossibleTargetList<Tier3AiUnitMatchup> matchups)
         {
             foreach (var candidate in m_army.AliveUnits)
             {
