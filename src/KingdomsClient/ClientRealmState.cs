@@ -4124,7 +4124,7 @@ namespace KingdomsClient
 		}
 
 
-		public void IssueMakeShipmentdOrder()
+		public void IssueMakeShipmentOrder()
 		{
 			m_realm.SendClientMessage(RealmClientOrderType.MakeShipment.ToString());
 		}

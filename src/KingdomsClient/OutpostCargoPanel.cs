@@ -128,7 +128,7 @@ namespace KingdomsClient
 
         private void OnMakeShipmentClicked(GameObject button)
         {
-            ClientRealmState.IssueMakeShipmentdOrder();
+            ClientRealmState.IssueMakeShipmentOrder();
         }
 
         private void OnMakeShipmentClickedDisabled(GameObject button)
