@@ -30,7 +30,7 @@ namespace KingdomsClient
         public CloudShadow(ClientRealm realm, Transform parent)
         {
             // If cloud shadows are disabled, or the width or height is zero, no clouds are
-            // created. In that case m_realm stays null and FrameSteap does nothing because the
+            // created. In that case m_realm stays null and FrameStep does nothing because the
             // list is empty.
             if (Client.PlatformQualitySettings.CloudShadows == true && ClientRealm.ClientCloudShadowSettings.CloudWidth > 0 && ClientRealm.ClientCloudShadowSettings.CloudHeight > 0)
             {
@@ -93,7 +93,7 @@ namespace KingdomsClient
             m_clouds.Clear();
         }
 
-        public void FrameSteap()
+        public void FrameStep()
         {
             for (var i = 0; i < m_clouds.Count; ++i)
             {

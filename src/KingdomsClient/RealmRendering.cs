@@ -502,7 +502,7 @@ namespace KingdomsClient
 
         public void FrameStep()
         {
-	    	m_cloudShadow.FrameSteap();
+	    	m_cloudShadow.FrameStep();
 		    TerrainRenderer.FrameStep();
       	    PerimeterRenderer.Update();
 
