@@ -285,7 +285,7 @@ public class MissionsBattlePanel : GamePanel
 		m_difficultyValueLabel.color = UIArmyLayout.GetColorForDifficulty(battleDifficulty);
 
 		KingdomsRealm.BattleReward battleReward = ClientRealmState.GetBattleReward(battleDifficulty, false, missionSetup.Name, false, m_clientRealm.BattleSystemSettings);
-		m_rewardValueLabel.text = GetBatleRewardString(battleReward);
+		m_rewardValueLabel.text = GetBattleRewardString(battleReward);
 
 		int expMultiplier = ClientRealmState.GetBattleXPMultiplier(BattleType.Mission, battleDifficulty, false);
 		m_rewardExpValueLabel.text = UIArmyLayout.GetExpRewardForDifficulty(LanguageManager, battleDifficulty, expMultiplier);

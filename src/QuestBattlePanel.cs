@@ -301,7 +301,7 @@ public class QuestBattlePanel : KingdomsClient.GamePanel
         m_difficultyValue.color = UIArmyLayout.GetColorForDifficulty(missionDifficulty);
 
         KingdomsRealm.BattleReward battleReward = ClientRealmState.GetBattleReward(missionDifficulty, false, missionSetup.Name, false, m_clientRealm.BattleSystemSettings);
-        m_rewardValue.text = GamePanel.GetBatleRewardString(battleReward);
+        m_rewardValue.text = GamePanel.GetBattleRewardString(battleReward);
 
         int xpMultiplier = ClientRealmState.GetBattleXPMultiplier(BattleType.Mission, missionDifficulty, false);
         m_rewardExpValue.text = UIArmyLayout.GetExpRewardForDifficulty(LanguageManager, missionDifficulty, xpMultiplier);

@@ -223,7 +223,7 @@ namespace KingdomsClient
             difficultyLabel.color = UIArmyLayout.GetColorForDifficulty(difficulty);
             
             BattleReward reward = ClientRealmState.GetBattleReward(difficulty, false, mission.Name, false, m_clientRealm.BattleSystemSettings);
-            GetLabel("RewardValue").text = GetBatleRewardString(reward);
+            GetLabel("RewardValue").text = GetBattleRewardString(reward);
 
             int xpMultiplier = ClientRealmState.GetBattleXPMultiplier(BattleType.Invaders, difficulty, false);
             GetLabel("RewardExpValue").text = UIArmyLayout.GetExpRewardForDifficulty(LanguageManager, difficulty, xpMultiplier);

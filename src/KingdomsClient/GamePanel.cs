@@ -409,7 +409,7 @@ namespace KingdomsClient
 			m_highlightedWidget = highlight ? widget : null;
 		}
 		
-		protected static string GetBatleRewardString (KingdomsRealm.BattleReward reward)
+		protected static string GetBattleRewardString (KingdomsRealm.BattleReward reward)
 		{
 			string rewardString = string.Empty;
 			
