@@ -34,9 +34,9 @@ namespace KingdomsClient
 
 		private Bounds m_cameraPanLimits;
 
-		private readonly float m_hightOut;
-		private float m_hight2;
-		private float m_hight;
+		private readonly float m_groundHeight;
+		private float m_targetHeight;
+		private float m_height;
 
 		private float m_speed;
 
@@ -76,7 +76,7 @@ namespace KingdomsClient
 			{
 				// Ground height sampled under the origin serves as a fallback when later terrain
 				// rays miss.
-				m_hight = m_hight2 = m_hightOut = hit.point.y;
+				m_height = m_targetHeight = m_groundHeight = hit.point.y;
 			}
 
 			Vector3 normal = new Vector3(ClientBattle.CameraSettings.MainCameraWidthNeg * -1.5f, 0, 0);
@@ -292,16 +292,16 @@ namespace KingdomsClient
 				{
 					// Terrain height is scaled by m_zoom so it has no effect when fully zoomed
 					// out.
-					m_hight2 = (hit.point.y + extraMirror) * m_zoom;
+					m_targetHeight = (hit.point.y + extraMirror) * m_zoom;
 				}
 				else
 				{
-					m_hight2 = (m_hightOut + extraMirror) * m_zoom;
+					m_targetHeight = (m_groundHeight + extraMirror) * m_zoom;
 				}
 
-				m_hight += (m_hight2 - m_hight) * Mathf.Min(1.0f, deltaTime * 6.0f);
+				m_height += (m_targetHeight - m_height) * Mathf.Min(1.0f, deltaTime * 6.0f);
 
-				cameraTransform.position += new Vector3(0, m_hight, 0);
+				cameraTransform.position += new Vector3(0, m_height, 0);
 				
 				// Final position blends linearly with the main camera, so at zoom 0 this is
 				// exactly the main view.
