@@ -68,8 +68,8 @@ namespace KingdomsBattle
 		{
 			if (m_isTutorialBattle)
 			{
-				var isAIEnablded = bool.Parse(words[startIndex]);
-				m_battlefield.Simulation.EnableAIPlayers = isAIEnablded;
+				var isAIEnabled = bool.Parse(words[startIndex]);
+				m_battlefield.Simulation.EnableAIPlayers = isAIEnabled;
 			}
 		}
 
@@ -129,10 +129,10 @@ namespace KingdomsBattle
     
 		private void ExecuteRangeAttackOrder( string[] words, int startIndex, SideType issuedSide)
     {
-      var attakerUnitId = int.Parse( words[startIndex++] );
+      var attackerUnitId = int.Parse( words[startIndex++] );
       var targetUnitId =  int.Parse( words[startIndex] );
       
-      var attacker = m_battlefield.GetUnit(attakerUnitId);
+      var attacker = m_battlefield.GetUnit(attackerUnitId);
       var target = m_battlefield.GetUnit(targetUnitId);
 
       if( attacker == null || issuedSide != attacker.Side ) return;
@@ -147,10 +147,10 @@ namespace KingdomsBattle
 
     private void ExecuteTauntOrder( string[] words, int startIndex, SideType issuedSide)
     {
-      var attakerUnitId = int.Parse( words[startIndex++] );
+      var attackerUnitId = int.Parse( words[startIndex++] );
       var targetUnitId =  int.Parse( words[startIndex] );
       
-      var attacker = m_battlefield.GetUnit(attakerUnitId);
+      var attacker = m_battlefield.GetUnit(attackerUnitId);
       var enemy = m_battlefield.GetUnit(targetUnitId);
 
 			// Both units must exist, the attacker must belong to the issuer and the enemy must
@@ -164,11 +164,11 @@ namespace KingdomsBattle
 
     private void ExecuteChangeSlotOrder( string[] words, int startIndex, SideType issuedSide)
     {
-      var attakerUnitId = int.Parse( words[startIndex++] );
+      var attackerUnitId = int.Parse( words[startIndex++] );
       var newRowIndex = int.Parse( words[startIndex++] );
       var newColumnIndex =  int.Parse( words[startIndex] );
       
-      var unit = m_battlefield.GetUnit(attakerUnitId);
+      var unit = m_battlefield.GetUnit(attackerUnitId);
 
       // Only the issuing side's units can move, and only to a slot that CanChangeSlotTo accepts.
       if( unit != null && issuedSide == unit.Side && unit.CanChangeSlotTo(newRowIndex, newColumnIndex, false) ) {
@@ -179,9 +179,9 @@ namespace KingdomsBattle
     
     private void ExecuteChargeBoostOrder( string[] words, int startIndex, SideType issuedSide)
     {
-      var attakerUnitId = int.Parse( words[startIndex] );
+      var attackerUnitId = int.Parse( words[startIndex] );
       
-      var unit = m_battlefield.GetUnit(attakerUnitId);
+      var unit = m_battlefield.GetUnit(attackerUnitId);
       if( unit != null && issuedSide == unit.Side && unit.CanChargeBoost )
       {
         unit.StartChargeBoost();
