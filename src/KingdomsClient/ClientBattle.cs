@@ -575,18 +575,18 @@ namespace KingdomsClient
             if ((m_leftCrestConfig != null) && (m_rightCrestConfig != null))
             {
                 CrestConfig localCrestConfig = (LocalClientID == 0) ? m_leftCrestConfig : m_rightCrestConfig;
-                CrestConfig ennemyCrestConfig = (LocalClientID == 0) ? m_rightCrestConfig : m_leftCrestConfig;
+                CrestConfig enemyCrestConfig = (LocalClientID == 0) ? m_rightCrestConfig : m_leftCrestConfig;
 
                 // When both crests exist, the enemy's primary colour is adjusted so the two armies
                 // stay distinguishable. The enemy's secondary colour is tried first, then a random
                 // allowed colour.
                 int primaryColourIdx = localCrestConfig.AttributeValues[(int)CrestConfig.ConfigIndex.PORTRAIT_PRIMARY_COLOUR];
-                int ennemyPrimaryColourIdx = ennemyCrestConfig.AttributeValues[(int)CrestConfig.ConfigIndex.PORTRAIT_PRIMARY_COLOUR];
+                int enemyPrimaryColourIdx = enemyCrestConfig.AttributeValues[(int)CrestConfig.ConfigIndex.PORTRAIT_PRIMARY_COLOUR];
 
-                if (!CrestGenerator.IsallowedColourCombo(primaryColourIdx, ennemyPrimaryColourIdx))
+                if (!CrestGenerator.IsallowedColourCombo(primaryColourIdx, enemyPrimaryColourIdx))
                 {
-                    ennemyPrimaryColourIdx = ennemyCrestConfig.AttributeValues[(int)CrestConfig.ConfigIndex.PORTRAIT_SECONDARY_COLOUR];
-                    if (!CrestGenerator.IsallowedColourCombo(primaryColourIdx, ennemyPrimaryColourIdx))
+                    enemyPrimaryColourIdx = enemyCrestConfig.AttributeValues[(int)CrestConfig.ConfigIndex.PORTRAIT_SECONDARY_COLOUR];
+                    if (!CrestGenerator.IsallowedColourCombo(primaryColourIdx, enemyPrimaryColourIdx))
                     {
                         System.Collections.Generic.List<int> validchoices = new System.Collections.Generic.List<int>();
                         for (int clr = 0; clr < CrestGenerator.CrestColourCount; clr++)
@@ -601,13 +601,13 @@ namespace KingdomsClient
                         // colour even though the combo is disallowed.
                         if (validchoices.Count > 0)
                         {
-                            ennemyPrimaryColourIdx = validchoices[UnityEngine.Random.Range(0, validchoices.Count)];
+                            enemyPrimaryColourIdx = validchoices[UnityEngine.Random.Range(0, validchoices.Count)];
                         }
                     }
 
                     // This writes into the deserialized enemy config, so later crest rendering and
                     // the army colours derived from it use the adjusted value.
-                    ennemyCrestConfig.AttributeValues[(int)CrestConfig.ConfigIndex.PORTRAIT_PRIMARY_COLOUR] = ennemyPrimaryColourIdx;
+                    enemyCrestConfig.AttributeValues[(int)CrestConfig.ConfigIndex.PORTRAIT_PRIMARY_COLOUR] = enemyPrimaryColourIdx;
                 }
             }
 
@@ -933,10 +933,10 @@ namespace KingdomsClient
                 // The tutorial shows the advisor's localized name and no player portrait.
                 string username = IsTutorial ? LanguageManager.GetLocalizedString(LocalizedStringID.Advisor_Name) : m_leftName;
                 // The AI's name is treated as a localization key.
-                string ennemyUsername = LanguageManager.GetLocalizedString(m_rightName);
+                string enemyUsername = LanguageManager.GetLocalizedString(m_rightName);
                 m_playersInfoPanel.ShowPvEPortrait(
                     username,
-                    ennemyUsername,
+                    enemyUsername,
                     m_leftArmyColour,
                     m_rightArmyColour,
                     IsTutorial ? null : m_leftPortraitRenderTexture,
