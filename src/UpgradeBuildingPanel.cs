@@ -46,9 +46,9 @@ public class UpgradeBuildingPanel : GamePanel
         SetTitle(LocalizedStringID.Upgrade_Title);
 
         // Setup label
-        UILabel requirementTitelLabel = Transform.FindIncludingInactive("RequirementsTitle").GetComponent<UILabel>();
+        UILabel requirementTitleLabel = Transform.FindIncludingInactive("RequirementsTitle").GetComponent<UILabel>();
 
-        requirementTitelLabel.text = LanguageManager.GetLocalizedString(LocalizedStringID.Upgrade_Header_Requirements);
+        requirementTitleLabel.text = LanguageManager.GetLocalizedString(LocalizedStringID.Upgrade_Header_Requirements);
 
         // Setup button events
         Transform exitObj = Transform.FindIncludingInactive("Exit");

@@ -763,7 +763,7 @@ namespace KingdomsClient
             return !ClientRealmState.IsUnitWounded(unit.ID) && !unit.IsDisconnected && ClientRealmState.IsUnitSupported(unit);
         }
 
-        public void StartDrag(int unitId, Transform itemTransfrom, MilitaryUnitDragDropItem.ItemType type)
+        public void StartDrag(int unitId, Transform itemTransform, MilitaryUnitDragDropItem.ItemType type)
         {
             SetSelectedUnit(unitId);
             m_deletedItemsInDropSurface = 0;
@@ -771,7 +771,7 @@ namespace KingdomsClient
             {
                 case MilitaryUnitDragDropItem.ItemType.ButtonGrid:
                     m_actionType = ActionType.DraggingButtonGrid;
-                    var savedElement = itemTransfrom.gameObject.GetComponent<MilitaryUnitDragDropSurface>();
+                    var savedElement = itemTransform.gameObject.GetComponent<MilitaryUnitDragDropSurface>();
                     m_armySlotInTheAir.SlotX = savedElement.X;
                     m_armySlotInTheAir.SlotY = savedElement.Y;
                     // The unit is removed from the grid as soon as it is picked up. ReleaseDrag
@@ -783,9 +783,9 @@ namespace KingdomsClient
                     m_deletedItemsInDropSurface = ClearUnitInDropButtons(unitId, true);
                     break;
             }
-            for (int i = 0; i < itemTransfrom.childCount; i++)
+            for (int i = 0; i < itemTransform.childCount; i++)
             {
-                NGUITools.SetActive(itemTransfrom.GetChild(i).gameObject, false);
+                NGUITools.SetActive(itemTransform.GetChild(i).gameObject, false);
             }
             NGUITools.SetActive(m_dragItem.Background.gameObject, true);
             NGUITools.SetActive(m_dragItem.Highlight.gameObject, true);

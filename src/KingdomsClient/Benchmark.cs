@@ -95,7 +95,7 @@ namespace KingdomsClient
             {
                 var planeMesh = planeObject.AddComponent<MeshFilter>();
                 const float planeRadiusFactor = 100f;
-                var vertixes = new[]
+                var vertices = new[]
                 {
                     new Vector3(-1, 0, -1)*planeRadiusFactor, new Vector3(1, 0, -1)*planeRadiusFactor,
                     new Vector3(-1, 0, 1)*planeRadiusFactor, new Vector3(1, 0, 1)*planeRadiusFactor
@@ -110,7 +110,7 @@ namespace KingdomsClient
 
                 planeMesh.mesh.Clear();
 
-                planeMesh.mesh.vertices = vertixes;
+                planeMesh.mesh.vertices = vertices;
                 // The UVs go into the second UV channel, not the first.
                 planeMesh.mesh.uv2 = uvs;
                 planeMesh.mesh.normals = normals;

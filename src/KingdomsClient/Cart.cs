@@ -27,7 +27,7 @@ namespace KingdomsClient
         private readonly string m_ani;
         private readonly Quaternion[] m_rotations = new Quaternion[2];
         private readonly Color m_color;
-        private float m_wheellAng;
+        private float m_wheelAngle;
 
         private readonly Transform m_modelChassis;
         private float m_noise;
@@ -134,8 +134,8 @@ namespace KingdomsClient
                 return false;
             m_ang += (m_ang2 - m_ang) * Time.deltaTime;
             m_noise += (Random.Range(-3f, 3f) - m_noise) * Mathf.Min(1f, Time.deltaTime * 7.5f);
-            m_wheellAng += 360f * Time.deltaTime;
-            Quaternion qw = Quaternion.Euler(m_wheellAng, 0, m_noise * -0.75f);
+            m_wheelAngle += 360f * Time.deltaTime;
+            Quaternion qw = Quaternion.Euler(m_wheelAngle, 0, m_noise * -0.75f);
             m_modelWheels[0].localRotation = qw;
             m_modelWheels[1].localRotation = qw;
             m_modelChassis.localRotation = Quaternion.Euler(m_noise * -0.5f, 0, m_noise);

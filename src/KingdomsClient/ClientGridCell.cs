@@ -553,7 +553,7 @@ namespace KingdomsClient
 			// Only sea and lakes(y) = 0
 			if (ClientRealmState.Season != SeasonType.Winter && HasWater && Structure == null)
 			{
-				int watterNeightboors = 0;
+				int waterNeighbours = 0;
 				int notLake    = 0;
 				foreach(ClientGridCell cell in Neighbours)
 				{
@@ -563,22 +563,22 @@ namespace KingdomsClient
 						{
 							// -1 followed by break means a steep water step rules out both ducks
 							// and boats, whatever else was counted.
-							watterNeightboors = -1;
+							waterNeighbours = -1;
 							break;
 						}
 
 						if(cell.ClientRealmState.IsSeaCell(cell))
 							notLake++;
 			
-						watterNeightboors++;
+						waterNeighbours++;
 					}
 				}
 
 				// Ducks need exactly four level water neighbours with none of them sea. Boats need
 				// all six neighbours to be water.
-				if(watterNeightboors == 4 && notLake == 0)
+				if(waterNeighbours == 4 && notLake == 0)
 					gridCellTypeCreature = (GridCellType)GridCellTypeCreatureEx.Ducks;
-				else if(watterNeightboors == 6)
+				else if(waterNeighbours == 6)
 					gridCellTypeCreature = (GridCellType)GridCellTypeCreatureEx.Boats;
 			}
 

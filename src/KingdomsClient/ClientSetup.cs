@@ -347,11 +347,11 @@ namespace KingdomsClient
             {
                 // The stored value is encrypted; an empty or missing key returns empty without
                 // calling DecryptString.
-                string encrytedString = PlayerPrefs.GetString(PlayerPrefsTrialUserLordName, string.Empty);
-                if (String.IsNullOrEmpty(encrytedString))
+                string encryptedString = PlayerPrefs.GetString(PlayerPrefsTrialUserLordName, string.Empty);
+                if (String.IsNullOrEmpty(encryptedString))
                     return string.Empty;
 
-                return Encryption.DecryptString(encrytedString);
+                return Encryption.DecryptString(encryptedString);
             }
             set
             {
@@ -365,11 +365,11 @@ namespace KingdomsClient
         {
             get
             {
-                string encrytedString = PlayerPrefs.GetString(PlayerPrefsRegisteredUserName, string.Empty);
-                if (String.IsNullOrEmpty(encrytedString))
+                string encryptedString = PlayerPrefs.GetString(PlayerPrefsRegisteredUserName, string.Empty);
+                if (String.IsNullOrEmpty(encryptedString))
                     return string.Empty;
 
-                return Encryption.DecryptString(encrytedString);
+                return Encryption.DecryptString(encryptedString);
             }
         }
 

@@ -52,9 +52,9 @@ namespace KingdomsClient
 			buildingLabel.text = LanguageManager.GetLocalizedString(ClientGridCell.GetLocalizedNameID(m_cell.CellType, false, m_cell.ExtractableResource)) + " "
 			                     + (m_cell.IsUpgradableType ? UIManager.GetRankString(m_cell.Tier, "<RANK0>") : string.Empty);
 
-			bool hasAdvisior = ClientRealmState.HasActiveAdvisor;
-			Color inactiveColour = hasAdvisior ? Color.gray : Color.white;
-			Color activeColour = hasAdvisior ? Color.white : Color.gray;
+			bool hasAdvisor = ClientRealmState.HasActiveAdvisor;
+			Color inactiveColour = hasAdvisor ? Color.gray : Color.white;
+			Color activeColour = hasAdvisor ? Color.white : Color.gray;
 			// The base refund shown is a fixed 50 percent. The advisor line adds the demolish
 			// bonus from the battle settings, so a 25 bonus shows 75.
 			string regularString = string.Format(LanguageManager.GetLocalizedString(LocalizedStringID.Demolish_Refund_NoAdvisor), 50);

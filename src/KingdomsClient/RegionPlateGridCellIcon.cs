@@ -41,10 +41,10 @@ namespace KingdomsClient
 				{
 					// Y+4 is taken as the cell above; only its y is used, and x stays at this
 					// cell's own x.
-					GridCell cureentUpNeighbourTemp = Cell.HexGrid.GetCell(Cell.X, Cell.Y+4);
-					if (cureentUpNeighbourTemp != null)
+					GridCell currentUpNeighbourTemp = Cell.HexGrid.GetCell(Cell.X, Cell.Y+4);
+					if (currentUpNeighbourTemp != null)
 					{
-						pos = ((ClientGridCell)cureentUpNeighbourTemp).NGUIPosition();
+						pos = ((ClientGridCell)currentUpNeighbourTemp).NGUIPosition();
 						pos.x = Cell.NGUIPosition().x;
 					}
 					else

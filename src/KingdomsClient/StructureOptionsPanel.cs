@@ -838,8 +838,8 @@ namespace KingdomsClient
                     }
                     else if (destroyIcon != null)
                     {
-                        var canDestoryWall = PlayerActionEvaluator.EvaluateStructureAction(this.ClientRealmState, this.m_selectedCell, StructureCapability.DestroyWall).CanPerform;
-                        destroyIcon.ShowEnabled(canDestoryWall);
+                        var canDestroyWall = PlayerActionEvaluator.EvaluateStructureAction(this.ClientRealmState, this.m_selectedCell, StructureCapability.DestroyWall).CanPerform;
+                        destroyIcon.ShowEnabled(canDestroyWall);
                     }
                 }
             }

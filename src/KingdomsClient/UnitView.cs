@@ -753,9 +753,9 @@ namespace KingdomsClient
             Color[] colours = new Color[m_spriteIndexIndex * 4];
             int[] indices = new int[m_spriteIndexIndex * 6];
 
-            Transform cameraTranform = Camera.main.transform;
-            Vector3 cameraUp = cameraTranform.up;
-            Vector3 cameraRight = cameraTranform.right;
+            Transform cameraTransform = Camera.main.transform;
+            Vector3 cameraUp = cameraTransform.up;
+            Vector3 cameraRight = cameraTransform.right;
 
             for (int loop = 0; loop < m_spriteIndexIndex; ++loop)
             {

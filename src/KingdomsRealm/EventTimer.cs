@@ -52,7 +52,7 @@ namespace KingdomsRealm
 				float amountPassed = float.Parse(ParsingHelpers.ReadWord(reader));
 				float maxTime = float.Parse(ParsingHelpers.ReadWord(reader));
 				float pausedTime = float.Parse(ParsingHelpers.ReadWord(reader));
-				float advaceTotal = float.Parse(ParsingHelpers.ReadWord(reader));
+				float advanceTotal = float.Parse(ParsingHelpers.ReadWord(reader));
 				// A saved full length of zero or less, including the "0 0 0 0" placeholder, loads
 				// as no timer (null).
 				bool valid = maxTime > 0;
@@ -60,7 +60,7 @@ namespace KingdomsRealm
 				{
 					PausedTime = pausedTime,
 					InitialSeconds = maxTime,
-					ServerTimeAdvanceTotal = advaceTotal
+					ServerTimeAdvanceTotal = advanceTotal
 				};
 			}
 			return null;
