@@ -394,7 +394,7 @@ namespace KingdomsClient {
 			}
 		}
 		#endregion
-		#region StruturesPanels
+		#region StructuresPanels
 		#endregion
 
 		#region Generic.
