@@ -732,7 +732,7 @@ namespace KingdomsClient
 			}
 		}
 
-		public bool IsShowingContructionOptions
+		public bool IsShowingConstructionOptions
 		{
 			get { return GamePanelManager.ActiveOptionsPanel == GamePanelManager.ConstructionOptionsPanel; }
 		}
