@@ -384,7 +384,7 @@ namespace KingdomsClient
                     string truncatedPath;
                     // A highlighted item that can no longer be found by its path is unhighlighted,
                     // but it stays in the map until the highlights are removed.
-                    Transform transform = m_clientRealmState.UIManager.FindTransformInHierachicalPosition(highlight.Key, out parent, out truncatedPath);
+                    Transform transform = m_clientRealmState.UIManager.FindTransformInHierarchicalPosition(highlight.Key, out parent, out truncatedPath);
                     bool foundItem = (transform != null);
                     if (foundItem == false)
                     {

@@ -22,7 +22,7 @@ namespace KingdomsClient
                 string truncatedPath;
                 // Paths that cannot be found are skipped without any error, so a panel that is not
                 // open simply gets no highlight.
-                Transform gameObject = realmState.UIManager.FindTransformInHierachicalPosition(path, out parent, out truncatedPath);
+                Transform gameObject = realmState.UIManager.FindTransformInHierarchicalPosition(path, out parent, out truncatedPath);
                 if (gameObject != null)
                 {
                     realmState.UIManager.HighlightWidget(gameObject.gameObject, true);

@@ -452,7 +452,7 @@ namespace KingdomsClient
 			}
 			Transform parent;
 			string buttonName;
-			Transform buttonTransform = FindTransformInHierachicalPosition(buttonPath, out parent, out buttonName);
+			Transform buttonTransform = FindTransformInHierarchicalPosition(buttonPath, out parent, out buttonName);
 			return buttonTransform != null && GamePanelManager.ConstructionOptionsPanel.IsActivePageTab(buttonName);
 		}
 
@@ -573,7 +573,7 @@ namespace KingdomsClient
 
 			Transform parent;
 			string buttonName;
-			Transform buttonTransform = FindTransformInHierachicalPosition(buttonPath, out parent, out buttonName);
+			Transform buttonTransform = FindTransformInHierarchicalPosition(buttonPath, out parent, out buttonName);
 
 			if (buttonTransform == null)
 			{
@@ -1132,7 +1132,7 @@ namespace KingdomsClient
 			}
 		}
 
-		public Transform FindTransformInHierachicalPosition(string path, out Transform parent, out string buttonName)
+		public Transform FindTransformInHierarchicalPosition(string path, out Transform parent, out string buttonName)
 		{
 			string[] names = path.Split('/');
 			buttonName = names[names.Length - 1];
