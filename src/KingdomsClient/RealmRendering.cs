@@ -376,7 +376,7 @@ namespace KingdomsClient
         /// the slope angle in radians, so the returned x and y are averaged tilts in radians. On
         /// uneven slopes it also lowers position.y.
         /// </summary>
-        public static Vector2 AjustOrientationAtTerrain(ref Vector3 position)
+        public static Vector2 AdjustOrientationAtTerrain(ref Vector3 position)
         {
             var newRotation = Vector2.zero;
 

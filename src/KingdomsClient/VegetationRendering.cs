@@ -662,7 +662,7 @@ namespace KingdomsClient
 					{
 						Vector2 vector2 = Vector2.zero;
 						if (!this.DaisyRepos(batchModelInfo, cell, ref vector)) {
-							vector2 = RealmRendering.AjustOrientationAtTerrain(ref vector);
+							vector2 = RealmRendering.AdjustOrientationAtTerrain(ref vector);
 						}
 						Color colourVariationFromWhite = GetColourVariationFromWhite(random, typePlaceElement.BillboardVertexBlendColours, typePlaceElement.BillboardVertexBlendAmounts);
 						section.AddModelsToBatch(batchModelInfo, vector, 0f, new Vector3(num2, num2, num2), colourVariationFromWhite, typePlaceElement.BillboardFlip && random.NextDouble() < 0.5, RealmRendering.DefaultLayer, vector2);
@@ -684,7 +684,7 @@ namespace KingdomsClient
 				Vector3 vector = point.Position;
 				if (RealmRendering.HeightCorrect(ref vector))
 				{
-					Vector2 decalAngle2 = RealmRendering.AjustOrientationAtTerrain(ref vector);
+					Vector2 decalAngle2 = RealmRendering.AdjustOrientationAtTerrain(ref vector);
 					Color colourVariationFromWhite2 = GetColourVariationFromWhite(random, typePlaceElement.ObjectVertexBlendColours, typePlaceElement.ObjectVertexBlendAmounts);
 					section.AddModelsToBatch(batchModelInfo2, vector, num5, new Vector3(num4, num4, num4), colourVariationFromWhite2, typePlaceElement.ObjectFlip && random.NextDouble() < 0.5, RealmRendering.DefaultLayer, decalAngle2);
 				}
@@ -886,7 +886,7 @@ namespace KingdomsClient
 				Vector2 decalAngle = Vector2.zero;
 				if (!this.DaisyRepos(batchModelInfo, cell, ref vector) && flat)
 				{
-					decalAngle = RealmRendering.AjustOrientationAtTerrain(ref vector);
+					decalAngle = RealmRendering.AdjustOrientationAtTerrain(ref vector);
 				}
 				if (flag)
 				{
