@@ -81,7 +81,7 @@ public static class HexDirection
 		direction += stepCount;
 		// Adds whole turns until non-negative because C# % keeps the sign, e.g. Rotate(1, -3)
 		// gives -2, then 4.
-		for (; direction < 0; direction += 6);
-		return direction % 6;
+		for (; direction < 0; direction += Count);
+		return direction % Count;
 	}
 }

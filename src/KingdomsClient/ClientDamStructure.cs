@@ -34,7 +34,7 @@ namespace KingdomsClient {
                 
                 var wall = structureSettings.GetDamWallStructure( false, false );
                 if (wall != null) {
-                    for (var direction = 0; direction < 6; direction++) {
+                    for (var direction = 0; direction < HexDirection.Count; direction++) {
                         var clone = UnityEngine.Object.Instantiate(wall);
                         clone.transform.parent = Model.transform;
                         clone.name = "Wall Piece";
@@ -42,7 +42,7 @@ namespace KingdomsClient {
                     }
                 }
             }
-            for (var direction = 0; direction < 6; direction++) {
+            for (var direction = 0; direction < HexDirection.Count; direction++) {
                 var instance = m_damWalls[direction];
                 if (instance != null) {    
                     // Every wall is passed as active and not tall, so only the corner and burning

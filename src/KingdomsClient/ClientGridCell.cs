@@ -462,10 +462,10 @@ namespace KingdomsClient
 
 			if (count != 2) return -1;
 			// Count = 2
-			if (Neighbours[(riverNeighbourDirection1 + 1) % 6] != null && Neighbours[(riverNeighbourDirection1 + 1) % 6].IsActiveDam) return -1;
-			if (Neighbours[(riverNeighbourDirection1 + 5) % 6] != null && Neighbours[(riverNeighbourDirection1 + 5) % 6].IsActiveDam) return -1;
-			if (Neighbours[(riverNeighbourDirection2 + 1) % 6] != null && Neighbours[(riverNeighbourDirection2 + 1) % 6].IsActiveDam) return -1;
-			if (Neighbours[(riverNeighbourDirection2 + 5) % 6] != null && Neighbours[(riverNeighbourDirection2 + 5) % 6].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection1 + 1) % HexDirection.Count] != null && Neighbours[(riverNeighbourDirection1 + 1) % HexDirection.Count].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection1 + 5) % HexDirection.Count] != null && Neighbours[(riverNeighbourDirection1 + 5) % HexDirection.Count].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection2 + 1) % HexDirection.Count] != null && Neighbours[(riverNeighbourDirection2 + 1) % HexDirection.Count].IsActiveDam) return -1;
+			if (Neighbours[(riverNeighbourDirection2 + 5) % HexDirection.Count] != null && Neighbours[(riverNeighbourDirection2 + 5) % HexDirection.Count].IsActiveDam) return -1;
 
 			// Opposite directions differ by 3, so the two water sides lie on a straight line
 			// through the cell.
@@ -477,11 +477,11 @@ namespace KingdomsClient
 
 			// The two water sides are 120 degrees apart, one step off from opposite. Each branch
 			// picks the side whose opposite lies between them.
-			if (HexDirection.Opposite(riverNeighbourDirection1) == (riverNeighbourDirection2 + 1) % 6)
+			if (HexDirection.Opposite(riverNeighbourDirection1) == (riverNeighbourDirection2 + 1) % HexDirection.Count)
 			{
 				return HexDirection.Opposite(riverNeighbourDirection2);
 			}
-			else if ((HexDirection.Opposite(riverNeighbourDirection1) + 1) % 6 == riverNeighbourDirection2)
+			else if ((HexDirection.Opposite(riverNeighbourDirection1) + 1) % HexDirection.Count == riverNeighbourDirection2)
 			{
 				return HexDirection.Opposite(riverNeighbourDirection1);
 			}
@@ -870,7 +870,7 @@ namespace KingdomsClient
 			riverNeighbourDirection2 = -1;
 
 			int riverNeighboursCount = 0;
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < HexDirection.Count; i++)
 			{
 				// Edge cells can have null neighbours; those count as dry.
 				if(Neighbours[i] != null)
