@@ -591,7 +591,7 @@ namespace KingdomsClient
 			if (problemStringID == LocalizedStringID.ArmySetup_Message_EmptyArmy)
 			{
 				string template = (string)m_languageManager.GetLocalizedString(problemStringID);
-				ShowMessage(string.Format(template, 5));
+				ShowMessage(string.Format(template, BattleSystemSetup.MinimumSoldierUnitCountForBattle));
 			}
 			else
 			{

@@ -2168,7 +2168,7 @@ namespace KingdomsRealm
         /// </summary>
         protected LocalizedStringID GetArmyCannotGotoBattleProblem()
         {
-            if (MilitaryConfig.GetAssignedSoldierUnitsCount() < 5)
+            if (MilitaryConfig.GetAssignedSoldierUnitsCount() < BattleSystemSetup.MinimumSoldierUnitCountForBattle)
             {
                 return LocalizedStringID.ArmySetup_Message_EmptyArmy;
             }
