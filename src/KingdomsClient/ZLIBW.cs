@@ -20,7 +20,7 @@ namespace KingdomsClient
 
 			Int32 returnedValue;
 			returnedValue = inflateCodec.InitializeInflate();
-			if (returnedValue != 0)
+			if (returnedValue != ZlibConstants.Z_OK)
 			{
 				return new Byte[0];
 			}
@@ -39,14 +39,14 @@ namespace KingdomsClient
 				if (returnedValue == ZlibConstants.Z_NEED_DICT)
 					returnedValue = inflateCodec.SetDictionary(dictionary);
 
-				if (returnedValue != 0)
+				if (returnedValue != ZlibConstants.Z_OK)
 				{
 					return new Byte[0];
 				}
 			}
 
 			returnedValue = inflateCodec.EndInflate();
-			if (returnedValue != 0)
+			if (returnedValue != ZlibConstants.Z_OK)
 			{
 				return new Byte[0];
 			}
