@@ -129,7 +129,7 @@ public static class SoundEngine
         uint bankId;
         // A failed load leaves the result unused and does not set anything, so callers cannot tell
         // success from failure.
-        AKRESULT result = AkSoundEngine.LoadBank(bankName, -1, out bankId);
+        AKRESULT result = AkSoundEngine.LoadBank(bankName, AkSoundEngine.AK_DEFAULT_POOL_ID, out bankId);
         if (result != AKRESULT.AK_Success)
         {
         }
