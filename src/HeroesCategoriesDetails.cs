@@ -30,7 +30,7 @@ public class HeroesCategoriesDetails
 	/// <summary>
 	/// Whole hours left until the decade ends, rounded down and never below zero.
 	/// </summary>
-	public int RemainingHoursInDecade { get { return Math.Max( 0, m_decadeEndsTimeStamp - TimeHelpers.GetUnixTime() ) / 3600; } }
+	public int RemainingHoursInDecade { get { return Math.Max( 0, m_decadeEndsTimeStamp - TimeHelpers.GetUnixTime() ) / TimePeriod.Hour; } }
 
 	public HeroCategoryDetails GetHeroCategoryDetails( HeroType heroType )
 	{

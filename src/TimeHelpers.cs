@@ -9,7 +9,7 @@ public static class TimeHelpers
 		DateTime dateNow = DateTime.UtcNow.ToLocalTime();
 
 		// The day of the month starts at 1, so the first day already adds 86400.
-		return dateNow.Day*(24*60*60) + dateNow.Hour*(60*60) + dateNow.Minute*60 + dateNow.Second;
+		return dateNow.Day*TimePeriod.Day + dateNow.Hour*TimePeriod.Hour + dateNow.Minute*TimePeriod.Minute + dateNow.Second;
 	}
 
 	static public int GetDays(float secondsIn)
@@ -17,21 +17,21 @@ public static class TimeHelpers
 		// Fractional seconds round up, so 59.2 seconds counts as 60.
 		int totalSeconds = (int)Math.Ceiling(secondsIn);
 
-		return totalSeconds / (24*60*60);
+		return totalSeconds / TimePeriod.Day;
 	}
 
 	static public int GetHours(float secondsIn)
 	{
 		int totalSeconds = (int)Math.Ceiling(secondsIn);
 
-		return (totalSeconds / (60*60))%24;
+		return (totalSeconds / TimePeriod.Hour)%24;
 	}
 
 	static public int GetMinutes(float secondsIn)
 	{
 		int totalSeconds = (int)Math.Ceiling(secondsIn);
 
-		return (totalSeconds / 60)%60;
+		return (totalSeconds / TimePeriod.Minute)%60;
 	}
 
 	static public int GetUnixTime()
@@ -88,15 +88,15 @@ public static class TimeHelpers
 			minutes = int.Parse(parts[1]);
 		}
 
-		return seconds + (minutes*60) + (hours*60*60) + (days*24*60*60);
+		return seconds + (minutes*TimePeriod.Minute) + (hours*TimePeriod.Hour) + (days*TimePeriod.Day);
 	}
 
 	static public string FormatTime(int timeInSeconds, bool includeDays = false, bool includeSeconds = true)
 	{
-		int days = timeInSeconds/(24*60*60);
-		int hour = (timeInSeconds/(60*60))%24;
-		int min = (timeInSeconds/60)%60;
-		int s = timeInSeconds%60;
+		int days = timeInSeconds/TimePeriod.Day;
+		int hour = (timeInSeconds/TimePeriod.Hour)%24;
+		int min = (timeInSeconds/TimePeriod.Minute)%60;
+		int s = timeInSeconds%TimePeriod.Minute;
 
 		// Each unit is zero-padded to two digits by writing its tens and units separately, so 3725
 		// gives "01:02:05".
@@ -142,10 +142,10 @@ public static class TimeHelpers
 	{
 		int totalSeconds = (int)Math.Ceiling(secondsIn);
 
-		days = totalSeconds / (24*60*60);
-		hours = totalSeconds / (60*60)%24;
-		minutes = totalSeconds / 60 %60;
-		seconds = totalSeconds % 60;
+		days = totalSeconds / TimePeriod.Day;
+		hours = totalSeconds / TimePeriod.Hour%24;
+		minutes = totalSeconds / TimePeriod.Minute %60;
+		seconds = totalSeconds % TimePeriod.Minute;
 
 		if (days>0)
 		{

@@ -37,7 +37,7 @@ namespace KingdomsClient
 			{
 				if (action.WorkerIndex == workerIndex)
 				{
-					return (int)(action.TimeRemaining + 3600f - 1f) / 3600;
+					return (int)(action.TimeRemaining + 3600f - 1f) / TimePeriod.Hour;
 				}
 			}
 
