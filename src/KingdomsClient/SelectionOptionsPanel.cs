@@ -49,7 +49,7 @@ namespace KingdomsClient
         /// <summary>
         /// Buttons are built by derived panels from the m_optionsButton template.
         /// </summary>
-        protected readonly List<SelectedCellOptionsButton> m_optionsButtons = new List<SelectedCellOptionsButton>( 8 );
+        protected readonly List<SelectedCellOptionsButton> m_optionsButtons = new List<SelectedCellOptionsButton>( MaxOptions );
 
 		public int ActiveButtonCount
 		{
