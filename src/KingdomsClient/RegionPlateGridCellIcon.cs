@@ -22,21 +22,21 @@ namespace KingdomsClient
 
 			// When the west neighbour is locked, the plate moves up to one more cell
 			// west and then north-west, past the locked area.
-			GridCell upLeftNeighbour = Cell.NeighboursIncludingHardLocked[(int)HexDirection.W];
+			GridCell upLeftNeighbour = Cell.NeighboursIncludingHardLocked[HexDirection.W];
 
 			if (upLeftNeighbour != null && upLeftNeighbour.LockType != GridCellLockingType.Unlocked)
 			{
-				GridCell temp = upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexDirection.W];
+				GridCell temp = upLeftNeighbour.NeighboursIncludingHardLocked[HexDirection.W];
 				if (temp != null)
 					upLeftNeighbour = temp;
-				if (upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexDirection.NW] != null)
-					upLeftNeighbour = upLeftNeighbour.NeighboursIncludingHardLocked[(int)HexDirection.NW];
+				if (upLeftNeighbour.NeighboursIncludingHardLocked[HexDirection.NW] != null)
+					upLeftNeighbour = upLeftNeighbour.NeighboursIncludingHardLocked[HexDirection.NW];
 				pos = ((ClientGridCell)upLeftNeighbour).NGUIPosition();
 			}
 			else
 			{
-				GridCell upLeftNeighbourTemp = Cell.NeighboursIncludingHardLocked[(int)HexDirection.NW];
-				GridCell upRightNeighbourTemp = Cell.NeighboursIncludingHardLocked[(int)HexDirection.NE];
+				GridCell upLeftNeighbourTemp = Cell.NeighboursIncludingHardLocked[HexDirection.NW];
+				GridCell upRightNeighbourTemp = Cell.NeighboursIncludingHardLocked[HexDirection.NE];
 				if (upLeftNeighbourTemp != null && upRightNeighbourTemp != null)
 				{
 					// Y+4 is taken as the cell above; only its y is used, and x stays at this

@@ -114,7 +114,7 @@ namespace KingdomsClient
                 if( itemType == ShopItemType.StarterPack )
                 {
                     // Show advisor bonus for starter pack
-                    int advisorDaysDuration = battleSystemSetup.AdvisorDurations[ (int)AdvisorEffectType.Military ] / (int)TimePeriod.Day;
+                    int advisorDaysDuration = battleSystemSetup.AdvisorDurations[ (int)AdvisorEffectType.Military ] / TimePeriod.Day;
                     int advisorBonus = battleSystemSetup.GetAdvisorEffectPercent( AdvisorEffectType.Military );
                     string advisorFormat = parentPanel.LanguageManager.GetLocalizedString( LocalizedStringID.Shop_AdvisorBonus );
                     string advisorBonusText = string.Format( advisorFormat, advisorDaysDuration, advisorBonus );
