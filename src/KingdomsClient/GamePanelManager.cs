@@ -1110,7 +1110,7 @@ namespace KingdomsClient {
 
 		public bool TryShowCelebrationPanel(CelebrationType celebrationType)
 		{
-			return TryShowPanel(GamePanelType.CelebrationPanel, new CelebrationPanelInitialiser(celebrationType, 0, (ClientGridCell)null));
+			return TryShowPanel(GamePanelType.CelebrationPanel, new CelebrationPanelInitialiser(celebrationType, 0, null));
 		}
 
 		#region SetupsPanelGroupPanel

@@ -268,7 +268,7 @@ namespace KingdomsClient
 				TransformHelpers.FindIncludingInactive(UIRoot, "WelcomeTextLabel").GetComponent<UILabel>().text = m_languageManager.GetLocalizedString(LocalizedStringID.Benchmarking_In_Progress);
 			}
 
-            Initialise((string)null);
+            Initialise(null);
 
             TWASID = null;
 
