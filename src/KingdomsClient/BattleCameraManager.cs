@@ -994,17 +994,16 @@ namespace KingdomsClient
 
 	    private static void BlendComponent(Component cfrom, Component cto, Component cdest, float t)
 	    {
-		    Color c = Color.white;
 		    FieldInfo[] f = cdest.GetType().GetFields();
 
 		    foreach (FieldInfo info in f)
 		    {
-			    if (info.FieldType == (0.0f).GetType())
+			    if (info.FieldType == typeof(float))
 			    {
 				    info.SetValue(cdest, (float)info.GetValue(cfrom) * (1.0f - t) + (float)info.GetValue(cto) * t);
 				    continue;
 			    }
-			    if (info.FieldType == c.GetType())
+			    if (info.FieldType == typeof(Color))
 			    {
 				    info.SetValue(cdest, (Color)info.GetValue(cfrom) * (1.0f - t) + (Color)info.GetValue(cto) * t);
 			    }
