@@ -87,12 +87,12 @@ public class ReplaceAssets2 : MonoBehaviour {
 	}
 
 	public void AddItems(int i ,int k){
-		ReplaceAssetsGroup2 Asset = (ReplaceAssetsGroup2) this.ReplaceAssetsGroup[i];
+		ReplaceAssetsGroup2 Asset = this.ReplaceAssetsGroup[i];
 		System.Array.Resize<GameObject>(ref Asset.Objects[k].Objects, (Asset.Objects[k].Objects.Length)+1);
 	}
 	
 	public void SubItems(int i,int k){
-		ReplaceAssetsGroup2 Asset = (ReplaceAssetsGroup2) this.ReplaceAssetsGroup[i];
+		ReplaceAssetsGroup2 Asset = this.ReplaceAssetsGroup[i];
 		// Nothing stops this from going below zero; a length of 0 makes the resize throw.
 		System.Array.Resize<GameObject>(ref Asset.Objects[k].Objects, (Asset.Objects[k].Objects.Length)-1);
 	}

@@ -235,7 +235,7 @@ namespace KingdomsBattle
         /// <summary>
         /// Milliseconds to seconds. For example, 20 gives 0.02.
         /// </summary>
-        public double TimestepAsDouble { get { return (double)TimestepMsec / 1000.0; } }
+        public double TimestepAsDouble { get { return TimestepMsec / 1000.0; } }
         /// <summary>
         /// Same conversion as above, in Fixed32 so the simulation can step without floating point.
         /// </summary>

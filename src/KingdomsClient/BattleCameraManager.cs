@@ -292,7 +292,7 @@ namespace KingdomsClient
 		    // SetupPostProcessingBlend. Any existing copy of the same type is destroyed first.
 		    // Effects turned off by quality settings are removed from the main camera, while the
 		    // color LUT is left as it is.
-		    PostEffectsBase[] postsMain = ((Component)Camera).gameObject.GetComponents<PostEffectsBase>();
+		    PostEffectsBase[] postsMain = Camera.gameObject.GetComponents<PostEffectsBase>();
 
 		    foreach (PostEffectsBase p in postsMain)
 		    {

@@ -590,7 +590,7 @@ namespace KingdomsClient
 			LocalizedStringID problemStringID = this.GetArmyCannotGotoBattleProblem();
 			if (problemStringID == LocalizedStringID.ArmySetup_Message_EmptyArmy)
 			{
-				string template = (string)m_languageManager.GetLocalizedString(problemStringID);
+				string template = m_languageManager.GetLocalizedString(problemStringID);
 				ShowMessage(string.Format(template, BattleSystemSetup.MinimumSoldierUnitCountForBattle));
 			}
 			else
@@ -925,7 +925,7 @@ namespace KingdomsClient
 			
 			foreach(ClientGridCell cell in path.Neighbours)
 			{
-				ClientGridCell oCell = cell as ClientGridCell;
+				ClientGridCell oCell = cell;
 				if(oCell != null)
 				{
 					bool isBridge = oCell.CellType == GridCellType.Bridge;
@@ -2102,7 +2102,7 @@ namespace KingdomsClient
 				return;
 			}
 			
-			ClientMobile mobile = (ClientMobile)newCell.ClientMobile;
+			ClientMobile mobile = newCell.ClientMobile;
 			if (mobile != null)
 			{
 				TryChangeSelection (new MobileSelection (mobile, this));
@@ -2516,7 +2516,7 @@ namespace KingdomsClient
 			{
 				try
 				{
-					var token = (ClientRealmStateSerializationToken) ParsingHelpers.ReadTokenChar<ClientRealmStateSerializationToken> (reader);
+					var token = ParsingHelpers.ReadTokenChar<ClientRealmStateSerializationToken> (reader);
 					
 					switch (token)
 					{
@@ -3514,9 +3514,9 @@ namespace KingdomsClient
 			/// </summary>
 			public QuestInfoPanelStateData (ClientRealmState realmState) : base (realmState)
 			{
-				RealmQuestsState = (ulong)(realmState.RealmQuests == null ? 0 : realmState.RealmQuests.StateValue);
-				BattleQuestsState = (ulong)(realmState.BattleQuests == null ? 0 : realmState.BattleQuests.StateValue);
-				MasterObjectiveState = (ulong)(realmState.ActiveMasterObjective == null ? 0 : realmState.ActiveMasterObjective.StateValue);
+				RealmQuestsState = realmState.RealmQuests == null ? 0 : realmState.RealmQuests.StateValue;
+				BattleQuestsState = realmState.BattleQuests == null ? 0 : realmState.BattleQuests.StateValue;
+				MasterObjectiveState = realmState.ActiveMasterObjective == null ? 0 : realmState.ActiveMasterObjective.StateValue;
 			}
 			public override void IdentifyChangedPanels (PanelsStateData data)
 			{

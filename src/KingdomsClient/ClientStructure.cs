@@ -602,7 +602,7 @@ namespace KingdomsClient
             // without reading, so the stream must hold only known tokens.
             while (true)
             {
-                var tokenID = (ClientHexGridSerializationToken)(ParsingHelpers.ReadTokenChar<ClientHexGridSerializationToken>(reader));
+                var tokenID = ParsingHelpers.ReadTokenChar<ClientHexGridSerializationToken>(reader);
                 switch (tokenID)
                 {
                     case ClientHexGridSerializationToken.Common:

@@ -330,7 +330,7 @@ namespace KingdomsClient
         private static Texture2D LoadTexture(string filename)
         {
             filename = ProjectPathToResourcePath(filename);
-            return (Texture2D)Resources.Load<Texture2D>(filename);
+            return Resources.Load<Texture2D>(filename);
         }
 
         private static void UnloadTexture(Texture2D texture)
