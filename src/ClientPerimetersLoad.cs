@@ -109,7 +109,7 @@ public class ClientPerimetersLoad
 		if (reqRefab == null)
 			return null;
 
-		GameObject go = (GameObject)GameObject.Instantiate(reqRefab);
+		GameObject go = GameObject.Instantiate(reqRefab);
 		go.transform.Rotate(Vector3.up, angle);
 		return go;
 	}

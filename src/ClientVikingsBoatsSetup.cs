@@ -18,7 +18,7 @@ public class ClientVikingsBoatsSetup : MonoBehaviour
 		// The sail material is copied once and then reused, so the shared VikingMaterialSail asset
 		// is never recoloured.
 		if (MaterialSail == null)
-			MaterialSail = (Material)Instantiate(VikingMaterialSail);
+			MaterialSail = Instantiate(VikingMaterialSail);
 		// Call again after the crest changes. Both shader properties are overwritten every time.
 		MaterialSail.SetColor("_ColorPrimary", CrestGenerator.PrimaryColour(ClientRealm.AvatarCrestConfig.AttributeValues));
 		MaterialSail.SetColor("_ColorSecondary", CrestGenerator.SecondaryColour(ClientRealm.AvatarCrestConfig.AttributeValues));

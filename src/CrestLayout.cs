@@ -33,7 +33,7 @@ public class CrestLayout : MonoBehaviour
     {
         if (m_material == null)
         {
-            m_material = (Material)Object.Instantiate(CompositeMaterial);
+            m_material = Object.Instantiate(CompositeMaterial);
         }
 
         m_material.SetTexture("_MaskTex", ShapeMask);

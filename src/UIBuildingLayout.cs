@@ -63,7 +63,7 @@ public class UIBuildingLayout
                 }
             }
 
-            building = Object.Instantiate(model) as GameObject;
+            building = Object.Instantiate(model);
             if (building != null)
             {
                 // Particle children are removed from the instantiated copy, never from the model

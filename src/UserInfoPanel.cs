@@ -121,7 +121,7 @@ public class UserInfoPanel : GamePanel
 
 	private void CreateXPGainAnim(int amount)
 	{
-		var newXp = (GameObject.Instantiate(m_gainedXPTemplate.gameObject) as GameObject);
+		var newXp = GameObject.Instantiate(m_gainedXPTemplate.gameObject);
 		newXp.transform.parent = TransformHelpers.FindIncludingInactive(Transform, "UserInfoPanel");
 		newXp.AddComponent<XPGainAnim>().Play(amount);
 	}

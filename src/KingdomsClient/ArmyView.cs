@@ -39,7 +39,7 @@ namespace KingdomsClient
 			// use checks it for null.
 			if (this.Model.GetPower(PowerType.Scout) != null)
 			{
-				this.m_scoutTargetIcon = (UnityEngine.Object.Instantiate<GameObject>(ClientBattle.BattleSettings.GetScoutTargetPrefab(this.IsPlayerArmy)) as GameObject);
+				this.m_scoutTargetIcon = UnityEngine.Object.Instantiate<GameObject>(ClientBattle.BattleSettings.GetScoutTargetPrefab(this.IsPlayerArmy));
 				// The projector size is the scout radius scaled by 16/15. A radius of 15 gives an
 				// orthographic size of 16, which leaves a margin around the circle.
 				this.m_scoutTargetIcon.GetComponent<Projector>().orthographicSize = (float)this.Model.Battlefield.Simulation.RangeSettings.ScoutRadius * 16f / 15f;

@@ -14,7 +14,7 @@ namespace KingdomsClient
 		{
 			this.Model = model;
 			GameObject original = ArmyView.LoadUnitResource(model.Type);
-			this.m_transform = ((GameObject)UnityEngine.Object.Instantiate(original)).transform;
+			this.m_transform = UnityEngine.Object.Instantiate(original).transform;
 			this.m_transform.parent = parentNode;
 			this.m_transform.localPosition = army.GetLocalTerrainPosition(VectorHelpers.ToVector3(model.Position));
 			// The two sides get opposite yaw, +90 on the left and -90 on the right. The name
@@ -37,13 +37,13 @@ namespace KingdomsClient
 				this.m_projectilesTransform = new Transform[1];
 				this.m_projectilesTransform[0] = TransformHelpers.FindIncludingInactive(this.m_transform, "Projectile");
 			}
-			this.m_impactIcon = (UnityEngine.Object.Instantiate<GameObject>(ClientBattle.BattleSettings.GetTargetPositionPrefab(model.Type)) as GameObject);
+			this.m_impactIcon = UnityEngine.Object.Instantiate<GameObject>(ClientBattle.BattleSettings.GetTargetPositionPrefab(model.Type));
 			this.m_impactIcon.transform.parent = ClientBattle.UI3DGroup.transform;
 			this.m_impactIcon.SetActive(false);
 			this.m_impactIconProjector = this.m_impactIcon.GetComponent<Projector>();
 			// The material is cloned so per-piece colour changes leave the prefab's shared
 			// material alone. Destroy frees this copy.
-			this.m_impactIconProjector.material = (UnityEngine.Object.Instantiate(this.m_impactIconProjector.material) as Material);
+			this.m_impactIconProjector.material = UnityEngine.Object.Instantiate(this.m_impactIconProjector.material);
 			this.m_animationName = "fire";
 			Animation component = this.m_transform.GetComponent<Animation>();
 			if (component != null)

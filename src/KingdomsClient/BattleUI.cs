@@ -336,8 +336,7 @@ namespace KingdomsClient
             if (m_buttons.Count > 0)
             {
                 buttonTransform =
-                    ((GameObject)
-                        Object.Instantiate(masterButtonTransform.gameObject)).transform;
+                    Object.Instantiate(masterButtonTransform.gameObject).transform;
                 buttonTransform.parent = masterButtonTransform.parent;
                 buttonTransform.localPosition =
                     masterButtonTransform.localPosition - new Vector3(m_buttons.Count * 150.0f, 0.0f, 0.0f);

@@ -544,7 +544,7 @@ namespace KingdomsClient {
       if (effectAsset == null) {
         return;
       }
-      var effect = (GameObject) Object.Instantiate(effectAsset, impactTerrainPosition, Quaternion.identity);
+      var effect = Object.Instantiate(effectAsset, impactTerrainPosition, Quaternion.identity);
       effect.transform.parent = ProjectilesRootNode;
 
       ClientBattleSetup battleSettings = ClientBattle.BattleSettings;

@@ -34,7 +34,7 @@ namespace KingdomsClient
 
         public Cart(List<ClientGridCell> path)
         {
-            m_model = Object.Instantiate(ClientRealm.ClientCreaturesMiscSettings.Carts[Random.Range(0, ClientRealm.ClientCreaturesMiscSettings.Carts.Count)]) as GameObject;
+            m_model = Object.Instantiate(ClientRealm.ClientCreaturesMiscSettings.Carts[Random.Range(0, ClientRealm.ClientCreaturesMiscSettings.Carts.Count)]);
             if (!Client.PlatformQualitySettings.HighQuality)
             {
                 GameObjectHelpers.RecursiveShadowsOff(m_model);

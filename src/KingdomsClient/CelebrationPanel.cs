@@ -479,7 +479,7 @@ public class CelebrationPanel : GamePanel
 	    {
 	        if (m_stained == null)
 	        {
-	            m_stained = (UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Realm/CelebrationComponents/" + name)) as GameObject).transform;
+	            m_stained = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Realm/CelebrationComponents/" + name)).transform;
 	            m_stained.name = name;
 	            Vector3 pos = m_stained.transform.localPosition;
 	            Vector3 scale = m_stained.transform.localScale;
@@ -506,7 +506,7 @@ public class CelebrationPanel : GamePanel
 			var prizeResource = Resources.Load<GameObject>("Realm/CelebrationComponents/Prizes/" + name);
 			if (prizeResource != null)
 			{
-				prizeObj = UnityEngine.Object.Instantiate(prizeResource) as GameObject;
+				prizeObj = UnityEngine.Object.Instantiate(prizeResource);
 				prizeObj.name = name;
 				Vector3 pos = prizeObj.transform.localPosition;
 				Vector3 scale = prizeObj.transform.localScale;

@@ -120,15 +120,15 @@ public class ClientBattleBattlePhase : ClientBattlePhase
 		m_selectedTroopIconProjector = m_selectedTroopIcon.GetComponent<Projector>();
 		// The material is copied so colour and range changes made every frame affect only this
 		// icon and not the prefab's shared material.
-		m_selectedTroopIconProjector.material = UnityEngine.Object.Instantiate(m_selectedTroopIconProjector.material) as Material;
+		m_selectedTroopIconProjector.material = UnityEngine.Object.Instantiate(m_selectedTroopIconProjector.material);
 		m_selectedTroopRangeEnemyIcon = CreateIcon(bs.SelectedUnitRangeEnemyIconPrefab);
 		m_targetedPositionInvalidIcon = CreateIcon(bs.TargetedPositionInvalidPrefab);
 		m_rangeMarkerIcon = CreateIcon(bs.RangeMarkerIconPrefab);
 		m_rangeMarkerIconProjector = m_rangeMarkerIcon.GetComponent<Projector>();
-		m_rangeMarkerIconProjector.material = UnityEngine.Object.Instantiate(m_rangeMarkerIconProjector.material) as Material;
+		m_rangeMarkerIconProjector.material = UnityEngine.Object.Instantiate(m_rangeMarkerIconProjector.material);
 		m_rangeMarkerCrossbowIcon = CreateIcon(bs.RangeMarkerCrossbowIconPrefab);
 		m_rangeMarkerCrossbowIconProjector = m_rangeMarkerCrossbowIcon.GetComponent<Projector>();
-		m_rangeMarkerCrossbowIconProjector.material = UnityEngine.Object.Instantiate(m_rangeMarkerCrossbowIconProjector.material) as Material;
+		m_rangeMarkerCrossbowIconProjector.material = UnityEngine.Object.Instantiate(m_rangeMarkerCrossbowIconProjector.material);
 		for (int i = 0; i < m_highlightSwapPositionIcons.Length; i++)
 			m_highlightSwapPositionIcons[ i ] = CreateIcon(bs.HighlightedUnitIconPrefab);
 
@@ -1158,7 +1158,7 @@ public class ClientBattleBattlePhase : ClientBattlePhase
 	#region Icon sprites management
 	private static GameObject CreateIcon(GameObject iconPrefab)
 	{
-		GameObject icon = UnityEngine.Object.Instantiate(iconPrefab) as GameObject;
+		GameObject icon = UnityEngine.Object.Instantiate(iconPrefab);
 		icon.transform.parent = ClientBattle.UI3DGroup.transform;
 		icon.SetActive(false);
 		return icon;
@@ -1183,7 +1183,7 @@ public class ClientBattleBattlePhase : ClientBattlePhase
 	private void SetAnimEffectIcon(GameObject prefab, Vector3 position, TroopView targetTroop)
 	{
 		DestroyAnimEffectIcon();
-		m_animEffectIcon = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		m_animEffectIcon = UnityEngine.Object.Instantiate(prefab);
 		m_animEffectIcon.transform.parent = ClientBattle.UI3DGroup.transform;
 		m_animEffectIcon.SetActive(true);
 		m_animEffectIcon.transform.localPosition = position + ClientBattle.ProjectorOffset;
@@ -1191,7 +1191,7 @@ public class ClientBattleBattlePhase : ClientBattlePhase
 		// size changes stay on that icon, and DestroyAnimEffectIcon destroys the copy along with
 		// it.
 		m_animEffectIcon.GetComponent<Projector>().material =
-			UnityEngine.Object.Instantiate(m_animEffectIcon.GetComponent<Projector>().material) as Material;
+			UnityEngine.Object.Instantiate(m_animEffectIcon.GetComponent<Projector>().material);
 		m_animSelectIconScale = m_animEffectIcon.GetComponent<Projector>().orthographicSize;
 		// The effect is shown for one real-time second. After that, Update destroys it and clears
 		// the targeted troop.

@@ -14,7 +14,7 @@ namespace KingdomsClient
         public ClientCreatureBehaviourBoat(ClientGridCell cell)
         {
             var boats = ClientRealm.ClientCreaturesMiscSettings.Boats;
-            m_model = Object.Instantiate(boats[Random.Range(0, boats.Count)]) as GameObject;
+            m_model = Object.Instantiate(boats[Random.Range(0, boats.Count)]);
             // A model of the same name already in the cell's group node, or no group node at all,
             // means the new copy is destroyed and the boat ends on its first Update.
             if (cell.RenderingSection.GroupNode != null && cell.RenderingSection.GroupNode.transform.Find(m_model.name) == null)

@@ -337,7 +337,7 @@ namespace KingdomsClient {
 				MeshRenderer meshRenderer = m_goShadow.AddComponent<MeshRenderer>();
 				meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 				meshRenderer.receiveShadows = false;
-				meshRenderer.material = UnityEngine.Object.Instantiate(ClientRealm.ClientCreaturesMiscSettings.CreatureMaterial) as Material;
+				meshRenderer.material = UnityEngine.Object.Instantiate(ClientRealm.ClientCreaturesMiscSettings.CreatureMaterial);
                 meshRenderer.material.shader = Shader.Find("TWD_Battle/UnlitSpriteShadows");
 				if(queue >= 0) {
 					meshRenderer.material.renderQueue = queue;
@@ -354,7 +354,7 @@ namespace KingdomsClient {
 				MeshRenderer meshRenderer = m_goMesh.AddComponent<MeshRenderer>();
 				meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 				meshRenderer.receiveShadows = false;
-                meshRenderer.material = UnityEngine.Object.Instantiate(ClientRealm.ClientCreaturesMiscSettings.CreatureMaterial) as Material;
+                meshRenderer.material = UnityEngine.Object.Instantiate(ClientRealm.ClientCreaturesMiscSettings.CreatureMaterial);
                 meshRenderer.material.shader = Shader.Find(shaderName);
 				if(queue >= 0) {
 					// The colour mesh draws one queue after the shadow so it lies on top.

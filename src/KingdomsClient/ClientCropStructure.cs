@@ -37,7 +37,7 @@ namespace KingdomsClient
                 int randomScarecrowIndex = UnityEngine.Random.Range(0, ScarecrowGOs.Count);
 
                 // instantiate the random Scarecrow with the arraypossition
-                m_goScarecrow = (GameObject)GameObject.Instantiate(ScarecrowGOs[randomScarecrowIndex]);
+                m_goScarecrow = GameObject.Instantiate(ScarecrowGOs[randomScarecrowIndex]);
 
                 // The scarecrow is not parented to the cell, so DestroySelf must remove it
                 // explicitly.

@@ -25,7 +25,7 @@ namespace KingdomsClient {
           // Chance per marker in percent: 0 never adds a decoration, 100 always does.
           if (UnityEngine.Random.Range (0, 100) < ClientRealm.ClientCreaturesMiscSettings.CrossroadsPercentage) {
             var crossroads = ClientRealm.ClientCreaturesMiscSettings.Crossroads;
-            var fakeCross = (GameObject) UnityEngine.Object.Instantiate (crossroads [UnityEngine.Random.Range (0, crossroads.Count)]);
+            var fakeCross = UnityEngine.Object.Instantiate (crossroads [UnityEngine.Random.Range (0, crossroads.Count)]);
             if (!Client.PlatformQualitySettings.HighQuality) {
               // Shadows are switched off on lower quality settings.
               GameObjectHelpers.RecursiveShadowsOff (fakeCross);

@@ -214,7 +214,7 @@ namespace KingdomsClient
             {
                 SoundEngine.TriggerOneShotSound("realm_projectile_impact", m_end);
 
-                GameObject impact = (GameObject)Object.Instantiate(ClientRealm.BurningSettings.Impact);
+                GameObject impact = Object.Instantiate(ClientRealm.BurningSettings.Impact);
                 impact.transform.parent = m_projectile.transform.parent;
                 impact.transform.position = m_end;
                 

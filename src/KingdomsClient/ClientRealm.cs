@@ -1734,7 +1734,7 @@ namespace KingdomsClient
             
             if(Client.PlatformQualitySettings.GrassTab)
             {
-                TerrainMaterialSettings.TerrainMaterial = (Material)GameObject.Instantiate(TerrainMaterialSettings.TerrainMaterial);
+                TerrainMaterialSettings.TerrainMaterial = GameObject.Instantiate(TerrainMaterialSettings.TerrainMaterial);
                 TerrainMaterialSettings.TerrainMaterial.shader = Shader.Find("TWD/TerrainMultiTexGrass");
             }
             

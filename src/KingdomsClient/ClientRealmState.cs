@@ -1079,7 +1079,7 @@ namespace KingdomsClient
 
 			if(!m_bridgeTowers.ContainsKey(keyAB ) || !m_bridgeTowers.ContainsKey(keyBA) )
 			{
-				GameObject towerModel = UnityEngine.Object.Instantiate(model) as GameObject;
+				GameObject towerModel = UnityEngine.Object.Instantiate(model);
 				if(towerModel != null)
 				{
 					if(!Client.PlatformQualitySettings.HighQuality)
@@ -1129,7 +1129,7 @@ namespace KingdomsClient
 					GameObject originalModel = m_bridgeTowers[key];
 					if(originalModel != null)
 					{
-						GameObject towerModel = UnityEngine.Object.Instantiate(model) as GameObject;
+						GameObject towerModel = UnityEngine.Object.Instantiate(model);
 						if(!Client.PlatformQualitySettings.HighQuality)
 						{
 							towerModel.RecursiveShadowsOff();
@@ -1414,7 +1414,7 @@ namespace KingdomsClient
 		{
 			GameObject constructionProgressTemplate = ClientComponent.UIRoot.FindIncludingInactive ("StructureConstructionProgress").gameObject;
 			
-			GameObject instance = UnityEngine.Object.Instantiate (constructionProgressTemplate) as GameObject;
+			GameObject instance = UnityEngine.Object.Instantiate (constructionProgressTemplate);
 			
 			Vector3 originalScale = instance.transform.localScale;
 			instance.transform.parent = constructionProgressTemplate.transform.parent;

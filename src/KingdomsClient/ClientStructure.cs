@@ -358,7 +358,7 @@ namespace KingdomsClient
                 {
                     ParticleEffectInfo effectInfo = ClientRealm.ParticleEffectsInfo[node.name];
                     GameObject prefab = effectInfo.Prefabs[UnityEngine.Random.Range(0, effectInfo.Prefabs.Length)];
-                    GameObject effectGO = UnityEngine.Object.Instantiate(prefab) as GameObject;
+                    GameObject effectGO = UnityEngine.Object.Instantiate(prefab);
 
                     effectGO.layer = RealmRendering.ParticlesLayer;
 

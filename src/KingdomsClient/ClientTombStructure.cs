@@ -53,7 +53,7 @@ public class ClientTombStructure : ClientStructure {
         Transform cursingEffect = TransformHelpers.FindIncludingInactive(Model.transform, "Cursing");
         if (GridCell.IsCursing && cursingEffect == null)
         {
-            GameObject particleEffect = (GameObject)Object.Instantiate(ClientRealm.ParticleSettings.TombParticleEffect);
+            GameObject particleEffect = Object.Instantiate(ClientRealm.ParticleSettings.TombParticleEffect);
             particleEffect.name = "Cursing";
             particleEffect.transform.parent = Model.transform;
             particleEffect.transform.position = ClientGridCell.Position;

@@ -388,16 +388,16 @@ namespace KingdomsClient
       {
         case (SeasonType.Autumn):
         case (SeasonType.Winter):
-          viking = (GameObject)GameObject.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoatDockedSailUp);
+          viking = GameObject.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoatDockedSailUp);
           break;
 
         case (SeasonType.Summer):
         case (SeasonType.Spring):
-          viking = (GameObject)GameObject.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoatDockedSailDown);
+          viking = GameObject.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoatDockedSailDown);
           break;
 
         default:
-          viking = (GameObject)GameObject.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoat);
+          viking = GameObject.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoat);
           break;
       }
 

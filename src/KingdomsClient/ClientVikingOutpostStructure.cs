@@ -8,7 +8,7 @@ public class ClientVikingOutpostStructure : ClientStructure {
 
     public override void CreateDisplay() {
         base.CreateDisplay();
-        GameObject outpostBoat = (GameObject)Object.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoatOutpost);
+        GameObject outpostBoat = Object.Instantiate(ClientRealm.VikingsBoatsSettings.VikingBoatOutpost);
         outpostBoat.transform.parent = Model.transform;
         // Set after parenting, so the boat sits at the structure's origin.
         outpostBoat.transform.localPosition = Vector3.zero;

@@ -36,7 +36,7 @@ namespace KingdomsClient
 			GameObject prefab = ClientRealm.StructureSettings.GetWaterSource();
 			if (prefab != null)
 			{
-				m_model = (GameObject)Object.Instantiate(prefab);
+				m_model = Object.Instantiate(prefab);
 				m_restPosition = m_cell.Position;
 				m_model.transform.position = m_restPosition;
 			}

@@ -65,7 +65,7 @@ namespace KingdomsClient
 					{
 						for (int i = 0; i < trans.childCount; i++)
 						{
-							var particles = (GameObject)Instantiate(WaterfallParticle);
+							var particles = Instantiate(WaterfallParticle);
 							AvanceParticleTime(particles, 1f);
 							particles.transform.parent = waterfall.transform;
 							// The position is set locally first and then only Y is pinned to the

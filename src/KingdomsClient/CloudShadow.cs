@@ -52,8 +52,7 @@ namespace KingdomsClient
                         GameObject[] cloudShadowModels = ClientRealm.ClientCloudShadowSettings.CloudShadowModels;
 
                         cloud.m_go =
-                            UnityEngine.Object.Instantiate(cloudShadowModels[UnityEngine.Random.Range(0, cloudShadowModels.Length)]) as
-                                GameObject;
+                            UnityEngine.Object.Instantiate(cloudShadowModels[UnityEngine.Random.Range(0, cloudShadowModels.Length)]);
                         cloud.m_go.transform.parent = parent;
                         cloud.m_go.name = cloud.m_go.name + " " + x + " " + y;
                         cloud.m_y = y;

@@ -64,7 +64,7 @@ namespace KingdomsClient
 
         public static CellHighlight CreateCellHighlight()
         {
-            var highlight = new CellHighlight((GameObject) UnityEngine.Object.Instantiate(ClientRealm.RealmUISettings.SelectedCellHighlightModel));
+            var highlight = new CellHighlight(UnityEngine.Object.Instantiate(ClientRealm.RealmUISettings.SelectedCellHighlightModel));
             CellHighlights.Add(highlight);
             return highlight;
         }

@@ -123,7 +123,7 @@ namespace KingdomsClient
                 return null;
             }
 
-            GameObject instance = Object.Instantiate(prefab) as GameObject;
+            GameObject instance = Object.Instantiate(prefab);
             return instance.transform;
         }
 

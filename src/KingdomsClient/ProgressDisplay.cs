@@ -39,7 +39,7 @@ namespace KingdomsClient
 			Type = iconType;
 
 			// Create icon
-			GameObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+			GameObject = UnityEngine.Object.Instantiate(prefab);
 			if (GameObject != null)
 			{
 				GameObject.name = id;
@@ -311,7 +311,7 @@ namespace KingdomsClient
 			}
 
 			// Clone prefab
-			GameObject result = UnityEngine.Object.Instantiate(ms_progressDisplayPrefab) as GameObject;
+			GameObject result = UnityEngine.Object.Instantiate(ms_progressDisplayPrefab);
 			if (name != null)
 			{
 				result.name = name;

@@ -27,7 +27,7 @@ namespace KingdomsClient
             m_battlefield = battlefield;
 
             GameObject prefab = ClientBattle.BattleSettings.GetProjectilePrefab(type);
-            Transform = ((GameObject)Object.Instantiate(prefab)).transform;
+            Transform = Object.Instantiate(prefab).transform;
             Transform.parent = parentNode;
             m_scale = prefab.transform.localScale;
             Transform.localScale = m_scale;

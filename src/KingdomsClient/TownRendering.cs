@@ -189,7 +189,7 @@ namespace KingdomsClient
 					// The filler sits halfway between both cell centres, for example (0,0,0) and
 					// (10,0,4) give (5,0,2).
 					var fillerPos = 0.5f * (cell.Position + adjCell.Position);
-					var newModel = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(targetFillerModel, fillerPos, UnityEngine.Quaternion.identity);
+					var newModel = UnityEngine.Object.Instantiate(targetFillerModel, fillerPos, UnityEngine.Quaternion.identity);
 					newModel.transform.parent = cell.GroupNode;
 					models[direction] = newModel;
 				}

@@ -17,7 +17,7 @@ namespace KingdomsClient
 
         private static GameObject InitialiseUnitIcon(GameObject prefab)
         {
-            GameObject go = (GameObject) Object.Instantiate(prefab);
+            GameObject go = Object.Instantiate(prefab);
             go.transform.parent = ClientBattle.UI3DGroup.transform;
 
             go.SetActive(false);

@@ -907,7 +907,7 @@ namespace KingdomsClient
                         Projector projector = m_chargingIcon.gameObject.GetComponentInChildren<Projector>();
                         // The material is copied so colour and amount changes on this unit's
                         // projector leave the prefab's shared material alone.
-                        projector.material = UnityEngine.Object.Instantiate(projector.material) as Material;
+                        projector.material = UnityEngine.Object.Instantiate(projector.material);
                         if (ClientBattle.Season == SeasonType.Winter)
                         {
                             projector.material.SetColor("_ArrowColor", ClientBattle.BattleSettings.ArrowColorWinter);
@@ -1506,7 +1506,7 @@ namespace KingdomsClient
 			if(newPower == PowerType.Swarm)
 			{
 				m_swarmTotalTime		= (float)Model.CurrentState.ActivePowerTimeLeft;
-				m_goSwarmProjectile		= UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmProjectile) as GameObject;
+				m_goSwarmProjectile		= UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmProjectile);
 				m_goSwarmProjectile.transform.parent	= Army.Battlefield.UnitFXRootNode;
 
 				Vector3 middle	= (AliveBoundingBoxGlobalMin + AliveBoundingBoxGlobalMax) * 0.5f;
@@ -1601,7 +1601,7 @@ namespace KingdomsClient
 					Vector3 middle				= (AliveBoundingBoxGlobalMin + AliveBoundingBoxGlobalMax) * 0.5f;
 					middle									= Army.GetLocalTerrainPosition(middle + Vector3.up * 5);
 
-					m_goSwarmExplosion	= UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmExplosion) as GameObject;
+					m_goSwarmExplosion	= UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmExplosion);
 					m_goSwarmExplosion.transform.parent	= Army.Battlefield.UnitFXRootNode;
 					m_goSwarmExplosion.transform.position	= middle;
 
@@ -1611,7 +1611,7 @@ namespace KingdomsClient
 
 					SoundEngine.TriggerOneShotSound("battle_projectile_bees_impact", middle);
 
-					m_swarmBees			= UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmLoop) as GameObject;
+					m_swarmBees			= UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmLoop);
 					m_swarmBees.transform.parent = Army.Battlefield.UnitFXRootNode;
 					m_swarmBees.transform.position	= middle;	
 					ParticlesAction(m_swarmBees, ParticleAction.PlayLoop);

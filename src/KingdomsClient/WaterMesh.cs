@@ -106,7 +106,7 @@ namespace KingdomsClient
 			// (X + Y) modulo the prefab count gives a fixed variant per cell, so rebuilds do not
 			// reshuffle the look. An empty prefab array throws here.
 			int prefab = (cell.X + cell.Y) % ClientRealm.WaterSettingsQuality.WaterfallStraightPrefab.Length;
-			var waterfall = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterfallStraightPrefab[prefab], position + new Vector3(0.0f, ClientRealm.WaterSettings.WaterfallStraightOffsetHeight, 0.0f), Quaternion.LookRotation(m_waterfallsDir[i], Vector3.up)) as GameObject;
+			var waterfall = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterfallStraightPrefab[prefab], position + new Vector3(0.0f, ClientRealm.WaterSettings.WaterfallStraightOffsetHeight, 0.0f), Quaternion.LookRotation(m_waterfallsDir[i], Vector3.up));
 			waterfall.name += m_waterfalls.Count;
 			waterfall.transform.parent = cell.GroupNode;
 			// LookRotation aims forward along the edge. Turning -90 degrees about up puts the
@@ -140,7 +140,7 @@ namespace KingdomsClient
 			position.y = height;
 
 			int prefab = (cell.X + cell.Y) % ClientRealm.WaterSettingsQuality.WaterfallOuterCornerPrefab.Length;
-			var waterfall = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterfallOuterCornerPrefab[prefab], position + new Vector3(0.0f, ClientRealm.WaterSettings.WaterfallOuterOffsetHeight, 0.0f), Quaternion.LookRotation(m_waterfallsCornerDir[i], Vector3.up)) as GameObject;
+			var waterfall = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterfallOuterCornerPrefab[prefab], position + new Vector3(0.0f, ClientRealm.WaterSettings.WaterfallOuterOffsetHeight, 0.0f), Quaternion.LookRotation(m_waterfallsCornerDir[i], Vector3.up));
 			waterfall.name = "waterfallouter " + m_waterfalls.Count;
 			waterfall.transform.parent = cell.GroupNode;
 			waterfall.transform.Rotate(Vector3.up, -90.0f);
@@ -167,7 +167,7 @@ namespace KingdomsClient
 				position.y = height;
 
 				int prefab = (cell.X + cell.Y) % ClientRealm.WaterSettingsQuality.WaterfallInnerCornerPrefab.Length;
-				var waterfall = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterfallInnerCornerPrefab[prefab], position + new Vector3(0.0f, ClientRealm.WaterSettings.WaterfallInnerOffsetHeight, 0.0f), Quaternion.LookRotation(dir, Vector3.up)) as GameObject;
+				var waterfall = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterfallInnerCornerPrefab[prefab], position + new Vector3(0.0f, ClientRealm.WaterSettings.WaterfallInnerOffsetHeight, 0.0f), Quaternion.LookRotation(dir, Vector3.up));
 				waterfall.name = "waterfallinner " + m_waterfalls.Count;
 				waterfall.transform.parent = cell.GroupNode;
 				waterfall.transform.Rotate(Vector3.up, -90.0f);
@@ -682,7 +682,7 @@ namespace KingdomsClient
 			{
 				// Each pool gets its own material copy, so changing shader or properties does not
 				// touch the shared asset. DestroyObject destroys this copy.
-				m_material = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.SeaWaterMaterial) as Material;
+				m_material = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.SeaWaterMaterial);
 				if (Client.PlatformQualitySettings.WaterQuality == PlatformQualitySettings.WaterQualityType.High)
 				{
 					if(Client.PlatformQualitySettings.WaterEdge)
@@ -697,7 +697,7 @@ namespace KingdomsClient
 			}
 			else
 			{
-				m_material = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterMaterial) as Material;
+				m_material = UnityEngine.Object.Instantiate(ClientRealm.WaterSettingsQuality.WaterMaterial);
 				var realm = (Client.Instance.ActiveComponent as ClientRealm);
 				if(realm.ClientRealmState.Season != SeasonType.Winter)
 				{

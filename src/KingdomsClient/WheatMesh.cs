@@ -211,7 +211,7 @@ namespace KingdomsClient
 			// objects or materials.
 			DestroyGrass();
 			for (int i = GrassSlides - 1; i >= 0; i--) {
-				Material mat = Object.Instantiate(ClientRealm.VegetationSettingsQuality.WheatFurMaterial) as Material;
+				Material mat = Object.Instantiate(ClientRealm.VegetationSettingsQuality.WheatFurMaterial);
 				// Each layer gets its own material copy so its speed, colour, offset and queue
 				// stay independent; sway grows quadratically with layer height.
 				mat.SetFloat("_Speed", Easing.Function(Easing.Equation.QuadraticIn, i * 0.2f, 0, 1.0f, 1.0f) * 0.02f);

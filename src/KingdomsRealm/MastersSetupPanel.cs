@@ -62,14 +62,14 @@ namespace KingdomsRealm
             // until UpdateListItem has filled it in.
             GameObject listItem = Transform.FindIncludingInactive("Item").gameObject;
             listItem.SetActive(false);
-            m_listItemTemplate = (GameObject)GameObject.Instantiate(listItem);
+            m_listItemTemplate = GameObject.Instantiate(listItem);
             // The scene's original item is removed so only the detached template remains;
             // otherwise it would sit inside the grid and be enumerated as a list item.
             UnityEngine.Object.DestroyImmediate(listItem);
 
             GameObject sectionHeader = Transform.FindIncludingInactive("SectionHeader").gameObject;
             sectionHeader.SetActive(false);
-            m_sectionHeaderTemplate = (GameObject)GameObject.Instantiate(sectionHeader);
+            m_sectionHeaderTemplate = GameObject.Instantiate(sectionHeader);
             UnityEngine.Object.DestroyImmediate(sectionHeader);
 
             CreateListItems();
