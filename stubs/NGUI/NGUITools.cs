@@ -21,7 +21,7 @@ public static class NGUITools
 	/// <summary>A copy of the prefab under the parent, named as the prefab, at the parent's origin and on its layer.</summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = (GameObject)Object.Instantiate(prefab);
+		GameObject go = Object.Instantiate(prefab);
 		go.name = prefab.name;
 		if (parent != null)
 		{

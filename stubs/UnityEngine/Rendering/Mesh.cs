@@ -143,7 +143,7 @@ namespace UnityEngine
 				if (m_sharedMesh == null) { m_sharedMesh = new Mesh(); m_instanced = true; }
 				if (!m_instanced)
 				{
-					Mesh copy = (Mesh)Object.Instantiate(m_sharedMesh);
+					Mesh copy = Object.Instantiate(m_sharedMesh);
 					copy.name = m_sharedMesh.name + " Instance";
 					m_sharedMesh = copy;
 					m_instanced = true;
