@@ -50,7 +50,7 @@ namespace UnityEngine
 			}
 			finally { PlayerLoop.Resume(); }
 			PlayerLoop.RefreshActivation(clone);
-			return (object)comp != null ? (Object)map[comp] : clone;
+			return (object)comp != null ? map[comp] : clone;
 		}
 
 		static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map)
