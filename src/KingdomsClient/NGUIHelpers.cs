@@ -78,10 +78,10 @@ public static class NGUIHelpers
     {
         Vector3 screenPos = WorldToScreenPosition(worldPos);
 
-        float maxX = ((float)Screen.width / UIScale) * 0.5f;
+        float maxX = (Screen.width / UIScale) * 0.5f;
         float minX = -maxX;
 
-        float maxY = ((float)Screen.height / UIScale) * 0.5f;
+        float maxY = (Screen.height / UIScale) * 0.5f;
         float minY = -maxY;
 
         return (screenPos.x > minX && screenPos.x < maxX) && (screenPos.y < maxY && screenPos.y > minY);
@@ -102,8 +102,8 @@ public static class NGUIHelpers
         if (camera.targetTexture != null)
         {
             // if drawing to a render texture, scale the coords from texture size to screen size
-            screenPos.x *= ((float)Screen.width / (float)camera.targetTexture.width);
-            screenPos.y *= ((float)Screen.height / (float)camera.targetTexture.height);
+            screenPos.x *= ((float)Screen.width / camera.targetTexture.width);
+            screenPos.y *= ((float)Screen.height / camera.targetTexture.height);
         }
 
         Vector3 result = (screenPos - new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0)) / UIScale;
@@ -125,8 +125,8 @@ public static class NGUIHelpers
         Vector3 scaledPos = pos;
         if (Camera.main.targetTexture != null)
         {
-            scaledPos.x *= ((float)Camera.main.targetTexture.width / (float)Screen.width);
-            scaledPos.y *= ((float)Camera.main.targetTexture.height / (float)Screen.height);
+            scaledPos.x *= ((float)Camera.main.targetTexture.width / Screen.width);
+            scaledPos.y *= ((float)Camera.main.targetTexture.height / Screen.height);
         }
 
         return Camera.main.ScreenPointToRay(scaledPos);
@@ -217,7 +217,7 @@ public static class NGUIHelpers
 
             UIRoot uiRoot = GameObject.Find("UIRoot").GetComponent<UIRoot>();
             // For example, a 1080-pixel screen with activeHeight 720 gives 1.5.
-            m_uiScale = (float)Screen.height / (float)uiRoot.activeHeight;
+            m_uiScale = (float)Screen.height / uiRoot.activeHeight;
             return m_uiScale;
         }
     }

@@ -69,8 +69,8 @@ namespace KingdomsClient
        
             // The size divides both counts exactly here, so the rounding up and the Min clamps
             // below never change a value. They only matter if that guarantee is removed.
-            var sectionCountX = Mathf.CeilToInt((float)hexGrid.CellCountX / (float)sectionCellCount);
-            var sectionCountY = Mathf.CeilToInt((float)hexGrid.CellCountY / (float)sectionCellCount);
+            var sectionCountX = Mathf.CeilToInt((float)hexGrid.CellCountX / sectionCellCount);
+            var sectionCountY = Mathf.CeilToInt((float)hexGrid.CellCountY / sectionCellCount);
 
             var cellList = new List<ClientGridCell>();
 

@@ -18,7 +18,7 @@ namespace KingdomsClient
         /// </summary>
         public void Update()
         {
-            float scale = (float)Screen.height / (float)UIRoot.activeHeight;
+            float scale = (float)Screen.height / UIRoot.activeHeight;
             transform.localScale = Vector3.one / scale;
         }
     }

@@ -770,7 +770,7 @@ namespace KingdomsClient
 			GameObject go = m_goGameUI;
 			if (go != null)
 			{
-				float aspect = (float)Screen.width / (float)Screen.height;
+				float aspect = (float)Screen.width / Screen.height;
 				
 				if (aspect < MinAspect)
 				{
