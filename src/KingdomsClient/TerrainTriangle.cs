@@ -74,11 +74,11 @@ namespace KingdomsClient
 		{
 			// 0.28867513 is 1/(2*sqrt(3)) and 0.8660254 is sqrt(3)/2, giving the inradius and height
 			// of an equilateral triangle with side subdivisions - 1 in unit steps.
-			float inradius = ((float)subdivisions - 1f) * 0.28867513f;
-			float height = ((float)subdivisions - 1f) * 0.8660254f;
+			float inradius = (subdivisions - 1f) * 0.28867513f;
+			float height = (subdivisions - 1f) * 0.8660254f;
 			// Vertex count of a triangular grid with `subdivisions` rows, n(n+1)/2; for 5
 			// subdivisions this is ceil(12.5 + 2.5) = 15.
-			int vertexCount = Mathf.CeilToInt((float)(subdivisions * subdivisions) / 2f + (float)subdivisions / 2f);
+			int vertexCount = Mathf.CeilToInt((subdivisions * subdivisions) / 2f + subdivisions / 2f);
 			// Shifts rows so the triangle's centroid sits at z = 0: an upright triangle's centroid
 			// lies height - inradius above its apex row, an inverted one's lies inradius above its
 			// wide row.
@@ -1038,8 +1038,8 @@ namespace KingdomsClient
 			}
 			// Heights of the slope's start corner and of the next level slot; their difference
 			// is the full rise across the triangle.
-			float startHeight = (float)m_levels[(int)m_triangleDirection % 3] * m_verticalDisplacementScale;
-			float nextHeight = (float)m_levels[((int)m_triangleDirection + 1) % 3] * m_verticalDisplacementScale;
+			float startHeight = m_levels[(int)m_triangleDirection % 3] * m_verticalDisplacementScale;
+			float nextHeight = m_levels[((int)m_triangleDirection + 1) % 3] * m_verticalDisplacementScale;
 			float rise = nextHeight - startHeight;
 			int startIndex = m_triangleHelper.GetIndex(m_triangleDirection, 0, 0);
 			Vector3 startCorner = m_verticesCopy[startIndex];
@@ -1054,7 +1054,7 @@ namespace KingdomsClient
 				float riseSign = Mathf.Sign(rise);
 				// Normal y is 1 / CellLevelHeight so steeper curve steps tilt the normal further
 				// from up.
-				float normalY = 1f / (float)ClientRealm.TerrainSettings.CellLevelHeight;
+				float normalY = 1f / ClientRealm.TerrainSettings.CellLevelHeight;
 				for (int i = 0; i < m_subdivisions; i++)
 				{
 					int rowStartIndex = m_triangleHelper.GetIndex(m_triangleDirection, i, 0);
@@ -1063,7 +1063,7 @@ namespace KingdomsClient
 					for (int j = 0; j < itemsInRow; j++)
 					{
 						int vertexIndex = m_triangleHelper.GetIndex(m_triangleDirection, i, j);
-						float t = (float)j / (float)(m_triangleHelper.CountItemsInRow(m_triangleDirection, i) - 1);
+						float t = (float)j / (m_triangleHelper.CountItemsInRow(m_triangleDirection, i) - 1);
 						Vector3 normal = Vector3.up;
 						// The first and last rows sit on the flat levels and keep an upward normal
 						// so they match the flat neighbours.
@@ -1094,7 +1094,7 @@ namespace KingdomsClient
 							Vector3 toCircle = circlePoint - m_verticesCopy[vertexIndex];
 							float pullX = Mathf.Lerp(0f, toCircle.x, radialPull);
 							float pullZ = Mathf.Lerp(0f, toCircle.z, radialPull);
-							Vertices[vertexIndex] = new Vector3(m_verticesCopy[vertexIndex].x + (float)direction * pullX, rowHeight, m_verticesCopy[vertexIndex].z + (float)direction * pullZ);
+							Vertices[vertexIndex] = new Vector3(m_verticesCopy[vertexIndex].x + direction * pullX, rowHeight, m_verticesCopy[vertexIndex].z + direction * pullZ);
 						}
 						else
 						{
@@ -1224,7 +1224,7 @@ namespace KingdomsClient
 		{
 			// Column is centred on the row's midpoint and the row is spaced sqrt(3)/2 apart,
 			// giving an equilateral grid of unit side.
-			Vector3 point = new Vector3((float)column - ((float)columnMax - 1f) * 0.5f, 0f, (float)row * 0.8660254f - m_halfSubdivisions);
+			Vector3 point = new Vector3(column - (columnMax - 1f) * 0.5f, 0f, row * 0.8660254f - m_halfSubdivisions);
 			Vertices.Add(point);
 			m_directions2D.Add(Vector2.zero);
 			m_verticesCopy.Add(point);
@@ -1233,9 +1233,9 @@ namespace KingdomsClient
 			Color blending = default(Color);
 			// Each channel is the point's distance from one corner over the edge length in steps,
 			// from 0 at that corner to 1 at the far side; with 1 subdivision this divides by zero.
-			blending.r = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeX, column, row, columnMax) / ((float)m_subdivisions - 1f);
-			blending.g = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeY, column, row, columnMax) / ((float)m_subdivisions - 1f);
-			blending.b = (float)m_triangleHelper.DistanceFromCorner(terrainEdgeZ, column, row, columnMax) / ((float)m_subdivisions - 1f);
+			blending.r = m_triangleHelper.DistanceFromCorner(terrainEdgeX, column, row, columnMax) / (m_subdivisions - 1f);
+			blending.g = m_triangleHelper.DistanceFromCorner(terrainEdgeY, column, row, columnMax) / (m_subdivisions - 1f);
+			blending.b = m_triangleHelper.DistanceFromCorner(terrainEdgeZ, column, row, columnMax) / (m_subdivisions - 1f);
 			blending.a = 0f;
 			AtlasCoordinates1.Add(new Vector2(0f, 0f));
 			AtlasCoordinates2.Add(new Vector2(0f, 0f));
@@ -1262,7 +1262,7 @@ namespace KingdomsClient
 		{
 			for (int i = 0; i < Vertices.Count; i++)
 			{
-				Vertices[i] = new Vector3(m_verticesCopy[i].x, (float)m_levels[0] * m_verticalDisplacementScale, m_verticesCopy[i].z);
+				Vertices[i] = new Vector3(m_verticesCopy[i].x, m_levels[0] * m_verticalDisplacementScale, m_verticesCopy[i].z);
 				Normals[i] = new Vector3(0f, 1f, 0f);
 			}
 		}
