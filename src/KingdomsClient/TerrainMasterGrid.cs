@@ -143,14 +143,14 @@ namespace KingdomsClient
 					int type = (j+i+1) % 2;
 					
 					// Calculate a position in the grid for where we should be
-					float fPosX = j * 0.8660254f;
-					// 0.8660254 is sqrt(3)/2, half a triangle's width in unit space; rows are 1.5
+					float fPosX = j * TerrainUtilities.Cos30;
+					// Cos30 is sqrt(3)/2, half a triangle's width in unit space; rows are 1.5
 					// apart, and the quarter step moves the two orientations to their own
 					// centroids.
 					float fPosZ = (i * 1.5f) - (0.25f * ((type * 2) - 1));
 
 					// Adjust the position due to the algorithm being used
-					fPosX -= 0.8660254f;
+					fPosX -= TerrainUtilities.Cos30;
 					fPosZ -= 0.25f;
 
 					// Adjust for the hexagon width
