@@ -38,7 +38,7 @@ namespace KingdomsPlayer
 			Add("tap the quarry's Prospect, and read its buttons", () =>
 			{
 				Action tap = Click("StructureOptionsNode", "Prospect");
-				return tap == null ? null : (Action)(() => { tap(); OptionsButtons("StructureOptionsNode")(); });
+				return tap == null ? null : () => { tap(); OptionsButtons("StructureOptionsNode")(); };
 			});
 			Add("see the quarry's buttons come back", () =>
 			{
@@ -56,8 +56,8 @@ namespace KingdomsPlayer
 			// The outposts flag beside the lord shows once the outposts' details have come, which only the outposts
 			// panel asks the realm box for; the panel's other way in, the battles panel's outposts button, is locked
 			// for a new lord. So the first step is what that button does (BattleTypePanel.OnVikingOutpostClicked).
-			Add("open the outposts panel (what the battles panel's outposts button does)", () => Panels == null ? null : (Action)(() =>
-				Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false))));
+			Add("open the outposts panel (what the battles panel's outposts button does)", () => Panels == null ? null : () =>
+				Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false)));
 			Add("read the outposts", () => Read("VikingOutpostsNode/MainSection", "ObjectiveBase/Text", "PreviousWinnerSection/Details/Name", "NextOutpostSection/MapFrame/Text"));
 			Add("close the outposts", () => Click("VikingOutpostsNode", "ExitOrBack"));
 			Add("tap the outposts flag beside the lord", () => Click("UserInfoNode", "Flag1"));
@@ -79,13 +79,13 @@ namespace KingdomsPlayer
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("read the post-battle panel", ReadPostBattle);
 			Add("confirm the post-battle panel", () => Click("PostBattleNode", "Confirm"));
-			Add("answers done", () => Realm == null ? null : (Action)(() => { }));
+			Add("answers done", () => Realm == null ? null : () => { });
 		}
 
 		/// <summary>Typing into the panel's input, as the keyboard does, once the panel is shown.</summary>
 		static Action Typing(string node, string input, string text)
 		{
-			return IsShown(node) ? (Action)(() => Type(node, input, text)) : null;
+			return IsShown(node) ? () => Type(node, input, text) : null;
 		}
 
 		/// <summary>Logs each shown row of the panel's grid: its labels.</summary>

@@ -36,7 +36,7 @@ namespace KingdomsPlayer
 			Add("close the advisor", () => Click("TutorialAdvisorBig", "Confirm"));
 			Add("read the battle's statistics", ReadStatistics);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
-			Add("see the realm again", () => Realm == null ? null : (Action)(() => { }));
+			Add("see the realm again", () => Realm == null ? null : () => { });
 		}
 
 		static ClientBattle Battle { get { return ClientBattle.Instance; } }

@@ -24,12 +24,12 @@ namespace KingdomsPlayer
 			Add("cancel the search", () => Search(true));
 			Add("search for an opponent again", () => Search(false));
 			Add("see the duel start", SeeDuelStart);
-			Add("see two of the opponent's units move beside them", () => OpponentUnitsMoved() >= 2 ? (Action)(() => { }) : null);
+			Add("see two of the opponent's units move beside them", () => OpponentUnitsMoved() >= 2 ? () => { } : null);
 			Add("tap a unit with a free place beside it", SelectUnitToMove);
 			Add("tap its ChangeSlot action", () => IsShown("UnitActionsPanel") ? Click("UnitActionsPanel", "ChangeSlot") : null);
 			Add("move a unit beside it: tap the free place", () => DuelBattle == null ? null : TapAt(m_moving.Army.Battlefield.GlobalPosition(
 				m_moving.GetSlotPosition(0, m_movedTo - m_moved.CurrentState.Y, DuelBattle.Simulation.GlobalSettings))));
-			Add("see the unit move", () => m_moved != null && m_moved.CurrentState.Y == m_movedTo ? (Action)(() => { }) : null);
+			Add("see the unit move", () => m_moved != null && m_moved.CurrentState.Y == m_movedTo ? () => { } : null);
 			Add("read the battle's statistics", ReadStatistics);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("read the post-battle panel", ReadPostBattle);

@@ -93,10 +93,10 @@ namespace KingdomsPlayer
 		void AddFriendlyDuelTaps()
 		{
 			AddTrialTaps();
-			Add("a second player starts a trial on another device", () => Realm == null ? null : (Action)(() => m_second = SecondPlayer.Start(Client.ClientSettings.RealmBoxAddress)));
-			Add("the second player names their lord Bertha", () => m_second.Got("ClientTuning") == 0 ? null : (Action)(() => m_second.Send("RequestName;Bertha")));
+			Add("a second player starts a trial on another device", () => Realm == null ? null : () => m_second = SecondPlayer.Start(Client.ClientSettings.RealmBoxAddress));
+			Add("the second player names their lord Bertha", () => m_second.Got("ClientTuning") == 0 ? null : () => m_second.Send("RequestName;Bertha"));
 			Add("the second player asks the player's lord to be a friend", () => m_second.Got("ClientRealmState") == 0 || Realm == null ? null
-				: (Action)(() => m_second.Send("AddFriend;" + Realm.ClientRealmState.AvatarSettings.Name)));
+				: () => m_second.Send("AddFriend;" + Realm.ClientRealmState.AvatarSettings.Name));
 			AddOpenFriends();
 			Add("see Bertha's request", () => Friends(1, LocalizedStringID.FriendsList_FriendRequest));
 			Add("tap Bertha's row", () => Click("Grid", "0"));
@@ -105,17 +105,17 @@ namespace KingdomsPlayer
 
 			// 1. Bertha asks; the player accepts, and both fight.
 			Add("Bertha asks the player to a friendly duel", () => m_second.Last("AddFriendStatusChanged") == null ? null
-				: (Action)(() => m_second.Send(RealmClientOrderType.DuelRequest + ";" + PlayerId)));
+				: () => m_second.Send(RealmClientOrderType.DuelRequest + ";" + PlayerId));
 			Add("read the confirm panel", () => IsOpen(GamePanelType.FriendlyDuelConfirmPanel) ? Read("FriendlyDuelConfirmNode", "Message", "TimeTitle", "Time") : null);
 			Add("tap Accept", () => Click("FriendlyDuelConfirmNode", "Accept"));
-			Add("the second player goes to the duel", () => m_second.Got("StartDuelBattle") == 0 ? null : (Action)(() => m_second.Duel()));
+			Add("the second player goes to the duel", () => m_second.Got("StartDuelBattle") == 0 ? null : () => m_second.Duel());
 			Add("see the duel start", SeeDuelStart);
 			Add("read the battle's statistics", ReadStatistics);
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
 			Add("read the post-battle panel", ReadPostBattle);
 			Add("confirm the post-battle panel", () => Click("PostBattleNode", "Confirm"));
 			Add("the second player acknowledges their duel's result", () => !m_second.BattleOver ? null
-				: (Action)(() => m_second.Send(RealmClientOrderType.AcknowledgeBattleResult.ToString())));
+				: () => m_second.Send(RealmClientOrderType.AcknowledgeBattleResult.ToString()));
 
 			// 2. The player asks Bertha from the friends panel; she declines.
 			AddOpenFriends();
@@ -124,7 +124,7 @@ namespace KingdomsPlayer
 			Add("tap Duel", () => Click("FriendsSetupNode", "DuelButton"));
 			Add("read the request panel", () => IsOpen(GamePanelType.FriendlyDuelRequestPanel) ? Read("FriendlyDuelRequestNode", "Message", "TimeTitle", "Time") : null);
 			Add("Bertha declines", () => m_second.Got("FriendlyDuelRequest") == 0 ? null
-				: (Action)(() => m_second.Send(RealmClientOrderType.DuelRequestConfirm + ";" + FriendlyDuelResponseType.Decline)));
+				: () => m_second.Send(RealmClientOrderType.DuelRequestConfirm + ";" + FriendlyDuelResponseType.Decline));
 			Add("read the answer", ReadMessage);
 			Add("close the friends", () => Click("FriendsSetupNode", "Exit"));
 
@@ -133,12 +133,12 @@ namespace KingdomsPlayer
 			Add("take the swordsmen at (0,0) out of the army", () => IsOpen(GamePanelType.ArmySetupPanel) ? Click("card8", "remove8") : null);
 			Add("close the army", () => Click("ArmySetupButtons", "Confirm"));
 			Add("Bertha asks the player to a friendly duel again", () => IsOpen(GamePanelType.ArmySetupPanel) ? null
-				: (Action)(() => m_second.Send(RealmClientOrderType.DuelRequest + ";" + PlayerId)));
+				: () => m_second.Send(RealmClientOrderType.DuelRequest + ";" + PlayerId));
 			Add("read the confirm panel", () => IsOpen(GamePanelType.FriendlyDuelConfirmPanel) ? Read("FriendlyDuelConfirmNode", "Message", "Time") : null);
 			Add("tap Accept, disabled", () => AcceptDisabled() ? Click("FriendlyDuelConfirmNode", "Accept") : null);
 			Add("read the message", ReadMessage);
 			Add("tap Not ready", () => Click("FriendlyDuelConfirmNode", "NotReady"));
-			Add("Bertha hears the answer", () => m_second.Got("MatchmakingCancelled") == 0 ? null : (Action)(() => { }));
+			Add("Bertha hears the answer", () => m_second.Got("MatchmakingCancelled") == 0 ? null : () => { });
 		}
 
 		/// <summary>The player's user id, as the realm box told the second player when the player accepted them

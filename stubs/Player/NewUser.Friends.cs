@@ -85,8 +85,8 @@ namespace KingdomsPlayer
 		void AddFriendsTaps()
 		{
 			AddTrialTaps();
-			Add("a second player starts a trial on another device", () => Realm == null ? null : (Action)(() => m_second = SecondPlayer.Start(Client.ClientSettings.RealmBoxAddress)));
-			Add("the second player names their lord Bertha", () => m_second.Got("ClientTuning") == 0 ? null : (Action)(() => m_second.Send("RequestName;Bertha")));
+			Add("a second player starts a trial on another device", () => Realm == null ? null : () => m_second = SecondPlayer.Start(Client.ClientSettings.RealmBoxAddress));
+			Add("the second player names their lord Bertha", () => m_second.Got("ClientTuning") == 0 ? null : () => m_second.Send("RequestName;Bertha"));
 
 			// The name panel is the tutorial's step after the portrait: the portrait is confirmed on its panel (the
 			// setups button opens the army's tab first, then the portrait tab), then the step is what its Confirm
@@ -95,14 +95,14 @@ namespace KingdomsPlayer
 			Add("tap the setups' portrait tab", () => IsOpen(GamePanelType.ArmySetupPanel) ? Click("Tab2", "Icon") : null);
 			Add("confirm the portrait", () => Click("PortraitSetupNode", "Confirm"));
 			Add("open the name panel (what the portrait's Confirm does in the tutorial)", () =>
-				IsShown("PortraitSetupNode") || Panels == null ? null : (Action)(() => Panels.TryShowNameSetupPanel()));
+				IsShown("PortraitSetupNode") || Panels == null ? null : () => Panels.TryShowNameSetupPanel());
 			Add("type Bertha", () => Typing("NameSetupNode", "NamePlate", "Bertha"));
 			Add("tap Confirm", () => Click("NameSetupNode", "Confirm"));
 			Add("read the refusal", ReadMessage);
 			Add("type Alfred", () => Typing("NameSetupNode", "NamePlate", "Alfred"));
 			Add("tap Confirm", () => Click("NameSetupNode", "Confirm"));
-			Add("see the name panel close", () => IsShown("NameSetupNode") || Realm == null ? null : (Action)(() =>
-				Debug.Log("[NewUser] the lord's name: " + Realm.ClientRealmState.AvatarSettings.Name + " (" + Realm.ClientRealmState.AvatarSettings.NameState + ")")));
+			Add("see the name panel close", () => IsShown("NameSetupNode") || Realm == null ? null : () =>
+				Debug.Log("[NewUser] the lord's name: " + Realm.ClientRealmState.AvatarSettings.Name + " (" + Realm.ClientRealmState.AvatarSettings.NameState + ")"));
 
 			Add("tap the realm menu's records button", () => Realm == null ? null : Click("RealmMenuNode", "RecordsButton"));
 			Add("tap the records' friends tab", () => Click("Tab1", "Icon"));
@@ -119,12 +119,12 @@ namespace KingdomsPlayer
 			Add("tap Remove", () => Click("FriendsSetupNode", "RemoveButton"));
 			Add("confirm the removal", () => Click("ConfirmCancelNode", "Confirm"));
 			Add("see the friends list empty", () => Friends(0, null));
-			Add("the second player sees they were removed", () => m_second.Got("RemovedAsFriend") == 0 ? null : (Action)(() => { }));
+			Add("the second player sees they were removed", () => m_second.Got("RemovedAsFriend") == 0 ? null : () => { });
 			Add("tap Add", () => Click("FriendsSetupNode", "AddButton"));
 			Add("type Bertha", () => Typing("FriendsNameSetupNode", "NamePlate", "Bertha"));
 			Add("tap Confirm", () => Click("FriendsNameSetupNode", "Confirm"));
 			Add("see the request to Bertha pending", () => Friends(1, LocalizedStringID.FriendsList_Pending));
-			Add("the second player hears of it", () => m_second.Got("FriendOnlineStatusChanged") == 0 ? null : (Action)(() => { }));
+			Add("the second player hears of it", () => m_second.Got("FriendOnlineStatusChanged") == 0 ? null : () => { });
 			Add("close the friends", () => Click("FriendsSetupNode", "Exit"));
 
 			// The returning trial's start panel shows the lord's name.

@@ -59,8 +59,8 @@ namespace KingdomsPlayer
 		void AddHomeAgain()
 		{
 			Add("see the home realm", () => Realm == null || Realm.ClientRealmState.RealmMode != RealmModeType.Normal ? null
-				: (Action)(() => Debug.Log("[NewUser] in the home realm again")));
-			Add("outpost done", () => Realm == null ? null : (Action)(() => { }));
+				: () => Debug.Log("[NewUser] in the home realm again"));
+			Add("outpost done", () => Realm == null ? null : () => { });
 		}
 
 		/// <summary>The realm, once it is the outpost's.</summary>

@@ -138,7 +138,7 @@ namespace KingdomsPlayer
 			// A friend's duel request (ClientRealmState.OnIncomingFriendlyDuelRequest): declined; the request
 			// the player sent closes when its time runs out.
 			AddScreen(GamePanelType.FriendlyDuelConfirmPanel, p => { p.TryShowFriendlyDuelConfirm(1, 60); return true; }, "Decline");
-			Add("open " + GamePanelType.FriendlyDuelRequestPanel, () => Panels == null ? null : (Action)(() => Panels.TryShowFriendlyDuelRequest(1, 2)));
+			Add("open " + GamePanelType.FriendlyDuelRequestPanel, () => Panels == null ? null : () => Panels.TryShowFriendlyDuelRequest(1, 2));
 			AddSeen(GamePanelType.FriendlyDuelRequestPanel);
 			AddHidden(GamePanelType.FriendlyDuelRequestPanel);
 			// A realm message lost (ClientRealm's disconnect): its button reconnects and the realm comes back.
@@ -155,7 +155,7 @@ namespace KingdomsPlayer
 			// The outposts: once the realm box's outpost has come, its Join button shows the ships to buy; Back
 			// comes back to the outposts. (The flag beside the lord, which opens them too, shows only once the
 			// outposts panel has asked for the outpost.)
-			Add("open " + GamePanelType.VikingOutpostsPanel, () => Panels == null ? null : (Action)(() => Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false))));
+			Add("open " + GamePanelType.VikingOutpostsPanel, () => Panels == null ? null : () => Panels.TryShowPanel(GamePanelType.VikingOutpostsPanel, new VikingOutpostsPanelInitialiser(false)));
 			AddSeen(GamePanelType.VikingOutpostsPanel);
 			Add("tap the outposts' Join button", () => Click("VikingOutpostsNode", "JoinButton"));
 			AddSeen(GamePanelType.JoinOutpostPanel);
@@ -208,7 +208,7 @@ namespace KingdomsPlayer
 		/// <summary>The step's action once ready (it logs what is seen); after the seconds, one that logs the failure.</summary>
 		Func<Action> Within(float seconds, Func<bool> ready, string seen, string failure)
 		{
-			return () => ready() ? () => Debug.Log("[NewUser] " + seen) : Time.realtimeSinceStartup - m_tappedAt > seconds ? (Action)(() => Debug.LogError("[NewUser] " + failure)) : null;
+			return () => ready() ? () => Debug.Log("[NewUser] " + seen) : Time.realtimeSinceStartup - m_tappedAt > seconds ? () => Debug.LogError("[NewUser] " + failure) : null;
 		}
 
 		/// <summary>Opens the panel, sees it, makes the change (a Next button below the named row), and taps
@@ -216,7 +216,7 @@ namespace KingdomsPlayer
 		/// stand-ins can't do, so the tap is what the button does).</summary>
 		void AddScreen(GamePanelType type, Func<GamePanelManager, bool> open, string closeButton = null, bool hidden = false, string change = null)
 		{
-			Add("open " + type, () => Panels == null ? null : (Action)(() => open(Panels)));
+			Add("open " + type, () => Panels == null ? null : () => open(Panels));
 			AddSeen(type);
 			if (change != null)
 				Add("change the " + change + " with its Next button", () => Click(change, "Next"));
@@ -302,8 +302,8 @@ namespace KingdomsPlayer
 			AddClose(GamePanelType.TermsOfServicePanel, GamePanelType.TermsOfServicePanel);
 			for (int i = 0; i < 4; i++)
 			{
-				Add("read the language row's title", () => !IsOpen(GamePanelType.GameOptionsPanel) ? null : (Action)(() =>
-					Debug.Log("[NewUser] language " + Client.Instance.LanguageManager.Language + ": " + LanguageTitle())));
+				Add("read the language row's title", () => !IsOpen(GamePanelType.GameOptionsPanel) ? null : () =>
+					Debug.Log("[NewUser] language " + Client.Instance.LanguageManager.Language + ": " + LanguageTitle()));
 				if (i == 3) break;
 				Add("tap the next language", () => Click("LanguageSetting", "Next"));
 				Add("apply the options", () => { m_realmBeforeReload = Realm; return Click("GameOptionsNodeMobile", "Apply"); });

@@ -42,7 +42,7 @@ namespace KingdomsPlayer
 			Add("tap the raider camp", () => TapCell(realm => (ClientGridCell)realm.ClientRealmState.HexGrid.GetCell(NewRealm.RaidersX, NewRealm.RaidersY)));
 			Add("attack the raiders", () => Click("EnemyInvaderNode", "Battle"));
 			Add("close the battle's statistics", () => Click("StatisticsPanel", "Confirm"));
-			Add("see the realm again", () => Realm == null ? null : (Action)(() => { }));
+			Add("see the realm again", () => Realm == null ? null : () => { });
 		}
 
 		/// <summary>A tap on the map at the cell, once the realm is there and no order is on its way.</summary>

@@ -25,7 +25,7 @@ namespace KingdomsPlayer
 			Add("register with a short password", () => Register(Email, Email, "short"));
 			Add("read the message and close it", () => CloseMessage("MessageBox"));
 			Add("register", () => Register(Email, Email, Password));
-			Add("see the registration panel close", () => IsShown("RegistrationNode") ? null : (Action)(() => { }));
+			Add("see the registration panel close", () => IsShown("RegistrationNode") ? null : () => { });
 			Add("open the game menu", OpenGameMenu);
 			Add("log out", () => Click("GameMenuNode", "5LogOut"));
 			Add("tap Log In", () => Click("StartGameNode", "LoginButton"));

@@ -41,7 +41,7 @@ namespace KingdomsPlayer
 		/// <summary>No tap: the realm is on screen (built, no message pending).</summary>
 		static Action SeeRealm()
 		{
-			return Realm == null ? null : (Action)(() => { });
+			return Realm == null ? null : () => { };
 		}
 
 		/// <summary>The realm menu's options button, which opens the game menu.</summary>

@@ -76,7 +76,7 @@ namespace KingdomsPlayer
 			Add("buy gold in the shop", () => IsOpen(GamePanelType.ShopPanel) ? Click("GoldPack0", "CostButton") : null);
 			// The store (the billing stand-in) takes no money: once the realm box's payload has gone to it,
 			// no purchase is in flight and none waits to be handed over.
-			Add("see the purchase end unpaid", () => Realm == null || GooglePlayInterface.HasPendingTransaction ? null : (Action)(() => { }));
+			Add("see the purchase end unpaid", () => Realm == null || GooglePlayInterface.HasPendingTransaction ? null : () => { });
 		}
 
 		/// <summary>A new player's first taps, in every flow: a trial started once the welcome box is gone, the terms accepted.</summary>
