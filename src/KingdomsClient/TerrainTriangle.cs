@@ -72,10 +72,10 @@ namespace KingdomsClient
 
 		public TerrainTriangle(int subdivisions, bool inverted, HexagonalDirection terrainEdgeX, HexagonalDirection terrainEdgeY, HexagonalDirection terrainEdgeZ, float verticalDisplacementScale, TerrainTriangleHelper triangleHelper, Vector2 displacementNormal, float scale, Vector3 position)
 		{
-			// 0.28867513 is 1/(2*sqrt(3)) and 0.8660254 is sqrt(3)/2, giving the inradius and height
+			// Sqr3Over6 is 1/(2*sqrt(3)) and Sin60 is sqrt(3)/2, giving the inradius and height
 			// of an equilateral triangle with side subdivisions - 1 in unit steps.
-			float inradius = (subdivisions - 1f) * 0.28867513f;
-			float height = (subdivisions - 1f) * 0.8660254f;
+			float inradius = (subdivisions - 1f) * TerrainUtilities.Sqr3Over6;
+			float height = (subdivisions - 1f) * TerrainUtilities.Sin60;
 			// Vertex count of a triangular grid with `subdivisions` rows, n(n+1)/2; for 5
 			// subdivisions this is ceil(12.5 + 2.5) = 15.
 			int vertexCount = Mathf.CeilToInt((subdivisions * subdivisions) / 2f + subdivisions / 2f);
@@ -1224,7 +1224,7 @@ namespace KingdomsClient
 		{
 			// Column is centred on the row's midpoint and the row is spaced sqrt(3)/2 apart,
 			// giving an equilateral grid of unit side.
-			Vector3 point = new Vector3(column - (columnMax - 1f) * 0.5f, 0f, row * 0.8660254f - m_halfSubdivisions);
+			Vector3 point = new Vector3(column - (columnMax - 1f) * 0.5f, 0f, row * TerrainUtilities.Sin60 - m_halfSubdivisions);
 			Vertices.Add(point);
 			m_directions2D.Add(Vector2.zero);
 			m_verticesCopy.Add(point);
