@@ -721,22 +721,7 @@ namespace KingdomsClient
                 {
                     while (response.BytesRead < (position + byteLength + 2))
                     {
-                        int read;
-                        if (m_sslStream != null)
-                        {
-                            read = m_sslStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
-                        }
-                        else
-                        {
-                            read = m_netStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
-                        }
-
-                        if (read <= 0)
-                        {
-                            throw new Exception("Connection lost, read 0 bytes");
-                        }
-
-                        response.BytesRead += read;
+                        ReadMore(response);
                     }
                 }
                 catch (Exception)
