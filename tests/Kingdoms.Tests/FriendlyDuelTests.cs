@@ -20,7 +20,7 @@ public class FriendlyDuelTests
 			"\\nDuelRequest;1", "realm box: Bertha asks Lord_trial-",
 			"[NewUser] FriendlyDuelConfirmNode Message: Bertha has challenged you to a Friendly Duel. Do you accept?; TimeTitle: Time Left; Time: 59",
 			"[NewUser] tap Accept", "\\nDuelRequestConfirm;Accept", "answers Bertha's duel request: Accept",
-			"found for a FriendlyDuel of Bertha", "found for a FriendlyDuel of Lord_trial-", "[NewUser] the second player gets StartDuelBattle",
+			"found for a FriendlyDuel of Bertha", "[NewUser] the second player gets StartDuelBattle",
 			"battle box: Bertha connects for a FriendlyDuel", "battle box: Lord_trial-", "[NewUser] the statistics: ",
 			"[NewUser] confirm the post-battle panel", "(friendly); PvP rank v,20,0 -> v,20,0",
 			"[NewUser] the second player acknowledges their duel's result", "(friendly); PvP rank v,20,0 -> v,20,0",
@@ -30,6 +30,8 @@ public class FriendlyDuelTests
 			"[NewUser] take the swordsmen at (0,0) out of the army", "\\nArmyConfig;", "[NewUser] read the confirm panel", "[NewUser] tap Accept, disabled",
 			"[NewUser] the message bar says: Your army must contain at least 5 non artillery units.",
 			"[NewUser] tap Not ready", "\\nDuelRequestConfirm;Postpone", "[NewUser] the second player gets MatchmakingCancelled False Postpone");
+		// The player's match is logged by the realm box's thread, Bertha's StartDuelBattle by her own: either may come first.
+		FlowTests.AssertInOrder(log, "answers Bertha's duel request: Accept", "found for a FriendlyDuel of Lord_trial-", "battle box: Lord_trial-");
 		Assert.DoesNotContain(log, line => line.Contains("(friendly); PvP rank") && !line.Contains("v,20,0 -> v,20,0"));
 		Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
 	}
