@@ -146,6 +146,7 @@ namespace KingdomsClient
         const string PlayerPrefsDorbetorAuthUserToken = "UserAuth";
         const string PlayerPrefsDorbetorAuthRefreshToken = "RefreshAuth";
         const string PlayerPrefsDorbetorAuthRefreshTokenExpiry = "RefreshAuthExpiry";
+        const string PlayerPrefsDorbetorAuthAccessTokenExpiry = "AccessAuthExpiry";
         const string PlayerPrefsLoginStartPanelName = "StartingPanel";
         const string PlayerPrefsShownIntro = "ShownIntro";
         /// <summary>
@@ -405,12 +406,10 @@ namespace KingdomsClient
 
         public static int AuthAccessTokenExpiry
         {
-            // This reads and writes the same key as AuthRefreshTokenExpiry, so setting either one
-            // overwrites the other.
-            get { return PlayerPrefs.GetInt(PlayerPrefsDorbetorAuthRefreshTokenExpiry, 0); }
+            get { return PlayerPrefs.GetInt(PlayerPrefsDorbetorAuthAccessTokenExpiry, 0); }
             set
             {
-                PlayerPrefs.SetInt(PlayerPrefsDorbetorAuthRefreshTokenExpiry, value);
+                PlayerPrefs.SetInt(PlayerPrefsDorbetorAuthAccessTokenExpiry, value);
                 SaveChanges();
             }
         }
