@@ -336,12 +336,13 @@ namespace KingdomsClient {
                     
                     if (IsExchangeAmountLimitedByResourceCap(m_sourceResource, m_targetResource, m_exchangeAmount)) {
                         int remainingCapSpace = ClientRealmState.GetResourceLimit(m_targetResource) - ClientRealmState.GetResourceAmount(m_targetResource);
-                        float exchangeRatio = ClientRealmState.CalculateResourceExchangeRatio(ClientRealmState.ActiveMarkets, m_sourceResource, true);
-                        // Caps the amount so the output fits the remaining storage, e.g. 500 free
-                        // space at ratio 0.25 gives 2000. The result is not rounded to a multiple
-                        // of the step, and since the cap check uses ">=", filling storage exactly
-                        // still counts as limited.
-                        m_exchangeAmount = Mathf.FloorToInt(remainingCapSpace / exchangeRatio);
+                        float exchangeRatio = m_marketExchange ? ClientRealmState.CalculateResourceExchangeRatio(ClientRealmState.ActiveMarkets, m_sourceResource, true) : ClientRealmState.GoldToCommonResourceExchangeRate;
+                        int minExchangeAmount = MinExchangeAmount(m_sourceResource);
+                        // Caps the amount to the largest multiple of the step whose output stays
+                        // below the remaining storage, as the cap check wants, e.g. 500 free space
+                        // at ratio 0.25 and step 4 gives 1996. If not even one step fits, the
+                        // amount stays at one step, as with Less.
+                        m_exchangeAmount = Mathf.Max(minExchangeAmount, (Mathf.CeilToInt(remainingCapSpace / exchangeRatio) - 1) / minExchangeAmount * minExchangeAmount);
                     }
                     break;
                 }
