@@ -621,9 +621,9 @@ namespace KingdomsClient
                 m_velocityDirection = m_deltaVelocity.normalized;
                 m_dragDelta = Vector2.zero;
             }
-            // The position is advanced here by the raw velocity. The caller then advances it again
-            // with time scaling.
-            LookAtPos += m_deltaVelocity;
+            // The position is advanced here by one frame of the per-second velocity. The caller
+            // then advances it again by its scaled glide step.
+            LookAtPos += m_deltaVelocity * Time.deltaTime;
             m_dragEnable = false;
         }
 

@@ -98,4 +98,36 @@ public class ClientRealmTests
 		// A message of tuning and session lines alone is read before there is a realm state.
 		Assert.Null(Run("SESSION=s1\n").ClientRealmState);
 	}
+
+	[Fact]
+	public void AFlungCameraGlidesAsFarAtAnyFrameRate()
+	{
+		ClientRealm realm = Run(RealmBlock + State + StateEnd);
+		RealmCamera camera = realm.ClientRealmState.RealmCamera;
+		// A fast fling glides undamped at its capped velocity of 1; zoomed in, the view keeps clear
+		// of the realm's edges.
+		ClientRealm.CameraSettings.CameraVelocityScale = 1f;
+		ClientRealm.CameraSettings.MaxVelocity = 2f;
+		ClientRealm.CameraSettings.DampScale = 0f;
+		camera.Set(camera.LookAtPos, 0f);
+		Vector3 start = camera.LookAtPos;
+		float frameTime = Host.FrameTime;
+		float[] glides = new float[2];
+		try
+		{
+			// Half a second of glide at 30 and at 60 frames a second.
+			for (int k = 0; k < 2; k++)
+			{
+				Host.FrameTime = frameTime / (k + 1);
+				camera.StartDrag();
+				camera.Drag(new Vector2(-1000f, 0f), start);
+				camera.EndDrag();
+				for (int i = 0; i < 15 * (k + 1); i++) Host.Step();
+				glides[k] = camera.LookAtPos.x - start.x;
+			}
+		}
+		finally { Host.FrameTime = frameTime; }
+		Assert.True(glides[0] > 0f);
+		Assert.Equal(glides[0], glides[1], 2);
+	}
 }
