@@ -278,7 +278,7 @@ namespace KingdomsClient
 
         /// <summary>
         /// Re-showing while visible brings up the portrait panel at once. The current tab is set
-        /// only after Show.
+        /// before Show, so Show shows the portrait panel and selects its tab.
         /// </summary>
         public void SetupPortraitSetupPanel()
         {
@@ -286,8 +286,8 @@ namespace KingdomsClient
 
             if ( IsVisible )
             {
-                Show();
                 m_currentTab = SetupsPanelGroupTabType.Portrait;
+                Show();
             }
         }
 

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using KingdomsClient;
+using KingdomsGameServer;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>The realm's screens, from the start command with the tapper's panels flow (stubs/Player/NewUser.Panels.cs):
@@ -6,6 +9,7 @@ using Xunit;
 /// realm or another panel makes), is active, and closes with its own Close/Back; a realm button's click posts its sound;
 /// the locked tabs and battle types say why; the crest and portrait each change one attribute and Confirm sends them;
 /// the options' language buttons switch the game between its four languages.</summary>
+[Collection("Engine")]
 public class RealmPanelsTests
 {
 	/// <summary>What the flow sees, in order ("X" alone: X is open, then X is closed).</summary>
@@ -37,5 +41,21 @@ public class RealmPanelsTests
 		Assert.Contains(log, line => line.Contains("realm box: ApplyCrestSettings acknowledged"));
 		Assert.Contains(log, line => line.Contains("realm box: ApplyPortraitSettings acknowledged"));
 		Assert.DoesNotContain(log, line => line.Contains("Exception") || line.StartsWith("Error: [NewUser]"));
+	}
+
+	/// <summary>The portrait set up again while the setups show the army's tab (the portrait's OnEnable asks for it):
+	/// the portrait's panel is the one shown, and the army's is hidden.</summary>
+	[Fact]
+	public void APortraitSetUpOnTheArmysTabShowsThePortrait()
+	{
+		Account account = new Account { TrialName = "trial-portrait" };
+		GamePanelManager panels = ClientRealmTests.Run(NewRealm.ClientTuning() + NewRealm.ClientRealm(account) + NewRealm.ClientRealmState(account)).ClientRealmState.UIManager.GamePanelManager;
+		panels.TryShowSetupsPanelGroupPanel(SetupsPanelGroupTabType.Army);
+		for (int i = 0; i < 5; i++) Host.Step();
+		panels.RecreatePortrait();
+		for (int i = 0; i < 5; i++) Host.Step();
+		Assert.True(panels.GetPanel(GamePanelType.PortraitSetupPanel).IsVisible);
+		Assert.False(panels.GetPanel(GamePanelType.ArmySetupPanel).IsVisible);
+		Assert.Empty(Host.Exceptions);
 	}
 }
