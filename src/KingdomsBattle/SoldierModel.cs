@@ -270,11 +270,13 @@ namespace KingdomsBattle
 		
 		public void SetTimelineInfo ( TimelineInfo info )
 		{
-			CurrentState = info.State;
+			var meleeFightSlots = CurrentState.MeleeFightSlots;
 			
-			// Restores the slot contents into the array the snapshot owns, so the snapshot's array
-			// is now shared with the live state; a later GetTimelineInfo copies it again before
-			// handing it out.
+			CurrentState = info.State;
+			CurrentState.MeleeFightSlots = meleeFightSlots;
+			
+			// Restores the slot contents into the live state's own array, so later slot changes
+			// leave the snapshot's array as it was saved.
 			Array.Copy ( info.State.MeleeFightSlots, CurrentState.MeleeFightSlots, CurrentState.MeleeFightSlots.Length );
 		}
 		

@@ -261,6 +261,19 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
+        public void ASoldierSnapshotKeepsItsMeleeSlotsAfterItIsRestored()
+        {
+            var sim = Battle(12345);
+            var soldier = sim.Battlefield.GetUnit(1).Soldiers[0];
+            // Taken before the fight, with every slot empty; restored, then filled by the fight.
+            var info = soldier.GetTimelineInfo();
+            soldier.SetTimelineInfo(info);
+            Assert.True(RunUntil(sim, () => Array.Exists(soldier.CurrentState.MeleeFightSlots, s => s != null)));
+            soldier.SetTimelineInfo(info);
+            Assert.All(soldier.CurrentState.MeleeFightSlots, Assert.Null);
+        }
+
+        [Fact]
         public void OverwhelmKeepsTheRechargeProgressOfPowersAndUnitActions()
         {
             var config = Army();
